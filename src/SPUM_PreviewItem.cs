@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker component with no members.
+/// </summary>
+public class SPUM_PreviewItem : MonoBehaviour
+{
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+
+/// <summary>
+/// Runs its callbacks in edit mode as well as play mode.
+/// </summary>
+[ExecuteInEditMode]
+public class SpriteSync : MonoBehaviour
+{
+}

@@ -1,0 +1,52 @@
+using UnityEngine;
+using 伤害数字 = 数值结算工具.伤害数字;
+using 技能系统数值结算用到的工具类.暴击工具; // 新增伤害类型引用
+using 技能系统数值结算用到的工具类;
+
+    public class 燃烧光环 : 子弹Base
+    {
+        /// <summary>
+        /// Starts above the 0.3 s threshold, so the first stay callback deals damage at once.
+        /// </summary>
+        private float 计时器 = 1f; // 持续伤害计时器，与0.3秒间隔匹配
+
+        // 接触期间持续造成伤害
+        private void OnTriggerStay2D(Collider2D other)
+        {
+            if (释放人 != null)
+            {
+                // Only hits the opposing side: player colliders for a monster caster, monster
+                // colliders for a player caster.
+                if ((other.CompareTag("Player") && 释放人.gameObject.CompareTag("Monster")) ||
+                    (other.CompareTag("Monster") && 释放人.gameObject.CompareTag("Player")))
+                {
+                    // 累加计时器
+                    计时器 += Time.deltaTime;
+                    
+                    // 每0.3秒造成一次伤害
+                    if (计时器 >= 0.3f)
+                    {
+                        造成伤害(other.GetComponent<character>());
+                        // One timer is shared by every collider currently in contact.
+                        计时器 = 0f; // 重置计时器
+                    }
+                    
+                    // 追踪行为：碰撞时转为直接模式
+                    if (形态 == 子弹形态.追踪敌人)
+                    {
+                        形态 = 子弹形态.直接发射;
+                    }
+                }
+            }
+        }
+    }
+
+    //*技能成长*//
+    public class 燃烧光环_成长 : 技能成长
+    {
+        public override void 生成主描述()
+        {
+            GetComponent<SkillBase>().主描述 =
+                I2.Loc.LocalizationManager.GetTranslation("技能_暗影猎手_燃烧光环描述", true, 0, true, false, null, null, true);
+        }
+    }

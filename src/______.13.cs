@@ -1,0 +1,11 @@
+using UnityEngine;
+using DG.Tweening;
+
+public class 光剑斩_成长 : 技能成长
+{
+    public override void 生成主描述()
+    {
+        SkillBase 组件 = GetComponent<SkillBase>();
+        组件.主描述 = I2.Loc.LocalizationManager.GetTranslation("技能_光剑斩描述");
+    }
+}

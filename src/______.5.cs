@@ -1,0 +1,8 @@
+public class 手里剑_成长:技能成长
+{
+    public override void 生成主描述()
+    {
+		// Fixed localized text with no level-dependent values.
+		GetComponent<SkillBase>().主描述= I2.Loc.LocalizationManager.GetTranslation("技能_手里剑描述");
+    }
+}

@@ -1,0 +1,12 @@
+using I2.Loc;
+using UnityEngine;
+using UnityEngine.Tilemaps;
+
+public class 商业奇才成长 : 技能成长
+{
+	public override void 生成主描述()
+	{
+		int num = 10 + 2 * 被动.等级;
+		base.GetComponent<被动技能>().主描述 = string.Format(LocalizationManager.GetTranslation("技能_商业奇才描述", true, 0, true, false, null, null, true), num);
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using I2.Loc;
+
+public class 幻影箭阵_成长 : 技能成长
+{
+    public override void 生成主描述()
+    {
+        GetComponent<SkillBase>().主描述 = LocalizationManager.GetTranslation("技能_幻影箭阵描述");
+    }
+}

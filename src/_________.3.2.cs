@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares nothing of its own; all state and behaviour come from 词条base.
+/// </summary>
+public class 副手词条_奥术魔典 : 词条base
+{
+
+}

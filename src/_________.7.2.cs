@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares nothing of its own; all state and behaviour come from 词条base.
+/// </summary>
+public class 副手词条_游侠徽记 : 词条base
+{
+
+}
