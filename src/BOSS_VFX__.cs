@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using 控件;
+using static 控件;
 
 /// <summary>
 /// BOSS/传奇特效辅助工具。

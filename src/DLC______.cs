@@ -18,7 +18,7 @@ public static class DLC怪物支援辅助
             var child = 层级.Instance.敌人层.GetChild(i);
             if (child == null || !child.gameObject.activeInHierarchy) continue;
             character 角色 = child.GetComponent<character>();
-            if (角色 == null || 角色.状态 == character.角色状态.死亡 || 角色.true_hp <= 0) continue;
+            if (角色 == null || 角色.状态 == 角色状态.死亡 || 角色.true_hp <= 0) continue;
             if (!包含自己 && 角色 == 释放者) continue;
             if (距离平方 > 0f && (角色.transform.position - 释放者.transform.position).sqrMagnitude > 距离平方) continue;
             缓存.Add(角色);

@@ -363,7 +363,7 @@ public partial class EquipBase : EquipData
             return resolvedPlain;
 
         // Only set items get a composed name; any other item with no translation yields empty.
-        if (装备引用.套装 == 装备套装.无)
+        if (装备引用.套装 == 装备套装.无套装)
             return string.Empty;
 
         string setName = 装备引用.套装.ToString();

@@ -40,7 +40,7 @@ public class EquipData : MonoBehaviour
 	public long mp = 0;
 	public long mp回复 = 0;
 	public float 冷却缩减 = 0;
-	public EquipBase.装备套装 套装 = EquipBase.装备套装.无;
+	public EquipBase.装备套装 套装 = EquipBase.装备套装.无套装;
 	public EquipBase.武器类型 武器 = EquipBase.武器类型.无;
 
 	public 镶嵌材料 镶嵌宝石1;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using DG.Tweening;
 using 家园系统;
-using 宠物系统;
 using I2.Loc;
 using TMPro;
 using UnityEngine;

@@ -2828,7 +2828,7 @@ public class SkillBase : MonoBehaviour
         // or was removed, in the meantime.
         yield return null;
 
-        if (this == null || !isActiveAndEnabled || 释放者 == null || 释放者.状态 == character.角色状态.死亡 || 释放者.true_hp <= 0)
+        if (this == null || !isActiveAndEnabled || 释放者 == null || 释放者.状态 == 角色状态.死亡 || 释放者.true_hp <= 0)
         {
             yield break;
         }
@@ -3322,7 +3322,7 @@ public class SkillBase : MonoBehaviour
         for (int i = 0; i < 敌方层.childCount; i++)
         {
             character 角色 = 敌方层.GetChild(i).GetComponent<character>();
-            if (角色 == null || 角色.状态 == character.角色状态.死亡 || 角色.true_hp <= 0)
+            if (角色 == null || 角色.状态 == 角色状态.死亡 || 角色.true_hp <= 0)
             {
                 continue;
             }

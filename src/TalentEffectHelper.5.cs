@@ -73,7 +73,7 @@ public static partial class TalentEffectHelper
         foreach (Transform 怪物 in 层级.Instance.敌人层)
         {
             character 怪 = 怪物.GetComponent<character>();
-            if (怪 == null || 怪.状态 == character.角色状态.死亡 || 怪.true_hp <= 0)
+            if (怪 == null || 怪.状态 == 角色状态.死亡 || 怪.true_hp <= 0)
             {
                 continue;
             }
@@ -264,7 +264,7 @@ public static partial class TalentEffectHelper
         foreach (Transform 角色对象 in 层级.Instance.玩家层)
         {
             character 队友 = 角色对象.GetComponent<character>();
-            if (队友 == null || 队友 == 释放者 || 队友.状态 == character.角色状态.死亡)
+            if (队友 == null || 队友 == 释放者 || 队友.状态 == 角色状态.死亡)
             {
                 continue;
             }
@@ -303,7 +303,7 @@ public static partial class TalentEffectHelper
         foreach (Transform 角色对象 in 层级.Instance.玩家层)
         {
             character 队友 = 角色对象.GetComponent<character>();
-            if (队友 == null || 队友.状态 == character.角色状态.死亡)
+            if (队友 == null || 队友.状态 == 角色状态.死亡)
             {
                 continue;
             }
@@ -596,7 +596,7 @@ public static partial class TalentEffectHelper
         foreach (Transform 角色对象 in 层级.Instance.玩家层)
         {
             character 队友 = 角色对象.GetComponent<character>();
-            if (队友 == null || 队友.状态 == character.角色状态.死亡)
+            if (队友 == null || 队友.状态 == 角色状态.死亡)
             {
                 continue;
             }

@@ -48,7 +48,7 @@ public static partial class TalentEffectHelper
         {
             if (c == null || c == 主人) continue;
             if (c.种族 != character.角色种族.机械) continue;
-            if (c.true_hp <= 0 || c.状态 == character.角色状态.死亡) continue;
+            if (c.true_hp <= 0 || c.状态 == 角色状态.死亡) continue;
             // 检查是否是该玩家的宠物（通过Monster组件的主人字段）
             var mon = c.GetComponent<Monster>();
             if (mon != null)
@@ -160,7 +160,7 @@ public static partial class TalentEffectHelper
         _千雷计数[释放者] = 0;
         _千雷CD[释放者] = Time.time + 6f;
         int bonus = 安全四舍五入到正整型(释放者.true_最大魔法伤害 * 2.5, 1);
-        if (目标 != null && 目标.状态 != character.角色状态.死亡)
+        if (目标 != null && 目标.状态 != 角色状态.死亡)
         {
             int finalBonus = character.计算防御后伤害(目标, Mathf.Max(1, bonus), 释放者, 150f, -1f, true, false);
             if (finalBonus > 0)
@@ -502,7 +502,7 @@ public static partial class TalentEffectHelper
         foreach (Transform child in 层级.Instance.玩家层)
         {
             character 队友 = child.GetComponent<character>();
-            if (队友 == null || 队友.状态 == character.角色状态.死亡) continue;
+            if (队友 == null || 队友.状态 == 角色状态.死亡) continue;
             队友.无敌到期时间 = Time.time + 无敌时长;
         }
     }

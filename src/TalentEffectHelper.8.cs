@@ -369,7 +369,7 @@ public static partial class TalentEffectHelper
         for (int i = 0; i < 层级.Instance.敌人层.childCount; i++)
         {
             character 目标 = 层级.Instance.敌人层.GetChild(i).GetComponent<character>();
-            if (目标 == null || 目标.状态 == character.角色状态.死亡 || 目标.true_hp <= 0) continue;
+            if (目标 == null || 目标.状态 == 角色状态.死亡 || 目标.true_hp <= 0) continue;
             if (Vector3.Distance(位置, 目标.transform.position) > 2.5f) continue;
             long 实际 = character.计算防御后伤害(目标, 伤害, 天赋角色, 150f, -1f, true, false);
             if (实际 <= 0) continue;
@@ -418,7 +418,7 @@ public static partial class TalentEffectHelper
         {
             if (child == null) continue;
             character 角色 = child.GetComponent<character>();
-            if (角色 == null || 角色 == 被保护者 || 角色.状态 == character.角色状态.死亡 || 角色.true_hp <= 0 || 角色.角色职业 != character.职业.骑士) continue;
+            if (角色 == null || 角色 == 被保护者 || 角色.状态 == 角色状态.死亡 || 角色.true_hp <= 0 || 角色.角色职业 != character.职业.骑士) continue;
             加成 = Mathf.Max(加成, 获取文档百分比加成(角色, "node_39_knt_taunt_protect", 0.10f));
         }
         return 加成;

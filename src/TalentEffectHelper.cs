@@ -516,7 +516,7 @@ public static partial class TalentEffectHelper
 
     private static IEnumerator 维护临时削甲(int 目标ID, character 目标)
     {
-        while (目标 != null && 目标.状态 != character.角色状态.死亡)
+        while (目标 != null && 目标.状态 != 角色状态.死亡)
         {
             临时削甲状态 state;
             if (!_临时削甲状态表.TryGetValue(目标ID, out state) || state == null || state.目标 != 目标)

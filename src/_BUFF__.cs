@@ -92,7 +92,7 @@ public static class 新BUFF机制
         buff.结束并回收();
 
         // The buff is already consumed here, so a dead target still counts as a triggered burst.
-        if (owner == null || target == null || target.状态 == character.角色状态.死亡 || target.true_hp <= 0) return true;
+        if (owner == null || target == null || target.状态 == 角色状态.死亡 || target.true_hp <= 0) return true;
 
         // For example, a mastery of 50 gives 10000, a 0.3 bonus makes that 13000, and a higher
         // floor from 获取毒爆保底伤害 replaces it.
@@ -131,7 +131,7 @@ public static class 新BUFF机制
             foreach (Transform child in 敌人层)
             {
                 character c = child != null ? child.GetComponent<character>() : null;
-                if (c == null || c.状态 == character.角色状态.死亡 || c.true_hp <= 0) continue;
+                if (c == null || c.状态 == 角色状态.死亡 || c.true_hp <= 0) continue;
                 目标列表.Add(c);
             }
         }

@@ -136,7 +136,7 @@ public partial class 子弹Base : MonoBehaviour
             if (child == null) continue;
             character vic = child.GetComponent<character>();
             if (vic == null) continue;
-            if (vic.状态 == character.角色状态.Death || vic.true_hp <= 0) continue;
+            if (vic.状态 == 角色状态.死亡 || vic.true_hp <= 0) continue;
             if (!是敌对关系(释放人, vic)) continue;
 
             float 角色半径 = 0.35f;
@@ -201,7 +201,7 @@ public partial class 子弹Base : MonoBehaviour
         if (col == null) return null;
         character vic = col.GetComponent<character>();
         if (vic == null) vic = col.GetComponentInParent<character>();
-        if (vic == null || vic.状态 == character.角色状态.Death || vic.true_hp <= 0) return null;
+        if (vic == null || vic.状态 == 角色状态.死亡 || vic.true_hp <= 0) return null;
         return vic;
     }
 
@@ -220,7 +220,7 @@ public partial class 子弹Base : MonoBehaviour
         for (int i = 0; i < 目标层.childCount; i++)
         {
             character vic = 目标层.GetChild(i).GetComponent<character>();
-            if (vic == null || vic.状态 == character.角色状态.Death || vic.true_hp <= 0) continue;
+            if (vic == null || vic.状态 == 角色状态.死亡 || vic.true_hp <= 0) continue;
             if (!是敌对关系(施法者, vic)) continue;
             count++;
             // Stops as soon as a second hostile target is found.
@@ -280,7 +280,7 @@ public partial class 子弹Base : MonoBehaviour
         character vic = other.GetComponent<character>();
         if (vic == null) vic = other.GetComponentInParent<character>();
         if (vic == null) return;
-        if (vic.状态 == character.角色状态.Death || vic.true_hp <= 0) return;
+        if (vic.状态 == 角色状态.死亡 || vic.true_hp <= 0) return;
         // Only direct children of the player, enemy or pet layers can be hit.
         if (!位于可受击层级(vic.transform)) return;
 

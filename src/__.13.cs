@@ -6,8 +6,6 @@ using TMPro;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
 using UnityEngine.UI;
-using SteamModule;
-using 生态.稀土矿.Scripts;
 
 public partial class 存档 : MonoBehaviour
 {

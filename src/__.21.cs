@@ -1,5 +1,4 @@
 using System;
-using char_hero;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

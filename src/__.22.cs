@@ -1,5 +1,5 @@
 using DG.Tweening;
-using GamePlay;
+using static GamePlay;
 using Steamworks;
 using System;
 using System.Collections.Generic;
@@ -380,7 +380,7 @@ public class 存档类
     public bool 筛选_仅锁定 = false;
     public bool 筛选_仅可装备 = false;
     public string 筛选_关键词 = "";      // 预留搜索关键词
-    public 显示模式 显示设置;
+    public 设置UI.显示模式 显示设置;
     // 精灵之森难度解锁状态（每个元素对应 mainFrame.子级 的序号，值 0 = 未解锁，1 = 已解锁）
     public int 精灵之森难度解锁 = 1;
     public int 旧镇难度解锁 = 1;

@@ -337,7 +337,7 @@ public class 限定宠物数量 : MonoBehaviour
             if (!是玩家召唤物(ch))
                 continue;
             // Dying or dead pets are neither counted nor killed again.
-            if (ch.状态 == character.角色状态.死亡 || ch.true_hp <= 0)
+            if (ch.状态 == 角色状态.死亡 || ch.true_hp <= 0)
                 continue; // 死亡中/已死的不算
             玩家宠物列表.Add(ch);
         }
@@ -360,7 +360,7 @@ public class 限定宠物数量 : MonoBehaviour
             {
                 // 缩短剩余生存时间并立即死亡
                 m.生存时间 = Mathf.Min(m.生存时间, 0.1f);
-                if (m.状态 != character.角色状态.死亡 && m.true_hp > 0)
+                if (m.状态 != 角色状态.死亡 && m.true_hp > 0)
                 {
                     m.true_hp = 0;
                     m.开始死亡();
@@ -369,7 +369,7 @@ public class 限定宠物数量 : MonoBehaviour
             else
             {
                 // 无 Monster 组件：硬销毁
-                if (ch.状态 != character.角色状态.死亡)
+                if (ch.状态 != 角色状态.死亡)
                 {
                     ch.true_hp = 0;
                     ch.开始死亡();

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using 物品数据表建造表;
 
 
 public class 血条 : MonoBehaviour

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
-using static 技能数据;
-using static 物品数据表;
 
 /// <summary>
 /// 背包管理 - 管理物品存放、仓库类型、合并与整理

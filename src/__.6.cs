@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using RPG;
 
 public class 闪现 : SkillBase
 {

@@ -330,7 +330,7 @@ public class 传奇BOSSUI : MonoBehaviour
             var ch = child.GetComponent<character>();
             if (ch == null || ch.类型 != character.角色类型.玩家)
                 continue;
-            if (ch.状态 == character.角色状态.死亡 || ch.true_hp <= 0)
+            if (ch.状态 == 角色状态.死亡 || ch.true_hp <= 0)
                 continue;
             玩家归属 = ch;
             return true;
@@ -2250,7 +2250,7 @@ public class 传奇BOSSUI : MonoBehaviour
             if (child == null || !child.gameObject.activeInHierarchy)
                 continue;
             character ch = child.GetComponent<character>();
-            if (ch == null || ch.状态 == character.角色状态.死亡 || ch.true_hp <= 0)
+            if (ch == null || ch.状态 == 角色状态.死亡 || ch.true_hp <= 0)
                 continue;
             return true;
         }
@@ -2271,7 +2271,7 @@ public class 传奇BOSSUI : MonoBehaviour
             if (monster == null || !monster.是传奇BOSS)
                 continue;
             character ch = child.GetComponent<character>();
-            if (ch == null || ch.状态 == character.角色状态.死亡 || ch.true_hp <= 0)
+            if (ch == null || ch.状态 == 角色状态.死亡 || ch.true_hp <= 0)
                 continue;
             return true;
         }

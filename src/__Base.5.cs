@@ -929,7 +929,7 @@ public partial class 子弹Base : MonoBehaviour
         for (int i = 0; i < 目标容器.childCount; i++)
         {
             character 目标 = 目标容器.GetChild(i).GetComponent<character>();
-            if (目标 == null || 目标.状态 == character.角色状态.死亡 || 目标.true_hp <= 0)
+            if (目标 == null || 目标.状态 == 角色状态.死亡 || 目标.true_hp <= 0)
             {
                 continue;
             }

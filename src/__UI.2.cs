@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using StarterAssets;
 using UnityEngine.SceneManagement;
 
 public class 设置UI : MonoBehaviour

@@ -1,10 +1,8 @@
-using GameBase;
 using System.Collections.Generic;
 using System.Linq;
 using I2.Loc;
 using 家园系统;
 using DG.Tweening;
-using Player;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -3,7 +3,6 @@ using I2.Loc;
 using TMPro;
 using UnityEngine.UI;
 using System;
-using static material;
 
 /// <summary>
 /// Holds every resource balance on the panel and the UI entry that shows it. Each entry's child 1

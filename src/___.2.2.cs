@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Rendering;
 using DG.Tweening;
 using I2.Loc;
-using EasyUI.Snackbar;
 
 // 月亮井子弹脚本，负责定时为玩家及宠物回复MP
 public class 月亮井 : MonoBehaviour

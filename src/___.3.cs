@@ -241,7 +241,7 @@ public class 影分身:SkillBase
 		}
 
 		character 角色 = child.GetComponent<character>();
-		if (角色 == null || 角色.状态 == character.角色状态.死亡)
+		if (角色 == null || 角色.状态 == 角色状态.死亡)
 		{
 			return false;
 		}
@@ -485,7 +485,7 @@ public class 影分身:SkillBase
 			}
 
 			character 敌人 = 敌人对象.GetComponent<character>();
-			if (敌人 == null || 敌人.状态 == character.角色状态.死亡 || 敌人.debuff == null)
+			if (敌人 == null || 敌人.状态 == 角色状态.死亡 || 敌人.debuff == null)
 			{
 				continue;
 			}

@@ -1,6 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using RPG;
 using UnityEngine;
 
 public class 爆破_成长 : 技能成长

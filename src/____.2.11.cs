@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using RPG;
 
 public class 失去BUFF降属性 : MonoBehaviour
 {

@@ -76,7 +76,7 @@ public class 披萨道具 : MonoBehaviour
                     continue;
                 }
 
-                if (角色组件.状态 == character.角色状态.死亡)
+                if (角色组件.状态 == 角色状态.死亡)
                 {
                     continue;
                 }

@@ -74,7 +74,7 @@ public class 愚者套装 : 套装效果
             }
 
             character 敌人 = 单位.GetComponent<character>();
-            if (敌人 == null || 敌人.状态 == character.角色状态.死亡 || 敌人.true_hp <= 0)
+            if (敌人 == null || 敌人.状态 == 角色状态.死亡 || 敌人.true_hp <= 0)
             {
                 continue;
             }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using 战斗画面;
+using static 战斗画面;
 using UnityEngine;
 
 /// <summary>

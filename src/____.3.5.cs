@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using RPG;
 
 // 《激活兽血》：立即增加己方每只宠物的攻击力 10%/级，持续 3.5 秒
 public class 激活兽血_技能 : SkillBase

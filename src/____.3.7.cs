@@ -4,8 +4,6 @@ using static EquipBase;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using 战斗画面;
-using 技能数据器;
 using DG.Tweening;
 
 /// <summary>

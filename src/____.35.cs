@@ -6,10 +6,7 @@ using UnityEngine.EventSystems;
 using TMPro;
 using I2.Loc;
 using DG.Tweening;
-using 装备音频系统;
-using 堆叠颜色实用;
 using System.Linq;
-using core;
 using System.Collections.Generic;
 
 /// <summary>

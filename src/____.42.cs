@@ -883,7 +883,7 @@ public class 套装管理 : MonoBehaviour
 
                 EquipBase 装备 = 预制体.GetComponent<EquipBase>();
                 // Pieces marked 无 belong to no suit and are left out of the index.
-                if (装备 == null || 装备.套装 == EquipBase.装备套装.无)
+                if (装备 == null || 装备.套装 == EquipBase.装备套装.无套装)
                 {
                     continue;
                 }

@@ -5,7 +5,6 @@ using DG.Tweening;
 using Spine;
 using Spine.Unity;
 using TMPro;
-using Unity.Mathematics;
 using UnityEngine;
 using UnityEngine.Pool;
 using UnityEngine.UI;

@@ -42,15 +42,6 @@ public partial class 背包管理 : MonoBehaviour
     public bool 出售条件使用或者 = false;
     //如果为true，仅品质7受限制
     public bool 仅品质7受等级限制 = false;
-    public enum 筛选分类
-    {
-        全部,
-        装备,
-        武器,
-        饰品,
-        皮肤,
-        其他
-    }
     public 筛选分类 当前筛选分类 = 筛选分类.全部;
     public bool 筛选功能开启 = false;
     public bool 筛选范围全部仓库 = false;

@@ -440,7 +440,7 @@ public class 符卡套装 : 套装效果
 			寻敌刷新倒计时 -= deltaTime;
 			// A dead, zero-HP or inactive target forces an immediate re-search instead of waiting
 			// for the countdown.
-			bool flag = 当前目标 == null || 当前目标.true_hp <= 0 || 当前目标.状态 == PlayerState.dead || !当前目标.gameObject.activeInHierarchy;
+			bool flag = 当前目标 == null || 当前目标.true_hp <= 0 || 当前目标.状态 == 角色状态.死亡 || !当前目标.gameObject.activeInHierarchy;
 			if (寻敌刷新倒计时 <= 0f || flag)
 			{
 				当前目标 = 获取最近有效敌人(子弹.transform.position);
@@ -508,7 +508,7 @@ public class 符卡套装 : 套装效果
 				continue;
 			}
 			character component = child.GetComponent<character>();
-			if (!(component == null) && component.true_hp > 0 && component.状态 != PlayerState.dead)
+			if (!(component == null) && component.true_hp > 0 && component.状态 != 角色状态.死亡)
 			{
 				float sqrMagnitude = (child.position - 参考点).sqrMagnitude;
 				if (sqrMagnitude < num)

@@ -6,7 +6,6 @@ using System;
 using Random = UnityEngine.Random;
 using TMPro;
 using System.Collections.Generic;
-using Framework;
 
 public partial class 背包管理:MonoBehaviour
 {

@@ -258,7 +258,7 @@ public class 天赋管理器 : MonoBehaviour
             t.标题本地化Key = 节点.titleLocKey;
             t.天赋描述 = 节点.descLocKey;
             t.图标 = 节点.icon;
-            t.类型 = 节点.type == TalentNodeType.Stat ? 天赋.天赋类型.属性加成
+            t.类型 = 节点.type == TalentNodeType.Attribute ? 天赋.天赋类型.属性加成
                 : 节点.type == TalentNodeType.Skill ? 天赋.天赋类型.技能加成
                 : 天赋.天赋类型.特殊;
 
@@ -622,7 +622,7 @@ public class 天赋管理器 : MonoBehaviour
         {
             character 目标 = 目标层.GetChild(i).GetComponent<character>();
             // Dead targets and targets at zero HP are skipped.
-            if (目标 == null || 目标.状态 == character.角色状态.死亡 || 目标.true_hp <= 0L) continue;
+            if (目标 == null || 目标.状态 == 角色状态.死亡 || 目标.true_hp <= 0L) continue;
             if ((目标.transform.position - 中心).sqrMagnitude > 半径平方) continue;
 
             string 来源 = string.IsNullOrWhiteSpace(技能名) ? "天赋_嘲讽|未知技能" : "天赋_嘲讽|" + 技能名;

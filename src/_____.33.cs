@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 
-using 装备生成系统;
 [DefaultExecutionOrder(1000)]
 public class 伊甸园管理 : MonoBehaviour
 {
@@ -126,7 +125,7 @@ public class 伊甸园管理 : MonoBehaviour
                 休闲行为 新行为 = 随机切换行为(状态.当前行为);
                 切换行为(状态, 新行为);
             }
-            else if (状态.角色.状态 == 角色状态.受击)
+            else if (状态.角色.状态 == 角色状态.受伤)
             {
                 状态.角色.状态 = 角色状态.闲置;
             }

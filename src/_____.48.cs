@@ -1,5 +1,4 @@
 using UnityEngine;
-using YH;
 
 /// <summary>
 /// Holds a reference to 设置UI and has no behaviour of its own.

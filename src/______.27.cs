@@ -7,7 +7,13 @@ using UnityEngine;
 [System.Serializable]
 public class 赐福家园物品需求
 {
-    public 赐福兑换家园物品类型 类型;
+    public enum 物品类型
+    {
+        果实,
+        动物产物
+    }
+
+    public 物品类型 类型;
     public 家园系统.果实类型 果实类型;
     public 家园系统.动物产物类型 动物产物类型;
     /// <summary>

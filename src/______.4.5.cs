@@ -95,7 +95,7 @@ public class 赤炎号_技能 : SkillBase
         for (int i = 子弹数量; i < 现有列表.Count; i++)
         {
             Monster 多余 = 现有列表[i];
-            if (多余 != null && 多余.状态 != character.角色状态.死亡)
+            if (多余 != null && 多余.状态 != 角色状态.死亡)
             {
                 多余.生存时间 = 0.1f;
                 多余.true_hp = 0;

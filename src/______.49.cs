@@ -1,10 +1,7 @@
-using Array2DEditor;
 using I2.Loc;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static GlobalBuffCache;
-using static valueStorage;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering;
 

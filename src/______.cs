@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using System.Linq;
-using Coffee.UIEffects;
 using DG.Tweening;
 using I2.Loc;
 using TMPro;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using RPG;
 using UnityEngine;
 public class 熊猫战士 : SkillBase
 {

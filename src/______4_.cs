@@ -1,5 +1,4 @@
 using System;
-using RPG;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;

@@ -1,7 +1,4 @@
 using UnityEngine;
-using 伤害数字 = 数值结算工具.伤害数字;
-using 技能系统数值结算用到的工具类.暴击工具; // 新增伤害类型引用
-using 技能系统数值结算用到的工具类;
 
     public class 猎魂标记_技能 : SkillBase
     {

@@ -2,9 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using 伤害数字 = 数值结算工具.伤害数字;
-using 技能系统数值结算用到的工具类.暴击工具; // 新增伤害类型引用
-using 技能系统数值结算用到的工具类;
 
 public class 魔法吞噬_技能 : SkillBase
 {

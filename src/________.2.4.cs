@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DB;
 
 /// <summary>
 /// 诸神黄昏词条书 DLC 词条的效果与显示名统一入口。

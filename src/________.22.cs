@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DB;
 
 /// <summary>
 /// 诸神黄昏 DLC 幻化与词条效果统一入口。

@@ -476,7 +476,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
 
             if (target == null) continue;
             if (target == 释放者) continue;
-            if (target.true_hp <= 0 || target.状态 == character.角色状态.死亡) continue;
+            if (target.true_hp <= 0 || target.状态 == 角色状态.死亡) continue;
             if (target.角色队伍 == 释放者.角色队伍) continue;
             // A target with several colliders is hit once per tick.
             if (!本次命中目标.Add(target.GetInstanceID())) continue;

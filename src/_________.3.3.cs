@@ -30,7 +30,7 @@ public static class 镜世界词条辅助
         for (int i = 0; i < 层级.Instance.玩家层.childCount; i++)
         {
             character 队友 = 层级.Instance.玩家层.GetChild(i)?.GetComponent<character>();
-            if (队友 == null || 队友.状态 == character.角色状态.下线) continue;
+            if (队友 == null || 队友.状态 == 角色状态.死亡) continue;
             if (队友.true_暴击伤害 < 角色.true_暴击伤害) return 0f;
         }
         return Mathf.Clamp(w.自定义浮点一, 0f, 3f);
@@ -39,7 +39,7 @@ public static class 镜世界词条辅助
     /// <summary>天赋之痕挖矿：每隔15-30秒在角色位置生成一本低级经验书掉落物。</summary>
     public static void 尝试触发挖矿(character 角色)
     {
-        if (角色 == null || 角色.状态 == character.角色状态.下线) return;
+        if (角色 == null || 角色.状态 == 角色状态.死亡) return;
         if (层级.Instance == null || 层级.Instance.掉落层 == null || GamePlay.Instance == null) return;
         int 角色ID = 角色.GetInstanceID();
         if (下次挖矿时间.TryGetValue(角色ID, out float 到期) && Time.unscaledTime < 到期) return;
@@ -87,7 +87,7 @@ public static class 镜世界词条辅助
     /// <summary>七分熟：血量低于30%时补至70%，冷却取自定义浮点二（至少10秒）。</summary>
     public static void 尝试触发七分熟(character 角色)
     {
-        if (角色 == null || 角色.状态 == character.角色状态.下线) return;
+        if (角色 == null || 角色.状态 == 角色状态.死亡) return;
         long 上限 = 角色.获取有效最大生命();
         if (上限 <= 0) return;
         if (角色.true_hp >= 上限 * 0.3) return;
@@ -136,7 +136,7 @@ public static class 镜世界词条辅助
     /// <summary>魔神遗恨：释放雷电系技能（技能名含雷/电或子弹带雷电掌握增伤）时按最大生命比例回血。</summary>
     public static void 尝试触发充电(character 释放者, SkillBase 技能)
     {
-        if (释放者 == null || 技能 == null || 释放者.状态 == character.角色状态.下线) return;
+        if (释放者 == null || 技能 == null || 释放者.状态 == 角色状态.死亡) return;
         词条base w = 查找词条(释放者, "魔神遗恨");
         if (w == null) return;
         bool 是雷电 = 技能.技能名 != null && (技能.技能名.Contains("雷") || 技能.技能名.Contains("电"));

@@ -105,7 +105,7 @@ public class 战神_buff : 失去BUFF降属性
         for (int i = 0; i < 敌人根.childCount; i++)
         {
             character 敌人 = 敌人根.GetChild(i).GetComponent<character>();
-            if (敌人 == null || 敌人.状态 == character.角色状态.死亡) continue;
+            if (敌人 == null || 敌人.状态 == 角色状态.死亡) continue;
             if (Vector3.Distance(目标.transform.position, 敌人.transform.position) >= 火焰半径) continue;
 
             int 火焰伤害 = 火焰原始伤害;

@@ -2,7 +2,6 @@ using I2.Loc;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static material;
 using TMPro;
 
 public class 材料base : MonoBehaviour,IPointerEnterHandler,IPointerExitHandler

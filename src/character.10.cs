@@ -5,7 +5,6 @@ using DG.Tweening;
 using System.Linq;
 using UnityEngine.UI;
 using Steamworks;
-using Database;
 using UnityEngine.Tilemaps;
 using static GamePlay;
 using static character;

@@ -6,8 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
-using static 配置;
-using static 容易互动damage;
 
 public partial class character : CharacterBase
 {

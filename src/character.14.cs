@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,7 +1,5 @@
 using System;
 using DG.Tweening;
-using Com.LuisPedroFonseca.ProCamera2D;
-using ParticleImage_;
 using Spine;
 using Spine.Unity;
 using TMPro;

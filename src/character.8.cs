@@ -4,7 +4,6 @@ using DG.Tweening;
 using I2.Loc;
 using UnityEngine.UIElements;
 using System.Linq;
-using LayerPanel = UIPanel.layerType;
 using DamageType = 伤害数字.伤害类型;
 
 public partial class character : CharacterBase

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using 状态系统;
 
 public partial class character : CharacterBase
 {

@@ -8,13 +8,6 @@ public partial class character : CharacterBase
     private const bool 开启敌人AI调试日志 = false;
     public const float 默认初始移动速度 = 2f;
     public const float 玩家实际移速上限倍率 = 1.5f;
-    public enum 角色类型
-    {
-        玩家,
-        怪物,
-        BOSS,
-        宠物
-    }
     public character.角色类型 类型;
     public string 描述;
     public bool 角色锁定;
@@ -711,9 +704,9 @@ public partial class character : CharacterBase
         // The walk animation is suppressed while dead, hurt or attacking, even if the body is
         // still sliding.
         bool 需要移动动画 = 允许行为
-            && 状态 != character.角色状态.死亡
-            && 状态 != character.角色状态.受伤
-            && 状态 != character.角色状态.攻击
+            && 状态 != 角色状态.死亡
+            && 状态 != 角色状态.受伤
+            && 状态 != 角色状态.攻击
             && rb != null
             && UnityEngine.Mathf.Abs(rb.linearVelocity.x) > 横向移动阈值;
 

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
-using UnityEngine.PostProcessing;
-using 奇术;
-using 伤员流程;
 
 public partial class character : CharacterBase
 {

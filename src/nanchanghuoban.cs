@@ -116,7 +116,7 @@ public class 炼丹师套装 : 套装效果
         for (int i = 0; i < 层级.Instance.玩家层.childCount; i++)
         {
             character c = 层级.Instance.玩家层.GetChild(i)?.GetComponent<character>();
-            if (c == null || c.状态 == character.角色状态.死亡) continue;
+            if (c == null || c.状态 == 角色状态.死亡) continue;
             炼丹师套装 s = c.套装层 != null ? c.套装层.炼丹师 : null;
             if (s == null || s.套装件数 < 1) continue;
             列表.Add(c);
@@ -359,7 +359,7 @@ public class 炼丹师套装 : 套装效果
                 Transform 角色 = 层级.Instance.玩家层.GetChild(i);
                 if (角色 == null || !角色.gameObject.activeInHierarchy) continue;
                 character c = 角色.GetComponent<character>();
-                if (c == null || c.状态 == character.角色状态.死亡) continue;
+                if (c == null || c.状态 == 角色状态.死亡) continue;
                 // The first living, active player's feet, in parent-local space, set the ground
                 // line. Without one, the default of -2.7 × scale is used.
                 脚底Y = 父层.InverseTransformPoint(角色.position).y;
@@ -435,7 +435,7 @@ public class 炼丹师套装 : 套装效果
         for (int i = 0; i < 层级.Instance.玩家层.childCount; i++)
         {
             character c = 层级.Instance.玩家层.GetChild(i)?.GetComponent<character>();
-            if (c == null || c.状态 == character.角色状态.死亡) continue;
+            if (c == null || c.状态 == 角色状态.死亡) continue;
             炼丹师套装 s = c.套装层 != null ? c.套装层.炼丹师 : null;
             if (s == null || s.套装件数 <= 0) continue;
             // The highest piece count wins, and ties keep the first wearer in the player layer.

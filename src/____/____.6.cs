@@ -1788,9 +1788,9 @@ namespace 家园系统
                 // Each node requires the previous node of the same branch, so D03 requires D02.
                 // Nodes numbered 00 have no prerequisite.
                 string[] 前置 = num > 0 ? new string[] { $"{系别}{(num - 1):00}" } : new string[0];
-                // Nodes 07 and up are core nodes, nodes 02 and 05 are important, and all others
+                // Nodes 07 and up are 基石 nodes, nodes 02 and 05 are 显著, and all others
                 // are normal.
-                天赋节点类型 节点类型 = num >= 7 ? 天赋节点类型.核心 : (num % 3 == 2 ? 天赋节点类型.重要 : 天赋节点类型.普通);
+                天赋节点类型 节点类型 = num >= 7 ? 天赋节点类型.基石 : (num % 3 == 2 ? 天赋节点类型.显著 : 天赋节点类型.普通);
                 switch (系别)
                 {
                     case 'D': 节点X = -1050f; break;

@@ -1,0 +1,10 @@
+/// <summary>
+/// Which kind of control a UIEnhancedElement enhances.
+/// </summary>
+public enum UIEnhanceType
+{
+    Button,
+    Toggle,
+    Slider,
+    Panel
+}
