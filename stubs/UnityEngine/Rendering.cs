@@ -1,0 +1,95 @@
+// Stand-in for UnityEngine's renderers and cameras (Renderer, SpriteRenderer, LineRenderer,
+// TrailRenderer, MeshRenderer, MaterialPropertyBlock, Camera, Canvas, CanvasGroup, CanvasRenderer),
+// RectOffset and UnityEngine.Rendering (SortingGroup, BlendMode, ShadowCastingMode, ...). They hold the
+// values code sets and reads; nothing is drawn.
+namespace UnityEngine
+{
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+
+    public enum LineAlignment { View = 0, TransformZ = 1 }
+
+    public enum LineTextureMode { Stretch = 0, Tile = 1, DistributePerSegment = 2, RepeatPerSegment = 3 }
+
+    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
+
+    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
+
+    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public class MaterialPropertyBlock
+    {
+    }
+
+    public class Renderer : Component
+    {
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+    }
+
+    public class LineRenderer : Renderer
+    {
+    }
+
+    public class TrailRenderer : Renderer
+    {
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class Camera : Behaviour
+    {
+    }
+
+    public class Canvas : Behaviour
+    {
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+    }
+
+    public class CanvasRenderer : Component
+    {
+    }
+
+    // Padding of a layout group.
+    [System.Serializable]
+    public class RectOffset
+    {
+        public int left;
+        public int right;
+        public int top;
+        public int bottom;
+        public RectOffset() { }
+        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+        public int horizontal => left + right;
+        public int vertical => top + bottom;
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum BlendMode
+    {
+        Zero = 0, One = 1, DstColor = 2, SrcColor = 3, OneMinusDstColor = 4, SrcAlpha = 5,
+        OneMinusSrcColor = 6, DstAlpha = 7, OneMinusDstAlpha = 8, SrcAlphaSaturate = 9, OneMinusSrcAlpha = 10
+    }
+
+    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+
+    public enum CullMode { Off = 0, Front = 1, Back = 2 }
+
+    public enum RenderQueue { Background = 1000, Geometry = 2000, AlphaTest = 2450, GeometryLast = 2500, Transparent = 3000, Overlay = 4000 }
+
+    public static class GraphicsSettings
+    {
+    }
+
+    public class SortingGroup : Behaviour
+    {
+    }
+}
