@@ -1,7 +1,5 @@
-// Stand-in for UnityEngine's application services: Application, Time, Debug, PlayerPrefs,
-// Resources, Screen, SystemInfo, QualitySettings, JsonUtility, ColorUtility, StackTraceUtility
-// and their enums. Time is driven by the frame loop (Engine.cs); PlayerPrefs and
-// persistentDataPath keep their data in files under the data folder.
+// Stand-in for UnityEngine's Application (paths, the data folder, quitting, log events), Time
+// (driven by the frame loop, Engine.cs), AsyncOperation and the enums beside them.
 namespace UnityEngine
 {
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
@@ -26,16 +24,106 @@ namespace UnityEngine
 
     public enum Space { World = 0, Self = 1 }
 
-    public struct Resolution
-    {
-    }
-
     public class AsyncOperation : YieldInstruction
     {
+        private System.Action<AsyncOperation> onCompleted;
+
+        public bool isDone { get; private set; }
+        public float progress => isDone ? 1f : 0f;
+        public bool allowSceneActivation { get; set; } = true;
+
+        public event System.Action<AsyncOperation> completed
+        {
+            add { if (isDone) value?.Invoke(this); else onCompleted += value; }
+            remove { onCompleted -= value; }
+        }
+
+        internal void Complete()
+        {
+            isDone = true;
+            onCompleted?.Invoke(this);
+            onCompleted = null;
+        }
     }
 
+    // Paths, events and settings of the running program. persistentDataPath is the data folder:
+    // the environment variable GAME_DATA_DIR names it, else the folder "GameData" beside the program.
     public static class Application
     {
+        public const string DataFolderVariable = "GAME_DATA_DIR";
+
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public delegate void LowMemoryCallback();
+
+        public static event LogCallback logMessageReceived;
+        public static event LogCallback logMessageReceivedThreaded;
+        public static event System.Action quitting;
+        public static event LowMemoryCallback lowMemory;
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                string dir = System.Environment.GetEnvironmentVariable(DataFolderVariable);
+                if (string.IsNullOrEmpty(dir)) dir = System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameData");
+                dir = System.IO.Path.GetFullPath(dir);
+                System.IO.Directory.CreateDirectory(dir);
+                return dir.Replace('\\', '/');
+            }
+        }
+
+        // The player's "<name>_Data" folder; here the program's own folder.
+        public static string dataPath => System.AppContext.BaseDirectory.TrimEnd('/', '\\').Replace('\\', '/');
+
+        public static bool isPlaying => true;
+        public static bool isEditor => false;
+        public static bool isFocused => true;
+        public static bool runInBackground { get; set; }
+        public static int targetFrameRate { get; set; } = -1;
+        public static string productName => "Program";
+        public static string version => "1.0";
+        public static string unityVersion => "stand-in";
+
+        public static SystemLanguage systemLanguage
+        {
+            get
+            {
+                var c = System.Globalization.CultureInfo.CurrentUICulture;
+                switch (c.TwoLetterISOLanguageName)
+                {
+                    case "zh": return c.Name.Contains("Hant") || c.Name.EndsWith("TW") || c.Name.EndsWith("HK") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
+                    case "en": return SystemLanguage.English;
+                    case "ja": return SystemLanguage.Japanese;
+                    case "ko": return SystemLanguage.Korean;
+                    case "fr": return SystemLanguage.French;
+                    case "de": return SystemLanguage.German;
+                    case "es": return SystemLanguage.Spanish;
+                    case "pt": return SystemLanguage.Portuguese;
+                    case "th": return SystemLanguage.Thai;
+                    case "ru": return SystemLanguage.Russian;
+                    case "iv": return SystemLanguage.English;
+                    default: return SystemLanguage.Unknown;
+                }
+            }
+        }
+
+        /// No browser here: the last URL asked for is kept.
+        public static string lastOpenedURL { get; private set; }
+
+        public static void OpenURL(string url) { lastOpenedURL = url; }
+
+        /// Ends the frame loop at the end of the current frame.
+        public static void Quit() => Engine.RequestQuit();
+
+        internal static void RaiseQuitting() => quitting?.Invoke();
+
+        internal static void RaiseLowMemory() => lowMemory?.Invoke();
+
+        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        {
+            logMessageReceived?.Invoke(condition, stackTrace, type);
+            logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
+        }
     }
 
     // Advanced by the frame loop (Engine.Step) by a fixed step; realtimeSinceStartup and
@@ -74,41 +162,5 @@ namespace UnityEngine
             time += deltaTime;
             frameCount++;
         }
-    }
-
-    public static class Debug
-    {
-    }
-
-    public static class PlayerPrefs
-    {
-    }
-
-    public static class Resources
-    {
-    }
-
-    public static class Screen
-    {
-    }
-
-    public static class SystemInfo
-    {
-    }
-
-    public static class QualitySettings
-    {
-    }
-
-    public static class JsonUtility
-    {
-    }
-
-    public static class ColorUtility
-    {
-    }
-
-    public static class StackTraceUtility
-    {
     }
 }

@@ -48,6 +48,15 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
+        private byte[] m_Bytes = new byte[0];
+
+        public TextAsset() { }
+        public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes) { m_Bytes = bytes ?? new byte[0]; }
+
+        public string text => System.Text.Encoding.UTF8.GetString(m_Bytes);
+        public byte[] bytes => m_Bytes;
+        public override string ToString() => text;
     }
 
     public class Mesh : Object

@@ -3,6 +3,7 @@
 // CustomYieldInstruction); the frame loop (Engine.cs) runs them.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -12,6 +13,23 @@ namespace UnityEngine
 
     public sealed class Coroutine : YieldInstruction
     {
+        internal readonly MonoBehaviour owner;
+        internal readonly IEnumerator root;
+        internal readonly string methodName;
+        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal object waitFor;
+        internal float resumeAt;
+        internal int lastFrame = -1;
+        internal int lastEndFrame = -1;
+        internal bool done;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        {
+            this.owner = owner;
+            root = routine;
+            this.methodName = methodName;
+            stack.Push(routine);
+        }
     }
 
     public sealed class WaitForSeconds : YieldInstruction

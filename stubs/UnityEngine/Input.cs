@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine's Input, KeyCode and Cursor: no keyboard or mouse here; the keys and
-// mouse buttons answer "not pressed" unless a test presses them.
+// Stand-in for UnityEngine's Input, KeyCode and Cursor: no keyboard or mouse here; keys and
+// mouse buttons answer "not pressed" unless a start or a test presses them (Engine.PressKey,
+// Engine.ReleaseKey, Engine.SetMousePosition, Engine.ScrollMouse); a press or release shows in
+// GetKeyDown / GetKeyUp during the next frame. Cursor keeps the cursor code sets.
 namespace UnityEngine
 {
     public enum KeyCode
@@ -25,13 +27,71 @@ namespace UnityEngine
 
     public enum CursorMode { Auto = 0, ForceSoftware = 1 }
 
-    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
-
     public static class Input
     {
+        private static readonly System.Collections.Generic.HashSet<KeyCode> held = new System.Collections.Generic.HashSet<KeyCode>();
+        private static readonly System.Collections.Generic.Dictionary<KeyCode, int> downFrame = new System.Collections.Generic.Dictionary<KeyCode, int>();
+        private static readonly System.Collections.Generic.Dictionary<KeyCode, int> upFrame = new System.Collections.Generic.Dictionary<KeyCode, int>();
+        private static Vector2 scroll;
+        private static int scrollFrame = -1;
+
+        public static Vector3 mousePosition { get; internal set; }
+
+        public static Vector2 mouseScrollDelta => scrollFrame == Time.frameCount ? scroll : Vector2.zero;
+
+        public static bool anyKey => held.Count > 0;
+
+        public static bool anyKeyDown
+        {
+            get
+            {
+                foreach (var kv in downFrame) if (kv.Value == Time.frameCount) return true;
+                return false;
+            }
+        }
+
+        public static bool GetKey(KeyCode key) => held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => downFrame.TryGetValue(key, out int f) && f == Time.frameCount;
+        public static bool GetKeyUp(KeyCode key) => upFrame.TryGetValue(key, out int f) && f == Time.frameCount;
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+
+        internal static void Press(KeyCode key)
+        {
+            if (held.Add(key)) downFrame[key] = Time.frameCount + 1;
+        }
+
+        internal static void Release(KeyCode key)
+        {
+            if (held.Remove(key)) upFrame[key] = Time.frameCount + 1;
+        }
+
+        internal static void Scroll(Vector2 delta)
+        {
+            scroll = delta;
+            scrollFrame = Time.frameCount + 1;
+        }
+
+        internal static void Reset()
+        {
+            held.Clear();
+            downFrame.Clear();
+            upFrame.Clear();
+            scrollFrame = -1;
+            mousePosition = Vector3.zero;
+        }
     }
 
     public static class Cursor
     {
+        public static Texture2D texture { get; private set; }
+        public static Vector2 hotspot { get; private set; }
+
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
+        {
+            Cursor.texture = texture;
+            Cursor.hotspot = hotspot;
+        }
     }
 }

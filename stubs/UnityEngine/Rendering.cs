@@ -44,8 +44,55 @@ namespace UnityEngine
     {
     }
 
+    [System.Flags]
+    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
+
     public class Canvas : Behaviour
     {
+        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
+        public float scaleFactor { get; set; } = 1f;
+        public int sortingOrder { get; set; }
+        public bool overrideSorting { get; set; }
+        public Camera worldCamera { get; set; }
+        public int sortingLayerID { get; set; }
+        public string sortingLayerName { get => SortingLayer.IDToName(sortingLayerID); set => sortingLayerID = SortingLayer.NameToID(value); }
+        public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
+
+        // A canvas below another canvas is nested; the top one is the root.
+        public bool isRootCanvas => transform == null || transform.parent == null || transform.parent.GetComponentInParent<Canvas>(true) == null;
+
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas root = this;
+                for (Transform t = transform?.parent; t != null; t = t.parent)
+                {
+                    Canvas c = t.GetComponent<Canvas>();
+                    if (c != null) root = c;
+                }
+                return root;
+            }
+        }
+
+        // No layout runs here, so there is nothing to bring up to date.
+        public static void ForceUpdateCanvases() { }
+    }
+
+    // Sorting layers by name; only "Default" (id 0) exists until code names another.
+    public static class SortingLayer
+    {
+        private static readonly System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string> { "Default" };
+
+        public static int NameToID(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return 0;
+            int i = names.IndexOf(name);
+            if (i < 0) { names.Add(name); i = names.Count - 1; }
+            return i;
+        }
+
+        public static string IDToName(int id) => id >= 0 && id < names.Count ? names[id] : "";
     }
 
     public class CanvasGroup : Behaviour
@@ -80,6 +127,8 @@ namespace UnityEngine.Rendering
     }
 
     public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+
+    public enum GraphicsDeviceType { OpenGL2 = 0, Direct3D11 = 2, Null = 4, OpenGLCore = 17, Vulkan = 21 }
 
     public enum CullMode { Off = 0, Front = 1, Back = 2 }
 
