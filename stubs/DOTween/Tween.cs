@@ -28,7 +28,7 @@ namespace DG.Tweening
 
     public enum PathType { CatmullRom }
 
-    public enum PathMode { Full }
+    public enum PathMode { Full3D }
 
     public enum ShakeRandomnessMode { Full }
 

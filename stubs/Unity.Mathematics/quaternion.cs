@@ -1,9 +1,10 @@
-// Stand-in for Unity.Mathematics: the quaternion the scripts name (quaternion.identity).
+// Stand-in for Unity.Mathematics: the quaternion the scripts name (quaternion.identity), which turns
+// into a UnityEngine.Quaternion where one is wanted.
 namespace Unity.Mathematics
 {
     public struct quaternion
     {
-        public float x, y, z, w;
+        private readonly float x, y, z, w;
 
         public static readonly quaternion identity = new quaternion(0f, 0f, 0f, 1f);
 
@@ -13,6 +14,11 @@ namespace Unity.Mathematics
             this.y = y;
             this.z = z;
             this.w = w;
+        }
+
+        public static implicit operator UnityEngine.Quaternion(quaternion q)
+        {
+            return new UnityEngine.Quaternion(q.x, q.y, q.z, q.w);
         }
     }
 }
