@@ -1,7 +1,6 @@
 using UnityEngine;
 using I2.Loc;
 using System.Collections.Generic;
-using DamageNumbersPro;
 
 /// <summary>
 /// 火系套装

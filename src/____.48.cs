@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Spine;
-using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Pool;

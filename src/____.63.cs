@@ -1,6 +1,5 @@
    using UnityEngine;
 using I2.Loc;
-using DamageNumbersPro;
 
 public class 酒仙套装 : 套装效果
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using I2.Loc;
-using DamageNumbersPro;
 
 public class 邪教徒套装 : 套装效果
 {

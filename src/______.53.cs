@@ -1,5 +1,4 @@
    using UnityEngine;
-using DamageNumbersPro;
 using System.Collections.Generic;
 using System.Collections;
 

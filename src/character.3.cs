@@ -1,7 +1,5 @@
 using System;
 using DG.Tweening;
-using Spine;
-using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
