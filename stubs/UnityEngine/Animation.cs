@@ -1,19 +1,111 @@
-// Stand-in for UnityEngine's Animator (and AnimatorStateInfo, AnimatorControllerParameter) and the
-// legacy Animation component. They hold parameters, speed and the controller; no clip is played.
+// Stand-in for UnityEngine's Animator (with AnimatorStateInfo, AnimatorControllerParameter and
+// their enums) and the legacy Animation component. No controller or clip ships, so nothing is
+// animated: the Animator holds its parameters, speed and settings, and the state that Play
+// last asked for, whose normalized time runs with the frame loop's time (one second a loop).
+using System;
+using System.Collections.Generic;
+using System.Text;
+
 namespace UnityEngine
 {
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
 
+    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+
+    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+
     public class AnimatorControllerParameter
     {
+        public string name { get; set; }
+        public AnimatorControllerParameterType type { get; set; }
+        public int nameHash => Animator.StringToHash(name);
     }
 
     public struct AnimatorStateInfo
     {
+        internal int m_Name;
+        internal float m_NormalizedTime;
+
+        public int shortNameHash => m_Name;
+        public float normalizedTime => m_NormalizedTime;
+        public bool IsName(string name) => Animator.StringToHash(name) == m_Name;
     }
 
     public class Animator : Behaviour
     {
+        [NonSerialized] private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        [NonSerialized] private readonly Dictionary<string, AnimatorControllerParameterType> types = new Dictionary<string, AnimatorControllerParameterType>();
+        [NonSerialized] private int m_State;
+        [NonSerialized] private float m_StateTime;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public Avatar avatar { get; set; }
+        public float speed { get; set; } = 1f;
+        public bool applyRootMotion { get; set; }
+        public AnimatorCullingMode cullingMode { get; set; }
+        public AnimatorUpdateMode updateMode { get; set; }
+
+        // Unity's hash of a state or parameter name (CRC-32 of its UTF-8 bytes).
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in Encoding.UTF8.GetBytes(name ?? ""))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+            }
+            return unchecked((int)~crc);
+        }
+
+        // The parameters code has set (no controller ships to declare others).
+        public AnimatorControllerParameter[] parameters
+        {
+            get
+            {
+                var list = new List<AnimatorControllerParameter>();
+                foreach (var kv in types) list.Add(new AnimatorControllerParameter { name = kv.Key, type = kv.Value });
+                return list.ToArray();
+            }
+        }
+
+        public void SetBool(string name, bool value) { values[name] = value; types[name] = AnimatorControllerParameterType.Bool; }
+        public bool GetBool(string name) => values.TryGetValue(name, out object v) && v is bool b && b;
+        public void SetTrigger(string name) { values[name] = true; types[name] = AnimatorControllerParameterType.Trigger; }
+        public void ResetTrigger(string name) { if (types.TryGetValue(name, out var t) && t == AnimatorControllerParameterType.Trigger) values[name] = false; }
+
+        private float Now => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
+
+        public void Play(string stateName) => Play(StringToHash(stateName), -1, float.NegativeInfinity);
+        public void Play(string stateName, int layer) => Play(StringToHash(stateName), layer, float.NegativeInfinity);
+        public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName), layer, normalizedTime);
+        public void Play(int stateNameHash) => Play(stateNameHash, -1, float.NegativeInfinity);
+        public void Play(int stateNameHash, int layer) => Play(stateNameHash, layer, float.NegativeInfinity);
+
+        public void Play(int stateNameHash, int layer, float normalizedTime)
+        {
+            if (stateNameHash != 0) m_State = stateNameHash;
+            float t = float.IsNegativeInfinity(normalizedTime) ? (stateNameHash == m_State ? CurrentTime() : 0f) : normalizedTime;
+            m_StateTime = Now - t / (speed == 0f ? 1f : speed);
+        }
+
+        private float CurrentTime() => (Now - m_StateTime) * speed;
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
+            new AnimatorStateInfo { m_Name = m_State, m_NormalizedTime = CurrentTime() };
+
+        public bool IsInTransition(int layerIndex) => false;
+
+        // Back to the start: parameters cleared, no state.
+        public void Rebind()
+        {
+            values.Clear();
+            types.Clear();
+            m_State = 0;
+            m_StateTime = Now;
+        }
+
+        // Moves the animation on by deltaTime at once.
+        public void Update(float deltaTime) { m_StateTime -= deltaTime; }
     }
 
     public class Animation : Behaviour

@@ -31,7 +31,9 @@ namespace UnityEngine
 
         private static Object CopyPlain(Object original)
         {
-            var copy = (Object)Activator.CreateInstance(original.GetType(), true);
+            if (original is Material mat) return new Material(mat) { name = mat.name + "(Clone)" };
+            var copy = (Object)New(original.GetType());
+            copy.RenewInstanceID();
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance) { [original] = copy };
             CopyFields(original, copy, map, 0);
             copy.name = original.name + "(Clone)";

@@ -1,7 +1,12 @@
 // Stand-in for UnityEngine's renderers and cameras (Renderer, SpriteRenderer, LineRenderer,
-// TrailRenderer, MeshRenderer, MaterialPropertyBlock, Camera, Canvas, CanvasGroup, CanvasRenderer),
-// RectOffset and UnityEngine.Rendering (SortingGroup, BlendMode, ShadowCastingMode, ...). They hold the
-// values code sets and reads; nothing is drawn.
+// TrailRenderer, Camera, Canvas, CanvasGroup, CanvasRenderer, SortingLayer, RectOffset,
+// RectTransformUtility) and UnityEngine.Rendering (SortingGroup, BlendMode, ShadowCastingMode,
+// ...). They hold the values code sets and reads; nothing is drawn. Cameras convert between
+// screen, viewport and world points for real.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Rendering;
+
 namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
@@ -12,40 +17,250 @@ namespace UnityEngine
 
     public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
 
+    public enum SpriteTileMode { Continuous = 0, Adaptive = 1 }
+
     public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
 
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum SpriteSortPoint { Center = 0, Pivot = 1 }
 
-    public class MaterialPropertyBlock
-    {
-    }
+    [Flags]
+    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
 
     public class Renderer : Component
     {
+        private bool m_Enabled = true;
+        private Material[] m_Materials = new Material[0];
+        [NonSerialized] private MaterialPropertyBlock m_Block;
+
+        public bool enabled
+        {
+            get => m_Enabled;
+            set => m_Enabled = value;
+        }
+
+        public bool isVisible => m_Enabled && gameObject != null && gameObject.activeInHierarchy;
+
+        public Material sharedMaterial
+        {
+            get => m_Materials.Length > 0 ? m_Materials[0] : null;
+            set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
+        }
+
+        public Material[] sharedMaterials
+        {
+            get => (Material[])m_Materials.Clone();
+            set => m_Materials = value == null ? new Material[0] : (Material[])value.Clone();
+        }
+
+        // The renderer's own copy of its first material, made on first use as in Unity.
+        public Material material
+        {
+            get
+            {
+                Material m = sharedMaterial;
+                if (m == null) return null;
+                if (!m.name.EndsWith(" (Instance)"))
+                {
+                    m = new Material(m) { name = m.name + " (Instance)" };
+                    sharedMaterial = m;
+                }
+                return m;
+            }
+            set => sharedMaterial = value;
+        }
+
+        public int sortingLayerID { get; set; }
+        public string sortingLayerName { get => SortingLayer.IDToName(sortingLayerID); set => sortingLayerID = SortingLayer.NameToID(value); }
+        public int sortingOrder { get; set; }
+        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
+        public bool receiveShadows { get; set; } = true;
+        public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
+
+        public void GetPropertyBlock(MaterialPropertyBlock properties)
+        {
+            properties.props.Clear();
+            if (m_Block != null) foreach (var kv in m_Block.props) properties.props[kv.Key] = kv.Value;
+        }
+
+        public void SetPropertyBlock(MaterialPropertyBlock properties)
+        {
+            if (properties == null) { m_Block = null; return; }
+            m_Block = new MaterialPropertyBlock();
+            foreach (var kv in properties.props) m_Block.props[kv.Key] = kv.Value;
+        }
+
+        // World-space box of what is drawn; a plain renderer draws at its position.
+        public virtual Bounds bounds => new Bounds(transform != null ? transform.position : Vector3.zero, Vector3.zero);
     }
 
     public class SpriteRenderer : Renderer
     {
+        private Sprite m_Sprite;
+        private Vector2 m_Size = Vector2.one;
+
+        public Sprite sprite
+        {
+            get => m_Sprite;
+            set
+            {
+                m_Sprite = value;
+                if (value != null && drawMode == SpriteDrawMode.Simple) m_Size = new Vector2(value.rect.width / value.pixelsPerUnit, value.rect.height / value.pixelsPerUnit);
+            }
+        }
+
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+        public SpriteDrawMode drawMode { get; set; }
+        public Vector2 size { get => m_Size; set => m_Size = value; }
+        public SpriteTileMode tileMode { get; set; }
+        public float adaptiveModeThreshold { get; set; } = 0.5f;
+        public SpriteMaskInteraction maskInteraction { get; set; }
+        public SpriteSortPoint spriteSortPoint { get; set; }
+
+        public override Bounds bounds
+        {
+            get
+            {
+                if (m_Sprite == null || transform == null) return base.bounds;
+                Bounds local = m_Sprite.bounds;
+                Vector3 s = transform.lossyScale;
+                Vector3 size = drawMode == SpriteDrawMode.Simple ? local.size : new Vector3(m_Size.x, m_Size.y, 0f);
+                Vector3 center = drawMode == SpriteDrawMode.Simple ? local.center : Vector3.zero;
+                if (flipX) center.x = -center.x;
+                if (flipY) center.y = -center.y;
+                return new Bounds(transform.TransformPoint(center), new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), 0f));
+            }
+        }
     }
 
     public class LineRenderer : Renderer
     {
+        private Vector3[] m_Positions = new Vector3[2];
+
+        public int positionCount
+        {
+            get => m_Positions.Length;
+            set { if (value < 0) value = 0; Array.Resize(ref m_Positions, value); }
+        }
+
+        public void SetPosition(int index, Vector3 position)
+        {
+            if (index < 0 || index >= m_Positions.Length) throw new UnityException("LineRenderer.SetPosition index out of bounds!");
+            m_Positions[index] = position;
+        }
+
+        public Vector3 GetPosition(int index) => m_Positions[index];
+
+        public void SetPositions(Vector3[] positions)
+        {
+            int n = Math.Min(positions.Length, m_Positions.Length);
+            Array.Copy(positions, m_Positions, n);
+        }
+
+        public bool useWorldSpace { get; set; } = true;
+        public bool loop { get; set; }
+        public LineAlignment alignment { get; set; }
+        public LineTextureMode textureMode { get; set; }
+        public Gradient colorGradient { get; set; } = new Gradient();
+        public Color startColor { get => colorGradient.Evaluate(0f); set => colorGradient = Gradient.TwoColors(value, endColor); }
+        public Color endColor { get => colorGradient.Evaluate(1f); set => colorGradient = Gradient.TwoColors(startColor, value); }
+        public AnimationCurve widthCurve { get; set; } = new AnimationCurve(new Keyframe(0f, 1f));
+        public float widthMultiplier { get; set; } = 1f;
+        public float startWidth { get => widthCurve.Evaluate(0f) * widthMultiplier; set => SetWidths(value, endWidth); }
+        public float endWidth { get => widthCurve.Evaluate(1f) * widthMultiplier; set => SetWidths(startWidth, value); }
+        public int numCapVertices { get; set; }
+        public int numCornerVertices { get; set; }
+        public bool generateLightingData { get; set; }
+
+        private void SetWidths(float start, float end)
+        {
+            float m = widthMultiplier == 0f ? 1f : widthMultiplier;
+            widthCurve = new AnimationCurve(new Keyframe(0f, start / m), new Keyframe(1f, end / m));
+        }
     }
 
+    // Holds its settings; no trail is recorded since nothing is drawn.
     public class TrailRenderer : Renderer
     {
-    }
+        public float time { get; set; } = 5f;
+        public bool emitting { get; set; } = true;
+        public bool autodestruct { get; set; }
+        public float minVertexDistance { get; set; } = 0.1f;
+        public LineAlignment alignment { get; set; }
+        public LineTextureMode textureMode { get; set; }
+        public Gradient colorGradient { get; set; } = new Gradient();
+        public Color startColor { get => colorGradient.Evaluate(0f); set => colorGradient = Gradient.TwoColors(value, endColor); }
+        public Color endColor { get => colorGradient.Evaluate(1f); set => colorGradient = Gradient.TwoColors(startColor, value); }
+        public AnimationCurve widthCurve { get; set; } = new AnimationCurve(new Keyframe(0f, 1f));
+        public float widthMultiplier { get; set; } = 1f;
+        public float startWidth { get => widthCurve.Evaluate(0f) * widthMultiplier; set => SetWidths(value, endWidth); }
+        public float endWidth { get => widthCurve.Evaluate(1f) * widthMultiplier; set => SetWidths(startWidth, value); }
+        public int numCapVertices { get; set; }
+        public int numCornerVertices { get; set; }
 
-    public class MeshRenderer : Renderer
-    {
+        private void SetWidths(float start, float end)
+        {
+            float m = widthMultiplier == 0f ? 1f : widthMultiplier;
+            widthCurve = new AnimationCurve(new Keyframe(0f, start / m), new Keyframe(1f, end / m));
+        }
+
+        public void Clear() { }
     }
 
     public class Camera : Behaviour
     {
-    }
+        public bool orthographic { get; set; }
+        public float orthographicSize { get; set; } = 5f;
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public float aspect => Screen.height == 0 ? 1f : (float)Screen.width / Screen.height;
 
-    [System.Flags]
-    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
+        // The enabled camera tagged "MainCamera".
+        public static Camera main
+        {
+            get
+            {
+                foreach (Object o in FindAll(typeof(Camera), false))
+                {
+                    var c = (Camera)o;
+                    if (c.enabled && c.CompareTag("MainCamera")) return c;
+                }
+                return null;
+            }
+        }
+
+        private float HalfHeightAt(float depth) => orthographic ? orthographicSize : Math.Abs(depth) * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            Vector3 local = transform.InverseTransformPoint(position);
+            Vector3 s = transform.lossyScale;
+            local = new Vector3(local.x * s.x, local.y * s.y, local.z * s.z);
+            float h = HalfHeightAt(local.z);
+            float w = h * aspect;
+            if (h == 0f) return new Vector3(0.5f, 0.5f, local.z);
+            return new Vector3(local.x / (2f * w) + 0.5f, local.y / (2f * h) + 0.5f, local.z);
+        }
+
+        public Vector3 ViewportToWorldPoint(Vector3 position)
+        {
+            float h = HalfHeightAt(position.z);
+            float w = h * aspect;
+            var local = new Vector3((position.x - 0.5f) * 2f * w, (position.y - 0.5f) * 2f * h, position.z);
+            return transform.position + transform.rotation * local;
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 v = WorldToViewportPoint(position);
+            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position) =>
+            ViewportToWorldPoint(new Vector3(position.x / Math.Max(1, Screen.width), position.y / Math.Max(1, Screen.height), position.z));
+    }
 
     public class Canvas : Behaviour
     {
@@ -57,6 +272,7 @@ namespace UnityEngine
         public int sortingLayerID { get; set; }
         public string sortingLayerName { get => SortingLayer.IDToName(sortingLayerID); set => sortingLayerID = SortingLayer.NameToID(value); }
         public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
+        public Rect pixelRect => new Rect(0f, 0f, Screen.width, Screen.height);
 
         // A canvas below another canvas is nested; the top one is the root.
         public bool isRootCanvas => transform == null || transform.parent == null || transform.parent.GetComponentInParent<Canvas>(true) == null;
@@ -75,14 +291,31 @@ namespace UnityEngine
             }
         }
 
+        // Screen-space root canvases cover the screen: their RectTransform answers the screen's
+        // size and centre.
+        internal bool CoversScreen => renderMode != RenderMode.WorldSpace && transform != null && transform.parent == null;
+
         // No layout runs here, so there is nothing to bring up to date.
         public static void ForceUpdateCanvases() { }
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+    }
+
+    public class CanvasRenderer : Component
+    {
+        public bool cullTransparentMesh { get; set; }
     }
 
     // Sorting layers by name; only "Default" (id 0) exists until code names another.
     public static class SortingLayer
     {
-        private static readonly System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string> { "Default" };
+        private static readonly List<string> names = new List<string> { "Default" };
 
         public static int NameToID(string name)
         {
@@ -95,26 +328,60 @@ namespace UnityEngine
         public static string IDToName(int id) => id >= 0 && id < names.Count ? names[id] : "";
     }
 
-    public class CanvasGroup : Behaviour
-    {
-    }
-
-    public class CanvasRenderer : Component
-    {
-    }
-
     // Padding of a layout group.
-    [System.Serializable]
+    [Serializable]
     public class RectOffset
     {
         public int left;
         public int right;
         public int top;
         public int bottom;
+
         public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+
         public int horizontal => left + right;
         public int vertical => top + bottom;
+    }
+
+    // Screen points against RectTransforms. With no camera (an overlay canvas) world space is
+    // screen pixels.
+    public static class RectTransformUtility
+    {
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
+        {
+            if (cam == null) return new Vector2(worldPoint.x, worldPoint.y);
+            Vector3 s = cam.WorldToScreenPoint(worldPoint);
+            return new Vector2(s.x, s.y);
+        }
+
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = Vector3.zero;
+            if (rect == null) return false;
+            if (cam == null) { worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z); return true; }
+            float depth = cam.transform.InverseTransformPoint(rect.position).z;
+            worldPoint = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, depth));
+            return true;
+        }
+
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = Vector2.zero;
+            if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out Vector3 world)) return false;
+            Vector3 l = rect.InverseTransformPoint(world);
+            localPoint = new Vector2(l.x, l.y);
+            return true;
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            if (!ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 local)) return false;
+            Rect r = rect.rect;
+            return local.x >= r.xMin && local.x <= r.xMax && local.y >= r.yMin && local.y <= r.yMax;
+        }
     }
 }
 
@@ -128,6 +395,8 @@ namespace UnityEngine.Rendering
 
     public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
 
+    public enum LightProbeUsage { Off = 0, BlendProbes = 1, UseProxyVolume = 2, CustomProvided = 4 }
+
     public enum GraphicsDeviceType { OpenGL2 = 0, Direct3D11 = 2, Null = 4, OpenGLCore = 17, Vulkan = 21 }
 
     public enum CullMode { Off = 0, Front = 1, Back = 2 }
@@ -136,9 +405,13 @@ namespace UnityEngine.Rendering
 
     public static class GraphicsSettings
     {
+        public static bool useScriptableRenderPipelineBatching { get; set; }
     }
 
     public class SortingGroup : Behaviour
     {
+        public int sortingLayerID { get; set; }
+        public string sortingLayerName { get => SortingLayer.IDToName(sortingLayerID); set => sortingLayerID = SortingLayer.NameToID(value); }
+        public int sortingOrder { get; set; }
     }
 }

@@ -343,7 +343,12 @@ namespace UnityEngine
 
         public override Vector3 localPosition
         {
-            get { Vector2 r = AnchorReference(); return new Vector3(r.x + m_AnchoredPosition.x, r.y + m_AnchoredPosition.y, m_LocalPosition.z); }
+            get
+            {
+                if (ScreenCanvas() != null) return new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+                Vector2 r = AnchorReference();
+                return new Vector3(r.x + m_AnchoredPosition.x, r.y + m_AnchoredPosition.y, m_LocalPosition.z);
+            }
             set
             {
                 Vector2 r = AnchorReference();
@@ -401,17 +406,21 @@ namespace UnityEngine
             }
         }
 
+        // A root canvas in screen space covers the screen, centred on it.
+        private Canvas ScreenCanvas()
+        {
+            if (m_Parent != null || gameObject == null) return null;
+            Canvas canvas = gameObject.GetComponent<Canvas>();
+            return canvas != null && canvas.CoversScreen ? canvas : null;
+        }
+
         private Vector2 Size()
         {
-            // A root canvas in screen space covers the screen.
-            if (m_Parent == null && gameObject != null)
+            Canvas canvas = ScreenCanvas();
+            if (canvas != null)
             {
-                Canvas canvas = gameObject.GetComponent<Canvas>();
-                if (canvas != null && canvas.renderMode != RenderMode.WorldSpace)
-                {
-                    float f = canvas.scaleFactor <= 0f ? 1f : canvas.scaleFactor;
-                    return new Vector2(Screen.width / f, Screen.height / f);
-                }
+                float f = canvas.scaleFactor <= 0f ? 1f : canvas.scaleFactor;
+                return new Vector2(Screen.width / f, Screen.height / f);
             }
             Rect pr = ParentRect();
             return new Vector2(pr.width * (m_AnchorMax.x - m_AnchorMin.x) + m_SizeDelta.x, pr.height * (m_AnchorMax.y - m_AnchorMin.y) + m_SizeDelta.y);
