@@ -22,6 +22,11 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() { calls.Clear(); }
         public int GetPersistentEventCount() => persistentCount;
         public void SetPersistentListenerState(int index, UnityEventCallState state) { }
+
+        // No listener is wired in a scene here, so every index is out of range.
+        public string GetPersistentMethodName(int index) => throw new System.ArgumentOutOfRangeException(nameof(index));
+        public Object GetPersistentTarget(int index) => throw new System.ArgumentOutOfRangeException(nameof(index));
+        public UnityEventCallState GetPersistentListenerState(int index) => throw new System.ArgumentOutOfRangeException(nameof(index));
     }
 
     [System.Serializable]
