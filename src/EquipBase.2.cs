@@ -22,7 +22,7 @@ public partial class EquipBase : EquipData
         return false;
     }
 
-    private static string 格式化描述参数原值(float 数值, bool 是整数)
+    private static string 格式化描述参数原值(float 数值, bool 是整数 = false)
     {
         if (是整数)
         {
@@ -32,7 +32,7 @@ public partial class EquipBase : EquipData
         return 数值.ToString("0.##");
     }
 
-    private static string 格式化描述参数百分值(float 数值, bool 是整数)
+    private static string 格式化描述参数百分值(float 数值, bool 是整数 = false)
     {
         if (是整数)
         {
@@ -59,7 +59,7 @@ public partial class EquipBase : EquipData
         return !需保留手写描述词条.Contains(词条.词条名称);
     }
 
-    private static string 套用占位词条描述(string 键, string 中文模板, string 参数)
+    private string 套用占位词条描述(string 键, string 中文模板, string 参数)
     {
         string 模板 = I2.Loc.LocalizationManager.GetTranslation(键);
         if (string.IsNullOrEmpty(模板) || 模板 == 键 || !模板.Contains("{1}"))
@@ -83,7 +83,7 @@ public partial class EquipBase : EquipData
     /// <summary>
     /// 格式化百分比数值（例如：0.05 -> 5.00%）
     /// </summary>
-    private static string 格式化百分比(float 数值)
+    private string 格式化百分比(float 数值)
     {
         return (数值 * 100f).ToString("F2") + "%";
     }
@@ -91,7 +91,7 @@ public partial class EquipBase : EquipData
     /// <summary>
     /// 整数型词条额外获得数量遵循0~1比例配置，同时兼容直接填写整数的旧数据。
     /// </summary>
-    private static int 获取离散整数词条显示值(float 数值, int 默认值 = 1)
+    private int 获取离散整数词条显示值(float 数值, int 默认值 = 1)
     {
         // Values strictly between 0 and 1 are read as a ratio: 0.05 shows 5, and 0.004 shows 1
         // because of the floor. Exactly 1 takes the next branch and shows 1. Zero or negative
@@ -109,7 +109,7 @@ public partial class EquipBase : EquipData
         return 默认值;
     }
 
-    private static int 获取灵魂灯笼显示值(词条base 词条)
+    private int 获取灵魂灯笼显示值(词条base 词条)
     {
         if (词条 == null)
         {
@@ -138,7 +138,7 @@ public partial class EquipBase : EquipData
         {
             // With no keyword set, the reward name falls back to diamonds or gold, depending on
             // 额外获得.
-            键 = 词条.额外获得 == 词条base.额外获得类型.钻石 ? "通用_钻石" : "通用_金币";
+            键 = 词条.额外获得 == 词条base.额外获得_资源.钻石 ? "通用_钻石" : "通用_金币";
         }
 
         string 资源名 = 本地化(键);
@@ -148,7 +148,7 @@ public partial class EquipBase : EquipData
         return string.Format(I2.Loc.LocalizationManager.GetTranslation("武器词条_获得金币描述"), 百分比, 资源名, 数量);
     }
 
-    public (float min, float max) 获取属性科学范围(属性类型 类型)
+    public (float 最小值, float 最大值) 获取属性科学范围(属性类型 类型)
     {
         装备数值范围配置 配置 = 装备数值范围配置.获取配置();
 

@@ -20,7 +20,7 @@ public partial class EquipBase : EquipData
         this.标记镶嵌属性需要更新();
         this.刷新镶嵌属性();
         string text = this.装备主描述;
-        if (this.套装 != 装备主属性.无)
+        if (this.套装 != 装备套装.无套装)
         {
             // The wearer is filled in only for set items, and only when the caller allows it. The
             // lookup needs a scene object named "层级" whose 玩家层 has at least one child; if either
@@ -468,7 +468,7 @@ public partial class EquipBase : EquipData
                         case "词条_勒索":
                             // Diamonds are shown only for the diamond enum value; every other
                             // value shows gold.
-                            text3 = ((词条base.额外获得 == 词条base.额外获得_属性.钻石) ? this.本地化("通用_钻石") : this.本地化("通用_金币"));
+                            text3 = ((词条base.额外获得 == 词条base.额外获得_资源.钻石) ? this.本地化("通用_钻石") : this.本地化("通用_金币"));
                             this.武器词条表 = this.武器词条表 + "\n" + text5 + this.格式化资源获得描述(true, 词条base.额外获得数量, text3);
                             break;
                         case "词条_抗生素":
@@ -476,7 +476,7 @@ public partial class EquipBase : EquipData
                             this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_抗生素描述", true, 0, true, false, null, null, true), 词条base.额外获得数量, text3);
                             break;
                         case "词条_绩效奖金":
-                            text3 = ((词条base.额外获得 == 词条base.额外获得_属性.钻石) ? this.本地化("通用_钻石") : this.本地化("通用_金币"));
+                            text3 = ((词条base.额外获得 == 词条base.额外获得_资源.钻石) ? this.本地化("通用_钻石") : this.本地化("通用_金币"));
                             this.武器词条表 = this.武器词条表 + "\n" + text5 + this.格式化资源获得描述(false, 词条base.额外获得数量, text3);
                             break;
                         case "词条_骨折":

@@ -357,6 +357,42 @@ public partial class EquipBase : EquipData
     }
 
     /// <summary>
+    /// 当前已生效的属性（重置到基础属性快照后即预制体自带的属性）。
+    /// </summary>
+    private HashSet<属性类型> 获取当前核心属性集合()
+    {
+        HashSet<属性类型> 集合 = new HashSet<属性类型>();
+        foreach (属性类型 属性 in System.Enum.GetValues(typeof(属性类型)))
+        {
+            if (是否属性已生效(属性)) 集合.Add(属性);
+        }
+        return 集合;
+    }
+
+    /// <summary>
+    /// 随机生成后仍未生效的核心属性按科学范围补回一次随机值。
+    /// </summary>
+    private void 确保核心属性存在(HashSet<属性类型> 核心属性)
+    {
+        if (核心属性 == null) return;
+        foreach (属性类型 属性 in 核心属性)
+        {
+            if (!是否属性已生效(属性)) 应用随机属性增量(属性, true);
+        }
+    }
+
+    /// <summary>
+    /// 价值随品质与等级增长；每条生效属性加一成，每个词条加两成。
+    /// </summary>
+    public void 计算价格()
+    {
+        int 品质值 = Mathf.Max(1, 品质);
+        double 基础价格 = 10d * 品质值 * 品质值 + 2d * 品质值 * Mathf.Max(1, 等级);
+        double 加成 = 1d + 获取当前属性词条数量() * 0.1d + 获取当前词条总数() * 0.2d;
+        价值 = (int)Math.Min(int.MaxValue, Math.Round(基础价格 * 加成));
+    }
+
+    /// <summary>
     /// Only the range's upper bound is used. Lower bounds are fixed at 0, or 1 for minimum damage.
     /// A range whose max is 0 or below leaves the attribute untouched, except that a staff's
     /// physical damage is zeroed.

@@ -839,6 +839,102 @@ public partial class EquipBase : EquipData {
         return 属性池;
     }
 
+    /// <summary>
+    /// 给一项属性加一次随机增量。使用科学范围时增量取自当前等级与品质的科学范围；否则取自 1 级时的范围，
+    /// 之后由 生成随机装备数值 的等级成长公式放大。伤害取两次随机值，小的加到最小值、大的加到最大值。
+    /// </summary>
+    private void 应用随机属性增量(EquipBase.属性类型 属性, bool 使用科学范围) {
+        int 原等级 = this.等级;
+        (float 最小值, float 最大值) 范围;
+        try {
+            if (!使用科学范围) {
+                this.等级 = 1;
+            }
+            范围 = 获取属性科学范围(属性);
+        } finally {
+            this.等级 = 原等级;
+        }
+        if (范围.最大值 <= 0f) {
+            return;
+        }
+
+        float 增量 = 在范围内随机(范围.最小值, 范围.最大值);
+        long 整数增量 = System.Math.Max(1L, 安全四舍五入到Int(增量));
+        switch (属性) {
+            case EquipBase.属性类型.物理伤害:
+            case EquipBase.属性类型.魔法伤害: {
+                    long 另一增量 = System.Math.Max(1L, 安全四舍五入到Int(在范围内随机(范围.最小值, 范围.最大值)));
+                    long 小 = System.Math.Min(整数增量, 另一增量);
+                    long 大 = System.Math.Max(整数增量, 另一增量);
+                    if (属性 == EquipBase.属性类型.物理伤害) {
+                        this.最小物理伤害 = 安全相加到Int(this.最小物理伤害, 小);
+                        this.最大物理伤害 = 安全相加到Int(this.最大物理伤害, 大);
+                    } else {
+                        this.最小魔法伤害 = 安全相加到Int(this.最小魔法伤害, 小);
+                        this.最大魔法伤害 = 安全相加到Int(this.最大魔法伤害, 大);
+                    }
+                    break;
+                }
+            case EquipBase.属性类型.防御:
+                this.防御 = 安全相加到Int(this.防御, 整数增量);
+                break;
+            case EquipBase.属性类型.移动速度:
+                this.移动速度 += 增量;
+                break;
+            case EquipBase.属性类型.暴击概率:
+                this.暴击概率 += 增量;
+                break;
+            case EquipBase.属性类型.暴击伤害:
+                this.暴击伤害 += 增量;
+                break;
+            case EquipBase.属性类型.闪避率:
+                this.闪避率 += 增量;
+                break;
+            case EquipBase.属性类型.火焰掌握:
+                this.火焰掌握 = 安全相加到Int(this.火焰掌握, 整数增量);
+                break;
+            case EquipBase.属性类型.冰霜掌握:
+                this.冰霜掌握 = 安全相加到Int(this.冰霜掌握, 整数增量);
+                break;
+            case EquipBase.属性类型.神圣掌握:
+                this.神圣掌握 = 安全相加到Int(this.神圣掌握, 整数增量);
+                break;
+            case EquipBase.属性类型.黑暗掌握:
+                this.黑暗掌握 = 安全相加到Int(this.黑暗掌握, 整数增量);
+                break;
+            case EquipBase.属性类型.雷电掌握:
+                this.雷电掌握 = 安全相加到Int(this.雷电掌握, 整数增量);
+                break;
+            case EquipBase.属性类型.毒掌握:
+                this.毒掌握 = 安全相加到Int(this.毒掌握, 整数增量);
+                break;
+            case EquipBase.属性类型.宠物掌握:
+                this.宠物掌握 = 安全相加到Int(this.宠物掌握, 整数增量);
+                break;
+            case EquipBase.属性类型.吸血:
+                this.吸血 = 安全相加到Int(this.吸血, 整数增量);
+                break;
+            case EquipBase.属性类型.反弹伤害:
+                this.反弹伤害 = 安全相加到Int(this.反弹伤害, 整数增量);
+                break;
+            case EquipBase.属性类型.hp:
+                this.hp = 安全相加到Int(this.hp, 整数增量);
+                break;
+            case EquipBase.属性类型.hp回复:
+                this.hp回复 = 安全相加到Int(this.hp回复, 整数增量);
+                break;
+            case EquipBase.属性类型.mp:
+                this.mp = 安全相加到Int(this.mp, 整数增量);
+                break;
+            case EquipBase.属性类型.mp回复:
+                this.mp回复 = 安全相加到Int(this.mp回复, 整数增量);
+                break;
+            case EquipBase.属性类型.冷却缩减:
+                this.冷却缩减 += 增量;
+                break;
+        }
+    }
+
     private float 在范围内随机(float min, float max) {
         // Reversed bounds are swapped. Equal bounds return min directly, and the float
         // Random.Range includes both ends.

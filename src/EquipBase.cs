@@ -17,6 +17,10 @@ public partial class EquipBase : EquipData
     public Sprite 图标;
     public int 价值;
     public string 完整描述;
+    public string 宝石描述表;
+    public string 武器词条表;
+    public System.Collections.Generic.List<词条base> 词条列表 = new System.Collections.Generic.List<词条base>();
+    public System.Collections.Generic.List<character.职业> 限制职业 = new System.Collections.Generic.List<character.职业>();
     public character 穿戴者;
     public int 限制等级;
     public Transform 词条容器;
@@ -46,6 +50,7 @@ public partial class EquipBase : EquipData
     public long 镶嵌_mp回复;
     public float 镶嵌_冷却缩减;
 
+    private bool 镶嵌属性需要更新 = true;
     private float 上次镶嵌更新时间;
     private const float 最小更新间隔 = 0.1f;
 
@@ -207,7 +212,7 @@ public partial class EquipBase : EquipData
         return 词条数值范围配置.是否唯一词条(词条名称);
     }
 
-    private static bool 是唯一词条(词条base 词条)
+    private bool 是唯一词条(词条base 词条)
     {
         return 词条 != null && 是唯一词条名称(词条.词条名称);
     }
@@ -215,7 +220,7 @@ public partial class EquipBase : EquipData
     /// <summary>
     /// Returns empty rather than "【】" when the term has no usable translation.
     /// </summary>
-    private static string 获取唯一词条标签()
+    private string 获取唯一词条标签()
     {
         string 唯一 = LocalizationManager.GetTranslation("唯一") ?? string.Empty;
 
@@ -761,7 +766,7 @@ public partial class EquipBase : EquipData
     /// <summary>
     /// 格式化数值显示，保留两位小数
     /// </summary>
-    private static string 格式化数值(float 数值)
+    private string 格式化数值(float 数值)
     {
         // Two decimals, so 1.5 gives "1.50".
         return 数值.ToString("F2");
@@ -925,7 +930,7 @@ public partial class EquipBase : EquipData
         }
     }
 
-    private static string 格式化资源获得描述(bool 需要暴击, int 数量, string 资源名)
+    private string 格式化资源获得描述(bool 需要暴击, int 数量, string 资源名)
     {
         if (string.IsNullOrEmpty(资源名))
             资源名 = string.Empty;
@@ -939,7 +944,7 @@ public partial class EquipBase : EquipData
             资源名);
     }
 
-    private static string 格式化资源损失描述(bool 需要暴击, int 数量, string 资源名)
+    private string 格式化资源损失描述(bool 需要暴击, int 数量, string 资源名)
     {
         if (string.IsNullOrEmpty(资源名))
             资源名 = string.Empty;
