@@ -477,7 +477,7 @@ public partial class 背包管理 : MonoBehaviour
         {
             // A cell in the character bag equips its item; any other cell is an equipped slot and
             // unequips.
-            if (鼠标当前格子.位置 == 格子所属属性.角色格子仓库)
+            if (鼠标当前格子.位置 == 仓库格子.存放位置.仓库)
             {
                 //上装备
                 GameObject 当前物品 = 鼠标当前格子.获取当前操作物品();

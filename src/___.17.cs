@@ -4,6 +4,7 @@ using AssetKits.ParticleImage;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
+using TMPro;
 
 public class 掉落物 : MonoBehaviour
 {

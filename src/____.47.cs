@@ -828,13 +828,18 @@ public class 装备掉率配置 : MonoBehaviour
         switch (职业)
         {
             case character.职业.弓箭手:
-            case character.职业.精准射手:
+            case character.职业.猎人:
+            case character.职业.精灵游侠:
                 return 弓;
             case character.职业.冰法师:
-            case character.职业.火法师:
-            case character.职业.光之哨兵:
-            case character.职业.光暗使徒:
-            case character.职业.时光旅者:
+            case character.职业.火焰术士:
+            case character.职业.法师:
+            case character.职业.雷法师:
+            case character.职业.炼金术士:
+            case character.职业.死灵法师:
+            case character.职业.牧师:
+            case character.职业.主教:
+            case character.职业.神眷者:
                 return 杖;
             default:
                 return 剑;

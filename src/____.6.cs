@@ -664,8 +664,7 @@ public partial class 背包管理 : MonoBehaviour
         {
             执行库存变更收尾(
                 "出售指定装备",
-                刷新界面: true,
-                刷新背包界面: true
+                刷新界面: true
             );
         }
     }

@@ -369,7 +369,7 @@ public class 太阳燃烧特效控制 : MonoBehaviour
 					角色,
 					火焰掌握,
 					套装 != null ? 套装.释放人 : null,
-					真实伤害: true
+					对玩家应用减伤: false
 				);
 				if (实际伤害 > 0)
 				{

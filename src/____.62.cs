@@ -493,7 +493,7 @@ public class 符卡套装 : 套装效果
 		// Casters not on the Player team search the player layer; Player casters search the enemy
 		// layer. Distance uses the child's position without 锚点偏移, while aiming adds it. Ties keep
 		// the earlier child.
-		Transform parent = ((释放人.角色队伍 != PlayerTeam.Player) ? 层级.Instance.玩家层 : 层级.Instance.敌人层);
+		Transform parent = ((释放人.角色队伍 != character.队伍.玩家) ? 层级.Instance.玩家层 : 层级.Instance.敌人层);
 		if (parent == null || parent.childCount <= 0)
 		{
 			return null;

@@ -938,7 +938,7 @@ public partial class 背包管理:MonoBehaviour
 
         // Pickup skips the sell step here, and success is judged only by whether the drop is
         // marked as picked up afterwards.
-        掉落物组件.Click_掉落物(忽略出售: true);
+        掉落物组件.Click_掉落物(跳过自动拾取代理: true);
 
         if (!掉落物组件.已拾取)
         {

@@ -384,7 +384,7 @@ public partial class 背包管理 : MonoBehaviour
         }
 
         清理所有格子空引用();
-        执行库存变更收尾("一键出售", 立即保存: true, 记录库存历史: true);
+        执行库存变更收尾("一键出售", 保存存档: true);
     }
 
     private List<GameObject> 收集所有仓库待出售物品()
@@ -433,7 +433,7 @@ public partial class 背包管理 : MonoBehaviour
 
         // The second pass picks up items that a cell references but that are not children of the
         // warehouse transform.
-        List<仓库格子> 可视格列表 = 枚举真实仓库格子();
+        List<仓库格子> 可视格列表 = new List<仓库格子>(枚举真实仓库格子());
         foreach (仓库格子 可视格 in 可视格列表)
         {
             for (int 仓库索引 = 1; 仓库索引 <= 已解锁仓库数量; 仓库索引++)
@@ -510,7 +510,7 @@ public partial class 背包管理 : MonoBehaviour
         清理出售物品的拖拽状态(物品);
         出售前移出仓库层级(物品);
         安全销毁物品(物品);
-        执行库存变更收尾("Shift出售", 立即保存: true, 记录库存历史: true);
+        执行库存变更收尾("Shift出售", 保存存档: true);
         return true;
     }
 
@@ -561,7 +561,7 @@ public partial class 背包管理 : MonoBehaviour
             }
         }
 
-        List<仓库格子> 可视格列表 = 枚举真实仓库格子();
+        List<仓库格子> 可视格列表 = new List<仓库格子>(枚举真实仓库格子());
         foreach (仓库格子 可视格 in 可视格列表)
         {
             GameObject 物品 = 可视格.获取对应物品(仓库索引);
@@ -604,7 +604,7 @@ public partial class 背包管理 : MonoBehaviour
         // While _拾取静默中 is set, the save and history step is not run here.
         if (!_拾取静默中)
         {
-            执行库存变更收尾("出售指定物品", 立即保存: true, 记录库存历史: true);
+            执行库存变更收尾("出售指定物品", 保存存档: true);
         }
     }
 
@@ -964,7 +964,7 @@ public partial class 背包管理 : MonoBehaviour
     /// </summary>
     private void 清理所有格子空引用()
     {
-        List<仓库格子> 可视格列表 = 枚举真实仓库格子();
+        List<仓库格子> 可视格列表 = new List<仓库格子>(枚举真实仓库格子());
         foreach (仓库格子 格 in 可视格列表)
         {
             if (格 == null) continue;
@@ -992,7 +992,7 @@ public partial class 背包管理 : MonoBehaviour
         使用物品菜单.SetActive(false);
         刷新解锁();
 
-        List<仓库格子> 可视格列表 = 枚举真实仓库格子();
+        List<仓库格子> 可视格列表 = new List<仓库格子>(枚举真实仓库格子());
         foreach (仓库格子 格 in 可视格列表)
         {
             if (格.检测对应物品存在(仓库索引))

@@ -123,8 +123,8 @@ public class 圣骑士套装 : 套装效果
         // 使用统一特效容器
         GameObject 圣盾容器 = AffixVFXHelper.创建统一特效容器(
             名称: "圣骑士圣盾",
-            位置: 目标.transform.position,
-            父节点: 目标.transform
+            世界位置: 目标.transform.position,
+            跟随目标: 目标.transform
         );
 
         if (圣盾容器 == null) return;

@@ -35,7 +35,7 @@ public class 黑山羊套装 : 套装效果
     {
         // Resetting the schedule means that when conditions return, the first spawn waits a full
         // interval again.
-        if (套装件数 <= 0 || 释放人 == null || 释放人.状态 == character.状态枚举.死亡)
+        if (套装件数 <= 0 || 释放人 == null || 释放人.状态 == 角色状态.死亡)
         {
             _下次孕育时间 = 0f;
             return;
@@ -401,7 +401,7 @@ public class 黑山羊套装 : 套装效果
             黑山羊子嗣标记 标记 = 宠物.GetComponent<黑山羊子嗣标记>();
             character 角色 = 宠物.GetComponent<character>();
             // Only living children of this wearer count toward the cap.
-            if (标记 != null && 标记.主人实例ID == 释放人.GetInstanceID() && 角色 != null && 角色.true_hp > 0L && 角色.状态 != character.状态枚举.死亡)
+            if (标记 != null && 标记.主人实例ID == 释放人.GetInstanceID() && 角色 != null && 角色.true_hp > 0L && 角色.状态 != 角色状态.死亡)
             {
                 数量++;
             }
@@ -427,7 +427,7 @@ public class 黑山羊套装 : 套装效果
             }
 
             character 子嗣角色 = 宠物.GetComponent<character>();
-            if (子嗣角色 == null || 子嗣角色.true_hp <= 0L || 子嗣角色.状态 == character.状态枚举.死亡)
+            if (子嗣角色 == null || 子嗣角色.true_hp <= 0L || 子嗣角色.状态 == 角色状态.死亡)
             {
                 UnityEngine.Object.Destroy(宠物.gameObject);
             }
@@ -458,7 +458,7 @@ public class 黑山羊套装 : 套装效果
             }
 
             character 角色 = 宠物.GetComponent<character>();
-            if (角色 != null && 角色.true_hp > 0L && 角色.状态 != character.状态枚举.死亡)
+            if (角色 != null && 角色.true_hp > 0L && 角色.状态 != 角色状态.死亡)
             {
                 存活子嗣.Add(宠物);
             }

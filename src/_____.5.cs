@@ -601,7 +601,7 @@ public class 装备提示框 : MonoBehaviour
 			}
 			text = text + "<color=#FFD700>" + text4 + "</color>";
 		}
-		if (this.对应装备.套装 != EquipBase.套装.无)
+		if (this.对应装备.套装 != EquipBase.装备套装.无套装)
 		{
 			string text5 = "";
 			套装层 套装层 = null;

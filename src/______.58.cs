@@ -867,7 +867,7 @@ public static class 锻造提示工具
     {
         if (词条 == null) return string.Empty;
         词条base.锻造词条部位 部位 = 词条base.获取锻造部位(词条);
-        if (部位 == 词条base.锻造词条部位.无)
+        if (部位 == 词条base.锻造词条部位.通用)
         {
             return string.Empty;
         }

@@ -396,7 +396,7 @@ public class 献祭装备面板UI : MonoBehaviour
             int 当前索引 = GamePlay.Instance.当前选择仓库;
             // A drop onto an empty backpack cell places the item there. Any other drop returns it
             // through 退回祭品.
-            if (目标格子.位置 == 仓库格子.仓库类型.背包 && !目标格子.检测对应物品存在(当前索引))
+            if (目标格子.位置 == 仓库格子.存放位置.仓库 && !目标格子.检测对应物品存在(当前索引))
             {
                 EquipBase 装备 = 来源格子.装备;
                 祭品装备.Remove(装备);

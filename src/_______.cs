@@ -400,7 +400,7 @@ public class 掉落展示项信息 : MonoBehaviour, IPointerEnterHandler, IPoint
         string 描述 = string.Empty;
         if (材料 != null)
         {
-            if (材料.类型 == 材料类型.转职道具)
+            if (材料.类型 == 材料base.材料类型.转职道具)
             {
                 string 职业 = 本地化("职业_" + 材料.升级职业.ToString());
                 // The description, or the default key, is a format string whose {0} receives the
@@ -678,8 +678,8 @@ public class 掉落展示项信息 : MonoBehaviour, IPointerEnterHandler, IPoint
     /// </summary>
     private static string 获取掉落套装完整描述(EquipBase 装备引用)
     {
-        // 全部套装.无 means no set, so there is no set text.
-        if (装备引用 == null || 装备引用.套装 == 全部套装.无)
+        // 装备套装.无套装 means no set, so there is no set text.
+        if (装备引用 == null || 装备引用.套装 == EquipBase.装备套装.无套装)
         {
             return string.Empty;
         }

@@ -12,7 +12,7 @@ public static class 东方神话词条辅助
         {
             return false;
         }
-        if (攻击者.角色队伍 != character.队伍.主角 || 目标.角色队伍 != character.队伍.怪物)
+        if (攻击者.角色队伍 != character.队伍.玩家 || 目标.角色队伍 != character.队伍.怪物)
         {
             return false;
         }
