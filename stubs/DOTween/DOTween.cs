@@ -78,8 +78,8 @@ namespace DG.Tweening
 
         internal static void Add(Tween t)
         {
-            tweens.Add(t);
             EnsureComponent();
+            tweens.Add(t);
         }
 
         internal static void Remove(Tween t)
@@ -103,9 +103,15 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>The "[DOTween]" object drives the tweens; where the world was torn down with it, its tweens go too, unrun.</summary>
         private static void EnsureComponent()
         {
             if (component != null) return;
+            if (component is object)
+            {
+                foreach (Tween t in tweens) t.MarkKilled();
+                tweens.Clear();
+            }
             GameObject go = new GameObject("[DOTween]");
             Object.DontDestroyOnLoad(go);
             component = go.AddComponent<DOTweenComponent>();
