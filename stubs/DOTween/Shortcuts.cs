@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace DG.Tweening
 {
@@ -299,36 +298,8 @@ namespace DG.Tweening
         }
     }
 
-    public static class DOTweenModuleSprite
-    {
-        public static TweenerCore<Color, Color, ColorOptions> DOColor(this SpriteRenderer target, Color endValue, float duration)
-        {
-            return ShortcutExtensions.ColorTween(() => target.color, x => target.color = x, endValue, duration, target);
-        }
-
-        public static TweenerCore<Color, Color, ColorOptions> DOFade(this SpriteRenderer target, float endValue, float duration)
-        {
-            return ShortcutExtensions.Fade(() => target.color, x => target.color = x, endValue, duration, target);
-        }
-    }
-
     public static class DOTweenModuleUI
     {
-        public static TweenerCore<Color, Color, ColorOptions> DOColor(this Graphic target, Color endValue, float duration)
-        {
-            return ShortcutExtensions.ColorTween(() => target.color, x => target.color = x, endValue, duration, target);
-        }
-
-        public static TweenerCore<Color, Color, ColorOptions> DOFade(this Graphic target, float endValue, float duration)
-        {
-            return ShortcutExtensions.Fade(() => target.color, x => target.color = x, endValue, duration, target);
-        }
-
-        public static TweenerCore<float, float, FloatOptions> DOFade(this CanvasGroup target, float endValue, float duration)
-        {
-            return TweenManager.Create<float, float, FloatOptions>(() => target.alpha, x => target.alpha = x, endValue, duration, (a, b, t) => a + (b - a) * t, target);
-        }
-
         public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
         {
             return TweenManager.Create<Vector2, Vector2, VectorOptions>(() => target.anchoredPosition, x => target.anchoredPosition = x, endValue, duration, Vector2.LerpUnclamped, target);
