@@ -298,6 +298,17 @@ namespace DG.Tweening
         }
     }
 
+    public static class DOTweenModulePhysics2D
+    {
+        /// <summary>Moves the body's object (no physics runs here, so the body stands where its transform does).</summary>
+        public static TweenerCore<Vector2, Vector2, VectorOptions> DOMove(this Rigidbody2D target, Vector2 endValue, float duration, bool snapping = false)
+        {
+            Transform t = target.transform;
+            return TweenManager.Create<Vector2, Vector2, VectorOptions>(() => t.position, x => t.position = new Vector3(x.x, x.y, t.position.z),
+                endValue, duration, Vector2.LerpUnclamped, target);
+        }
+    }
+
     public static class DOTweenModuleUI
     {
         public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)

@@ -44,6 +44,11 @@ public static class ES3
         }
     }
 
+    public static T Load<T>(string key, string filePath)
+    {
+        return Load<T>(key, new ES3Settings(filePath));
+    }
+
     public static T Load<T>(string key, T defaultValue)
     {
         ES3Settings settings = new ES3Settings();
@@ -58,6 +63,11 @@ public static class ES3
     public static bool KeyExists(string key)
     {
         return KeyExists(key, new ES3Settings());
+    }
+
+    public static bool KeyExists(string key, string filePath)
+    {
+        return KeyExists(key, new ES3Settings(filePath));
     }
 
     public static bool KeyExists(string key, ES3Settings settings)
