@@ -298,6 +298,19 @@ namespace DG.Tweening
         }
     }
 
+    public static class DOTweenModuleSprite
+    {
+        public static TweenerCore<Color, Color, ColorOptions> DOColor(this SpriteRenderer target, Color endValue, float duration)
+        {
+            return ShortcutExtensions.ColorTween(() => target.color, x => target.color = x, endValue, duration, target);
+        }
+
+        public static TweenerCore<Color, Color, ColorOptions> DOFade(this SpriteRenderer target, float endValue, float duration)
+        {
+            return ShortcutExtensions.Fade(() => target.color, x => target.color = x, endValue, duration, target);
+        }
+    }
+
     public static class DOTweenModulePhysics2D
     {
         /// <summary>Moves the body's object (no physics runs here, so the body stands where its transform does).</summary>
@@ -311,6 +324,11 @@ namespace DG.Tweening
 
     public static class DOTweenModuleUI
     {
+        public static TweenerCore<float, float, FloatOptions> DOFade(this CanvasGroup target, float endValue, float duration)
+        {
+            return TweenManager.Create<float, float, FloatOptions>(() => target.alpha, x => target.alpha = x, endValue, duration, (a, b, t) => a + (b - a) * t, target);
+        }
+
         public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
         {
             return TweenManager.Create<Vector2, Vector2, VectorOptions>(() => target.anchoredPosition, x => target.anchoredPosition = x, endValue, duration, Vector2.LerpUnclamped, target);
