@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace DG.Tweening
 {
@@ -324,6 +325,16 @@ namespace DG.Tweening
 
     public static class DOTweenModuleUI
     {
+        public static TweenerCore<Color, Color, ColorOptions> DOColor(this Graphic target, Color endValue, float duration)
+        {
+            return ShortcutExtensions.ColorTween(() => target.color, x => target.color = x, endValue, duration, target);
+        }
+
+        public static TweenerCore<Color, Color, ColorOptions> DOFade(this Graphic target, float endValue, float duration)
+        {
+            return ShortcutExtensions.Fade(() => target.color, x => target.color = x, endValue, duration, target);
+        }
+
         public static TweenerCore<float, float, FloatOptions> DOFade(this CanvasGroup target, float endValue, float duration)
         {
             return TweenManager.Create<float, float, FloatOptions>(() => target.alpha, x => target.alpha = x, endValue, duration, (a, b, t) => a + (b - a) * t, target);

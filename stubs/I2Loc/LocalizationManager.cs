@@ -141,6 +141,14 @@ namespace I2.Loc
             if (!Live.Contains(this)) Live.Add(this);
             if (string.IsNullOrEmpty(Term)) return;
             if (!LocalizationManager.TryGetTranslation(Term, out string translation)) return;
+            TMPro.TMP_Text tmp = GetComponent<TMPro.TMP_Text>();
+            if (tmp != null)
+            {
+                tmp.text = translation;
+                return;
+            }
+            UnityEngine.UI.Text text = GetComponent<UnityEngine.UI.Text>();
+            if (text != null) text.text = translation;
         }
     }
 }
