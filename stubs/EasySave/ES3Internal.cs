@@ -148,7 +148,7 @@ namespace ES3Internal
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || f.IsLiteral || f.Name.IndexOf('<') >= 0) continue;
+                    if (Attribute.IsDefined(f, typeof(NonSerializedAttribute)) || f.IsInitOnly || f.IsLiteral || f.Name.IndexOf('<') >= 0) continue;
                     if (!f.IsPublic && !Attribute.IsDefined(f, typeof(UnityEngine.SerializeField))) continue;
                     if (!names.Add(f.Name)) continue;
                     JsonProperty p = CreateProperty(f, memberSerialization);

@@ -1,5 +1,6 @@
 // Stand-in for Unity.Mathematics: the quaternion the scripts name (quaternion.identity), which turns
 // into a UnityEngine.Quaternion where one is wanted.
+#pragma warning disable CS8981 // the library's own lower-case type name
 namespace Unity.Mathematics
 {
     public struct quaternion
