@@ -30,7 +30,15 @@ namespace UnityEngine.EventSystems
         private GameObject m_CurrentSelected;
         private GameObject m_PointerEnter;
 
-        public static EventSystem current => s_EventSystems.Count > 0 ? s_EventSystems[0] : null;
+        // Systems dropped without OnDisable (a reset of the engine) no longer count.
+        public static EventSystem current
+        {
+            get
+            {
+                s_EventSystems.RemoveAll(e => e == null);
+                return s_EventSystems.Count > 0 ? s_EventSystems[0] : null;
+            }
+        }
 
         public int pixelDragThreshold { get; set; } = 10;
 
