@@ -136,7 +136,7 @@ public class DLC奖励领取按钮 : MonoBehaviour
         }
 
         string 领取状态 = 已经领取过() ? "已领取" : "未领取";
-        SteamDLC检测器 检测器 = SteamDLC检测器.Instance;
+        增强SteamDLC检测器 检测器 = 增强SteamDLC检测器.Instance;
         if (检测器 == null)
         {
             DLC诊断文本.text = $"DLC状态({领取状态})\n检测器未初始化";

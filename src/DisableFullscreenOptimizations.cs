@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using Microsoft.Win32;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// 优先通过 Windows 兼容层注册表禁用全屏优化；环境变量仅作同进程兜底。

@@ -2532,7 +2532,7 @@ public class GamePlay : MonoBehaviour
             }
 
             character 怪角色 = 怪.GetComponent<character>();
-            if (怪角色 == null || 怪角色.类型 == character.类型值.玩家)
+            if (怪角色 == null || 怪角色.类型 == character.角色类型.玩家)
             {
                 continue;
             }

@@ -95,7 +95,7 @@ public static class 镜世界镜像
             if (角色 == null) continue;
             // A unit counts only if it is a mercenary, not in the dead state, and has true_hp
             // above 0.
-            if (角色.类型 == character.角色类型.佣兵 && 角色.状态 != 角色状态.死亡 && 角色.true_hp > 0)
+            if (角色.类型 == character.角色类型.玩家 && 角色.状态 != 角色状态.死亡 && 角色.true_hp > 0)
             {
                 结果.Add(角色);
             }
@@ -166,7 +166,7 @@ public static class 镜世界镜像
 
         // 队伍 / 类型
         镜像.角色队伍 = character.队伍.怪物;
-        镜像.类型 = (是BOSS镜像 ? character.角色类型.怪物BOSS : character.角色类型.怪物);
+        镜像.类型 = (是BOSS镜像 ? character.角色类型.BOSS : character.角色类型.怪物);
 
         string 名前缀 = I2.Loc.LocalizationManager.GetTranslation(
             是BOSS镜像 ? "镜世界_BOSS镜像名" : "镜世界_镜像名", true);

@@ -699,7 +699,7 @@ public partial class 存档 : MonoBehaviour
         while (Time.unscaledTime < 截止时间)
         {
             // 主动刷新DLC状态（不依赖启动时的缓存）
-            var det = SteamDLC检测器.Instance;
+            var det = 增强SteamDLC检测器.Instance;
             if (det != null)
             {
                 det.主动刷新DLC状态(dlcAppId);
@@ -750,7 +750,7 @@ public partial class 存档 : MonoBehaviour
                 if (cur.补偿已领取ID == null)
                     cur.补偿已领取ID = new List<string>();
 
-                var det = SteamDLC检测器.Instance;
+                var det = 增强SteamDLC检测器.Instance;
                 if (det != null)
                 {
                     // ---- 捐赠侯爵 ----
@@ -816,7 +816,7 @@ public partial class 存档 : MonoBehaviour
             return false;
         }
 
-        var det = SteamDLC检测器.Instance;
+        var det = 增强SteamDLC检测器.Instance;
         if (det == null || !det.宽松检测DLC是否已购买(dlcAppId))
         {
             return false;

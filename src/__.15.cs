@@ -381,7 +381,7 @@ public partial class 存档 : MonoBehaviour
             存档.挑战4_立绘序号 = 冒险ui.挑战4_立绘序号;
             存档.出售颜色 = GamePlay.Instance.库存管理.选择出售颜色;
             存档.头像父级坐标 = 角色父.角色框父级坐标;
-            存档.显示设置 = (显示模式)层级.Instance.设置UI.GetComponent<设置UI>().显示设置;
+            存档.显示设置 = (设置UI.显示模式)层级.Instance.设置UI.GetComponent<设置UI>().显示设置;
             存档.精灵之森难度解锁 = component.精灵之森难度解锁;
             存档.旧镇难度解锁 = component.旧镇难度解锁;
             存档.女妖花园难度解锁 = component.女妖花园难度解锁;

@@ -387,7 +387,7 @@ public partial class 存档 : MonoBehaviour
         GamePlay.Instance.自动续费赐福 = 当前存档数据.自动续费赐福;
         GamePlay.Instance.规范化赐福状态();
         // 兼容旧存档/秒级推进：只要赐福还没有真正耗尽，读档时就应立即把图标和持续效果补回。
-        if (GamePlay.Instance.赐福 != 赐福枚举.无 && GamePlay.Instance.赐福剩余时间 > 0f)
+        if (GamePlay.Instance.赐福 != GamePlay.全局赐福.无赐福 && GamePlay.Instance.赐福剩余时间 > 0f)
         {
             GamePlay.Instance.恢复赐福UI();
         }

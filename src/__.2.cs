@@ -745,7 +745,7 @@ public class 招募 : MonoBehaviour
             return true;
         }
 
-        SteamDLC检测器 检测器 = SteamDLC检测器.Instance;
+        增强SteamDLC检测器 检测器 = 增强SteamDLC检测器.Instance;
         string 标识 = string.IsNullOrWhiteSpace(配置.DLC关联标识) ? 配置.池名称 : 配置.DLC关联标识;
         return 检测器 != null && 检测器.宽松检测DLC是否已购买(配置.DLCAppID, 标识);
     }
@@ -1771,7 +1771,7 @@ public class 招募 : MonoBehaviour
         List<GameObject> 结果 = new List<GameObject>(原池.Count);
 
         // 获取SteamDLC检测器实例并进行实时检测
-        SteamDLC检测器 检测器 = SteamDLC检测器.Instance;
+        增强SteamDLC检测器 检测器 = 增强SteamDLC检测器.Instance;
         for (int i = 0; i < 原池.Count; i++)
         {
             GameObject 物品 = 原池[i];
@@ -1807,7 +1807,7 @@ public class 招募 : MonoBehaviour
             return 结果;
         }
 
-        SteamDLC检测器 检测器 = SteamDLC检测器.Instance;
+        增强SteamDLC检测器 检测器 = 增强SteamDLC检测器.Instance;
         if (检测器 == null)
         {
             return 结果;
@@ -1902,7 +1902,7 @@ public class 招募 : MonoBehaviour
         {
             return 结果;
         }
-        SteamDLC检测器 检测器 = SteamDLC检测器.Instance;
+        增强SteamDLC检测器 检测器 = 增强SteamDLC检测器.Instance;
         if (检测器 == null)
         {
             return 结果;
@@ -2234,7 +2234,7 @@ public class 招募 : MonoBehaviour
         }
         if (配置.需要DLC)
         {
-            SteamDLC检测器 检测器 = SteamDLC检测器.Instance;
+            增强SteamDLC检测器 检测器 = 增强SteamDLC检测器.Instance;
             string 标识 = string.IsNullOrWhiteSpace(配置.DLC关联标识) ? 配置.池名称 : 配置.DLC关联标识;
             if (检测器 == null || !检测器.宽松检测DLC是否已购买(配置.DLCAppID, 标识))
             {

@@ -395,17 +395,17 @@ public class 限定宠物数量 : MonoBehaviour
         {
             if (怪物.是传奇BOSS || 怪物.是挑战BOSS)
                 return false;
-            if (怪物.角色队伍 == character.角色队伍类型.玩家方)
+            if (怪物.角色队伍 == character.队伍.玩家)
                 return true;
-            if (怪物.主人 != null && 怪物.主人.角色队伍 == character.角色队伍类型.玩家方)
+            if (怪物.主人 != null && 怪物.主人.角色队伍 == character.队伍.玩家)
                 return true;
-            if (怪物.宠物主人 != null && 怪物.宠物主人.角色队伍 == character.角色队伍类型.玩家方)
+            if (怪物.宠物主人 != null && 怪物.宠物主人.角色队伍 == character.队伍.玩家)
                 return true;
         }
 
-        if (角色.角色队伍 == character.角色队伍类型.玩家方)
+        if (角色.角色队伍 == character.队伍.玩家)
             return true;
-        if (角色.宠物主人 != null && 角色.宠物主人.角色队伍 == character.角色队伍类型.玩家方)
+        if (角色.宠物主人 != null && 角色.宠物主人.角色队伍 == character.队伍.玩家)
             return true;
         return false;
     }

@@ -1722,7 +1722,7 @@ public class 地图 : MonoBehaviour
     private void 刷新战斗风格UI()
     {
         if (默认出怪按钮 == null || 左右出怪按钮 == null || 左边出怪按钮 == null) return;
-        默认出怪按钮.sprite = GamePlay.Instance.战斗风格 == GamePlay.战斗风格类型.默认出怪 ? 战斗风格_选中 : 战斗风格_未选中;
+        默认出怪按钮.sprite = GamePlay.Instance.战斗风格 == GamePlay.战斗风格类型.默认 ? 战斗风格_选中 : 战斗风格_未选中;
         左右出怪按钮.sprite = GamePlay.Instance.战斗风格 == GamePlay.战斗风格类型.左右出怪 ? 战斗风格_选中 : 战斗风格_未选中;
         左边出怪按钮.sprite = GamePlay.Instance.战斗风格 == GamePlay.战斗风格类型.左边出怪 ? 战斗风格_选中 : 战斗风格_未选中;
     }

@@ -120,7 +120,7 @@ public class 传奇BOSS_医生 : 传奇BOSS基类
             return false;
         }
 
-        if (攻击者.角色队伍 != character.角色分组.玩家 || 攻击者.true_hp <= 0)
+        if (攻击者.角色队伍 != character.队伍.玩家 || 攻击者.true_hp <= 0)
         {
             return false;
         }

@@ -753,7 +753,7 @@ public class 传奇BOSS_虚空之主 : 传奇BOSS基类
         根.transform.SetParent(玩家, false);
         根.transform.localPosition = new Vector3(0f, 0.35f, 0f);
         特效屏蔽工具.标记为特效根(根);
-        BOSS_VFX辅助.应用忽略父级缩放(根.transform);
+        BOSS_VFX辅助.应用忽略父级缩放(根.transform, Vector3.one);
 
         var 外环 = BOSS_VFX辅助.创建2D粒子("外环", BOSS_VFX辅助.获取圆形精灵(),
             new Color(0.45f, 0.15f, 1f, 0.22f), 0.18f, 根.transform, Vector3.zero, 14);

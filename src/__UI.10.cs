@@ -256,7 +256,7 @@ public class 商店UI : MonoBehaviour
 
         if (赐福直售_续费价格文本 != null && GamePlay.Instance != null)
         {
-            if (GamePlay.Instance.赐福 != GamePlay.赐福类型.无)
+            if (GamePlay.Instance.赐福 != GamePlay.全局赐福.无赐福)
             {
                 int 价格 = 赐福抽卡面板.获取续费价格(
                     (赐福抽卡面板.卡牌品质)((int)GamePlay.Instance.赐福品质));
@@ -326,7 +326,7 @@ public class 商店UI : MonoBehaviour
         if (cfg == null) return false;
         if (!cfg.是否是DLC商品) return true;
 
-        var det = SteamDLC检测器.获取或创建实例();
+        var det = 增强SteamDLC检测器.确保实例();
         if (det == null) return false;
 
         // dlcId stays 0 when the text is empty or does not parse. The detector then also gets an

@@ -1521,7 +1521,7 @@ public class 冒险UI : MonoBehaviour
 				if (!(component == null))
 				{
 					Monster component2 = child.GetComponent<Monster>();
-					if (!(component2 == null) && component2.是挑战BOSS && !component2.是传奇BOSS && component.状态 != character.状态枚举.死亡 && component.true_hp > 0L)
+					if (!(component2 == null) && component2.是挑战BOSS && !component2.是传奇BOSS && component.状态 != 角色状态.死亡 && component.true_hp > 0L)
 					{
 						return component2;
 					}
@@ -1550,7 +1550,7 @@ public class 冒险UI : MonoBehaviour
 			if (!(child == null) && child.gameObject.activeInHierarchy)
 			{
 				character component = child.GetComponent<character>();
-				if (!(component == null) && component.状态 != character.状态枚举.死亡 && component.true_hp > 0L)
+				if (!(component == null) && component.状态 != 角色状态.死亡 && component.true_hp > 0L)
 				{
 					return true;
 				}

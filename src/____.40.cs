@@ -156,7 +156,7 @@ public class 外域管理 : MonoBehaviour
         隐藏提示();
         刷新静态文本();
         刷新古神BOSS项();
-        SteamDLC检测器.Instance?.主动刷新DLC状态(东方神话DLC_AppID);
+        增强SteamDLC检测器.Instance?.主动刷新DLC状态(东方神话DLC_AppID);
     }
 
     void OnDestroy()
@@ -877,7 +877,7 @@ public class 外域管理 : MonoBehaviour
     {
         if (!Application.isPlaying)
             return true;
-        SteamDLC检测器 检测器 = SteamDLC检测器.获取或创建实例();
+        增强SteamDLC检测器 检测器 = 增强SteamDLC检测器.确保实例();
         return 检测器 != null && 检测器.宽松检测DLC是否已购买(东方神话DLC_AppID, "");
     }
 
@@ -885,7 +885,7 @@ public class 外域管理 : MonoBehaviour
     {
         if (!Application.isPlaying)
             return true;
-        SteamDLC检测器 检测器 = SteamDLC检测器.获取或创建实例();
+        增强SteamDLC检测器 检测器 = 增强SteamDLC检测器.确保实例();
         return 检测器 != null && 检测器.宽松检测DLC是否已购买(东方神话DLC_AppID, "");
     }
 
@@ -1676,7 +1676,7 @@ public class 外域管理 : MonoBehaviour
 
     public static float 获取技能消耗倍率(character 释放者)
     {
-        if (当前副本 == 外域副本.法则神殿 && 获取法则() == 法则类型.贪婪法则 && 释放者 != null && 释放者.角色队伍 == character.队伍.佣兵)
+        if (当前副本 == 外域副本.法则神殿 && 获取法则() == 法则类型.贪婪法则 && 释放者 != null && 释放者.角色队伍 == character.队伍.玩家)
         {
             return 3f;
         }
@@ -1694,7 +1694,7 @@ public class 外域管理 : MonoBehaviour
 
     public static long 调整治疗量(long 治疗量, character 目标)
     {
-        if (治疗量 <= 0 || 目标 == null || 目标.角色队伍 != character.队伍.佣兵)
+        if (治疗量 <= 0 || 目标 == null || 目标.角色队伍 != character.队伍.玩家)
         {
             return 治疗量;
         }
@@ -2407,7 +2407,7 @@ public class 外域管理 : MonoBehaviour
             {
                 continue;
             }
-            if (c.角色队伍 != character.队伍.佣兵)
+            if (c.角色队伍 != character.队伍.玩家)
             {
                 continue;
             }

@@ -593,7 +593,7 @@ public partial class 存档 : MonoBehaviour
 
         // 普通敌人掉落池只会掉装备/物品，索引构建时再只读并入对应池子。
         标题画面 标题控制 = 层级.Instance?.标题画面?.GetComponent<标题画面>();
-        物品掉落 掉落管理 = 标题控制 != null ? 标题控制.掉落管理 : null;
+        装备掉率配置 掉落管理 = 标题控制 != null ? 标题控制.掉落管理 : null;
         if (掉落管理 != null)
         {
             List<List<GameObject>> 物品掉落池 = new List<List<GameObject>>

@@ -239,7 +239,7 @@ public class 莎布复制体 : MonoBehaviour
         if (b == null || b.已销毁 || b.释放人 == null) return;
         var caster = b.释放人;
         // Only bullets fired by player-side casters can hurt the clone.
-        if (caster.角色队伍 != character.敌人我方状态.我方) return;
+        if (caster.角色队伍 != character.队伍.玩家) return;
         // Magic and summon skills roll the caster's magic range. Any other skill, or no parent
         // skill, rolls the physical range.
         double baseDmg = (b.父技能 != null && (b.父技能.类型 == SkillBase.技能类型.魔法 || b.父技能.类型 == SkillBase.技能类型.召唤))

@@ -193,7 +193,7 @@ public class 赐福抽卡面板 : MonoBehaviour
     private void 刷新当前赐福续费价格()
     {
         if (续费价格文本 == null || GamePlay.Instance == null) return;
-        if (GamePlay.Instance.赐福 == 赐福类型.无)
+        if (GamePlay.Instance.赐福 == GamePlay.全局赐福.无赐福)
         {
             续费价格文本.text = "";
             return;

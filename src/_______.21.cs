@@ -1823,10 +1823,10 @@ public class 新手引导管理器 : MonoBehaviour
     private bool 检测已切换显示设置() {
         try {
             设置UI sz = 层级.Instance?.设置UI?.GetComponent<设置UI>();
-            if (sz != null && sz.显示设置 != 显示设置.默认) return true;
+            if (sz != null && sz.显示设置 != 设置UI.显示模式.完全显示) return true;
         } catch { }
         存档类 c = 获取当前玩家存档类();
-        return c != null && c.显示设置 != 显示设置.默认;
+        return c != null && c.显示设置 != 设置UI.显示模式.完全显示;
     }
 
     private int 获取最高难度解锁(战斗画面 zd) {
