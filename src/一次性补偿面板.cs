@@ -31,7 +31,8 @@ public class 一次性补偿面板 : MonoBehaviour
         yield return null;
         for (int i = 0; i < 面板列表.Length; i++)
         {
-            if (面板列表[i] != null)
+            // 只管场景里的面板，不动预制体资源。
+            if (面板列表[i] != null && 面板列表[i].gameObject.scene.IsValid())
             {
                 面板列表[i].gameObject.SetActive(面板列表[i].可领取());
             }
