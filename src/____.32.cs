@@ -427,7 +427,7 @@ public class 建筑信息 : MonoBehaviour
         图标.sprite = 当前建筑.GetComponent<Image>().sprite;
         名称.text = 建筑项.本地化建筑名(当前建筑.建筑名称);
         等级.text = string.Format("Lv.{0}", 当前建筑.建筑等级);
-        string 完整描述 = 当前建筑.获取描述(当前建筑.建筑等级);
+        当前建筑.获取描述(当前建筑.建筑等级);
         // Level 7 is the cap. The upgrade button is hidden from there on, and both upgrade paths
         // refuse at ≥ 7.
         if (当前建筑.建筑等级 >= 7)

@@ -250,7 +250,7 @@ public class 伊甸园管理 : MonoBehaviour
         foreach (Transform 子物体 in 层级.Instance.玩家层)
         {
             character 角色 = 子物体 != null ? 子物体.GetComponent<character>() : null;
-            if (角色 == null || 角色.类型 != 角色类型.玩家)
+            if (角色 == null || 角色.类型 != character.角色类型.玩家)
                 continue;
 
             bool 已存在 = false;

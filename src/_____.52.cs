@@ -121,7 +121,7 @@ public class 炼丹炉交互 : MonoBehaviour
             Transform t = 层级.Instance.玩家层.GetChild(i);
             if (t == null || !t.gameObject.activeInHierarchy) continue;
             character 角色 = t.GetComponent<character>();
-            if (角色 == null || 角色.状态 == character.状态类型.死亡) continue;
+            if (角色 == null || 角色.状态 == 角色状态.死亡) continue;
             Transform 场景 = 层级.Instance.场景层 != null ? 层级.Instance.场景层 : 层级.Instance.宠物层;
             // Reparents to the scene layer while keeping the world position, so the local
             // coordinates below are in that layer's space.
@@ -258,7 +258,7 @@ public class 炼丹炉交互 : MonoBehaviour
         for (int i = 0; i < 层级.Instance.玩家层.childCount; i++)
         {
             character ch = 层级.Instance.玩家层.GetChild(i)?.GetComponent<character>();
-            if (ch != null && ch.状态 != character.状态类型.死亡 && ch.true_hp > 0) 候选.Add(ch);
+            if (ch != null && ch.状态 != 角色状态.死亡 && ch.true_hp > 0) 候选.Add(ch);
         }
         if (候选.Count == 0) return;
         character dest = 候选[UnityEngine.Random.Range(0, 候选.Count)];
@@ -380,7 +380,7 @@ public class 炼丹炉交互 : MonoBehaviour
     {
         if (c == null) return false;
         if (!c.gameObject.activeInHierarchy) return false;
-        if (c.状态 == character.状态类型.死亡 || c.true_hp <= 0) return false;
+        if (c.状态 == 角色状态.死亡 || c.true_hp <= 0) return false;
         怪物池标记 池 = c.GetComponent<怪物池标记>();
         // Pooled monsters that have been returned can still be active children, so they are
         // excluded explicitly.

@@ -241,7 +241,7 @@ namespace 家园系统
     [Serializable]
     public class 果实配置
     {
-        /// <summary>果实类型（枚举：树枝/松木/橡木/胡桃/银木）</summary>
+        /// <summary>果实类型（枚举，每种植物一种果实）</summary>
         public 果实类型 类型;
 
         /// <summary>果实显示名称</summary>

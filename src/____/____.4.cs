@@ -5,10 +5,9 @@ namespace 家园系统
     /// </summary>
     public enum 建筑类型枚举 : byte
     {
-        金币产出,
-        增幅建筑,
-        资源筹集,// 提供金币等货币
-        远征
+        增益 = 0,
+        产出 = 1,
+        其他 = 2
     }
 
     /// <summary>
@@ -16,17 +15,30 @@ namespace 家园系统
     /// </summary>
     public enum 增益属性枚举 : byte
     {
-        健康,
-        力量,
-        防御,
-        闪避,
-        暴击,
-        智力,
-        集中,
-        意志,
-        心眼,
-        领悟,
-        成功率
+        无 = 0,
+        宠物数量 = 1,
+        魔法回复 = 2,
+        生命回复 = 3,
+        黑暗掌握 = 4,
+        宠物掌握 = 5,
+        物理攻击 = 6,
+        魔法攻击 = 7,
+        防御 = 8,
+        移动速度 = 9,
+        暴击概率 = 10,
+        暴击伤害 = 11,
+        闪避率 = 12,
+        火焰掌握 = 13,
+        冰霜掌握 = 14,
+        神圣掌握 = 15,
+        雷电掌握 = 16,
+        毒掌握 = 17,
+        吸血 = 18,
+        反弹伤害 = 19,
+        hp = 20,
+        mp = 21,
+        冷却缩减 = 22,
+        情绪价值上限 = 23
     }
 
     /// <summary>
@@ -34,6 +46,7 @@ namespace 家园系统
     /// </summary>
     public enum 家园产出类型 : byte
     {
+        无,   // 未配置
         简历, // 简历
         金币, // 金币
         钻石, // 钻石
@@ -53,24 +66,24 @@ namespace 家园系统
     public enum 建筑产出类型 : byte
     {
         /// <summary>
-        /// The order differs from 家园产出类型 (遗迹钥匙 is 6 here but 8 there), so a numeric cast between
-        /// the two enums maps to the wrong resource.
+        /// Same values as 建筑项.产出类型: 建筑槽 casts the old building's output to this enum by number.
         /// </summary>
-        简历,
-        金币,
-        钻石,
-        灵魂石,
-        废料,
-        水,
-        遗迹钥匙,        // 遗迹挑战门票
-        情绪价值,
+        无 = 0,
+        情绪价值 = 1,
+        金币 = 2,
+        钻石 = 3,
+        废料 = 4,
+        灵魂石 = 5,
+        水 = 6,
 
         // 木材类型出产（与现有资源 树枝/松木/橡木/胡桃/银木 一一对应）
-        树枝,
-        松木,
-        橡木,
-        胡桃,
-        银木,
+        树枝 = 7,
+        松木 = 8,
+        橡木 = 9,
+        胡桃 = 10,
+        银木 = 11,
+        简历 = 12,
+        遗迹钥匙 = 13,   // 遗迹挑战门票
     }
 
     /// <summary>
@@ -90,12 +103,9 @@ namespace 家园系统
     /// </summary>
     public enum 建筑状态枚举 : byte
     {
-        /// <summary>
-        /// Starts at 1, so a fresh 建筑存档 with 状态 0 matches no named state.
-        /// </summary>
-        等级1 = 1,
-        等级2,
-        等级3,
+        未开垦 = 0,
+        未修建 = 1,
+        已修建 = 2
     }
 
     /// <summary>
@@ -103,13 +113,10 @@ namespace 家园系统
     /// </summary>
     public enum 种植槽状态枚举 : byte
     {
-        /// <summary>
-        /// Starts at 1, so a new 种植槽存档's 状态 of 0 matches none of these names.
-        /// </summary>
-        State1 = 1, // 未种植
-        State2,     // 生长期
-        State3,     // 成熟
-        State4      // 废弃或死亡
+        未开垦, // 未开垦（新存档的 0）
+        空闲,   // 已开垦，未种植
+        生长中, // 生长期
+        成熟    // 可收获
     }
 
     /// <summary>
@@ -124,18 +131,29 @@ namespace 家园系统
         Boss
     }
     /// <summary>
-    /// 果实类型（树枝/松木/橡木/胡桃/银木）
+    /// 果实类型（每种植物一种果实）
     /// </summary>
     public enum 果实类型 : byte
     {
         /// <summary>
         /// The order doubles as the index into 家园背包存档.果实数量 and 植物配置.对应果实索引.
         /// </summary>
-        树枝,
-        松木,
-        橡木,
-        胡桃,
-        银木
+        牧草果,
+        小麦果,
+        玉米果,
+        萝卜果,
+        卷心菜果,
+        土豆果,
+        芹菜果,
+        西兰花果,
+        西红柿果,
+        草莓果,
+        棉花果,
+        好吃树果,
+        辣土豆果,
+        屁味果,
+        臭味葱果,
+        鼻涕菜果
     }
 
     /// <summary>
@@ -158,9 +176,10 @@ namespace 家园系统
         /// The order doubles as the index into 家园背包存档.动物产物数量.
         /// </summary>
         鸡蛋,
-        牛奶,
-        鸭肉,
-        羊毛
+        鸭蛋,
+        猪蛋,
+        羊毛,
+        牛奶
     }
 
     /// <summary>

@@ -3370,7 +3370,7 @@ namespace 家园系统
 
         public bool 尝试获取自动喂食果实(out 果实类型 果实)
         {
-            // Only meaningful when true. The first fruit type is just the placeholder value.
+            // Only meaningful when true. 卷心菜果 is just the placeholder value.
             果实 = 果实类型.卷心菜果;
             家园背包管理器 背包 = 家园背包管理器.Instance;
             if (背包 == null)
