@@ -12,7 +12,7 @@ public static partial class TalentEffectHelper
 
     private static IEnumerator 维护临时减速(int 目标ID, character 目标)
     {
-        while (目标 != null && 目标.状态 != character.状态枚举.死亡)
+        while (目标 != null && 目标.状态 != 角色状态.死亡)
         {
             if (!_临时减速状态表.TryGetValue(目标ID, out 临时减速状态 状态) || 状态 == null || 状态.目标 != 目标)
             {
@@ -391,7 +391,7 @@ public static partial class TalentEffectHelper
 
     private static bool 是有效盾击拉取目标(character 目标)
     {
-        return 目标 != null && 目标.true_hp > 0 && 目标.状态 != character.状态枚举.死亡 && !目标.免疫强制位移;
+        return 目标 != null && 目标.true_hp > 0 && 目标.状态 != 角色状态.死亡 && !目标.免疫强制位移;
     }
 
     private static void 拉到释放者身边(character 释放者, character 目标, int 序号, int 总数)

@@ -120,7 +120,7 @@ public static partial class TalentEffectHelper
         
         foreach (Transform t in 层级.Instance.玩家层) {
             character teammate = t.GetComponent<character>();
-            if (teammate != null && teammate != 初始目标 && teammate.状态 != character.状态.死亡) {
+            if (teammate != null && teammate != 初始目标 && teammate.状态 != 角色状态.死亡) {
                 float 比例 = (float)teammate.true_hp / teammate.true_maxHP;
                 if (比例 < 最低比例) {
                     最低比例 = 比例;

@@ -87,7 +87,7 @@ public static partial class TalentEffectHelper
         {
             var buff = debuff.GetComponent<Buff>();
             // Matches either the burn type or a name containing "燃烧".
-            if (buff != null && (buff.类型 == Buff.buff类型.灼烧 || (buff.buff名 != null && buff.buff名.Contains("燃烧"))))
+            if (buff != null && (buff.类型 == Buff.buff类型.燃烧 || (buff.buff名 != null && buff.buff名.Contains("燃烧"))))
                 return true;
         }
         return false;
@@ -100,8 +100,8 @@ public static partial class TalentEffectHelper
         {
             var buff = debuff.GetComponent<Buff>();
             if (buff == null) continue;
-            // Any buff of negative form counts, not only slow, freeze and stun.
-            if (buff.形式 == Buff.buff形式.负面 || buff.类型 == Buff.buff类型.减速 || buff.类型 == Buff.buff类型.冻结 || buff.类型 == Buff.buff类型.眩晕)
+            // A buff that stops behaviour (root) counts as well as slow, freeze and stun.
+            if (buff.形式 == Buff.生效形式.停止行为 || buff.类型 == Buff.buff类型.减速 || buff.类型 == Buff.buff类型.冻结 || buff.类型 == Buff.buff类型.眩晕)
                 return true;
         }
         return false;

@@ -226,7 +226,7 @@ public static partial class TalentEffectHelper
         }
 
         // 仅作用于友方角色
-        if (被攻击者.角色队伍 != character.队伍.友方)
+        if (被攻击者.角色队伍 != character.队伍.玩家)
         {
             return 0f;
         }
@@ -732,7 +732,7 @@ public static partial class TalentEffectHelper
             }
 
             Monster 召唤物 = 子.GetComponent<Monster>();
-            if (召唤物 == null || 召唤物.状态 == Monster.怪物状态.死亡)
+            if (召唤物 == null || 召唤物.状态 == 角色状态.死亡)
             {
                 continue;
             }
@@ -1007,7 +1007,7 @@ public static partial class TalentEffectHelper
                         continue;
                     }
 
-                    if (配置.类型 != 家园系统.建筑类型.类型2)
+                    if (配置.类型 != 家园系统.建筑类型枚举.增益)
                     {
                         continue;
                     }

@@ -845,7 +845,7 @@ public static partial class TalentEffectHelper
 
     public static float 获取死亡骑士物理攻击加成比例(character 释放者, SkillBase 技能)
     {
-        if (释放者 == null || 技能 == null || 释放者.类型 != character.角色类型.玩家角色 || 释放者.角色职业 != character.职业.死亡骑士 || string.IsNullOrEmpty(技能.技能名))
+        if (释放者 == null || 技能 == null || 释放者.类型 != character.角色类型.玩家 || 释放者.角色职业 != character.职业.死亡骑士 || string.IsNullOrEmpty(技能.技能名))
         {
             return 0f;
         }

@@ -246,7 +246,7 @@ public static partial class TalentEffectHelper
     {
         float 结束时间 = Time.time + 持续;
         float 半径 = 3f;
-        while (Time.time < 结束时间 && 释放者 != null && 释放者.isActiveAndEnabled && 释放者.gameObject.activeInHierarchy && 释放者.状态 != character.状态类型.死亡)
+        while (Time.time < 结束时间 && 释放者 != null && 释放者.isActiveAndEnabled && 释放者.gameObject.activeInHierarchy && 释放者.状态 != 角色状态.死亡)
         {
             int count = Physics2D.OverlapCircleNonAlloc(位置, 半径, _雷纹碰撞缓存);
             for (int i = 0; i < count; i++)
@@ -254,7 +254,7 @@ public static partial class TalentEffectHelper
                 Collider2D col = _雷纹碰撞缓存[i];
                 if (col == null) continue;
                 character 目标 = col.GetComponent<character>();
-                if (目标 != null && 目标.角色队伍 == character.队伍.怪物 && 目标.状态 != character.状态类型.死亡)
+                if (目标 != null && 目标.角色队伍 == character.队伍.怪物 && 目标.状态 != 角色状态.死亡)
                 {
                     int 伤害 = 安全四舍五入到正整型(释放者.true_最大魔法伤害 * (double)0.3f * 点数, 1);
                     if (伤害 < 1) 伤害 = 1;
@@ -291,7 +291,7 @@ public static partial class TalentEffectHelper
     {
         float 结束时间 = Time.time + 持续;
         float 半径 = 2.5f;
-        while (Time.time < 结束时间 && 释放者 != null && 释放者.isActiveAndEnabled && 释放者.gameObject.activeInHierarchy && 释放者.状态 != character.状态类型.死亡)
+        while (Time.time < 结束时间 && 释放者 != null && 释放者.isActiveAndEnabled && 释放者.gameObject.activeInHierarchy && 释放者.状态 != 角色状态.死亡)
         {
             int count = Physics2D.OverlapCircleNonAlloc(位置, 半径, _烈火步碰撞缓存);
             for (int i = 0; i < count; i++)
@@ -299,7 +299,7 @@ public static partial class TalentEffectHelper
                 Collider2D col = _烈火步碰撞缓存[i];
                 if (col == null) continue;
                 character 目标 = col.GetComponent<character>();
-                if (目标 != null && 目标.角色队伍 == character.队伍.怪物 && 目标.状态 != character.状态类型.死亡)
+                if (目标 != null && 目标.角色队伍 == character.队伍.怪物 && 目标.状态 != 角色状态.死亡)
                 {
                     int 伤害 = 安全四舍五入到正整型(释放者.true_最大魔法伤害 * 0.5 * 点数, 1);
                     if (伤害 < 1) 伤害 = 1;

@@ -121,8 +121,8 @@ public class TalentVFXManager : MonoBehaviour
         if (existing != null)
         {
             bgLayer = existing.GetComponent<RectTransform>();
-            var img = existing.GetComponent<Image>();
-            if (img != null) img.material = galaxyBgMaterial;
+            var existingImg = existing.GetComponent<Image>();
+            if (existingImg != null) existingImg.material = galaxyBgMaterial;
             return;
         }
 

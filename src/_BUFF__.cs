@@ -37,10 +37,10 @@ public static class 新BUFF机制
     {
         if (buff == null || buff.触发角色 == null) return false;
         character owner = buff.释放角色;
-        if (owner == null || owner.角色队伍 != character.职业.炼药师) return false;
-        if (buff.触发角色.角色队伍 == character.职业.炼药师) return false;
+        if (owner == null || owner.角色队伍 != character.队伍.玩家) return false;
+        if (buff.触发角色.角色队伍 == character.队伍.玩家) return false;
 
-        // Only an alchemist-owned buff on a non-alchemist target can burst. Below the threshold
+        // Only a player-team buff on a non-player target can burst. Below the threshold
         // nothing happens, so stacks keep building.
         if (buff.类型 == Buff.buff类型.中毒 && buff.层数 >= 毒爆触发层数)
             return 触发毒爆(buff);
@@ -124,8 +124,8 @@ public static class 新BUFF机制
         long 基础伤害 = character.安全四舍五入到Long(owner.true_火焰掌握 * 150.0);
 
         var 目标列表 = new List<character>();
-        // An alchemist owner always reads the enemy layer.
-        Transform 敌人层 = (owner.角色队伍 == character.职业.炼药师 && 层级.Instance != null) ? 层级.Instance.敌人层 : (层级.Instance != null ? 层级.Instance.玩家层 : null);
+        // A player-team owner reads the enemy layer.
+        Transform 敌人层 = (owner.角色队伍 == character.队伍.玩家 && 层级.Instance != null) ? 层级.Instance.敌人层 : (层级.Instance != null ? 层级.Instance.玩家层 : null);
         if (敌人层 != null)
         {
             foreach (Transform child in 敌人层)
@@ -171,13 +171,13 @@ public static class 新BUFF机制
         }
 
         // If final damage is zero or less, the hit is not recorded, shown or applied.
-        long 最终伤害 = character.结算最终受击伤害(目标, 基础伤害, 释放者, 统计输出: true, 可吸血: true, 可吸毒: false);
+        long 最终伤害 = character.结算最终受击伤害(目标, 基础伤害, 释放者);
         if (最终伤害 <= 0L) return;
 
         string 来源名称 = 来源类型 == Buff.buff类型.中毒 ? "毒爆" : "灰烬";
         伤害统计工具.记录伤害(释放者, 目标, 最终伤害, 来源名称, 暴击, null, 0, null, character.职业.刺客, "新BUFF:" + 来源名称);
 
-        伤害数字.伤害类型 飞字类型 = 来源类型 == Buff.buff类型.中毒 ? 伤害数字.伤害类型.魔法 : 伤害数字.伤害类型.燃烧;
+        伤害数字.伤害类型 飞字类型 = 来源类型 == Buff.buff类型.中毒 ? 伤害数字.伤害类型.紫色 : 伤害数字.伤害类型.红色;
         GamePlay.Instance?.发射飞字(目标.transform.position, 飞字类型, (暴击 ? "!" : "") + 最终伤害.ToString());
 
         long 剩余 = 目标.true_hp - 最终伤害;

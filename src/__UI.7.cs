@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
@@ -332,7 +333,7 @@ public class 天赋UI : MonoBehaviour
         当前角色 = 层级.Instance.单独角色属性框.对应角色;
 
         // 仅允许为玩家角色重置天赋
-        if (当前角色 == null || 当前角色.角色队伍 != character.CharacterTeam.Player)
+        if (当前角色 == null || 当前角色.角色队伍 != character.队伍.玩家)
         {
             return;
         }

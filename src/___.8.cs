@@ -87,7 +87,7 @@ public class 天赋项 : MonoBehaviour
         bool canLearn = 对应天赋 != null &&
                     对应天赋.当前点数 < 对应天赋.最大点数 &&
                         chara != null &&
-                    chara.角色队伍 == character.队伍.自家 &&
+                    chara.角色队伍 == character.队伍.玩家 &&
                     chara.level >= 对应天赋.等级要求 &&
                     ui.剩余天赋点 >= 对应天赋.获取下一次升级消耗();
 
@@ -310,7 +310,7 @@ public class 天赋项 : MonoBehaviour
 
         if (对应天赋 == null || ui == null || chara == null) return;
 
-        if (chara.角色队伍 != character.队伍.自家) return;
+        if (chara.角色队伍 != character.队伍.玩家) return;
         if (对应天赋.当前点数 >= 对应天赋.最大点数) return;
         if (chara.level < 对应天赋.等级要求) return;
 

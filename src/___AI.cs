@@ -174,7 +174,7 @@ public class 赤焰号AI : MonoBehaviour
 
         // The boss does nothing while behaviour is disallowed or it is dead. Cooldowns keep
         // counting down in real time meanwhile.
-        if (!_怪物.允许行为 || _怪物.状态 == character.状态.死亡)
+        if (!_怪物.允许行为 || _怪物.状态 == 角色状态.死亡)
         {
             return;
         }

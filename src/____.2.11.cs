@@ -62,7 +62,7 @@ public class 失去BUFF降属性 : MonoBehaviour
                 角色.战吼攻击加成 = 0;
                 角色.战吼防御加成 = 0;
                 清空结算数据();
-                if (刷新属性 && 角色.isActiveAndEnabled && 角色.状态 != character.action.death)
+                if (刷新属性 && 角色.isActiveAndEnabled && 角色.状态 != 角色状态.死亡)
                 {
                     角色.刷新被动和装备属性();
                 }

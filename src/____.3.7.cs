@@ -306,7 +306,7 @@ public class 纯文字项 : MonoBehaviour
                     名称 = I2.Loc.LocalizationManager.GetTranslation(物品.GetComponent<GoodData>().物品名字, true, 0, true, false, null, null, true);
                 }
                 
-                锻造提示工具.材料显示信息 材料信息 = 锻造提示工具.获取材料显示信息(对应物);
+                MaterialDisplayInfo 材料信息 = 锻造提示工具.获取材料显示信息(对应物);
                 描述 = 材料信息.描述;
             }
         }

@@ -125,7 +125,7 @@ public class 凤凰_技能 : SkillBase
 		for (int l = num3; l < list.Count; l++)
 		{
 			Monster monster2 = list[l];
-			if (!(monster2 == null) && monster2.状态 != character.状态类型.死亡)
+			if (!(monster2 == null) && monster2.状态 != 角色状态.死亡)
 			{
 				monster2.生存时间 = 0.1f;
 				monster2.true_hp = 0L;

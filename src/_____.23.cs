@@ -169,11 +169,11 @@ public class 圣杯单位 : MonoBehaviour
                 for (int i = 0; i < 敌人层.childCount; i++)
                 {
                     character 敌人 = 敌人层.GetChild(i).GetComponent<character>();
-                    if (敌人 == null || 敌人.角色队伍 != character.队伍.怪物 || 敌人.状态 == 怪物状态.死亡 || 敌人.true_hp <= 0)
+                    if (敌人 == null || 敌人.角色队伍 != character.队伍.怪物 || 敌人.状态 == 角色状态.死亡 || 敌人.true_hp <= 0)
                         continue;
                     
                     int 实际伤害 = character.计算防御后伤害(敌人, 基础伤害, 释放者,
-                        物理倍率: 150f, 魔法倍率: -1f, 是治疗技能: true);
+                        防御k: 150f, 最低伤害比例: -1f);
                     if (实际伤害 <= 0) continue;
                     
                     敌人.true_hp -= 实际伤害;
@@ -183,7 +183,7 @@ public class 圣杯单位 : MonoBehaviour
                     {
                         string 飞字文本 = 是暴击 ? "!" + 实际伤害.ToString() : 实际伤害.ToString();
                         GamePlay.Instance.发射飞字(敌人.transform.position,
-                            是暴击 ? 伤害数字.伤害类型.魔暴 : 伤害数字.伤害类型.魔法, 飞字文本);
+                            是暴击 ? 伤害数字.伤害类型.暴击 : 伤害数字.伤害类型.紫色, 飞字文本);
                     }
                     
                     if (释放者 != null)
@@ -217,7 +217,7 @@ public class 圣杯单位 : MonoBehaviour
             for (int i = 0; i < 玩家层.childCount; i++)
             {
                 character 玩家 = 玩家层.GetChild(i).GetComponent<character>();
-                if (玩家 != null && 玩家.状态 != 怪物状态.死亡 && 玩家.true_maxHP > 0)
+                if (玩家 != null && 玩家.状态 != 角色状态.死亡 && 玩家.true_maxHP > 0)
                 {
                     float 当前血量百分比 = (float)玩家.true_hp / 玩家.true_maxHP;
                     if (当前血量百分比 < 最低血量百分比)
@@ -274,7 +274,7 @@ public class 圣杯单位 : MonoBehaviour
                     }
                     
                     int 实际伤害 = character.计算防御后伤害(目标敌人, 基础减少, 释放者,
-                        物理倍率: 150f, 魔法倍率: -1f, 是治疗技能: true);
+                        防御k: 150f, 最低伤害比例: -1f);
                     
                     if (实际伤害 <= 0)
                     {
@@ -289,7 +289,7 @@ public class 圣杯单位 : MonoBehaviour
                     {
                         string 飞字文本 = 是暴击 ? "!" + 实际伤害.ToString() : 实际伤害.ToString();
                         GamePlay.Instance.发射飞字(目标敌人.transform.position,
-                            是暴击 ? 伤害数字.伤害类型.魔暴 : 伤害数字.伤害类型.魔法, 飞字文本);
+                            是暴击 ? 伤害数字.伤害类型.暴击 : 伤害数字.伤害类型.紫色, 飞字文本);
                     }
                     
                     if (释放者 != null)
@@ -318,7 +318,7 @@ public class 圣杯单位 : MonoBehaviour
         if (允许回血)
         {
             目标玩家 = 玩家层.GetChild(玩家索引).GetComponent<character>();
-            if (目标玩家 != null && 目标玩家.状态 != 怪物状态.死亡)
+            if (目标玩家 != null && 目标玩家.状态 != 角色状态.死亡)
             {
                 目标玩家.true_mp = System.Math.Min(目标玩家.true_maxMP, 目标玩家.true_mp + 回复);
                 GamePlay.Instance.发射飞字(目标玩家.transform.position, 伤害数字.伤害类型.回蓝, 回复.ToString());
@@ -342,7 +342,7 @@ public class 圣杯单位 : MonoBehaviour
                     }
                     
                     int 实际伤害 = character.计算防御后伤害(目标敌人, 基础减少, 释放者,
-                        物理倍率: 150f, 魔法倍率: -1f, 是治疗技能: true);
+                        防御k: 150f, 最低伤害比例: -1f);
                     
                     if (实际伤害 <= 0)
                     {
@@ -357,7 +357,7 @@ public class 圣杯单位 : MonoBehaviour
                     {
                         string 飞字文本 = 是暴击 ? "!" + 实际伤害.ToString() : 实际伤害.ToString();
                         GamePlay.Instance.发射飞字(目标敌人.transform.position,
-                            是暴击 ? 伤害数字.伤害类型.魔暴 : 伤害数字.伤害类型.魔法, 飞字文本);
+                            是暴击 ? 伤害数字.伤害类型.暴击 : 伤害数字.伤害类型.紫色, 飞字文本);
                     }
                     
                     if (释放者 != null)
@@ -427,7 +427,7 @@ public class 圣杯单位 : MonoBehaviour
                     }
                     
                     int 实际伤害 = character.计算防御后伤害(目标敌人, 基础减少, 释放者,
-                        物理倍率: 150f, 魔法倍率: -1f, 是治疗技能: true);
+                        防御k: 150f, 最低伤害比例: -1f);
                     
                     if (实际伤害 <= 0)
                     {
@@ -442,7 +442,7 @@ public class 圣杯单位 : MonoBehaviour
                     {
                         string 飞字文本 = 是暴击 ? "!" + 实际伤害.ToString() : 实际伤害.ToString();
                         GamePlay.Instance.发射飞字(目标敌人.transform.position,
-                            是暴击 ? 伤害数字.伤害类型.魔暴 : 伤害数字.伤害类型.魔法, 飞字文本);
+                            是暴击 ? 伤害数字.伤害类型.暴击 : 伤害数字.伤害类型.紫色, 飞字文本);
                     }
                     
                     if (释放者 != null)

@@ -325,7 +325,7 @@ public class 天赋提示框 : MonoBehaviour
 			}
 			string text10 = arg + " " + text8;
 			标题.text = "<color=#" + text9 + ">" + text10 + "</color>";
-			if (对应天赋.额外加成属性 != 天赋.天赋加成属性.空属性)
+			if (对应天赋.额外加成属性 != 天赋.天赋加成属性.无)
 			{
 				描述.text = GetRequiredLocalizedTalentDesc(对应天赋, num);
 			}
@@ -364,7 +364,7 @@ public class 天赋提示框 : MonoBehaviour
 				}
 				描述.text = text11;
 			}
-			else if (对应天赋.加成属性 == 天赋.天赋加成属性.空属性)
+			else if (对应天赋.加成属性 == 天赋.天赋加成属性.无)
 			{
 				描述.text = GetRequiredLocalizedTalentDesc(对应天赋, num);
 			}
@@ -628,13 +628,13 @@ public class 天赋提示框 : MonoBehaviour
 		}
 		if (t.类型 == 天赋.天赋类型.属性加成)
 		{
-			if (t.额外加成属性 != 天赋.天赋加成属性.空属性)
+			if (t.额外加成属性 != 天赋.天赋加成属性.无)
 			{
 				string text = BuildAttributeValueLine(ResolveBestAttributeDisplayName(t), t.加成属性, t.加成整数值, t.加成浮点值, 倍率, t.是百分比);
 				string text2 = BuildAttributeValueLine(ResolveAttributeName(t, t.额外加成属性), t.额外加成属性, t.额外加成整数值, t.额外加成浮点值, 倍率, t.额外是百分比);
 				return JoinLocalizedClauses(text, text2);
 			}
-			if (t.加成属性 == 天赋.天赋加成属性.空属性)
+			if (t.加成属性 == 天赋.天赋加成属性.无)
 			{
 				return TryGenerateCommonAttrDesc(t, 倍率) ?? ResolveBestAttributeDisplayName(t) ?? "";
 			}
@@ -763,7 +763,7 @@ public class 天赋提示框 : MonoBehaviour
 
 	private string ResolveAttributeName(天赋 t, 天赋.天赋加成属性 attr)
 	{
-		if (attr != 天赋.天赋加成属性.空属性)
+		if (attr != 天赋.天赋加成属性.无)
 		{
 			string text = GetAttrName(attr);
 			// A lookup that comes back as "角色面板_" plus the enum name is the missing-term echo, not
@@ -1411,7 +1411,7 @@ public class 天赋提示框 : MonoBehaviour
 		{
 			return text;
 		}
-		if (t.加成属性 != 天赋.天赋加成属性.空属性)
+		if (t.加成属性 != 天赋.天赋加成属性.无)
 		{
 			string attrName = GetAttrName(t.加成属性);
 			if (!string.IsNullOrEmpty(attrName) && attrName != "角色面板_" + t.加成属性)

@@ -260,7 +260,7 @@ public class 天赋管理器 : MonoBehaviour
             t.图标 = 节点.icon;
             t.类型 = 节点.type == TalentNodeType.Attribute ? 天赋.天赋类型.属性加成
                 : 节点.type == TalentNodeType.Skill ? 天赋.天赋类型.技能加成
-                : 天赋.天赋类型.特殊;
+                : 天赋.天赋类型.其他;
 
             if (节点.mods != null && 节点.mods.Length != 0)
             {

@@ -176,7 +176,7 @@ public class 纯阳剑_技能 : SkillBase
             }
 
             character 候选 = child.GetComponent<character>();
-            if (候选 == null || 候选.状态 == character.状态_死亡)
+            if (候选 == null || 候选.状态 == 角色状态.死亡)
             {
                 continue;
             }

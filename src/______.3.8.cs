@@ -97,7 +97,7 @@ public class 闪电链_技能 : SkillBase
                     应用技能成长到子弹(脚本);
                     设置子弹归属(脚本);
                     脚本.应用技能天赋加成(技能加成);
-                    if (释放者 != null && 释放者.类型 == type.player)
+                    if (释放者 != null && 释放者.类型 == character.角色类型.玩家)
                     {
                         int 穿透加成 = TalentEffectHelper.获取技能穿透加成(释放者, 技能名);
                         if (穿透加成 > 0) 脚本.穿透 += 穿透加成;
@@ -143,7 +143,7 @@ public class 闪电链_技能 : SkillBase
             if (已攻击目标 != null && 已攻击目标.Contains(对象)) continue;
 
             character 敌人角色 = 敌人.GetComponent<character>();
-            if (敌人角色 == null || 敌人角色.true_hp <= 0 || 敌人角色.状态 == state.death) continue;
+            if (敌人角色 == null || 敌人角色.true_hp <= 0 || 敌人角色.状态 == 角色状态.死亡) continue;
 
             float 距离 = (敌人.position - 当前位置).sqrMagnitude;
             if (!忽略距离限制 && 距离 > 最大距离平方) continue;

@@ -789,7 +789,7 @@ public static class 幻化效果辅助
         // The level comes from the source skill, at least 1. Without a source, the type follows
         // the higher of max magic and max physical damage, with ties going to FF技能.
         技能.等级 = 来源技能 != null ? Mathf.Max(1, 来源技能.等级) : 1;
-        技能.类型 = 来源技能 != null ? 来源技能.类型 : (释放者.true_最大魔法伤害 > 释放者.true_最大物理伤害 ? SkillBase.技能类型.FF魔法技能 : SkillBase.技能类型.FF技能);
+        技能.类型 = 来源技能 != null ? 来源技能.类型 : (释放者.true_最大魔法伤害 > 释放者.true_最大物理伤害 ? SkillBase.技能类型.魔法 : SkillBase.技能类型.物理);
         技能.CDkey = 技能.CDtime;
         return 技能;
     }
@@ -848,7 +848,7 @@ public static class 幻化效果辅助
         if (攻击者.角色队伍 == character.队伍.玩家)
         {
             // Player-team attackers without a near-range pending skill are pushed at 0.3 strength.
-            if (攻击者.当前待施法技能 == null || 攻击者.当前待施法技能.攻击距离 != character.目标距离类型.近)
+            if (攻击者.当前待施法技能 == null || 攻击者.当前待施法技能.攻击距离 != SkillBase.距离.近战)
             {
                 actorPriorityFactor = 0.3f;
             }

@@ -92,8 +92,8 @@ public class 邪恶法阵特效 : MonoBehaviour
                         实际伤害,
                         skillName,
                         false,
-                        技能实例: sourceSkill,
-                        职业: character.职业.刺客
+                        技能引用: sourceSkill,
+                        归属玩家职业: character.职业.刺客
                     );
                     // HP is clamped at zero in long arithmetic.
                     目标角色.true_hp = System.Math.Max(0L, 目标角色.true_hp - 实际伤害);

@@ -731,12 +731,11 @@ using UnityEngine.UI;
             }
             switch (角色.角色职业)
             {
-                case character.职业.圣骑士:
+                case character.职业.战士:
                 case character.职业.狂战士:
                 case character.职业.刺客:
-                case character.职业.远游刺客:
-                case character.职业.炽炎弩神:
-                case character.职业.不灭弩神:
+                case character.职业.忍者:
+                case character.职业.暗影猎手:
                     return true;
                 default:
                     return false;

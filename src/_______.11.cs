@@ -150,7 +150,7 @@ public class 青莲剑步_技能 : SkillBase
                 continue;
             }
             character 敌人角色 = 敌人变换.GetComponent<character>();
-            if (敌人角色 == null || 敌人角色.true_hp <= 0 || 敌人角色.状态 == character.人物状态.死亡)
+            if (敌人角色 == null || 敌人角色.true_hp <= 0 || 敌人角色.状态 == 角色状态.死亡)
             {
                 continue;
             }

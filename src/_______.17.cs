@@ -48,7 +48,7 @@ public class 炎魔降临_技能 : SkillBase
 		{
 			return 20f;
 		}
-		float num = TalentEffectHelper.获取技能持续加成(释放者);
+		float num = TalentEffectHelper.获取技能持续加成(释放者, 技能名);
 		return Mathf.Max(0.1f, 20f + num);
 	}
 

@@ -82,7 +82,7 @@ public class 恶魔试验_技能 : SkillBase
 			if (!(item == null))
 			{
 				character component = item.GetComponent<character>();
-				if (!(component == null) && !(component == 释放者) && component.状态 != character.状态类型.死亡 && component.类型 != character.角色类型.BOSS && component.类型 != character.角色类型.宠物 && item.GetComponent<木桩>() == null)
+				if (!(component == null) && !(component == 释放者) && component.状态 != 角色状态.死亡 && component.类型 != character.角色类型.BOSS && component.类型 != character.角色类型.宠物 && item.GetComponent<木桩>() == null)
 				{
 					return component;
 				}

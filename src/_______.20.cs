@@ -274,7 +274,7 @@ public class 血月降临_技能 : SkillBase
 
             character 角色 = 子物体.GetComponent<character>();
             // A target must be neither in the death state nor at true_hp ≤ 0.
-            if (角色 == null || 角色.状态 == character.状态类型.死亡 || 角色.true_hp <= 0)
+            if (角色 == null || 角色.状态 == 角色状态.死亡 || 角色.true_hp <= 0)
             {
                 continue;
             }

@@ -26,7 +26,7 @@ public static class 图鉴解锁触发器
             }
 
             // 解锁套装图鉴
-            if ( 装备.套装 != EquipBase.套装类型.无 ) {
+            if ( 装备.套装 != EquipBase.装备套装.无套装 ) {
                 // The enum member name is the stored key, so renaming a member leaves earlier
                 // unlocks under the old name.
                 string 套装名 = 装备.套装.ToString();

@@ -67,7 +67,7 @@ public class 太极领域_技能 : SkillBase
         }
         太极领域对象.GetComponent<太极领域_子弹>().魔法回复 = 等级 * 2;
         太极领域对象.GetComponent<太极领域_子弹>().攻击力 = 等级 * 8;
-        float 最终持续秒数 = 10f + TalentEffectHelper.获取技能持续加成(释放者);
+        float 最终持续秒数 = 10f + TalentEffectHelper.获取技能持续加成(释放者, 技能名);
         yield return new WaitForSeconds(最终持续秒数);
         if (太极领域对象 != null && 太极领域对象.activeInHierarchy && (池标记 == null || 池标记.获取创建时间() == 创建时间戳))
         {

@@ -27,7 +27,7 @@ public class 绝对零度_技能 : SkillBase
         foreach (Transform child in 层级.Instance.敌人层)
         {
             var 敌人 = child.GetComponent<character>();
-            if (敌人 != null && 敌人.状态 != character.状态_死亡)
+            if (敌人 != null && 敌人.状态 != 角色状态.死亡)
             {
                 敌人列表.Add(敌人);
             }
@@ -99,7 +99,7 @@ public class 绝对零度_技能 : SkillBase
             yield break;
 
         // 步骤6: 追寻目标并根据行进方向改变朝向
-        if (目标 == null || 目标.状态 == character.状态_死亡)
+        if (目标 == null || 目标.状态 == 角色状态.死亡)
         {
             // 目标已死亡，销毁子弹
             if (子弹 != null && 子弹对象 != null && 子弹对象.activeInHierarchy)

@@ -224,7 +224,7 @@ public static class 幻化特效管理器
     {
         // A missing, inactive or dead character, or one without the effect, gets its container
         // destroyed and its dictionary entry removed. This is how auras are cleaned up.
-        if (角色 == null || 角色.gameObject == null || !角色.gameObject.activeInHierarchy || 角色.状态 == character.状态枚举.死亡 || !幻化效果辅助.检测幻化效果(角色, 幻化效果类型.战争女神))
+        if (角色 == null || 角色.gameObject == null || !角色.gameObject.activeInHierarchy || 角色.状态 == 角色状态.死亡 || !幻化效果辅助.检测幻化效果(角色, 幻化效果类型.战争女神))
         {
             销毁角色特效容器(_战争女神特效容器, 角色);
             return;
@@ -264,7 +264,7 @@ public static class 幻化特效管理器
     /// </summary>
     private static void 刷新站桩施法特效(character 角色)
     {
-        if (角色 == null || 角色.gameObject == null || !角色.gameObject.activeInHierarchy || 角色.状态 == character.状态枚举.死亡 || !幻化效果辅助.检测幻化效果(角色, 幻化效果类型.站桩施法))
+        if (角色 == null || 角色.gameObject == null || !角色.gameObject.activeInHierarchy || 角色.状态 == 角色状态.死亡 || !幻化效果辅助.检测幻化效果(角色, 幻化效果类型.站桩施法))
         {
             销毁角色特效容器(_站桩施法特效容器, 角色);
             return;

@@ -24,7 +24,7 @@ public class 显示隐藏子提示 : MonoBehaviour, IPointerEnterHandler, IPoint
         }
 
         // 临时保存当前场景，用于计算等级范围
-        选择场景 = 地图.选择场景 != 战斗画面.场景.无 ? 地图.选择场景 : 地图.关卡类.场景;
+        选择场景 = 地图.选择场景;
         TextMeshProUGUI 提示文字 = transform.GetChild(子序号).GetChild(1).GetComponent<TextMeshProUGUI>();
 
         var (最低等级, 最高等级, 掉落满级层数) = 计算装备等级范围(选择场景, 难度);

@@ -506,7 +506,7 @@ public static class 东方神话效果辅助
         if (技能 == null || 技能 is 纯阳剑_技能) return false;
         if (技能.技能种类 != SkillBase.种类.终结技) return false;
         character 释放者 = 技能.释放者;
-        if (释放者 == null || 释放者.类型 != character.角色类型.主角) return false;
+        if (释放者 == null || 释放者.类型 != character.角色类型.玩家) return false;
         if (释放者.角色职业 != character.职业.武僧
             && 释放者.角色职业 != character.职业.剑宗
             && 释放者.角色职业 != character.职业.气宗) return false;
@@ -611,7 +611,7 @@ public static class 东方神话效果辅助
     /// 恢复 30% 最大生命，并以恢复量对场上所有敌人造成伤害，5秒冷却。</summary>
     public static bool 尝试触发吞鬼(character 受伤角色)
     {
-        if (受伤角色 == null || 受伤角色.类型 != character.角色类型.主角) return false;
+        if (受伤角色 == null || 受伤角色.类型 != character.角色类型.玩家) return false;
         character 角色 = 幻化效果辅助.获取幻化效果归属角色(受伤角色);
         if (角色 == null || 角色 != 受伤角色 || !拥有(角色, 幻化效果类型.吞鬼)) return false;
         if (受伤角色.true_maxHP <= 0) return false;
@@ -703,7 +703,7 @@ public static class 东方神话效果辅助
     /// <summary>【封神榜】玩家队伍主角死亡时，若另有存活队友持【封神榜】，20% 概率以半血复活。</summary>
     public static bool 尝试触发封神榜复活(character 死亡队友)
     {
-        if (死亡队友 == null || 死亡队友.角色队伍 != character.队伍.玩家队伍 || 死亡队友.类型 != character.角色类型.主角) return false;
+        if (死亡队友 == null || 死亡队友.角色队伍 != character.队伍.玩家 || 死亡队友.类型 != character.角色类型.玩家) return false;
         if (层级.Instance == null || 层级.Instance.玩家层 == null) return false;
         for (int i = 0; i < 层级.Instance.玩家层.childCount; i++)
         {

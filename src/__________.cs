@@ -439,7 +439,7 @@ public class 青莲剑步_技能_增强 : SkillBase
             }
 
             character enemy = child.GetComponent<character>();
-            if (enemy == null || enemy.true_hp <= 0 || enemy.状态 == 状态.死亡)
+            if (enemy == null || enemy.true_hp <= 0 || enemy.状态 == 角色状态.死亡)
             {
                 continue;
             }

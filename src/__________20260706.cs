@@ -17,7 +17,7 @@ public class 火球术技能 : SkillBase
 
 		int rot = 0;
 		int repeatCount = 1;
-		if (释放者.被动技能 && 释放者.类型 == 工具.Character.CharacterType.主角 && 释放者.被动技能.技能名字 == "连击")
+		if (释放者.被动技能 && 释放者.类型 == character.角色类型.玩家 && 释放者.被动技能.技能名字 == "连击")
 		{
 			// Chance is 0.05 + 0.02 per level. At level 10 that is 0.25, a 25% chance of one extra
 			// volley. Each whole 1.0 becomes a sure volley, so level 48 (1.01) gives one sure
@@ -79,7 +79,7 @@ public class 火球术技能 : SkillBase
 					{
 						Debug.LogError("[技能系统] 创建子弹失败: " + ((实际子弹 != null) ? 实际子弹.name : "未知子弹"));
 					}
-					if (攻击距离 == 攻击距离枚举.远程)
+					if (攻击距离 == 距离.远程)
 					{
 						if (!释放者.朝向右)
 						{
@@ -116,7 +116,7 @@ public class 火球术技能 : SkillBase
 					}
 					// Ranged bullets ignore rot and only face left or right by the caster's x
 					// scale. rot applies only to melee.
-					if (攻击距离 == 攻击距离枚举.远程)
+					if (攻击距离 == 距离.远程)
 					{
 						if (释放者.transform.localScale.x > 0f)
 						{

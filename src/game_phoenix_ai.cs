@@ -131,7 +131,7 @@ public class 凤凰AI : MonoBehaviour
             _主人 = _怪物.主人;
         }
 
-        if (!_怪物.允许行为 || _怪物.状态 == Monster.怪物状态.未出生)
+        if (!_怪物.允许行为 || _怪物.状态 == 角色状态.死亡)
         {
             return;
         }
@@ -479,7 +479,7 @@ public class 凤凰AI : MonoBehaviour
                 continue;
             }
 
-            if (子怪物.状态 == Monster.怪物状态.未出生 || 子怪物.true_hp <= 0)
+            if (子怪物.状态 == 角色状态.死亡 || 子怪物.true_hp <= 0)
             {
                 continue;
             }
