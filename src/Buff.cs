@@ -686,8 +686,8 @@ public class Buff : MonoBehaviour
                             // 跳过攻击者最终增伤（Buff 自带增伤）
                             实际伤害 = character.计算防御后伤害跳过攻击者最终增伤(
                                 触发角色, 最终伤害, 释放角色,
-                                精准度: 150f, 概率: -1f,
-                                触发吸血: false);
+                                防御k: 150f, 最低伤害比例: -1f,
+                                伤害来源为远程攻击: false);
                         }
 
                         if (实际伤害 <= 0)
@@ -735,11 +735,11 @@ public class Buff : MonoBehaviour
                             统计技能名,//技能名
                             false,          //是否暴击
                             伤害来源技能,           //来源技能
-                            0f,            //附加倍率
-                            null,         //散弹层数
-                            character.职业.刺客,       //技能类型
-                            "Buff:" + 类型.ToString(),//伤害来源标签
-                            false            //是否连锁
+                            0,             //归属玩家角色ID
+                            null,         //归属玩家名称
+                            character.职业.刺客,       //归属玩家职业
+                            "Buff:" + 类型.ToString(),//诊断来源标签
+                            false            //保留原始技能归属
                             );
                         剑宗伤害追踪器.记录Buff伤害(
                             统计来源角色,

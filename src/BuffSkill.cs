@@ -50,7 +50,7 @@ public class BuffSkill : MonoBehaviour
 
         if (buff组件.类型 == Buff.buff类型.中毒
             || buff组件.类型 == Buff.buff类型.流血
-            || buff组件.类型 == Buff.buff类型.点燃)
+            || buff组件.类型 == Buff.buff类型.燃烧)
         {
             return true;
         }

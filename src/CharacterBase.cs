@@ -94,13 +94,13 @@ public class CharacterBase : MonoBehaviour
     private int _包含词条查询缓存帧 = -1;
 
     // 角色职业
-    public character.职业 角色职业 = character.职业.剑士;
+    public character.职业 角色职业 = character.职业.刺客;
     
     // 已保留职业（保留该职业专属的立绘等资源，如转生后保留剑士立绘）
     public bool 已保留职业;
     public int 转生次数;
     public int 立绘索引 = 0;
-    public character.职业 立绘职业 = character.职业.剑士;
+    public character.职业 立绘职业 = character.职业.刺客;
     public bool 立绘职业已设置 = false;
     
     // 皮肤相关：记录当前使用的皮肤（用于复制时继承正确的皮肤）

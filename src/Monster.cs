@@ -1523,12 +1523,12 @@ public class Monster : character // 定义 Monster 类型
             return false;
         }
 
-        if (角色.角色队伍 == character.队伍.我方)
+        if (角色.角色队伍 == character.队伍.玩家)
         {
             return true;
         }
 
-        if (角色.宠物主人 != null && 角色.宠物主人.角色队伍 == character.队伍.我方)
+        if (角色.宠物主人 != null && 角色.宠物主人.角色队伍 == character.队伍.玩家)
         {
             return true;
         }
@@ -1536,17 +1536,17 @@ public class Monster : character // 定义 Monster 类型
         Monster 怪物 = 角色.GetComponent<Monster>();
         if (怪物 != null)
         {
-            if (怪物.角色队伍 == character.队伍.我方)
+            if (怪物.角色队伍 == character.队伍.玩家)
             {
                 return true;
             }
 
-            if (怪物.主人 != null && 怪物.主人.角色队伍 == character.队伍.我方)
+            if (怪物.主人 != null && 怪物.主人.角色队伍 == character.队伍.玩家)
             {
                 return true;
             }
 
-            if (怪物.宠物主人 != null && 怪物.宠物主人.角色队伍 == character.队伍.我方)
+            if (怪物.宠物主人 != null && 怪物.宠物主人.角色队伍 == character.队伍.玩家)
             {
                 return true;
             }
@@ -1586,7 +1586,7 @@ public class Monster : character // 定义 Monster 类型
     {
         已完成宠物注册 = true;
         //阵营
-        角色队伍 = (主人 != null && 主人.角色队伍 == 队伍.怪物) ? 队伍.怪物 : 队伍.我方;
+        角色队伍 = (主人 != null && 主人.角色队伍 == 队伍.怪物) ? 队伍.怪物 : 队伍.玩家;
         类型 = 角色类型.宠物;
         等待唤醒 = false;
         if (状态 == 角色状态.死亡)

@@ -179,7 +179,7 @@ public class 兔子 : MonoBehaviour
         {
             character 目标 = item.GetComponent<character>();
             // Only living enemies within 3 units are hit.
-            if (目标 == null || 目标.状态 == character.状态枚举.死亡 || Vector3.Distance(transform.position, 目标.transform.position) > 3f)
+            if (目标 == null || 目标.状态 == 角色状态.死亡 || Vector3.Distance(transform.position, 目标.transform.position) > 3f)
             {
                 continue;
             }

@@ -272,7 +272,7 @@ public partial class 子弹Base : MonoBehaviour
 
     private void 尝试触发饰品技能(character 释放者, character 目标, SkillBase 来源技能)
     {
-        if (释放者 == null || 目标 == null || 释放者.类型 != character.小怪类型.玩家)
+        if (释放者 == null || 目标 == null || 释放者.类型 != character.角色类型.玩家)
         {
             return;
         }
@@ -382,7 +382,7 @@ public partial class 子弹Base : MonoBehaviour
             }
             return;
         }
-        if (释放者.类型 != character.小怪类型.玩家)
+        if (释放者.类型 != character.角色类型.玩家)
         {
             if (开启球状闪电调试日志)
             {
@@ -409,7 +409,7 @@ public partial class 子弹Base : MonoBehaviour
             return;
         }
 
-        if (目标.true_hp <= 0 || 目标.状态 == character.状态.死亡)
+        if (目标.true_hp <= 0 || 目标.状态 == 角色状态.死亡)
         {
             if (开启球状闪电调试日志)
             {
@@ -709,7 +709,7 @@ public partial class 子弹Base : MonoBehaviour
     private void 尝试触发文档雷法追加技能(character 释放者, character 目标)
     {
         // 仅雷法师玩家的天赋生效。
-        if (释放者 == null || 目标 == null || 天赋管理器.Instance == null || 释放者.类型 != character.小怪类型.玩家 || 释放者.角色职业 != character.职业.雷法师 || 目标.true_hp <= 0 || 目标.状态 == character.状态.死亡)
+        if (释放者 == null || 目标 == null || 天赋管理器.Instance == null || 释放者.类型 != character.角色类型.玩家 || 释放者.角色职业 != character.职业.雷法师 || 目标.true_hp <= 0 || 目标.状态 == 角色状态.死亡)
         {
             return;
         }

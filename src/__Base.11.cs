@@ -260,7 +260,7 @@ public partial class 子弹Base : MonoBehaviour
             return false;
         }
 
-        if (目标.类型 != 角色类型.本地玩家)
+        if (目标.类型 != character.角色类型.玩家)
         {
             return false;
         }

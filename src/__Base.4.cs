@@ -69,7 +69,7 @@ public partial class 子弹Base : MonoBehaviour
                 continue;
 
             character 宠物 = child.GetComponent<character>();
-            if (宠物 == null || 宠物.状态 == character.状态机.死亡)
+            if (宠物 == null || 宠物.状态 == 角色状态.死亡)
                 continue;
 
             层数++;
@@ -775,7 +775,7 @@ public partial class 子弹Base : MonoBehaviour
             return false;
 
         character 主人 = SkillBase.查找玩家主人(释放人);
-        if (主人 == null || 主人.角色队伍 != character.队伍.玩家队伍)
+        if (主人 == null || 主人.角色队伍 != character.队伍.玩家)
             return false;
 
         var 装备词条 = 主人.获取所有装备词条();

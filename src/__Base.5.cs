@@ -473,7 +473,7 @@ public partial class 子弹Base : MonoBehaviour
             // it is on the player team, and otherwise the caster keeps the credit.
             if (caster != null)
             {
-                if (caster.角色队伍 == character.角色队伍.玩家)
+                if (caster.角色队伍 == character.队伍.玩家)
                 {
                     // ========== 重要：召唤物/宠物应该归属于召唤技能的主人（玩家本体），而不是召唤物本身 ==========
                     // 这样才能正确统计DPS到玩家身上
@@ -481,7 +481,7 @@ public partial class 子弹Base : MonoBehaviour
                     if (caster.类型 == character.角色类型.宠物)
                     {
                         // 宠物类型：优先使用预先设置的宠物主人
-                        if (caster.宠物主人 != null && caster.宠物主人.角色队伍 == character.角色队伍.玩家)
+                        if (caster.宠物主人 != null && caster.宠物主人.角色队伍 == character.队伍.玩家)
                         {
                             玩家主人 = caster.宠物主人;
                         }
@@ -489,7 +489,7 @@ public partial class 子弹Base : MonoBehaviour
                         {
                             // 降级方案：通过Monster.主人获取
                             Monster 召唤物 = caster.GetComponent<Monster>();
-                            if (召唤物 != null && 召唤物.主人 != null && 召唤物.主人.角色队伍 == character.角色队伍.玩家)
+                            if (召唤物 != null && 召唤物.主人 != null && 召唤物.主人.角色队伍 == character.队伍.玩家)
                             {
                                 玩家主人 = 召唤物.主人;
                             }
@@ -498,7 +498,7 @@ public partial class 子弹Base : MonoBehaviour
                     else if (caster.召唤技能引用 != null && caster.召唤技能引用.释放者 != null)
                     {
                         // 召唤技能释放的召唤物（鹿/秃鹫/青石傀儡等）也认定为玩家
-                        if (caster.召唤技能引用.释放者.角色队伍 == character.角色队伍.玩家)
+                        if (caster.召唤技能引用.释放者.角色队伍 == character.队伍.玩家)
                         {
                             玩家主人 = caster.召唤技能引用.释放者;
                         }
@@ -912,7 +912,7 @@ public partial class 子弹Base : MonoBehaviour
         }
 
         // 根据施法者队伍决定目标容器
-        Transform 目标容器 = (施法者.角色队伍 == character.角色队伍.玩家)
+        Transform 目标容器 = (施法者.角色队伍 == character.队伍.玩家)
             ? 层级.Instance.敌人层
             : 层级.Instance.玩家层;
 

@@ -31,7 +31,7 @@ public partial class 子弹Base : MonoBehaviour
         for (int i = 0; i < 敌人层.childCount; i++)
         {
             character 候选 = 敌人层.GetChild(i).GetComponent<character>();
-            if (候选 == null || 候选.状态 == character.游戏状态.死亡 || 候选.true_hp <= 0)
+            if (候选 == null || 候选.状态 == 角色状态.死亡 || 候选.true_hp <= 0)
             {
                 continue;
             }
@@ -79,7 +79,7 @@ public partial class 子弹Base : MonoBehaviour
             for (int i = 0; i < _弹射候选缓存.Count; i++)
             {
                 var 项 = _弹射候选缓存[i];
-                if (项.Item1 == null || !(项.Item1.状态 != character.游戏状态.死亡 && 项.Item1.true_hp > 0))
+                if (项.Item1 == null || !(项.Item1.状态 != 角色状态.死亡 && 项.Item1.true_hp > 0))
                 {
                     continue;
                 }
@@ -97,7 +97,7 @@ public partial class 子弹Base : MonoBehaviour
             // the nearest candidate is rescanned on every hop.
             _弹射候选缓存[最近索引] = _弹射候选缓存[末尾索引];
             _弹射候选缓存.RemoveAt(末尾索引);
-            if (!(候选目标 == null || 候选目标.状态 == character.游戏状态.死亡 || 候选目标.true_hp <= 0))
+            if (!(候选目标 == null || 候选目标.状态 == 角色状态.死亡 || 候选目标.true_hp <= 0))
             {
                 int 候选目标实例ID = 候选目标.GetInstanceID();
                 天赋弹射命中.Add(候选目标实例ID);
@@ -354,7 +354,7 @@ public partial class 子弹Base : MonoBehaviour
         string 弹射技能名)
     {
         // The target may have died or been destroyed during the flight.
-        if (目标 == null || 目标.状态 == character.游戏状态.死亡 || 目标.true_hp <= 0 || 攻击者 == null)
+        if (目标 == null || 目标.状态 == 角色状态.死亡 || 目标.true_hp <= 0 || 攻击者 == null)
         {
             return;
         }
@@ -408,7 +408,7 @@ public partial class 子弹Base : MonoBehaviour
             return 释放人.宠物主人;
         }
 
-        if (释放人 != null && 释放人.角色队伍 == character.队伍.玩家 && 释放人.类型 == character.类型.玩家)
+        if (释放人 != null && 释放人.角色队伍 == character.队伍.玩家 && 释放人.类型 == character.角色类型.玩家)
         {
             return 释放人;
         }

@@ -309,6 +309,69 @@ public partial class 子弹Base : MonoBehaviour
             Vector3 一开始的缩放 = local_是剑魂飞剑 ? local_目标缩放 * 0.72f : local_目标缩放 * 0.85f;
             local_飞剑对象.transform.localScale = 一开始的缩放;
             local_飞剑对象.transform.DOScale(local_目标缩放 * (local_是剑魂飞剑 ? 1.16f : 1.08f), local_是剑魂飞剑 ? 0.18f : 0.12f).SetEase(local_是剑魂飞剑 ? Ease.OutSine : Ease.OutQuad).SetLink(local_飞剑对象).OnComplete(local_回调OnUpdateScale);
+
+            // OnComplete 与 OnKill 共用清理：只执行一次，只有正常飞完才做落点命中判定。
+            void local_结算命中并清理(bool 结算落点命中)
+            {
+                if (local_已清理飞剑) return;
+                local_已清理飞剑 = true;
+                if (local_飞剑对象 == null) return;
+
+                if (结算落点命中 && local_特殊子弹 != null)
+                {
+                    local_特殊子弹.强制落点命中检测();
+                }
+
+                if (local_使用对象池回收)
+                {
+                    if (local_回收前恢复子弹组件 && local_兼容子弹组件 != null)
+                    {
+                        local_兼容子弹组件.已销毁 = false;
+                        local_兼容子弹组件.enabled = true;
+                    }
+                    子弹对象池辅助.归还子弹(local_飞剑对象);
+                }
+                else if (local_是临时飞剑)
+                {
+                    回收临时飞剑对象(local_飞剑对象);
+                }
+                else
+                {
+                    Destroy(local_飞剑对象);
+                }
+            }
+
+            void local_回调OnComplete() { local_结算命中并清理(true); }
+
+            void local_回调OnKill() { local_结算命中并清理(false); }
+
+            // 飞行中朝向速度方向，并沿途检测命中。
+            void local_回调OnUpdate()
+            {
+                if (local_飞剑对象 == null) return;
+                Vector3 飞剑位置 = local_飞剑对象.transform.position;
+                Vector3 速度方向 = (飞剑位置 - local_上一帧位置).normalized;
+                if (速度方向 != Vector3.zero)
+                {
+                    float angle = Mathf.Atan2(速度方向.y, 速度方向.x) * Mathf.Rad2Deg;
+                    local_飞剑对象.transform.rotation = Quaternion.Euler(0f, 0f, angle);
+                }
+                if (local_特殊子弹 != null)
+                {
+                    local_特殊子弹.强制落点命中检测();
+                }
+                local_上一帧位置 = 飞剑位置;
+            }
+
+            // 弹出放大结束后，在剩余飞行时间内回落到目标缩放。
+            void local_回调OnUpdateScale()
+            {
+                if (local_飞剑对象 == null) return;
+                local_飞剑对象.transform
+                    .DOScale(local_目标缩放, Mathf.Max(0.12f, 飞行时间 - 0.12f))
+                    .SetEase(Ease.InOutSine)
+                    .SetLink(local_飞剑对象);
+            }
         }
     }
 
@@ -318,7 +381,7 @@ public partial class 子弹Base : MonoBehaviour
     {
         清理过期冷却字典();
 
-        if (释放者 == null || 目标 == null || 释放者.类型 != character.character类型.玩家) return;
+        if (释放者 == null || 目标 == null || 释放者.类型 != character.角色类型.玩家) return;
 
         string 当前统计技能名 = 解析统计技能();
         if (!string.IsNullOrEmpty(当前统计技能名) &&
@@ -435,7 +498,7 @@ public partial class 子弹Base : MonoBehaviour
             释放人 = 父技能.释放者;
         }
         // 木桩假人场景中：延长子弹生命周期 + 强制启用连续碰撞检测，防止快速子弹穿透
-        if (木桩.Instance != null && 释放人 != null && 释放人.角色队伍 == character.队伍.我方)
+        if (木桩.Instance != null && 释放人 != null && 释放人.角色队伍 == character.队伍.玩家)
         {
             if (形态 == 子弹形态.直接发射 || 形态 == 子弹形态.抛物线)
             {
@@ -669,7 +732,7 @@ public partial class 子弹Base : MonoBehaviour
                     if (GamePlay.Instance != null)
                     {
                         GamePlay.Instance.发射飞字(释放角色C.transform.position,
-                            冰魄是暴击 ? 伤害数字.伤害类型.暴击回血 : 伤害数字.伤害类型.回血,
+                            冰魄是暴击 ? 伤害数字.伤害类型.治疗暴击 : 伤害数字.伤害类型.治疗,
                             冰魄是暴击 ? "!+" + 冰魄值.ToString() : 冰魄值.ToString());
                     }
                 }

@@ -75,10 +75,10 @@ public partial class 子弹Base : MonoBehaviour
         if (子弹碰撞 == null || !子弹碰撞.enabled)
             return;
         木桩 桩 = 木桩.Instance;
-        if (桩 == null || !桩.正在统计 || 桩.状态 == 木桩.木桩状态.壳 || 桩.true_hp <= 0)
+        if (桩 == null || !桩.正在统计 || 桩.状态 == 角色状态.死亡 || 桩.true_hp <= 0)
             return;
         character 施法者 = 获取命中判定施法者();
-        if (施法者 == null || 施法者.角色队伍 != character.Team.我方 || 穿透 <= 0)
+        if (施法者 == null || 施法者.角色队伍 != character.队伍.玩家 || 穿透 <= 0)
             return;
         int 桩ID = 桩.GetInstanceID();
         if (已命中目标.Contains(桩ID))
@@ -278,7 +278,7 @@ public partial class 子弹Base : MonoBehaviour
         // Bullets from a mirror-world caster die with that caster.
         if (释放人 != null && 释放人.是镜世界镜像)
         {
-            if (释放人.状态 == character.CharacterState.death || 释放人.true_hp <= 0)
+            if (释放人.状态 == 角色状态.死亡 || 释放人.true_hp <= 0)
             {
                 销毁自己();
                 return;

@@ -57,7 +57,7 @@ public partial class 子弹Base : MonoBehaviour
         // The floating number is shown even when no stats owner was resolved.
         if (伤害目标 != null && 调试统计模拟伤害 > 0 && GamePlay.Instance != null)
         {
-            GamePlay.Instance.发射飞字(伤害目标.transform.position, 是暴击 ? 伤害数字.伤害类型.紫色大暴击 : 伤害数字.伤害类型.紫色, 调试统计模拟伤害.ToString());
+            GamePlay.Instance.发射飞字(伤害目标.transform.position, 是暴击 ? 伤害数字.伤害类型.暴击 : 伤害数字.伤害类型.紫色, 调试统计模拟伤害.ToString());
         }
         // The tracker is called on every hit, including zero damage, and falls back to 释放人 as the
         // owner.
@@ -79,7 +79,7 @@ public partial class 子弹Base : MonoBehaviour
         return 释放人 != null &&
                释放人.类型 == character.角色类型.宠物 &&
                释放人.宠物主人 != null &&
-               释放人.宠物主人.角色队伍 == character.角色队伍.玩家 &&
+               释放人.宠物主人.角色队伍 == character.队伍.玩家 &&
                释放人.GetComponent<影分身标记>() != null;
     }
 
@@ -552,7 +552,7 @@ public partial class 子弹Base : MonoBehaviour
 
         character 来源主角色 = SkillBase.查找玩家主人(来源角色);
         return 来源主角色 != null &&
-               来源主角色.角色队伍 == character.角色队伍.玩家 &&
+               来源主角色.角色队伍 == character.队伍.玩家 &&
                来源主角色.角色职业 == character.职业.火焰术士;
     }
 
@@ -588,7 +588,7 @@ public partial class 子弹Base : MonoBehaviour
                 continue;
             }
 
-            if (buffComp.类型 == Buff.Buff类型.灼烧)
+            if (buffComp.类型 == Buff.buff类型.燃烧)
             {
                 _子弹燃烧帧号缓存[目标ID] = 当前帧;
                 _子弹燃烧状态帧缓存[目标ID] = true;
@@ -788,13 +788,13 @@ public partial class 子弹Base : MonoBehaviour
                     }
                 }
             }
-            if (targetComponent.角色队伍 == character.角色队伍.玩家)
+            if (targetComponent.角色队伍 == character.队伍.玩家)
             {
                 // A player target is pushed by 击退 × scene scale × 0.2 × depth, with depth 0.3
                 // unless a ranged skill is pending. With 击退 5 and scale 1, an enemy moves 1.0 and
                 // a melee player moves 0.3.
                 float depth = 1f;
-                if (targetComponent.当前待施法技能 != null && targetComponent.当前待施法技能.攻击距离 == SkillBase.攻击距离.远程)
+                if (targetComponent.当前待施法技能 != null && targetComponent.当前待施法技能.攻击距离 == SkillBase.距离.远程)
                 {
                     depth = 1f;
                 }

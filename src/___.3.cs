@@ -367,7 +367,7 @@ public class 影分身:SkillBase
 		分身角色.角色队伍 = 释放者.角色队伍;
 		if (层级.Instance != null)
 		{
-			分身角色.目标层 = (释放者.角色队伍 == character.角色队伍.玩家)
+			分身角色.目标层 = (释放者.角色队伍 == character.队伍.玩家)
 				? 层级.Instance.敌人层
 				: 层级.Instance.玩家层;
 		}
@@ -465,7 +465,7 @@ public class 影分身:SkillBase
 		}
 
 		词条base 色诱词条 = 释放者.获取最高数值词条("词条_色诱之术");
-		Transform 敌方层 = 释放者.角色队伍 == character.角色队伍.玩家 ? 层级.Instance.敌人层 : 层级.Instance.玩家层;
+		Transform 敌方层 = 释放者.角色队伍 == character.队伍.玩家 ? 层级.Instance.敌人层 : 层级.Instance.玩家层;
 		if (色诱词条 == null || 敌方层 == null || 层级.Instance.buff层 == null || 层级.Instance.buff层.眩晕 == null)
 		{
 			return;

@@ -487,7 +487,7 @@ public class 寄生物 : MonoBehaviour
         {
             int 索敌层Mask = 获取当前索敌层Mask();
             int 命中数 = Physics2D.OverlapCircleNonAlloc(子弹锚点.position, 50f, _寄生物索敌缓存, 索敌层Mask);
-            character.队伍 归属队伍 = 主人 != null ? 主人.角色队伍 : character.队伍.无;
+            character.队伍 归属队伍 = 主人 != null ? 主人.角色队伍 : character.队伍.NPC;
             for (int i = 0; i < 命中数; i++)
             {
                 Collider2D 碰撞体 = _寄生物索敌缓存[i];
@@ -497,7 +497,7 @@ public class 寄生物 : MonoBehaviour
                 }
 
                 character 候选角色 = 碰撞体.GetComponent<character>();
-                if (候选角色 == null || 候选角色.状态 == character.状态机.死亡 || 候选角色.true_hp <= 0)
+                if (候选角色 == null || 候选角色.状态 == 角色状态.死亡 || 候选角色.true_hp <= 0)
                 {
                     continue;
                 }

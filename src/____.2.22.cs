@@ -6,7 +6,7 @@ public class 子弹烟花 : 子弹Base
 {
     public override void 造成伤害(character 伤害目标)
     {
-        if (伤害目标.状态 != character.状态机.死亡 && 穿透 > 0)
+        if (伤害目标.状态 != 角色状态.死亡 && 穿透 > 0)
         {
             float 张力伤害 = 释放人.true_火焰掌握 * 2.5f;
             int 火焰打击 = Mathf.Max(1, (int)张力伤害);

@@ -35,7 +35,7 @@ public class 治疗祷言 : MonoBehaviour
                 character 角色组件 = 子对象.GetComponent<character>();
                 
                 // 确保是玩家方的角色（假设玩家层下的都是玩家角色，但为了安全起见还是检查队伍）
-                if (角色组件 != null && 角色组件.角色队伍 == character.队伍.角色)
+                if (角色组件 != null && 角色组件.角色队伍 == character.队伍.玩家)
                 {
                     玩家角色列表.Add(子对象);
                 }

@@ -1436,7 +1436,7 @@ public class 刷怪管理 : MonoBehaviour
 			}
 			else
 			{
-				List<GameObject> 已生成队伍 = 镜世界镜像.生成队伍镜像(生成位置);
+				List<character> 已生成队伍 = 镜世界镜像.生成队伍镜像(生成位置);
 				if (已生成队伍.Count > 0) yield break;
 			}
 			重试次数 += 1;
@@ -1773,7 +1773,7 @@ public Vector3 获取安全生成位置()
 
 			// 根据战斗风格计算X
 			float x = 0f;
-			if (GamePlay.Instance.战斗风格 == GamePlay.战斗风格类型.中间出怪)
+			if (GamePlay.Instance.战斗风格 == GamePlay.战斗风格类型.默认)
 			{
 				x = Random.Range(-2f, 2f);
 			}

@@ -512,7 +512,7 @@ Renderer 获取排序源()
             // The hit set keeps one enemy from appearing twice in a chain.
             if (已命中ID.Contains(t.GetInstanceID())) continue;
             if (敌人 == null) continue;
-            if (敌人.状态 == character.状态类型.死亡 || 敌人.true_hp <= 0) continue;
+            if (敌人.状态 == 角色状态.死亡 || 敌人.true_hp <= 0) continue;
             float 距离 = (t.position - 起点).sqrMagnitude;
             if (距离 < 最近距离) { 最近距离 = 距离; 最近目标 = t; }
         }
@@ -667,7 +667,7 @@ Renderer 获取排序源()
         {
             if (链路节点[i] == null) continue;
             character enemy = 链路节点[i].GetComponent<character>();
-            if (enemy == null || enemy.状态 == character.状态类型.死亡 || enemy.true_hp <= 0) continue;
+            if (enemy == null || enemy.状态 == 角色状态.死亡 || enemy.true_hp <= 0) continue;
 
             // v91：链路节点直接伤害不经过子弹Base.触发主动技能命中，
             // 必须在造成伤害前把归属快照重绑到当前的父技能。

@@ -263,16 +263,16 @@ public static class 伤害统计工具
         // Fixed order: pet owner, then Monster 主人, then summon skill caster, and the first
         // player-team owner wins. A player-team character matches none of these and stays the
         // candidate.
-        if (候选玩家.宠物主人 != null && 候选玩家.宠物主人.角色队伍 == character.角色队伍.玩家角色)
+        if (候选玩家.宠物主人 != null && 候选玩家.宠物主人.角色队伍 == character.队伍.玩家)
         {
             候选玩家 = 候选玩家.宠物主人;
         }
-        else if (候选玩家 is Monster 召唤怪物 && 召唤怪物.主人 != null && 召唤怪物.主人.角色队伍 == character.角色队伍.玩家角色)
+        else if (候选玩家 is Monster 召唤怪物 && 召唤怪物.主人 != null && 召唤怪物.主人.角色队伍 == character.队伍.玩家)
         {
             候选玩家 = 召唤怪物.主人;
         }
         else if (候选玩家.召唤技能引用 != null && 候选玩家.召唤技能引用.释放者 != null
-            && 候选玩家.召唤技能引用.释放者.角色队伍 == character.角色队伍.玩家角色)
+            && 候选玩家.召唤技能引用.释放者.角色队伍 == character.队伍.玩家)
         {
             候选玩家 = 候选玩家.召唤技能引用.释放者;
         }
@@ -345,22 +345,22 @@ public static class 伤害统计工具
             return false;
         }
         // 角色本身就是玩家:同样走玩家层重新定位
-        if (角色.角色队伍 == character.角色队伍.玩家角色)
+        if (角色.角色队伍 == character.队伍.玩家)
         {
             return true;
         }
         // 宠物:宠物主人 != null 且属于玩家队伍
-        if (角色.宠物主人 != null && 角色.宠物主人.角色队伍 == character.角色队伍.玩家角色)
+        if (角色.宠物主人 != null && 角色.宠物主人.角色队伍 == character.队伍.玩家)
         {
             return true;
         }
         // Monster 召唤怪物:Monster.主人 != null 且属于玩家队伍
-        if (角色 is Monster 召唤怪物 && 召唤怪物.主人 != null && 召唤怪物.主人.角色队伍 == character.角色队伍.玩家角色)
+        if (角色 is Monster 召唤怪物 && 召唤怪物.主人 != null && 召唤怪物.主人.角色队伍 == character.队伍.玩家)
         {
             return true;
         }
         // 通用召唤物:召唤技能引用.释放者 != null 且属于玩家队伍
-        if (角色.召唤技能引用 != null && 角色.召唤技能引用.释放者 != null && 角色.召唤技能引用.释放者.角色队伍 == character.角色队伍.玩家角色)
+        if (角色.召唤技能引用 != null && 角色.召唤技能引用.释放者 != null && 角色.召唤技能引用.释放者.角色队伍 == character.队伍.玩家)
         {
             return true;
         }
@@ -994,7 +994,7 @@ public static class 伤害统计工具
     {
         // Only player-team owners are merged; any other owner keeps the raw name and reference.
         if (归属角色 == null) return;
-        if (归属角色.角色队伍 != character.角色队伍.玩家角色) return;
+        if (归属角色.角色队伍 != character.队伍.玩家) return;
 
         SkillBase 普攻 = 归属角色.普攻;
         SkillBase 战技 = 归属角色.战技;

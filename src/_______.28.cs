@@ -69,7 +69,7 @@ public static class 子弹对象池辅助
                         子弹实例.transform.localScale = new Vector3(角色脚本.缩放, 角色脚本.缩放, 1f);
 
                         // 如果是子弹队伍且来自对象池，重新初始化属性以确保生命值正确
-                        if (角色脚本.角色队伍 != 角色队伍.玩家)
+                        if (角色脚本.角色队伍 != character.队伍.玩家)
                         {
                             角色脚本.初始化属性();
                         }
@@ -104,7 +104,7 @@ public static class 子弹对象池辅助
             if (新建角色脚本 != null)
             {
                 新建子弹.transform.localScale = new Vector3(新建角色脚本.缩放, 新建角色脚本.缩放, 1f);
-                if (新建角色脚本.角色队伍 != 角色队伍.玩家)
+                if (新建角色脚本.角色队伍 != character.队伍.玩家)
                 {
                     新建角色脚本.初始化属性();
                 }
@@ -135,7 +135,7 @@ public static class 子弹对象池辅助
             if (新建角色脚本 != null)
             {
                 新建子弹.transform.localScale = new Vector3(新建角色脚本.缩放, 新建角色脚本.缩放, 1f);
-                if (新建角色脚本.角色队伍 != 角色队伍.玩家)
+                if (新建角色脚本.角色队伍 != character.队伍.玩家)
                 {
                     新建角色脚本.初始化属性();
                 }

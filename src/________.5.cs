@@ -520,7 +520,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
             基础伤害 *= Mathf.Max(0.01f, 1f + 最终伤害倍率加成);
         }
 
-        if (释放者.类型 == character.角色类型.主角 && GamePlay.Instance != null && GamePlay.Instance.一刀必杀)
+        if (释放者.类型 == character.角色类型.玩家 && GamePlay.Instance != null && GamePlay.Instance.一刀必杀)
         {
             // One-hit mode replaces the rolled damage before boss, armour and shield steps, so the
             // final number can still be lower than 99999.
@@ -626,7 +626,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
 
         if (GamePlay.Instance != null)
         {
-            GamePlay.Instance.发射飞字(目标.transform.position, 是暴击 ? 伤害数字.伤害类型.暴击 : 伤害数字.伤害类型.physical, 实际生效伤害.ToString());
+            GamePlay.Instance.发射飞字(目标.transform.position, 是暴击 ? 伤害数字.伤害类型.暴击 : 伤害数字.伤害类型.普通, 实际生效伤害.ToString());
         }
 
         string 技能名 = 父技能引用 != null ? 父技能引用.技能名 : "雷电领域";
@@ -693,7 +693,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
 
     private double 获取领域属性增伤()
     {
-        if (缓存属性增伤 == null || 释放者 == null || 释放者.类型 != character.角色类型.主角)
+        if (缓存属性增伤 == null || 释放者 == null || 释放者.类型 != character.角色类型.玩家)
             return 0d;
 
         // Only the main character gets this bonus. The default of 1.5 × 增加值 is replaced by the
@@ -735,7 +735,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
             额外增幅 += 父技能引用.临时伤害倍率 - 1f;
         }
 
-        if (父技能引用 != null && 释放者.类型 == character.角色类型.主角)
+        if (父技能引用 != null && 释放者.类型 == character.角色类型.玩家)
         {
             额外增幅 += TalentEffectHelper.获取技能伤害加成(释放者, 父技能引用.技能名);
             额外增幅 += TalentEffectHelper.获取精确施法伤害加成(释放者);
@@ -761,7 +761,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
             额外增幅 += TalentEffectHelper.获取处决印增伤(释放者, 目标);
         }
 
-        if (释放者.类型 == character.角色类型.主角 &&
+        if (释放者.类型 == character.角色类型.玩家 &&
             释放者.角色职业 == character.职业.雷法师 &&
             父技能引用 != null)
         {
@@ -773,7 +773,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
             }
         }
 
-        if (释放者.类型 == character.角色类型.主角 && Time.time <= 释放者.农夫套增伤结束时间)
+        if (释放者.类型 == character.角色类型.玩家 && Time.time <= 释放者.农夫套增伤结束时间)
         {
             额外增幅 += 0.25f;
         }
@@ -899,7 +899,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
                         释放者.战技.等级 * 0.02f;
         }
 
-        if (释放者.类型 == character.角色类型.主角)
+        if (释放者.类型 == character.角色类型.玩家)
         {
             // 角色处于高法力时提高
             if (释放者.true_maxMP > 0L)
@@ -965,7 +965,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
             // Invulnerability and spawn protection are not checked in this branch.
             if (实际伤害 >= combined_hp)
             {
-                if (目标.角色队伍 == character.队伍.友方)
+                if (目标.角色队伍 == character.队伍.玩家)
                 {
                     if (TalentEffectHelper.尝试触发守护之心(目标))
                     {
@@ -997,7 +997,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
         }
         else
         {
-            if (目标.角色队伍 == character.队伍.友方 &&
+            if (目标.角色队伍 == character.队伍.玩家 &&
                 目标.无敌到期时间 > Time.time)
             {
                 实际伤害 = 0L;
@@ -1011,7 +1011,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
                 实际伤害 = 0L;
             }
 
-            if (实际伤害 >= 目标.true_hp && 目标.角色队伍 == character.队伍.友方)
+            if (实际伤害 >= 目标.true_hp && 目标.角色队伍 == character.队伍.玩家)
             {
                 if (TalentEffectHelper.尝试触发守护之心(目标))
                 {
@@ -1025,7 +1025,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
             }
 
             if (实际伤害 >= 目标.true_hp &&
-                目标.角色队伍 == character.队伍.友方 &&
+                目标.角色队伍 == character.队伍.玩家 &&
                 目标.true_hp > 0 &&
                 受击者装备词条 != null)
             {
@@ -1051,7 +1051,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
             // shield is set after shield absorption, so it does not reduce this hit.
             if (目标.true_hp > 0 &&
                 目标.true_hp - 实际伤害 < 目标.true_maxHP * 0.3f &&
-                目标.角色队伍 == character.队伍.友方 &&
+                目标.角色队伍 == character.队伍.玩家 &&
                 受击者装备词条 != null)
             {
                 for (int i = 0; i < 受击者装备词条.Count; i++)
@@ -1106,7 +1106,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
 
         if (缓存BuffSkill != null)
         {
-            if (释放者.类型 == character.角色类型.主角 || 释放者.类型 == character.角色类型.宠物)
+            if (释放者.类型 == character.角色类型.玩家 || 释放者.类型 == character.角色类型.宠物)
             {
                 // Exceptions from buff and hit effects are discarded so that the tick goes on to
                 // the remaining targets.
@@ -1175,7 +1175,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
 
     private void 尝试触发领域饰品技能(character 目标)
     {
-        if (释放者 == null || 目标 == null || 释放者.类型 != character.角色类型.主角) return;
+        if (释放者 == null || 目标 == null || 释放者.类型 != character.角色类型.玩家) return;
 
         if (父技能引用 != null && 父技能引用.transform != null)
         {

@@ -63,7 +63,7 @@ public class 特殊子弹base:MonoBehaviour{
         if(target==null){
             target=collision.GetComponentInParent<character>();
         }
-        if(target==null || target==释放人 || target.true_hp<=0 || target.状态==character.参战状态.不可触碰){
+        if(target==null || target==释放人 || target.true_hp<=0 || target.状态==角色状态.死亡){
             return;
         }
         if(!是敌对目标(释放人,target)){
@@ -121,7 +121,7 @@ public class 特殊子弹base:MonoBehaviour{
 
         if(GamePlay.Instance!=null){
             GamePlay.Instance.发射飞字(目标.transform.position,
-                本次是否暴击?伤害数字.伤害类型.赤色文本_暴击:伤害数字.伤害类型.白色文本,
+                本次是否暴击?伤害数字.伤害类型.暴击:伤害数字.伤害类型.普通,
                 最终伤害.ToString());
         }
 

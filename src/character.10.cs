@@ -245,7 +245,7 @@ public partial class character : CharacterBase {
         有效速度 = Mathf.Max(0.05f, 有效速度);
 
         // 玩家目视修正：统一降低玩家角色及玩家的宠物移动速度
-        if (类型 == 角色类型.玩家 || (类型 == 角色类型.宠物 && 角色队伍 == 队伍.右)) {
+        if (类型 == 角色类型.玩家 || (类型 == 角色类型.宠物 && 角色队伍 == 队伍.玩家)) {
             有效速度 = Mathf.Min(有效速度, 3f);
         }
 
@@ -411,7 +411,7 @@ public partial class character : CharacterBase {
         if (技能 == null) {
             return false;
         }
-        if (角色队伍 != 队伍.右 || 类型 == 角色类型.宠物) {
+        if (角色队伍 != 队伍.玩家 || 类型 == 角色类型.宠物) {
             return false;
         }
         if (当前目标是木桩()) {

@@ -358,7 +358,7 @@ public partial class character : CharacterBase
                 continue;
             }
 
-            if (天赋.类型 == 天赋.天赋类型.被动)
+            if (天赋.类型 == 天赋.天赋类型.属性加成)
             {
                 // Points are matched to talents by list position, so the talent list and this.天赋
                 // must stay in the same order. Missing entries count as 0 and values are clamped
@@ -371,7 +371,7 @@ public partial class character : CharacterBase
                     // Bonuses scale linearly with invested points, e.g. 3 points on a 0.05 talent
                     // apply 0.15 in one step.
                     应用单项天赋加成(天赋.加成属性, 天赋.加成整数值 * 已投点, 天赋.加成浮点值 * 已投点);
-                    if (天赋.额外加成属性 != 天赋.天赋加成属性.无)
+                    if (天赋.额外加成属性 != global::天赋.天赋加成属性.无)
                     {
                         应用单项天赋加成(天赋.额外加成属性, 天赋.额外加成整数值 * 已投点, 天赋.额外加成浮点值 * 已投点);
                     }
@@ -387,79 +387,79 @@ public partial class character : CharacterBase
         }
     }
 
-    private void 应用单项天赋加成(天赋.天赋加成属性 属性, int 整加, float 浮加)
+    private void 应用单项天赋加成(global::天赋.天赋加成属性 属性, int 整加, float 浮加)
     {
         switch (属性)
         {
-            case 天赋.天赋加成属性.物理伤害:
+            case global::天赋.天赋加成属性.物理伤害:
                 // A positive float multiplies both ends of the range and ignores 整加; otherwise 整加
                 // is added flat.
                 if (浮加 > 0f) { this.true_最大物理伤害 = this.SafeMulInt(this.true_最大物理伤害, 1f + 浮加); this.true_最小物理伤害 = this.SafeMulInt(this.true_最小物理伤害, 1f + 浮加); }
                 else { this.true_最大物理伤害 = SafeAddInt(this.true_最大物理伤害, 整加); this.true_最小物理伤害 = SafeAddInt(this.true_最小物理伤害, 整加); }
                 break;
-            case 天赋.天赋加成属性.魔法伤害:
+            case global::天赋.天赋加成属性.魔法伤害:
                 if (浮加 > 0f) { this.true_最大魔法伤害 = this.SafeMulInt(this.true_最大魔法伤害, 1f + 浮加); this.true_最小魔法伤害 = this.SafeMulInt(this.true_最小魔法伤害, 1f + 浮加); }
                 else { this.true_最大魔法伤害 = SafeAddInt(this.true_最大魔法伤害, 整加); this.true_最小魔法伤害 = SafeAddInt(this.true_最小魔法伤害, 整加); }
                 break;
-            case 天赋.天赋加成属性.防御:
+            case global::天赋.天赋加成属性.防御:
                 if (浮加 > 0f) { this.true_防御 = this.SafeMulInt(this.true_防御, 1f + 浮加); }
                 else { this.true_防御 = SafeAddInt(this.true_防御, 整加); }
                 break;
-            case 天赋.天赋加成属性.移动速度: this.true_移动速度 += 浮加; break;
-            case 天赋.天赋加成属性.暴击概率: this.true_暴击概率 += 浮加; break;
-            case 天赋.天赋加成属性.暴击伤害: this.true_暴击伤害 += 浮加; break;
-            case 天赋.天赋加成属性.闪避率: this.true_闪避率 += 浮加; break;
-            case 天赋.天赋加成属性.火焰掌握:
+            case global::天赋.天赋加成属性.移动速度: this.true_移动速度 += 浮加; break;
+            case global::天赋.天赋加成属性.暴击概率: this.true_暴击概率 += 浮加; break;
+            case global::天赋.天赋加成属性.暴击伤害: this.true_暴击伤害 += 浮加; break;
+            case global::天赋.天赋加成属性.闪避率: this.true_闪避率 += 浮加; break;
+            case global::天赋.天赋加成属性.火焰掌握:
                 if (浮加 > 0f) { this.true_火焰掌握 = this.SafeMulInt(this.true_火焰掌握, 1f + 浮加); }
                 else { this.true_火焰掌握 = SafeAddInt(this.true_火焰掌握, 整加); }
                 break;
-            case 天赋.天赋加成属性.冰霜掌握:
+            case global::天赋.天赋加成属性.冰霜掌握:
                 if (浮加 > 0f) { this.true_冰霜掌握 = this.SafeMulInt(this.true_冰霜掌握, 1f + 浮加); }
                 else { this.true_冰霜掌握 = SafeAddInt(this.true_冰霜掌握, 整加); }
                 break;
-            case 天赋.天赋加成属性.神圣掌握:
+            case global::天赋.天赋加成属性.神圣掌握:
                 if (浮加 > 0f) { this.true_神圣掌握 = this.SafeMulInt(this.true_神圣掌握, 1f + 浮加); }
                 else { this.true_神圣掌握 = SafeAddInt(this.true_神圣掌握, 整加); }
                 break;
-            case 天赋.天赋加成属性.黑暗掌握:
+            case global::天赋.天赋加成属性.黑暗掌握:
                 if (浮加 > 0f) { this.true_黑暗掌握 = this.SafeMulInt(this.true_黑暗掌握, 1f + 浮加); }
                 else { this.true_黑暗掌握 = SafeAddInt(this.true_黑暗掌握, 整加); }
                 break;
-            case 天赋.天赋加成属性.雷电掌握:
+            case global::天赋.天赋加成属性.雷电掌握:
                 if (浮加 > 0f) { this.true_雷电掌握 = this.SafeMulInt(this.true_雷电掌握, 1f + 浮加); }
                 else { this.true_雷电掌握 = SafeAddInt(this.true_雷电掌握, 整加); }
                 break;
-            case 天赋.天赋加成属性.毒掌握:
+            case global::天赋.天赋加成属性.毒掌握:
                 if (浮加 > 0f) { this.true_毒掌握 = this.SafeMulInt(this.true_毒掌握, 1f + 浮加); }
                 else { this.true_毒掌握 = SafeAddInt(this.true_毒掌握, 整加); }
                 break;
-            case 天赋.天赋加成属性.宠物掌握:
+            case global::天赋.天赋加成属性.宠物掌握:
                 if (浮加 > 0f) { this.true_宠物掌握 = this.SafeMulInt(this.true_宠物掌握, 1f + 浮加); }
                 else { this.true_宠物掌握 = SafeAddInt(this.true_宠物掌握, 整加); }
                 break;
             // Float lifesteal is stored as whole points, e.g. 0.05 becomes 5.
-            case 天赋.天赋加成属性.吸血: this.true_吸血 = SafeAddInt(this.true_吸血, 浮加 > 0 ? Mathf.RoundToInt(浮加 * 100f) : 整加); break;
-            case 天赋.天赋加成属性.反弹伤害: this.true_伤害反弹 = SafeAddInt(this.true_伤害反弹, 浮加 > 0 ? Mathf.RoundToInt(浮加 * 100f) : 整加); break;
-            case 天赋.天赋加成属性.hp:
+            case global::天赋.天赋加成属性.吸血: this.true_吸血 = SafeAddInt(this.true_吸血, 浮加 > 0 ? Mathf.RoundToInt(浮加 * 100f) : 整加); break;
+            case global::天赋.天赋加成属性.反弹伤害: this.true_伤害反弹 = SafeAddInt(this.true_伤害反弹, 浮加 > 0 ? Mathf.RoundToInt(浮加 * 100f) : 整加); break;
+            case global::天赋.天赋加成属性.hp:
                 if (浮加 > 0f) { var val = 安全四舍五入到Long(true_maxHP * (1.0 + 浮加)); true_maxHP = ClampToPositiveLong(val); }
                 else { var val = true_maxHP + 整加; true_maxHP = ClampToPositiveLong(val); }
                 break;
-            case 天赋.天赋加成属性.mp:
+            case global::天赋.天赋加成属性.mp:
                 if (浮加 > 0f) { true_maxMP = ClampToPositiveLong(安全四舍五入到Long(true_maxMP * (1.0 + 浮加))); }
                 else { true_maxMP = ClampToPositiveLong(true_maxMP + 整加); }
                 break;
-            case 天赋.天赋加成属性.hp回复:
+            case global::天赋.天赋加成属性.hp回复:
                 // Only the multiplicative branch floors regeneration at zero.
                 if (浮加 > 0f) { this.true_HP回复 = Math.Max(0L, 安全四舍五入到Long(this.true_HP回复 * (1f + 浮加))); }
                 else { this.true_HP回复 += 整加; }
                 break;
-            case 天赋.天赋加成属性.mp回复:
+            case global::天赋.天赋加成属性.mp回复:
                 if (浮加 > 0f) { this.true_MP回复 = Math.Max(0L, 安全四舍五入到Long(this.true_MP回复 * (1f + 浮加))); }
                 else { this.true_MP回复 += 整加; }
                 break;
             // Abs means a negative float value still adds to cooldown reduction.
-            case 天赋.天赋加成属性.冷却缩减: this.true_冷却缩减 += Mathf.Abs(浮加); break;
-            case 天赋.天赋加成属性.技能等级上限: this.技能等级上限 += 整加; break;
+            case global::天赋.天赋加成属性.冷却缩减: this.true_冷却缩减 += Mathf.Abs(浮加); break;
+            case global::天赋.天赋加成属性.技能等级上限: this.技能等级上限 += 整加; break;
         }
     }
 

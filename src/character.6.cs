@@ -65,7 +65,7 @@ public partial class character : CharacterBase
                     continue;
                 }
 
-                if (buffComponent.类型 == Buff.buff类型.点燃 || buffComponent.buff名 == "燃烧")
+                if (buffComponent.类型 == Buff.buff类型.燃烧 || buffComponent.buff名 == "燃烧")
                 {
                     return 角色颜色.燃烧;
                 }
@@ -1074,7 +1074,7 @@ public partial class character : CharacterBase
     /// <summary>
     /// 安全乘法：将 float 乘数与 long 相乘后返回 long，避免中间值溢出。
     /// </summary>
-    protected static long SafeMulInt(long baseVal, float multiplier)
+    protected long SafeMulInt(long baseVal, float multiplier)
     {
         return 安全四舍五入到Long((double)baseVal * multiplier);
     }

@@ -6,8 +6,8 @@ using UnityEngine;
 public partial class character : CharacterBase {
     // ==========【=== 辅助函数集 ===】==========
 
-    protected static long 计算加法百分比增量(long 基础值, float 百分比总和, bool 至少为1 = false) {
-        if (基础值 <= 0 || 百分比总和 <= 0f) return 0;
+    protected static long 计算加法百分比增量(long 基础值, float 百分比总和, bool 至少为1 = false, bool 允许负数结果 = false) {
+        if (基础值 <= 0 || 百分比总和 == 0f || (百分比总和 < 0f && !允许负数结果)) return 0;
         long 增量 = 安全四舍五入到Long(基础值 * (double)百分比总和);
         if (至少为1 && 增量 <= 0) 增量 = 1;
         return 增量;

@@ -79,13 +79,13 @@ public partial class character : CharacterBase
         if (准备施放)
         {
             状态 = 角色状态.攻击;
-            if (类型 == 角色类型.角色 && 套装层 != null && 套装层.大圣 != null)
+            if (类型 == 角色类型.玩家 && 套装层 != null && 套装层.大圣 != null)
             {
                 套装层.大圣.尝试进入立棍();
             }
 
             // 冰霜巨人：按概率对怪物目标施加诸神冻结
-            if (类型 == 角色类型.角色 && 套装层 != null)
+            if (类型 == 角色类型.玩家 && 套装层 != null)
             {
                 float 冻结概率 = 冰霜巨人套装.获取冻结概率(this);
                 character 冻结目标 = 目标 != null ? 目标.GetComponent<character>() : null;
@@ -107,7 +107,7 @@ public partial class character : CharacterBase
             }
 
             // 诸神黄昏词条：尝试触发变形术
-            if (类型 == 角色类型.角色)
+            if (类型 == 角色类型.玩家)
             {
                 诸神黄昏词条辅助.尝试触发变形术(this);
             }
@@ -127,7 +127,7 @@ public partial class character : CharacterBase
             {
                 当前移动速度 = Vector2.zero;
             }
-            else if (类型 == 角色类型.角色)
+            else if (类型 == 角色类型.玩家)
             {
                 if (当前待施法技能 != null && 应使用远程安全距离移动(当前待施法技能))
                 {
@@ -174,7 +174,7 @@ public partial class character : CharacterBase
             bool 木桩靠近目标 = 当前目标是木桩();
             bool 影分身近战靠近目标 = 木桩靠近目标 || 是影分身单位()
                 || (当前待施法技能 != null && (当前待施法技能.无需目标距离判定()
-                    || 当前待施法技能.攻击距离 == SkillBase.距离.无
+                    || 当前待施法技能.攻击距离 == SkillBase.距离.近战
                     || 当前待施法技能.攻击距离 == SkillBase.距离.中近));
             Vector2 移动速度;
             // 近战（无需目标距离判定 / 无距离 / 中近）或木桩目标：按近战方式靠近，木桩目标减速靠近
@@ -216,7 +216,7 @@ public partial class character : CharacterBase
             }
 
             // 未进入技能距离且速度被锁死时，给予朝目标的最小横向速度
-            if (角色队伍 == 队伍.怪物 || 类型 == 角色类型.角色)
+            if (角色队伍 == 队伍.怪物 || 类型 == 角色类型.玩家)
             {
                 if (目标 != null && 当前待施法技能 != null)
                 {
@@ -436,7 +436,7 @@ public partial class character : CharacterBase
     {
         try
         {
-            if (角色队伍 != 队伍.角色) return;
+            if (角色队伍 != 队伍.玩家) return;
             var 天赋管理 = 天赋管理器.获取或查找实例();
             if (天赋管理 == null) return;
 
@@ -466,7 +466,7 @@ public partial class character : CharacterBase
         try
         {
             // 非玩家队伍且不在玩家层/复活区/待战区时跳过天赋映射
-            if (角色队伍 != 队伍.角色)
+            if (角色队伍 != 队伍.玩家)
             {
                 Transform 父节点 = transform.parent;
                 if (父节点 != 层级.Instance.玩家层 && 父节点 != 层级.Instance.复活区 && 父节点 != 层级.Instance.待战区)

@@ -109,7 +109,7 @@ public partial class character : CharacterBase
     /// </summary>
     private void 确保原生存列帧视觉层()
     {
-        if (模式 != character.动画模式.原版动画) return;
+        if (模式 != character.动画模式.原生) return;
         if (使用幻化) return;
         if (类型 != character.角色类型.怪物 && 类型 != character.角色类型.BOSS) return;
         if (transform.Find("__幻化外观层") != null) return;
@@ -694,7 +694,7 @@ public partial class character : CharacterBase
 
     private void 同步原生存列帧移动动画()
     {
-        if (模式 != character.动画模式.原版动画) return;
+        if (模式 != character.动画模式.原生) return;
         if (类型 != character.角色类型.怪物 && 类型 != character.角色类型.BOSS) return;
 
         // The threshold scales with scene scale. For example, 场景缩放 2 gives 0.015 × 2 = 0.03 units

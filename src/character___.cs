@@ -450,7 +450,7 @@ public partial class character : CharacterBase
         应用镜世界镜像面板增益(刷新前生命, 刷新前生命上限);
         // Runs last so that load protection overrides the health that the mirror step restored.
         应用读档后满状态保护();
-        if (类型 == character.角色类型.主角 && 刷新前生命上限 > 1 && true_maxHP <= 1)
+        if (类型 == character.角色类型.玩家 && 刷新前生命上限 > 1 && true_maxHP <= 1)
         {
             Debug.LogError($"[生命属性异常] {Cname} 职业={角色职业} 刷新前={刷新前生命}/{刷新前生命上限} " +
                            $"刷新后={true_hp}/{true_maxHP} 战吼加成={战吼攻击加成}/{战吼防御加成} 血怒加成={血怒攻击加成}/{血怒暴伤加成}");
