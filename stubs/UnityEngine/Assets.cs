@@ -68,7 +68,7 @@ namespace UnityEngine
             }
         }
 
-        public Color GetPixel(int x, int y)
+        internal Color GetPixel(int x, int y)
         {
             if (m_Width == 0 || m_Height == 0) return Color.clear;
             x = Mathf.Clamp(x, 0, m_Width - 1);
@@ -265,16 +265,15 @@ namespace UnityEngine
         public bool HasProperty(string name) => name == "_Color" || name == "_MainTex" || props.ContainsKey(name);
 
         public void SetColor(string name, Color value) { props[name] = value; }
-        public Color GetColor(string name) => props.TryGetValue(name, out object v) && v is Color c ? c : (name == "_Color" ? Color.white : Color.clear);
+        private Color GetColor(string name) => props.TryGetValue(name, out object v) && v is Color c ? c : (name == "_Color" ? Color.white : Color.clear);
         public void SetFloat(string name, float value) { props[name] = value; }
         public float GetFloat(string name) => props.TryGetValue(name, out object v) ? (v is float f ? f : v is int i ? i : 0f) : 0f;
         public void SetInt(string name, int value) { props[name] = (float)value; }
         public void SetVector(string name, Vector4 value) { props[name] = value; }
         public void SetTexture(string name, Texture value) { props[name] = value; }
-        public Texture GetTexture(string name) => props.TryGetValue(name, out object v) ? v as Texture : null;
+        private Texture GetTexture(string name) => props.TryGetValue(name, out object v) ? v as Texture : null;
         public void EnableKeyword(string keyword) { keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
 
         // Readies the material for GL drawing; nothing is drawn here.
         public bool SetPass(int pass) => pass == 0;

@@ -100,7 +100,6 @@ namespace UnityEngine
             g.SetActiveNoMessages(o.activeSelf);
             g.layer = o.layer;
             g.tag = o.tag;
-            g.isStatic = o.isStatic;
             g.hideFlags = o.hideFlags;
             map[o] = g;
             if (o.transform is RectTransform) g.EnsureRectTransform();
@@ -133,7 +132,7 @@ namespace UnityEngine
                 bool engineType = t.Assembly == stubs;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsLiteral) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsLiteral) continue;
                     if (!engineType)
                     {
                         if (f.IsInitOnly) continue;
@@ -165,7 +164,7 @@ namespace UnityEngine
             if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract || t.IsPointer) return false;
             if (t.Namespace != null && t.Namespace.StartsWith("System")) return false;
             if (t.IsValueType && (engineType || (t.Assembly == stubs && t.Namespace != null && t.Namespace.StartsWith("UnityEngine")))) return true;
-            return t.IsSerializable;
+            return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
         private static object CopyValue(object v, Dictionary<object, object> map, int depth)

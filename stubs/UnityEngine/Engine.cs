@@ -28,9 +28,6 @@ namespace UnityEngine
         /// Builders of the scenes' objects, by scene name; LoadScene runs the builder of its scene.
         public static readonly Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>();
 
-        /// Scene names in build order, for LoadScene(int) and Scene.buildIndex.
-        public static readonly List<string> BuildScenes = new List<string>();
-
         /// True once Application.Quit has taken effect.
         public static bool HasQuit { get; private set; }
 
@@ -281,7 +278,7 @@ namespace UnityEngine
             MethodInfo m = FindMethod(target.GetType(), message, 0);
             if (m == null) return;
             object r = Call(target, m, null);
-            if (r is IEnumerator routine && target is MonoBehaviour mb && Object.IsAlive(mb)) StartCoroutine(mb, routine, null);
+            if (r is IEnumerator routine && target is MonoBehaviour mb && Object.IsAlive(mb)) StartCoroutine(mb, routine);
         }
 
         private static void Broadcast(string message, bool startedOnly = true)
@@ -450,14 +447,14 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (!Object.IsAlive(owner) || owner.m_GameObject == null || !owner.m_GameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + (Object.IsAlive(owner) ? owner.name : "null") + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine(owner, routine, methodName);
+            var co = new Coroutine(owner, routine);
             coroutines.Add(co);
             Advance(co, false);
             return co;
@@ -519,12 +516,6 @@ namespace UnityEngine
         internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine)
         {
             if (routine != null && routine.owner == owner) routine.done = true;
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine co in coroutines)
-                if (co.owner == owner && co.methodName == methodName) co.done = true;
         }
 
         internal static void StopAllCoroutines(MonoBehaviour owner)

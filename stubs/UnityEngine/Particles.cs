@@ -51,22 +51,11 @@ namespace UnityEngine
                 m_Mode = ParticleSystemCurveMode.Curve; m_ConstantMin = 0f; m_ConstantMax = 0f; m_CurveMultiplier = multiplier; m_CurveMax = curve;
             }
 
-            public ParticleSystemCurveMode mode { get => m_Mode; set => m_Mode = value; }
             public float constant { get => m_ConstantMax; set => m_ConstantMax = value; }
             public float constantMin { get => m_ConstantMin; set => m_ConstantMin = value; }
             public float constantMax { get => m_ConstantMax; set => m_ConstantMax = value; }
+            internal bool IsTwoConstants => m_Mode == ParticleSystemCurveMode.TwoConstants;
             public float curveMultiplier { get => m_CurveMultiplier; set => m_CurveMultiplier = value; }
-            public AnimationCurve curve { get => m_CurveMax; set => m_CurveMax = value; }
-
-            public float Evaluate(float time, float lerpFactor = 1f)
-            {
-                switch (m_Mode)
-                {
-                    case ParticleSystemCurveMode.Constant: return m_ConstantMax;
-                    case ParticleSystemCurveMode.TwoConstants: return Mathf.Lerp(m_ConstantMin, m_ConstantMax, lerpFactor);
-                    default: return (m_CurveMax?.Evaluate(time) ?? 0f) * m_CurveMultiplier;
-                }
-            }
 
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
@@ -94,12 +83,6 @@ namespace UnityEngine
                 m_Mode = ParticleSystemGradientMode.Gradient; m_ColorMin = Color.black; m_ColorMax = Color.black; m_GradientMax = gradient;
             }
 
-            public ParticleSystemGradientMode mode { get => m_Mode; set => m_Mode = value; }
-            public Color color { get => m_ColorMax; set => m_ColorMax = value; }
-            public Color colorMin { get => m_ColorMin; set => m_ColorMin = value; }
-            public Color colorMax { get => m_ColorMax; set => m_ColorMax = value; }
-            public Gradient gradient { get => m_GradientMax; set => m_GradientMax = value; }
-
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
             public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
         }
@@ -118,7 +101,7 @@ namespace UnityEngine
             public MinMaxCurve count { get => m_Count; set => m_Count = value; }
             public short minCount
             {
-                get => (short)(m_Count.mode == ParticleSystemCurveMode.TwoConstants ? m_Count.constantMin : m_Count.constant);
+                get => (short)(m_Count.IsTwoConstants ? m_Count.constantMin : m_Count.constant);
                 set => m_Count = new MinMaxCurve(value, maxCount);
             }
             public short maxCount
@@ -316,8 +299,6 @@ namespace UnityEngine
         // ---- playing ----
 
         public bool isPlaying => m_Playing;
-        public bool isEmitting => m_Emitting;
-        public int particleCount => m_Count;
 
         private IEnumerable<ParticleSystem> Systems(bool withChildren)
         {

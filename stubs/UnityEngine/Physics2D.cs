@@ -250,8 +250,6 @@ namespace UnityEngine
             ignored[layer2, layer1] = ignore;
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored[layer1, layer2];
-
         private static List<Collider2D> Live(int layerMask)
         {
             var list = new List<Collider2D>();

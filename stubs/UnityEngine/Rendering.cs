@@ -38,8 +38,6 @@ namespace UnityEngine
             set => m_Enabled = value;
         }
 
-        public bool isVisible => m_Enabled && gameObject != null && gameObject.activeInHierarchy;
-
         public Material sharedMaterial
         {
             get => m_Materials.Length > 0 ? m_Materials[0] : null;
@@ -150,8 +148,6 @@ namespace UnityEngine
             m_Positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index) => m_Positions[index];
-
         public void SetPositions(Vector3[] positions)
         {
             int n = Math.Min(positions.Length, m_Positions.Length);
@@ -210,11 +206,10 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
+        // false: perspective with Unity's default 60 degree field of view
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float aspect => Screen.height == 0 ? 1f : (float)Screen.width / Screen.height;
 
         // The enabled camera tagged "MainCamera".
@@ -231,7 +226,7 @@ namespace UnityEngine
             }
         }
 
-        private float HalfHeightAt(float depth) => orthographic ? orthographicSize : Math.Abs(depth) * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+        private float HalfHeightAt(float depth) => orthographic ? orthographicSize : Math.Abs(depth) * (float)Math.Tan(30f * Mathf.Deg2Rad);
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
@@ -304,7 +299,6 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 
     public class CanvasRenderer : Component

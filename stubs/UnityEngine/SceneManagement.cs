@@ -19,11 +19,8 @@ namespace UnityEngine.SceneManagement
 
         public int handle => m_Handle;
         public string name => SceneManager.NameOf(m_Handle);
-        public string path => name.Length == 0 ? "" : "Assets/Scenes/" + name + ".unity";
-        public int buildIndex => m_Handle == SceneManager.dontDestroyOnLoadHandle ? -1 : Engine.BuildScenes.IndexOf(name);
         public bool isLoaded => SceneManager.IsLoaded(m_Handle);
         public bool IsValid() => SceneManager.IsLoaded(m_Handle);
-        public int rootCount => GetRootGameObjects().Length;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -59,8 +56,6 @@ namespace UnityEngine.SceneManagement
         static SceneManager() { Reset(); }
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         // The scene new objects go to: the one being built, else the active one.
         internal static int NewObjectHandle => buildingHandle != 0 ? buildingHandle : activeHandle;
@@ -95,15 +90,6 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => new Scene(activeHandle);
 
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!IsLoaded(scene.handle) || scene.handle == dontDestroyOnLoadHandle) return false;
-            Scene old = GetActiveScene();
-            activeHandle = scene.handle;
-            if (old != scene) activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
-
         public static Scene GetSceneAt(int index)
         {
             if (index < 0 || index >= loaded.Count) throw new ArgumentException("Index is out of range.");
@@ -121,27 +107,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             pending.Add(new Pending { name = sceneName, mode = mode, op = new AsyncOperation() });
-        }
-
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(BuildName(sceneBuildIndex), LoadSceneMode.Single);
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(BuildName(sceneBuildIndex), mode);
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-        {
-            var p = new Pending { name = sceneName, mode = mode, op = new AsyncOperation() };
-            pending.Add(p);
-            return p.op;
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(BuildName(sceneBuildIndex), LoadSceneMode.Single);
-
-        private static string BuildName(int index)
-        {
-            if (index < 0 || index >= Engine.BuildScenes.Count) throw new ArgumentException("Scene with build index " + index + " is not in the build list (Engine.BuildScenes).");
-            return Engine.BuildScenes[index];
         }
 
         internal static void RunPendingLoads()
@@ -163,13 +128,10 @@ namespace UnityEngine.SceneManagement
             {
                 foreach (GameObject go in Engine.LiveGameObjects())
                     if (go.m_SceneHandle != dontDestroyOnLoadHandle && go.transform.parent == null) Engine.DestroyNow(go);
-                var left = new List<KeyValuePair<int, string>>(loaded);
                 loaded.Clear();
-                foreach (var kv in left) sceneUnloaded?.Invoke(new Scene(kv.Key));
             }
             int handle = nextHandle++;
             loaded.Add(new KeyValuePair<int, string>(handle, name));
-            Scene oldActive = GetActiveScene();
             if (mode == LoadSceneMode.Single) activeHandle = handle;
             buildingHandle = handle;
             try
@@ -181,7 +143,6 @@ namespace UnityEngine.SceneManagement
                 buildingHandle = 0;
             }
             sceneLoaded?.Invoke(new Scene(handle), mode);
-            if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(oldActive, new Scene(handle));
         }
     }
 }
