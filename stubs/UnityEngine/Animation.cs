@@ -33,8 +33,9 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        [NonSerialized] private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        [NonSerialized] private readonly Dictionary<string, AnimatorControllerParameterType> types = new Dictionary<string, AnimatorControllerParameterType>();
+        [NonSerialized] private readonly Dictionary<int, object> values = new Dictionary<int, object>();
+        [NonSerialized] private readonly Dictionary<int, AnimatorControllerParameterType> types = new Dictionary<int, AnimatorControllerParameterType>();
+        [NonSerialized] private readonly Dictionary<int, string> names = new Dictionary<int, string>();
         [NonSerialized] private int m_State;
         [NonSerialized] private float m_StateTime;
 
@@ -63,15 +64,26 @@ namespace UnityEngine
             get
             {
                 var list = new List<AnimatorControllerParameter>();
-                foreach (var kv in types) list.Add(new AnimatorControllerParameter { name = kv.Key, type = kv.Value });
+                foreach (var kv in types) list.Add(new AnimatorControllerParameter { name = names.TryGetValue(kv.Key, out string n) ? n : kv.Key.ToString(), type = kv.Value });
                 return list.ToArray();
             }
         }
 
-        public void SetBool(string name, bool value) { values[name] = value; types[name] = AnimatorControllerParameterType.Bool; }
-        public bool GetBool(string name) => values.TryGetValue(name, out object v) && v is bool b && b;
-        public void SetTrigger(string name) { values[name] = true; types[name] = AnimatorControllerParameterType.Trigger; }
-        public void ResetTrigger(string name) { if (types.TryGetValue(name, out var t) && t == AnimatorControllerParameterType.Trigger) values[name] = false; }
+        private int Key(string name)
+        {
+            int id = StringToHash(name);
+            names[id] = name;
+            return id;
+        }
+
+        public void SetBool(string name, bool value) => SetBool(Key(name), value);
+        public void SetBool(int id, bool value) { values[id] = value; types[id] = AnimatorControllerParameterType.Bool; }
+        public bool GetBool(string name) => GetBool(StringToHash(name));
+        public bool GetBool(int id) => values.TryGetValue(id, out object v) && v is bool b && b;
+        public void SetTrigger(string name) => SetTrigger(Key(name));
+        public void SetTrigger(int id) { values[id] = true; types[id] = AnimatorControllerParameterType.Trigger; }
+        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
+        public void ResetTrigger(int id) { if (types.TryGetValue(id, out var t) && t == AnimatorControllerParameterType.Trigger) values[id] = false; }
 
         private float Now => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
 
@@ -100,6 +112,7 @@ namespace UnityEngine
         {
             values.Clear();
             types.Clear();
+            names.Clear();
             m_State = 0;
             m_StateTime = Now;
         }

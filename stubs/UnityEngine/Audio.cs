@@ -53,5 +53,7 @@ namespace UnityEngine
 
     public class AudioListener : Behaviour
     {
+        // The global pause of every source (nothing sounds here either way).
+        public static bool pause { get; set; }
     }
 }

@@ -303,7 +303,16 @@ namespace UnityEngine
 
     public class CanvasRenderer : Component
     {
+        private Material m_Material;
+        private Texture m_Texture;
+
         public bool cullTransparentMesh { get; set; }
+
+        public void SetMaterial(Material material, Texture texture)
+        {
+            m_Material = material;
+            m_Texture = texture;
+        }
     }
 
     // Sorting layers by name; only "Default" (id 0) exists until code names another.
