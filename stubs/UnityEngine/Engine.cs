@@ -9,6 +9,7 @@
 //   Engine.Run(n)              n frames; Engine.Run() until Application.Quit
 //   Engine.RunUntil(f, n)      frames until f() holds (at most n)
 //   Engine.Reset()             drops every object and resets time, scenes, input and quitting
+//   Engine.Exceptions          what scripts threw inside the loop (the player logs and goes on)
 //   Engine.SceneBuilders[name] code that builds the objects of a scene when it loads
 //   Engine.RegisterResource, PressKey, ReleaseKey, SetMousePosition, ScrollMouse: what a player
 //   would supply (assets, keyboard, mouse)
@@ -27,6 +28,10 @@ namespace UnityEngine
 
         /// Builders of the scenes' objects, by scene name; LoadScene runs the builder of its scene.
         public static readonly Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>();
+
+        /// What scripts threw in messages, coroutines and Invokes since the last Reset (they are
+        /// logged as well, as the player logs them, unless the game turned logging off).
+        public static readonly List<Exception> Exceptions = new List<Exception>();
 
         /// True once Application.Quit has taken effect.
         public static bool HasQuit { get; private set; }
@@ -126,6 +131,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             destroyQueue.Clear();
+            Exceptions.Clear();
             fixedTime = 0f;
             quitRequested = false;
             HasQuit = false;
@@ -257,6 +263,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
+                Exceptions.Add(e.InnerException ?? e);
                 Debug.LogException(e.InnerException ?? e, target as Object);
                 return null;
             }
@@ -469,7 +476,7 @@ namespace UnityEngine
                 IEnumerator top = co.stack.Peek();
                 bool moved;
                 try { moved = top.MoveNext(); }
-                catch (Exception e) { Debug.LogException(e, co.owner); co.done = true; return; }
+                catch (Exception e) { Exceptions.Add(e); Debug.LogException(e, co.owner); co.done = true; return; }
                 if (co.done) return;
                 if (!moved) { co.stack.Pop(); continue; }
                 object y = top.Current;
