@@ -12,7 +12,7 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        private readonly System.Collections.Generic.List<System.Delegate> calls = new System.Collections.Generic.List<System.Delegate>();
+        [System.NonSerialized] private readonly System.Collections.Generic.List<System.Delegate> calls = new System.Collections.Generic.List<System.Delegate>();
         private int persistentCount;
 
         internal void Add(System.Delegate call) { if (call != null) calls.Add(call); }
