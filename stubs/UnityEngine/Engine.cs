@@ -76,7 +76,7 @@ namespace UnityEngine
             Time.Advance(FrameStep);
             RunPendingStarts();
 
-            while (fixedTime + Time.fixedDeltaTime <= Time.time)
+            while (Time.fixedDeltaTime > 0f && fixedTime + Time.fixedDeltaTime <= Time.time)
             {
                 fixedTime += Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
