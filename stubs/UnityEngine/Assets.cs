@@ -84,6 +84,16 @@ namespace UnityEngine
 
         public Color[] GetPixels() => (Color[])m_Pixels.Clone();
 
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            if (x < 0 || y < 0 || blockWidth < 0 || blockHeight < 0 || x + blockWidth > m_Width || y + blockHeight > m_Height)
+                throw new ArgumentException("Texture rectangle is out of bounds");
+            var block = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+                Array.Copy(m_Pixels, (y + j) * m_Width + x, block, j * blockWidth, blockWidth);
+            return block;
+        }
+
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length != m_Pixels.Length) throw new ArgumentException("Array size must be at least width*height");
