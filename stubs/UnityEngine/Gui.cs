@@ -54,9 +54,7 @@ namespace UnityEngine
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Vertex3(float x, float y, float z) { }
-        public static void Vertex(Vector3 v) { }
         public static void TexCoord2(float x, float y) { }
-        public static void TexCoord(Vector3 v) { }
 
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)
         {

@@ -39,8 +39,6 @@ namespace UnityEngine
 
         public static Vector2 mouseScrollDelta => scrollFrame == Time.frameCount ? scroll : Vector2.zero;
 
-        public static bool anyKey => held.Count > 0;
-
         public static bool anyKeyDown
         {
             get
@@ -55,7 +53,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => upFrame.TryGetValue(key, out int f) && f == Time.frameCount;
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         internal static void Press(KeyCode key)
         {

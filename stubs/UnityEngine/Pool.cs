@@ -28,7 +28,6 @@ namespace UnityEngine.Pool
         }
 
         public int CountAll { get; private set; }
-        public int CountActive => CountAll - CountInactive;
         public int CountInactive => stack.Count;
 
         public T Get()

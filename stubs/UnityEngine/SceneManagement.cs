@@ -116,7 +116,6 @@ namespace UnityEngine.SceneManagement
             pending.Clear();
             foreach (Pending p in batch)
             {
-                if (!p.op.allowSceneActivation) { pending.Add(p); continue; }
                 LoadNow(p.name, p.mode);
                 p.op.Complete();
             }

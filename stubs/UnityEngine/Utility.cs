@@ -91,11 +91,6 @@ namespace UnityEngine
             return c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2");
         }
 
-        public static string ToHtmlStringRGBA(Color color)
-        {
-            Color32 c = color;
-            return c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2") + c.a.ToString("X2");
-        }
     }
 
     public static class StackTraceUtility
