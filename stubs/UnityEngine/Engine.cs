@@ -9,6 +9,7 @@
 //   Engine.Run(n)              n frames; Engine.Run() until Application.Quit
 //   Engine.RunUntil(f, n)      frames until f() holds (at most n)
 //   Engine.Reset()             drops every object and resets time, scenes, input and quitting
+//   Engine.Exceptions          what scripts threw inside the loop (the player logs and goes on)
 //   Engine.SceneBuilders[name] code that builds the objects of a scene when it loads
 //   Engine.RegisterResource, PressKey, ReleaseKey, SetMousePosition, ScrollMouse: what a player
 //   would supply (assets, keyboard, mouse)
@@ -28,8 +29,9 @@ namespace UnityEngine
         /// Builders of the scenes' objects, by scene name; LoadScene runs the builder of its scene.
         public static readonly Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>();
 
-        /// Scene names in build order, for LoadScene(int) and Scene.buildIndex.
-        public static readonly List<string> BuildScenes = new List<string>();
+        /// What scripts threw in messages, coroutines and Invokes since the last Reset (they are
+        /// logged as well, as the player logs them, unless the game turned logging off).
+        public static readonly List<Exception> Exceptions = new List<Exception>();
 
         /// True once Application.Quit has taken effect.
         public static bool HasQuit { get; private set; }
@@ -74,7 +76,7 @@ namespace UnityEngine
             Time.Advance(FrameStep);
             RunPendingStarts();
 
-            while (fixedTime + Time.fixedDeltaTime <= Time.time)
+            while (Time.fixedDeltaTime > 0f && fixedTime + Time.fixedDeltaTime <= Time.time)
             {
                 fixedTime += Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
@@ -129,6 +131,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             destroyQueue.Clear();
+            Exceptions.Clear();
             fixedTime = 0f;
             quitRequested = false;
             HasQuit = false;
@@ -260,6 +263,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
+                Exceptions.Add(e.InnerException ?? e);
                 Debug.LogException(e.InnerException ?? e, target as Object);
                 return null;
             }
@@ -281,7 +285,7 @@ namespace UnityEngine
             MethodInfo m = FindMethod(target.GetType(), message, 0);
             if (m == null) return;
             object r = Call(target, m, null);
-            if (r is IEnumerator routine && target is MonoBehaviour mb && Object.IsAlive(mb)) StartCoroutine(mb, routine, null);
+            if (r is IEnumerator routine && target is MonoBehaviour mb && Object.IsAlive(mb)) StartCoroutine(mb, routine);
         }
 
         private static void Broadcast(string message, bool startedOnly = true)
@@ -450,14 +454,14 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (!Object.IsAlive(owner) || owner.m_GameObject == null || !owner.m_GameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + (Object.IsAlive(owner) ? owner.name : "null") + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine(owner, routine, methodName);
+            var co = new Coroutine(owner, routine);
             coroutines.Add(co);
             Advance(co, false);
             return co;
@@ -472,7 +476,7 @@ namespace UnityEngine
                 IEnumerator top = co.stack.Peek();
                 bool moved;
                 try { moved = top.MoveNext(); }
-                catch (Exception e) { Debug.LogException(e, co.owner); co.done = true; return; }
+                catch (Exception e) { Exceptions.Add(e); Debug.LogException(e, co.owner); co.done = true; return; }
                 if (co.done) return;
                 if (!moved) { co.stack.Pop(); continue; }
                 object y = top.Current;
@@ -519,12 +523,6 @@ namespace UnityEngine
         internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine)
         {
             if (routine != null && routine.owner == owner) routine.done = true;
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine co in coroutines)
-                if (co.owner == owner && co.methodName == methodName) co.done = true;
         }
 
         internal static void StopAllCoroutines(MonoBehaviour owner)
