@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in and the game's singletons are static: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// Each test starts on an empty engine with its own data folder (saves and PlayerPrefs).
+public abstract class GameTest : IDisposable
+{
+    protected readonly string 数据目录;
+
+    protected GameTest()
+    {
+        数据目录 = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable(Application.DataFolderVariable, 数据目录);
+        Engine.Reset();
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        try { Directory.Delete(数据目录, true); } catch (IOException) { }
+    }
+}
