@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// The ui part's jobs: talent points spent change a hero's stats, the codex unlocks entries,
+/// transmog applies a look.
+public class UiTests : GameTest
+{
+    // ---- the scene (no scenes here: built as the main scene holds it) ----
+
+    static void 填充(Component c)
+    {
+        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            if (f.GetValue(c) is UnityEngine.Object o && o != null) continue;
+            if (f.FieldType == typeof(GameObject))
+                f.SetValue(c, new GameObject(f.Name));
+            else if (f.FieldType == typeof(Transform))
+                f.SetValue(c, new GameObject(f.Name).transform);
+            else if (f.FieldType == typeof(TextMeshProUGUI))
+                f.SetValue(c, new GameObject(f.Name).AddComponent<TextMeshProUGUI>());
+            else if (f.FieldType == typeof(Image))
+                f.SetValue(c, new GameObject(f.Name).AddComponent<Image>());
+        }
+    }
+
+    static T 造<T>(Action<T> 设置 = null) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        填充(c);
+        设置?.Invoke(c);
+        go.SetActive(true);
+        return c;
+    }
+
+    /// The hub (层级) and GamePlay, as the main scene holds them.
+    static void 造游戏(Action<层级> 设置 = null)
+    {
+        造<层级>(设置);
+        造<GamePlay>(g =>
+        {
+            g.装备层 = new GameObject("装备层");
+            g.装备层.AddComponent<装备层>();
+            g.套装层 = new GameObject("套装层");
+            g.套装层.AddComponent<套装层>();
+        });
+    }
+
+    static character 造英雄(character.职业 职业, int 等级)
+    {
+        var go = new GameObject("英雄");
+        var c = go.AddComponent<character>();
+        c.类型 = character.角色类型.玩家;
+        c.角色队伍 = character.队伍.玩家;
+        c.角色职业 = 职业;
+        c.Cname = "英雄";
+        c.level = 等级;
+        c.最小物理伤害 = c.最大物理伤害 = 1000;
+        c.防御 = 100;
+        c.maxhp = 1000;
+        return c;
+    }
+
+    // ---- talents ----
+
+    static TalentNode 节点(string id, StatType stat, float value, ModScale scale, int maxRank = 1)
+    {
+        return new TalentNode { id = id, type = TalentNodeType.Attribute, maxRank = maxRank, mods = new[] { new StatMod { stat = stat, value = value, scale = scale } } };
+    }
+
+    /// The warrior's talent graph as the game loads it (Resources/TalentGraphs): a meditation root,
+    /// an attack node beside it, and a far node joined only to the attack node.
+    static TalentGraph 战士天赋图()
+    {
+        var g = ScriptableObject.CreateInstance<TalentGraph>();
+        g.name = "TalentGraph_Warrior";
+        g.career = character.职业.战士;
+        g.nodes.Add(节点("w_meditation", StatType.Defense, 25, ModScale.Flat));
+        g.nodes.Add(节点("w_attack", StatType.PhysicalDamage, 10, ModScale.Percent, 3));
+        g.nodes.Add(节点("w_far", StatType.Hp, 50, ModScale.Percent));
+        g.edges.Add(new Edge { from = "w_meditation", to = "w_attack" });
+        g.edges.Add(new Edge { from = "w_attack", to = "w_far" });
+        Engine.RegisterResource("TalentGraphs/TalentGraph_Warrior", g);
+        return g;
+    }
+
+    /// The talent panel opened for a hero: the hub's attribute frame shows the hero, the manager
+    /// holds the panel, the runtime spawns one node object per graph node from the node prefab.
+    static 天赋UI 打开天赋面板(character 角色)
+    {
+        战士天赋图();
+        造游戏(h => h.单独角色属性框 = 造<大角色属性框>(f => f.对应角色 = 角色));
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+
+        var 预制 = new GameObject("节点");
+        var 项 = 预制.AddComponent<天赋项>();
+        项.icon = 预制.AddComponent<Image>();
+        项.当前点数 = new GameObject("点数").AddComponent<TextMeshProUGUI>();
+        项.学习按钮 = new GameObject("学习");
+        项.学习按钮.AddComponent<Image>();
+        项.学习按钮.AddComponent<Button>();
+        项.学习按钮.transform.SetParent(预制.transform);
+        项.当前点数.transform.SetParent(预制.transform);
+        预制.SetActive(false);
+
+        var 面板 = new GameObject("天赋UI");
+        面板.SetActive(false);
+        var 容器 = new GameObject("天赋容器");
+        容器.AddComponent<RectTransform>();
+        容器.transform.SetParent(面板.transform);
+        var rt = 面板.AddComponent<TalentGraphRuntime>();
+        rt.nodePrefab = 预制;
+        var ui = 面板.AddComponent<天赋UI>();
+        造<天赋管理器>(m => m.天赋UI = ui);
+        面板.SetActive(true);
+        Engine.Step();
+        return ui;
+    }
+
+    static GameObject 学习按钮(天赋UI ui, string id) => ui.天赋容器.Find(id).GetComponent<天赋项>().学习按钮;
+
+    [Fact]
+    public void 天赋加点改变英雄属性()
+    {
+        character 英雄 = 造英雄(character.职业.战士, 10);
+        天赋UI ui = 打开天赋面板(英雄);
+        英雄.刷新被动和装备属性();
+        Assert.Equal(100, 英雄.true_防御);
+        Assert.True(10 == ui.剩余天赋点, $"lv={英雄.level} t={string.Join(",", 英雄.天赋 ?? new List<int>())} ex={string.Join("|", Engine.Exceptions)}");
+
+        EventSystem.current.Click(学习按钮(ui, "w_meditation"));
+        EventSystem.current.Click(学习按钮(ui, "w_attack"));
+
+        Assert.Equal(new List<int> { 1, 1, 0 }, 英雄.天赋);
+        Assert.Equal(125, 英雄.true_防御);
+        Assert.Equal(1100, 英雄.true_最大物理伤害);
+        Assert.Equal(8, ui.剩余天赋点);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
