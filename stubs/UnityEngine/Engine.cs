@@ -8,7 +8,7 @@
 //   Engine.Step()              one frame; Time advances by Engine.FrameStep (scaled by Time.timeScale)
 //   Engine.Run(n)              n frames; Engine.Run() until Application.Quit
 //   Engine.RunUntil(f, n)      frames until f() holds (at most n)
-//   Engine.Reset()             drops every object and resets time, scenes, input and quitting
+//   Engine.Reset()             drops every object and resets time, scenes, resources, input, quitting
 //   Engine.Exceptions          what scripts threw inside the loop (the player logs and goes on)
 //   Engine.SceneBuilders[name] code that builds the objects of a scene when it loads
 //   Engine.RegisterResource, PressKey, ReleaseKey, SetMousePosition, ScrollMouse: what a player
@@ -116,7 +116,8 @@ namespace UnityEngine
             return condition();
         }
 
-        /// Drops every object (without messages) and resets time, scenes, input and quitting.
+        /// Drops every object (without messages) and resets time, scenes and their builders, registered
+        /// resources, input, screen, logging and quitting; PlayerPrefs are read again from the data folder.
         public static void Reset()
         {
             foreach (GameObject go in gameObjects)
@@ -139,7 +140,12 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             SceneManager.Reset();
+            SceneBuilders.Clear();
+            Resources.registered.Clear();
             PlayerPrefs.Reload();
+            Physics2D.Reset();
+            AudioListener.pause = false;
+            Debug.unityLogger.logEnabled = true;
         }
 
         internal static void RequestQuit() { quitRequested = true; }

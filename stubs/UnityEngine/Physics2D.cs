@@ -250,6 +250,8 @@ namespace UnityEngine
             ignored[layer2, layer1] = ignore;
         }
 
+        internal static void Reset() { Array.Clear(ignored, 0, ignored.Length); }
+
         private static List<Collider2D> Live(int layerMask)
         {
             var list = new List<Collider2D>();
