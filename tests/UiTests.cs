@@ -43,7 +43,7 @@ public class UiTests : GameTest
     /// The hub (层级) and GamePlay, as the main scene holds them.
     static void 造游戏(Action<层级> 设置 = null)
     {
-        造<层级>(设置);
+        造<层级>(h => { h.设置UI.AddComponent<设置UI>(); 设置?.Invoke(h); });
         造<GamePlay>(g =>
         {
             g.装备层 = new GameObject("装备层");
@@ -56,6 +56,7 @@ public class UiTests : GameTest
     static character 造英雄(character.职业 职业, int 等级)
     {
         var go = new GameObject("英雄");
+        go.SetActive(false); // in the roster, not on the field
         var c = go.AddComponent<character>();
         c.类型 = character.角色类型.玩家;
         c.角色队伍 = character.队伍.玩家;
@@ -96,7 +97,7 @@ public class UiTests : GameTest
     static 天赋UI 打开天赋面板(character 角色)
     {
         战士天赋图();
-        造游戏(h => h.单独角色属性框 = 造<大角色属性框>(f => f.对应角色 = 角色));
+        造<层级>(h => h.单独角色属性框 = 造<大角色属性框>(f => f.对应角色 = 角色));
         new GameObject("EventSystem").AddComponent<EventSystem>();
 
         var 预制 = new GameObject("节点");
@@ -133,7 +134,7 @@ public class UiTests : GameTest
         天赋UI ui = 打开天赋面板(英雄);
         英雄.刷新被动和装备属性();
         Assert.Equal(100, 英雄.true_防御);
-        Assert.True(10 == ui.剩余天赋点, $"lv={英雄.level} t={string.Join(",", 英雄.天赋 ?? new List<int>())} ex={string.Join("|", Engine.Exceptions)}");
+        Assert.Equal(10, ui.剩余天赋点);
 
         EventSystem.current.Click(学习按钮(ui, "w_meditation"));
         EventSystem.current.Click(学习按钮(ui, "w_attack"));
@@ -143,5 +144,27 @@ public class UiTests : GameTest
         Assert.Equal(1100, 英雄.true_最大物理伤害);
         Assert.Equal(8, ui.剩余天赋点);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 未连通或点数不够的天赋不能加点()
+    {
+        character 英雄 = 造英雄(character.职业.战士, 4);
+        天赋UI ui = 打开天赋面板(英雄);
+        // The learn handler itself refuses, whatever the button shows.
+        void 点(string id) => 学习按钮(ui, id).GetComponent<Button>().onClick.Invoke();
+
+        点("w_attack");                       // nothing learned yet: only meditation is open
+        Assert.Equal(new List<int> { 0, 0, 0 }, 英雄.天赋);
+        点("w_meditation");
+        点("w_far");                          // joined only to w_attack, which has no points
+        Assert.Equal(new List<int> { 1, 0, 0 }, 英雄.天赋);
+        点("w_attack");
+        点("w_attack");                       // rank 2 costs 3 in all: 1 + 3 = 4 = level
+        Assert.Equal(new List<int> { 1, 2, 0 }, 英雄.天赋);
+        Assert.Equal(0, ui.剩余天赋点);
+        点("w_far");                          // open now, but no point left
+        Assert.Equal(new List<int> { 1, 2, 0 }, 英雄.天赋);
+        Assert.Equal(1200, 英雄.true_最大物理伤害);
     }
 }
