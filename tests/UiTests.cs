@@ -167,4 +167,44 @@ public class UiTests : GameTest
         Assert.Equal(new List<int> { 1, 2, 0 }, 英雄.天赋);
         Assert.Equal(1200, 英雄.true_最大物理伤害);
     }
+
+    // ---- the codex ----
+
+    static 图鉴管理器 启动图鉴()
+    {
+        图鉴管理器.Instance = null;
+        var m = new GameObject("图鉴管理器").AddComponent<图鉴管理器>();
+        Engine.Step(); // Start loads the unlocks from the system save
+        return m;
+    }
+
+    [Fact]
+    public void 获得装备解锁图鉴并在下次启动时保留()
+    {
+        图鉴管理器 图鉴 = 启动图鉴();
+        var 剑 = new GameObject("剑").AddComponent<EquipBase>();
+        剑.装备名字 = "旅者之剑";
+        剑.套装 = EquipBase.装备套装.魔术师;
+
+        图鉴解锁触发器.触发装备解锁(剑.gameObject);
+        Assert.True(图鉴.是否已解锁("旅者之剑", 图鉴base.图鉴类型.装备));
+        Assert.True(图鉴.是否已解锁("魔术师", 图鉴base.图鉴类型.套装));
+
+        Engine.Reset(); // the next start
+        图鉴 = 启动图鉴();
+        Assert.True(图鉴.是否已解锁装备("旅者之剑"));
+        Assert.True(图鉴.是否已解锁套装("魔术师"));
+        Assert.False(图鉴.是否已解锁装备("别的剑"));
+    }
+
+    [Fact]
+    public void 旧系统存档的图鉴迁移到主存档()
+    {
+        ES3.Save("图鉴_已解锁装备", new List<string> { "旧剑" }, new ES3Settings("系统存档.es3"));
+        ES3.Save("图鉴_已解锁职业", new List<int> { (int)character.职业.法师 }, new ES3Settings("系统存档.es3"));
+        图鉴管理器 图鉴 = 启动图鉴();
+        Assert.True(图鉴.是否已解锁装备("旧剑"));
+        Assert.True(图鉴.是否已解锁职业(character.职业.法师));
+        Assert.True(ES3.KeyExists("图鉴_已解锁装备")); // saved again where the game now reads it
+    }
 }
