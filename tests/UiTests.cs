@@ -207,4 +207,67 @@ public class UiTests : GameTest
         Assert.True(图鉴.是否已解锁职业(character.职业.法师));
         Assert.True(ES3.KeyExists("图鉴_已解锁装备")); // saved again where the game now reads it
     }
+
+    // ---- transmog ----
+
+    /// The save system holding slot 1 with the hero's record (not woken: only its data is used).
+    static 角色存档 存档中的英雄(character 英雄)
+    {
+        var 存档go = new GameObject("存档");
+        存档go.SetActive(false);
+        var 存档 = 存档go.AddComponent<存档>();
+        存档.序号 = 0;
+        存档.存档1 = new 存档类();
+        var 记录 = new 角色存档 { Cname = 英雄.Cname, 角色ID = 英雄.角色ID, 角色职业 = 英雄.角色职业 };
+        存档.存档1.玩家区 = new List<角色存档> { 记录 };
+        层级.Instance.存档 = 存档;
+        return 记录;
+    }
+
+    static 幻化base 幻化(string id, params character.职业[] 职业)
+    {
+        var 外观 = new GameObject("外观_" + id);
+        外观.AddComponent<SpriteRenderer>();
+        外观.SetActive(false);
+        var h = new GameObject(id).AddComponent<幻化base>();
+        h.幻化ID = id;
+        h.幻化预制体 = 外观;
+        h.适配职业.AddRange(职业);
+        return h;
+    }
+
+    [Fact]
+    public void 幻化应用到英雄的存档和外观()
+    {
+        造游戏();
+        character 英雄 = 造英雄(character.职业.法师, 10);
+        英雄.角色ID = 7;
+        var 原身 = new GameObject("身体");
+        原身.AddComponent<SpriteRenderer>();
+        原身.transform.SetParent(英雄.transform);
+        角色存档 记录 = 存档中的英雄(英雄);
+        var 管理 = new GameObject("幻化管理器").AddComponent<幻化管理器>();
+
+        Assert.True(管理.应用幻化(英雄, 幻化("幻化_火法师", character.职业.法师)));
+
+        Assert.True(记录.使用幻化);
+        Assert.Equal("幻化_火法师", 记录.当前幻化ID);
+        Assert.True(英雄.使用幻化);
+        Assert.False(原身.activeSelf);
+        Assert.NotNull(英雄.transform.Find("__幻化外观层"));
+    }
+
+    [Fact]
+    public void 幻化不适配职业或无存档时拒绝()
+    {
+        造游戏();
+        character 英雄 = 造英雄(character.职业.法师, 10);
+        var 管理 = new GameObject("幻化管理器").AddComponent<幻化管理器>();
+        Assert.False(管理.可以应用幻化(英雄, 幻化("幻化_魅魔", character.职业.法师), out string 原因));
+        Assert.StartsWith("找不到角色存档", 原因);
+
+        角色存档 记录 = 存档中的英雄(英雄);
+        Assert.False(管理.应用幻化(英雄, 幻化("幻化_白毛修女", character.职业.牧师)));
+        Assert.False(记录.使用幻化);
+    }
 }
