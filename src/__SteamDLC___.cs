@@ -325,7 +325,7 @@ public class 增强SteamDLC检测器 : MonoBehaviour
             }
 
             var 反射方法 = typeof(SteamManager).GetMethod("EnsureInitialized",
-                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, null, Type.EmptyTypes, null);
 
             if (反射方法 != null)
             {

@@ -245,7 +245,7 @@ public class 增强Steam状态管理器 : MonoBehaviour
         try
         {
             var 反射方法 = typeof(SteamManager).GetMethod("EnsureInitialized",
-                BindingFlags.NonPublic | BindingFlags.Static);
+                BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null);
 
             if (反射方法 != null)
             {
@@ -262,7 +262,7 @@ public class 增强Steam状态管理器 : MonoBehaviour
         try
         {
             var 反射方法 = typeof(SteamManager).GetMethod("Shutdown",
-                BindingFlags.NonPublic | BindingFlags.Static);
+                BindingFlags.Public | BindingFlags.Static);
 
             if (反射方法 != null)
             {
