@@ -92,4 +92,80 @@ public class BossesTests : GameTest
         Assert.True(检测.宽松检测DLC是否已购买(支持者包));
         Assert.False(检测.宽松检测DLC是否已购买(4539660u));
     }
+
+    // ---- legendary bosses ----
+
+    static void 填充(Component c)
+    {
+        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            if (f.GetValue(c) is UnityEngine.Object o && o != null) continue;
+            if (f.FieldType == typeof(GameObject))
+                f.SetValue(c, new GameObject(f.Name));
+            else if (f.FieldType == typeof(Transform))
+                f.SetValue(c, new GameObject(f.Name).transform);
+            else if (f.FieldType == typeof(TextMeshProUGUI))
+                f.SetValue(c, new GameObject(f.Name).AddComponent<TextMeshProUGUI>());
+        }
+    }
+
+    static T 造<T>(Action<T> 设置 = null) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        填充(c);
+        设置?.Invoke(c);
+        go.SetActive(true);
+        return c;
+    }
+
+    /// The dragon in extreme mode, tier 1, as the anchor sets it up for a fight.
+    static 传奇BOSS_龙 极境龙()
+    {
+        造<层级>(h => h.设置UI.AddComponent<设置UI>());
+        var go = new GameObject("大肌霸龙");
+        go.SetActive(false);
+        var 龙 = go.AddComponent<传奇BOSS_龙>();
+        龙.角色队伍 = character.队伍.怪物;
+        龙.是极境模式 = true;
+        龙.极境档位 = 1;
+        龙.true_maxHP = 龙.maxhp = 1000000;
+        龙.true_hp = 龙.hp = 1000000;
+        龙.应用极境运行时配置();
+        return 龙;
+    }
+
+    [Fact]
+    public void 极境传奇BOSS倒下后复活一次()
+    {
+        传奇BOSS_龙 龙 = 极境龙();
+        Assert.Equal(1, 龙.极境复活次数上限);
+
+        龙.true_hp = 0;
+        龙.开始死亡();
+        Assert.Equal(245000, 龙.true_hp);           // tier 1 refills 24.5%
+        Assert.Equal(245000, 龙.hp);
+        Assert.NotEqual(角色状态.死亡, 龙.状态);
+
+        龙.true_hp = 0;
+        龙.开始死亡();                               // the single revive is spent
+        Assert.Equal(0, 龙.true_hp);
+        Assert.Equal(1, 龙._极境已复活次数);
+    }
+
+    [Fact]
+    public void 非极境传奇BOSS不复活_仍有生命时不死()
+    {
+        传奇BOSS_龙 龙 = 极境龙();
+        龙.开始死亡();                               // still at full HP: ignored
+        Assert.Equal(1000000, 龙.true_hp);
+        龙.是极境模式 = false;
+        龙.应用极境运行时配置();
+        龙.true_hp = 0;
+        龙.开始死亡();
+        Assert.Equal(0, 龙.true_hp);
+        Assert.Equal(0, 龙._极境已复活次数);
+        Assert.True(龙.免疫秒杀与处决);
+    }
 }
