@@ -1,11 +1,13 @@
 // Stand-in for UnityEngine.UI's graphics (Graphic, MaskableGraphic, Image, Text, VertexHelper) and
 // UnityEngine.UIVertex: they hold what code sets (colour, material, sprite, fill, raycast target,
 // text); nothing is drawn, so the dirty flags are no-ops and a VertexHelper only collects what
-// OnPopulateMesh puts in it.
+// OnPopulateMesh puts in it. A Graphic requires a RectTransform, so adding one to a plain object
+// turns its Transform into a RectTransform.
 using System.Collections.Generic;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : EventSystems.UIBehaviour
     {
         private static Material s_DefaultGraphicMaterial;

@@ -1,7 +1,8 @@
 // Stand-in for the Unity player's frame loop (there is no engine here): the live objects, the
 // messages (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, ...)
 // found by reflection on each script's methods, private ones too, coroutines, Invoke, the end-of-
-// frame Destroy queue, scene loading and quitting.
+// frame Destroy queue, scene loading and quitting; after each FixedUpdate the 2D physics step
+// (Physics2D.Step: bodies move by velocity, trigger and collision messages).
 //
 // A start program or a test drives it:
 //   Engine.Boot("Scene")       runs the [RuntimeInitializeOnLoadMethod] methods and loads the scene
@@ -80,6 +81,7 @@ namespace UnityEngine
             {
                 fixedTime += Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
+                Physics2D.Step(Time.fixedDeltaTime);
             }
 
             Broadcast("Update");
@@ -292,6 +294,23 @@ namespace UnityEngine
             if (m == null) return;
             object r = Call(target, m, null);
             if (r is IEnumerator routine && target is MonoBehaviour mb && Object.IsAlive(mb)) StartCoroutine(mb, routine);
+        }
+
+        /// Calls a physics message (OnTriggerEnter2D(Collider2D), OnCollisionStay2D(Collision2D), ...)
+        /// on every script of the object, disabled ones too, as Unity does; a handler may omit the
+        /// parameter, and one that answers an IEnumerator runs as a coroutine.
+        internal static void SendContactMessage(GameObject go, string message, object arg)
+        {
+            foreach (Component c in go.components.ToArray())
+            {
+                if (!(c is MonoBehaviour mb) || c.m_Destroyed) continue;
+                MethodInfo m = FindMethod(c.GetType(), message, 1);
+                object[] args = null;
+                if (m != null && m.GetParameters()[0].ParameterType.IsInstanceOfType(arg)) args = new[] { arg };
+                else if ((m = FindMethod(c.GetType(), message, 0)) == null) continue;
+                object r = Call(c, m, args);
+                if (r is IEnumerator routine && Object.IsAlive(mb) && go.activeInHierarchy) StartCoroutine(mb, routine);
+            }
         }
 
         private static void Broadcast(string message, bool startedOnly = true)

@@ -1,8 +1,14 @@
 // Stand-in for UnityEngine's 2D physics (Collider2D and its kinds, Rigidbody2D, Collision2D,
 // RaycastHit2D, ContactFilter2D, Physics2D). Colliders and bodies hold their values; the
 // queries (OverlapCircle, OverlapPoint, Raycast) test the shapes of the enabled colliders on
-// active objects for real (boxes and capsules by their axis-aligned bounds). There is no
-// simulation step: bodies do not move by themselves and no collision or trigger messages are sent.
+// active objects for real (boxes and capsules by their axis-aligned bounds). The frame loop runs
+// a simple step after each FixedUpdate (Physics2D.Step): simulated bodies that are not Static move
+// by their velocity (no gravity, damping or pushing apart: nothing here stops a fall), then every
+// pair of overlapping colliders that Unity would let meet (a non-Static body on one side for a
+// trigger, a Dynamic one for a collision; layer matrix and excludeLayers honoured) gets
+// OnTriggerEnter2D/Stay2D/Exit2D or OnCollisionEnter2D/Stay2D/Exit2D on the scripts of both
+// objects (and of a body's object above them), disabled scripts too; a collider that is disabled
+// or destroyed ends its contacts at once.
 using System;
 using System.Collections.Generic;
 
@@ -55,6 +61,19 @@ namespace UnityEngine
         }
 
         internal virtual bool OverlapCircle(Vector2 center, float radius) => (ClosestPoint(center) - center).sqrMagnitude <= radius * radius;
+
+        // The corners of the shape, world space (the bounds' corners but for polygons).
+        internal virtual Vector2[] Outline()
+        {
+            Bounds b = bounds;
+            return new[] { new Vector2(b.min.x, b.min.y), new Vector2(b.max.x, b.min.y), new Vector2(b.max.x, b.max.y), new Vector2(b.min.x, b.max.y) };
+        }
+
+        // The body the collider moves with: a Rigidbody2D on its object or the nearest one above.
+        internal Rigidbody2D Body => gameObject == null ? null : gameObject.GetComponentInParent<Rigidbody2D>(true);
+
+        // Called by the frame loop when the collider is disabled, its object deactivated or destroyed.
+        private void OnDisable() { Physics2D.EndContacts(this); }
     }
 
     public class BoxCollider2D : Collider2D
@@ -75,7 +94,7 @@ namespace UnityEngine
     {
         public float radius { get; set; } = 0.5f;
 
-        private float WorldRadius
+        internal float WorldRadius
         {
             get
             {
@@ -128,6 +147,8 @@ namespace UnityEngine
             for (int i = 0; i < w.Length; i++) w[i] = transform == null ? m_Points[i] + offset : (Vector2)transform.TransformPoint(m_Points[i] + offset);
             return w;
         }
+
+        internal override Vector2[] Outline() => WorldPoints();
 
         public override Bounds bounds
         {
@@ -250,7 +271,146 @@ namespace UnityEngine
             ignored[layer2, layer1] = ignore;
         }
 
-        internal static void Reset() { Array.Clear(ignored, 0, ignored.Length); }
+        internal static void Reset()
+        {
+            Array.Clear(ignored, 0, ignored.Length);
+            contacts.Clear();
+        }
+
+        // ---- the step: bodies move by their velocity, then contacts begin, last and end ----
+
+        private sealed class Contact
+        {
+            public Collider2D a, b;
+            public bool trigger, seen;
+        }
+
+        // Keyed by the two colliders' creation order, the lower first.
+        private static readonly Dictionary<(long, long), Contact> contacts = new Dictionary<(long, long), Contact>();
+
+        private static (long, long) Key(Collider2D a, Collider2D b) => a.m_Order < b.m_Order ? (a.m_Order, b.m_Order) : (b.m_Order, a.m_Order);
+
+        internal static void Step(float dt)
+        {
+            foreach (Object o in Object.FindAll(typeof(Rigidbody2D), false))
+            {
+                var rb = (Rigidbody2D)o;
+                if (!rb.simulated || rb.bodyType == RigidbodyType2D.Static) continue;
+                Vector2 v = rb.linearVelocity;
+                if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0f;
+                if ((rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0f;
+                if (v.x != 0f || v.y != 0f) rb.position += v * dt;
+            }
+
+            var live = new List<Collider2D>();
+            var bodies = new List<Rigidbody2D>();
+            foreach (Object o in Object.FindAll(typeof(Collider2D), false))
+            {
+                var c = (Collider2D)o;
+                if (!c.enabled) continue;
+                Rigidbody2D rb = c.Body;
+                if (rb != null && !rb.simulated) continue;
+                live.Add(c);
+                bodies.Add(rb);
+            }
+
+            var events = new List<KeyValuePair<Contact, string>>();
+            foreach (Contact k in contacts.Values) k.seen = false;
+            for (int i = 0; i < live.Count; i++)
+            {
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    Collider2D a = live[i], b = live[j];
+                    Rigidbody2D ra = bodies[i], rbb = bodies[j];
+                    if (ra != null && ReferenceEquals(ra, rbb)) continue;
+                    bool trigger = a.isTrigger || b.isTrigger;
+                    RigidbodyType2D ta = ra == null ? RigidbodyType2D.Static : ra.bodyType, tb = rbb == null ? RigidbodyType2D.Static : rbb.bodyType;
+                    if (trigger ? ta == RigidbodyType2D.Static && tb == RigidbodyType2D.Static : ta != RigidbodyType2D.Dynamic && tb != RigidbodyType2D.Dynamic) continue;
+                    int la = a.gameObject.layer, lb = b.gameObject.layer;
+                    if (ignored[la, lb] || Excludes(a, ra, lb) || Excludes(b, rbb, la) || !Touch(a, b)) continue;
+                    (long, long) key = Key(a, b);
+                    if (contacts.TryGetValue(key, out Contact k) && k.trigger == trigger)
+                    {
+                        k.seen = true;
+                        events.Add(new KeyValuePair<Contact, string>(k, "Stay2D"));
+                        continue;
+                    }
+                    if (k != null) events.Add(new KeyValuePair<Contact, string>(k, "Exit2D"));
+                    k = new Contact { a = a, b = b, trigger = trigger, seen = true };
+                    contacts[key] = k;
+                    events.Add(new KeyValuePair<Contact, string>(k, "Enter2D"));
+                }
+            }
+            var ended = new List<(long, long)>();
+            foreach (KeyValuePair<(long, long), Contact> e in contacts)
+                if (!e.Value.seen) { ended.Add(e.Key); events.Add(new KeyValuePair<Contact, string>(e.Value, "Exit2D")); }
+            foreach ((long, long) key in ended) contacts.Remove(key);
+
+            foreach (KeyValuePair<Contact, string> e in events)
+            {
+                Contact k = e.Key;
+                // A script earlier in the list may have ended the contact (disabled or destroyed a side).
+                if (e.Value != "Exit2D" && (!contacts.TryGetValue(Key(k.a, k.b), out Contact now) || now != k)) continue;
+                Send(k, e.Value);
+            }
+        }
+
+        private static bool Excludes(Collider2D c, Rigidbody2D rb, int otherLayer) =>
+            (c.excludeLayers & (1 << otherLayer)) != 0 || (rb != null && (rb.excludeLayers & (1 << otherLayer)) != 0);
+
+        // Whether two shapes overlap: circles exactly, polygons by their corners and edges, boxes
+        // and capsules by their bounds.
+        internal static bool Touch(Collider2D a, Collider2D b)
+        {
+            Bounds ba = a.bounds, bb = b.bounds;
+            if (ba.min.x > bb.max.x || bb.min.x > ba.max.x || ba.min.y > bb.max.y || bb.min.y > ba.max.y) return false;
+            if (a is CircleCollider2D ca) return b.OverlapCircle(ca.Center, ca.WorldRadius);
+            if (b is CircleCollider2D cb) return a.OverlapCircle(cb.Center, cb.WorldRadius);
+            if (!(a is PolygonCollider2D) && !(b is PolygonCollider2D)) return true;
+            Vector2[] pa = a.Outline(), pb = b.Outline();
+            foreach (Vector2 p in pa) if (b.OverlapPoint(p)) return true;
+            foreach (Vector2 p in pb) if (a.OverlapPoint(p)) return true;
+            for (int i = 0, i0 = pa.Length - 1; i < pa.Length; i0 = i++)
+                for (int j = 0, j0 = pb.Length - 1; j < pb.Length; j0 = j++)
+                    if (Cross(pa[i0], pa[i], pb[j0], pb[j])) return true;
+            return false;
+        }
+
+        private static float Side(Vector2 o, Vector2 a, Vector2 b) => (a.x - o.x) * (b.y - o.y) - (a.y - o.y) * (b.x - o.x);
+
+        private static bool Cross(Vector2 p1, Vector2 p2, Vector2 q1, Vector2 q2) =>
+            Side(p1, p2, q1) * Side(p1, p2, q2) <= 0f && Side(q1, q2, p1) * Side(q1, q2, p2) <= 0f;
+
+        // Ends the contacts of a collider that is disabled, deactivated or destroyed.
+        internal static void EndContacts(Collider2D c)
+        {
+            if (contacts.Count == 0) return;
+            var ended = new List<KeyValuePair<(long, long), Contact>>();
+            foreach (KeyValuePair<(long, long), Contact> e in contacts)
+                if (ReferenceEquals(e.Value.a, c) || ReferenceEquals(e.Value.b, c)) ended.Add(e);
+            foreach (KeyValuePair<(long, long), Contact> e in ended)
+            {
+                contacts.Remove(e.Key);
+                Send(e.Value, "Exit2D");
+            }
+        }
+
+        // The message to the scripts of each side about the other side.
+        private static void Send(Contact k, string phase)
+        {
+            string message = (k.trigger ? "OnTrigger" : "OnCollision") + phase;
+            SendTo(k.a, k.b, message, k.trigger);
+            SendTo(k.b, k.a, message, k.trigger);
+        }
+
+        private static void SendTo(Collider2D self, Collider2D other, string message, bool trigger)
+        {
+            if (self.m_Destroyed || self.gameObject == null) return;
+            object arg = trigger ? (object)other : new Collision2D { collider = other };
+            Engine.SendContactMessage(self.gameObject, message, arg);
+            Rigidbody2D rb = self.Body;
+            if (rb != null && rb.gameObject != self.gameObject) Engine.SendContactMessage(rb.gameObject, message, arg);
+        }
 
         private static List<Collider2D> Live(int layerMask)
         {
