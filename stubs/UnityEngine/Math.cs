@@ -684,7 +684,8 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        private static readonly string[] builtIn = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        private static string[] names;
         private int m_Mask;
 
         public int value { get => m_Mask; set => m_Mask = value; }
@@ -692,11 +693,27 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
-        // The project's layers are not shipped; the built-in ones answer, others answer -1.
+        // The built-in layers and the project's own, read from "TagManager.txt" beside the program
+        // (lines "number name", as the project's settings name them); an unknown name answers -1.
         public static int NameToLayer(string layerName)
         {
-            for (int i = 0; i < names.Length; i++) if (names[i].Length > 0 && names[i] == layerName) return i;
+            if (names == null) names = LoadNames();
+            for (int i = 0; i < names.Length; i++) if (!string.IsNullOrEmpty(names[i]) && names[i] == layerName) return i;
             return -1;
+        }
+
+        private static string[] LoadNames()
+        {
+            string[] all = new string[32];
+            builtIn.CopyTo(all, 0);
+            string file = System.IO.Path.Combine(System.AppContext.BaseDirectory, "TagManager.txt");
+            if (!System.IO.File.Exists(file)) return all;
+            foreach (string line in System.IO.File.ReadAllLines(file))
+            {
+                string[] parts = line.Trim().Split(new[] { ' ', '\t' }, 2, System.StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length == 2 && int.TryParse(parts[0], out int layer) && layer >= 8 && layer < 32) all[layer] = parts[1].Trim();
+            }
+            return all;
         }
     }
 }
