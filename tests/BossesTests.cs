@@ -168,4 +168,95 @@ public class BossesTests : GameTest
         Assert.Equal(0, 龙._极境已复活次数);
         Assert.True(龙.免疫秒杀与处决);
     }
+
+    // ---- the DLC reward ----
+
+    static 仓库格子 新格子(string 名字)
+    {
+        var 格 = new GameObject(名字).AddComponent<仓库格子>();
+        格.icon = new GameObject("icon").AddComponent<Image>();
+        格.背景 = new GameObject("背景").AddComponent<Image>();
+        格.空白 = new GameObject("空白").AddComponent<Image>();
+        foreach (var c in new Component[] { 格.icon, 格.背景, 格.空白 }) c.transform.SetParent(格.transform);
+        return 格;
+    }
+
+    /// The hub with its save system (slot 1 loaded), GamePlay with a 12-slot inventory, the drop
+    /// table that finds the supporter pack's equipment in Resources, and the claim button.
+    static DLC奖励领取按钮 领奖场景(out 存档类 玩家存档, out 背包管理 背包)
+    {
+        造<层级>(h => h.设置UI.AddComponent<设置UI>());
+        new GameObject("声音").AddComponent<声音>();
+        var gpGo = new GameObject("GamePlay");
+        gpGo.SetActive(false);
+        new GameObject("仓库1").transform.SetParent(gpGo.transform);
+        var gp = gpGo.AddComponent<GamePlay>();
+        gp.伤害统计面板 = new GameObject("dps");
+        gpGo.SetActive(true);
+        var 容器 = new GameObject("背包容器").transform;
+        for (int i = 0; i < 12; i++) 新格子("格子" + i).transform.SetParent(容器);
+        背包 = new GameObject("背包").AddComponent<背包管理>();
+        背包.背包容器 = 容器;
+        背包.使用物品菜单 = new GameObject("使用物品菜单");
+        背包.限制等级文本 = new GameObject("限制等级").AddComponent<TextMeshProUGUI>();
+        gp.库存管理 = 背包;
+        gp.当前选择仓库 = 1;
+        gp.掉率配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
+        gp.物品管理 = new GameObject("物品管理").AddComponent<物品管理>();
+        gp.物品管理.物品表 = new List<Goodsbase>();
+        foreach (string 名 in new[] { "探险者头盔", "探险者衣服", "探险者裤子", "探险者手套", "探险者鞋子", "旅者之剑", "命运骰子" })
+        {
+            var 装备 = new GameObject(名);
+            装备.SetActive(false);
+            装备.AddComponent<EquipBase>().装备名字 = 名;
+            Engine.RegisterResource("DLC_Equip/" + 名, 装备);
+        }
+
+        var 存档go = new GameObject("存档");
+        存档go.SetActive(false);
+        var 存档 = 存档go.AddComponent<存档>();
+        存档.序号 = 0;
+        存档.存档1 = 玩家存档 = new 存档类();
+        存档go.SetActive(true);
+        层级.Instance.存档 = 存档;
+        增强SteamDLC检测器.确保实例();
+
+        var 按钮go = new GameObject("领取奖励");
+        按钮go.AddComponent<Image>();
+        按钮go.AddComponent<Button>();
+        var 按钮 = 按钮go.AddComponent<DLC奖励领取按钮>();
+        按钮.DLCAppId = 支持者包;
+        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        Engine.Step();
+        Engine.Exceptions.Clear();
+        return 按钮;
+    }
+
+    static int 背包物品数(背包管理 背包)
+    {
+        int n = 0;
+        for (int i = 0; i < 12; i++) if (背包.获取真实仓库格子(i).获取对应物品(1) != null) n++;
+        return n;
+    }
+
+    [Fact]
+    public void DLC奖励未拥有时拒绝_拥有后发放一次()
+    {
+        DLC奖励领取按钮 按钮 = 领奖场景(out 存档类 玩家存档, out 背包管理 背包);
+        UnityEngine.EventSystems.EventSystem.current.Click(按钮.gameObject);
+        Engine.Run(60 * 16);                      // the button waits 15 s for the answer
+        Assert.Equal(0, 背包物品数(背包));
+        Assert.DoesNotContain("DLC奖励_" + 支持者包, 玩家存档.补偿已领取ID);
+        Assert.True(按钮.GetComponent<Button>().interactable);
+
+        SteamStandIn.ClientRunning = true;        // Steam runs and the user owns the pack
+        SteamStandIn.OwnedApps.Add(支持者包);
+        SteamManager.ForceImmediateInitialize();
+        UnityEngine.EventSystems.EventSystem.current.Click(按钮.gameObject);
+        Engine.Run(10);
+        Assert.Equal(7, 背包物品数(背包));
+        Assert.True(玩家存档.已领取支持者包);
+        Assert.Contains("DLC奖励_" + 支持者包, 玩家存档.补偿已领取ID);
+        Assert.False(按钮.gameObject.activeSelf);  // claimed: the button hides
+    }
 }
