@@ -136,10 +136,38 @@ public class BossesTests : GameTest
         return 龙;
     }
 
+    /// The save system holding slot 1 (not woken: only its data is used).
+    static 存档类 存档槽()
+    {
+        var go = new GameObject("存档");
+        go.SetActive(false);
+        var 存档 = go.AddComponent<存档>();
+        存档.序号 = 0;
+        存档.存档1 = new 存档类();
+        层级.Instance.存档 = 存档;
+        return 存档.存档1;
+    }
+
+    static character 英雄()
+    {
+        var go = new GameObject("英雄");
+        go.SetActive(false);
+        var c = go.AddComponent<character>();
+        c.类型 = character.角色类型.玩家;
+        c.角色队伍 = character.队伍.玩家;
+        c.true_hp = c.true_maxHP = 1000;
+        return c;
+    }
+
     [Fact]
-    public void 极境传奇BOSS倒下后复活一次()
+    public void 极境大肌霸龙复活一次_再被击倒后解锁下一个BOSS()
     {
         传奇BOSS_龙 龙 = 极境龙();
+        存档类 存档 = 存档槽();
+        龙.类型 = character.角色类型.BOSS;
+        龙.是传奇BOSS = true;
+        龙.选择难度 = 6;
+        龙.凶手 = 英雄();
         Assert.Equal(1, 龙.极境复活次数上限);
 
         龙.true_hp = 0;
@@ -147,11 +175,32 @@ public class BossesTests : GameTest
         Assert.Equal(245000, 龙.true_hp);           // tier 1 refills 24.5%
         Assert.Equal(245000, 龙.hp);
         Assert.NotEqual(角色状态.死亡, 龙.状态);
+        Assert.False(存档.传奇BOSS_悲伤小丑已解锁);
 
         龙.true_hp = 0;
         龙.开始死亡();                               // the single revive is spent
-        Assert.Equal(0, 龙.true_hp);
+        Assert.Equal(角色状态.死亡, 龙.状态);
         Assert.Equal(1, 龙._极境已复活次数);
+        Assert.True(存档.传奇BOSS_悲伤小丑已解锁);
+        Assert.True(传奇BOSSUI.悲伤小丑已解锁());
+    }
+
+    [Fact]
+    public void 难度不足或玩家未胜时不解锁下一个BOSS()
+    {
+        极境龙();
+        存档类 存档 = 存档槽();
+        var 小丑 = new GameObject("悲伤小丑").AddComponent<传奇BOSS_小丑>();
+        小丑.凶手 = 英雄();
+        传奇BOSSUI.尝试按顺序解锁下一个(小丑, 5);  // below difficulty 6
+        Assert.False(存档.传奇BOSS_毒蛛王已解锁);
+        小丑.凶手 = null;                              // no player killed it, none alive
+        传奇BOSSUI.尝试按顺序解锁下一个(小丑, 6);
+        Assert.False(存档.传奇BOSS_毒蛛王已解锁);
+        小丑.凶手 = 英雄();
+        传奇BOSSUI.尝试按顺序解锁下一个(小丑, 6);
+        Assert.True(存档.传奇BOSS_毒蛛王已解锁);     // clown -> spider king, one step only
+        Assert.False(存档.传奇BOSS_医生已解锁);
     }
 
     [Fact]
@@ -258,5 +307,22 @@ public class BossesTests : GameTest
         Assert.True(玩家存档.已领取支持者包);
         Assert.Contains("DLC奖励_" + 支持者包, 玩家存档.补偿已领取ID);
         Assert.False(按钮.gameObject.activeSelf);  // claimed: the button hides
+    }
+
+    [Fact]
+    public void 极境龙血量降低进入狂暴阶段()
+    {
+        传奇BOSS_龙 龙 = 极境龙();
+        龙.移动速度 = 4f;
+        龙.gameObject.SetActive(true);
+        Engine.Run(3);
+        float 原速 = 龙.true_移动速度;
+        龙.true_hp = 600000;                           // 60%: phase 1
+        Engine.Run(2);
+        float 一阶段 = 龙.true_移动速度;
+        龙.true_hp = 200000;                           // 20%: phase 2
+        Engine.Run(2);
+        Assert.True(原速 < 一阶段 && 一阶段 < 龙.true_移动速度);
+        Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace.Contains("传奇BOSS基类.Update"));
     }
 }
