@@ -106,6 +106,8 @@ public class BossesTests : GameTest
                 f.SetValue(c, new GameObject(f.Name).transform);
             else if (f.FieldType == typeof(TextMeshProUGUI))
                 f.SetValue(c, new GameObject(f.Name).AddComponent<TextMeshProUGUI>());
+            else if (f.FieldType == typeof(Image))
+                f.SetValue(c, new GameObject(f.Name).AddComponent<Image>());
         }
     }
 
@@ -324,5 +326,72 @@ public class BossesTests : GameTest
         Engine.Run(2);
         Assert.True(原速 < 一阶段 && 一阶段 < 龙.true_移动速度);
         Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace.Contains("传奇BOSS基类.Update"));
+    }
+
+    // ---- an outer domain run ----
+
+    static GamePlay 造GamePlay()
+    {
+        new GameObject("声音").AddComponent<声音>();
+        var gpGo = new GameObject("GamePlay");
+        gpGo.SetActive(false);
+        new GameObject("仓库1").transform.SetParent(gpGo.transform);
+        var gp = gpGo.AddComponent<GamePlay>();
+        gp.伤害统计面板 = new GameObject("dps");
+        gpGo.SetActive(true);
+        gp.掉率配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
+        return gp;
+    }
+
+    [Fact]
+    public void 外域法则神殿_条件不足拒绝_进入后按层数定法则刷本域怪物()
+    {
+        造<层级>(h => h.设置UI.AddComponent<设置UI>());
+        GamePlay gp = 造GamePlay();
+        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        地图 地图 = 造<地图>();
+        var 本域怪 = new GameObject("法则守卫");
+        本域怪.SetActive(false);
+        本域怪.AddComponent<Monster>().数量 = 1;
+        var 外域go = new GameObject("外域");
+        外域go.SetActive(false);
+        外域go.transform.SetParent(地图.transform);
+        var 外域 = 外域go.AddComponent<外域管理>();
+        外域.法则神殿按钮 = new GameObject("法则神殿按钮").AddComponent<Button>();
+        外域.法则神殿关卡信息 = new GameObject("法则神殿关卡信息").AddComponent<关卡信息>();
+        外域.法则神殿关卡信息.场景 = 战斗画面.场景.规则神殿;
+        外域.法则神殿怪物.Add(本域怪);
+        外域go.SetActive(true);
+        for (int i = 0; i < 4; i++)
+        {
+            var 佣兵 = 英雄();
+            佣兵.level = 2000;
+            佣兵.套装层 = new GameObject("套装层").AddComponent<套装层>();
+            佣兵.transform.SetParent(层级.Instance.玩家层);
+        }
+        var 战斗 = 层级.Instance.战斗画面;                   // the battle screen, not shown yet
+        战斗.SetActive(false);
+        var zb = 战斗.AddComponent<战斗画面>();
+        Engine.Exceptions.Clear();
+
+        gp.冒险等级 = 3499;                                 // below the entry level
+        UnityEngine.EventSystems.EventSystem.current.Click(外域.法则神殿按钮.gameObject);
+        Assert.Equal(外域管理.外域副本.无, 外域管理.当前副本);
+
+        gp.冒险等级 = 3500;
+        UnityEngine.EventSystems.EventSystem.current.Click(外域.法则神殿按钮.gameObject);
+        Assert.Equal(外域管理.外域副本.法则神殿, 外域管理.当前副本);
+        Assert.Equal(战斗画面.场景.规则神殿, 地图.选择场景);
+
+        // The battle starts on floor 3 of the temple: the spawner takes the temple's monsters.
+        zb.当前场景 = 战斗画面.场景.规则神殿;
+        zb.当前层数 = 3;
+        var 刷怪 = 造<刷怪管理>();
+        刷怪.开始刷怪();
+        Assert.Equal(new List<GameObject> { 本域怪 }, 刷怪.当前刷怪表);
+        Assert.Equal(外域管理.法则类型.时间法则, 外域管理.当前法则);
+        Engine.Run(60 * 2);                                // portals open, then the wave arrives
+        Assert.True(层级.Instance.敌人层.childCount > 0, string.Join("\n", Engine.Exceptions));
+        Assert.StartsWith("法则守卫", 层级.Instance.敌人层.GetChild(0).name);
     }
 }
