@@ -114,4 +114,76 @@ public class BattleTests : GameTest
         Assert.True(b == null, "the bullet is used up");
         Assert.Empty(Engine.Exceptions);
     }
+
+    /// A monster takes at most one hit per 0.2 s: each shot waits that long first.
+    static 子弹Base 射(character 释放人, character 目标)
+    {
+        Engine.Run(13);
+        子弹Base b = 子弹(释放人);
+        b.造成伤害(目标);
+        return b;
+    }
+
+    [Fact]
+    public void 暴击闪避护甲与受击间隔()
+    {
+        var 英雄 = BattleTests.英雄(100);
+        英雄.true_暴击伤害 = 1f;          // x2, above the 1.5 floor
+        英雄.必定暴击次数 = 1;
+        var 怪 = 怪物(100000);
+
+        射(英雄, 怪);
+        Assert.Equal(100000 - 200, 怪.true_hp);
+        Assert.Equal(0, 英雄.必定暴击次数);
+        Assert.Equal(伤害数字.伤害类型.暴击, 游戏.伤害数字层.GetChild(0).GetComponent<伤害数字>().文字类型);
+        子弹(英雄).造成伤害(怪);           // inside the 0.2 s window: nothing
+        Assert.Equal(100000 - 200, 怪.true_hp);
+        射(英雄, 怪);
+        Assert.Equal(100000 - 300, 怪.true_hp);
+
+        // defence 150 halves the hit (k = 150); a huge defence still lets 5% through
+        怪.true_防御 = 150;
+        射(英雄, 怪);
+        Assert.Equal(100000 - 350, 怪.true_hp);
+        怪.true_防御 = 1000000;
+        射(英雄, 怪);
+        Assert.Equal(100000 - 355, 怪.true_hp);
+
+        // dodge above the 70% cap does not count: some hits still land, each whole, and a dodged
+        // bullet is spent all the same
+        怪.true_防御 = 0;
+        怪.true_闪避率 = 5f;
+        long 前 = 怪.true_hp;
+        var 子弹们 = Enumerable.Range(0, 60).Select(_ => 射(英雄, 怪)).ToList();
+        long 命中 = (前 - 怪.true_hp) / 100;
+        Assert.Equal(0, (前 - 怪.true_hp) % 100);
+        Assert.InRange(命中, 3, 40);
+        Engine.Step();
+        Assert.All(子弹们, b => Assert.True(b == null));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 击杀怪物_死亡后给经验并移除()
+    {
+        var 英雄 = BattleTests.英雄(500);
+        英雄.transform.SetParent(场景.玩家层);
+        英雄.maxexp = 1000;
+        var 怪 = 怪物(300);
+        怪.level = 10;
+        怪.transform.SetParent(场景.敌人层);
+        游戏.掉率配置 = new GameObject("掉率").AddComponent<装备掉率配置>();
+        Engine.Step();
+
+        子弹(英雄).造成伤害(怪);
+        Assert.Equal(0, 怪.true_hp);
+        Assert.Equal(角色状态.死亡, 怪.状态);
+        Assert.Same(英雄, 怪.凶手);
+        子弹(英雄).造成伤害(怪);            // the dead take no more hits
+
+        Engine.RunUntil(() => 怪 == null, 300);
+        Assert.True(怪 == null);
+        Assert.Equal(10 * 4 * 5 / 2, 英雄.exp);   // solo: level x4 x2.5
+        Assert.Empty(Engine.Exceptions);
+    }
 }
