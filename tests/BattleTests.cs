@@ -186,4 +186,100 @@ public class BattleTests : GameTest
         Assert.Equal(10 * 4 * 5 / 2, 英雄.exp);   // solo: level x4 x2.5
         Assert.Empty(Engine.Exceptions);
     }
+
+    static GameObject Buff预制体(string 名, Buff.buff类型 类型, Buff.生效形式 形式, Buff.buff形式 触发方式, float 持续 = 0f, long 单次伤害 = 0)
+    {
+        var go = new GameObject(名);
+        go.SetActive(false);
+        var b = go.AddComponent<Buff>();
+        b.buff名 = 名;
+        b.类型 = 类型;
+        b.形式 = 形式;
+        b.触发方式 = 触发方式;
+        b.持续时间 = 持续;
+        b.单次伤害 = 单次伤害;
+        return go;
+    }
+
+    /// A bullet that carries a BuffSkill (as a skill's bullet prefab does).
+    static 子弹Base 带Buff子弹(character 释放人, GameObject buff)
+    {
+        var go = new GameObject("毒箭");
+        go.SetActive(false);
+        var bs = go.AddComponent<BuffSkill>();
+        bs.buff = buff;
+        bs.触发概率 = 1f;
+        var b = go.AddComponent<子弹Base>();
+        b.释放人 = 释放人;
+        b.伤害倍率 = 100;
+        b.穿透 = 1;
+        b.形态 = 子弹Base.子弹形态.直接发射;
+        b.归属技能名 = "毒箭";
+        go.SetActive(true);
+        return b;
+    }
+
+    static Buff[] 身上Buff(character c) => c.debuff.GetComponentsInChildren<Buff>().Where(b => b.gameObject.activeSelf).ToArray();
+
+    [Fact]
+    public void 毒箭上毒_每半秒掉血十五秒后消失()
+    {
+        var 英雄 = BattleTests.英雄(100);
+        var 怪 = 怪物(100000);
+        var 毒 = Buff预制体("中毒", Buff.buff类型.中毒, Buff.生效形式.持续伤害, Buff.buff形式.触发式, 3f, 10);
+        Engine.Step();
+
+        带Buff子弹(英雄, 毒).造成伤害(怪);
+        Assert.Equal(100000 - 100, 怪.true_hp);
+        Buff 中毒 = Assert.Single(身上Buff(怪));
+        Assert.Equal(15f, 中毒.剩余时间);            // damage over time always lasts 15 s
+
+        Engine.Run(63);                               // ~1.05 s: two ticks of 10 + (100 + 0) / 2
+        Assert.Equal(100000 - 100 - 2 * 60, 怪.true_hp);
+        Assert.Equal(100 + 2 * 60, 伤害统计工具.获取运行时角色总伤害(英雄));
+
+        Engine.Run(60 * 15);
+        Assert.Empty(身上Buff(怪));
+        Assert.InRange(100000 - 怪.true_hp, 100 + 28 * 60, 100 + 30 * 60);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void Buff规则_眩晕期间停手到期恢复_同类毒叠层()
+    {
+        var 英雄 = BattleTests.英雄(100);
+        var 怪 = 怪物(100000);
+        var 晕 = Buff预制体("眩晕", Buff.buff类型.眩晕, Buff.生效形式.停止行为, Buff.buff形式.控制式, 1f);
+        var 毒 = Buff预制体("中毒", Buff.buff类型.中毒, Buff.生效形式.持续伤害, Buff.buff形式.触发式, 3f, 10);
+        Engine.Run(60);                               // the monster wakes 0.8 s after Start
+        Assert.True(怪.允许行为);
+
+        var bs = 英雄.gameObject.AddComponent<BuffSkill>();
+        bs.buff = 晕; bs.触发概率 = 1f; bs.目标角色 = 怪.gameObject; bs.释放角色 = 英雄.gameObject;
+        bs.判断触发BUff();
+        Engine.Run(12);
+        Assert.False(怪.允许行为);
+        Engine.Run(36);                               // 0.8 s of the 1 s stun
+        Assert.False(怪.允许行为);
+        Engine.Run(30);
+        Assert.True(怪.允许行为);
+        Assert.Empty(身上Buff(怪));
+
+        // a second poison joins the first: one buff, two stacks, double damage, 30 s
+        bs.buff = 毒;
+        bs.判断触发BUff();
+        bs.判断触发BUff();
+        Buff 中毒 = Assert.Single(身上Buff(怪));
+        Assert.Equal(2, 中毒.层数);
+        Assert.Equal(20, 中毒.单次伤害);
+        Assert.Equal(30f, 中毒.剩余时间);
+
+        // a 0% chance never applies
+        怪.true_hp = 怪.true_maxHP;
+        Engine.Run(600);
+        bs.buff = 晕; bs.触发概率 = 0f;
+        bs.判断触发BUff();
+        Assert.Single(身上Buff(怪));
+        Assert.Empty(Engine.Exceptions);
+    }
 }
