@@ -22,6 +22,10 @@ public class BattleTests : GameTest
                 f.SetValue(c, new GameObject(f.Name).transform);
             else if (f.FieldType == typeof(TextMeshProUGUI))
                 f.SetValue(c, new GameObject(f.Name).AddComponent<TextMeshProUGUI>());
+            else if (f.FieldType == typeof(UnityEngine.UI.Image))
+                f.SetValue(c, new GameObject(f.Name).AddComponent<UnityEngine.UI.Image>());
+            else if (f.FieldType == typeof(System.Collections.Generic.List<GameObject>) && f.GetValue(c) == null)
+                f.SetValue(c, new System.Collections.Generic.List<GameObject>());
         }
     }
 
@@ -280,6 +284,49 @@ public class BattleTests : GameTest
         bs.buff = 晕; bs.触发概率 = 0f;
         bs.判断触发BUff();
         Assert.Single(身上Buff(怪));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 刷怪_每波两队清场后进下一波()
+    {
+        var 怪样 = new GameObject("史莱姆");
+        怪样.SetActive(false);
+        var 样 = 怪样.AddComponent<Monster>();
+        样.类型 = character.角色类型.怪物;
+        样.角色队伍 = character.队伍.怪物;
+        样.数量 = 2;
+        样.level = 1;
+        var 画面 = 场景.战斗画面.AddComponent<战斗画面>();
+        画面.当前场景 = 战斗画面.场景.精灵之森;
+        画面.当前层数 = 1;
+        游戏.掉率配置 = new GameObject("掉率").AddComponent<装备掉率配置>();
+        var 刷 = 造<刷怪管理>(m => m.精灵之森上.Add(怪样));
+        游戏.刷怪 = 刷;
+        var 英雄 = BattleTests.英雄(1000000);
+        英雄.transform.SetParent(场景.玩家层);
+        场景.战斗画面.SetActive(true);                // the map was entered
+        Engine.Step();
+        Engine.Exceptions.Clear();
+
+        画面.开始进入战斗();                          // the 开始冒险 button
+        Engine.Run(60 * 3);
+        Assert.True(游戏.战斗模式);
+        Assert.Equal(5, 刷.总波次);                   // floor 1: 5 waves
+        var 怪们 = 场景.敌人层.GetComponentsInChildren<Monster>().ToArray();
+        Assert.Equal(4, 怪们.Length);                 // two groups of 数量 2
+        Assert.All(怪们, m => Assert.True(m.true_hp > 0 && m.true_hp == m.true_maxHP));
+        Assert.Equal(1, 刷.当前波次);
+
+        英雄.true_最小物理伤害 = 英雄.true_最大物理伤害 = 1000000;   // waking recomputed the stats
+        foreach (var m in 怪们)
+            for (int i = 0; i < 30 && m.true_hp > 0; i++) 射(英雄, m);   // monsters may dodge
+        Assert.All(怪们, m => Assert.Equal(0, m.true_hp));
+        Assert.Equal(1, 刷.当前波次);
+        Engine.Run(60 * 3);                           // the dead leave, then 1 s of an empty field
+        Assert.Equal(2, 刷.当前波次);
+        Engine.Run(60 * 3);
+        Assert.Equal(4, 场景.敌人层.GetComponentsInChildren<Monster>().Count(m => m.状态 != 角色状态.死亡));
         Assert.Empty(Engine.Exceptions);
     }
 }
