@@ -62,6 +62,17 @@ public class BattleTests : GameTest
         Engine.Exceptions.Clear();
     }
 
+    /// A prefab: active itself but kept under an inactive holder, so it runs nothing while its
+    /// copies do.
+    static GameObject 预制体(string 名)
+    {
+        var 库 = GameObject.Find("预制体库") ?? new GameObject("预制体库");
+        库.SetActive(false);
+        var go = new GameObject(名);
+        go.transform.SetParent(库.transform);
+        return go;
+    }
+
     static character 英雄(long 攻击 = 100)
     {
         var go = new GameObject("英雄");
@@ -327,6 +338,47 @@ public class BattleTests : GameTest
         Assert.Equal(2, 刷.当前波次);
         Engine.Run(60 * 3);
         Assert.Equal(4, 场景.敌人层.GetComponentsInChildren<Monster>().Count(m => m.状态 != 角色状态.死亡));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 英雄自动战斗_索敌施法子弹命中()
+    {
+        var 弹 = 预制体("挥砍");
+        var 弹体 = 弹.AddComponent<子弹Base>();
+        弹体.伤害倍率 = 100;
+        弹体.穿透 = 1;
+        弹体.生命周期 = 0.5f;
+        弹体.形态 = 子弹Base.子弹形态.近战;
+        弹.AddComponent<CircleCollider2D>().isTrigger = true;
+        var 技能样 = 预制体("普攻");
+        var 普攻 = 技能样.AddComponent<SkillBase>();
+        普攻.技能名 = "普攻";
+        普攻.技能种类 = SkillBase.种类.普攻;
+        普攻.CDtime = 1f;
+        普攻.子弹 = 弹;
+
+        var 英雄 = BattleTests.英雄(100);
+        英雄.gameObject.AddComponent<Rigidbody2D>();
+        英雄.gameObject.AddComponent<CapsuleCollider2D>();
+        英雄.普攻 = 普攻;
+        英雄.transform.SetParent(场景.玩家层);
+        var 怪 = 怪物(100000);
+        怪.gameObject.AddComponent<Rigidbody2D>();
+        怪.gameObject.AddComponent<CapsuleCollider2D>();
+        怪.transform.SetParent(场景.敌人层);
+        怪.transform.localPosition = new Vector3(0.1f, 0, 0);     // within melee reach (0.2)
+        游戏.战斗模式 = true;
+        英雄.实例化技能();
+        Engine.Step();
+        Engine.Exceptions.Clear();
+
+        Engine.Run(60 * 5);
+        Assert.Same(怪.gameObject, 英雄.目标);
+        Assert.Equal(角色状态.攻击, 英雄.状态);
+        long 掉血 = 100000 - 怪.true_hp;
+        Assert.True(掉血 >= 300 && 掉血 % 100 == 0, 掉血.ToString());   // ~1 hit a second, 100 each
+        Assert.Equal(掉血, 英雄.伤害统计);
         Assert.Empty(Engine.Exceptions);
     }
 }

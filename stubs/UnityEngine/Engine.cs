@@ -80,6 +80,7 @@ namespace UnityEngine
             {
                 fixedTime += Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
+                Physics2D.SendTriggers();
             }
 
             Broadcast("Update");
@@ -286,6 +287,17 @@ namespace UnityEngine
             if (m == null) return;
             object r = Call(target, m, null);
             if (r is IEnumerator routine && target is MonoBehaviour mb && Object.IsAlive(mb)) StartCoroutine(mb, routine);
+        }
+
+        /// Calls the one-argument message (a physics callback) on every script of the GameObject.
+        internal static void SendPhysicsMessage(GameObject go, string message, object arg)
+        {
+            foreach (Component c in go.components.ToArray())
+            {
+                if (!Object.IsAlive(c)) continue;
+                MethodInfo m = FindMethod(c.GetType(), message, 1);
+                if (m != null && m.GetParameters()[0].ParameterType.IsInstanceOfType(arg)) Call(c, m, new[] { arg });
+            }
         }
 
         private static void Broadcast(string message, bool startedOnly = true)

@@ -2,7 +2,8 @@
 // RaycastHit2D, ContactFilter2D, Physics2D). Colliders and bodies hold their values; the
 // queries (OverlapCircle, OverlapPoint, Raycast) test the shapes of the enabled colliders on
 // active objects for real (boxes and capsules by their axis-aligned bounds). There is no
-// simulation step: bodies do not move by themselves and no collision or trigger messages are sent.
+// simulation step: bodies do not move by themselves and no collision messages are sent; after each
+// FixedUpdate, a trigger that overlaps another collider sends the trigger messages (SendTriggers).
 using System;
 using System.Collections.Generic;
 
@@ -259,6 +260,38 @@ namespace UnityEngine
                 if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0) list.Add(c);
             }
             return list;
+        }
+
+        private static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+
+        // Pairs where one collider is a trigger, one of the two has a Rigidbody2D, the layers are
+        // not ignored and the bounds overlap: OnTriggerEnter2D once to the scripts of both objects,
+        // OnTriggerStay2D while they keep overlapping, OnTriggerExit2D when they part.
+        internal static void SendTriggers()
+        {
+            List<Collider2D> live = Live(AllLayers);
+            var now = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < live.Count; i++)
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    Collider2D a = live[i], b = live[j];
+                    if (!a.isTrigger && !b.isTrigger || a.gameObject == b.gameObject) continue;
+                    if (a.GetComponentInParent<Rigidbody2D>() == null && b.GetComponentInParent<Rigidbody2D>() == null) continue;
+                    if (ignored[a.gameObject.layer, b.gameObject.layer]) continue;
+                    Bounds p = a.bounds, q = b.bounds;
+                    if (p.min.x > q.max.x || q.min.x > p.max.x || p.min.y > q.max.y || q.min.y > p.max.y) continue;
+                    now.Add(touching.Contains((b, a)) ? (b, a) : (a, b));
+                }
+            var before = touching;
+            touching = now;
+            foreach (var pair in now) SendTrigger(pair, before.Contains(pair) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
+            foreach (var pair in before) if (!now.Contains(pair)) SendTrigger(pair, "OnTriggerExit2D");
+        }
+
+        private static void SendTrigger((Collider2D a, Collider2D b) pair, string message)
+        {
+            if (Object.IsAlive(pair.a) && Object.IsAlive(pair.b)) Engine.SendPhysicsMessage(pair.a.gameObject, message, pair.b);
+            if (Object.IsAlive(pair.a) && Object.IsAlive(pair.b)) Engine.SendPhysicsMessage(pair.b.gameObject, message, pair.a);
         }
 
         private static int Fill(List<Collider2D> found, Collider2D[] results)
