@@ -1,14 +1,15 @@
 // Stand-in for the Unity player's frame loop (there is no engine here): the live objects, the
 // messages (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, ...)
 // found by reflection on each script's methods, private ones too, coroutines, Invoke, the end-of-
-// frame Destroy queue, scene loading and quitting.
+// frame Destroy queue, scene loading and quitting; after each FixedUpdate the 2D physics step
+// (Physics2D.Step: bodies move by velocity, trigger and collision messages).
 //
 // A start program or a test drives it:
 //   Engine.Boot("Scene")       runs the [RuntimeInitializeOnLoadMethod] methods and loads the scene
 //   Engine.Step()              one frame; Time advances by Engine.FrameStep (scaled by Time.timeScale)
 //   Engine.Run(n)              n frames; Engine.Run() until Application.Quit
 //   Engine.RunUntil(f, n)      frames until f() holds (at most n)
-//   Engine.Reset()             drops every object and resets time, scenes, input and quitting
+//   Engine.Reset()             drops every object and resets time, scenes, resources, input, quitting
 //   Engine.Exceptions          what scripts threw inside the loop (the player logs and goes on)
 //   Engine.SceneBuilders[name] code that builds the objects of a scene when it loads
 //   Engine.RegisterResource, PressKey, ReleaseKey, SetMousePosition, ScrollMouse: what a player
@@ -80,7 +81,7 @@ namespace UnityEngine
             {
                 fixedTime += Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
-                Physics2D.SendTriggers();
+                Physics2D.Step(Time.fixedDeltaTime);
             }
 
             Broadcast("Update");
@@ -117,7 +118,8 @@ namespace UnityEngine
             return condition();
         }
 
-        /// Drops every object (without messages) and resets time, scenes, input and quitting.
+        /// Drops every object (without messages) and resets time, scenes and their builders, registered
+        /// resources, input, screen, logging and quitting; PlayerPrefs are read again from the data folder.
         public static void Reset()
         {
             foreach (GameObject go in gameObjects)
@@ -140,7 +142,12 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             SceneManager.Reset();
+            SceneBuilders.Clear();
+            Resources.registered.Clear();
             PlayerPrefs.Reload();
+            Physics2D.Reset();
+            AudioListener.pause = false;
+            Debug.unityLogger.logEnabled = true;
         }
 
         internal static void RequestQuit() { quitRequested = true; }
@@ -289,14 +296,20 @@ namespace UnityEngine
             if (r is IEnumerator routine && target is MonoBehaviour mb && Object.IsAlive(mb)) StartCoroutine(mb, routine);
         }
 
-        /// Calls the one-argument message (a physics callback) on every script of the GameObject.
-        internal static void SendPhysicsMessage(GameObject go, string message, object arg)
+        /// Calls a physics message (OnTriggerEnter2D(Collider2D), OnCollisionStay2D(Collision2D), ...)
+        /// on every script of the object, disabled ones too, as Unity does; a handler may omit the
+        /// parameter, and one that answers an IEnumerator runs as a coroutine.
+        internal static void SendContactMessage(GameObject go, string message, object arg)
         {
             foreach (Component c in go.components.ToArray())
             {
-                if (!Object.IsAlive(c)) continue;
+                if (!(c is MonoBehaviour mb) || c.m_Destroyed) continue;
                 MethodInfo m = FindMethod(c.GetType(), message, 1);
-                if (m != null && m.GetParameters()[0].ParameterType.IsInstanceOfType(arg)) Call(c, m, new[] { arg });
+                object[] args = null;
+                if (m != null && m.GetParameters()[0].ParameterType.IsInstanceOfType(arg)) args = new[] { arg };
+                else if ((m = FindMethod(c.GetType(), message, 0)) == null) continue;
+                object r = Call(c, m, args);
+                if (r is IEnumerator routine && Object.IsAlive(mb) && go.activeInHierarchy) StartCoroutine(mb, routine);
             }
         }
 
