@@ -47,6 +47,7 @@ public class BattleTests : GameTest
     public BattleTests()
     {
         场景 = 造<层级>(h => h.设置UI.AddComponent<设置UI>().显示伤害数字 = true);
+        场景.战斗画面.AddComponent<战斗画面>();
         游戏 = 造<GamePlay>(g =>
         {
             g.装备层 = new GameObject("装备层");
@@ -308,7 +309,7 @@ public class BattleTests : GameTest
         样.角色队伍 = character.队伍.怪物;
         样.数量 = 2;
         样.level = 1;
-        var 画面 = 场景.战斗画面.AddComponent<战斗画面>();
+        var 画面 = 场景.战斗画面.GetComponent<战斗画面>();
         画面.当前场景 = 战斗画面.场景.精灵之森;
         画面.当前层数 = 1;
         游戏.掉率配置 = new GameObject("掉率").AddComponent<装备掉率配置>();
@@ -379,6 +380,95 @@ public class BattleTests : GameTest
         long 掉血 = 100000 - 怪.true_hp;
         Assert.True(掉血 >= 300 && 掉血 % 100 == 0, 掉血.ToString());   // ~1 hit a second, 100 each
         Assert.Equal(掉血, 英雄.伤害统计);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    /// The character panel of the hero, its skill icons built from the icon prefab (0 icon,
+    /// 1 name, 2 level, 3 the "can upgrade" mark) and the tooltip the icons fill.
+    大角色属性框 角色面板(character 角色)
+    {
+        var 图标 = 预制体("技能图标");
+        图标.AddComponent<技能图标UI>();
+        图标.AddComponent<技能加点管理>();
+        new GameObject("图").AddComponent<UnityEngine.UI.Image>().transform.SetParent(图标.transform);
+        new GameObject("名").AddComponent<TextMeshProUGUI>().transform.SetParent(图标.transform);
+        new GameObject("级").AddComponent<TextMeshProUGUI>().transform.SetParent(图标.transform);
+        new GameObject("可升").transform.SetParent(图标.transform);
+        var 学习 = 预制体("学习图标");                  // for the skills not learnt yet
+        学习.AddComponent<学习图标>();
+        new GameObject("解锁").AddComponent<TextMeshProUGUI>().transform.SetParent(学习.transform);
+        new GameObject("可学").transform.SetParent(学习.transform);
+        new GameObject("未到").transform.SetParent(学习.transform);
+        var 提示 = 场景.技能对比提示框.AddComponent<技能对比提示>();
+        填充(提示);
+        提示.textComponent1 = 提示.原技能描述;
+        提示.textComponent2 = 提示.升级后技能描述;
+        new GameObject("临时层");
+        new GameObject("技能提示").transform.SetParent(new GameObject("通用UI").transform);
+        var 面板 = 造<大角色属性框>(f =>
+        {
+            f.对应角色 = 角色;
+            f.技能预制体 = 图标;
+            f.学习预制体 = 学习;
+            f.可转职职业表 = new System.Collections.Generic.List<character.职业>();
+            foreach (FieldInfo 字段 in f.GetType().GetFields())      // equipment slots, stats box
+                if (typeof(MonoBehaviour).IsAssignableFrom(字段.FieldType) && 字段.FieldType != typeof(character) && 字段.GetValue(f) == null)
+                {
+                    var 槽 = new GameObject(字段.Name);
+                    槽.SetActive(false);
+                    var c = 槽.AddComponent(字段.FieldType);
+                    填充(c);
+                    字段.SetValue(f, c);
+                }
+        });
+        面板.学习技能框.SetActive(false);              // the learn-skill box is closed
+        场景.单独角色属性框 = 面板;
+        Engine.Step();
+        Engine.Exceptions.Clear();
+        return 面板;
+    }
+
+    static 技能加点管理 图标(大角色属性框 面板, SkillBase 技能) =>
+        面板.技能栏.GetComponentsInChildren<技能加点管理>().Single(i => i.对应技能 == 技能.gameObject && i != null);
+
+    static SkillBase 可成长技能(SkillBase.种类 种类, float CD, float 冷却减少)
+    {
+        var go = 预制体(种类.ToString());
+        var 技能 = go.AddComponent<SkillBase>();
+        技能.技能名 = 种类.ToString();
+        技能.技能种类 = 种类;
+        技能.CDtime = CD;
+        var 成长 = go.AddComponent<技能成长>();
+        成长.类型 = 技能成长.升级类型.普通技能;
+        成长.冷却减少 = 冷却减少;
+        成长.最小冷却限制 = 0.5f;
+        return 技能;
+    }
+
+    [Fact]
+    public void 技能加点_点图标花金币升一级并缩短冷却()
+    {
+        var 英雄 = BattleTests.英雄();
+        英雄.level = 10;
+        英雄.普攻 = 可成长技能(SkillBase.种类.普攻, 2f, 0.1f);
+        英雄.transform.SetParent(场景.玩家层);
+        英雄.实例化技能();
+        游戏.增加金币(1000);
+        var 面板 = 角色面板(英雄);
+        面板.刷新();                                   // the panel opens
+        var 加点 = 图标(面板, 英雄.普攻);
+        Assert.True(加点.transform.GetChild(3).gameObject.activeSelf);
+        var 左键 = new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left };
+
+        加点.鼠标进入();
+        加点.OnPointerDown(左键);
+        加点.OnPointerUp(左键);
+        Engine.Step();
+
+        Assert.Equal(2, 英雄.普攻.等级);
+        Assert.Equal(1000 - 50, 游戏.金币);           // 普攻 at level 1: 50 x 1^1.5
+        Assert.Equal(1.9f, 英雄.普攻.CDtime, 4);
+        Assert.Equal("2", 图标(面板, 英雄.普攻).transform.GetChild(2).GetComponent<TextMeshProUGUI>().text);
         Assert.Empty(Engine.Exceptions);
     }
 }
