@@ -471,4 +471,52 @@ public class BattleTests : GameTest
         Assert.Equal("2", 图标(面板, 英雄.普攻).transform.GetChild(2).GetComponent<TextMeshProUGUI>().text);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void 技能加点规则_等级需求_余额_钻石_上限_冷却下限()
+    {
+        var 英雄 = BattleTests.英雄();
+        英雄.level = 3;
+        英雄.普攻 = 可成长技能(SkillBase.种类.普攻, 0.55f, 0.1f);
+        英雄.终结技 = 可成长技能(SkillBase.种类.终结技, 10f, 0f);
+        英雄.transform.SetParent(场景.玩家层);
+        英雄.实例化技能();
+        英雄.普攻.等级 = 2;                            // needs character level 4
+        var 面板 = 角色面板(英雄);
+        面板.刷新();
+        游戏.增加金币(1000);
+
+        void 点(SkillBase 技能) { var i = 图标(面板, 技能); i.鼠标进入(); i.技能点击(); Engine.Step(); }
+
+        点(英雄.普攻);
+        Assert.Equal(2, 英雄.普攻.等级);
+        Assert.Equal(1000, 游戏.金币);
+
+        英雄.level = 10;
+        游戏.减少金币(1000);
+        点(英雄.普攻);                                 // 141 gold needed, none left
+        Assert.Equal(2, 英雄.普攻.等级);
+
+        游戏.增加金币(1000);
+        点(英雄.普攻);
+        Assert.Equal(3, 英雄.普攻.等级);
+        Assert.Equal(1000 - 141, 游戏.金币);          // 50 x 2^1.5
+        Assert.Equal(0.5f, 英雄.普攻.CDtime, 4);      // 0.55 - 0.1 stops at the 0.5 floor
+
+        // the ultimate costs diamonds (25 x 1^2) and needs level 5
+        游戏.增加钻石(100);
+        点(英雄.终结技);
+        Assert.Equal(2, 英雄.终结技.等级);
+        Assert.Equal(75, 游戏.钻石);
+        Assert.Equal(1000 - 141, 游戏.金币);
+
+        // at the character's skill level cap nothing more is learnt
+        英雄.level = 100;
+        Assert.True(英雄.技能等级上限 >= 10);
+        英雄.普攻.等级 = 英雄.技能等级上限;
+        点(英雄.普攻);
+        Assert.Equal(英雄.技能等级上限, 英雄.普攻.等级);
+        Assert.Equal(1000 - 141, 游戏.金币);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
