@@ -23,7 +23,7 @@ public class HomeTests : GameTest
 
     /// The main game with its resource panel, the home panel with the references the scene sets,
     /// and the slot prefabs; then one frame runs Start.
-    private 家园管理器 搭建家园(int 冒险等级 = 100)
+    private 家园管理器 搭建家园(params 建筑配置[] 建筑)
     {
         GameObject 主游戏 = new GameObject("GamePlay");
         主游戏.SetActive(false);
@@ -34,7 +34,7 @@ public class HomeTests : GameTest
         游戏.资源 = 资源对象.AddComponent<资源UI>();
         主游戏.SetActive(true);
         游戏.enabled = false;
-        游戏.冒险等级 = 冒险等级;
+        游戏.冒险等级 = 100;
         Engine.Exceptions.Clear();
 
         new GameObject("EventSystem").AddComponent<EventSystem>();
@@ -74,6 +74,7 @@ public class HomeTests : GameTest
         家园.当前版本开放养殖功能 = true;
         家园.植物配置列表.Add(new 植物配置 { 名称 = "牧草", 等级 = 1 });
         家园.植物配置列表.Add(new 植物配置 { 名称 = "小麦", 等级 = 2 });
+        家园.建筑配置列表.AddRange(建筑);
         主体.SetActive(true);
         Engine.Step();
         return 家园;
@@ -110,6 +111,77 @@ public class HomeTests : GameTest
         Assert.Equal(种植槽状态枚举.空闲, 槽.当前状态);
         Assert.True(家园.存档数据.背包数据.果实数量[(int)果实类型.牧草果] > 0);
         Assert.Equal(1, 家园.存档数据.熟练度);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    private static 建筑配置 矿场() => new 建筑配置
+    {
+        ID = "Mine", 名称 = "矿场", 类型 = 建筑类型枚举.产出, 产出类型 = 建筑产出类型.金币,
+        整数增益or产出 = 100, 升级_整数增益or产出 = 50, 产出间隔时间 = 1,
+        修建金币 = 500, 修建木材数量 = 10, 升级金币 = 1000, 升级木材数量 = 20
+    };
+
+    private 建筑槽[] 建筑槽们() => 家园.建筑容器.GetComponentsInChildren<建筑槽>();
+
+    [Fact]
+    public void 开垦修建升级后入驻角色按间隔产出()
+    {
+        建筑配置 配置 = 矿场();
+        搭建家园(配置);
+        游戏.金币 = 100000;
+        游戏.资源.树枝 = 100;
+        建筑槽 槽 = 建筑槽们()[0];
+
+        点击(槽);
+        Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
+        Assert.Equal(100000 - 2000, 游戏.金币);
+        Engine.Run(10);
+        点击(槽);
+        Assert.True(家园.建筑选择面板.activeSelf);
+
+        家园.修建建筑(槽, 配置);
+        家园.升级建筑(槽);
+        Assert.Equal(建筑状态枚举.已修建, 槽.当前状态);
+        Assert.Equal(2, 槽.等级);
+        Assert.Equal(100000 - 2000 - 500 - 1000, 游戏.金币);
+        Assert.Equal(70, 游戏.资源.树枝);
+
+        long 产出前 = 游戏.金币;
+        Engine.Run(600);
+        Assert.Equal(产出前, 游戏.金币);
+        槽.入驻角色[0] = "1";
+        Engine.RunUntil(() => 游戏.金币 > 产出前, 4000);
+        Assert.Equal(产出前 + 150, 游戏.金币);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 家园存档写入后重新读出田地与建筑()
+    {
+        建筑配置 配置 = 矿场();
+        搭建家园(配置);
+        游戏.金币 = 100000;
+        游戏.钻石 = 100000;
+        游戏.资源.树枝 = 100;
+        家园.尝试开垦建筑(建筑槽们()[1]);
+        家园.修建建筑(建筑槽们()[1], 配置);
+        家园.尝试开垦种植槽(种植槽们()[2]);
+        家园.尝试种植到槽位(种植槽们()[2], 2);
+        家园.存档数据.背包数据.果实数量[(int)果实类型.小麦果] = 7;
+
+        家园.同步存档数据到内存();
+        ES3File 文件 = new ES3File(true);
+        家园.写入ES3File(文件);
+        文件.Sync();
+
+        Engine.Reset();
+        搭建家园(配置);
+        Assert.Equal(建筑状态枚举.未开垦, 建筑槽们()[0].当前状态);
+        Assert.Equal(建筑状态枚举.已修建, 建筑槽们()[1].当前状态);
+        Assert.Equal("Mine", 建筑槽们()[1].建筑ID);
+        Assert.Equal(种植槽状态枚举.生长中, 种植槽们()[2].当前状态);
+        Assert.Equal(2, 种植槽们()[2].植物等级);
+        Assert.Equal(7, 家园.存档数据.背包数据.果实数量[(int)果实类型.小麦果]);
         Assert.Empty(Engine.Exceptions);
     }
 }
