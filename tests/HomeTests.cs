@@ -68,10 +68,14 @@ public class HomeTests : GameTest
         家园.种植槽预制体.AddComponent<Image>();
         家园.种植槽预制体.AddComponent<种植槽>();
         家园.鱼预制体 = 界面("鱼", 预制体库.transform);
+        家园.鱼预制体.AddComponent<Image>();
+        家园.鱼预制体.AddComponent<鱼行为>();
+        家园.海洋容器.gameObject.AddComponent<捕鱼管理器>();
         家园.建筑槽数量 = 3;
         家园.种植槽数量 = 3;
         家园.当前版本开放种植功能 = true;
         家园.当前版本开放养殖功能 = true;
+        家园.海域配置列表.Add(new 海域配置 { ID = "sea01", 名称 = "浅海", 解锁冒险等级 = 1 });
         家园.植物配置列表.Add(new 植物配置 { 名称 = "牧草", 等级 = 1 });
         家园.植物配置列表.Add(new 植物配置 { 名称 = "小麦", 等级 = 2 });
         家园.建筑配置列表.AddRange(建筑);
@@ -182,6 +186,51 @@ public class HomeTests : GameTest
         Assert.Equal(种植槽状态枚举.生长中, 种植槽们()[2].当前状态);
         Assert.Equal(2, 种植槽们()[2].植物等级);
         Assert.Equal(7, 家园.存档数据.背包数据.果实数量[(int)果实类型.小麦果]);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 成年动物按间隔把产物放进家园背包()
+    {
+        搭建家园();
+        Engine.Step();
+        养殖管理器 养殖 = 家园.GetComponent<养殖管理器>();
+        动物配置 配置 = 养殖.获取动物配置(动物类型.gui);
+        double 现在 = 家园工具.当前时间戳();
+        家园.存档数据.养殖数据.动物列表.Add(new 动物存档
+        {
+            唯一ID = "牛1", 类型 = 动物类型.gui, 阶段 = 动物阶段.成年, 出生时间戳 = 现在 - 90000,
+            上次产物时间戳 = 现在 - 配置.成年产物间隔秒 - 5, 上次饥饿更新时间戳 = 现在,
+            上次水消耗时间戳 = 现在, 上次心情更新时间戳 = 现在
+        });
+        int 产物 = (int)配置.产物类型;
+
+        Engine.Run(3);
+        Assert.Equal(配置.单次产物数量, 家园.存档数据.背包数据.动物产物数量[产物]);
+        Engine.Run(60);
+        Assert.Equal(配置.单次产物数量, 家园.存档数据.背包数据.动物产物数量[产物]);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 点鱼直到捕获换成家园币()
+    {
+        搭建家园();
+        家园.显示家园();
+        Engine.Run(120);
+        捕鱼管理器 渔场 = 捕鱼管理器.Instance;
+        Assert.NotNull(渔场);
+        鱼行为[] 鱼群 = 家园.海洋容器.GetComponentsInChildren<鱼行为>();
+        Assert.NotEmpty(鱼群);
+
+        for (int i = 0; i < 200 && 家园.存档数据.捕鱼数据.总捕获数 == 0; i++)
+        {
+            鱼行为 鱼 = 家园.海洋容器.GetComponentsInChildren<鱼行为>().FirstOrDefault(x => !x.已死亡);
+            if (鱼 != null) 点击(鱼);
+            Engine.Run(10);
+        }
+        Assert.True(家园.存档数据.捕鱼数据.总捕获数 > 0);
+        Assert.True(家园.存档数据.家园币 > 0);
         Assert.Empty(Engine.Exceptions);
     }
 }
