@@ -32,6 +32,10 @@ public class HomeTests : GameTest
         GameObject 资源对象 = new GameObject("资源");
         资源对象.SetActive(false);
         游戏.资源 = 资源对象.AddComponent<资源UI>();
+        GameObject 情绪材料 = 界面("情绪价值", 资源对象.transform);
+        for (int i = 0; i < 3; i++) 界面("格" + i, 情绪材料.transform);
+        情绪材料.transform.GetChild(2).gameObject.AddComponent<TextMeshProUGUI>();
+        游戏.资源.情绪价值_材料 = 情绪材料.AddComponent<材料base>();
         主游戏.SetActive(true);
         游戏.enabled = false;
         游戏.冒险等级 = 100;
@@ -113,8 +117,9 @@ public class HomeTests : GameTest
         Engine.Run(10);
         点击(槽);
         Assert.Equal(种植槽状态枚举.空闲, 槽.当前状态);
-        Assert.True(家园.存档数据.背包数据.果实数量[(int)果实类型.牧草果] > 0);
+        Assert.InRange(家园.存档数据.背包数据.果实数量[(int)果实类型.牧草果], 75, 125);
         Assert.Equal(1, 家园.存档数据.熟练度);
+        Assert.Equal(1, 家园.存档数据.家园币);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -232,5 +237,193 @@ public class HomeTests : GameTest
         Assert.True(家园.存档数据.捕鱼数据.总捕获数 > 0);
         Assert.True(家园.存档数据.家园币 > 0);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 种植未解锁或钱不够时不开垦不种植()
+    {
+        搭建家园();
+        种植槽[] 槽 = 种植槽们();
+        游戏.钻石 = 1000000;
+        游戏.冒险等级 = 29;
+        点击(槽[0]);
+        Assert.Equal(种植槽状态枚举.未开垦, 槽[0].当前状态);
+        Assert.Equal(1000000, 游戏.钻石);
+
+        游戏.冒险等级 = 30;
+        游戏.钻石 = 10;
+        点击(槽[0]);
+        Assert.Equal(种植槽状态枚举.未开垦, 槽[0].当前状态);
+        Assert.Equal(10, 游戏.钻石);
+
+        游戏.钻石 = 100000000;
+        foreach (种植槽 每个 in 槽) 家园.尝试开垦种植槽(每个);
+        Assert.False(家园.尝试种植到槽位(槽[0], 1));
+        Assert.Equal(种植槽状态枚举.空闲, 槽[0].当前状态);
+
+        游戏.金币 = 167 * 2 + 100;
+        Assert.Equal(2, 家园.尝试种植全部空格(1));
+        Assert.Equal(new[] { 种植槽状态枚举.生长中, 种植槽状态枚举.生长中, 种植槽状态枚举.空闲 }, 槽.Select(x => x.当前状态));
+        Assert.Equal(100, 游戏.金币);
+    }
+
+    [Fact]
+    public void 浇水加快生长且每株每三十秒耗一滴水()
+    {
+        搭建家园();
+        种植槽[] 槽 = 种植槽们();
+        游戏.钻石 = 100000000;
+        游戏.金币 = 1000000;
+        foreach (种植槽 每个 in 槽) 家园.尝试开垦种植槽(每个);
+
+        家园.尝试种植到槽位(槽[0], 1);
+        槽[0].加速生长(235);
+        Engine.Run(70);
+        Assert.Equal(1, 槽[0].当前阶段);
+
+        游戏.资源.水 = 100;
+        家园.尝试种植到槽位(槽[1], 1);
+        槽[1].加速生长(235);
+        Engine.Run(70);
+        Assert.Equal(2, 槽[1].当前阶段);
+
+        Engine.Run(60 * 30);
+        Assert.Equal(98, 游戏.资源.水);
+        Assert.Equal(种植槽状态枚举.生长中, 槽[1].当前状态);
+    }
+
+    [Fact]
+    public void 木材不够退还金币_拆除返还一半修建费为家园币()
+    {
+        建筑配置 配置 = 矿场();
+        配置.修建金币 = 5001;
+        搭建家园(配置);
+        建筑槽 槽 = 建筑槽们()[0];
+        游戏.金币 = 100000;
+        家园.尝试开垦建筑(槽);
+        long 开垦后 = 游戏.金币;
+
+        游戏.资源.树枝 = 9;
+        家园.修建建筑(槽, 配置);
+        Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
+        Assert.Equal(开垦后, 游戏.金币);
+        Assert.Equal(9, 游戏.资源.树枝);
+
+        游戏.资源.树枝 = 10;
+        家园.修建建筑(槽, 配置);
+        Assert.Equal(开垦后 - 5001, 游戏.金币);
+        家园.拆除建筑(槽);
+        Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
+        Assert.Equal(2500, 家园.存档数据.家园币);
+        Assert.Equal(开垦后 - 5001, 游戏.金币);
+    }
+
+    [Fact]
+    public void 多人入驻缩短间隔_情绪每点加速三十秒()
+    {
+        建筑配置 配置 = 矿场();
+        搭建家园(配置);
+        家园.情绪图标 = 界面("情绪图标", 家园.transform).AddComponent<Image>();
+        家园.显示家园();
+        游戏.金币 = 100000;
+        游戏.资源.树枝 = 100;
+        建筑槽[] 槽 = 建筑槽们();
+        家园.尝试开垦建筑(槽[0]);
+        家园.修建建筑(槽[0], 配置);
+        槽[0].入驻角色[0] = "1";
+        槽[0].入驻角色[2] = "2";
+        long 起始 = 游戏.金币;
+
+        Engine.Run(60 * 53);
+        Assert.Equal(起始, 游戏.金币);
+        Engine.Run(60 * 2);
+        Assert.Equal(起始 + 100, 游戏.金币);
+
+        游戏.资源.情绪价值 = 1;
+        Engine.RunUntil(() => 游戏.金币 > 起始 + 100, 60 * 60);
+        Assert.Equal(0, 游戏.资源.情绪价值);
+        Assert.InRange(Time.time, 60f, 85f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 增益建筑只加成入驻角色_旧名称引用换成ID()
+    {
+        建筑配置 配置 = new 建筑配置
+        {
+            ID = "Gym", 名称 = "训练场", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.物理攻击, 修建金币 = 1
+        };
+        搭建家园(配置);
+        游戏.金币 = 100000;
+        建筑槽 槽 = 建筑槽们()[0];
+        家园.尝试开垦建筑(槽);
+        家园.修建建筑(槽, 配置);
+        家园.升级建筑(槽);
+
+        GameObject 角色库 = new GameObject("角色库");
+        角色库.SetActive(false);
+        character 入驻者 = 界面("阿尔", 角色库.transform).AddComponent<character>();
+        character 旁人 = 界面("贝拉", 角色库.transform).AddComponent<character>();
+        入驻者.角色ID = 7;
+        旁人.角色ID = 8;
+        入驻者.true_最大物理伤害 = 旁人.true_最大物理伤害 = 200;
+        槽.入驻角色[1] = "阿尔";
+
+        家园.应用角色建筑加成(入驻者);
+        家园.应用角色建筑加成(旁人);
+        Assert.Equal(220, 入驻者.true_最大物理伤害);
+        Assert.Equal(200, 旁人.true_最大物理伤害);
+        Assert.Equal("7", 槽.入驻角色[1]);
+    }
+
+    [Fact]
+    public void 饥饿动物不产出_久别后每帧最多结算六轮()
+    {
+        搭建家园();
+        Engine.Step();
+        动物配置 配置 = 家园.GetComponent<养殖管理器>().获取动物配置(动物类型.gui);
+        double 现在 = 家园工具.当前时间戳();
+        动物存档 牛 = new 动物存档
+        {
+            唯一ID = "牛1", 类型 = 动物类型.gui, 阶段 = 动物阶段.成年, 出生时间戳 = 现在 - 90000, 饥饿值 = 30f,
+            上次产物时间戳 = 现在 - 配置.成年产物间隔秒 * 8 - 5, 上次饥饿更新时间戳 = 现在,
+            上次水消耗时间戳 = 现在, 上次心情更新时间戳 = 现在
+        };
+        家园.存档数据.养殖数据.动物列表.Add(牛);
+        int 产物 = (int)配置.产物类型;
+
+        Engine.Run(3);
+        Assert.Equal(0, 家园.存档数据.背包数据.动物产物数量[产物]);
+        牛.饥饿值 = 100f;
+        Engine.Step();
+        Assert.Equal(配置.单次产物数量 * 6, 家园.存档数据.背包数据.动物产物数量[产物]);
+        Engine.Step();
+        Assert.Equal(配置.单次产物数量 * 8, 家园.存档数据.背包数据.动物产物数量[产物]);
+    }
+
+    [Fact]
+    public void 捕鱼天赋要前置与家园币_退回半价且不可拆前置()
+    {
+        搭建家园();
+        Engine.Step();
+        捕鱼管理器 渔场 = 捕鱼管理器.Instance;
+        捕鱼天赋配置 后继 = 家园.天赋配置列表.First(x => x.前置天赋 != null && x.前置天赋.Length == 1);
+        string 前置 = 后继.前置天赋[0];
+        int 价格 = 渔场.获取天赋学习费用(前置);
+
+        家园.存档数据.家园币 = 价格 - 1;
+        Assert.False(渔场.解锁天赋(前置));
+        家园.存档数据.家园币 = 1000000;
+        Assert.False(渔场.解锁天赋(后继.ID));
+        Assert.True(渔场.解锁天赋(前置));
+        Assert.Equal(1000000 - 价格, 家园.存档数据.家园币);
+        Assert.True(渔场.解锁天赋(后继.ID));
+
+        Assert.False(渔场.退回天赋(前置));
+        long 退回前 = 家园.存档数据.家园币;
+        Assert.True(渔场.退回天赋(后继.ID));
+        Assert.Equal(退回前 + System.Math.Max(1, 后继.价格 / 2), 家园.存档数据.家园币);
+        Assert.True(渔场.退回天赋(前置));
+        Assert.Equal(0, 渔场.获取天赋等级(前置));
     }
 }

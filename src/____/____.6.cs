@@ -4329,6 +4329,7 @@ namespace 家园系统
 
         public void 保存存档()
         {
+            _家园保存待提交 = true;
         }
 
         /// <summary>
