@@ -82,6 +82,7 @@ public class HomeTests : GameTest
         家园.海域配置列表.Add(new 海域配置 { ID = "sea01", 名称 = "浅海", 解锁冒险等级 = 1 });
         家园.植物配置列表.Add(new 植物配置 { 名称 = "牧草", 等级 = 1 });
         家园.植物配置列表.Add(new 植物配置 { 名称 = "小麦", 等级 = 2 });
+        家园.植物配置列表.Add(new 植物配置 { 名称 = "玉米", 等级 = 3 });
         家园.建筑配置列表.AddRange(建筑);
         主体.SetActive(true);
         Engine.Step();
@@ -425,5 +426,46 @@ public class HomeTests : GameTest
         Assert.Equal(退回前 + System.Math.Max(1, 后继.价格 / 2), 家园.存档数据.家园币);
         Assert.True(渔场.退回天赋(前置));
         Assert.Equal(0, 渔场.获取天赋等级(前置));
+    }
+
+    [Fact]
+    public void 读档并入旧家园点_旧种植等级换新档_残缺的槽回到空闲()
+    {
+        家园存档数据 旧档 = new 家园存档数据 { 家园币 = 10, 家园点 = 500 };
+        旧档.捕鱼数据.家园币 = 200;
+        旧档.种植槽列表.Add(new 种植槽存档 { 槽位索引 = 0, 状态 = 种植槽状态枚举.生长中, 植物等级 = 6, 阶段开始时间戳 = 家园工具.当前时间戳() });
+        旧档.种植槽列表.Add(new 种植槽存档 { 槽位索引 = 1, 状态 = 种植槽状态枚举.成熟, 植物等级 = 0 });
+        ES3.Save("家园存档_新版_0", 旧档);
+
+        搭建家园();
+        Assert.Equal(710, 家园.存档数据.家园币);
+        Assert.Equal(0, 家园.存档数据.家园点);
+        Assert.Equal(0, 家园.存档数据.捕鱼数据.家园币);
+        种植槽[] 槽 = 种植槽们();
+        Assert.Equal(3, 槽[0].植物等级);
+        Assert.Equal("玉米", 槽[0].获取配置().名称);
+        Assert.Equal(种植槽状态枚举.空闲, 槽[1].当前状态);
+        Assert.Equal(种植槽状态枚举.未开垦, 槽[2].当前状态);
+    }
+
+    [Fact]
+    public void 删除标记清空家园_读不出的存档不被覆盖()
+    {
+        ES3.Save("家园存档_新版_1", new 家园存档数据 { 家园币 = 99 });
+        ES3.Save("DeletedSave1", true);
+        ES3.Save("SelectSave", 1);
+        搭建家园();
+        Assert.Equal(0, 家园.存档数据.家园币);
+        Assert.False(ES3.KeyExists("家园存档_新版_1"));
+
+        Engine.Reset();
+        ES3.Save("DeletedSave1", false);
+        ES3.Save("家园存档_新版_1", "坏数据");
+        搭建家园();
+        家园.存档数据.家园币 = 5;
+        ES3File 文件 = new ES3File(true);
+        家园.写入ES3File(文件);
+        文件.Sync();
+        Assert.Equal("坏数据", ES3.Load<string>("家园存档_新版_1"));
     }
 }
