@@ -25,6 +25,9 @@ public class HomeTests : GameTest
     /// and the slot prefabs; then one frame runs Start.
     private 家园管理器 搭建家园(params 建筑配置[] 建筑)
     {
+        层级 枢纽 = new GameObject("层级").AddComponent<层级>();
+        枢纽.金币金额 = new GameObject("金币金额").AddComponent<TextMeshProUGUI>();
+        枢纽.钻石金额 = new GameObject("钻石金额").AddComponent<TextMeshProUGUI>();
         GameObject 主游戏 = new GameObject("GamePlay");
         主游戏.SetActive(false);
         游戏 = 主游戏.AddComponent<GamePlay>();
@@ -467,5 +470,28 @@ public class HomeTests : GameTest
         家园.写入ES3File(文件);
         文件.Sync();
         Assert.Equal("坏数据", ES3.Load<string>("家园存档_新版_1"));
+    }
+
+    [Fact]
+    public void 家园背包出售选中一组换钻石_售完移到下一组()
+    {
+        搭建家园();
+        Engine.Step();
+        家园背包管理器 背包 = 家园背包管理器.Instance;
+        家园.存档数据.背包数据.果实数量[(int)果实类型.小麦果] = 40;
+        家园.存档数据.背包数据.动物产物数量[1] = 3;
+        背包.打开背包();
+        背包.设置选中索引((int)果实类型.小麦果);
+        int 单价 = 背包.获取果实出售单价(果实类型.小麦果);
+        Assert.True(单价 > 0);
+
+        Assert.Equal(单价 * 40, 背包.出售当前选中整组物品());
+        Assert.Equal(单价 * 40, 游戏.钻石);
+        Assert.Equal(0, 家园.存档数据.背包数据.果实数量[(int)果实类型.小麦果]);
+        Assert.Equal(3, 家园.存档数据.背包数据.动物产物数量[1]);
+        Assert.Equal(背包.获取动物产物出售单价((动物产物类型)1) * 3, 背包.出售当前选中整组物品());
+        Assert.Equal(0, 家园.存档数据.背包数据.动物产物数量[1]);
+        Assert.Equal(0, 背包.出售当前选中整组物品());
+        Assert.Empty(Engine.Exceptions);
     }
 }
