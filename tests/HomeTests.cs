@@ -494,4 +494,35 @@ public class HomeTests : GameTest
         Assert.Equal(0, 背包.出售当前选中整组物品());
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void 抽取面板用简历买下幼崽_长大成年()
+    {
+        搭建家园();
+        GameObject 抽动物 = 界面("抽动物", 家园.transform);
+        抽动物.SetActive(false);
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject 卡 = 界面("抽取项" + i, 抽动物.transform);
+            界面("名称", 卡.transform).AddComponent<TextMeshProUGUI>();
+            界面("购买", 卡.transform).AddComponent<Button>();
+        }
+        家园.显示家园();
+        Engine.Step();
+        养殖管理器 养殖 = 养殖管理器.Instance;
+        游戏.资源.简历 = 100000;
+
+        养殖.打开抽取面板();
+        Assert.True(抽动物.activeSelf);
+        点击(抽动物.transform.GetChild(1).Find("购买"));
+        Assert.False(抽动物.activeSelf);
+        动物存档 幼崽 = Assert.Single(家园.存档数据.养殖数据.动物列表);
+        Assert.Equal(动物阶段.幼体, 幼崽.阶段);
+        Assert.True(游戏.资源.简历 < 100000);
+
+        幼崽.出生时间戳 -= 养殖.获取动物配置(幼崽.类型).成长时间秒;
+        Engine.Step();
+        Assert.Equal(动物阶段.成年, 幼崽.阶段);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
