@@ -23,9 +23,12 @@ public class HomeTests : GameTest
 
     /// The main game with its resource panel, the home panel with the references the scene sets,
     /// and the slot prefabs; then one frame runs Start.
-    private 家园管理器 搭建家园(params 建筑配置[] 建筑)
+    private 层级 枢纽;
+
+    /// The hub (层级) with the currency labels, and the main game with its resource panel.
+    private void 搭建主游戏()
     {
-        层级 枢纽 = new GameObject("层级").AddComponent<层级>();
+        枢纽 = new GameObject("层级").AddComponent<层级>();
         枢纽.金币金额 = new GameObject("金币金额").AddComponent<TextMeshProUGUI>();
         枢纽.钻石金额 = new GameObject("钻石金额").AddComponent<TextMeshProUGUI>();
         GameObject 主游戏 = new GameObject("GamePlay");
@@ -43,8 +46,12 @@ public class HomeTests : GameTest
         游戏.enabled = false;
         游戏.冒险等级 = 100;
         Engine.Exceptions.Clear();
-
         new GameObject("EventSystem").AddComponent<EventSystem>();
+    }
+
+    private 家园管理器 搭建家园(params 建筑配置[] 建筑)
+    {
+        搭建主游戏();
         预制体库 = new GameObject("预制体库");
         预制体库.SetActive(false);
 
@@ -523,6 +530,45 @@ public class HomeTests : GameTest
         幼崽.出生时间戳 -= 养殖.获取动物配置(幼崽.类型).成长时间秒;
         Engine.Step();
         Assert.Equal(动物阶段.成年, 幼崽.阶段);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 伊甸园每六十秒在风车下掉一个王者宝箱()
+    {
+        搭建主游戏();
+        GameObject 库 = new GameObject("预制体库");
+        库.SetActive(false);
+        宝箱base 宝箱 = new GameObject("王者宝箱").AddComponent<宝箱base>();
+        宝箱.transform.SetParent(库.transform);
+        宝箱.图标 = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        宝箱.品质 = 1;
+        游戏.王者宝箱 = 宝箱.gameObject;
+        掉落物 掉落物模板 = 界面("掉落物", 库.transform).AddComponent<掉落物>();
+        掉落物模板.图标 = 界面("图标", 掉落物模板.transform).AddComponent<Image>();
+        掉落物模板.光柱 = 界面("光柱", 掉落物模板.transform).AddComponent<Image>();
+        掉落物模板.材质表 = new System.Collections.Generic.List<Material> { new Material(Shader.Find("UI/Default")) };
+        游戏.掉率配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
+        游戏.掉率配置.掉落物预制体 = 掉落物模板.gameObject;
+        枢纽.掉落层 = new GameObject("掉落层").transform;
+        枢纽.战斗画面 = new GameObject("战斗画面");
+        枢纽.战斗画面.SetActive(false);
+        枢纽.战斗画面.AddComponent<战斗画面>().当前场景 = 战斗画面.场景.伊甸园;
+        游戏.战斗模式 = true;
+        伊甸园管理 伊甸园 = new GameObject("伊甸园").AddComponent<伊甸园管理>();
+
+        伊甸园.激活伊甸园模式();
+        Engine.Run(60 * 59);
+        Assert.Equal(0, 枢纽.掉落层.childCount);
+        Engine.Run(60 * 2);
+        Transform 奖励 = Assert.Single(枢纽.掉落层.Cast<Transform>());
+        Assert.NotNull(奖励.GetComponent<宝箱base>());
+        掉落物 地上 = 游戏.掉率配置.GetComponentInChildren<掉落物>();
+        Assert.Same(奖励.gameObject, 地上.装备);
+
+        游戏.战斗模式 = false;
+        Engine.Run(60 * 61);
+        Assert.Single(枢纽.掉落层.Cast<Transform>());
         Assert.Empty(Engine.Exceptions);
     }
 }
