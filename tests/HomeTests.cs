@@ -571,4 +571,33 @@ public class HomeTests : GameTest
         Assert.Single(枢纽.掉落层.Cast<Transform>());
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void 离线最多按八小时计饿_耐饿减半_饿过半吃地上果实_不补产物()
+    {
+        double 现在 = 家园工具.当前时间戳();
+        double 很久以前 = 现在 - 36000;
+        家园存档数据 档 = new 家园存档数据 { 上次离线时间戳 = 很久以前, 种植等级已按收益重排 = true, 种植等级已将好吃树置于末档 = true };
+        foreach (string 词条 in new[] { "trait_normal", "trait_resilient" })
+        {
+            档.养殖数据.动物列表.Add(new 动物存档
+            {
+                唯一ID = 词条, 类型 = 动物类型.gui, 阶段 = 动物阶段.成年, 词条 = 词条, 出生时间戳 = 很久以前 - 90000,
+                心情值 = 10f, 上次产物时间戳 = 很久以前, 上次饥饿更新时间戳 = 很久以前, 上次水消耗时间戳 = 很久以前, 上次心情更新时间戳 = 很久以前
+            });
+        }
+        for (int i = 0; i < 3; i++) 档.养殖数据.投喂果实列表.Add(new 投喂果实存档 { 唯一ID = "果" + i, 果实索引 = 0 });
+        ES3.Save("家园存档_新版_0", 档);
+
+        搭建家园();
+        动物存档 普通 = 家园.存档数据.养殖数据.动物列表[0];
+        动物存档 耐饿 = 家园.存档数据.养殖数据.动物列表[1];
+        Assert.Equal(4f + 75f, 普通.饥饿值, 2);
+        Assert.Equal(100f - 48f, 耐饿.饥饿值, 2);
+        Assert.InRange(普通.心情值, 40f, 41f);
+        Assert.Empty(家园.存档数据.养殖数据.投喂果实列表);
+
+        Engine.Run(3);
+        Assert.All(家园.存档数据.背包数据.动物产物数量, n => Assert.Equal(0, n));
+    }
 }
