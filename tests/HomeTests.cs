@@ -99,6 +99,24 @@ public class HomeTests : GameTest
         return 家园;
     }
 
+    /// Sets each UI reference a scene would set (objects, transforms, images, texts, buttons) on a
+    /// panel component to a child of its own.
+    private static void 接上界面引用(Component 面板)
+    {
+        foreach (System.Reflection.FieldInfo 字段 in 面板.GetType().GetFields())
+        {
+            if (字段.GetValue(面板) as Object != null) continue;
+            GameObject 子 = null;
+            if (字段.FieldType == typeof(GameObject) || 字段.FieldType == typeof(Transform)) 子 = 界面(字段.Name, 面板.transform);
+            else if (字段.FieldType == typeof(Image) || 字段.FieldType == typeof(TextMeshProUGUI) || 字段.FieldType == typeof(Button))
+                子 = 界面(字段.Name, 面板.transform);
+            if (子 == null) continue;
+            if (字段.FieldType == typeof(GameObject)) 字段.SetValue(面板, 子);
+            else if (字段.FieldType == typeof(Transform)) 字段.SetValue(面板, 子.transform);
+            else 字段.SetValue(面板, 子.AddComponent(字段.FieldType));
+        }
+    }
+
     private 种植槽[] 种植槽们() => 家园.种田容器.GetComponentsInChildren<种植槽>();
 
     private static void 点击(Component 目标) => EventSystem.current.Click(目标.gameObject);
@@ -599,5 +617,36 @@ public class HomeTests : GameTest
 
         Engine.Run(3);
         Assert.All(家园.存档数据.背包数据.动物产物数量, n => Assert.Equal(0, n));
+    }
+
+    [Fact]
+    public void 点开已修建建筑的信息面板_用钻石和木材升级()
+    {
+        建筑配置 配置 = 矿场();
+        搭建家园(配置);
+        new GameObject("声音").AddComponent<声音>();
+        建筑信息 信息 = 家园.建筑管理面板.AddComponent<建筑信息>();
+        接上界面引用(信息);
+        游戏.金币 = 100000;
+        游戏.钻石 = 5000;
+        游戏.资源.树枝 = 100;
+        建筑槽 槽 = 建筑槽们()[0];
+        家园.尝试开垦建筑(槽);
+        家园.修建建筑(槽, 配置);
+        Engine.Run(10);
+
+        点击(槽);
+        Assert.True(家园.建筑管理面板.activeSelf);
+        Assert.Same(槽, 信息.当前建筑槽);
+        信息.click_升级();
+        Assert.Equal(2, 槽.等级);
+        Assert.Equal(4000, 游戏.钻石);
+        Assert.Equal(70, 游戏.资源.树枝);
+        Assert.Equal("Lv.2", 信息.等级.text);
+
+        信息.click_升级();
+        Assert.Equal(2, 槽.等级);
+        Assert.Equal(4000, 游戏.钻石);
+        Assert.Empty(Engine.Exceptions);
     }
 }
