@@ -620,7 +620,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void 点开已修建建筑的信息面板_用钻石和木材升级()
+    public void 建筑信息面板_钻石木材升级_拆除按等级返还金币()
     {
         建筑配置 配置 = 矿场();
         搭建家园(配置);
@@ -647,6 +647,16 @@ public class HomeTests : GameTest
         信息.click_升级();
         Assert.Equal(2, 槽.等级);
         Assert.Equal(4000, 游戏.钻石);
+
+        槽.入驻角色[0] = "1";
+        long 拆前金币 = 游戏.金币;
+        信息.click_拆除();
+        Assert.True(信息.拆除_提示.activeSelf);
+        信息.提示拆除_是();
+        Assert.Equal(拆前金币 + 2000, 游戏.金币);
+        Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
+        Assert.Null(槽.入驻角色[0]);
+        Assert.False(家园.建筑管理面板.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 }
