@@ -15,9 +15,20 @@ public class SkillsTests : GameTest
         场景.设置UI = new GameObject("设置UI");
         场景.设置UI.SetActive(false);
         场景.设置UI.AddComponent<设置UI>();
+        // The battle screen (closed) holds the current map, which summoned pets scale with.
+        场景.战斗画面 = new GameObject("战斗画面");
+        场景.战斗画面.SetActive(false);
+        场景.战斗画面.AddComponent<战斗画面>();
         场景.子弹层 = new GameObject("子弹层").transform;
         场景.玩家层 = new GameObject("玩家层").transform;
         场景.敌人层 = new GameObject("敌人层").transform;
+        场景.宠物区 = new GameObject("宠物区").transform;
+        场景.宠物层 = new GameObject("宠物层").transform;
+        场景.复活区 = new GameObject("复活区").transform;
+        场景.复活区.SetParent(new GameObject("复活面板").transform);
+        场景.待战区 = new GameObject("待战区").transform;
+        场景.待战区.SetParent(new GameObject("待战面板").transform);
+        场景.待战区.parent.SetParent(new GameObject("待战根").transform);
         // Prefabs sit under an inactive holder, as assets that are not in the scene.
         GameObject 库 = new GameObject("预制体库");
         库.SetActive(false);
@@ -34,7 +45,7 @@ public class SkillsTests : GameTest
         角色.enabled = false;
         角色.角色队伍 = 队伍;
         角色.类型 = 队伍 == character.队伍.玩家 ? character.角色类型.玩家 : character.角色类型.怪物;
-        角色.true_hp = 1000; 角色.true_maxHP = 1000;
+        角色.hp = 角色.maxhp = 角色.true_hp = 角色.true_maxHP = 1000;
         角色.true_mp = 500; 角色.true_maxMP = 500;
         角色.技能表 = new GameObject("技能表").transform;
         角色.技能表.SetParent(go.transform);
@@ -91,5 +102,156 @@ public class SkillsTests : GameTest
         Assert.Equal(2, 子弹.Count);
         Assert.All(子弹, b => Assert.Same(火球, b.父技能));
         Assert.True(火球.CDkey < 火球.CDtime);
+    }
+
+    private void 建GamePlay()
+    {
+        // Skills reach GamePlay for its floating numbers and name tables; its title-screen start
+        // needs the whole UI, so it is woken with its damage panel only and then left idle.
+        GameObject go = new GameObject("GamePlay");
+        go.SetActive(false);
+        GamePlay 游戏 = go.AddComponent<GamePlay>();
+        游戏.伤害统计面板 = new GameObject("伤害统计面板");
+        go.SetActive(true);
+        游戏.enabled = false;
+        Engine.Exceptions.Clear();
+    }
+
+    private GameObject 预制体(string 名, params System.Type[] 组件)
+    {
+        GameObject go = new GameObject(名);
+        go.transform.SetParent(预制体库);
+        foreach (System.Type t in 组件) go.AddComponent(t);
+        return go;
+    }
+
+    [Fact]
+    public void 神圣禁锢_每个敌人身上落一道禁锢()
+    {
+        建场景();
+        character 牧师 = 建角色("牧师", character.队伍.玩家, Vector3.zero);
+        建角色("怪1", character.队伍.怪物, new Vector3(2, 0, 0));
+        建角色("怪2", character.队伍.怪物, new Vector3(4, 1, 0));
+        神圣禁锢_技能 禁锢 = 装技能<神圣禁锢_技能>(牧师, "神圣禁锢");
+        禁锢.子弹 = 子弹预制体("禁锢");
+        Engine.Step();
+
+        禁锢.开始释放技能();
+        Engine.Run(45);
+
+        Assert.Empty(Engine.Exceptions);
+        List<子弹Base> 子弹 = 场上子弹();
+        Assert.Equal(2, 子弹.Count);
+        Assert.Contains(子弹, b => b.transform.position == new Vector3(2, 0.3f, 0));
+        Assert.Contains(子弹, b => b.transform.position == new Vector3(4, 1.3f, 0));
+    }
+
+    [Fact]
+    public void 群体治愈_治疗全队且不超过生命上限()
+    {
+        建场景();
+        建GamePlay();
+        character 牧师 = 建角色("牧师", character.队伍.玩家, Vector3.zero);
+        character 战士 = 建角色("战士", character.队伍.玩家, new Vector3(1, 0, 0));
+        牧师.true_hp = 990;
+        战士.true_hp = 500;
+        群体治愈_技能 治愈 = 装技能<群体治愈_技能>(牧师, "群体治愈");
+        治愈.子弹 = 预制体("圣光");
+        Engine.Step();
+
+        治愈.开始释放技能();
+        Engine.Run(45);
+
+        Assert.Empty(Engine.Exceptions);
+        // (50 + 等级×50) × 1.7 at level 1 without holy mastery.
+        Assert.Equal(670, 战士.true_hp);
+        Assert.Equal(1000, 牧师.true_hp);
+        Assert.Equal(340, 牧师.治疗统计);
+    }
+
+    [Fact]
+    public void 治疗祷言_每秒按等级回复随机队友持续七秒()
+    {
+        建场景();
+        建GamePlay();
+        character 牧师 = 建角色("牧师", character.队伍.玩家, Vector3.zero);
+        牧师.true_maxHP = 2000;
+        牧师.true_hp = 100;
+        牧师.true_神圣掌握 = 100;
+        治疗祷言_成长 祷言 = 装技能<治疗祷言_成长>(牧师, "治疗祷言");
+        祷言.等级 = 3;
+        祷言.子弹 = 预制体("祷言", typeof(子弹跟随), typeof(治疗祷言));
+        Engine.Step();
+
+        祷言.开始释放技能();
+        Engine.Run(30 + 150);
+
+        Assert.Empty(Engine.Exceptions);
+        // (20 + 3×20 + 100 × (0.07 + 3×0.07/5)) × 1.7 = 155 a second.
+        Assert.Equal(100 + 2 * 155, 牧师.true_hp);
+        Engine.Run(60 * 8);
+        // A heal falls each time more than a second has passed, so six within the seven seconds.
+        Assert.Equal(100 + 6 * 155, 牧师.true_hp);
+        Assert.Null(Object.FindFirstObjectByType<治疗祷言>());
+    }
+
+    [Fact]
+    public void 战吼_加攻加防到时失效()
+    {
+        建场景();
+        character 战士 = 建角色("战士", character.队伍.玩家, Vector3.zero);
+        战士.最小物理伤害 = 战士.最大物理伤害 = 1000;
+        战士.防御 = 200;
+        战士.刷新被动和装备属性();
+        战吼_技能 战吼 = 装技能<战吼_技能>(战士, "战吼");
+        战吼.子弹 = 预制体("战吼buff", typeof(失去BUFF降属性));
+        Engine.Step();
+
+        战吼.开始释放技能();
+        Engine.Run(20);
+
+        Assert.Empty(Engine.Exceptions);
+        // +(15 + 13) % attack, and max(35 % defence, 100) at level 1.
+        Assert.Equal(280, 战士.战吼攻击加成);
+        Assert.Equal(100, 战士.战吼防御加成);
+        Assert.Equal(1280, 战士.true_最大物理伤害);
+        Assert.Equal(300, 战士.true_防御);
+
+        Engine.Run(60 * 4);
+        Assert.Equal(0, 战士.战吼攻击加成);
+        Assert.Equal(0, 战士.战吼防御加成);
+        Assert.Equal(0, 战士.buff.childCount);
+    }
+
+    [Fact]
+    public void 骑士侍从_召唤继承主人生命的侍从()
+    {
+        建场景();
+        建GamePlay();
+        character 骑士 = 建角色("骑士", character.队伍.玩家, Vector3.zero);
+        骑士.true_最小物理伤害 = 骑士.true_最大物理伤害 = 100;
+        骑士侍从_技能 召唤 = 装技能<骑士侍从_技能>(骑士, "骑士侍从");
+        GameObject 侍从预制体 = 预制体("侍从");
+        Monster 侍从原型 = 侍从预制体.AddComponent<Monster>();
+        // The pet's own loop is the battle part's.
+        侍从原型.enabled = false;
+        召唤.子弹 = 侍从预制体;
+        Engine.Step();
+
+        召唤.开始释放技能();
+        Engine.Run(45);
+
+        Assert.Empty(Engine.Exceptions);
+        Monster 侍从 = null;
+        foreach (Monster m in Object.FindObjectsByType<Monster>(FindObjectsSortMode.None))
+            if (m.gameObject.activeInHierarchy) 侍从 = m;
+        Assert.NotNull(侍从);
+        Assert.Same(骑士, 侍从.主人);
+        Assert.Equal(character.角色类型.宠物, 侍从.类型);
+        Assert.Same(场景.宠物层, 侍从.transform.parent);
+        // 生命 = 主人最大生命 × (1.2 + 0.1 × 等级); 防御 × 20 of at least 1.
+        Assert.Equal(1300, 侍从.true_maxHP);
+        Assert.True(侍从.true_防御 >= 20 && 侍从.true_防御 % 20 == 0);
+        Assert.True(侍从.允许行为);
     }
 }
