@@ -35,14 +35,14 @@ public class SkillsTests : GameTest
         预制体库 = 库.transform;
     }
 
-    private character 建角色(string 名, character.队伍 队伍, Vector3 位置)
+    private character 建角色(string 名, character.队伍 队伍, Vector3 位置, bool 启用 = false)
     {
         GameObject go = new GameObject(名);
         go.transform.SetParent(队伍 == character.队伍.玩家 ? 场景.玩家层 : 场景.敌人层);
         go.transform.position = 位置;
         character 角色 = go.AddComponent<character>();
         // The character's own loop (movement, AI, gear) is the battle part's; here it holds the stats.
-        角色.enabled = false;
+        角色.enabled = 启用;
         角色.角色队伍 = 队伍;
         角色.类型 = 队伍 == character.队伍.玩家 ? character.角色类型.玩家 : character.角色类型.怪物;
         角色.hp = 角色.maxhp = 角色.true_hp = 角色.true_maxHP = 1000;
@@ -112,6 +112,12 @@ public class SkillsTests : GameTest
         go.SetActive(false);
         GamePlay 游戏 = go.AddComponent<GamePlay>();
         游戏.伤害统计面板 = new GameObject("伤害统计面板");
+        游戏.装备层 = new GameObject("装备层");
+        游戏.装备层.transform.SetParent(预制体库);
+        游戏.装备层.AddComponent<装备层>();
+        游戏.套装层 = new GameObject("套装层");
+        游戏.套装层.transform.SetParent(预制体库);
+        游戏.套装层.AddComponent<套装层>();
         go.SetActive(true);
         游戏.enabled = false;
         Engine.Exceptions.Clear();
@@ -199,7 +205,8 @@ public class SkillsTests : GameTest
     public void 战吼_加攻加防到时失效()
     {
         建场景();
-        character 战士 = 建角色("战士", character.队伍.玩家, Vector3.zero);
+        建GamePlay();
+        character 战士 = 建角色("战士", character.队伍.玩家, Vector3.zero, true);
         战士.最小物理伤害 = 战士.最大物理伤害 = 1000;
         战士.防御 = 200;
         战士.刷新被动和装备属性();
@@ -219,7 +226,8 @@ public class SkillsTests : GameTest
 
         Engine.Run(60 * 4);
         Assert.Equal(0, 战士.战吼攻击加成);
-        Assert.Equal(0, 战士.战吼防御加成);
+        Assert.Equal(1000, 战士.true_最大物理伤害);
+        Assert.Equal(200, 战士.true_防御);
         Assert.Equal(0, 战士.buff.childCount);
     }
 
@@ -253,5 +261,105 @@ public class SkillsTests : GameTest
         Assert.Equal(1300, 侍从.true_maxHP);
         Assert.True(侍从.true_防御 >= 20 && 侍从.true_防御 % 20 == 0);
         Assert.True(侍从.允许行为);
+    }
+
+    private void 冷却就绪(SkillBase 技能)
+    {
+        Assert.True(Engine.RunUntil(() => 技能.CDkey >= 技能.CDtime, 600));
+        Engine.Step();
+    }
+
+    [Fact]
+    public void 闪电链_由近及远弹射_超出距离即止_逐跳衰减()
+    {
+        建场景();
+        character 法师 = 建角色("法师", character.队伍.玩家, Vector3.zero);
+        character 远 = 建角色("远", character.队伍.怪物, new Vector3(9, 0, 0));
+        character 近 = 建角色("近", character.队伍.怪物, new Vector3(3, 0, 0));
+        建角色("出界", character.队伍.怪物, new Vector3(30, 0, 0));
+        近.true_hp = 0;
+        character 次近 = 建角色("次近", character.队伍.怪物, new Vector3(4, 0, 0));
+        闪电链_技能 闪电链 = 装技能<闪电链_技能>(法师, "闪电链");
+        闪电链.子弹 = 子弹预制体("电弧");
+        闪电链.子弹.GetComponent<子弹Base>().伤害倍率 = 100;
+        闪电链.子弹数量 = 5;
+        Engine.Step();
+
+        闪电链.开始释放技能();
+        List<子弹Base> 段 = new List<子弹Base>();
+        List<long> 倍率 = new List<long>();
+        List<float> 终点 = new List<float>();
+        List<character> 归属 = new List<character>();
+        for (int f = 0; f < 90; f++)
+        {
+            Engine.Step();
+            foreach (子弹Base b in 场上子弹())
+            {
+                if (段.Contains(b)) continue;
+                段.Add(b);
+                倍率.Add(b.伤害倍率);
+                归属.Add(b.归属玩家);
+                // Each segment sits midway between its two ends.
+                终点.Add(b.transform.position.x * 2 - (终点.Count == 0 ? 0 : 终点[终点.Count - 1]));
+            }
+        }
+
+        Assert.Empty(Engine.Exceptions);
+        // The dead one is skipped; 次近 (4) then 远 (9, 5 away); 出界 is 21 past the last.
+        Assert.Equal(new[] { 4f, 9f }, 终点.ConvertAll(x => Mathf.Round(x)).ToArray());
+        // 1.8, then × 0.82 a jump.
+        Assert.Equal(new long[] { 180, 147 }, 倍率.ToArray());
+        Assert.All(归属, c => Assert.Same(法师, c));
+    }
+
+    [Fact]
+    public void 神圣护甲_生效期间重放不叠加_到时减伤归零()
+    {
+        建场景();
+        character 骑士 = 建角色("骑士", character.队伍.玩家, Vector3.zero);
+        神圣护甲_技能 护甲 = 装技能<神圣护甲_技能>(骑士, "神圣护甲");
+        护甲.等级 = 1;
+        护甲.子弹 = 预制体("圣盾", typeof(失去BUFF降属性));
+        Engine.Step();
+
+        护甲.开始释放技能();
+        Engine.Run(40);
+        Assert.Equal(0.95f, 骑士.神圣护甲减伤);
+        Assert.Equal(1, 骑士.buff.childCount);
+
+        冷却就绪(护甲);
+        护甲.开始释放技能();
+        Engine.Run(40);
+        Assert.Equal(1, 骑士.buff.childCount);
+
+        // 4 + 等级 seconds from the first cast.
+        Engine.Run(60 * 3);
+        Assert.Equal(0f, 骑士.神圣护甲减伤);
+        Assert.Equal(0, 骑士.buff.childCount);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 战吼_重放替换旧战吼不叠加()
+    {
+        建场景();
+        建GamePlay();
+        character 战士 = 建角色("战士", character.队伍.玩家, Vector3.zero, true);
+        战士.最小物理伤害 = 战士.最大物理伤害 = 1000;
+        战士.刷新被动和装备属性();
+        战吼_技能 战吼 = 装技能<战吼_技能>(战士, "战吼");
+        战吼.子弹 = 预制体("战吼buff", typeof(失去BUFF降属性));
+        Engine.Step();
+
+        战吼.开始释放技能();
+        Engine.Run(20);
+        冷却就绪(战吼);
+        战吼.开始释放技能();
+        Engine.Run(20);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal(1, 战士.buff.childCount);
+        Assert.Equal(280, 战士.战吼攻击加成);
+        Assert.Equal(1280, 战士.true_最大物理伤害);
     }
 }

@@ -684,7 +684,9 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        // The built-in layers, then the user layers the game's scripts name (its layer settings are
+        // not shipped; character.Start sets collisions between Player and Monster).
+        private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Player", "Monster" };
         private int m_Mask;
 
         public int value { get => m_Mask; set => m_Mask = value; }
@@ -692,7 +694,7 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
-        // The project's layers are not shipped; the built-in ones answer, others answer -1.
+        // Unknown names answer -1.
         public static int NameToLayer(string layerName)
         {
             for (int i = 0; i < names.Length; i++) if (names[i].Length > 0 && names[i] == layerName) return i;
