@@ -362,4 +362,34 @@ public class SkillsTests : GameTest
         Assert.Equal(280, 战士.战吼攻击加成);
         Assert.Equal(1280, 战士.true_最大物理伤害);
     }
+
+    [Fact]
+    public void 粒子特效自动销毁_池中特效放完回池_再取出仍会回收_场景特效放完销毁()
+    {
+        建场景();
+        // A pooled effect prefab carries its pool marker.
+        GameObject 特效 = 预制体("命中特效", typeof(子弹池标记), typeof(粒子特效自动销毁));
+        特效.GetComponent<粒子特效自动销毁>().额外延迟 = 0.5f;
+        Engine.Step();
+
+        GameObject 第一次 = 子弹对象池辅助.创建子弹(特效, Vector3.zero, Quaternion.identity, 场景.子弹层);
+        Engine.Run(45);
+        Assert.True(第一次 != null && !第一次.activeSelf);
+
+        // The pool hands the same object back; its next enable arms the recycling again.
+        GameObject 第二次 = 子弹对象池辅助.创建子弹(特效, Vector3.one, Quaternion.identity, 场景.子弹层);
+        Assert.Same(第一次, 第二次);
+        Assert.True(第二次.activeSelf);
+        Engine.Run(45);
+        Assert.True(第二次 != null && !第二次.activeSelf);
+
+        GameObject 消失特效 = 预制体("消失特效", typeof(粒子特效自动销毁));
+        消失特效.GetComponent<粒子特效自动销毁>().额外延迟 = 0.5f;
+        GameObject 场景特效 = Object.Instantiate(消失特效, 场景.子弹层);
+        Engine.Run(25);
+        Assert.True(场景特效 != null);
+        Engine.Run(20);
+        Assert.True(场景特效 == null);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
