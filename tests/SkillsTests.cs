@@ -392,4 +392,48 @@ public class SkillsTests : GameTest
         Assert.True(场景特效 == null);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void 魔法吞噬_吸每个敌人的蓝_造成暗影伤害_蓝球飞回施法者()
+    {
+        建场景();
+        建GamePlay();
+        character 术士 = 建角色("术士", character.队伍.玩家, Vector3.zero);
+        术士.true_mp = 100;
+        术士.true_最小物理伤害 = 术士.true_最大物理伤害 = 100;
+        Monster[] 怪 = new Monster[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject go = new GameObject("怪" + i);
+            go.transform.SetParent(场景.敌人层);
+            go.transform.position = new Vector3(3 + i, 0, 0);
+            怪[i] = go.AddComponent<Monster>();
+            怪[i].enabled = false;
+            怪[i].角色队伍 = character.队伍.怪物;
+            怪[i].类型 = character.角色类型.怪物;
+            怪[i].true_hp = 怪[i].true_maxHP = 1000;
+        }
+        怪[0].true_mp = 50;
+        怪[1].true_mp = 10;
+        魔法吞噬_技能 吞噬 = 装技能<魔法吞噬_技能>(术士, "魔法吞噬");
+        吞噬.等级 = 3;
+        吞噬.子弹 = 预制体("蓝球");
+        Engine.Step();
+
+        吞噬.开始释放技能();
+        Engine.Run(40);
+        // 8 + 5 × 等级 from each, never below zero.
+        Assert.Equal(27, 怪[0].true_mp);
+        Assert.Equal(0, 怪[1].true_mp);
+        // 100 × 0.6 + 23 × 3 = 129, plus 5 % a level: 148.
+        Assert.Equal(1000 - 148, 怪[0].true_hp);
+        Assert.Equal(1000 - 148, 怪[1].true_hp);
+        // The cast itself costs 3 + (等级 − 1) as a basic skill.
+        Assert.Equal(95, 术士.true_mp);
+
+        // Each orb gives back what it drained once its 1 s flight ends.
+        Engine.Run(60);
+        Assert.Equal(95 + 2 * 23, 术士.true_mp);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
