@@ -68,7 +68,9 @@ public class SkillsTests : GameTest
     {
         GameObject go = new GameObject(名);
         go.transform.SetParent(预制体库);
-        go.AddComponent<子弹Base>().生命周期 = 10f;
+        子弹Base b = go.AddComponent<子弹Base>();
+        b.生命周期 = 10f;
+        b.穿透 = 1;
         return go;
     }
 
@@ -435,5 +437,38 @@ public class SkillsTests : GameTest
         Engine.Run(60);
         Assert.Equal(95 + 2 * 23, 术士.true_mp);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 冰刃_每把飞向一个活着的敌人_落地才伤害()
+    {
+        建场景();
+        建GamePlay();
+        character 法师 = 建角色("法师", character.队伍.玩家, Vector3.zero);
+        法师.true_最小物理伤害 = 法师.true_最大物理伤害 = 100;
+        法师.true_最小魔法伤害 = 法师.true_最大魔法伤害 = 100;
+        character 死怪 = 建角色("死怪", character.队伍.怪物, new Vector3(1, 0, 0));
+        死怪.true_hp = 0;
+        character 左 = 建角色("左", character.队伍.怪物, new Vector3(-3, 0, 0));
+        character 右 = 建角色("右", character.队伍.怪物, new Vector3(3, 0, 0));
+        冰刃_技能 冰刃 = 装技能<冰刃_技能>(法师, "冰刃");
+        冰刃.子弹 = 子弹预制体("冰刃");
+        冰刃.子弹.GetComponent<子弹Base>().伤害倍率 = 100;
+        冰刃.子弹数量 = 2;
+        Engine.Step();
+
+        冰刃.开始释放技能();
+        // Wind-up 0.1 + 0.2 s, then about 3.35 units at 3 a second.
+        Engine.Run(60);
+        Assert.Equal(2, 场上子弹().Count);
+        Assert.Equal(1000, 左.true_hp);
+        Assert.Equal(1000, 右.true_hp);
+
+        Engine.Run(60);
+        Assert.Empty(Engine.Exceptions);
+        Assert.True(左.true_hp < 1000);
+        Assert.True(右.true_hp < 1000);
+        Assert.Equal(0, 死怪.true_hp);
+        Assert.Empty(场上子弹());
     }
 }
