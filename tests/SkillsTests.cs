@@ -59,6 +59,8 @@ public class SkillsTests : GameTest
         GameObject go = new GameObject(技能名);
         go.transform.SetParent(角色.技能表);
         T 技能 = go.AddComponent<T>();
+        // As character.实例化技能 does for the skills it instantiates.
+        技能.释放者 = 角色;
         技能.技能名 = 技能名;
         技能.等待释放子弹时间 = 0.1f;
         return 技能;
@@ -470,5 +472,45 @@ public class SkillsTests : GameTest
         Assert.True(右.true_hp < 1000);
         Assert.Equal(0, 死怪.true_hp);
         Assert.Empty(场上子弹());
+    }
+
+    [Fact]
+    public void 血怒觉醒与战吼_各按不含对方的攻击加成_到时只撤自己()
+    {
+        建场景();
+        建GamePlay();
+        character 战士 = 建角色("战士", character.队伍.玩家, Vector3.zero, true);
+        战士.最小物理伤害 = 战士.最大物理伤害 = 1000;
+        战士.刷新被动和装备属性();
+        战吼_技能 战吼 = 装技能<战吼_技能>(战士, "战吼");
+        战吼.子弹 = 预制体("战吼buff", typeof(失去BUFF降属性));
+        血怒觉醒_技能 血怒 = 装技能<血怒觉醒_技能>(战士, "血怒觉醒");
+        Engine.Step();
+
+        // 血怒觉醒 has its own OnEnable, so it starts on cooldown.
+        冷却就绪(血怒);
+
+        战吼.开始释放技能();
+        Engine.Run(20);
+        血怒.开始释放技能();
+        Engine.Run(40);
+        // (20 + 15) % of 1000, not of 1280.
+        Assert.Equal(350, 战士.血怒攻击加成);
+        Assert.Equal(1000 + 280 + 350, 战士.true_最大物理伤害);
+
+        // The war cry ends first (3.05 s) and takes only its own part away.
+        Assert.True(Engine.RunUntil(() => 战士.战吼攻击加成 == 0, 60 * 4));
+        Assert.Equal(1000 + 350, 战士.true_最大物理伤害);
+
+        冷却就绪(战吼);
+        战吼.开始释放技能();
+        Engine.Run(20);
+        // (15 + 13) % of 1000 again, not of 1350.
+        Assert.Equal(280, 战士.战吼攻击加成);
+        Assert.Equal(1000 + 280 + 350, 战士.true_最大物理伤害);
+
+        Assert.True(Engine.RunUntil(() => 战士.血怒攻击加成 == 0, 60 * 4));
+        Assert.Equal(1000 + 280, 战士.true_最大物理伤害);
+        Assert.Empty(Engine.Exceptions);
     }
 }
