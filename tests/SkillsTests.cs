@@ -247,7 +247,11 @@ public class SkillsTests : GameTest
         Monster 侍从原型 = 侍从预制体.AddComponent<Monster>();
         // The pet's own loop is the battle part's.
         侍从原型.enabled = false;
+        SkillBase 盾击 = 预制体("盾击").AddComponent<SkillBase>();
+        盾击.CDtime = 3f;
+        侍从原型.战技 = 盾击;
         召唤.子弹 = 侍从预制体;
+        召唤.等级 = 10;
         Engine.Step();
 
         召唤.开始释放技能();
@@ -262,7 +266,11 @@ public class SkillsTests : GameTest
         Assert.Equal(character.角色类型.宠物, 侍从.类型);
         Assert.Same(场景.宠物层, 侍从.transform.parent);
         // 生命 = 主人最大生命 × (1.2 + 0.1 × 等级); 防御 × 20 of at least 1.
-        Assert.Equal(1300, 侍从.true_maxHP);
+        Assert.Equal(2200, 侍从.true_maxHP);
+        // Its skills cast three times as often, at ceil(0.15 × 等级).
+        Assert.NotSame(盾击, 侍从.战技);
+        Assert.Equal(1f, 侍从.战技.CDtime);
+        Assert.Equal(2, 侍从.战技.等级);
         Assert.True(侍从.true_防御 >= 20 && 侍从.true_防御 % 20 == 0);
         Assert.True(侍从.允许行为);
     }
