@@ -108,7 +108,7 @@ public class HomeTests : GameTest
             if (字段.GetValue(面板) as Object != null) continue;
             GameObject 子 = null;
             if (字段.FieldType == typeof(GameObject) || 字段.FieldType == typeof(Transform)) 子 = 界面(字段.Name, 面板.transform);
-            else if (字段.FieldType == typeof(Image) || 字段.FieldType == typeof(TextMeshProUGUI) || 字段.FieldType == typeof(Button))
+            else if (字段.FieldType == typeof(Image) || 字段.FieldType == typeof(TextMeshProUGUI) || 字段.FieldType == typeof(Button) || 字段.FieldType == typeof(Slider))
                 子 = 界面(字段.Name, 面板.transform);
             if (子 == null) continue;
             if (字段.FieldType == typeof(GameObject)) 字段.SetValue(面板, 子);
@@ -657,6 +657,34 @@ public class HomeTests : GameTest
         Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
         Assert.Null(槽.入驻角色[0]);
         Assert.False(家园.建筑管理面板.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 兑换面板一百家园币换六钻石_不足一百不换()
+    {
+        搭建家园();
+        兑换面板UI 兑换 = 家园.兑换面板.AddComponent<兑换面板UI>();
+        接上界面引用(兑换);
+        家园.存档数据.家园币 = 1050;
+        家园.兑换面板.SetActive(true);
+
+        点击(兑换.Tab_家园币转钻石);
+        点击(兑换.快捷_最大);
+        Assert.Equal("1,000", 兑换.消耗数量文本.text.Replace(" ", ""));
+        点击(兑换.兑换按钮);
+        Assert.Equal(60, 游戏.钻石);
+        Assert.Equal(50, 家园.存档数据.家园币);
+
+        点击(兑换.兑换按钮);
+        Assert.Equal(60, 游戏.钻石);
+        Assert.Equal(50, 家园.存档数据.家园币);
+
+        点击(兑换.Tab_家园币转金币);
+        点击(兑换.快捷_最大);
+        点击(兑换.兑换按钮);
+        Assert.Equal(50, 游戏.金币);
+        Assert.Equal(0, 家园.存档数据.家园币);
         Assert.Empty(Engine.Exceptions);
     }
 }
