@@ -21,8 +21,6 @@ public class HomeTests : GameTest
         return go;
     }
 
-    /// The main game with its resource panel, the home panel with the references the scene sets,
-    /// and the slot prefabs; then one frame runs Start.
     private 层级 枢纽;
 
     /// The hub (层级) with the currency labels, and the main game with its resource panel.
@@ -49,6 +47,8 @@ public class HomeTests : GameTest
         new GameObject("EventSystem").AddComponent<EventSystem>();
     }
 
+    /// The home panel with the references, slot prefabs and configs the scene sets; then one frame
+    /// runs Start.
     private 家园管理器 搭建家园(params 建筑配置[] 建筑)
     {
         搭建主游戏();
@@ -99,18 +99,15 @@ public class HomeTests : GameTest
         return 家园;
     }
 
-    /// Sets each UI reference a scene would set (objects, transforms, images, texts, buttons) on a
-    /// panel component to a child of its own.
+    /// Sets each UI reference a scene would set (objects, transforms, images, texts, buttons,
+    /// sliders) on a panel component to a child of its own.
     private static void 接上界面引用(Component 面板)
     {
+        System.Type[] 界面类型 = { typeof(GameObject), typeof(Transform), typeof(Image), typeof(TextMeshProUGUI), typeof(Button), typeof(Slider) };
         foreach (System.Reflection.FieldInfo 字段 in 面板.GetType().GetFields())
         {
-            if (字段.GetValue(面板) as Object != null) continue;
-            GameObject 子 = null;
-            if (字段.FieldType == typeof(GameObject) || 字段.FieldType == typeof(Transform)) 子 = 界面(字段.Name, 面板.transform);
-            else if (字段.FieldType == typeof(Image) || 字段.FieldType == typeof(TextMeshProUGUI) || 字段.FieldType == typeof(Button) || 字段.FieldType == typeof(Slider))
-                子 = 界面(字段.Name, 面板.transform);
-            if (子 == null) continue;
+            if (字段.GetValue(面板) as Object != null || !界面类型.Contains(字段.FieldType)) continue;
+            GameObject 子 = 界面(字段.Name, 面板.transform);
             if (字段.FieldType == typeof(GameObject)) 字段.SetValue(面板, 子);
             else if (字段.FieldType == typeof(Transform)) 字段.SetValue(面板, 子.transform);
             else 字段.SetValue(面板, 子.AddComponent(字段.FieldType));
