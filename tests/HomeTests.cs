@@ -90,6 +90,7 @@ public class HomeTests : GameTest
         家园.当前版本开放种植功能 = true;
         家园.当前版本开放养殖功能 = true;
         家园.海域配置列表.Add(new 海域配置 { ID = "sea01", 名称 = "浅海", 解锁冒险等级 = 1 });
+        家园.海域配置列表.Add(new 海域配置 { ID = "sea02", 名称 = "深海", 解锁冒险等级 = 1, 鱼类品质系数 = 2f });
         家园.植物配置列表.Add(new 植物配置 { 名称 = "牧草", 等级 = 1 });
         家园.植物配置列表.Add(new 植物配置 { 名称 = "小麦", 等级 = 2 });
         家园.植物配置列表.Add(new 植物配置 { 名称 = "玉米", 等级 = 3 });
@@ -682,6 +683,26 @@ public class HomeTests : GameTest
         点击(兑换.兑换按钮);
         Assert.Equal(50, 游戏.金币);
         Assert.Equal(0, 家园.存档数据.家园币);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 第二片海域到五十级才能切换_切换后重新放鱼()
+    {
+        搭建家园();
+        家园.显示家园();
+        Engine.Run(120);
+        游戏.冒险等级 = 49;
+        家园.切换海域("sea02");
+        Assert.Equal("sea01", 家园.存档数据.捕鱼数据.当前海域);
+
+        游戏.冒险等级 = 50;
+        家园.切换海域("sea02");
+        Assert.Equal("sea02", 家园.存档数据.捕鱼数据.当前海域);
+        Engine.Run(300);
+        鱼行为[] 鱼群 = 家园.海洋容器.GetComponentsInChildren<鱼行为>();
+        Assert.NotEmpty(鱼群);
+        Assert.All(鱼群, 鱼 => Assert.Equal(2f, 鱼.品质系数));
         Assert.Empty(Engine.Exceptions);
     }
 }
