@@ -1,0 +1,524 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// The single skills: each cast through SkillBase.开始释放技能 as the character's loop calls it.
+public class SkillsTests : GameTest
+{
+    private 层级 场景;
+    private Transform 预制体库;
+
+    private void 建场景()
+    {
+        场景 = new GameObject("层级").AddComponent<层级>();
+        // The settings panel is closed (inactive): skills only read its scene scale.
+        场景.设置UI = new GameObject("设置UI");
+        场景.设置UI.SetActive(false);
+        场景.设置UI.AddComponent<设置UI>();
+        // The battle screen (closed) holds the current map, which summoned pets scale with.
+        场景.战斗画面 = new GameObject("战斗画面");
+        场景.战斗画面.SetActive(false);
+        场景.战斗画面.AddComponent<战斗画面>();
+        场景.子弹层 = new GameObject("子弹层").transform;
+        场景.玩家层 = new GameObject("玩家层").transform;
+        场景.敌人层 = new GameObject("敌人层").transform;
+        场景.宠物区 = new GameObject("宠物区").transform;
+        场景.宠物层 = new GameObject("宠物层").transform;
+        场景.复活区 = new GameObject("复活区").transform;
+        场景.复活区.SetParent(new GameObject("复活面板").transform);
+        场景.待战区 = new GameObject("待战区").transform;
+        场景.待战区.SetParent(new GameObject("待战面板").transform);
+        场景.待战区.parent.SetParent(new GameObject("待战根").transform);
+        // Prefabs sit under an inactive holder, as assets that are not in the scene.
+        GameObject 库 = new GameObject("预制体库");
+        库.SetActive(false);
+        预制体库 = 库.transform;
+    }
+
+    private character 建角色(string 名, character.队伍 队伍, Vector3 位置, bool 启用 = false)
+    {
+        GameObject go = new GameObject(名);
+        go.transform.SetParent(队伍 == character.队伍.玩家 ? 场景.玩家层 : 场景.敌人层);
+        go.transform.position = 位置;
+        character 角色 = go.AddComponent<character>();
+        // The character's own loop (movement, AI, gear) is the battle part's; here it holds the stats.
+        角色.enabled = 启用;
+        角色.角色队伍 = 队伍;
+        角色.类型 = 队伍 == character.队伍.玩家 ? character.角色类型.玩家 : character.角色类型.怪物;
+        角色.hp = 角色.maxhp = 角色.true_hp = 角色.true_maxHP = 1000;
+        角色.true_mp = 500; 角色.true_maxMP = 500;
+        角色.技能表 = new GameObject("技能表").transform;
+        角色.技能表.SetParent(go.transform);
+        角色.buff = new GameObject("buff").transform;
+        角色.buff.SetParent(go.transform);
+        return 角色;
+    }
+
+    private T 装技能<T>(character 角色, string 技能名) where T : SkillBase
+    {
+        GameObject go = new GameObject(技能名);
+        go.transform.SetParent(角色.技能表);
+        T 技能 = go.AddComponent<T>();
+        // As character.实例化技能 does for the skills it instantiates.
+        技能.释放者 = 角色;
+        技能.技能名 = 技能名;
+        技能.等待释放子弹时间 = 0.1f;
+        return 技能;
+    }
+
+    private GameObject 子弹预制体(string 名)
+    {
+        GameObject go = new GameObject(名);
+        go.transform.SetParent(预制体库);
+        子弹Base b = go.AddComponent<子弹Base>();
+        b.生命周期 = 10f;
+        b.穿透 = 1;
+        return go;
+    }
+
+    private List<子弹Base> 场上子弹()
+    {
+        List<子弹Base> 结果 = new List<子弹Base>();
+        foreach (子弹Base b in Object.FindObjectsByType<子弹Base>(FindObjectsSortMode.None))
+        {
+            if (b.gameObject.activeInHierarchy) 结果.Add(b);
+        }
+        return 结果;
+    }
+
+    [Fact]
+    public void 火球术_施放时按子弹数量射出火球()
+    {
+        建场景();
+        character 法师 = 建角色("法师", character.队伍.玩家, Vector3.zero);
+        character 怪 = 建角色("怪", character.队伍.怪物, new Vector3(3, 0, 0));
+        法师.目标 = 怪.gameObject;
+        火球术技能 火球 = 装技能<火球术技能>(法师, "火球术");
+        火球.子弹 = 子弹预制体("火球");
+        火球.子弹数量 = 2;
+        Engine.Step();
+
+        火球.开始释放技能();
+        Engine.Run(30);
+
+        Assert.Empty(Engine.Exceptions);
+        List<子弹Base> 子弹 = 场上子弹();
+        Assert.Equal(2, 子弹.Count);
+        Assert.All(子弹, b => Assert.Same(火球, b.父技能));
+        Assert.True(火球.CDkey < 火球.CDtime);
+    }
+
+    private void 建GamePlay()
+    {
+        // Skills reach GamePlay for its floating numbers and name tables; its title-screen start
+        // needs the whole UI, so it is woken with its damage panel only and then left idle.
+        GameObject go = new GameObject("GamePlay");
+        go.SetActive(false);
+        GamePlay 游戏 = go.AddComponent<GamePlay>();
+        游戏.伤害统计面板 = new GameObject("伤害统计面板");
+        游戏.装备层 = new GameObject("装备层");
+        游戏.装备层.transform.SetParent(预制体库);
+        游戏.装备层.AddComponent<装备层>();
+        游戏.套装层 = new GameObject("套装层");
+        游戏.套装层.transform.SetParent(预制体库);
+        游戏.套装层.AddComponent<套装层>();
+        go.SetActive(true);
+        游戏.enabled = false;
+        Engine.Exceptions.Clear();
+    }
+
+    private GameObject 预制体(string 名, params System.Type[] 组件)
+    {
+        GameObject go = new GameObject(名);
+        go.transform.SetParent(预制体库);
+        foreach (System.Type t in 组件) go.AddComponent(t);
+        return go;
+    }
+
+    [Fact]
+    public void 神圣禁锢_每个敌人身上落一道禁锢()
+    {
+        建场景();
+        character 牧师 = 建角色("牧师", character.队伍.玩家, Vector3.zero);
+        建角色("怪1", character.队伍.怪物, new Vector3(2, 0, 0));
+        建角色("怪2", character.队伍.怪物, new Vector3(4, 1, 0));
+        神圣禁锢_技能 禁锢 = 装技能<神圣禁锢_技能>(牧师, "神圣禁锢");
+        禁锢.子弹 = 子弹预制体("禁锢");
+        Engine.Step();
+
+        禁锢.开始释放技能();
+        Engine.Run(45);
+
+        Assert.Empty(Engine.Exceptions);
+        List<子弹Base> 子弹 = 场上子弹();
+        Assert.Equal(2, 子弹.Count);
+        Assert.Contains(子弹, b => b.transform.position == new Vector3(2, 0.3f, 0));
+        Assert.Contains(子弹, b => b.transform.position == new Vector3(4, 1.3f, 0));
+    }
+
+    [Fact]
+    public void 群体治愈_治疗全队且不超过生命上限()
+    {
+        建场景();
+        建GamePlay();
+        character 牧师 = 建角色("牧师", character.队伍.玩家, Vector3.zero);
+        character 战士 = 建角色("战士", character.队伍.玩家, new Vector3(1, 0, 0));
+        牧师.true_hp = 990;
+        战士.true_hp = 500;
+        群体治愈_技能 治愈 = 装技能<群体治愈_技能>(牧师, "群体治愈");
+        治愈.子弹 = 预制体("圣光");
+        Engine.Step();
+
+        治愈.开始释放技能();
+        Engine.Run(45);
+
+        Assert.Empty(Engine.Exceptions);
+        // (50 + 等级×50) × 1.7 at level 1 without holy mastery.
+        Assert.Equal(670, 战士.true_hp);
+        Assert.Equal(1000, 牧师.true_hp);
+        Assert.Equal(340, 牧师.治疗统计);
+    }
+
+    [Fact]
+    public void 治疗祷言_每秒按等级回复随机队友持续七秒()
+    {
+        建场景();
+        建GamePlay();
+        character 牧师 = 建角色("牧师", character.队伍.玩家, Vector3.zero);
+        牧师.true_maxHP = 2000;
+        牧师.true_hp = 100;
+        牧师.true_神圣掌握 = 100;
+        治疗祷言_成长 祷言 = 装技能<治疗祷言_成长>(牧师, "治疗祷言");
+        祷言.等级 = 3;
+        祷言.子弹 = 预制体("祷言", typeof(子弹跟随), typeof(治疗祷言));
+        Engine.Step();
+
+        祷言.开始释放技能();
+        Engine.Run(30 + 150);
+
+        Assert.Empty(Engine.Exceptions);
+        // (20 + 3×20 + 100 × (0.07 + 3×0.07/5)) × 1.7 = 155 a second.
+        Assert.Equal(100 + 2 * 155, 牧师.true_hp);
+        Engine.Run(60 * 8);
+        // A heal falls each time more than a second has passed, so six within the seven seconds.
+        Assert.Equal(100 + 6 * 155, 牧师.true_hp);
+        Assert.Null(Object.FindFirstObjectByType<治疗祷言>());
+    }
+
+    [Fact]
+    public void 战吼_加攻加防到时失效()
+    {
+        建场景();
+        建GamePlay();
+        character 战士 = 建角色("战士", character.队伍.玩家, Vector3.zero, true);
+        战士.最小物理伤害 = 战士.最大物理伤害 = 1000;
+        战士.防御 = 200;
+        战士.刷新被动和装备属性();
+        战吼_技能 战吼 = 装技能<战吼_技能>(战士, "战吼");
+        战吼.子弹 = 预制体("战吼buff", typeof(失去BUFF降属性));
+        Engine.Step();
+
+        战吼.开始释放技能();
+        Engine.Run(20);
+
+        Assert.Empty(Engine.Exceptions);
+        // +(15 + 13) % attack, and max(35 % defence, 100) at level 1.
+        Assert.Equal(280, 战士.战吼攻击加成);
+        Assert.Equal(100, 战士.战吼防御加成);
+        Assert.Equal(1280, 战士.true_最大物理伤害);
+        Assert.Equal(300, 战士.true_防御);
+
+        Engine.Run(60 * 4);
+        Assert.Equal(0, 战士.战吼攻击加成);
+        Assert.Equal(1000, 战士.true_最大物理伤害);
+        Assert.Equal(200, 战士.true_防御);
+        Assert.Equal(0, 战士.buff.childCount);
+    }
+
+    [Fact]
+    public void 骑士侍从_召唤继承主人生命的侍从()
+    {
+        建场景();
+        建GamePlay();
+        character 骑士 = 建角色("骑士", character.队伍.玩家, Vector3.zero);
+        骑士.true_最小物理伤害 = 骑士.true_最大物理伤害 = 100;
+        骑士侍从_技能 召唤 = 装技能<骑士侍从_技能>(骑士, "骑士侍从");
+        GameObject 侍从预制体 = 预制体("侍从");
+        Monster 侍从原型 = 侍从预制体.AddComponent<Monster>();
+        // The pet's own loop is the battle part's.
+        侍从原型.enabled = false;
+        SkillBase 盾击 = 预制体("盾击").AddComponent<SkillBase>();
+        盾击.CDtime = 3f;
+        侍从原型.战技 = 盾击;
+        召唤.子弹 = 侍从预制体;
+        召唤.等级 = 10;
+        Engine.Step();
+
+        召唤.开始释放技能();
+        Engine.Run(45);
+
+        Assert.Empty(Engine.Exceptions);
+        Monster 侍从 = null;
+        foreach (Monster m in Object.FindObjectsByType<Monster>(FindObjectsSortMode.None))
+            if (m.gameObject.activeInHierarchy) 侍从 = m;
+        Assert.NotNull(侍从);
+        Assert.Same(骑士, 侍从.主人);
+        Assert.Equal(character.角色类型.宠物, 侍从.类型);
+        Assert.Same(场景.宠物层, 侍从.transform.parent);
+        // 生命 = 主人最大生命 × (1.2 + 0.1 × 等级); 防御 × 20 of at least 1.
+        Assert.Equal(2200, 侍从.true_maxHP);
+        // Its skills cast three times as often, at ceil(0.15 × 等级).
+        Assert.NotSame(盾击, 侍从.战技);
+        Assert.Equal(1f, 侍从.战技.CDtime);
+        Assert.Equal(2, 侍从.战技.等级);
+        Assert.True(侍从.true_防御 >= 20 && 侍从.true_防御 % 20 == 0);
+        Assert.True(侍从.允许行为);
+    }
+
+    private void 冷却就绪(SkillBase 技能)
+    {
+        Assert.True(Engine.RunUntil(() => 技能.CDkey >= 技能.CDtime, 600));
+        Engine.Step();
+    }
+
+    [Fact]
+    public void 闪电链_由近及远弹射_超出距离即止_逐跳衰减()
+    {
+        建场景();
+        character 法师 = 建角色("法师", character.队伍.玩家, Vector3.zero);
+        character 远 = 建角色("远", character.队伍.怪物, new Vector3(9, 0, 0));
+        character 近 = 建角色("近", character.队伍.怪物, new Vector3(3, 0, 0));
+        建角色("出界", character.队伍.怪物, new Vector3(30, 0, 0));
+        近.true_hp = 0;
+        character 次近 = 建角色("次近", character.队伍.怪物, new Vector3(4, 0, 0));
+        闪电链_技能 闪电链 = 装技能<闪电链_技能>(法师, "闪电链");
+        闪电链.子弹 = 子弹预制体("电弧");
+        闪电链.子弹.GetComponent<子弹Base>().伤害倍率 = 100;
+        闪电链.子弹数量 = 5;
+        Engine.Step();
+
+        闪电链.开始释放技能();
+        List<子弹Base> 段 = new List<子弹Base>();
+        List<long> 倍率 = new List<long>();
+        List<float> 终点 = new List<float>();
+        List<character> 归属 = new List<character>();
+        for (int f = 0; f < 90; f++)
+        {
+            Engine.Step();
+            foreach (子弹Base b in 场上子弹())
+            {
+                if (段.Contains(b)) continue;
+                段.Add(b);
+                倍率.Add(b.伤害倍率);
+                归属.Add(b.归属玩家);
+                // Each segment sits midway between its two ends.
+                终点.Add(b.transform.position.x * 2 - (终点.Count == 0 ? 0 : 终点[终点.Count - 1]));
+            }
+        }
+
+        Assert.Empty(Engine.Exceptions);
+        // The dead one is skipped; 次近 (4) then 远 (9, 5 away); 出界 is 21 past the last.
+        Assert.Equal(new[] { 4f, 9f }, 终点.ConvertAll(x => Mathf.Round(x)).ToArray());
+        // 1.8, then × 0.82 a jump.
+        Assert.Equal(new long[] { 180, 147 }, 倍率.ToArray());
+        Assert.All(归属, c => Assert.Same(法师, c));
+    }
+
+    [Fact]
+    public void 神圣护甲_生效期间重放不叠加_到时减伤归零()
+    {
+        建场景();
+        character 骑士 = 建角色("骑士", character.队伍.玩家, Vector3.zero);
+        神圣护甲_技能 护甲 = 装技能<神圣护甲_技能>(骑士, "神圣护甲");
+        护甲.等级 = 1;
+        护甲.子弹 = 预制体("圣盾", typeof(失去BUFF降属性));
+        Engine.Step();
+
+        护甲.开始释放技能();
+        Engine.Run(40);
+        Assert.Equal(0.95f, 骑士.神圣护甲减伤);
+        Assert.Equal(1, 骑士.buff.childCount);
+
+        冷却就绪(护甲);
+        护甲.开始释放技能();
+        Engine.Run(40);
+        Assert.Equal(1, 骑士.buff.childCount);
+
+        // 4 + 等级 seconds from the first cast.
+        Engine.Run(60 * 3);
+        Assert.Equal(0f, 骑士.神圣护甲减伤);
+        Assert.Equal(0, 骑士.buff.childCount);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 战吼_重放替换旧战吼不叠加()
+    {
+        建场景();
+        建GamePlay();
+        character 战士 = 建角色("战士", character.队伍.玩家, Vector3.zero, true);
+        战士.最小物理伤害 = 战士.最大物理伤害 = 1000;
+        战士.刷新被动和装备属性();
+        战吼_技能 战吼 = 装技能<战吼_技能>(战士, "战吼");
+        战吼.子弹 = 预制体("战吼buff", typeof(失去BUFF降属性));
+        Engine.Step();
+
+        战吼.开始释放技能();
+        Engine.Run(20);
+        冷却就绪(战吼);
+        战吼.开始释放技能();
+        Engine.Run(20);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal(1, 战士.buff.childCount);
+        Assert.Equal(280, 战士.战吼攻击加成);
+        Assert.Equal(1280, 战士.true_最大物理伤害);
+    }
+
+    [Fact]
+    public void 粒子特效自动销毁_池中特效放完回池_再取出仍会回收_场景特效放完销毁()
+    {
+        建场景();
+        // A pooled effect prefab carries its pool marker.
+        GameObject 特效 = 预制体("命中特效", typeof(子弹池标记), typeof(粒子特效自动销毁));
+        特效.GetComponent<粒子特效自动销毁>().额外延迟 = 0.5f;
+        Engine.Step();
+
+        GameObject 第一次 = 子弹对象池辅助.创建子弹(特效, Vector3.zero, Quaternion.identity, 场景.子弹层);
+        Engine.Run(45);
+        Assert.True(第一次 != null && !第一次.activeSelf);
+
+        // The pool hands the same object back; its next enable arms the recycling again.
+        GameObject 第二次 = 子弹对象池辅助.创建子弹(特效, Vector3.one, Quaternion.identity, 场景.子弹层);
+        Assert.Same(第一次, 第二次);
+        Assert.True(第二次.activeSelf);
+        Engine.Run(45);
+        Assert.True(第二次 != null && !第二次.activeSelf);
+
+        GameObject 消失特效 = 预制体("消失特效", typeof(粒子特效自动销毁));
+        消失特效.GetComponent<粒子特效自动销毁>().额外延迟 = 0.5f;
+        GameObject 场景特效 = Object.Instantiate(消失特效, 场景.子弹层);
+        Engine.Run(25);
+        Assert.True(场景特效 != null);
+        Engine.Run(20);
+        Assert.True(场景特效 == null);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 魔法吞噬_吸每个敌人的蓝_造成暗影伤害_蓝球飞回施法者()
+    {
+        建场景();
+        建GamePlay();
+        character 术士 = 建角色("术士", character.队伍.玩家, Vector3.zero);
+        术士.true_mp = 100;
+        术士.true_最小物理伤害 = 术士.true_最大物理伤害 = 100;
+        Monster[] 怪 = new Monster[2];
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject go = new GameObject("怪" + i);
+            go.transform.SetParent(场景.敌人层);
+            go.transform.position = new Vector3(3 + i, 0, 0);
+            怪[i] = go.AddComponent<Monster>();
+            怪[i].enabled = false;
+            怪[i].角色队伍 = character.队伍.怪物;
+            怪[i].类型 = character.角色类型.怪物;
+            怪[i].true_hp = 怪[i].true_maxHP = 1000;
+        }
+        怪[0].true_mp = 50;
+        怪[1].true_mp = 10;
+        魔法吞噬_技能 吞噬 = 装技能<魔法吞噬_技能>(术士, "魔法吞噬");
+        吞噬.等级 = 3;
+        吞噬.子弹 = 预制体("蓝球");
+        Engine.Step();
+
+        吞噬.开始释放技能();
+        Engine.Run(40);
+        // 8 + 5 × 等级 from each, never below zero.
+        Assert.Equal(27, 怪[0].true_mp);
+        Assert.Equal(0, 怪[1].true_mp);
+        // 100 × 0.6 + 23 × 3 = 129, plus 5 % a level: 148.
+        Assert.Equal(1000 - 148, 怪[0].true_hp);
+        Assert.Equal(1000 - 148, 怪[1].true_hp);
+        // The cast itself costs 3 + (等级 − 1) as a basic skill.
+        Assert.Equal(95, 术士.true_mp);
+
+        // Each orb gives back what it drained once its 1 s flight ends.
+        Engine.Run(60);
+        Assert.Equal(95 + 2 * 23, 术士.true_mp);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 冰刃_每把飞向一个活着的敌人_落地才伤害()
+    {
+        建场景();
+        建GamePlay();
+        character 法师 = 建角色("法师", character.队伍.玩家, Vector3.zero);
+        法师.true_最小物理伤害 = 法师.true_最大物理伤害 = 100;
+        法师.true_最小魔法伤害 = 法师.true_最大魔法伤害 = 100;
+        character 死怪 = 建角色("死怪", character.队伍.怪物, new Vector3(1, 0, 0));
+        死怪.true_hp = 0;
+        character 左 = 建角色("左", character.队伍.怪物, new Vector3(-3, 0, 0));
+        character 右 = 建角色("右", character.队伍.怪物, new Vector3(3, 0, 0));
+        冰刃_技能 冰刃 = 装技能<冰刃_技能>(法师, "冰刃");
+        冰刃.子弹 = 子弹预制体("冰刃");
+        冰刃.子弹.GetComponent<子弹Base>().伤害倍率 = 100;
+        冰刃.子弹数量 = 2;
+        Engine.Step();
+
+        冰刃.开始释放技能();
+        // Wind-up 0.1 + 0.2 s, then about 3.35 units at 3 a second.
+        Engine.Run(60);
+        Assert.Equal(2, 场上子弹().Count);
+        Assert.Equal(1000, 左.true_hp);
+        Assert.Equal(1000, 右.true_hp);
+
+        Engine.Run(60);
+        Assert.Empty(Engine.Exceptions);
+        Assert.True(左.true_hp < 1000);
+        Assert.True(右.true_hp < 1000);
+        Assert.Equal(0, 死怪.true_hp);
+        Assert.Empty(场上子弹());
+    }
+
+    [Fact]
+    public void 血怒觉醒与战吼_各按不含对方的攻击加成_到时只撤自己()
+    {
+        建场景();
+        建GamePlay();
+        character 战士 = 建角色("战士", character.队伍.玩家, Vector3.zero, true);
+        战士.最小物理伤害 = 战士.最大物理伤害 = 1000;
+        战士.刷新被动和装备属性();
+        战吼_技能 战吼 = 装技能<战吼_技能>(战士, "战吼");
+        战吼.子弹 = 预制体("战吼buff", typeof(失去BUFF降属性));
+        血怒觉醒_技能 血怒 = 装技能<血怒觉醒_技能>(战士, "血怒觉醒");
+        Engine.Step();
+
+        // 血怒觉醒 has its own OnEnable, so it starts on cooldown.
+        冷却就绪(血怒);
+
+        战吼.开始释放技能();
+        Engine.Run(20);
+        血怒.开始释放技能();
+        Engine.Run(40);
+        // (20 + 15) % of 1000, not of 1280.
+        Assert.Equal(350, 战士.血怒攻击加成);
+        Assert.Equal(1000 + 280 + 350, 战士.true_最大物理伤害);
+
+        // The war cry ends first (3.05 s) and takes only its own part away.
+        Assert.True(Engine.RunUntil(() => 战士.战吼攻击加成 == 0, 60 * 4));
+        Assert.Equal(1000 + 350, 战士.true_最大物理伤害);
+
+        冷却就绪(战吼);
+        战吼.开始释放技能();
+        Engine.Run(20);
+        // (15 + 13) % of 1000 again, not of 1350.
+        Assert.Equal(280, 战士.战吼攻击加成);
+        Assert.Equal(1000 + 280 + 350, 战士.true_最大物理伤害);
+
+        Assert.True(Engine.RunUntil(() => 战士.血怒攻击加成 == 0, 60 * 4));
+        Assert.Equal(1000 + 280, 战士.true_最大物理伤害);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
