@@ -565,4 +565,32 @@ public class BattleTests : GameTest
         Assert.Equal("0", 行0.GetChild(2).GetComponent<TextMeshProUGUI>().text);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void 怪物打英雄_一击至多两成血_阵亡进复活区()
+    {
+        var 英雄 = BattleTests.英雄();
+        英雄.level = 1;
+        英雄.transform.SetParent(场景.玩家层);
+        var 队友 = BattleTests.英雄();
+        队友.transform.SetParent(场景.玩家层);
+        var 怪 = 怪物();
+        怪.level = 1;
+        怪.true_最小物理伤害 = 怪.true_最大物理伤害 = 100000;
+        怪.transform.SetParent(场景.敌人层);
+        Engine.Step();
+
+        子弹(怪).造成伤害(英雄);
+        Assert.Equal(800, 英雄.true_hp);             // a monster of about the same level: 20% of max HP
+        子弹(怪).造成伤害(英雄);                      // inside the player's hit window
+        Assert.Equal(800, 英雄.true_hp);
+
+        for (int i = 0; i < 20 && 英雄.true_hp > 0; i++) { Engine.Run(30); 子弹(怪).造成伤害(英雄); }
+        Assert.Equal(角色状态.死亡, 英雄.状态);
+        Engine.Run(120);
+        Assert.Same(场景.复活区, 英雄.transform.parent);
+        Assert.False(英雄.gameObject.activeSelf);
+        Assert.Same(场景.玩家层, 队友.transform.parent);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
