@@ -593,4 +593,36 @@ public class BattleTests : GameTest
         Assert.Same(场景.玩家层, 队友.transform.parent);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void 被动技能_加攻击并按等级放大_加点后刷新()
+    {
+        var 英雄 = BattleTests.英雄();
+        英雄.level = 10;
+        英雄.最小物理伤害 = 英雄.最大物理伤害 = 100;
+        var 被动样 = 预制体("蛮力");
+        var 被动 = 被动样.AddComponent<被动技能>();
+        被动.技能名字 = "蛮力";
+        被动.最小物理伤害 = 被动.最大物理伤害 = 50;
+        var 成长 = 被动样.AddComponent<技能成长>();
+        成长.类型 = 技能成长.升级类型.被动技能;
+        成长.升级倍率 = 10;
+        英雄.被动技能 = 被动;
+        英雄.transform.SetParent(场景.玩家层);
+        英雄.实例化技能();
+        英雄.刷新被动和装备属性();
+        Assert.Equal(152, 英雄.true_最小物理伤害);     // (100 + 50) x 1.015
+
+        var 面板 = 角色面板(英雄);
+        面板.刷新();
+        游戏.增加金币(1000);
+        var 加点 = 面板.技能栏.GetComponentsInChildren<技能加点管理>().Single(i => i.对应技能 == 英雄.被动技能.gameObject);
+        加点.鼠标进入();
+        加点.技能点击();
+
+        Assert.Equal(2, 英雄.被动技能.等级);
+        Assert.Equal(1000 - 100, 游戏.金币);
+        Assert.Equal(165, 英雄.true_最小物理伤害);     // (100 + 60) x 1.03
+        Assert.Empty(Engine.Exceptions);
+    }
 }
