@@ -299,27 +299,39 @@ public class BattleTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    [Fact]
-    public void 刷怪_每波两队清场后进下一波()
+    /// The 精灵之森 map entered at floor 1 (its upper table holds a slime of 数量 2, its boss
+    /// table a boss), a hero in the party, the spawner at the given wave.
+    刷怪管理 进地图(int 波次, out 战斗画面 画面, out character 英雄)
     {
-        var 怪样 = new GameObject("史莱姆");
-        怪样.SetActive(false);
-        var 样 = 怪样.AddComponent<Monster>();
-        样.类型 = character.角色类型.怪物;
-        样.角色队伍 = character.队伍.怪物;
-        样.数量 = 2;
-        样.level = 1;
-        var 画面 = 场景.战斗画面.GetComponent<战斗画面>();
+        GameObject 怪种(string 名)
+        {
+            var go = 预制体(名);
+            var m = go.AddComponent<Monster>();
+            m.类型 = character.角色类型.怪物;
+            m.角色队伍 = character.队伍.怪物;
+            m.数量 = 2;
+            m.level = 1;
+            return go;
+        }
+        画面 = 场景.战斗画面.GetComponent<战斗画面>();
         画面.当前场景 = 战斗画面.场景.精灵之森;
         画面.当前层数 = 1;
         游戏.掉率配置 = new GameObject("掉率").AddComponent<装备掉率配置>();
-        var 刷 = 造<刷怪管理>(m => m.精灵之森上.Add(怪样));
+        var 刷 = 造<刷怪管理>(m => { m.精灵之森上.Add(怪种("史莱姆")); m.精灵之森BOSS表.Add(怪种("树王")); });
+        刷.当前波次 = 波次;
         游戏.刷怪 = 刷;
-        var 英雄 = BattleTests.英雄(1000000);
+        英雄 = BattleTests.英雄(1000000);
         英雄.transform.SetParent(场景.玩家层);
         场景.战斗画面.SetActive(true);                // the map was entered
         Engine.Step();
         Engine.Exceptions.Clear();
+        return 刷;
+    }
+
+    [Fact]
+    public void 刷怪_每波两队清场后进下一波()
+    {
+        var 刷 = 进地图(1, out var 画面, out var 英雄);
 
         画面.开始进入战斗();                          // the 开始冒险 button
         Engine.Run(60 * 3);
@@ -623,6 +635,19 @@ public class BattleTests : GameTest
         Assert.Equal(2, 英雄.被动技能.等级);
         Assert.Equal(1000 - 100, 游戏.金币);
         Assert.Equal(165, 英雄.true_最小物理伤害);     // (100 + 60) x 1.03
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 刷怪_最后一波只刷一只BOSS()
+    {
+        var 刷 = 进地图(5, out var 画面, out _);
+
+        画面.开始进入战斗();
+        Engine.Run(60 * 3);
+        var 怪 = Assert.Single(场景.敌人层.GetComponentsInChildren<Monster>());
+        Assert.Equal(character.角色类型.BOSS, 怪.类型);
+        Assert.StartsWith("树王", 怪.name);
         Assert.Empty(Engine.Exceptions);
     }
 }
