@@ -156,14 +156,18 @@ public class BattleTests : GameTest
         Assert.Equal(100000 - 200, 怪.true_hp);
         射(英雄, 怪);
         Assert.Equal(100000 - 300, 怪.true_hp);
+        英雄.true_暴击概率 = 1.25f;                    // always a crit; the 0.25 overflow x4 adds 1 to x2
+        射(英雄, 怪);
+        Assert.Equal(100000 - 600, 怪.true_hp);
+        英雄.true_暴击概率 = 0f;
 
         // defence 150 halves the hit (k = 150); a huge defence still lets 5% through
         怪.true_防御 = 150;
         射(英雄, 怪);
-        Assert.Equal(100000 - 350, 怪.true_hp);
+        Assert.Equal(100000 - 650, 怪.true_hp);
         怪.true_防御 = 1000000;
         射(英雄, 怪);
-        Assert.Equal(100000 - 355, 怪.true_hp);
+        Assert.Equal(100000 - 655, 怪.true_hp);
 
         // dodge above the 70% cap does not count: some hits still land, each whole, and a dodged
         // bullet is spent all the same
