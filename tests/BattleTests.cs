@@ -125,6 +125,8 @@ public class BattleTests : GameTest
         var 数字 = 游戏.伤害数字层.GetChild(0).GetComponent<伤害数字>();
         Assert.True(数字.gameObject.activeSelf);
         Assert.Equal("100", 数字.文本.text);
+        Engine.Run(70);                               // the number floats ~1 s, then goes back to the pool
+        Assert.False(数字.gameObject.activeSelf);
         Assert.Equal(100, 英雄.伤害统计);
         Assert.Equal(100, 伤害统计工具.获取运行时角色总伤害(英雄));
         Assert.True(b == null, "the bullet is used up");
