@@ -267,11 +267,13 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void Buff规则_眩晕期间停手到期恢复_同类毒叠层()
+    public void Buff规则_眩晕停手_减速减半_到期恢复_同类毒叠层()
     {
         var 英雄 = BattleTests.英雄(100);
         var 怪 = 怪物(100000);
+        怪.移动速度 = 2f;
         var 晕 = Buff预制体("眩晕", Buff.buff类型.眩晕, Buff.生效形式.停止行为, Buff.buff形式.控制式, 1f);
+        var 缓 = Buff预制体("减速", Buff.buff类型.减速, Buff.生效形式.减速, Buff.buff形式.触发式, 1f);
         var 毒 = Buff预制体("中毒", Buff.buff类型.中毒, Buff.生效形式.持续伤害, Buff.buff形式.触发式, 3f, 10);
         Engine.Run(60);                               // the monster wakes 0.8 s after Start
         Assert.True(怪.允许行为);
@@ -286,6 +288,14 @@ public class BattleTests : GameTest
         Engine.Run(30);
         Assert.True(怪.允许行为);
         Assert.Empty(身上Buff(怪));
+
+        // a slow halves the speed, and its end gives it back
+        bs.buff = 缓;
+        bs.判断触发BUff();
+        Engine.Run(12);
+        Assert.Equal(1f, 怪.true_移动速度);
+        Engine.Run(60);
+        Assert.Equal(2f, 怪.true_移动速度);
 
         // a second poison joins the first: one buff, two stacks, double damage, 30 s
         bs.buff = 毒;
