@@ -408,6 +408,8 @@ public class BattleTests : GameTest
         long 掉血 = 100000 - 怪.true_hp;
         Assert.True(掉血 >= 300 && 掉血 % 100 == 0, 掉血.ToString());   // ~1 hit a second, 100 each
         Assert.Equal(掉血, 英雄.伤害统计);
+        Assert.Equal(掉血, 伤害统计工具.获取运行时角色技能伤害(英雄)["普攻"]);   // the statistics by skill
+        Assert.Equal(掉血 / 100, 伤害统计工具.获取运行时角色技能命中(英雄, "普攻"));
         Assert.Empty(Engine.Exceptions);
     }
 
