@@ -668,4 +668,44 @@ public class BattleTests : GameTest
         Assert.StartsWith("树王", 怪.name);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void 子弹穿透_穿几个打几个_同一目标只打一次()
+    {
+        var 英雄 = BattleTests.英雄(100);
+        英雄.transform.SetParent(场景.玩家层);
+        var 怪们 = Enumerable.Range(0, 3).Select(i =>
+        {
+            var m = 怪物(1000);
+            m.gameObject.AddComponent<Rigidbody2D>();
+            m.gameObject.AddComponent<CapsuleCollider2D>();
+            m.transform.SetParent(场景.敌人层);
+            m.transform.localPosition = new Vector3(i * 0.2f, 0, 0);
+            return m;
+        }).ToArray();
+        Engine.Step();
+
+        子弹Base 放(int 穿透)
+        {
+            var b = 子弹(英雄);
+            b.穿透 = 穿透;
+            b.生命周期 = 5f;
+            b.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+            b.transform.SetParent(场景.子弹层);
+            b.transform.localPosition = new Vector3(0.2f, 0, 0);
+            return b;
+        }
+
+        var 长 = 放(5);                                // overlaps all three for 0.5 s
+        Engine.Run(30);
+        Assert.All(怪们, m => Assert.Equal(900, m.true_hp));
+        Assert.Equal(2, 长.穿透);
+        UnityEngine.Object.Destroy(长.gameObject);
+
+        var 短 = 放(2);
+        Engine.Run(30);
+        Assert.Equal(2, 怪们.Count(m => m.true_hp == 800));
+        Assert.True(短 == null);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
