@@ -338,6 +338,10 @@ public class BossesTests : GameTest
         new GameObject("仓库1").transform.SetParent(gpGo.transform);
         var gp = gpGo.AddComponent<GamePlay>();
         gp.伤害统计面板 = new GameObject("dps");
+        gp.装备层 = new GameObject("装备层");
+        gp.装备层.AddComponent<装备层>();
+        gp.套装层 = new GameObject("套装层");
+        gp.套装层.AddComponent<套装层>();
         gpGo.SetActive(true);
         gp.掉率配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
         return gp;
@@ -393,5 +397,33 @@ public class BossesTests : GameTest
         Engine.Run(60 * 2);                                // portals open, then the wave arrives
         Assert.True(层级.Instance.敌人层.childCount > 0, string.Join("\n", Engine.Exceptions));
         Assert.StartsWith("法则守卫", 层级.Instance.敌人层.GetChild(0).name);
+    }
+
+    // ---- old gods ----
+
+    [Fact]
+    public void 古神半血时古神之躯减伤一段时间后退去()
+    {
+        造<层级>(h => h.设置UI.AddComponent<设置UI>());
+        造GamePlay();
+        var go = new GameObject("犹格索托斯");
+        go.SetActive(false);
+        var 古神 = go.AddComponent<古神BOSS_犹格索托斯>();
+        古神.角色队伍 = character.队伍.怪物;
+        古神.true_maxHP = 古神.maxhp = 1000000;
+        古神.true_hp = 古神.hp = 1000000;
+        go.SetActive(true);
+        Engine.Run(3);
+        float 原减伤 = 古神.极境全局减伤比例;
+
+        古神.true_hp = 500000;                          // half health: phase 2
+        Engine.Run(2);
+        Assert.Equal(原减伤 + 0.3f, 古神.极境全局减伤比例, 3);
+        Assert.True(古神.true_hp > 500000);              // and it heals
+
+        古神.true_hp = 500000;
+        Engine.Run(60 * 16);                             // the 15 s window ends
+        Assert.Equal(原减伤, 古神.极境全局减伤比例, 3);
+        Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace.Contains("古神BOSS基类.Update"));
     }
 }
