@@ -168,6 +168,44 @@ public class UiTests : GameTest
         Assert.Equal(1200, 英雄.true_最大物理伤害);
     }
 
+    [Fact]
+    public void 重置天赋花费钻石并清零_钻石不足不重置()
+    {
+        character 英雄 = 造英雄(character.职业.战士, 10);
+        天赋UI ui = 打开天赋面板(英雄);
+        ui.重置提示框 = new GameObject("重置提示框");
+        EventSystem.current.Click(学习按钮(ui, "w_meditation"));
+        EventSystem.current.Click(学习按钮(ui, "w_attack"));
+        Assert.Equal(1100, 英雄.true_最大物理伤害);
+        new GameObject("声音").AddComponent<声音>();
+        var gpGo = new GameObject("GamePlay");
+        gpGo.SetActive(false);
+        new GameObject("仓库1").transform.SetParent(gpGo.transform);
+        var gp = gpGo.AddComponent<GamePlay>();
+        gp.伤害统计面板 = new GameObject("dps");
+        gpGo.SetActive(true);
+        层级.Instance.单独角色属性框.对应角色 = 英雄;      // GamePlay's start showed another character
+        var 提示 = new GameObject("进入场景提示UI");        // the prompt prefab: its text is child 2
+        for (int i = 0; i < 3; i++) new GameObject("子" + i).transform.SetParent(提示.transform);
+        提示.transform.GetChild(2).gameObject.AddComponent<TextMeshProUGUI>();
+        提示.SetActive(false);
+        层级.Instance.进入场景提示UI = 提示;
+
+        gp.钻石 = 1999;                                   // level 10 costs 2000
+        ui.click_确定重置();
+        Assert.Equal(new List<int> { 1, 1, 0 }, 英雄.天赋);
+        Assert.Equal(1999, gp.钻石);
+        Assert.Equal("家园新版_钻石不足", 层级.Instance.子弹层.GetChild(0).GetChild(2).GetComponent<TextMeshProUGUI>().text);
+
+        gp.钻石 = 2500;
+        ui.click_确定重置();
+        Assert.Equal(new List<int> { 0, 0, 0 }, 英雄.天赋);
+        Assert.Equal(500, gp.钻石);
+        Assert.Equal(10, ui.剩余天赋点);
+        Assert.Equal(1000, 英雄.true_最大物理伤害);
+        Assert.Equal(100, 英雄.true_防御);
+    }
+
     // ---- the codex ----
 
     static 图鉴管理器 启动图鉴()
