@@ -426,4 +426,62 @@ public class BossesTests : GameTest
         Assert.Equal(原减伤, 古神.极境全局减伤比例, 3);
         Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace.Contains("古神BOSS基类.Update"));
     }
+
+    // ---- the mirror world ----
+
+    static 刷怪管理 镜世界战斗(int 波次, params string[] 佣兵名)
+    {
+        造<层级>(h => h.设置UI.AddComponent<设置UI>());
+        造GamePlay();
+        foreach (string 名 in 佣兵名)
+        {
+            var 佣兵 = 英雄();
+            佣兵.Cname = 名;
+            佣兵.最小物理伤害 = 佣兵.最大物理伤害 = 100;
+            佣兵.maxhp = 1000;
+            佣兵.transform.SetParent(层级.Instance.玩家层);
+        }
+        var 战斗 = 层级.Instance.战斗画面;
+        战斗.SetActive(false);
+        var zb = 战斗.AddComponent<战斗画面>();
+        zb.当前场景 = 战斗画面.场景.镜世界;
+        zb.当前层数 = 1;
+        var 刷怪 = 造<刷怪管理>();
+        刷怪.当前波次 = 波次;
+        Engine.Exceptions.Clear();
+        刷怪.开始刷怪();
+        Engine.Run(60);                                    // the portal opens for 0.8 s
+        return 刷怪;
+    }
+
+    static List<character> 敌人()
+    {
+        var 结果 = new List<character>();
+        foreach (Transform t in 层级.Instance.敌人层)
+            if (t.GetComponent<character>() != null) 结果.Add(t.GetComponent<character>());
+        return 结果;
+    }
+
+    [Fact]
+    public void 镜世界每个上场佣兵生成一个敌方镜像()
+    {
+        镜世界战斗(1, "阿甲", "阿乙");
+        List<character> 镜像 = 敌人();
+        Assert.Equal(2, 镜像.Count);
+        Assert.All(镜像, m => Assert.Equal(character.队伍.怪物, m.角色队伍));
+        Assert.Equal(new[] { "阿甲", "阿乙" }, 镜像.ConvertAll(m => m.镜世界镜像标记.本体名称));
+        Assert.All(镜像, m => Assert.Equal(m.true_maxHP, m.true_hp));
+    }
+
+    [Fact]
+    public void 镜世界末波生成一个加强的镜像BOSS()
+    {
+        镜世界战斗(5, "阿甲");                              // floor 1: 5 waves, the last is the boss
+        List<character> 镜像 = 敌人();
+        Assert.Single(镜像);
+        Assert.Equal(character.角色类型.BOSS, 镜像[0].类型);
+        Assert.True(镜像[0].镜世界镜像标记.是BOSS镜像);
+        Assert.Equal(2f, 镜像[0].镜世界镜像标记.数值增益倍率);
+        Assert.True(GamePlay.Instance.是BOSS战);
+    }
 }
