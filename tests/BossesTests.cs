@@ -16,6 +16,7 @@ public class BossesTests : GameTest
     {
         SteamStandIn.Reset();
         SteamManager.Shutdown(); // its state is static: start each test with the API closed
+        外域管理.根据场景设置当前副本(战斗画面.场景.精灵之森); // static too: start outside the outer domains
     }
 
     // ---- Steam ----
