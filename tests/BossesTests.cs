@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// The bosses part's jobs: Steam without a client, DLC ownership, legendary bosses.
-public class BossesTests : GameTest
+public class BossesTests : GameTest, IDisposable
 {
     const uint 支持者包 = 增强SteamDLC检测器.支持者包DLCAppId;
 
@@ -17,6 +17,15 @@ public class BossesTests : GameTest
         SteamStandIn.Reset();
         SteamManager.Shutdown(); // its state is static: start each test with the API closed
         外域管理.根据场景设置当前副本(战斗画面.场景.精灵之森); // static too: start outside the outer domains
+    }
+
+    /// Leaves no Steam client, no open API and no outer domain behind for the other tests.
+    void IDisposable.Dispose()
+    {
+        SteamStandIn.Reset();
+        SteamManager.Shutdown();
+        外域管理.根据场景设置当前副本(战斗画面.场景.精灵之森);
+        Dispose();
     }
 
     // ---- Steam ----
