@@ -77,7 +77,8 @@ public class UiTests : GameTest
     }
 
     /// The warrior's talent graph as the game loads it (Resources/TalentGraphs): a meditation root,
-    /// an attack node beside it, and a far node joined only to the attack node.
+    /// an attack node beside it, a far node joined only to the attack node, and the
+    /// bulwark keystone (a special node TalentEffectHelper reads by id) beside the root.
     static TalentGraph 战士天赋图()
     {
         var g = ScriptableObject.CreateInstance<TalentGraph>();
@@ -86,8 +87,10 @@ public class UiTests : GameTest
         g.nodes.Add(节点("w_meditation", StatType.Defense, 25, ModScale.Flat));
         g.nodes.Add(节点("w_attack", StatType.PhysicalDamage, 10, ModScale.Percent, 3));
         g.nodes.Add(节点("w_far", StatType.Hp, 50, ModScale.Percent));
+        g.nodes.Add(new TalentNode { id = "node_40_bsp_bulwark", type = TalentNodeType.Keystone, maxRank = 5 });
         g.edges.Add(new Edge { from = "w_meditation", to = "w_attack" });
         g.edges.Add(new Edge { from = "w_attack", to = "w_far" });
+        g.edges.Add(new Edge { from = "w_meditation", to = "node_40_bsp_bulwark" });
         Engine.RegisterResource("TalentGraphs/TalentGraph_Warrior", g);
         return g;
     }
@@ -139,7 +142,7 @@ public class UiTests : GameTest
         EventSystem.current.Click(学习按钮(ui, "w_meditation"));
         EventSystem.current.Click(学习按钮(ui, "w_attack"));
 
-        Assert.Equal(new List<int> { 1, 1, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 1, 1, 0, 0 }, 英雄.天赋);
         Assert.Equal(125, 英雄.true_防御);
         Assert.Equal(1100, 英雄.true_最大物理伤害);
         Assert.Equal(8, ui.剩余天赋点);
@@ -155,16 +158,16 @@ public class UiTests : GameTest
         void 点(string id) => 学习按钮(ui, id).GetComponent<Button>().onClick.Invoke();
 
         点("w_attack");                       // nothing learned yet: only meditation is open
-        Assert.Equal(new List<int> { 0, 0, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 0, 0, 0, 0 }, 英雄.天赋);
         点("w_meditation");
         点("w_far");                          // joined only to w_attack, which has no points
-        Assert.Equal(new List<int> { 1, 0, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 1, 0, 0, 0 }, 英雄.天赋);
         点("w_attack");
         点("w_attack");                       // rank 2 costs 3 in all: 1 + 3 = 4 = level
-        Assert.Equal(new List<int> { 1, 2, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 1, 2, 0, 0 }, 英雄.天赋);
         Assert.Equal(0, ui.剩余天赋点);
         点("w_far");                          // open now, but no point left
-        Assert.Equal(new List<int> { 1, 2, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 1, 2, 0, 0 }, 英雄.天赋);
         Assert.Equal(1200, 英雄.true_最大物理伤害);
     }
 
@@ -193,17 +196,31 @@ public class UiTests : GameTest
 
         gp.钻石 = 1999;                                   // level 10 costs 2000
         ui.click_确定重置();
-        Assert.Equal(new List<int> { 1, 1, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 1, 1, 0, 0 }, 英雄.天赋);
         Assert.Equal(1999, gp.钻石);
         Assert.Equal("家园新版_钻石不足", 层级.Instance.子弹层.GetChild(0).GetChild(2).GetComponent<TextMeshProUGUI>().text);
 
         gp.钻石 = 2500;
         ui.click_确定重置();
-        Assert.Equal(new List<int> { 0, 0, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 0, 0, 0, 0 }, 英雄.天赋);
         Assert.Equal(500, gp.钻石);
         Assert.Equal(10, ui.剩余天赋点);
         Assert.Equal(1000, 英雄.true_最大物理伤害);
         Assert.Equal(100, 英雄.true_防御);
+    }
+
+    [Fact]
+    public void 特殊天赋按点数提高防御()
+    {
+        character 英雄 = 造英雄(character.职业.战士, 10);
+        天赋UI ui = 打开天赋面板(英雄);
+        EventSystem.current.Click(学习按钮(ui, "w_meditation"));
+        Engine.Step();
+        EventSystem.current.Click(学习按钮(ui, "node_40_bsp_bulwark"));
+        Engine.Step();
+        EventSystem.current.Click(学习按钮(ui, "node_40_bsp_bulwark"));
+        Assert.Equal(new List<int> { 1, 0, 0, 2 }, 英雄.天赋);
+        Assert.Equal(175, 英雄.true_防御);                // (100 + 25) × (1 + 2 × 0.2)
     }
 
     // ---- the codex ----
