@@ -494,4 +494,33 @@ public class BossesTests : GameTest, IDisposable
         Assert.Equal(2f, 镜像[0].镜世界镜像标记.数值增益倍率);
         Assert.True(GamePlay.Instance.是BOSS战);
     }
+
+    // ---- DLC monster support skills ----
+
+    [Fact]
+    public void 天军犒赏为存活怪物回血()
+    {
+        造<层级>(h => h.设置UI.AddComponent<设置UI>());
+        造GamePlay();
+        character 怪(string 名, long hp)
+        {
+            var go = new GameObject(名);
+            go.transform.SetParent(层级.Instance.敌人层);
+            var m = go.AddComponent<Monster>();
+            m.角色队伍 = character.队伍.怪物;
+            m.true_maxHP = 1000;
+            m.true_hp = hp;
+            return m;
+        }
+        character 施法者 = 怪("施法者", 500), 伤员 = 怪("伤员", 950), 死者 = 怪("死者", 0);
+        Engine.Step();
+        施法者.true_hp = 500; 伤员.true_hp = 950; 死者.true_hp = 0;
+        var 技能 = 施法者.gameObject.AddComponent<DLC天军犒赏>();
+        技能.释放者 = 施法者;
+        施法者.StartCoroutine(技能.释放技能());
+        Engine.Run(30);                                   // 0.25 s before it lands
+        Assert.Equal(620, 施法者.true_hp);                 // +12% of max
+        Assert.Equal(1000, 伤员.true_hp);                  // capped at max
+        Assert.Equal(0, 死者.true_hp);
+    }
 }
