@@ -1,0 +1,108 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// Items: equipment rolled by quality and level, the inventory, equipping, sets, drops.
+public class ItemsTests : GameTest
+{
+    /// Equipment as a prefab holds it: fields set before Awake takes the base snapshot.
+    static EquipBase 新装备(EquipBase.装备类型 类型, int 品质, int 等级, Action<EquipBase> 预制 = null)
+    {
+        var go = new GameObject("装备");
+        go.SetActive(false);
+        var e = go.AddComponent<EquipBase>();
+        e.类型 = 类型;
+        e.品质 = 品质;
+        e.等级 = 等级;
+        预制?.Invoke(e);
+        go.SetActive(true);
+        return e;
+    }
+
+    /// The game object with warehouses as its first children, the sound and the inventory.
+    static 背包管理 新背包(int 格子数)
+    {
+        new GameObject("声音").AddComponent<声音>();
+        var gpGo = new GameObject("GamePlay");
+        gpGo.SetActive(false);
+        new GameObject("仓库1").transform.SetParent(gpGo.transform);
+        var gp = gpGo.AddComponent<GamePlay>();
+        gp.伤害统计面板 = new GameObject("dps");
+        gpGo.SetActive(true);
+        var bagGo = new GameObject("背包");
+        var 容器 = new GameObject("背包容器").transform;
+        for (int i = 0; i < 格子数; i++)
+        {
+            新格子("格子" + i).transform.SetParent(容器);
+        }
+        var bag = bagGo.AddComponent<背包管理>();
+        bag.背包容器 = 容器;
+        bag.使用物品菜单 = new GameObject("使用物品菜单");
+        gp.库存管理 = bag;
+        gp.当前选择仓库 = 1;
+        return bag;
+    }
+
+    /// A slot as the scene wires it: icon, background and blank images.
+    static 仓库格子 新格子(string 名字)
+    {
+        var 格 = new GameObject(名字).AddComponent<仓库格子>();
+        格.icon = new GameObject("icon").AddComponent<UnityEngine.UI.Image>();
+        格.背景 = new GameObject("背景").AddComponent<UnityEngine.UI.Image>();
+        格.空白 = new GameObject("空白").AddComponent<UnityEngine.UI.Image>();
+        foreach (var c in new Component[] { 格.icon, 格.背景, 格.空白 }) c.transform.SetParent(格.transform);
+        return 格;
+    }
+
+    static Goodsbase 新物品(string 名字, int 品质, int 数量)
+    {
+        var g = new GameObject(名字).AddComponent<Goodsbase>();
+        g.物品名字 = 名字;
+        g.品质 = 品质;
+        g.数量 = 数量;
+        return g;
+    }
+
+    [Fact]
+    public void 随机装备按品质与等级生成数值()
+    {
+        var e = 新装备(EquipBase.装备类型.头盔, 5, 30, x => { x.防御 = 10; x.hp = 50; });
+        e.生成随机装备数值();
+        Assert.True(e.防御 > 10 && e.hp > 50, $"防御={e.防御} hp={e.hp}");
+        Assert.Equal(26, e.限制等级);
+        Assert.True(e.价值 > 0);
+    }
+
+    [Fact]
+    public void 重复生成不叠加且高品质更强()
+    {
+        // Growth of defence 10 at level 30: (10*F + 90) * mult * [0.85,1.15], F = 1 + 1.5 + sqrt(30)/15.
+        double F = 1 + 30 / 20.0 + Math.Sqrt(30) / 15.0;
+        var e = 新装备(EquipBase.装备类型.头盔, 1, 30, x => x.防御 = 10);
+        for (int i = 0; i < 3; i++) e.生成随机装备数值(true);
+        Assert.InRange(e.防御, 10 + (long)((10 * F + 90) * 1.0 * 0.85) - 1, 10 + (long)((10 * F + 90) * 1.0 * 1.15) + 1);
+        var 红 = 新装备(EquipBase.装备类型.头盔, 6, 30, x => x.防御 = 10);
+        红.生成随机装备数值(true);
+        Assert.True(红.防御 > e.防御, $"品质6 {红.防御} 品质1 {e.防御}");
+        Assert.Equal(1, EquipData.限制装备等级(0));
+        Assert.Equal(EquipData.最大装备等级, EquipData.限制装备等级(9999));
+    }
+
+    [Fact]
+    public void 背包收入物品并叠加同名同品质()
+    {
+        var bag = 新背包(4);
+        var 甲 = 新物品("铁矿", 2, 3);
+        Assert.True(bag.尝试合并或存放物品(甲.gameObject));
+        var 乙 = 新物品("铁矿", 2, 4);
+        Assert.True(bag.尝试合并或存放物品(乙.gameObject));
+        Engine.Step();
+        Assert.Equal(7, 甲.数量);
+        Assert.True(乙 == null);
+        var 丙 = 新物品("铁矿", 3, 1);
+        Assert.True(bag.尝试合并或存放物品(丙.gameObject));
+        Assert.Same(丙.gameObject, bag.获取真实仓库格子(1).获取对应物品(1));
+        Assert.Equal(8, bag.获取物品数量("铁矿"));
+    }
+}
