@@ -39,6 +39,7 @@ public class ItemsTests : GameTest
         var bag = bagGo.AddComponent<背包管理>();
         bag.背包容器 = 容器;
         bag.使用物品菜单 = new GameObject("使用物品菜单");
+        bag.限制等级文本 = new GameObject("限制等级").AddComponent<TMPro.TextMeshProUGUI>();
         gp.库存管理 = bag;
         gp.当前选择仓库 = 1;
         return bag;
@@ -104,5 +105,79 @@ public class ItemsTests : GameTest
         Assert.True(bag.尝试合并或存放物品(丙.gameObject));
         Assert.Same(丙.gameObject, bag.获取真实仓库格子(1).获取对应物品(1));
         Assert.Equal(8, bag.获取物品数量("铁矿"));
+    }
+
+    [Fact]
+    public void 整理背包按分类品质排序()
+    {
+        var bag = 新背包(5);
+        var 武器 = 新装备(EquipBase.装备类型.武器, 6, 10);
+        var 低头盔 = 新装备(EquipBase.装备类型.头盔, 2, 10);
+        var 高头盔 = 新装备(EquipBase.装备类型.头盔, 5, 10);
+        var 矿 = 新物品("铁矿", 1, 2);
+        foreach (var go in new[] { 矿.gameObject, 武器.gameObject, 低头盔.gameObject, 高头盔.gameObject })
+            Assert.True(bag.尝试合并或存放物品(go));
+        bag.整理所有();
+        var 顺序 = Enumerable.Range(0, 4).Select(i => bag.获取真实仓库格子(i).获取对应物品(1)).ToArray();
+        Assert.Equal(new[] { 高头盔.gameObject, 低头盔.gameObject, 武器.gameObject, 矿.gameObject }, 顺序);
+    }
+
+    [Fact]
+    public void 筛选武器只显示武器与副手()
+    {
+        var bag = 新背包(4);
+        var 头盔 = 新装备(EquipBase.装备类型.头盔, 2, 10);
+        var 副手 = 新装备(EquipBase.装备类型.副手, 2, 10);
+        var 矿 = 新物品("铁矿", 1, 2);
+        foreach (var go in new[] { 头盔.gameObject, 副手.gameObject, 矿.gameObject })
+            Assert.True(bag.尝试合并或存放物品(go));
+        bag.Click_筛选类型_武器();
+        Assert.True(bag.筛选功能开启);
+        var 第一格 = bag.获取真实仓库格子(0);
+        Assert.True(第一格.正在显示筛选临时物品);
+        Assert.Same(副手.gameObject, 第一格.筛选临时物品);
+        Assert.True(bag.获取真实仓库格子(1).被筛选隐藏);
+        bag.Click_开启筛选();
+        Assert.False(bag.获取真实仓库格子(0).正在显示筛选临时物品);
+        Assert.Same(头盔.gameObject, bag.获取真实仓库格子(0).获取对应物品(1));
+    }
+
+    [Fact]
+    public void 一键出售只卖阈值内且未锁定的装备()
+    {
+        var bag = 新背包(4);
+        var 低 = 新装备(EquipBase.装备类型.头盔, 2, 10);
+        var 高 = 新装备(EquipBase.装备类型.头盔, 5, 10);
+        var 锁 = 新装备(EquipBase.装备类型.鞋子, 1, 10);
+        锁.锁定装备 = true;
+        低.价值 = 123;
+        foreach (var e in new[] { 低, 高, 锁 }) Assert.True(bag.尝试合并或存放物品(e.gameObject));
+        bag.Click_蓝();
+        long 金币 = GamePlay.Instance.金币;
+        bag.Click_一键出售();
+        Engine.Step();
+        Assert.Equal(金币 + 123, GamePlay.Instance.金币);
+        Assert.True(低 == null);
+        Assert.False(高 == null);
+        Assert.False(锁 == null);
+        Assert.Equal(2, Enumerable.Range(0, 4).Count(i => bag.获取真实仓库格子(i).获取对应物品(1) != null));
+    }
+
+    [Fact]
+    public void 出售条件按并且或者与等级上限组合()
+    {
+        var bag = 新背包(4);
+        var 高级 = 新装备(EquipBase.装备类型.头盔, 2, 150);
+        高级.价值 = 10;
+        Assert.True(bag.尝试合并或存放物品(高级.gameObject));
+        bag.Click_蓝();
+        // Quality passes, level 150 is over the default limit of 100: "and" keeps it.
+        Assert.False(bag.满足统一出售条件(高级.gameObject));
+        bag.Click_设置出售条件_或者();
+        Assert.True(bag.满足统一出售条件(高级.gameObject));
+        bag.Click_设置出售条件_并且();
+        bag.限制_加(); bag.限制_加(); bag.限制_加(); bag.限制_加(); bag.限制_加();
+        Assert.Equal(150, bag.获取限制等级数值());
+        Assert.True(bag.满足统一出售条件(高级.gameObject));
     }
 }
