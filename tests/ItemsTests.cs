@@ -180,4 +180,51 @@ public class ItemsTests : GameTest
         Assert.Equal(150, bag.获取限制等级数值());
         Assert.True(bag.满足统一出售条件(高级.gameObject));
     }
+
+    /// A hero shown in the attribute panel, with its equipment mounts, and the panel's slots.
+    static character 新属性框角色()
+    {
+        var 层 = new GameObject("层级").AddComponent<层级>();
+        var 框 = new GameObject("属性框").AddComponent<大角色属性框>();
+        层.单独角色属性框 = 框;
+        var 角色Go = new GameObject("角色");
+        角色Go.SetActive(false);
+        var 角色 = 角色Go.AddComponent<character>();
+        角色.装备层 = new GameObject("装备层").AddComponent<装备层>();
+        角色.装备层.transform.SetParent(角色Go.transform);
+        foreach (var f in typeof(装备层).GetFields())
+        {
+            var t = new GameObject(f.Name).transform;
+            t.SetParent(角色.装备层.transform);
+            f.SetValue(角色.装备层, t);
+        }
+        框.对应角色 = 角色;
+        var 类型 = new[] { EquipBase.装备类型.头盔, EquipBase.装备类型.武器, EquipBase.装备类型.衣服 };
+        框.头 = 新格子("头"); 框.武器 = 新格子("武器"); 框.上衣 = 新格子("上衣");
+        var 格 = new[] { 框.头, 框.武器, 框.上衣 };
+        for (int i = 0; i < 格.Length; i++) { 格[i].位置 = 仓库格子.存放位置.属性栏; 格[i].装备类型 = 类型[i]; }
+        return 角色;
+    }
+
+    [Fact]
+    public void 穿上装备改变英雄属性()
+    {
+        var bag = 新背包(4);
+        var 角色 = 新属性框角色();
+        角色.防御 = 5;
+        角色.刷新被动和装备属性();
+        var 盔 = 新装备(EquipBase.装备类型.头盔, 1, 1, x => x.防御 = 20);
+        Assert.True(bag.尝试合并或存放物品(盔.gameObject));
+        var 源 = bag.获取真实仓库格子(0);
+        bag.直接上装备(层级.Instance.单独角色属性框.头, 源);
+        Assert.Same(盔, 角色.头盔);
+        Assert.Equal(25, 角色.true_防御);
+        Assert.Same(角色.装备层.头盔, 盔.transform.parent);
+        Assert.Null(源.获取对应物品(1));
+        // Taking it off stores it again and the stat falls back.
+        bag.卸装备(层级.Instance.单独角色属性框.头);
+        Assert.Null(角色.头盔);
+        Assert.Equal(5, 角色.true_防御);
+        Assert.Same(盔.gameObject, 源.获取对应物品(1));
+    }
 }
