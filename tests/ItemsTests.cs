@@ -199,9 +199,9 @@ public class ItemsTests : GameTest
             f.SetValue(角色.装备层, t);
         }
         框.对应角色 = 角色;
-        var 类型 = new[] { EquipBase.装备类型.头盔, EquipBase.装备类型.武器, EquipBase.装备类型.衣服 };
-        框.头 = 新格子("头"); 框.武器 = 新格子("武器"); 框.上衣 = 新格子("上衣");
-        var 格 = new[] { 框.头, 框.武器, 框.上衣 };
+        var 类型 = new[] { EquipBase.装备类型.头盔, EquipBase.装备类型.武器, EquipBase.装备类型.衣服, EquipBase.装备类型.裤子, EquipBase.装备类型.饰品 };
+        框.头 = 新格子("头"); 框.武器 = 新格子("武器"); 框.上衣 = 新格子("上衣"); 框.下衣 = 新格子("下衣"); 框.饰品 = 新格子("饰品");
+        var 格 = new[] { 框.头, 框.武器, 框.上衣, 框.下衣, 框.饰品 };
         for (int i = 0; i < 格.Length; i++) { 格[i].位置 = 仓库格子.存放位置.属性栏; 格[i].装备类型 = 类型[i]; }
         return 角色;
     }
@@ -226,5 +226,33 @@ public class ItemsTests : GameTest
         Assert.Null(角色.头盔);
         Assert.Equal(5, 角色.true_防御);
         Assert.Same(盔.gameObject, 源.获取对应物品(1));
+    }
+
+    [Fact]
+    public void 套装件数随穿戴统计并生效()
+    {
+        var bag = 新背包(6);
+        var 角色 = 新属性框角色();
+        var 套装 = new GameObject("套装层").AddComponent<套装层>();
+        套装.transform.SetParent(角色.transform);
+        套装.主人 = 角色;
+        角色.套装层 = 套装;
+        角色.最小物理伤害 = 10;
+        角色.最大物理伤害 = 20;
+        var 框 = 层级.Instance.单独角色属性框;
+        var 件 = new[] { EquipBase.装备类型.头盔, EquipBase.装备类型.衣服, EquipBase.装备类型.裤子, EquipBase.装备类型.饰品 }
+            .Select(t => 新装备(t, 1, 1, x => x.套装 = EquipBase.装备套装.猎魔人)).ToArray();
+        foreach (var e in 件) Assert.True(bag.尝试合并或存放物品(e.gameObject));
+        角色.true_mp = 1000;
+        var 目标 = new[] { 框.头, 框.上衣, 框.下衣, 框.饰品 };
+        for (int i = 0; i < 件.Length; i++) bag.直接上装备(目标[i], bag.获取真实仓库格子(i));
+        // Accessories carry no set piece count; three armour pieces give the 3-piece tier.
+        Assert.Equal(3, 套装.获取套装件数(EquipBase.装备套装.猎魔人));
+        Assert.Equal(10 + 200, 角色.true_最小物理伤害);
+        套装.统计套装();
+        Assert.Equal(3, 套装.获取套装件数(EquipBase.装备套装.猎魔人));
+        bag.卸装备(框.头);
+        Assert.Equal(2, 套装.获取套装件数(EquipBase.装备套装.猎魔人));
+        Assert.Equal(10 + 100, 角色.true_最小物理伤害);
     }
 }
