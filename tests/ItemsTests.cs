@@ -255,4 +255,61 @@ public class ItemsTests : GameTest
         Assert.Equal(2, 套装.获取套装件数(EquipBase.装备套装.猎魔人));
         Assert.Equal(10 + 100, 角色.true_最小物理伤害);
     }
+
+    static Sprite 图() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+
+    /// A drop on the ground as 装备掉率配置 makes it from its drop prefab.
+    static 掉落物 新掉落物(GameObject 物品)
+    {
+        var 掉落 = new GameObject("掉落物", typeof(RectTransform)).AddComponent<掉落物>();
+        掉落.图标 = new GameObject("图标").AddComponent<UnityEngine.UI.Image>();
+        掉落.光柱 = new GameObject("光柱").AddComponent<UnityEngine.UI.Image>();
+        掉落.材质表 = Enumerable.Range(0, 7).Select(i => new Material(Shader.Find("UI/Default"))).ToList();
+        掉落.装备 = 物品;
+        掉落.初始化掉落物();
+        return 掉落;
+    }
+
+    [Fact]
+    public void 点击掉落物拾取入背包()
+    {
+        var bag = 新背包(2);
+        GamePlay.Instance.锚点 = new GameObject("锚点", typeof(RectTransform));
+        var e = 新装备(EquipBase.装备类型.头盔, 4, 10, x => x.图标 = 图());
+        var 掉落 = 新掉落物(e.gameObject);
+        Assert.True(掉落.光柱.gameObject.activeSelf);
+        掉落.Click_掉落物();
+        Assert.True(掉落.已拾取);
+        Assert.Same(e.gameObject, bag.获取真实仓库格子(0).获取对应物品(1));
+        Assert.True(Engine.RunUntil(() => 掉落 == null, 200));
+        Assert.False(e == null);
+    }
+
+    [Fact]
+    public void 自动拾取按条件出售且背包满时留在地上()
+    {
+        var bag = 新背包(1);
+        GamePlay.Instance.锚点 = new GameObject("锚点", typeof(RectTransform));
+        GamePlay.Instance.警告文字 = new GameObject("警告", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>().gameObject;
+        bag.自动拾取装备 = true;
+        bag.自动出售装备 = true;
+        bag.Click_绿();
+        var 垃圾 = 新装备(EquipBase.装备类型.头盔, 1, 10, x => x.图标 = 图());
+        垃圾.价值 = 7;
+        long 金币 = GamePlay.Instance.金币;
+        bag.自动拾取装备方法(新掉落物(垃圾.gameObject));
+        Engine.Step();
+        Assert.Equal(金币 + 7, GamePlay.Instance.金币);
+        Assert.True(垃圾 == null);
+        Assert.Null(bag.获取真实仓库格子(0).获取对应物品(1));
+        var 好 = 新装备(EquipBase.装备类型.头盔, 5, 10, x => x.图标 = 图());
+        var 好掉落 = 新掉落物(好.gameObject);
+        bag.自动拾取装备方法(好掉落);
+        Assert.Same(好.gameObject, bag.获取真实仓库格子(0).获取对应物品(1));
+        var 满 = 新装备(EquipBase.装备类型.鞋子, 5, 10, x => x.图标 = 图());
+        var 满掉落 = 新掉落物(满.gameObject);
+        满掉落.Click_掉落物();
+        Assert.False(满掉落.已拾取);
+        Assert.True(GamePlay.Instance.警告文字.activeSelf);
+    }
 }
