@@ -312,4 +312,101 @@ public class ItemsTests : GameTest
         Assert.False(满掉落.已拾取);
         Assert.True(GamePlay.Instance.警告文字.activeSelf);
     }
+
+    static GameObject 图标对象(string 名字) => new GameObject(名字).AddComponent<UnityEngine.UI.Image>().gameObject;
+
+    /// The forge panel with the holders its scene gives it, and one material slot.
+    static 锻造台UI 新锻造台(out 材料项 槽)
+    {
+        var go = new GameObject("锻造台");
+        go.SetActive(false);
+        var 台 = go.AddComponent<锻造台UI>();
+        台.置入装备图标 = 图标对象("置入图标");
+        台.置入装备背景 = 图标对象("置入背景");
+        台.删掉置入图标 = 图标对象("删掉");
+        台.锻造警告 = new GameObject("警告");
+        台.报告项 = new GameObject("报告项", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>().gameObject;
+        foreach (var 名 in new[] { "锻造材料容器", "临时材料容器", "报告容器", "挖孔容器" })
+        {
+            var t = new GameObject(名).transform;
+            t.SetParent(go.transform);
+            typeof(锻造台UI).GetField(名).SetValue(台, t);
+        }
+        槽 = new GameObject("材料项").AddComponent<材料项>();
+        槽.transform.SetParent(台.锻造材料容器);
+        槽.锻造台 = 台;
+        go.SetActive(true);
+        return 台;
+    }
+
+    static 词条base 新词条预制体(string 名字, bool 正面 = true)
+    {
+        var go = new GameObject(名字);
+        go.SetActive(false);
+        var 词条 = go.AddComponent<词条base>();
+        词条.词条名称 = 名字;
+        词条.正面词条 = 正面;
+        return 词条;
+    }
+
+    static 锻造材料base 新锻造材料(锻造材料base.锻造材料类型 类型, params 词条base[] 专属)
+    {
+        var 材料 = new GameObject("材料").AddComponent<锻造材料base>();
+        材料.物品名字 = "测试材料";
+        材料.锻造类型 = 类型;
+        材料.专属词条池.AddRange(专属);
+        return 材料;
+    }
+
+    [Fact]
+    public void 锻造用材料给装备加词条()
+    {
+        var 台 = 新锻造台(out var 槽);
+        var e = 新装备(EquipBase.装备类型.头盔, 3, 10, x => x.图标 = 图());
+        e.标准化词条容器();
+        台.置入指定装备(e);
+        var 材料 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条, 新词条预制体("词条_测试甲"));
+        槽.材料 = 材料;
+        台.开始锻造();
+        Assert.Single(e.词条列表);
+        Assert.Equal("词条_测试甲", e.词条列表[0].词条名称);
+        Assert.Same(e, e.词条列表[0].父装备);
+        Assert.Equal(3, e.词条列表[0].品质);
+        Assert.Null(槽.材料);
+        Engine.Step();
+        Assert.True(材料 == null);
+        Assert.True(台.锻造警告.activeSelf);
+        Assert.True(Engine.RunUntil(() => !台.锻造警告.activeSelf, 600));
+        Assert.Equal(台.报告.Count, 台.报告容器.childCount);
+    }
+
+    [Fact]
+    public void 锻造满五词条退还材料且清洁剂清除负面()
+    {
+        var 台 = 新锻造台(out var 槽);
+        台.自动锻造静默模式 = true;
+        var e = 新装备(EquipBase.装备类型.头盔, 3, 10, x => x.图标 = 图());
+        e.标准化词条容器();
+        台.置入指定装备(e);
+        var 甲 = 新词条预制体("词条_测试甲");
+        for (int i = 0; i < 5; i++) { 槽.材料 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条, 甲); 台.开始锻造(); }
+        Assert.Equal(5, e.词条列表.Count);
+        var 留 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条, 甲);
+        槽.材料 = 留;
+        台.开始锻造();
+        Assert.Equal(5, e.词条列表.Count);
+        Assert.Same(留, 槽.材料);
+        // An empty pool also gives the material back.
+        槽.材料 = 新锻造材料(锻造材料base.锻造材料类型.增加魔法词条);
+        台.开始锻造();
+        Assert.NotNull(槽.材料);
+
+        var 负 = UnityEngine.Object.Instantiate(新词条预制体("词条_测试负", false).gameObject, e.词条容器).GetComponent<词条base>();
+        e.词条列表[4] = 负;
+        槽.材料 = 新锻造材料(锻造材料base.锻造材料类型.清除负面词条);
+        台.开始锻造();
+        Assert.Equal(4, e.词条列表.Count);
+        Assert.DoesNotContain(负, e.词条列表);
+        Assert.Null(槽.材料);
+    }
 }
