@@ -409,4 +409,55 @@ public class ItemsTests : GameTest
         Assert.DoesNotContain(负, e.词条列表);
         Assert.Null(槽.材料);
     }
+
+    static 镶嵌材料 新宝石(int 品质, 镶嵌材料.核心属性 核心)
+    {
+        var go = new GameObject("宝石");
+        go.SetActive(false);
+        var 宝石 = go.AddComponent<镶嵌材料>();
+        宝石.物品名字 = "宝石";
+        宝石.品质 = 品质;
+        宝石.核心 = 核心;
+        go.SetActive(true);
+        宝石.根据品质匹配属性();
+        return 宝石;
+    }
+
+    [Fact]
+    public void 升级宝石抽中目标牌后品质提升()
+    {
+        新背包(1);
+        var 层 = new GameObject("层级").AddComponent<层级>();
+        层.金币金额 = new GameObject("金币").AddComponent<TMPro.TextMeshProUGUI>();
+        层.钻石金额 = new GameObject("钻石").AddComponent<TMPro.TextMeshProUGUI>();
+        Engine.RegisterResource("宝石强化卡牌配置", ScriptableObject.CreateInstance<宝石强化卡牌配置>());
+        GamePlay.Instance.钻石 = 10000000;
+        var 台 = 新锻造台(out _);
+        var 面板Go = new GameObject("升级宝石面板");
+        面板Go.SetActive(false);
+        面板Go.AddComponent<升级宝石面板UI>();
+        面板Go.transform.SetParent(台.transform);
+        var 宝石 = 新宝石(7, 镶嵌材料.核心属性.物理伤害);
+        var e = 新装备(EquipBase.装备类型.武器, 7, 10, x => { x.图标 = 图(); x.开孔1 = true; });
+        e.镶嵌宝石1 = 宝石;
+        台.置入指定装备(e);
+        var 孔 = new GameObject("孔").AddComponent<镶嵌项>();
+        孔.镶嵌索引 = 1;
+        孔.背景颜色 = 新格子("x").icon; 孔.图标 = 新格子("y").icon; 孔.关闭 = new GameObject("关闭");
+        孔.锻造台 = 台;
+        孔.click_强化();
+        var 面板 = 面板Go.GetComponent<升级宝石面板UI>();
+        Assert.True(面板Go.activeSelf);
+        // The hundredfold mode draws every frame; one card from 52 must be the heart four.
+        面板.click_切换100倍();
+        面板.click_开始();
+        Assert.True(Engine.RunUntil(() => 宝石.品质 == 8, 3000));
+        // Each draw costs one card at 5000 x 0.65, times 0.7: 2275 diamonds, hit or miss.
+        long 花费 = 10000000 - GamePlay.Instance.钻石;
+        Assert.True(花费 > 0 && 花费 % 2275 == 0, 花费.ToString());
+        Engine.Run(10);
+        Assert.Equal(10000000 - 花费, GamePlay.Instance.钻石);
+        Assert.Equal(80 * 8, 宝石.物理伤害);
+        Assert.Equal(80 * 8, e.镶嵌_物理伤害);
+    }
 }
