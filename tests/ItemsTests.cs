@@ -460,4 +460,51 @@ public class ItemsTests : GameTest
         Assert.Equal(80 * 8, 宝石.物理伤害);
         Assert.Equal(80 * 8, e.镶嵌_物理伤害);
     }
+
+    static 献祭装备格子 新献祭格子(string 名字, Transform 父, 献祭装备格子.格子用途 用途)
+    {
+        var 格 = new GameObject(名字, typeof(RectTransform)).AddComponent<献祭装备格子>();
+        格.用途 = 用途;
+        格.transform.SetParent(父);
+        return 格;
+    }
+
+    [Fact]
+    public void 献祭装备吞掉祭品提升目标等级与属性()
+    {
+        var bag = 新背包(4);
+        GamePlay.Instance.冒险等级 = 500;
+        var 台 = 新锻造台(out _);
+        var 面板Go = new GameObject("献祭装备面板");
+        面板Go.SetActive(false);
+        面板Go.transform.SetParent(台.transform);
+        var 面板 = 面板Go.AddComponent<献祭装备面板UI>();
+        新献祭格子("目标", 面板Go.transform, 献祭装备格子.格子用途.目标装备);
+        var 容器 = new GameObject("祭品容器").transform;
+        容器.SetParent(面板Go.transform);
+        for (int i = 0; i < 3; i++) 新献祭格子("祭品" + i, 容器, 献祭装备格子.格子用途.祭品);
+
+        var 目标 = 新装备(EquipBase.装备类型.头盔, 3, 50, x => { x.图标 = 图(); x.防御 = 100; });
+        台.置入指定装备(目标);
+        台.click_打开献祭装备();
+        Assert.True(面板Go.activeSelf);
+        var 祭品 = new[] { 新装备(EquipBase.装备类型.衣服, 3, 50), 新装备(EquipBase.装备类型.鞋子, 4, 60), 新装备(EquipBase.装备类型.鞋子, 2, 80) };
+        foreach (var e in 祭品) Assert.True(bag.尝试合并或存放物品(e.gameObject));
+        Assert.True(面板.尝试放入拖拽装备(祭品[0].gameObject, bag.获取真实仓库格子(0)));
+        Assert.True(面板.尝试放入拖拽装备(祭品[1].gameObject, bag.获取真实仓库格子(1)));
+        // Lower quality than the target is refused.
+        Assert.False(面板.尝试放入拖拽装备(祭品[2].gameObject, bag.获取真实仓库格子(2)));
+        Assert.Null(bag.获取真实仓库格子(0).获取对应物品(1));
+        Assert.Same(祭品[2].gameObject, bag.获取真实仓库格子(2).获取对应物品(1));
+
+        面板.Click_献祭();
+        Assert.True(面板.是否献祭进行中());
+        Assert.True(Engine.RunUntil(() => !面板.是否献祭进行中(), 600));
+        // Target level 50: bonus 0.2; quality 3 gives 5*0.2*3.5 = 3.5 -> 4, quality 4 at level 60
+        // gives 5*0.2*5*(60/50)^0.3 = 5.28 -> 5.
+        Assert.Equal(59, 目标.等级);
+        Assert.True(目标.防御 > 100, 目标.防御.ToString());
+        Assert.True(祭品[0] == null && 祭品[1] == null);
+        Assert.False(祭品[2] == null);
+    }
 }
