@@ -507,4 +507,75 @@ public class ItemsTests : GameTest
         Assert.True(祭品[0] == null && 祭品[1] == null);
         Assert.False(祭品[2] == null);
     }
+
+    static 宝石合成台项 新合成台项(string 名字, 锻造工具包 包, Transform 父)
+    {
+        var 项 = new GameObject(名字).AddComponent<宝石合成台项>();
+        项.锻造工具包 = 包;
+        项.transform.SetParent(父);
+        return 项;
+    }
+
+    /// The forging kit as its scene wires it: three merge slots, the output slot, the result
+    /// label and a cell prefab for the stock grid.
+    static 锻造工具包 新锻造工具包()
+    {
+        var go = new GameObject("锻造工具包", typeof(RectTransform));
+        go.SetActive(false);
+        var 包 = go.AddComponent<锻造工具包>();
+        包.容器 = new GameObject("容器").transform;
+        包.容器.SetParent(go.transform);
+        包.临时合成容器 = new GameObject("临时合成容器").transform;
+        包.临时合成容器.SetParent(go.transform);
+        var 格 = new GameObject("锻造格子");
+        格.SetActive(false);
+        var 项 = 格.AddComponent<宝石格子项>();
+        项.图标 = 新格子("a").icon; 项.背景颜色 = 新格子("b").icon;
+        项.数量 = new GameObject("数量").AddComponent<TMPro.TextMeshProUGUI>();
+        包.锻造格子预制体 = 格;
+        包.合成1 = 新合成台项("合成1", 包, go.transform);
+        包.合成2 = 新合成台项("合成2", 包, go.transform);
+        包.合成3 = 新合成台项("合成3", 包, go.transform);
+        包.出品项 = 新合成台项("出品", 包, go.transform);
+        包.出品项.是导出项 = true;
+        包.成功概率 = new GameObject("成功概率").transform;
+        包.合成结果 = new GameObject("合成结果").transform;
+        var 中 = new GameObject("框").transform;
+        中.SetParent(包.合成结果);
+        new GameObject("文本").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(中);
+        go.SetActive(true);
+        return 包;
+    }
+
+    [Fact]
+    public void 自动合成把低品质宝石合到目标品质()
+    {
+        新背包(1);
+        var 包 = 新锻造工具包();
+        var 宝石 = 新宝石(1, 镶嵌材料.核心属性.防御);
+        宝石.数量 = 30;
+        包.存放锻造材料(宝石.gameObject);
+        var 他 = 新宝石(1, 镶嵌材料.核心属性.hp);
+        他.数量 = 5;
+        包.存放锻造材料(他.gameObject);
+        var 控制 = 包.gameObject.AddComponent<自动合成控制器>();
+        控制.打开自动合成面板();
+        控制.目标品质 = 3;
+        控制.目标核心 = 镶嵌材料.核心属性.防御;
+        控制.五十倍速 = true;
+        控制.开始自动合成();
+        Assert.True(控制.自动合成中);
+        Assert.True(Engine.RunUntil(() => !控制.自动合成中, 3000));
+        var 库存 = GamePlay.Instance.锻造工具小包库存.GetComponentsInChildren<镶嵌材料>(true);
+        var 防御宝石 = 库存.Where(g => g.核心 == 镶嵌材料.核心属性.防御 && g.数量 > 0).ToList();
+        // It stops at the first gem of the target grade, with its stats matched to that grade.
+        var 成品 = Assert.Single(防御宝石.Where(g => g.品质 == 3));
+        Assert.Equal(1, 成品.数量);
+        Assert.Equal(3 * 70, 成品.防御);
+        Assert.True(控制.当前尝试次数 >= 4);
+        // Other cores are left alone, and nothing waits on the merge slots.
+        Assert.Equal(5, 库存.Single(g => g.核心 == 镶嵌材料.核心属性.hp).数量);
+        Assert.Null(包.合成1.对应材料);
+        Assert.Null(包.合成3.对应材料);
+    }
 }
