@@ -261,12 +261,20 @@ public class ItemsTests : GameTest
     /// A drop on the ground as 装备掉率配置 makes it from its drop prefab.
     static 掉落物 新掉落物(GameObject 物品)
     {
+        var 掉落 = 掉落物预制体();
+        掉落.装备 = 物品;
+        掉落.初始化掉落物();
+        return 掉落;
+    }
+
+    static 掉落物 掉落物预制体()
+    {
         var 掉落 = new GameObject("掉落物", typeof(RectTransform)).AddComponent<掉落物>();
         掉落.图标 = new GameObject("图标").AddComponent<UnityEngine.UI.Image>();
         掉落.光柱 = new GameObject("光柱").AddComponent<UnityEngine.UI.Image>();
+        掉落.图标.transform.SetParent(掉落.transform);
+        掉落.光柱.transform.SetParent(掉落.transform);
         掉落.材质表 = Enumerable.Range(0, 7).Select(i => new Material(Shader.Find("UI/Default"))).ToList();
-        掉落.装备 = 物品;
-        掉落.初始化掉落物();
         return 掉落;
     }
 
@@ -577,5 +585,36 @@ public class ItemsTests : GameTest
         Assert.Equal(5, 库存.Single(g => g.核心 == 镶嵌材料.核心属性.hp).数量);
         Assert.Null(包.合成1.对应材料);
         Assert.Null(包.合成3.对应材料);
+    }
+
+    [Fact]
+    public void 怪物掉落生成随机装备并自动拾取()
+    {
+        var bag = 新背包(2);
+        bag.自动拾取装备 = true;
+        GamePlay.Instance.锚点 = new GameObject("锚点", typeof(RectTransform));
+        var 层 = new GameObject("层级").AddComponent<层级>();
+        层.掉落层 = new GameObject("掉落层").transform;
+        var 配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
+        GamePlay.Instance.掉率配置 = 配置;
+        配置.稀有 = 100;
+        var 盔 = 新装备(EquipBase.装备类型.头盔, 1, 1, x => { x.图标 = 图(); x.防御 = 10; x.装备名字 = "铁盔"; });
+        配置.当前掉落表.Add(盔.gameObject);
+        配置.掉落物预制体 = 掉落物预制体().gameObject;
+        GamePlay.掉落计数 = 0;
+
+        配置.掉落物品(Vector3.zero, 0f, 1f);
+        var 得 = bag.获取真实仓库格子(0).获取对应物品(1)?.GetComponent<EquipBase>();
+        Assert.NotNull(得);
+        Assert.NotSame(盔, 得);
+        Assert.Equal("铁盔", 得.装备名字);
+        Assert.Equal(3, 得.品质);
+        Assert.Equal(1, 得.等级);
+        Assert.True(得.防御 > 10 && 得.价值 > 0);
+        // The 400th drop is always quality 7.
+        GamePlay.掉落计数 = 399;
+        配置.掉落物品(Vector3.zero, 0f, 1f);
+        Assert.Equal(7, bag.获取真实仓库格子(1).获取对应物品(1).GetComponent<EquipBase>().品质);
+        Assert.Equal(0, GamePlay.掉落计数);
     }
 }
