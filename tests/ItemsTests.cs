@@ -617,4 +617,137 @@ public class ItemsTests : GameTest
         Assert.Equal(7, bag.获取真实仓库格子(1).获取对应物品(1).GetComponent<EquipBase>().品质);
         Assert.Equal(0, GamePlay.掉落计数);
     }
+
+    [Fact]
+    public void 背包满时换页存放且无处可放时失败()
+    {
+        var bag = 新背包(1);
+        var 仓2 = new GameObject("仓库2").transform;
+        仓2.SetParent(GamePlay.Instance.transform);
+        仓2.SetSiblingIndex(1);
+        GamePlay.Instance.已解锁仓库 = 2;
+        var 甲 = 新物品("铁矿", 1, 1);
+        var 乙 = 新物品("铜矿", 1, 1);
+        var 丙 = 新物品("银矿", 1, 1);
+        Assert.True(bag.尝试合并或存放物品(甲.gameObject));
+        Assert.True(bag.尝试合并或存放物品(乙.gameObject));
+        Assert.Same(乙.gameObject, bag.获取真实仓库格子(0).获取对应物品(2));
+        Assert.Same(仓2, 乙.transform.parent);
+        Assert.False(bag.尝试合并或存放物品(丙.gameObject));
+        // Stacking still works when every slot is taken.
+        Assert.True(bag.尝试合并或存放物品(新物品("铜矿", 1, 4).gameObject));
+        Assert.Equal(5, 乙.数量);
+    }
+
+    [Fact]
+    public void 职业不符不能穿且背包满时卸不下()
+    {
+        var bag = 新背包(1);
+        var 角色 = 新属性框角色();
+        角色.角色职业 = character.职业.刺客;
+        var 框 = 层级.Instance.单独角色属性框;
+        var 法杖 = 新装备(EquipBase.装备类型.武器, 1, 1, x => x.限制职业.Add(character.职业.忍者));
+        Assert.True(bag.尝试合并或存放物品(法杖.gameObject));
+        bag.直接上装备(框.武器, bag.获取真实仓库格子(0));
+        Assert.Null(角色.武器);
+        Assert.Same(法杖.gameObject, bag.获取真实仓库格子(0).获取对应物品(1));
+
+        法杖.限制职业.Add(character.职业.刺客);
+        bag.直接上装备(框.武器, bag.获取真实仓库格子(0));
+        Assert.Same(法杖, 角色.武器);
+        Assert.True(bag.尝试合并或存放物品(新物品("铁矿", 1, 1).gameObject));
+        bag.卸装备(框.武器);
+        Assert.Same(法杖, 角色.武器);
+        Assert.Same(法杖.gameObject, 框.武器.装备物品);
+    }
+
+    [Fact]
+    public void 宝石强化品质不足或钻石不足时不扣钻()
+    {
+        新背包(1);
+        var 层 = new GameObject("层级").AddComponent<层级>();
+        层.金币金额 = new GameObject("金币").AddComponent<TMPro.TextMeshProUGUI>();
+        层.钻石金额 = new GameObject("钻石").AddComponent<TMPro.TextMeshProUGUI>();
+        Engine.RegisterResource("宝石强化卡牌配置", ScriptableObject.CreateInstance<宝石强化卡牌配置>());
+        var 台 = 新锻造台(out _);
+        var 面板Go = new GameObject("升级宝石面板");
+        面板Go.SetActive(false);
+        面板Go.AddComponent<升级宝石面板UI>();
+        面板Go.transform.SetParent(台.transform);
+        var 低 = 新宝石(6, 镶嵌材料.核心属性.hp);
+        var e = 新装备(EquipBase.装备类型.武器, 7, 10, x => { x.图标 = 图(); x.开孔1 = true; });
+        e.镶嵌宝石1 = 低;
+        台.置入指定装备(e);
+        var 孔 = new GameObject("孔").AddComponent<镶嵌项>();
+        孔.镶嵌索引 = 1;
+        孔.锻造台 = 台;
+        孔.click_强化();
+        Assert.False(面板Go.activeSelf);
+
+        var 高 = 新宝石(7, 镶嵌材料.核心属性.hp);
+        e.镶嵌宝石1 = 高;
+        GamePlay.Instance.钻石 = 2000;
+        孔.click_强化();
+        var 面板 = 面板Go.GetComponent<升级宝石面板UI>();
+        面板.click_开始();
+        Engine.Run(120);
+        Assert.Equal(2000, GamePlay.Instance.钻石);
+        Assert.Equal(7, 高.品质);
+    }
+
+    [Fact]
+    public void 自动合成无该类宝石时不启动()
+    {
+        新背包(1);
+        var 包 = 新锻造工具包();
+        var 宝石 = 新宝石(1, 镶嵌材料.核心属性.hp);
+        宝石.数量 = 2;
+        包.存放锻造材料(宝石.gameObject);
+        var 控制 = 包.gameObject.AddComponent<自动合成控制器>();
+        控制.打开自动合成面板();
+        控制.目标核心 = 镶嵌材料.核心属性.防御;
+        控制.开始自动合成();
+        Assert.False(控制.自动合成中);
+        // Two gems of the right core are not enough for one merge.
+        控制.目标核心 = 镶嵌材料.核心属性.hp;
+        控制.开始自动合成();
+        Assert.True(Engine.RunUntil(() => !控制.自动合成中, 60));
+        Assert.Equal(0, 控制.当前尝试次数);
+        Assert.Equal(2, 宝石.数量);
+    }
+
+    [Fact]
+    public void 献祭不超过佣兵等级两倍的上限()
+    {
+        var bag = 新背包(2);
+        GamePlay.Instance.冒险等级 = 500;
+        var 层 = new GameObject("层级").AddComponent<层级>();
+        层.玩家层 = new GameObject("玩家层").transform;
+        var 佣兵Go = new GameObject("佣兵");
+        佣兵Go.SetActive(false);
+        佣兵Go.AddComponent<character>().level = 26;
+        佣兵Go.transform.SetParent(层.玩家层);
+        var 台 = 新锻造台(out _);
+        var 面板Go = new GameObject("献祭装备面板");
+        面板Go.SetActive(false);
+        面板Go.transform.SetParent(台.transform);
+        var 面板 = 面板Go.AddComponent<献祭装备面板UI>();
+        新献祭格子("目标", 面板Go.transform, 献祭装备格子.格子用途.目标装备);
+        var 容器 = new GameObject("祭品容器").transform;
+        容器.SetParent(面板Go.transform);
+        for (int i = 0; i < 3; i++) 新献祭格子("祭品" + i, 容器, 献祭装备格子.格子用途.祭品);
+        var 目标 = 新装备(EquipBase.装备类型.头盔, 3, 50, x => { x.图标 = 图(); x.防御 = 100; });
+        台.置入指定装备(目标);
+        台.click_打开献祭装备();
+        var 祭品 = new[] { 新装备(EquipBase.装备类型.衣服, 7, 50), 新装备(EquipBase.装备类型.衣服, 7, 50) };
+        foreach (var e in 祭品) Assert.True(bag.尝试合并或存放物品(e.gameObject));
+        // Cap = 26 x 2 = 52: the first offering (+12) already reaches it, the second is refused.
+        Assert.True(面板.尝试放入拖拽装备(祭品[0].gameObject, bag.获取真实仓库格子(0)));
+        Assert.False(面板.尝试放入拖拽装备(祭品[1].gameObject, bag.获取真实仓库格子(1)));
+        面板.Click_献祭();
+        Assert.True(Engine.RunUntil(() => !面板.是否献祭进行中(), 600));
+        Assert.Equal(52, 目标.等级);
+        面板.Click_献祭();
+        Assert.False(面板.是否献祭进行中());
+    }
 }
