@@ -750,4 +750,32 @@ public class ItemsTests : GameTest
         面板.Click_献祭();
         Assert.False(面板.是否献祭进行中());
     }
+
+    [Fact]
+    public void 资源掉落飞到资源栏后入账且扣减不为负()
+    {
+        新背包(1);
+        var 资源 = new GameObject("资源UI").AddComponent<资源UI>();
+        GamePlay.Instance.资源 = 资源;
+        var 树枝 = new GameObject("树枝", typeof(RectTransform)).AddComponent<材料base>();
+        new GameObject("底").transform.SetParent(树枝.transform);
+        new GameObject("图标").AddComponent<UnityEngine.UI.Image>().transform.SetParent(树枝.transform);
+        var 文本 = new GameObject("数量").AddComponent<TMPro.TextMeshProUGUI>();
+        文本.transform.SetParent(树枝.transform);
+        资源.树枝_材料 = 树枝;
+        var 配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
+        配置.掉落物预制体 = 掉落物预制体().gameObject;
+
+        配置.创建资源掉落物(资源UI.资源类型.树枝, Vector3.one, 图());
+        Assert.Equal(0, 资源.树枝);
+        Engine.Run(90);
+        Assert.Equal(1, 资源.树枝);
+        Assert.Equal("1", 文本.text);
+        Assert.Empty(配置.GetComponentsInChildren<掉落物>(true));
+
+        Assert.True(资源.判断是否有足够(1, 资源UI.资源类型.树枝));
+        Assert.False(资源.判断是否有足够(2, 资源UI.资源类型.树枝));
+        资源.扣减资源(5, 资源UI.资源类型.树枝);
+        Assert.Equal(0, 资源.树枝);
+    }
 }
