@@ -778,4 +778,41 @@ public class ItemsTests : GameTest
         资源.扣减资源(5, 资源UI.资源类型.树枝);
         Assert.Equal(0, 资源.树枝);
     }
+
+    [Fact]
+    public void 鼠标移到背包装备上显示提示框与对比()
+    {
+        var bag = 新背包(2);
+        var 角色 = 新属性框角色();
+        var 框 = 层级.Instance.单独角色属性框;
+        装备提示框 新提示框(string 名)
+        {
+            var go = new GameObject(名, typeof(RectTransform));
+            go.SetActive(false);
+            var t = go.AddComponent<装备提示框>();
+            foreach (var f in new[] { "装备名", "基本属性", "价值文本", "等级文本" })
+                typeof(装备提示框).GetField(f).SetValue(t, new GameObject(f, typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>());
+            t.大角色框 = 框;
+            return t;
+        }
+        var 提示 = 新提示框("装备提示框");
+        提示.对比提示 = 新提示框("对比提示");
+        层级.Instance.装备提示框 = 提示.gameObject;
+        var 旧 = 新装备(EquipBase.装备类型.头盔, 2, 7, x => { x.防御 = 11; x.装备名字 = "旧盔"; });
+        var 新 = 新装备(EquipBase.装备类型.头盔, 4, 12, x => { x.防御 = 37; x.装备名字 = "新盔"; x.价值 = 345; });
+        Assert.True(bag.尝试合并或存放物品(旧.gameObject));
+        bag.直接上装备(框.头, bag.获取真实仓库格子(0));
+        Assert.True(bag.尝试合并或存放物品(新.gameObject));
+
+        bag.获取真实仓库格子(0).鼠标进入();
+        Assert.True(提示.gameObject.activeSelf);
+        Assert.Same(新, 提示.对应装备);
+        Assert.StartsWith("Lv.12/", 提示.等级文本.text);
+        Assert.Contains("防御:37", 提示.基本属性.text);
+        Assert.Equal("345", 提示.价值文本.text);
+        // The worn helmet is shown beside it for comparison.
+        Assert.True(提示.对比提示.gameObject.activeSelf);
+        Assert.Same(旧, 提示.对比提示.对应装备);
+        Assert.Contains("防御:11", 提示.对比提示.基本属性.text);
+    }
 }
