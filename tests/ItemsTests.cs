@@ -815,4 +815,32 @@ public class ItemsTests : GameTest
         Assert.Same(旧, 提示.对比提示.对应装备);
         Assert.Contains("防御:11", 提示.对比提示.基本属性.text);
     }
+
+    [Fact]
+    public void 锻造锁定的词条在全部重铸中保留()
+    {
+        var 台 = 新锻造台(out var 槽1);
+        台.自动锻造静默模式 = true;
+        var 槽2 = new GameObject("材料项2").AddComponent<材料项>();
+        槽2.transform.SetParent(台.锻造材料容器);
+        槽2.锻造台 = 台;
+        var e = 新装备(EquipBase.装备类型.头盔, 3, 10, x => x.图标 = 图());
+        e.标准化词条容器();
+        台.置入指定装备(e);
+        var 甲 = 新词条预制体("词条_测试甲");
+        var 乙 = 新词条预制体("词条_测试乙");
+        for (int i = 0; i < 2; i++) { 槽1.材料 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条, 甲); 台.开始锻造(); }
+        var 保 = e.词条列表[0];
+        var 弃 = e.词条列表[1];
+        槽1.材料 = 新锻造材料(锻造材料base.锻造材料类型.锁定词条);
+        槽1.特殊词条引用 = 保;
+        槽2.材料 = 新锻造材料(锻造材料base.锻造材料类型.全部重铸, 乙);
+        台.开始锻造();
+        Assert.Contains(保, e.词条列表);
+        Assert.DoesNotContain(弃, e.词条列表);
+        Assert.InRange(e.词条列表.Count, 3, 5);
+        Assert.All(e.词条列表.Where(t => t != 保), t => Assert.Equal("词条_测试乙", t.词条名称));
+        Assert.Null(槽1.材料);
+        Assert.Null(槽2.材料);
+    }
 }
