@@ -116,6 +116,20 @@ public partial class ItemsTests
         return 宝石;
     }
 
+    /// Socket 1 of the forge as its scene wires it.
+    static 镶嵌项 新镶嵌项(锻造台UI 台)
+    {
+        var go = new GameObject("孔");
+        go.SetActive(false);
+        var 孔 = go.AddComponent<镶嵌项>();
+        孔.镶嵌索引 = 1;
+        孔.锻造台 = 台;
+        孔.背景颜色 = 新格子("背景").icon; 孔.图标 = 新格子("图标").icon; 孔.颜色项 = 新格子("颜色").icon;
+        孔.关闭 = new GameObject("关闭"); 孔.锁 = new GameObject("锁"); 孔.开孔 = new GameObject("开孔");
+        go.SetActive(true);
+        return 孔;
+    }
+
     [Fact]
     public void 升级宝石抽中目标牌后品质提升()
     {
@@ -134,10 +148,7 @@ public partial class ItemsTests
         var e = 新装备(EquipBase.装备类型.武器, 7, 10, x => { x.图标 = 图(); x.开孔1 = true; });
         e.镶嵌宝石1 = 宝石;
         台.置入指定装备(e);
-        var 孔 = new GameObject("孔").AddComponent<镶嵌项>();
-        孔.镶嵌索引 = 1;
-        孔.背景颜色 = 新格子("x").icon; 孔.图标 = 新格子("y").icon; 孔.关闭 = new GameObject("关闭");
-        孔.锻造台 = 台;
+        var 孔 = 新镶嵌项(台);
         孔.click_强化();
         var 面板 = 面板Go.GetComponent<升级宝石面板UI>();
         Assert.True(面板Go.activeSelf);
@@ -289,9 +300,7 @@ public partial class ItemsTests
         var e = 新装备(EquipBase.装备类型.武器, 7, 10, x => { x.图标 = 图(); x.开孔1 = true; });
         e.镶嵌宝石1 = 低;
         台.置入指定装备(e);
-        var 孔 = new GameObject("孔").AddComponent<镶嵌项>();
-        孔.镶嵌索引 = 1;
-        孔.锻造台 = 台;
+        var 孔 = 新镶嵌项(台);
         孔.click_强化();
         Assert.False(面板Go.activeSelf);
 

@@ -350,6 +350,14 @@ public partial class ItemsTests : GameTest
         配置.掉落物品(Vector3.zero, 0f, 1f);
         Assert.Equal(7, bag.获取真实仓库格子(1).获取对应物品(1).GetComponent<EquipBase>().品质);
         Assert.Equal(0, GamePlay.掉落计数);
+        // With auto-sell on, a drop that meets the sell rules is sold where it falls.
+        bag.自动出售装备 = true;
+        bag.Click_粉();
+        long 金币 = GamePlay.Instance.金币;
+        int 掉落数 = 配置.transform.childCount;
+        配置.掉落物品(Vector3.zero, 0f, 1f);
+        Assert.True(GamePlay.Instance.金币 > 金币);
+        Assert.Equal(掉落数, 配置.transform.childCount);
     }
 
     [Fact]
@@ -399,14 +407,23 @@ public partial class ItemsTests : GameTest
     public void 资源掉落飞到资源栏后入账且扣减不为负()
     {
         新背包(1);
-        var 资源 = new GameObject("资源UI").AddComponent<资源UI>();
+        var 资源Go = new GameObject("资源UI");
+        资源Go.SetActive(false);
+        var 资源 = 资源Go.AddComponent<资源UI>();
         GamePlay.Instance.资源 = 资源;
-        var 树枝 = new GameObject("树枝", typeof(RectTransform)).AddComponent<材料base>();
-        new GameObject("底").transform.SetParent(树枝.transform);
-        new GameObject("图标").AddComponent<UnityEngine.UI.Image>().transform.SetParent(树枝.transform);
-        var 文本 = new GameObject("数量").AddComponent<TMPro.TextMeshProUGUI>();
-        文本.transform.SetParent(树枝.transform);
-        资源.树枝_材料 = 树枝;
+        // Each resource anchor holds a background, its icon and its count text, in that order.
+        材料base 新锚点(string 名)
+        {
+            var 锚 = new GameObject(名, typeof(RectTransform)).AddComponent<材料base>();
+            new GameObject("底").transform.SetParent(锚.transform);
+            new GameObject("图标").AddComponent<UnityEngine.UI.Image>().transform.SetParent(锚.transform);
+            new GameObject("数量").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(锚.transform);
+            return 锚;
+        }
+        资源.树枝_材料 = 新锚点("树枝");
+        资源.情绪价值_材料 = 新锚点("情绪价值");
+        资源Go.SetActive(true);
+        var 文本 = 资源.树枝_材料.transform.GetChild(2).GetComponent<TMPro.TextMeshProUGUI>();
         var 配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
         配置.掉落物预制体 = 掉落物预制体().gameObject;
 
