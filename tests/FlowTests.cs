@@ -16,20 +16,42 @@ public class FlowTests : GameTest
     {
         foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
-            if (f.GetValue(c) is UnityEngine.Object o && o != null) continue;
-            if (f.FieldType == typeof(GameObject))
-                f.SetValue(c, new GameObject(f.Name));
+            object v = f.GetValue(c);
+            if (v is UnityEngine.Object o ? o != null : v != null) continue;
+            Type t = f.FieldType;
+            // A scene never holds a null list, array or string: Unity serializes them empty.
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                f.SetValue(c, Activator.CreateInstance(t));
+            else if (t.IsArray)
+                f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+            else if (t == typeof(string))
+                f.SetValue(c, "");
+            // The library's own widgets (Image, Slider, Button...) on a UI object of their own.
+            else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t.Assembly != typeof(GamePlay).Assembly && t != typeof(Transform))
+                f.SetValue(c, UI物体(f.Name).AddComponent(t));
+            else if (f.FieldType == typeof(GameObject))
+                f.SetValue(c, UI物体(f.Name));
             else if (f.FieldType == typeof(Transform))
                 f.SetValue(c, new GameObject(f.Name).transform);
-            else if (f.FieldType == typeof(TextMeshProUGUI))
-                f.SetValue(c, new GameObject(f.Name).AddComponent<TextMeshProUGUI>());
         }
+    }
+
+    private static GameObject UI物体(string 名)
+    {
+        var go = new GameObject(名);
+        go.AddComponent<RectTransform>();
+        return go;
     }
 
     /// An inactive object with T on it, its fields filled, then woken (Awake runs on activation).
     private static T 造<T>(Action<T> 设置 = null) where T : Component
     {
-        var go = new GameObject(typeof(T).Name);
+        return 挂(UI物体(typeof(T).Name), 设置);
+    }
+
+    /// T put on a scene object of the hub, as the scene holds it there.
+    private static T 挂<T>(GameObject go, Action<T> 设置 = null) where T : Component
+    {
         go.SetActive(false);
         T c = go.AddComponent<T>();
         填充(c);
@@ -38,13 +60,98 @@ public class FlowTests : GameTest
         return c;
     }
 
+    /// Each named field of c gets a fresh component of the field's type, built as 造 builds one.
+    private static void 补(Component c, params string[] 字段)
+    {
+        foreach (string n in 字段)
+        {
+            FieldInfo f = c.GetType().GetField(n);
+            MethodInfo m = typeof(FlowTests).GetMethod(nameof(造), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(f.FieldType);
+            f.SetValue(c, m.Invoke(null, new object[] { null }));
+        }
+    }
+
     /// The hub (层级) and GamePlay, as the main scene holds them.
     private GamePlay 造游戏()
     {
         造<层级>();
+        造<声音>();
         GamePlay gp = 造<GamePlay>();
         Engine.Exceptions.Clear();
         return gp;
+    }
+
+    private readonly System.Collections.Generic.List<string> 日志 = new System.Collections.Generic.List<string>();
+
+    public FlowTests()
+    {
+        Application.logMessageReceived += (m, st, t) => { if (t != LogType.Log) 日志.Add(t + ": " + m); };
+    }
+
+    /// The hub, GamePlay and the save component with the references the scene gives it.
+    private 存档 造存档场景()
+    {
+        GamePlay gp = 造游戏();
+        层级 h = 层级.Instance;
+        补(h, "角色框父级");
+        挂<战斗画面>(h.战斗画面);
+        挂<招募>(h.招募UI);
+        挂<标题画面>(h.标题画面);
+        h.转职UI.SetActive(false);
+        存档 s = 造<存档>(c =>
+        {
+            c.设置 = 挂<设置UI>(h.设置UI);
+            c.角色父 = h.角色框父级;
+            c.控件 = 造<控件>();
+            c.拖拽场景 = 造<拖拽场景>();
+            c.bb = 挂<背包管理>(h.背包);
+            c.冒险ui = 挂<冒险UI>(h.冒险UI);
+        });
+        h.存档 = s;
+        s.设置.存档 = s;
+        gp.库存管理 = s.bb;
+        补(gp, "刷怪", "掉率配置", "资源");
+        补(s.设置, "监听");
+        // The mood resource shows its value in the third child's text.
+        gp.资源.情绪价值_材料 = 造<材料base>();
+        for (int i = 0; i < 3; i++)
+            new GameObject("格" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(gp.资源.情绪价值_材料.transform);
+        Engine.Step();
+        Engine.Exceptions.Clear();
+        return s;
+    }
+
+    /// In the game, as a load leaves it: the title closed, the battle screen up.
+    private static void 进入战斗(存档 s)
+    {
+        s.设置标题态禁止进入战斗(false, "测试");
+        层级.Instance.标题画面.SetActive(false);
+        层级.Instance.战斗画面.SetActive(true);
+    }
+
+    [Fact]
+    public void 存档_写入后重启读回金币与设置()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay.Instance.金币 = 1234;
+        GamePlay.Instance.冒险等级 = 7;
+        s.设置.屏蔽特效 = true;
+        character 阿尔 = 造<character>(c => { c.Cname = "阿尔"; c.level = 5; });
+        阿尔.transform.SetParent(层级.Instance.玩家层);
+        // Opening the quit dialog saves the slot and the shared settings at once.
+        挂<退出UI>(层级.Instance.退出UI);
+        Assert.True(ES3.KeyExists("Save0"));
+
+        Engine.Reset();
+        s = 造存档场景();
+        Assert.True(s.设置.屏蔽特效);
+        Assert.Equal(0, GamePlay.Instance.金币);
+        s.Click_存档0();
+        Engine.Run(3);
+        Assert.Equal(1234, GamePlay.Instance.金币);
+        Assert.Equal(7, GamePlay.Instance.冒险等级);
+        Assert.Equal("阿尔", s.获取当前玩家存档类().玩家区[0].Cname);
     }
 
     // ---- game speed ----
