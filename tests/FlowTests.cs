@@ -93,7 +93,7 @@ public class FlowTests : GameTest
     {
         GamePlay gp = 造游戏();
         层级 h = 层级.Instance;
-        补(h, "角色框父级");
+        补(h, "角色框父级", "单独角色属性框");
         挂<战斗画面>(h.战斗画面);
         挂<招募>(h.招募UI);
         挂<标题画面>(h.标题画面);
@@ -111,7 +111,7 @@ public class FlowTests : GameTest
         s.设置.存档 = s;
         gp.库存管理 = s.bb;
         补(gp, "刷怪", "掉率配置", "资源");
-        补(s.设置, "监听");
+        补(s.设置, "监听", "透明");
         // The mood resource shows its value in the third child's text.
         gp.资源.情绪价值_材料 = 造<材料base>();
         for (int i = 0; i < 3; i++)
@@ -152,6 +152,107 @@ public class FlowTests : GameTest
         Assert.Equal(1234, GamePlay.Instance.金币);
         Assert.Equal(7, GamePlay.Instance.冒险等级);
         Assert.Equal("阿尔", s.获取当前玩家存档类().玩家区[0].Cname);
+    }
+
+    // ---- quitting ----
+
+    [Fact]
+    public void 退出游戏_按钮退出应用并在退出时存档()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        Engine.Run(70);
+        GamePlay.Instance.金币 = 4321;
+        退出UI 退出 = 挂<退出UI>(层级.Instance.退出UI);
+
+        退出.Click_退出游戏();
+        Engine.Step();
+
+        Assert.True(Engine.HasQuit);
+        Assert.Equal(4321, ES3.Load<存档类>("Save0").金币);
+    }
+
+    [Fact]
+    public void 返回标题_关掉战斗画面回到标题并重置()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        层级 h = 层级.Instance;
+        // The recruit panel's container holds three slots, each with the recruit under its second child.
+        Transform 容器 = UI物体("容器").transform;
+        h.招募UI.GetComponent<招募>().容器 = 容器;
+        for (int i = 0; i < 3; i++)
+        {
+            Transform 格 = UI物体("格" + i).transform;
+            格.SetParent(容器);
+            UI物体("头").transform.SetParent(格);
+            UI物体("位").transform.SetParent(格);
+            UI物体("新角色").transform.SetParent(格.GetChild(1));
+        }
+        退出UI 退出 = 挂<退出UI>(h.退出UI);
+        Engine.Exceptions.Clear();
+
+        退出.Click_返回标题();
+        Engine.Step();
+
+        Assert.False(h.战斗画面.activeSelf);
+        Assert.True(h.标题画面.activeSelf);
+        Assert.False(h.退出UI.activeSelf);
+        Assert.Equal(0, 容器.GetChild(0).GetChild(1).childCount);
+        Assert.True(s.处于标题态禁止进入战斗(out _));
+    }
+
+    // ---- blessings ----
+
+    private 商店商品格 造赐福商品(int 品质, int 金币价格)
+    {
+        GameObject 卡 = UI物体("火之王赐福");
+        卡.AddComponent<UnityEngine.UI.Image>();
+        赐福base 赐福 = 卡.AddComponent<赐福base>();
+        赐福.赐福 = GamePlay.全局赐福.火之王赐福;
+        赐福.数值 = 10;
+        return 造商品(c => { c.是赐福商品 = true; c.赐福预制体 = 卡; c.赐福品质 = 品质; c.金币价格 = 金币价格; });
+    }
+
+    [Fact]
+    public void 赐福_商店买下生效_到期自动续费扣金币()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay gp = GamePlay.Instance;
+        gp.放大卡牌赐福.AddComponent<UnityEngine.UI.Image>();
+        gp.金币 = 5000;
+
+        造赐福商品(1, 1000).click_购买();
+
+        Assert.Equal(4000, gp.金币);
+        Assert.Equal(GamePlay.全局赐福.火之王赐福, gp.赐福);
+        Assert.Equal(15, gp.赐福数值);
+        Assert.True(gp.自动续费赐福);
+        Assert.Equal(1800f, gp.赐福剩余时间);
+
+        gp.赐福剩余时间 = 0.001f;
+        Engine.Step();
+        Assert.Equal(1800f, gp.赐福剩余时间);
+        Assert.Equal(1000, gp.金币);
+        Assert.Equal(GamePlay.全局赐福.火之王赐福, gp.赐福);
+    }
+
+    [Fact]
+    public void 赐福_到期续费金币不足时清除()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay gp = GamePlay.Instance;
+        gp.放大卡牌赐福.AddComponent<UnityEngine.UI.Image>();
+        gp.金币 = 1000;
+        造赐福商品(1, 1000).click_购买();
+        Assert.Equal(0, gp.金币);
+
+        gp.赐福剩余时间 = 0.001f;
+        Engine.Step();
+        Assert.Equal(GamePlay.全局赐福.无赐福, gp.赐福);
+        Assert.False(gp.卡牌赐福.gameObject.activeSelf);
     }
 
     // ---- game speed ----
