@@ -94,6 +94,9 @@ public class FlowTests : GameTest
         GamePlay gp = 造游戏();
         层级 h = 层级.Instance;
         补(h, "角色框父级", "单独角色属性框");
+        // The "entered" hint shows its text in the third child.
+        for (int i = 0; i < 3; i++)
+            UI物体("提示" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(h.进入场景提示UI.transform);
         挂<战斗画面>(h.战斗画面);
         挂<招募>(h.招募UI);
         挂<标题画面>(h.标题画面);
@@ -152,6 +155,66 @@ public class FlowTests : GameTest
         Assert.Equal(1234, GamePlay.Instance.金币);
         Assert.Equal(7, GamePlay.Instance.冒险等级);
         Assert.Equal("阿尔", s.获取当前玩家存档类().玩家区[0].Cname);
+    }
+
+    // ---- recruiting ----
+
+    /// A recruit card of the market, its hero standing in it as 创建随机角色项 leaves one.
+    private 创建角色预制体 造招募卡(string 名字, int 价格)
+    {
+        创建角色预制体 卡 = 造<创建角色预制体>(c => c.价格 = 价格);
+        for (int i = 0; i < 10; i++)
+            UI物体("子" + i).transform.SetParent(卡.transform);
+        卡.transform.GetChild(9).gameObject.SetActive(false);
+        GameObject 英雄 = new GameObject(名字);
+        new GameObject("外观").AddComponent<UnityEngine.Rendering.SortingGroup>().transform.SetParent(英雄.transform);
+        英雄.AddComponent<Rigidbody2D>();
+        英雄.AddComponent<CapsuleCollider2D>();
+        英雄.AddComponent<character>().Cname = 名字;
+        英雄.transform.SetParent(卡.transform.GetChild(1));
+        卡.角色 = 英雄;
+        return 卡;
+    }
+
+    [Fact]
+    public void 招募_买下英雄扣金币并入队()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay.Instance.金币 = 500;
+        创建角色预制体 卡 = 造招募卡("阿尔", 120);
+        Engine.Exceptions.Clear();
+
+        卡.Click_购买角色();
+
+        Assert.Equal(380, GamePlay.Instance.金币);
+        Assert.Same(层级.Instance.玩家层, 卡.角色.transform.parent);
+        Assert.Same(卡.角色.transform, 卡.角色.GetComponent<character>().技能表.parent);
+        Assert.False(层级.Instance.招募UI.activeSelf);
+    }
+
+    [Fact]
+    public void 招募_满员或金币不足不入队_第五人进待战区()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay gp = GamePlay.Instance;
+        gp.金币 = 50;
+        创建角色预制体 贵 = 造招募卡("贵", 120);
+        贵.Click_购买角色();
+        Assert.Equal(50, gp.金币);
+        Assert.NotSame(层级.Instance.玩家层, 贵.角色.transform.parent);
+
+        gp.金币 = 10000;
+        gp.冒险等级 = 4; // room for 3 + 4 / 2 = 5
+        for (int i = 0; i < 5; i++)
+            造招募卡("员" + i, 100).Click_购买角色();
+        Assert.Equal(4, 层级.Instance.玩家层.childCount);
+        Assert.Equal(1, 层级.Instance.待战区.childCount);
+        创建角色预制体 第六 = 造招募卡("第六", 100);
+        第六.Click_购买角色();
+        Assert.Equal(9500, gp.金币);
+        Assert.Equal(1, 层级.Instance.待战区.childCount);
     }
 
     // ---- quitting ----
