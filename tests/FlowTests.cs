@@ -217,6 +217,44 @@ public class FlowTests : GameTest
         Assert.Equal(1, 层级.Instance.待战区.childCount);
     }
 
+    // ---- quests (the guide's task chain) ----
+
+    [Fact]
+    public void 任务_招募佣兵一步完成后推进并发简历()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        新手引导管理器 引导 = 造<新手引导管理器>();
+        Engine.Step();
+        引导.当前任务序号 = 10;
+        GamePlay.Instance.金币 = 500;
+
+        造招募卡("阿尔", 100).Click_购买角色();
+
+        Assert.True(引导.当前任务序号 > 10);
+        Assert.Equal(15, GamePlay.Instance.资源.简历);
+    }
+
+    [Fact]
+    public void 任务_别的步骤的事件不推进_奖励只发一次()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        新手引导管理器 引导 = 造<新手引导管理器>();
+        Engine.Step();
+        引导.当前任务序号 = 1;
+
+        引导.击败Boss完成();
+        Assert.Equal(1, 引导.当前任务序号);
+        Assert.Equal(0, GamePlay.Instance.金币);
+
+        引导.第一场战斗开始();
+        Assert.Equal(2000, GamePlay.Instance.金币);
+        引导.当前任务序号 = 1;
+        引导.第一场战斗开始();
+        Assert.Equal(2000, GamePlay.Instance.金币);
+    }
+
     // ---- quitting ----
 
     [Fact]
