@@ -255,6 +255,53 @@ public class FlowTests : GameTest
         Assert.Equal(2000, GamePlay.Instance.金币);
     }
 
+    // ---- maps ----
+
+    /// The map panel with one stage entry on it.
+    private 关卡信息 造地图(战斗画面.场景 场景)
+    {
+        地图 图 = 挂<地图>(层级.Instance.地图UI, c => c.战斗 = 层级.Instance.战斗画面.GetComponent<战斗画面>());
+        关卡信息 关卡 = 造<关卡信息>(c => { c.地图 = 图; c.场景 = 场景; });
+        关卡.transform.SetParent(图.transform);
+        Engine.Step();
+        Engine.Exceptions.Clear();
+        return 关卡;
+    }
+
+    [Fact]
+    public void 地图_点关卡再进入游戏_战斗切到该场景()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        关卡信息 旧镇 = 造地图(战斗画面.场景.旧镇);
+        战斗画面 战斗 = 层级.Instance.战斗画面.GetComponent<战斗画面>();
+
+        旧镇.鼠标点击();
+        Assert.Equal(战斗画面.场景.旧镇, 旧镇.地图.选择场景);
+        旧镇.地图.Click_进入游戏();
+
+        Assert.Equal(战斗画面.场景.旧镇, 战斗.当前场景);
+        Assert.False(层级.Instance.地图UI.activeSelf);
+    }
+
+    [Fact]
+    public void 地图_只能选已解锁的难度()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        关卡信息 旧镇 = 造地图(战斗画面.场景.旧镇);
+        战斗画面 战斗 = 层级.Instance.战斗画面.GetComponent<战斗画面>();
+        战斗.旧镇难度解锁 = 2;
+        旧镇.鼠标点击();
+
+        旧镇.地图.Click难度3();
+        Assert.Equal(1, 战斗.旧镇难度选择记录);
+        旧镇.地图.Click难度2();
+        Assert.Equal(2, 战斗.旧镇难度选择记录);
+        旧镇.地图.Click_进入游戏();
+        Assert.Equal(2, 战斗.当前场景难度);
+    }
+
     // ---- quitting ----
 
     [Fact]
