@@ -166,14 +166,20 @@ public class FlowTests : GameTest
         for (int i = 0; i < 10; i++)
             UI物体("子" + i).transform.SetParent(卡.transform);
         卡.transform.GetChild(9).gameObject.SetActive(false);
+        卡.角色 = 造英雄(名字, 卡.transform.GetChild(1)).gameObject;
+        return 卡;
+    }
+
+    private static character 造英雄(string 名字, Transform 层)
+    {
         GameObject 英雄 = new GameObject(名字);
         new GameObject("外观").AddComponent<UnityEngine.Rendering.SortingGroup>().transform.SetParent(英雄.transform);
         英雄.AddComponent<Rigidbody2D>();
         英雄.AddComponent<CapsuleCollider2D>();
-        英雄.AddComponent<character>().Cname = 名字;
-        英雄.transform.SetParent(卡.transform.GetChild(1));
-        卡.角色 = 英雄;
-        return 卡;
+        character c = 英雄.AddComponent<character>();
+        c.Cname = 名字;
+        英雄.transform.SetParent(层);
+        return c;
     }
 
     [Fact]
@@ -215,6 +221,65 @@ public class FlowTests : GameTest
         第六.Click_购买角色();
         Assert.Equal(9500, gp.金币);
         Assert.Equal(1, 层级.Instance.待战区.childCount);
+    }
+
+    // ---- the team ----
+
+    private 队伍管理项 造队伍项(character 角色)
+    {
+        队伍管理项 项 = 造<队伍管理项>(c => { c.对应角色 = 角色; c.队伍管理 = 层级.Instance.队伍管理ui.GetComponent<队伍管理>(); });
+        项.警告文本.AddComponent<TextMeshProUGUI>();
+        return 项;
+    }
+
+    /// The team panel with its entry prefab.
+    private void 造队伍面板()
+    {
+        挂<队伍管理>(层级.Instance.队伍管理ui, c => c.队伍管理项 = 造队伍项(null).gameObject);
+    }
+
+    [Fact]
+    public void 队伍_待战英雄上场_上场英雄下场()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        造队伍面板();
+        character 甲 = 造英雄("甲", 层级.Instance.玩家层);
+        character 乙 = 造英雄("乙", 层级.Instance.待战区);
+        乙.gameObject.SetActive(false);
+        Engine.Step();
+        Engine.Exceptions.Clear();
+
+        造队伍项(乙).Click_上场();
+        Assert.Same(层级.Instance.玩家层, 乙.transform.parent);
+        Assert.True(乙.gameObject.activeSelf);
+
+        造队伍项(甲).Click_上场();
+        Assert.Same(层级.Instance.待战区, 甲.transform.parent);
+        Assert.False(甲.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void 队伍_最多上场四人_至少留一人()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        造队伍面板();
+        for (int i = 0; i < 4; i++)
+            造英雄("上" + i, 层级.Instance.玩家层);
+        character 第五 = 造英雄("第五", 层级.Instance.待战区);
+        Engine.Step();
+
+        队伍管理项 项 = 造队伍项(第五);
+        项.Click_上场();
+        Assert.Same(层级.Instance.待战区, 第五.transform.parent);
+        Assert.True(项.警告文本.activeSelf);
+
+        for (int i = 0; i < 3; i++)
+            造队伍项(层级.Instance.玩家层.GetChild(0).GetComponent<character>()).Click_上场();
+        character 最后 = 层级.Instance.玩家层.GetChild(0).GetComponent<character>();
+        造队伍项(最后).Click_上场();
+        Assert.Same(层级.Instance.玩家层, 最后.transform.parent);
     }
 
     // ---- quests (the guide's task chain) ----
