@@ -114,7 +114,7 @@ public class FlowTests : GameTest
         s.设置.存档 = s;
         gp.库存管理 = s.bb;
         补(gp, "刷怪", "掉率配置", "资源");
-        补(s.设置, "监听", "透明");
+        补(s.设置, "监听", "透明", "切换");
         // The mood resource shows its value in the third child's text.
         gp.资源.情绪价值_材料 = 造<材料base>();
         for (int i = 0; i < 3; i++)
@@ -155,6 +155,33 @@ public class FlowTests : GameTest
         Assert.Equal(1234, GamePlay.Instance.金币);
         Assert.Equal(7, GamePlay.Instance.冒险等级);
         Assert.Equal("阿尔", s.获取当前玩家存档类().玩家区[0].Cname);
+    }
+
+    // ---- a new game from the title ----
+
+    [Fact]
+    public void 新游戏_标题开始选空槽建角进入精灵之森()
+    {
+        存档 s = 造存档场景();
+        层级 h = 层级.Instance;
+        GamePlay.Instance.金币 = 999;
+        h.标题画面.GetComponent<标题画面>().Click_开始游戏();
+        Assert.True(h.存档容器.activeSelf);
+
+        s.新建存档(0);
+        Assert.True(h.标题第二页.activeSelf);
+        // The first hero as the title's second page offers it.
+        创建角色预制体 卡 = 造招募卡("阿尔", 0);
+        卡.Click_创建角色();
+        Engine.Step();
+
+        Assert.Same(h.玩家层, 卡.角色.transform.parent);
+        Assert.False(h.标题画面.activeSelf);
+        Assert.True(h.战斗画面.activeSelf);
+        Assert.Equal(战斗画面.场景.精灵之森, h.战斗画面.GetComponent<战斗画面>().当前场景);
+        Assert.Equal(0, GamePlay.Instance.金币);
+        挂<退出UI>(h.退出UI);
+        Assert.Equal("阿尔", ES3.Load<存档类>("Save0").玩家区[0].Cname);
     }
 
     // ---- recruiting ----
