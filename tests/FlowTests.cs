@@ -394,6 +394,104 @@ public class FlowTests : GameTest
         Assert.Equal(2, 战斗.当前场景难度);
     }
 
+    // ---- class change ----
+
+    /// One class option of the panel: 1 icon/description/name, 2 and 3 the two materials, 4 the button.
+    private static Transform 造职业层级()
+    {
+        Transform 层 = UI物体("职业层级").transform;
+        int[] 子数 = { 0, 3, 2, 2, 1 };
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject 格 = UI物体("格" + i);
+            格.AddComponent<UnityEngine.UI.Image>();
+            格.transform.SetParent(层);
+            for (int j = 0; j < 子数[i]; j++)
+            {
+                GameObject 子 = UI物体("子" + j);
+                if (i == 1 && j == 0) 子.AddComponent<UnityEngine.UI.Image>();
+                else 子.AddComponent<TextMeshProUGUI>();
+                子.transform.SetParent(格.transform);
+            }
+        }
+        return 层;
+    }
+
+    private static GameObject 造材料(string 名字)
+    {
+        GameObject 材料 = new GameObject(名字);
+        材料.AddComponent<Goodsbase>().物品名字 = 名字;
+        return 材料;
+    }
+
+    /// The class-change panel opened on a level 30, quality 2 warrior.
+    private 转职UI 造转职(character 阿尔, int 汉堡)
+    {
+        层级 h = 层级.Instance;
+        阿尔.角色职业 = character.职业.战士;
+        阿尔.品质 = 2;
+        阿尔.level = 30;
+        h.单独角色属性框.对应角色 = 阿尔;
+        GamePlay.Instance.资源.狂战士_汉堡 = 汉堡;
+        GamePlay.Instance.资源.狂战士_麻绳 = 200;
+        角色表 表 = 造<角色表>();
+        表.战士立绘表.Add(造英雄("战士立绘", null).gameObject);
+        选择角色立绘 选立绘 = 造<选择角色立绘>(c => c.角色表 = 表);
+        h.转职UI.SetActive(false);
+        转职UI 转职 = 挂<转职UI>(h.转职UI, c =>
+        {
+            c.角色 = h.单独角色属性框;
+            c.层 = h;
+            c.控件 = h.存档.控件;
+            c.选择立绘UI = 选立绘.gameObject;
+            c.职业层级1 = 造职业层级();
+            c.职业层级2 = 造职业层级();
+            c.管理 = 造<升级材料管理>(m =>
+            {
+                m.狂战士 = new System.Collections.Generic.List<GameObject> { 造材料("汉堡"), 造材料("麻绳") };
+                m.骑士 = new System.Collections.Generic.List<GameObject> { 造材料("圣水"), 造材料("曲奇") };
+            });
+            UI物体("文本").AddComponent<TextMeshProUGUI>().transform.SetParent(c.提示确认转职.transform);
+        });
+        选立绘.提示转职UI = 转职;
+        Engine.Exceptions.Clear();
+        return 转职;
+    }
+
+    [Fact]
+    public void 转职_战士保持原形象转为狂战士并升一品()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        character 阿尔 = 造英雄("阿尔", 层级.Instance.玩家层);
+        转职UI 转职 = 造转职(阿尔, 200);
+
+        Assert.Equal(character.职业.狂战士, 转职.职业1);
+        转职.Click_转职1();
+        转职.Click_确认转职();
+        转职.Click_保持原形象();
+
+        Assert.Equal(character.职业.狂战士, 阿尔.角色职业);
+        Assert.Equal(3, 阿尔.品质);
+        Assert.Equal(30, 阿尔.level);
+        Assert.Equal("阿尔", 阿尔.Cname);
+    }
+
+    [Fact]
+    public void 转职_材料不够时不弹确认()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        character 阿尔 = 造英雄("阿尔", 层级.Instance.玩家层);
+        转职UI 转职 = 造转职(阿尔, 159);
+
+        Assert.False(转职.转职1材料够1);
+        Assert.True(转职.转职1材料够2);
+        转职.Click_转职1();
+        Assert.False(转职.提示确认转职.activeSelf);
+        Assert.Equal(character.职业.战士, 阿尔.角色职业);
+    }
+
     // ---- quitting ----
 
     [Fact]
