@@ -112,6 +112,7 @@ public class FlowTests : GameTest
         });
         h.存档 = s;
         s.设置.存档 = s;
+        存档.最近读档完成时间 = -999f; // a fresh start: nothing loaded yet
         gp.库存管理 = s.bb;
         补(gp, "刷怪", "掉率配置", "资源");
         补(s.设置, "监听", "透明", "切换");
@@ -490,6 +491,42 @@ public class FlowTests : GameTest
         转职.Click_转职1();
         Assert.False(转职.提示确认转职.activeSelf);
         Assert.Equal(character.职业.战士, 阿尔.角色职业);
+    }
+
+    // ---- settings ----
+
+    [Fact]
+    public void 设置_点屏蔽特效_自动存档写入_重启后仍生效()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        s.设置.Click_屏蔽特效();
+        Assert.True(设置UI.特效已屏蔽);
+
+        // The buttons' own save call does nothing; the battle screen's autosave writes it.
+        Assert.True(Engine.RunUntil(() => ES3.KeyExists("SaveS") && ES3.Load<系统存档类>("SaveS").屏蔽特效, 60 * 15));
+
+        Engine.Reset();
+        设置UI.特效已屏蔽 = false;
+        s = 造存档场景();
+        Assert.True(s.设置.屏蔽特效);
+        Assert.True(设置UI.特效已屏蔽);
+    }
+
+    [Fact]
+    public void 存档_没有角色的槽不能读取()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay.Instance.金币 = 1234;
+        挂<退出UI>(层级.Instance.退出UI);
+        Assert.True(ES3.KeyExists("Save0"));
+
+        Engine.Reset();
+        s = 造存档场景();
+        s.Click_存档0();
+        Assert.Equal(0, GamePlay.Instance.金币);
+        Assert.False(层级.Instance.战斗画面.activeSelf);
     }
 
     // ---- quitting ----
