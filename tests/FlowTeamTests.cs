@@ -1,0 +1,316 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+/// The flow part's jobs around the team: recruiting, fielding, the guide's quests, maps, class change.
+public partial class FlowTests
+{
+    // ---- recruiting ----
+
+    /// A recruit card of the market, its hero standing in it as 创建随机角色项 leaves one.
+    private 创建角色预制体 造招募卡(string 名字, int 价格)
+    {
+        创建角色预制体 卡 = 造<创建角色预制体>(c => c.价格 = 价格);
+        for (int i = 0; i < 10; i++)
+            UI物体("子" + i).transform.SetParent(卡.transform);
+        卡.transform.GetChild(9).gameObject.SetActive(false);
+        卡.角色 = 造英雄(名字, 卡.transform.GetChild(1)).gameObject;
+        return 卡;
+    }
+
+    private static character 造英雄(string 名字, Transform 层)
+    {
+        GameObject 英雄 = new GameObject(名字);
+        new GameObject("外观").AddComponent<UnityEngine.Rendering.SortingGroup>().transform.SetParent(英雄.transform);
+        英雄.AddComponent<Rigidbody2D>();
+        英雄.AddComponent<CapsuleCollider2D>();
+        character c = 英雄.AddComponent<character>();
+        c.Cname = 名字;
+        英雄.transform.SetParent(层);
+        return c;
+    }
+
+    [Fact]
+    public void 招募_买下英雄扣金币并入队()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay.Instance.金币 = 500;
+        创建角色预制体 卡 = 造招募卡("阿尔", 120);
+        Engine.Exceptions.Clear();
+
+        卡.Click_购买角色();
+
+        Assert.Equal(380, GamePlay.Instance.金币);
+        Assert.Same(层级.Instance.玩家层, 卡.角色.transform.parent);
+        Assert.Same(卡.角色.transform, 卡.角色.GetComponent<character>().技能表.parent);
+        Assert.False(层级.Instance.招募UI.activeSelf);
+    }
+
+    [Fact]
+    public void 招募_满员或金币不足不入队_第五人进待战区()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay gp = GamePlay.Instance;
+        gp.金币 = 50;
+        创建角色预制体 贵 = 造招募卡("贵", 120);
+        贵.Click_购买角色();
+        Assert.Equal(50, gp.金币);
+        Assert.NotSame(层级.Instance.玩家层, 贵.角色.transform.parent);
+
+        gp.金币 = 10000;
+        gp.冒险等级 = 4; // room for 3 + 4 / 2 = 5
+        for (int i = 0; i < 5; i++)
+            造招募卡("员" + i, 100).Click_购买角色();
+        Assert.Equal(4, 层级.Instance.玩家层.childCount);
+        Assert.Equal(1, 层级.Instance.待战区.childCount);
+        创建角色预制体 第六 = 造招募卡("第六", 100);
+        第六.Click_购买角色();
+        Assert.Equal(9500, gp.金币);
+        Assert.Equal(1, 层级.Instance.待战区.childCount);
+    }
+
+    // ---- the team ----
+
+    private 队伍管理项 造队伍项(character 角色)
+    {
+        队伍管理项 项 = 造<队伍管理项>(c => { c.对应角色 = 角色; c.队伍管理 = 层级.Instance.队伍管理ui.GetComponent<队伍管理>(); });
+        项.警告文本.AddComponent<TextMeshProUGUI>();
+        return 项;
+    }
+
+    /// The team panel with its entry prefab.
+    private void 造队伍面板()
+    {
+        挂<队伍管理>(层级.Instance.队伍管理ui, c => c.队伍管理项 = 造队伍项(null).gameObject);
+    }
+
+    [Fact]
+    public void 队伍_待战英雄上场_上场英雄下场()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        造队伍面板();
+        character 甲 = 造英雄("甲", 层级.Instance.玩家层);
+        character 乙 = 造英雄("乙", 层级.Instance.待战区);
+        乙.gameObject.SetActive(false);
+        Engine.Step();
+        Engine.Exceptions.Clear();
+
+        造队伍项(乙).Click_上场();
+        Assert.Same(层级.Instance.玩家层, 乙.transform.parent);
+        Assert.True(乙.gameObject.activeSelf);
+
+        造队伍项(甲).Click_上场();
+        Assert.Same(层级.Instance.待战区, 甲.transform.parent);
+        Assert.False(甲.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void 队伍_最多上场四人_至少留一人()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        造队伍面板();
+        for (int i = 0; i < 4; i++)
+            造英雄("上" + i, 层级.Instance.玩家层);
+        character 第五 = 造英雄("第五", 层级.Instance.待战区);
+        Engine.Step();
+
+        队伍管理项 项 = 造队伍项(第五);
+        项.Click_上场();
+        Assert.Same(层级.Instance.待战区, 第五.transform.parent);
+        Assert.True(项.警告文本.activeSelf);
+
+        for (int i = 0; i < 3; i++)
+            造队伍项(层级.Instance.玩家层.GetChild(0).GetComponent<character>()).Click_上场();
+        character 最后 = 层级.Instance.玩家层.GetChild(0).GetComponent<character>();
+        造队伍项(最后).Click_上场();
+        Assert.Same(层级.Instance.玩家层, 最后.transform.parent);
+    }
+
+    // ---- quests (the guide's task chain) ----
+
+    [Fact]
+    public void 任务_招募佣兵一步完成后推进并发简历()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        新手引导管理器 引导 = 造<新手引导管理器>();
+        Engine.Step();
+        引导.当前任务序号 = 10;
+        GamePlay.Instance.金币 = 500;
+
+        造招募卡("阿尔", 100).Click_购买角色();
+
+        Assert.True(引导.当前任务序号 > 10);
+        Assert.Equal(15, GamePlay.Instance.资源.简历);
+    }
+
+    [Fact]
+    public void 任务_别的步骤的事件不推进_奖励只发一次()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        新手引导管理器 引导 = 造<新手引导管理器>();
+        Engine.Step();
+        引导.当前任务序号 = 1;
+
+        引导.击败Boss完成();
+        Assert.Equal(1, 引导.当前任务序号);
+        Assert.Equal(0, GamePlay.Instance.金币);
+
+        引导.第一场战斗开始();
+        Assert.Equal(2000, GamePlay.Instance.金币);
+        引导.当前任务序号 = 1;
+        引导.第一场战斗开始();
+        Assert.Equal(2000, GamePlay.Instance.金币);
+    }
+
+    // ---- maps ----
+
+    /// The map panel with one stage entry on it.
+    private 关卡信息 造地图(战斗画面.场景 场景)
+    {
+        地图 图 = 挂<地图>(层级.Instance.地图UI, c => c.战斗 = 层级.Instance.战斗画面.GetComponent<战斗画面>());
+        关卡信息 关卡 = 造<关卡信息>(c => { c.地图 = 图; c.场景 = 场景; });
+        关卡.transform.SetParent(图.transform);
+        Engine.Step();
+        Engine.Exceptions.Clear();
+        return 关卡;
+    }
+
+    [Fact]
+    public void 地图_点关卡再进入游戏_战斗切到该场景()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        关卡信息 旧镇 = 造地图(战斗画面.场景.旧镇);
+        战斗画面 战斗 = 层级.Instance.战斗画面.GetComponent<战斗画面>();
+
+        旧镇.鼠标点击();
+        Assert.Equal(战斗画面.场景.旧镇, 旧镇.地图.选择场景);
+        旧镇.地图.Click_进入游戏();
+
+        Assert.Equal(战斗画面.场景.旧镇, 战斗.当前场景);
+        Assert.False(层级.Instance.地图UI.activeSelf);
+    }
+
+    [Fact]
+    public void 地图_只能选已解锁的难度()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        关卡信息 旧镇 = 造地图(战斗画面.场景.旧镇);
+        战斗画面 战斗 = 层级.Instance.战斗画面.GetComponent<战斗画面>();
+        战斗.旧镇难度解锁 = 2;
+        旧镇.鼠标点击();
+
+        旧镇.地图.Click难度3();
+        Assert.Equal(1, 战斗.旧镇难度选择记录);
+        旧镇.地图.Click难度2();
+        Assert.Equal(2, 战斗.旧镇难度选择记录);
+        旧镇.地图.Click_进入游戏();
+        Assert.Equal(2, 战斗.当前场景难度);
+    }
+
+    // ---- class change ----
+
+    /// One class option of the panel: 1 icon/description/name, 2 and 3 the two materials, 4 the button.
+    private static Transform 造职业层级()
+    {
+        Transform 层 = UI物体("职业层级").transform;
+        int[] 子数 = { 0, 3, 2, 2, 1 };
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject 格 = UI物体("格" + i);
+            格.AddComponent<UnityEngine.UI.Image>();
+            格.transform.SetParent(层);
+            for (int j = 0; j < 子数[i]; j++)
+            {
+                GameObject 子 = UI物体("子" + j);
+                if (i == 1 && j == 0) 子.AddComponent<UnityEngine.UI.Image>();
+                else 子.AddComponent<TextMeshProUGUI>();
+                子.transform.SetParent(格.transform);
+            }
+        }
+        return 层;
+    }
+
+    private static GameObject 造材料(string 名字)
+    {
+        GameObject 材料 = new GameObject(名字);
+        材料.AddComponent<Goodsbase>().物品名字 = 名字;
+        return 材料;
+    }
+
+    /// The class-change panel opened on a level 30, quality 2 warrior.
+    private 转职UI 造转职(character 阿尔, int 汉堡)
+    {
+        层级 h = 层级.Instance;
+        阿尔.角色职业 = character.职业.战士;
+        阿尔.品质 = 2;
+        阿尔.level = 30;
+        h.单独角色属性框.对应角色 = 阿尔;
+        GamePlay.Instance.资源.狂战士_汉堡 = 汉堡;
+        GamePlay.Instance.资源.狂战士_麻绳 = 200;
+        角色表 表 = 造<角色表>();
+        表.战士立绘表.Add(造英雄("战士立绘", null).gameObject);
+        选择角色立绘 选立绘 = 造<选择角色立绘>(c => c.角色表 = 表);
+        h.转职UI.SetActive(false);
+        转职UI 转职 = 挂<转职UI>(h.转职UI, c =>
+        {
+            c.角色 = h.单独角色属性框;
+            c.层 = h;
+            c.控件 = h.存档.控件;
+            c.选择立绘UI = 选立绘.gameObject;
+            c.职业层级1 = 造职业层级();
+            c.职业层级2 = 造职业层级();
+            c.管理 = 造<升级材料管理>(m =>
+            {
+                m.狂战士 = new List<GameObject> { 造材料("汉堡"), 造材料("麻绳") };
+                m.骑士 = new List<GameObject> { 造材料("圣水"), 造材料("曲奇") };
+            });
+            UI物体("文本").AddComponent<TextMeshProUGUI>().transform.SetParent(c.提示确认转职.transform);
+        });
+        选立绘.提示转职UI = 转职;
+        Engine.Exceptions.Clear();
+        return 转职;
+    }
+
+    [Fact]
+    public void 转职_战士保持原形象转为狂战士并升一品()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        character 阿尔 = 造英雄("阿尔", 层级.Instance.玩家层);
+        转职UI 转职 = 造转职(阿尔, 200);
+
+        Assert.Equal(character.职业.狂战士, 转职.职业1);
+        转职.Click_转职1();
+        转职.Click_确认转职();
+        转职.Click_保持原形象();
+
+        Assert.Equal(character.职业.狂战士, 阿尔.角色职业);
+        Assert.Equal(3, 阿尔.品质);
+        Assert.Equal(30, 阿尔.level);
+        Assert.Equal("阿尔", 阿尔.Cname);
+    }
+
+    [Fact]
+    public void 转职_材料不够时不弹确认()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        character 阿尔 = 造英雄("阿尔", 层级.Instance.玩家层);
+        转职UI 转职 = 造转职(阿尔, 159);
+
+        Assert.False(转职.转职1材料够1);
+        Assert.True(转职.转职1材料够2);
+        转职.Click_转职1();
+        Assert.False(转职.提示确认转职.activeSelf);
+        Assert.Equal(character.职业.战士, 阿尔.角色职业);
+    }
+}
