@@ -198,6 +198,16 @@ public partial class FlowTests : GameTest
     }
 
     [Fact]
+    public void 声音_拖BGM音量条即时改播放器音量并记入系统存档()
+    {
+        存档 s = 造存档场景();
+        s.设置.BGM音量控件.value = 0.3f;
+        s.设置.拖拽BGM音量();
+        Assert.Equal(0.3f, 声音.Instance.BGM播放器.volume, 4);
+        Assert.Equal(0.3f, s.系统存档.BGM音量, 4);
+    }
+
+    [Fact]
     public void 存档_转职界面开着时不写盘()
     {
         存档 s = 造存档场景();
