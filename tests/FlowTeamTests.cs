@@ -72,6 +72,33 @@ public partial class FlowTests
         Assert.Equal(1, 层级.Instance.待战区.childCount);
     }
 
+    [Fact]
+    public void 招募_简历招募扣五份简历_读条走完弹出角色框()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        层级 h = 层级.Instance;
+        h.招募角色框.SetActive(false);
+        h.招募读条框.SetActive(false);
+        挂<招募读条>(h.招募读条框).gameObject.SetActive(false);
+        招募 招募 = h.招募UI.GetComponent<招募>();
+        招募.提示猎头没材料.AddComponent<TextMeshProUGUI>();
+        招募.提示猎头没材料.SetActive(false);
+        GamePlay.Instance.资源.简历 = 9;
+
+        招募.点击简历招募();
+        Assert.Equal(4, GamePlay.Instance.资源.简历);
+        Assert.True(h.招募读条框.activeSelf);
+        Assert.True(Engine.RunUntil(() => h.招募角色框.activeSelf, 120));
+        Assert.False(h.招募读条框.activeSelf);
+
+        // Four résumés are not enough for another.
+        h.招募角色框.SetActive(false);
+        招募.点击简历招募();
+        Assert.Equal(4, GamePlay.Instance.资源.简历);
+        Assert.True(招募.提示猎头没材料.activeSelf);
+    }
+
     // ---- the team ----
 
     private 队伍管理项 造队伍项(character 角色)
