@@ -75,7 +75,11 @@ public partial class FlowTests : GameTest
     {
         造<层级>();
         造<声音>();
-        GamePlay gp = 造<GamePlay>();
+        // GamePlay holds the nine warehouses as its first children.
+        GameObject go = UI物体("GamePlay");
+        for (int i = 1; i <= 9; i++)
+            new GameObject("仓库" + i).transform.SetParent(go.transform);
+        GamePlay gp = 挂<GamePlay>(go);
         Engine.Exceptions.Clear();
         return gp;
     }
@@ -135,6 +139,10 @@ public partial class FlowTests : GameTest
         s.设置.屏蔽特效 = true;
         character 阿尔 = 造<character>(c => { c.Cname = "阿尔"; c.level = 5; });
         阿尔.transform.SetParent(层级.Instance.玩家层);
+        Goodsbase 药水 = new GameObject("药水").AddComponent<Goodsbase>();
+        药水.物品名字 = "药水";
+        药水.数量 = 3;
+        药水.transform.SetParent(GamePlay.Instance.transform.GetChild(0));
         // Opening the quit dialog saves the slot and the shared settings at once.
         挂<退出UI>(层级.Instance.退出UI);
         Assert.True(ES3.KeyExists("Save0"));
@@ -148,6 +156,9 @@ public partial class FlowTests : GameTest
         Assert.Equal(1234, GamePlay.Instance.金币);
         Assert.Equal(7, GamePlay.Instance.冒险等级);
         Assert.Equal("阿尔", s.获取当前玩家存档类().玩家区[0].Cname);
+        物品存档 读回药水 = s.获取当前玩家存档类().玩家库存1[0];
+        Assert.Equal("药水", 读回药水.装备名字);
+        Assert.Equal(3, 读回药水.numeber);
     }
 
     // ---- a new game from the title ----
