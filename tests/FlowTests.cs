@@ -371,11 +371,13 @@ public partial class FlowTests : GameTest
     }
 
     [Fact]
-    public void 速度按钮_冒险等级不足100时不变()
+    public void 速度按钮_载入时回到一倍_冒险等级不足100时不变()
     {
         GamePlay gp = 造游戏();
         gp.冒险等级 = 99;
+        控件.游戏速度控制.应用倍率(3);
         控件 k = 造<控件>();
+        Assert.Equal(1f, Time.timeScale);
         k.Click_速度按钮();
         Assert.Equal(1f, Time.timeScale);
         gp.作弊版 = true;
