@@ -1,0 +1,708 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using 家园系统;
+
+/// The home (家园系统): fields, buildings, breeding, fishing and the home save, built as the scene
+/// would build them and driven through the frame loop.
+public class HomeTests : GameTest
+{
+    private GamePlay 游戏;
+    private 家园管理器 家园;
+    private GameObject 预制体库;
+
+    private static GameObject 界面(string 名称, Transform 父 = null)
+    {
+        GameObject go = new GameObject(名称, typeof(RectTransform));
+        if (父 != null) go.transform.SetParent(父, false);
+        return go;
+    }
+
+    private 层级 枢纽;
+
+    /// The hub (层级) with the currency labels, and the main game with its resource panel.
+    private void 搭建主游戏()
+    {
+        枢纽 = new GameObject("层级").AddComponent<层级>();
+        枢纽.金币金额 = new GameObject("金币金额").AddComponent<TextMeshProUGUI>();
+        枢纽.钻石金额 = new GameObject("钻石金额").AddComponent<TextMeshProUGUI>();
+        GameObject 主游戏 = new GameObject("GamePlay");
+        主游戏.SetActive(false);
+        游戏 = 主游戏.AddComponent<GamePlay>();
+        游戏.伤害统计面板 = new GameObject("伤害统计面板");
+        GameObject 资源对象 = new GameObject("资源");
+        资源对象.SetActive(false);
+        游戏.资源 = 资源对象.AddComponent<资源UI>();
+        GameObject 情绪材料 = 界面("情绪价值", 资源对象.transform);
+        for (int i = 0; i < 3; i++) 界面("格" + i, 情绪材料.transform);
+        情绪材料.transform.GetChild(2).gameObject.AddComponent<TextMeshProUGUI>();
+        游戏.资源.情绪价值_材料 = 情绪材料.AddComponent<材料base>();
+        主游戏.SetActive(true);
+        游戏.enabled = false;
+        游戏.冒险等级 = 100;
+        Engine.Exceptions.Clear();
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+    }
+
+    /// The home panel with the references, slot prefabs and configs the scene sets; then one frame
+    /// runs Start.
+    private 家园管理器 搭建家园(params 建筑配置[] 建筑)
+    {
+        搭建主游戏();
+        预制体库 = new GameObject("预制体库");
+        预制体库.SetActive(false);
+
+        GameObject 根 = 界面("家园根");
+        GameObject 主体 = 界面("家园管理器", 根.transform);
+        主体.SetActive(false);
+        家园 = 主体.AddComponent<家园管理器>();
+        家园.建筑容器 = 界面("建筑容器", 主体.transform).transform;
+        家园.种田容器 = 界面("种田容器", 主体.transform).transform;
+        家园.海洋容器 = 界面("海洋容器", 主体.transform).transform;
+        家园.海洋背景 = 界面("海洋背景", 主体.transform).AddComponent<Image>();
+        家园.海洋前景 = 界面("海洋前景", 主体.transform).AddComponent<Image>();
+        家园.滚动视图 = 界面("滚动视图", 主体.transform).AddComponent<ScrollRect>();
+        家园.资源面板 = 界面("资源面板", 主体.transform);
+        家园.情绪文本 = 界面("情绪文本", 主体.transform).AddComponent<TextMeshProUGUI>();
+        家园.家园币文本 = 界面("家园币文本", 主体.transform).AddComponent<TextMeshProUGUI>();
+        家园.成熟数文本 = 界面("成熟数文本", 主体.transform).AddComponent<TextMeshProUGUI>();
+        foreach (string 名称 in new[] { "兑换面板", "建筑选择面板", "建筑管理面板", "植物选择面板", "捕鱼天赋面板", "海域选择面板" })
+        {
+            GameObject 面板 = 界面(名称, 主体.transform);
+            面板.SetActive(false);
+            typeof(家园管理器).GetField(名称).SetValue(家园, 面板);
+        }
+        家园.建筑槽预制体 = 界面("建筑槽", 预制体库.transform);
+        家园.建筑槽预制体.AddComponent<Image>();
+        家园.建筑槽预制体.AddComponent<建筑槽>();
+        家园.种植槽预制体 = 界面("种植槽", 预制体库.transform);
+        家园.种植槽预制体.AddComponent<Image>();
+        家园.种植槽预制体.AddComponent<种植槽>();
+        家园.鱼预制体 = 界面("鱼", 预制体库.transform);
+        家园.鱼预制体.AddComponent<Image>();
+        家园.鱼预制体.AddComponent<鱼行为>();
+        家园.海洋容器.gameObject.AddComponent<捕鱼管理器>();
+        家园.建筑槽数量 = 3;
+        家园.种植槽数量 = 3;
+        家园.当前版本开放种植功能 = true;
+        家园.当前版本开放养殖功能 = true;
+        家园.海域配置列表.Add(new 海域配置 { ID = "sea01", 名称 = "浅海", 解锁冒险等级 = 1 });
+        家园.海域配置列表.Add(new 海域配置 { ID = "sea02", 名称 = "深海", 解锁冒险等级 = 1, 鱼类品质系数 = 2f });
+        家园.植物配置列表.Add(new 植物配置 { 名称 = "牧草", 等级 = 1 });
+        家园.植物配置列表.Add(new 植物配置 { 名称 = "小麦", 等级 = 2 });
+        家园.植物配置列表.Add(new 植物配置 { 名称 = "玉米", 等级 = 3 });
+        家园.建筑配置列表.AddRange(建筑);
+        主体.SetActive(true);
+        Engine.Step();
+        return 家园;
+    }
+
+    /// Sets each UI reference a scene would set (objects, transforms, images, texts, buttons,
+    /// sliders) on a panel component to a child of its own.
+    private static void 接上界面引用(Component 面板)
+    {
+        System.Type[] 界面类型 = { typeof(GameObject), typeof(Transform), typeof(Image), typeof(TextMeshProUGUI), typeof(Button), typeof(Slider) };
+        foreach (System.Reflection.FieldInfo 字段 in 面板.GetType().GetFields())
+        {
+            if (字段.GetValue(面板) as Object != null || !界面类型.Contains(字段.FieldType)) continue;
+            GameObject 子 = 界面(字段.Name, 面板.transform);
+            if (字段.FieldType == typeof(GameObject)) 字段.SetValue(面板, 子);
+            else if (字段.FieldType == typeof(Transform)) 字段.SetValue(面板, 子.transform);
+            else 字段.SetValue(面板, 子.AddComponent(字段.FieldType));
+        }
+    }
+
+    private 种植槽[] 种植槽们() => 家园.种田容器.GetComponentsInChildren<种植槽>();
+
+    private static void 点击(Component 目标) => EventSystem.current.Click(目标.gameObject);
+
+    [Fact]
+    public void 开垦种植长成后收获进家园背包()
+    {
+        搭建家园();
+        Assert.Empty(Engine.Exceptions);
+        种植槽 槽 = 种植槽们()[0];
+        Assert.Equal(种植槽状态枚举.未开垦, 槽.当前状态);
+        游戏.钻石 = 1000000;
+        游戏.金币 = 1000000;
+
+        点击(槽);
+        Assert.Equal(种植槽状态枚举.空闲, 槽.当前状态);
+        Assert.True(游戏.钻石 < 1000000);
+
+        Assert.True(家园.尝试种植到槽位(槽, 1));
+        Assert.Equal(种植槽状态枚举.生长中, 槽.当前状态);
+        Assert.Equal(1000000 - 167, 游戏.金币);
+
+        家园.粪便加速随机种植槽();
+        Engine.Run(70);
+        Assert.Equal(种植槽状态枚举.成熟, 槽.当前状态);
+
+        Engine.Run(10);
+        点击(槽);
+        Assert.Equal(种植槽状态枚举.空闲, 槽.当前状态);
+        Assert.InRange(家园.存档数据.背包数据.果实数量[(int)果实类型.牧草果], 75, 125);
+        Assert.Equal(1, 家园.存档数据.熟练度);
+        Assert.Equal(1, 家园.存档数据.家园币);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    private static 建筑配置 矿场() => new 建筑配置
+    {
+        ID = "Mine", 名称 = "矿场", 类型 = 建筑类型枚举.产出, 产出类型 = 建筑产出类型.金币,
+        整数增益or产出 = 100, 升级_整数增益or产出 = 50, 产出间隔时间 = 1,
+        修建金币 = 500, 修建木材数量 = 10, 升级金币 = 1000, 升级木材数量 = 20
+    };
+
+    private 建筑槽[] 建筑槽们() => 家园.建筑容器.GetComponentsInChildren<建筑槽>();
+
+    [Fact]
+    public void 开垦修建升级后入驻角色按间隔产出()
+    {
+        建筑配置 配置 = 矿场();
+        搭建家园(配置);
+        游戏.金币 = 100000;
+        游戏.资源.树枝 = 100;
+        建筑槽 槽 = 建筑槽们()[0];
+
+        点击(槽);
+        Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
+        Assert.Equal(100000 - 2000, 游戏.金币);
+        Engine.Run(10);
+        点击(槽);
+        Assert.True(家园.建筑选择面板.activeSelf);
+
+        家园.修建建筑(槽, 配置);
+        家园.升级建筑(槽);
+        Assert.Equal(建筑状态枚举.已修建, 槽.当前状态);
+        Assert.Equal(2, 槽.等级);
+        Assert.Equal(100000 - 2000 - 500 - 1000, 游戏.金币);
+        Assert.Equal(70, 游戏.资源.树枝);
+
+        long 产出前 = 游戏.金币;
+        Engine.Run(600);
+        Assert.Equal(产出前, 游戏.金币);
+        槽.入驻角色[0] = "1";
+        Engine.RunUntil(() => 游戏.金币 > 产出前, 4000);
+        Assert.Equal(产出前 + 150, 游戏.金币);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 家园存档写入后重新读出田地与建筑()
+    {
+        建筑配置 配置 = 矿场();
+        搭建家园(配置);
+        游戏.金币 = 100000;
+        游戏.钻石 = 100000;
+        游戏.资源.树枝 = 100;
+        家园.尝试开垦建筑(建筑槽们()[1]);
+        家园.修建建筑(建筑槽们()[1], 配置);
+        家园.尝试开垦种植槽(种植槽们()[2]);
+        家园.尝试种植到槽位(种植槽们()[2], 2);
+        家园.存档数据.背包数据.果实数量[(int)果实类型.小麦果] = 7;
+
+        家园.同步存档数据到内存();
+        ES3File 文件 = new ES3File(true);
+        家园.写入ES3File(文件);
+        文件.Sync();
+
+        Engine.Reset();
+        搭建家园(配置);
+        Assert.Equal(建筑状态枚举.未开垦, 建筑槽们()[0].当前状态);
+        Assert.Equal(建筑状态枚举.已修建, 建筑槽们()[1].当前状态);
+        Assert.Equal("Mine", 建筑槽们()[1].建筑ID);
+        Assert.Equal(种植槽状态枚举.生长中, 种植槽们()[2].当前状态);
+        Assert.Equal(2, 种植槽们()[2].植物等级);
+        Assert.Equal(7, 家园.存档数据.背包数据.果实数量[(int)果实类型.小麦果]);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 成年动物按间隔把产物放进家园背包()
+    {
+        搭建家园();
+        Engine.Step();
+        养殖管理器 养殖 = 家园.GetComponent<养殖管理器>();
+        动物配置 配置 = 养殖.获取动物配置(动物类型.gui);
+        double 现在 = 家园工具.当前时间戳();
+        家园.存档数据.养殖数据.动物列表.Add(new 动物存档
+        {
+            唯一ID = "牛1", 类型 = 动物类型.gui, 阶段 = 动物阶段.成年, 出生时间戳 = 现在 - 90000,
+            上次产物时间戳 = 现在 - 配置.成年产物间隔秒 - 5, 上次饥饿更新时间戳 = 现在,
+            上次水消耗时间戳 = 现在, 上次心情更新时间戳 = 现在
+        });
+        int 产物 = (int)配置.产物类型;
+
+        Engine.Run(3);
+        Assert.Equal(配置.单次产物数量, 家园.存档数据.背包数据.动物产物数量[产物]);
+        Engine.Run(60);
+        Assert.Equal(配置.单次产物数量, 家园.存档数据.背包数据.动物产物数量[产物]);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 点鱼直到捕获换成家园币()
+    {
+        搭建家园();
+        家园.显示家园();
+        Engine.Run(120);
+        捕鱼管理器 渔场 = 捕鱼管理器.Instance;
+        Assert.NotNull(渔场);
+        鱼行为[] 鱼群 = 家园.海洋容器.GetComponentsInChildren<鱼行为>();
+        Assert.NotEmpty(鱼群);
+
+        for (int i = 0; i < 200 && 家园.存档数据.捕鱼数据.总捕获数 == 0; i++)
+        {
+            鱼行为 鱼 = 家园.海洋容器.GetComponentsInChildren<鱼行为>().FirstOrDefault(x => !x.已死亡);
+            if (鱼 != null) 点击(鱼);
+            Engine.Run(10);
+        }
+        Assert.True(家园.存档数据.捕鱼数据.总捕获数 > 0);
+        Assert.True(家园.存档数据.家园币 > 0);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 种植未解锁或钱不够时不开垦不种植()
+    {
+        搭建家园();
+        种植槽[] 槽 = 种植槽们();
+        游戏.钻石 = 1000000;
+        游戏.冒险等级 = 29;
+        点击(槽[0]);
+        Assert.Equal(种植槽状态枚举.未开垦, 槽[0].当前状态);
+        Assert.Equal(1000000, 游戏.钻石);
+
+        游戏.冒险等级 = 30;
+        游戏.钻石 = 10;
+        点击(槽[0]);
+        Assert.Equal(种植槽状态枚举.未开垦, 槽[0].当前状态);
+        Assert.Equal(10, 游戏.钻石);
+
+        游戏.钻石 = 100000000;
+        foreach (种植槽 每个 in 槽) 家园.尝试开垦种植槽(每个);
+        Assert.False(家园.尝试种植到槽位(槽[0], 1));
+        Assert.Equal(种植槽状态枚举.空闲, 槽[0].当前状态);
+
+        游戏.金币 = 167 * 2 + 100;
+        Assert.Equal(2, 家园.尝试种植全部空格(1));
+        Assert.Equal(new[] { 种植槽状态枚举.生长中, 种植槽状态枚举.生长中, 种植槽状态枚举.空闲 }, 槽.Select(x => x.当前状态));
+        Assert.Equal(100, 游戏.金币);
+    }
+
+    [Fact]
+    public void 浇水加快生长且每株每三十秒耗一滴水()
+    {
+        搭建家园();
+        种植槽[] 槽 = 种植槽们();
+        游戏.钻石 = 100000000;
+        游戏.金币 = 1000000;
+        foreach (种植槽 每个 in 槽) 家园.尝试开垦种植槽(每个);
+
+        家园.尝试种植到槽位(槽[0], 1);
+        槽[0].加速生长(235);
+        Engine.Run(70);
+        Assert.Equal(1, 槽[0].当前阶段);
+
+        游戏.资源.水 = 100;
+        家园.尝试种植到槽位(槽[1], 1);
+        槽[1].加速生长(235);
+        Engine.Run(70);
+        Assert.Equal(2, 槽[1].当前阶段);
+
+        Engine.Run(60 * 30);
+        Assert.Equal(98, 游戏.资源.水);
+        Assert.Equal(种植槽状态枚举.生长中, 槽[1].当前状态);
+    }
+
+    [Fact]
+    public void 木材不够退还金币_拆除返还一半修建费为家园币()
+    {
+        建筑配置 配置 = 矿场();
+        配置.修建金币 = 5001;
+        搭建家园(配置);
+        建筑槽 槽 = 建筑槽们()[0];
+        游戏.金币 = 100000;
+        家园.尝试开垦建筑(槽);
+        long 开垦后 = 游戏.金币;
+
+        游戏.资源.树枝 = 9;
+        家园.修建建筑(槽, 配置);
+        Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
+        Assert.Equal(开垦后, 游戏.金币);
+        Assert.Equal(9, 游戏.资源.树枝);
+
+        游戏.资源.树枝 = 10;
+        家园.修建建筑(槽, 配置);
+        Assert.Equal(开垦后 - 5001, 游戏.金币);
+        家园.拆除建筑(槽);
+        Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
+        Assert.Equal(2500, 家园.存档数据.家园币);
+        Assert.Equal(开垦后 - 5001, 游戏.金币);
+    }
+
+    [Fact]
+    public void 多人入驻缩短间隔_情绪每点加速三十秒()
+    {
+        建筑配置 配置 = 矿场();
+        搭建家园(配置);
+        家园.情绪图标 = 界面("情绪图标", 家园.transform).AddComponent<Image>();
+        家园.显示家园();
+        游戏.金币 = 100000;
+        游戏.资源.树枝 = 100;
+        建筑槽[] 槽 = 建筑槽们();
+        家园.尝试开垦建筑(槽[0]);
+        家园.修建建筑(槽[0], 配置);
+        槽[0].入驻角色[0] = "1";
+        槽[0].入驻角色[2] = "2";
+        long 起始 = 游戏.金币;
+
+        Engine.Run(60 * 53);
+        Assert.Equal(起始, 游戏.金币);
+        Engine.Run(60 * 2);
+        Assert.Equal(起始 + 100, 游戏.金币);
+
+        游戏.资源.情绪价值 = 1;
+        Engine.RunUntil(() => 游戏.金币 > 起始 + 100, 60 * 60);
+        Assert.Equal(0, 游戏.资源.情绪价值);
+        Assert.InRange(Time.time, 60f, 85f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 增益建筑只加成入驻角色_旧名称引用换成ID()
+    {
+        建筑配置 配置 = new 建筑配置
+        {
+            ID = "Gym", 名称 = "训练场", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.物理攻击, 修建金币 = 1
+        };
+        搭建家园(配置);
+        游戏.金币 = 100000;
+        建筑槽 槽 = 建筑槽们()[0];
+        家园.尝试开垦建筑(槽);
+        家园.修建建筑(槽, 配置);
+        家园.升级建筑(槽);
+
+        GameObject 角色库 = new GameObject("角色库");
+        角色库.SetActive(false);
+        character 入驻者 = 界面("阿尔", 角色库.transform).AddComponent<character>();
+        character 旁人 = 界面("贝拉", 角色库.transform).AddComponent<character>();
+        入驻者.角色ID = 7;
+        旁人.角色ID = 8;
+        入驻者.true_最大物理伤害 = 旁人.true_最大物理伤害 = 200;
+        槽.入驻角色[1] = "阿尔";
+
+        家园.应用角色建筑加成(入驻者);
+        家园.应用角色建筑加成(旁人);
+        Assert.Equal(220, 入驻者.true_最大物理伤害);
+        Assert.Equal(200, 旁人.true_最大物理伤害);
+        Assert.Equal("7", 槽.入驻角色[1]);
+    }
+
+    [Fact]
+    public void 饥饿动物不产出_久别后每帧最多结算六轮()
+    {
+        搭建家园();
+        Engine.Step();
+        动物配置 配置 = 家园.GetComponent<养殖管理器>().获取动物配置(动物类型.gui);
+        double 现在 = 家园工具.当前时间戳();
+        动物存档 牛 = new 动物存档
+        {
+            唯一ID = "牛1", 类型 = 动物类型.gui, 阶段 = 动物阶段.成年, 出生时间戳 = 现在 - 90000, 饥饿值 = 30f,
+            上次产物时间戳 = 现在 - 配置.成年产物间隔秒 * 8 - 5, 上次饥饿更新时间戳 = 现在,
+            上次水消耗时间戳 = 现在, 上次心情更新时间戳 = 现在
+        };
+        家园.存档数据.养殖数据.动物列表.Add(牛);
+        int 产物 = (int)配置.产物类型;
+
+        Engine.Run(3);
+        Assert.Equal(0, 家园.存档数据.背包数据.动物产物数量[产物]);
+        牛.饥饿值 = 100f;
+        Engine.Step();
+        Assert.Equal(配置.单次产物数量 * 6, 家园.存档数据.背包数据.动物产物数量[产物]);
+        Engine.Step();
+        Assert.Equal(配置.单次产物数量 * 8, 家园.存档数据.背包数据.动物产物数量[产物]);
+    }
+
+    [Fact]
+    public void 捕鱼天赋要前置与家园币_退回半价且不可拆前置()
+    {
+        搭建家园();
+        Engine.Step();
+        捕鱼管理器 渔场 = 捕鱼管理器.Instance;
+        捕鱼天赋配置 后继 = 家园.天赋配置列表.First(x => x.前置天赋 != null && x.前置天赋.Length == 1);
+        string 前置 = 后继.前置天赋[0];
+        int 价格 = 渔场.获取天赋学习费用(前置);
+
+        家园.存档数据.家园币 = 价格 - 1;
+        Assert.False(渔场.解锁天赋(前置));
+        家园.存档数据.家园币 = 1000000;
+        Assert.False(渔场.解锁天赋(后继.ID));
+        Assert.True(渔场.解锁天赋(前置));
+        Assert.Equal(1000000 - 价格, 家园.存档数据.家园币);
+        Assert.True(渔场.解锁天赋(后继.ID));
+
+        Assert.False(渔场.退回天赋(前置));
+        long 退回前 = 家园.存档数据.家园币;
+        Assert.True(渔场.退回天赋(后继.ID));
+        Assert.Equal(退回前 + System.Math.Max(1, 后继.价格 / 2), 家园.存档数据.家园币);
+        Assert.True(渔场.退回天赋(前置));
+        Assert.Equal(0, 渔场.获取天赋等级(前置));
+    }
+
+    [Fact]
+    public void 读档并入旧家园点_旧种植等级换新档_残缺的槽回到空闲()
+    {
+        家园存档数据 旧档 = new 家园存档数据 { 家园币 = 10, 家园点 = 500 };
+        旧档.捕鱼数据.家园币 = 200;
+        旧档.种植槽列表.Add(new 种植槽存档 { 槽位索引 = 0, 状态 = 种植槽状态枚举.生长中, 植物等级 = 6, 阶段开始时间戳 = 家园工具.当前时间戳() });
+        旧档.种植槽列表.Add(new 种植槽存档 { 槽位索引 = 1, 状态 = 种植槽状态枚举.成熟, 植物等级 = 0 });
+        ES3.Save("家园存档_新版_0", 旧档);
+
+        搭建家园();
+        Assert.Equal(710, 家园.存档数据.家园币);
+        Assert.Equal(0, 家园.存档数据.家园点);
+        Assert.Equal(0, 家园.存档数据.捕鱼数据.家园币);
+        种植槽[] 槽 = 种植槽们();
+        Assert.Equal(3, 槽[0].植物等级);
+        Assert.Equal("玉米", 槽[0].获取配置().名称);
+        Assert.Equal(种植槽状态枚举.空闲, 槽[1].当前状态);
+        Assert.Equal(种植槽状态枚举.未开垦, 槽[2].当前状态);
+    }
+
+    [Fact]
+    public void 删除标记清空家园_读不出的存档不被覆盖()
+    {
+        ES3.Save("家园存档_新版_1", new 家园存档数据 { 家园币 = 99 });
+        ES3.Save("DeletedSave1", true);
+        ES3.Save("SelectSave", 1);
+        搭建家园();
+        Assert.Equal(0, 家园.存档数据.家园币);
+        Assert.False(ES3.KeyExists("家园存档_新版_1"));
+
+        Engine.Reset();
+        ES3.Save("DeletedSave1", false);
+        ES3.Save("家园存档_新版_1", "坏数据");
+        搭建家园();
+        家园.存档数据.家园币 = 5;
+        ES3File 文件 = new ES3File(true);
+        家园.写入ES3File(文件);
+        文件.Sync();
+        Assert.Equal("坏数据", ES3.Load<string>("家园存档_新版_1"));
+    }
+
+    [Fact]
+    public void 家园背包出售选中一组换钻石_售完移到下一组()
+    {
+        搭建家园();
+        Engine.Step();
+        家园背包管理器 背包 = 家园背包管理器.Instance;
+        家园.存档数据.背包数据.果实数量[(int)果实类型.小麦果] = 40;
+        家园.存档数据.背包数据.动物产物数量[1] = 3;
+        背包.打开背包();
+        背包.设置选中索引((int)果实类型.小麦果);
+        int 单价 = 背包.获取果实出售单价(果实类型.小麦果);
+        Assert.True(单价 > 0);
+
+        Assert.Equal(单价 * 40, 背包.出售当前选中整组物品());
+        Assert.Equal(单价 * 40, 游戏.钻石);
+        Assert.Equal(0, 家园.存档数据.背包数据.果实数量[(int)果实类型.小麦果]);
+        Assert.Equal(3, 家园.存档数据.背包数据.动物产物数量[1]);
+        Assert.Equal(背包.获取动物产物出售单价((动物产物类型)1) * 3, 背包.出售当前选中整组物品());
+        Assert.Equal(0, 家园.存档数据.背包数据.动物产物数量[1]);
+        Assert.Equal(0, 背包.出售当前选中整组物品());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 抽取面板用简历买下幼崽_长大成年()
+    {
+        搭建家园();
+        GameObject 抽动物 = 界面("抽动物", 家园.transform);
+        抽动物.SetActive(false);
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject 卡 = 界面("抽取项" + i, 抽动物.transform);
+            界面("名称", 卡.transform).AddComponent<TextMeshProUGUI>();
+            界面("购买", 卡.transform).AddComponent<Button>();
+        }
+        家园.显示家园();
+        Engine.Step();
+        养殖管理器 养殖 = 养殖管理器.Instance;
+        游戏.资源.简历 = 100000;
+
+        养殖.打开抽取面板();
+        Assert.True(抽动物.activeSelf);
+        点击(抽动物.transform.GetChild(1).Find("购买"));
+        Assert.False(抽动物.activeSelf);
+        动物存档 幼崽 = Assert.Single(家园.存档数据.养殖数据.动物列表);
+        Assert.Equal(动物阶段.幼体, 幼崽.阶段);
+        Assert.True(游戏.资源.简历 < 100000);
+
+        幼崽.出生时间戳 -= 养殖.获取动物配置(幼崽.类型).成长时间秒;
+        Engine.Step();
+        Assert.Equal(动物阶段.成年, 幼崽.阶段);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 伊甸园每六十秒在风车下掉一个王者宝箱()
+    {
+        搭建主游戏();
+        GameObject 库 = new GameObject("预制体库");
+        库.SetActive(false);
+        宝箱base 宝箱 = new GameObject("王者宝箱").AddComponent<宝箱base>();
+        宝箱.transform.SetParent(库.transform);
+        宝箱.图标 = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        宝箱.品质 = 1;
+        游戏.王者宝箱 = 宝箱.gameObject;
+        掉落物 掉落物模板 = 界面("掉落物", 库.transform).AddComponent<掉落物>();
+        掉落物模板.图标 = 界面("图标", 掉落物模板.transform).AddComponent<Image>();
+        掉落物模板.光柱 = 界面("光柱", 掉落物模板.transform).AddComponent<Image>();
+        掉落物模板.材质表 = new System.Collections.Generic.List<Material> { new Material(Shader.Find("UI/Default")) };
+        游戏.掉率配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
+        游戏.掉率配置.掉落物预制体 = 掉落物模板.gameObject;
+        枢纽.掉落层 = new GameObject("掉落层").transform;
+        枢纽.战斗画面 = new GameObject("战斗画面");
+        枢纽.战斗画面.SetActive(false);
+        枢纽.战斗画面.AddComponent<战斗画面>().当前场景 = 战斗画面.场景.伊甸园;
+        游戏.战斗模式 = true;
+        伊甸园管理 伊甸园 = new GameObject("伊甸园").AddComponent<伊甸园管理>();
+
+        伊甸园.激活伊甸园模式();
+        Engine.Run(60 * 59);
+        Assert.Equal(0, 枢纽.掉落层.childCount);
+        Engine.Run(60 * 2);
+        Transform 奖励 = Assert.Single(枢纽.掉落层.Cast<Transform>());
+        Assert.NotNull(奖励.GetComponent<宝箱base>());
+        掉落物 地上 = 游戏.掉率配置.GetComponentInChildren<掉落物>();
+        Assert.Same(奖励.gameObject, 地上.装备);
+
+        游戏.战斗模式 = false;
+        Engine.Run(60 * 61);
+        Assert.Single(枢纽.掉落层.Cast<Transform>());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 离线最多按八小时计饿_耐饿减半_饿过半吃地上果实_不补产物()
+    {
+        double 现在 = 家园工具.当前时间戳();
+        double 很久以前 = 现在 - 36000;
+        家园存档数据 档 = new 家园存档数据 { 上次离线时间戳 = 很久以前, 种植等级已按收益重排 = true, 种植等级已将好吃树置于末档 = true };
+        foreach (string 词条 in new[] { "trait_normal", "trait_resilient" })
+        {
+            档.养殖数据.动物列表.Add(new 动物存档
+            {
+                唯一ID = 词条, 类型 = 动物类型.gui, 阶段 = 动物阶段.成年, 词条 = 词条, 出生时间戳 = 很久以前 - 90000,
+                心情值 = 10f, 上次产物时间戳 = 很久以前, 上次饥饿更新时间戳 = 很久以前, 上次水消耗时间戳 = 很久以前, 上次心情更新时间戳 = 很久以前
+            });
+        }
+        for (int i = 0; i < 3; i++) 档.养殖数据.投喂果实列表.Add(new 投喂果实存档 { 唯一ID = "果" + i, 果实索引 = 0 });
+        ES3.Save("家园存档_新版_0", 档);
+
+        搭建家园();
+        动物存档 普通 = 家园.存档数据.养殖数据.动物列表[0];
+        动物存档 耐饿 = 家园.存档数据.养殖数据.动物列表[1];
+        Assert.Equal(4f + 75f, 普通.饥饿值, 2);
+        Assert.Equal(100f - 48f, 耐饿.饥饿值, 2);
+        Assert.InRange(普通.心情值, 40f, 41f);
+        Assert.Empty(家园.存档数据.养殖数据.投喂果实列表);
+
+        Engine.Run(3);
+        Assert.All(家园.存档数据.背包数据.动物产物数量, n => Assert.Equal(0, n));
+    }
+
+    [Fact]
+    public void 建筑信息面板_钻石木材升级_拆除按等级返还金币()
+    {
+        建筑配置 配置 = 矿场();
+        搭建家园(配置);
+        new GameObject("声音").AddComponent<声音>();
+        建筑信息 信息 = 家园.建筑管理面板.AddComponent<建筑信息>();
+        接上界面引用(信息);
+        游戏.金币 = 100000;
+        游戏.钻石 = 5000;
+        游戏.资源.树枝 = 100;
+        建筑槽 槽 = 建筑槽们()[0];
+        家园.尝试开垦建筑(槽);
+        家园.修建建筑(槽, 配置);
+        Engine.Run(10);
+
+        点击(槽);
+        Assert.True(家园.建筑管理面板.activeSelf);
+        Assert.Same(槽, 信息.当前建筑槽);
+        信息.click_升级();
+        Assert.Equal(2, 槽.等级);
+        Assert.Equal(4000, 游戏.钻石);
+        Assert.Equal(70, 游戏.资源.树枝);
+        Assert.Equal("Lv.2", 信息.等级.text);
+
+        信息.click_升级();
+        Assert.Equal(2, 槽.等级);
+        Assert.Equal(4000, 游戏.钻石);
+
+        槽.入驻角色[0] = "1";
+        long 拆前金币 = 游戏.金币;
+        信息.click_拆除();
+        Assert.True(信息.拆除_提示.activeSelf);
+        信息.提示拆除_是();
+        Assert.Equal(拆前金币 + 2000, 游戏.金币);
+        Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
+        Assert.Null(槽.入驻角色[0]);
+        Assert.False(家园.建筑管理面板.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 兑换面板一百家园币换六钻石_不足一百不换()
+    {
+        搭建家园();
+        兑换面板UI 兑换 = 家园.兑换面板.AddComponent<兑换面板UI>();
+        接上界面引用(兑换);
+        家园.存档数据.家园币 = 1050;
+        家园.兑换面板.SetActive(true);
+
+        点击(兑换.Tab_家园币转钻石);
+        点击(兑换.快捷_最大);
+        Assert.Equal("1,000", 兑换.消耗数量文本.text.Replace(" ", ""));
+        点击(兑换.兑换按钮);
+        Assert.Equal(60, 游戏.钻石);
+        Assert.Equal(50, 家园.存档数据.家园币);
+
+        点击(兑换.兑换按钮);
+        Assert.Equal(60, 游戏.钻石);
+        Assert.Equal(50, 家园.存档数据.家园币);
+
+        点击(兑换.Tab_家园币转金币);
+        点击(兑换.快捷_最大);
+        点击(兑换.兑换按钮);
+        Assert.Equal(50, 游戏.金币);
+        Assert.Equal(0, 家园.存档数据.家园币);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 第二片海域到五十级才能切换_切换后重新放鱼()
+    {
+        搭建家园();
+        家园.显示家园();
+        Engine.Run(120);
+        游戏.冒险等级 = 49;
+        家园.切换海域("sea02");
+        Assert.Equal("sea01", 家园.存档数据.捕鱼数据.当前海域);
+
+        游戏.冒险等级 = 50;
+        家园.切换海域("sea02");
+        Assert.Equal("sea02", 家园.存档数据.捕鱼数据.当前海域);
+        Engine.Run(300);
+        鱼行为[] 鱼群 = 家园.海洋容器.GetComponentsInChildren<鱼行为>();
+        Assert.NotEmpty(鱼群);
+        Assert.All(鱼群, 鱼 => Assert.Equal(2f, 鱼.品质系数));
+        Assert.Empty(Engine.Exceptions);
+    }
+}
