@@ -1,0 +1,441 @@
+using System;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+/// The flow part's jobs: saving, a new game from the title, settings, quitting, blessings, game
+/// speed, the shop (the team's jobs are in FlowTeamTests.cs), and the scene they share.
+public partial class FlowTests : GameTest
+{
+    // ---- the scene the jobs need (there are no scenes here: the objects are built as the scene
+    // would have them, each unset GameObject / Transform / text field pointing at a fresh object) ----
+
+    private static void 填充(Component c)
+    {
+        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            object v = f.GetValue(c);
+            if (v is UnityEngine.Object o ? o != null : v != null) continue;
+            Type t = f.FieldType;
+            // A scene never holds a null list, array or string: Unity serializes them empty.
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                f.SetValue(c, Activator.CreateInstance(t));
+            else if (t.IsArray)
+                f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+            else if (t == typeof(string))
+                f.SetValue(c, "");
+            // The library's own widgets (Image, Slider, Button...) on a UI object of their own.
+            else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t.Assembly != typeof(GamePlay).Assembly && t != typeof(Transform))
+                f.SetValue(c, UI物体(f.Name).AddComponent(t));
+            else if (f.FieldType == typeof(GameObject))
+                f.SetValue(c, UI物体(f.Name));
+            else if (f.FieldType == typeof(Transform))
+                f.SetValue(c, new GameObject(f.Name).transform);
+        }
+    }
+
+    private static GameObject UI物体(string 名)
+    {
+        var go = new GameObject(名);
+        go.AddComponent<RectTransform>();
+        return go;
+    }
+
+    /// An inactive object with T on it, its fields filled, then woken (Awake runs on activation).
+    private static T 造<T>(Action<T> 设置 = null) where T : Component
+    {
+        return 挂(UI物体(typeof(T).Name), 设置);
+    }
+
+    /// T put on a scene object of the hub, as the scene holds it there.
+    private static T 挂<T>(GameObject go, Action<T> 设置 = null) where T : Component
+    {
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        填充(c);
+        设置?.Invoke(c);
+        go.SetActive(true);
+        return c;
+    }
+
+    /// Each named field of c gets a fresh component of the field's type, built as 造 builds one.
+    private static void 补(Component c, params string[] 字段)
+    {
+        foreach (string n in 字段)
+        {
+            FieldInfo f = c.GetType().GetField(n);
+            MethodInfo m = typeof(FlowTests).GetMethod(nameof(造), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(f.FieldType);
+            f.SetValue(c, m.Invoke(null, new object[] { null }));
+        }
+    }
+
+    /// The hub (层级) and GamePlay, as the main scene holds them.
+    private GamePlay 造游戏()
+    {
+        造<层级>();
+        造<声音>();
+        // GamePlay holds the nine warehouses as its first children.
+        GameObject go = UI物体("GamePlay");
+        for (int i = 1; i <= 9; i++)
+            new GameObject("仓库" + i).transform.SetParent(go.transform);
+        GamePlay gp = 挂<GamePlay>(go);
+        Engine.Exceptions.Clear();
+        return gp;
+    }
+
+    /// The hub, GamePlay and the save component with the references the scene gives it.
+    private 存档 造存档场景()
+    {
+        GamePlay gp = 造游戏();
+        层级 h = 层级.Instance;
+        补(h, "角色框父级", "单独角色属性框");
+        // The "entered" hint shows its text in the third child.
+        for (int i = 0; i < 3; i++)
+            UI物体("提示" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(h.进入场景提示UI.transform);
+        挂<战斗画面>(h.战斗画面);
+        挂<招募>(h.招募UI);
+        挂<标题画面>(h.标题画面);
+        h.转职UI.SetActive(false);
+        存档 s = 造<存档>(c =>
+        {
+            c.设置 = 挂<设置UI>(h.设置UI);
+            c.角色父 = h.角色框父级;
+            c.控件 = 造<控件>();
+            c.拖拽场景 = 造<拖拽场景>();
+            c.bb = 挂<背包管理>(h.背包);
+            c.冒险ui = 挂<冒险UI>(h.冒险UI);
+        });
+        h.存档 = s;
+        s.设置.存档 = s;
+        存档.最近读档完成时间 = -999f; // a fresh start: nothing loaded yet
+        gp.库存管理 = s.bb;
+        补(gp, "刷怪", "掉率配置", "资源");
+        补(s.设置, "监听", "透明", "切换");
+        // The mood resource shows its value in the third child's text.
+        gp.资源.情绪价值_材料 = 造<材料base>();
+        for (int i = 0; i < 3; i++)
+            new GameObject("格" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(gp.资源.情绪价值_材料.transform);
+        Engine.Step();
+        Engine.Exceptions.Clear();
+        return s;
+    }
+
+    /// In the game, as a load leaves it: the title closed, the battle screen up.
+    private static void 进入战斗(存档 s)
+    {
+        s.设置标题态禁止进入战斗(false, "测试");
+        层级.Instance.标题画面.SetActive(false);
+        层级.Instance.战斗画面.SetActive(true);
+    }
+
+    [Fact]
+    public void 存档_写入后重启读回金币与设置()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay.Instance.金币 = 1234;
+        GamePlay.Instance.冒险等级 = 7;
+        s.设置.屏蔽特效 = true;
+        character 阿尔 = 造<character>(c => { c.Cname = "阿尔"; c.level = 5; });
+        阿尔.transform.SetParent(层级.Instance.玩家层);
+        Goodsbase 药水 = new GameObject("药水").AddComponent<Goodsbase>();
+        药水.物品名字 = "药水";
+        药水.数量 = 3;
+        药水.transform.SetParent(GamePlay.Instance.transform.GetChild(0));
+        // Opening the quit dialog saves the slot and the shared settings at once.
+        挂<退出UI>(层级.Instance.退出UI);
+        Assert.True(ES3.KeyExists("Save0"));
+
+        Engine.Reset();
+        s = 造存档场景();
+        Assert.True(s.设置.屏蔽特效);
+        Assert.Equal(0, GamePlay.Instance.金币);
+        s.Click_存档0();
+        Engine.Run(3);
+        Assert.Equal(1234, GamePlay.Instance.金币);
+        Assert.Equal(7, GamePlay.Instance.冒险等级);
+        Assert.Equal("阿尔", s.获取当前玩家存档类().玩家区[0].Cname);
+        物品存档 读回药水 = s.获取当前玩家存档类().玩家库存1[0];
+        Assert.Equal("药水", 读回药水.装备名字);
+        Assert.Equal(3, 读回药水.numeber);
+    }
+
+    // ---- a new game from the title ----
+
+    [Fact]
+    public void 新游戏_标题开始选空槽建角进入精灵之森()
+    {
+        存档 s = 造存档场景();
+        层级 h = 层级.Instance;
+        GamePlay.Instance.金币 = 999;
+        h.标题画面.GetComponent<标题画面>().Click_开始游戏();
+        Assert.True(h.存档容器.activeSelf);
+
+        s.新建存档(0);
+        Assert.True(h.标题第二页.activeSelf);
+        // The first hero as the title's second page offers it.
+        创建角色预制体 卡 = 造招募卡("阿尔", 0);
+        卡.Click_创建角色();
+        Engine.Step();
+
+        Assert.Same(h.玩家层, 卡.角色.transform.parent);
+        Assert.False(h.标题画面.activeSelf);
+        Assert.True(h.战斗画面.activeSelf);
+        Assert.Equal(战斗画面.场景.精灵之森, h.战斗画面.GetComponent<战斗画面>().当前场景);
+        Assert.Equal(0, GamePlay.Instance.金币);
+        挂<退出UI>(h.退出UI);
+        Assert.Equal("阿尔", ES3.Load<存档类>("Save0").玩家区[0].Cname);
+    }
+
+    // ---- settings ----
+
+    [Fact]
+    public void 设置_点屏蔽特效_自动存档写入_重启后仍生效()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        s.设置.Click_屏蔽特效();
+        Assert.True(设置UI.特效已屏蔽);
+
+        // The buttons' own save call does nothing; the battle screen's autosave writes it.
+        Assert.True(Engine.RunUntil(() => ES3.KeyExists("SaveS") && ES3.Load<系统存档类>("SaveS").屏蔽特效, 60 * 15));
+
+        Engine.Reset();
+        设置UI.特效已屏蔽 = false;
+        s = 造存档场景();
+        Assert.True(s.设置.屏蔽特效);
+        Assert.True(设置UI.特效已屏蔽);
+    }
+
+    [Fact]
+    public void 声音_拖BGM音量条即时改播放器音量并记入系统存档()
+    {
+        存档 s = 造存档场景();
+        s.设置.BGM音量控件.value = 0.3f;
+        s.设置.拖拽BGM音量();
+        Assert.Equal(0.3f, 声音.Instance.BGM播放器.volume, 4);
+        Assert.Equal(0.3f, s.系统存档.BGM音量, 4);
+    }
+
+    [Fact]
+    public void 存档_转职界面开着时不写盘()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        层级.Instance.转职UI.SetActive(true);
+        挂<退出UI>(层级.Instance.退出UI);
+        Assert.False(ES3.KeyExists("Save0"));
+    }
+
+    [Fact]
+    public void 存档_没有角色的槽不能读取()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay.Instance.金币 = 1234;
+        挂<退出UI>(层级.Instance.退出UI);
+        Assert.True(ES3.KeyExists("Save0"));
+
+        Engine.Reset();
+        s = 造存档场景();
+        s.Click_存档0();
+        Assert.Equal(0, GamePlay.Instance.金币);
+        Assert.False(层级.Instance.战斗画面.activeSelf);
+    }
+
+    // ---- quitting ----
+
+    [Fact]
+    public void 退出游戏_按钮退出应用并在退出时存档()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        Engine.Run(70);
+        GamePlay.Instance.金币 = 4321;
+        退出UI 退出 = 挂<退出UI>(层级.Instance.退出UI);
+
+        退出.Click_退出游戏();
+        Engine.Step();
+
+        Assert.True(Engine.HasQuit);
+        Assert.Equal(4321, ES3.Load<存档类>("Save0").金币);
+    }
+
+    [Fact]
+    public void 返回标题_关掉战斗画面回到标题并重置()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        层级 h = 层级.Instance;
+        // The recruit panel's container holds three slots, each with the recruit under its second child.
+        Transform 容器 = UI物体("容器").transform;
+        h.招募UI.GetComponent<招募>().容器 = 容器;
+        for (int i = 0; i < 3; i++)
+        {
+            Transform 格 = UI物体("格" + i).transform;
+            格.SetParent(容器);
+            UI物体("头").transform.SetParent(格);
+            UI物体("位").transform.SetParent(格);
+            UI物体("新角色").transform.SetParent(格.GetChild(1));
+        }
+        退出UI 退出 = 挂<退出UI>(h.退出UI);
+        Engine.Exceptions.Clear();
+
+        退出.Click_返回标题();
+        Engine.Step();
+
+        Assert.False(h.战斗画面.activeSelf);
+        Assert.True(h.标题画面.activeSelf);
+        Assert.False(h.退出UI.activeSelf);
+        Assert.Equal(0, 容器.GetChild(0).GetChild(1).childCount);
+        Assert.True(s.处于标题态禁止进入战斗(out _));
+    }
+
+    // ---- blessings ----
+
+    private 商店商品格 造赐福商品(int 品质, int 金币价格)
+    {
+        GameObject 卡 = UI物体("火之王赐福");
+        卡.AddComponent<UnityEngine.UI.Image>();
+        赐福base 赐福 = 卡.AddComponent<赐福base>();
+        赐福.赐福 = GamePlay.全局赐福.火之王赐福;
+        赐福.数值 = 10;
+        return 造商品(c => { c.是赐福商品 = true; c.赐福预制体 = 卡; c.赐福品质 = 品质; c.金币价格 = 金币价格; });
+    }
+
+    [Fact]
+    public void 赐福_商店买下生效_到期自动续费扣金币()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay gp = GamePlay.Instance;
+        gp.放大卡牌赐福.AddComponent<UnityEngine.UI.Image>();
+        gp.金币 = 5000;
+
+        造赐福商品(1, 1000).click_购买();
+
+        Assert.Equal(4000, gp.金币);
+        Assert.Equal(GamePlay.全局赐福.火之王赐福, gp.赐福);
+        Assert.Equal(15, gp.赐福数值);
+        Assert.True(gp.自动续费赐福);
+        Assert.Equal(1800f, gp.赐福剩余时间);
+
+        gp.赐福剩余时间 = 0.001f;
+        Engine.Step();
+        Assert.Equal(1800f, gp.赐福剩余时间);
+        Assert.Equal(1000, gp.金币);
+        Assert.Equal(GamePlay.全局赐福.火之王赐福, gp.赐福);
+    }
+
+    [Fact]
+    public void 赐福_到期续费金币不足时清除()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay gp = GamePlay.Instance;
+        gp.放大卡牌赐福.AddComponent<UnityEngine.UI.Image>();
+        gp.金币 = 1000;
+        造赐福商品(1, 1000).click_购买();
+        Assert.Equal(0, gp.金币);
+
+        gp.赐福剩余时间 = 0.001f;
+        Engine.Step();
+        Assert.Equal(GamePlay.全局赐福.无赐福, gp.赐福);
+        Assert.False(gp.卡牌赐福.gameObject.activeSelf);
+    }
+
+    // ---- game speed ----
+
+    [Fact]
+    public void 速度按钮_按一到三倍循环并改TimeScale()
+    {
+        GamePlay gp = 造游戏();
+        gp.冒险等级 = 100;
+        控件 k = 造<控件>();
+        float 基础步长 = Time.fixedDeltaTime;
+
+        k.Click_速度按钮();
+        Assert.Equal(2f, Time.timeScale);
+        Assert.Equal(基础步长 * 2f, Time.fixedDeltaTime, 5);
+        float t0 = Time.time;
+        Engine.Step();
+        Assert.Equal(Engine.FrameStep * 2f, Time.time - t0, 4);
+
+        k.Click_速度按钮();
+        Assert.Equal(3f, Time.timeScale);
+        k.Click_速度按钮();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(基础步长, Time.fixedDeltaTime, 5);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 速度按钮_载入时回到一倍_冒险等级不足100时不变()
+    {
+        GamePlay gp = 造游戏();
+        gp.冒险等级 = 99;
+        控件.游戏速度控制.应用倍率(3);
+        控件 k = 造<控件>();
+        Assert.Equal(1f, Time.timeScale);
+        k.Click_速度按钮();
+        Assert.Equal(1f, Time.timeScale);
+        gp.作弊版 = true;
+        k.Click_速度按钮();
+        Assert.Equal(2f, Time.timeScale);
+    }
+
+    // ---- shop ----
+
+    private 商店商品格 造商品(Action<商店商品配置> 设置)
+    {
+        var cfg = ScriptableObject.CreateInstance<商店商品配置>();
+        cfg.name = "测试商品";
+        设置(cfg);
+        商店商品格 格 = 造<商店商品格>();
+        格.初始化(cfg, null);
+        return 格;
+    }
+
+    [Fact]
+    public void 商店_金币买钻石礼包扣金币加钻石()
+    {
+        GamePlay gp = 造游戏();
+        gp.金币 = 1000;
+        商店商品格 格 = 造商品(c => { c.是钻石礼包 = true; c.获得钻石数 = 50; c.金币价格 = 300; });
+
+        格.click_购买();
+
+        Assert.Equal(700, gp.金币);
+        Assert.Equal(50, gp.钻石);
+        Assert.Equal(gp.获取金币显示文本(), 层级.Instance.金币金额.text);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 商店_余额不足与限购用尽时不成交()
+    {
+        造存档场景();
+        GamePlay gp = GamePlay.Instance;
+        gp.钻石 = 10;
+        商店商品格 贵 = 造商品(c => { c.是钻石礼包 = true; c.获得钻石数 = 5; c.钻石价格 = 11; });
+        贵.click_购买();
+        Assert.Equal(10, gp.钻石);
+
+        gp.金币 = 1000;
+        商店商品格 限购 = 造商品(c => { c.是钻石礼包 = true; c.获得钻石数 = 1; c.金币价格 = 100; c.每日限购次数 = 2; });
+        限购.click_购买();
+        限购.click_购买();
+        限购.click_购买();
+        Assert.Equal(800, gp.金币);
+        Assert.Equal(12, gp.钻石);
+
+        // No free warehouse slot: the price comes back and the limit is not used up.
+        GameObject 物品 = new GameObject("药水");
+        物品.AddComponent<Goodsbase>();
+        商店商品格 药水 = 造商品(c => { c.物品预制体 = 物品; c.金币价格 = 100; c.每日限购次数 = 1; });
+        药水.click_购买();
+        药水.click_购买();
+        Assert.Equal(800, gp.金币);
+    }
+}
