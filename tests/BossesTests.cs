@@ -7,7 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// The bosses part's jobs: Steam without a client, DLC ownership, legendary bosses.
+/// The bosses part's jobs: Steam without a client, DLC ownership and the DLC reward, legendary
+/// and old-god bosses, an outer-domain run, the mirror world, DLC monster skills.
 public class BossesTests : GameTest, IDisposable
 {
     const uint 支持者包 = 增强SteamDLC检测器.支持者包DLCAppId;
