@@ -367,10 +367,16 @@ public static class AffixVFXHelper
 
     public static void 播放火焰增伤特效(Vector3 位置)
     {
+        播放圆环扩散特效(位置, new Color(1f, 0.45f, 0.1f, 0.95f), new Color(1f, 0.15f, 0f, 0f), 0.05f, 0.9f, 0.24f, 18);
+        播放闪光核心特效(位置 + Vector3.up * 0.12f, new Color(1f, 0.75f, 0.3f, 1f), 0.24f, 0.18f);
+        播放上浮光点特效(位置, new Color(1f, 0.5f, 0.15f, 1f), 4, 0.5f);
     }
 
     public static void 播放冰霜增伤特效(Vector3 位置)
     {
+        播放圆环扩散特效(位置, new Color(0.6f, 0.9f, 1f, 0.95f), new Color(0.2f, 0.6f, 1f, 0f), 0.05f, 0.9f, 0.26f, 18);
+        播放闪光核心特效(位置, new Color(0.85f, 0.97f, 1f, 1f), 0.22f, 0.2f);
+        播放碎片粒子特效(位置, new Color(0.7f, 0.92f, 1f, 1f), 6, 0.5f, 0.3f);
     }
 
     public static void 播放雷电增伤特效(Vector3 位置)
@@ -388,22 +394,35 @@ public static class AffixVFXHelper
 
     public static void 播放神圣增伤特效(Vector3 位置)
     {
+        播放圆环扩散特效(位置, new Color(1f, 0.95f, 0.6f, 0.95f), new Color(1f, 0.85f, 0.3f, 0f), 0.05f, 0.9f, 0.26f, 18);
+        播放闪光核心特效(位置, new Color(1f, 1f, 0.85f, 1f), 0.24f, 0.2f);
+        播放光芒放射特效(位置, new Color(1f, 0.9f, 0.45f, 1f), 6, 0.45f, 0.25f);
     }
 
     public static void 播放黑暗增伤特效(Vector3 位置)
     {
+        播放圆环扩散特效(位置, new Color(0.45f, 0.1f, 0.6f, 0.95f), new Color(0.2f, 0f, 0.35f, 0f), 0.05f, 0.9f, 0.28f, 18);
+        播放闪光核心特效(位置, new Color(0.6f, 0.2f, 0.8f, 1f), 0.22f, 0.22f);
+        播放碎片粒子特效(位置, new Color(0.4f, 0.05f, 0.55f, 1f), 6, 0.5f, 0.32f);
     }
 
     public static void 播放物理增伤特效(Vector3 位置)
     {
+        播放圆环扩散特效(位置, new Color(0.9f, 0.88f, 0.82f, 0.9f), new Color(0.6f, 0.58f, 0.55f, 0f), 0.05f, 0.8f, 0.22f, 18);
+        播放碎片粒子特效(位置, new Color(0.95f, 0.92f, 0.85f, 1f), 6, 0.55f, 0.28f);
     }
 
     public static void 播放魔法增伤特效(Vector3 位置)
     {
+        播放圆环扩散特效(位置, new Color(0.4f, 0.6f, 1f, 0.95f), new Color(0.55f, 0.25f, 1f, 0f), 0.05f, 0.9f, 0.26f, 18);
+        播放闪光核心特效(位置, new Color(0.7f, 0.75f, 1f, 1f), 0.22f, 0.2f);
+        播放螺旋光环特效(位置, new Color(0.55f, 0.5f, 1f, 1f), 0.08f, 0.6f, 0.3f);
     }
 
     public static void 播放移速增伤特效(Vector3 位置)
     {
+        播放圆环扩散特效(位置, new Color(0.35f, 1f, 0.85f, 0.9f), new Color(0.1f, 0.8f, 0.6f, 0f), 0.05f, 0.8f, 0.22f, 18);
+        播放碎片粒子特效(位置, new Color(0.5f, 1f, 0.9f, 1f), 5, 0.6f, 0.26f);
     }
 
     #endregion

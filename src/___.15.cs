@@ -158,6 +158,15 @@ public class 血族亲王套装 : 套装效果
 
     private void 生成吸血鬼光环()
     {
+        移除吸血鬼光环();
+        if (释放人 == null) return;
+
+        StartCoroutine(进入形态闪光(释放人.transform.position));
+
+        // 光环跟随释放人，持续到形态结束；到期由 更新状态 移除
+        当前光环实例 = AffixVFXHelper.创建统一特效容器("血族光环", 释放人.transform.position, 释放人.transform);
+        if (当前光环实例 == null) return;
+        当前光环实例.AddComponent<血族光环控制>().初始化(形态持续时间);
     }
 
     private void 移除吸血鬼光环()

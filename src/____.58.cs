@@ -141,7 +141,40 @@ public class 恶魔套装 : 套装效果
 
     private void 创建恶魔特效()
     {
+        移除恶魔特效();
+        if (释放人 == null) return;
 
+        // 跟随释放人的统一特效容器；特效屏蔽时为 null
+        恶魔特效 = AffixVFXHelper.创建统一特效容器("恶魔状态特效", 释放人.transform.position, 释放人.transform);
+        if (恶魔特效 == null) return;
+
+        GameObject 粒子预制体 = 获取恶魔粒子预制体();
+        if (粒子预制体 != null)
+        {
+            Instantiate(粒子预制体, 恶魔特效.transform, false);
+        }
+
+        // 暗红光环，脉冲缩放
+        GameObject 光环 = new GameObject("恶魔光环");
+        光环.transform.SetParent(恶魔特效.transform, false);
+        SpriteRenderer 光环渲染 = 光环.AddComponent<SpriteRenderer>();
+        光环渲染.sprite = 创建圆形精灵();
+        光环渲染.color = new Color(0.7f, 0f, 0.05f, 0.2f);
+        光环渲染.sortingOrder = 9;
+        光环.AddComponent<恶魔光环脉冲>();
+
+        // 黑烟：四团环绕
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject 烟雾 = new GameObject("恶魔烟雾");
+            烟雾.transform.SetParent(恶魔特效.transform, false);
+            烟雾.transform.localScale = Vector3.one * 0.8f;
+            SpriteRenderer sr = 烟雾.AddComponent<SpriteRenderer>();
+            sr.sprite = 创建烟雾精灵();
+            sr.color = new Color(0.18f, 0f, 0.05f, 0.6f);
+            sr.sortingOrder = 10;
+            烟雾.AddComponent<恶魔烟雾环绕>().初始化(90f * i, 0.3f, 60f);
+        }
     }
 
     /// <summary>

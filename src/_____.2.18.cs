@@ -202,6 +202,38 @@ public class 圣盾特效控制 : MonoBehaviour
 
     private void 创建圣盾视觉()
     {
+        // 圣盾光环：环形十字，缓慢旋转
+        圣盾光环 = new GameObject("圣盾光环");
+        圣盾光环.transform.SetParent(transform, false);
+        圣盾光环.transform.localScale = Vector3.one * 0.8f;
+        SpriteRenderer 光环渲染 = 圣盾光环.AddComponent<SpriteRenderer>();
+        光环渲染.sprite = 创建圣盾精灵();
+        光环渲染.color = new Color(1f, 0.88f, 0.35f, 0.75f);
+        光环渲染.sortingOrder = 12;
+        圣盾光环.AddComponent<圣盾旋转>();
+
+        // 圣光柱：柔光，反向旋转
+        圣光柱 = new GameObject("圣光柱");
+        圣光柱.transform.SetParent(transform, false);
+        圣光柱.transform.localScale = new Vector3(2.5f, 6f, 1f);
+        SpriteRenderer 光柱渲染 = 圣光柱.AddComponent<SpriteRenderer>();
+        光柱渲染.sprite = 创建圆形精灵();
+        光柱渲染.color = new Color(1f, 0.95f, 0.6f, 0.35f);
+        光柱渲染.sortingOrder = 11;
+        圣光柱.AddComponent<圣光旋转>();
+
+        // 圣光粒子：四颗绕目标上升
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject 粒子 = new GameObject("圣光粒子");
+            粒子.transform.SetParent(transform, false);
+            粒子.transform.localScale = Vector3.one * 0.5f;
+            SpriteRenderer sr = 粒子.AddComponent<SpriteRenderer>();
+            sr.sprite = 创建圆形精灵();
+            sr.color = new Color(1f, 0.92f, 0.5f, 0.7f);
+            sr.sortingOrder = 13;
+            粒子.AddComponent<圣光粒子上升>().初始化(90f * i, 0.25f);
+        }
     }
 
     void Update()

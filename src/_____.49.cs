@@ -40,6 +40,13 @@ public class 吸血鬼套装 : 套装效果
 
     void 确保显示光环()
     {
+        if (_光环实例 != null || 释放人 == null) return;
+
+        // 跟随穿戴者的统一特效容器；特效屏蔽时为 null，不显示光环
+        _光环实例 = AffixVFXHelper.创建统一特效容器("吸血鬼光环", 释放人.transform.position, 释放人.transform);
+        if (_光环实例 == null) return;
+        _光环实例.AddComponent<吸血鬼套装光环控制>().初始化();
+        AffixVFXHelper.播放吸血鬼套装激活特效(释放人.transform.position);
     }
 
     void 移除光环()

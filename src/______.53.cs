@@ -39,6 +39,34 @@ public class 邪恶法阵特效 : MonoBehaviour
 
     private void 创建法阵视觉()
     {
+        // 预制体粒子（资源存在时叠加在法阵上）
+        GameObject 粒子预制体 = 获取法阵粒子预制体();
+        if (粒子预制体 != null)
+        {
+            Instantiate(粒子预制体, transform, false);
+        }
+
+        // 法阵图案：十字光圈，缓慢旋转
+        法阵图案 = new GameObject("法阵图案");
+        法阵图案.transform.SetParent(transform, false);
+        var 图案渲染 = 法阵图案.AddComponent<SpriteRenderer>();
+        图案渲染.sprite = 创建法阵精灵();
+        图案渲染.color = new Color(0.55f, 0.1f, 0.75f, 0.8f);
+        图案渲染.sortingOrder = 4;
+        法阵图案.AddComponent<法阵旋转>();
+
+        // 暗影粒子：六颗环绕法阵漂移
+        for (int i = 0; i < 6; i++)
+        {
+            var 暗影 = new GameObject("暗影粒子");
+            暗影.transform.SetParent(transform, false);
+            暗影.transform.localScale = Vector3.one * 0.35f;
+            var sr = 暗影.AddComponent<SpriteRenderer>();
+            sr.sprite = 创建圆形精灵();
+            sr.color = new Color(0.3f, 0f, 0.45f, 0.7f);
+            sr.sortingOrder = 5;
+            暗影.AddComponent<暗影粒子漂移>().初始化(60f * i, 0.3f, 45f);
+        }
     }
 
     private void Update()

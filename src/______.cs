@@ -843,6 +843,46 @@ using UnityEngine.UI;
 
         private void 应用品质文本材质(int 品质)
         {
+            if (品质文本 == null)
+            {
+                return;
+            }
+
+            // The font material is copied once per panel so the outline and glow do not change
+            // every text that shares the font. Without a font material the text takes the plain
+            // quality text colour instead.
+            if (品质文本材质 == null && 品质文本.fontSharedMaterial != null)
+            {
+                品质文本材质 = new Material(品质文本.fontSharedMaterial);
+                品质文本材质.name = "品质文本动态材质";
+            }
+
+            if (品质文本材质 == null)
+            {
+                品质文本.enableVertexGradient = false;
+                品质文本.color = 获取品质文字颜色(品质);
+                return;
+            }
+
+            if (品质文本.fontSharedMaterial != 品质文本材质)
+            {
+                品质文本.fontSharedMaterial = 品质文本材质;
+            }
+
+            // Same 0..1 scale as the background: quality 1 gives 0 and quality 7 gives 1.
+            float 强度系数 = Mathf.Clamp01((品质 - 1) / 6f);
+            // White vertex colour so it does not darken the gradient.
+            品质文本.color = Color.white;
+            品质文本.enableVertexGradient = true;
+            Color 顶部 = 获取品质文字顶部颜色(品质);
+            Color 底部 = 获取品质文字底部颜色(品质);
+            品质文本.colorGradient = new VertexGradient(顶部, 顶部, 底部, 底部);
+            品质文本材质.SetColor("_FaceColor", 获取品质文字颜色(品质));
+            品质文本材质.SetColor("_OutlineColor", 获取品质文字描边颜色(品质));
+            品质文本材质.SetFloat("_OutlineWidth", Mathf.Lerp(0.15f, 0.25f, 强度系数));
+            品质文本材质.EnableKeyword("GLOW_ON");
+            品质文本材质.SetColor("_GlowColor", 获取品质文字发光颜色(品质));
+            品质文本材质.SetFloat("_GlowPower", Mathf.Lerp(0.1f, 0.45f, 强度系数));
         }
 
         /// <summary>

@@ -994,6 +994,25 @@ public class 锻造工具包 : MonoBehaviour
 
     private void 绑定按钮事件()
     {
+        // This runs on every state refresh, so each listener is removed before it is added and
+        // one click calls its handler once.
+        if (开始合成按钮 != null)
+        {
+            开始合成按钮.onClick.RemoveListener(click_合成);
+            开始合成按钮.onClick.AddListener(click_合成);
+        }
+
+        if (自动合成按钮 != null)
+        {
+            自动合成按钮.onClick.RemoveListener(click_自动合成);
+            自动合成按钮.onClick.AddListener(click_自动合成);
+        }
+
+        if (停止按钮 != null)
+        {
+            停止按钮.onClick.RemoveListener(click_停止);
+            停止按钮.onClick.AddListener(click_停止);
+        }
     }
 
     private void 更新自动合成按钮状态()

@@ -398,4 +398,27 @@ public partial class ItemsTests
         Assert.Null(槽1.材料);
         Assert.Null(槽2.材料);
     }
+
+    [Fact]
+    public void 锻造工具包的自动合成按钮点击切换开关()
+    {
+        新背包(1);
+        var 包 = 新锻造工具包();
+        var 按钮go = new GameObject("自动合成", typeof(RectTransform));
+        按钮go.AddComponent<UnityEngine.UI.Image>();
+        按钮go.AddComponent<UnityEngine.UI.Button>();
+        按钮go.transform.SetParent(包.transform);
+        var 勾 = new GameObject("勾");
+        勾.transform.SetParent(按钮go.transform);
+        包.gameObject.SetActive(false);
+        包.gameObject.SetActive(true);            // OnEnable finds the button by its path and binds it
+        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        Engine.Step();
+        Assert.False(勾.activeSelf);
+        UnityEngine.EventSystems.EventSystem.current.Click(按钮go);
+        Assert.True(勾.activeSelf);
+        // Each refresh binds again; one click still toggles once.
+        UnityEngine.EventSystems.EventSystem.current.Click(按钮go);
+        Assert.False(勾.activeSelf);
+    }
 }
