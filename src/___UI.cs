@@ -302,6 +302,10 @@ public class 锻造台UI : MonoBehaviour
 
 	public void 鼠标离开献祭装备按钮()
 	{
+		if (层级.Instance != null && 层级.Instance.小提示框 != null)
+		{
+			层级.Instance.小提示框.SetActive(false);
+		}
 	}
 
 	private void 刷新自动锻造按钮状态(bool 强制刷新 = false)

@@ -48,8 +48,7 @@ public class 技能图标UI : MonoBehaviour
     }
     public void 鼠标进入()
     {
-       
-    
+        开始显示();
     }
     public void 开始显示()
     {

@@ -28,8 +28,13 @@ public class 图鉴base : MonoBehaviour
     }
     public void 鼠标进入()
     {
+        if (图鉴UI.instance == null || 图鉴UI.instance.图鉴提示框 == null) return;
+        图鉴UI.instance.图鉴提示框.SetActive(true);
+        刷新提示框();
     }
     public void 鼠标离开()
     {
+        if (图鉴UI.instance == null || 图鉴UI.instance.图鉴提示框 == null) return;
+        图鉴UI.instance.图鉴提示框.SetActive(false);
     }
 }

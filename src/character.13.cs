@@ -465,6 +465,16 @@ public partial class character : CharacterBase
 
     public void 更新血怒觉醒加成()
     {
+        // 只累计仍生效的血怒觉醒 buff（正在销毁的已先停用）
+        float 总加成 = 0f;
+        if (buff != null)
+        {
+            foreach (血怒觉醒_buff b in buff.GetComponentsInChildren<血怒觉醒_buff>())
+            {
+                if (b.isActiveAndEnabled) 总加成 += b.提升数值;
+            }
+        }
+        血怒觉醒总加成 = 总加成;
     }
 
 

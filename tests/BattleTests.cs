@@ -708,4 +708,25 @@ public class BattleTests : GameTest
         Assert.True(短 == null);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void 血怒觉醒buff消失后总加成只剩生效的()
+    {
+        var 英雄 = BattleTests.英雄();
+        Engine.Step();
+        血怒觉醒_buff 挂(float 值)
+        {
+            var go = new GameObject("血怒觉醒");
+            go.transform.SetParent(英雄.buff);
+            var b = go.AddComponent<血怒觉醒_buff>();
+            b.提升数值 = 值; b.持续时间 = 100f; b.isDebuff = false; b.释放角色 = 英雄; b.触发角色 = 英雄;
+            return b;
+        }
+        var 甲 = 挂(0.3f);
+        挂(0.2f);
+        Engine.Step();
+        UnityEngine.Object.Destroy(甲.gameObject);
+        Engine.Step();
+        Assert.Equal(0.2f, 英雄.血怒觉醒总加成, 3);
+    }
 }

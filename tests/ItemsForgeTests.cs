@@ -398,4 +398,18 @@ public partial class ItemsTests
         Assert.Null(槽1.材料);
         Assert.Null(槽2.材料);
     }
+
+    [Fact]
+    public void 献祭装备按钮未解锁_悬停显示小提示_离开隐藏()
+    {
+        var 层 = new GameObject("层级").AddComponent<层级>();
+        层.小提示框 = new GameObject("小提示框");
+        new GameObject("文本").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(层.小提示框.transform);
+        层.小提示框.SetActive(false);
+        var 台 = 新锻造台(out _);
+        台.鼠标进入献祭装备按钮();
+        Assert.True(层.小提示框.activeSelf);
+        台.鼠标离开献祭装备按钮();
+        Assert.False(层.小提示框.activeSelf);
+    }
 }

@@ -325,4 +325,19 @@ public class UiTests : GameTest
         Assert.False(管理.应用幻化(英雄, 幻化("幻化_白毛修女", character.职业.牧师)));
         Assert.False(记录.使用幻化);
     }
+
+    [Fact]
+    public void 图鉴项悬停显示图鉴提示框_离开隐藏()
+    {
+        var ui = new GameObject("图鉴UI");
+        ui.SetActive(false);
+        图鉴UI.instance = ui.AddComponent<图鉴UI>();
+        图鉴UI.instance.图鉴提示框 = new GameObject("图鉴提示框");
+        图鉴UI.instance.图鉴提示框.SetActive(false);
+        var 项 = new GameObject("图鉴_剑").AddComponent<图鉴base>();
+        项.鼠标进入();
+        Assert.True(图鉴UI.instance.图鉴提示框.activeSelf);
+        项.鼠标离开();
+        Assert.False(图鉴UI.instance.图鉴提示框.activeSelf);
+    }
 }

@@ -3475,6 +3475,20 @@ namespace 家园系统
 
         public void 应用建筑增益到资源()
         {
+            if (GamePlay.Instance == null || GamePlay.Instance.资源 == null) return;
+            // 宠物数量与 GamePlay 初始化同算法；情绪价值上限：基础 200 + 情绪上限建筑的增益
+            int 情绪上限加成 = 0;
+            float 情绪上限倍率 = 0f;
+            foreach (建筑槽 槽 in _建筑槽列表)
+            {
+                if (槽 == null || 槽.当前状态 != 建筑状态枚举.已修建) continue;
+                建筑配置 cfg = 槽.获取配置();
+                if (cfg == null || cfg.增益属性 != 增益属性枚举.情绪价值上限) continue;
+                情绪上限加成 += Mathf.Max(0, 槽.获取增益整数());
+                情绪上限倍率 += Mathf.Max(0f, 槽.获取增益浮点());
+            }
+            GamePlay.Instance.资源.情绪价值上限 = character.安全四舍五入到Int((200 + 情绪上限加成) * (1d + 情绪上限倍率));
+            GamePlay.Instance.资源.宠物数量 = TalentEffectHelper.计算出战角色宠物基础上限();
         }
 
         public bool 有足够水资源()
