@@ -16,6 +16,9 @@ public abstract class GameTest : IDisposable
         数据目录 = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable(Application.DataFolderVariable, 数据目录);
         Engine.Reset();
+        // A quit is once a process; the tests run many in one.
+        typeof(应用退出守卫).GetProperty("是否正在退出").SetValue(null, false);
+        Steamworks.SteamStandIn.Reset();
     }
 
     public void Dispose()
