@@ -11,36 +11,6 @@ public class BattleTests : GameTest
 {
     // ---- the scene (no scenes here: built as the main scene holds it) ----
 
-    static void 填充(Component c)
-    {
-        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-        {
-            if (f.GetValue(c) is UnityEngine.Object o && o != null) continue;
-            if (f.FieldType == typeof(GameObject))
-                f.SetValue(c, new GameObject(f.Name));
-            else if (f.FieldType == typeof(Transform))
-                f.SetValue(c, new GameObject(f.Name).transform);
-            else if (f.FieldType == typeof(TextMeshProUGUI))
-                f.SetValue(c, new GameObject(f.Name).AddComponent<TextMeshProUGUI>());
-            else if (f.FieldType == typeof(UnityEngine.UI.Image))
-                f.SetValue(c, new GameObject(f.Name).AddComponent<UnityEngine.UI.Image>());
-            else if (f.FieldType == typeof(System.Collections.Generic.List<GameObject>) && f.GetValue(c) == null)
-                f.SetValue(c, new System.Collections.Generic.List<GameObject>());
-        }
-    }
-
-    /// An inactive object with T on it, its fields filled, then woken (Awake runs on activation).
-    static T 造<T>(Action<T> 设置 = null) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        填充(c);
-        设置?.Invoke(c);
-        go.SetActive(true);
-        return c;
-    }
-
     protected readonly 层级 场景;
     protected readonly GamePlay 游戏;
 

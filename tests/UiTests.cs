@@ -13,33 +13,6 @@ public class UiTests : GameTest
 {
     // ---- the scene (no scenes here: built as the main scene holds it) ----
 
-    static void 填充(Component c)
-    {
-        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-        {
-            if (f.GetValue(c) is UnityEngine.Object o && o != null) continue;
-            if (f.FieldType == typeof(GameObject))
-                f.SetValue(c, new GameObject(f.Name));
-            else if (f.FieldType == typeof(Transform))
-                f.SetValue(c, new GameObject(f.Name).transform);
-            else if (f.FieldType == typeof(TextMeshProUGUI))
-                f.SetValue(c, new GameObject(f.Name).AddComponent<TextMeshProUGUI>());
-            else if (f.FieldType == typeof(Image))
-                f.SetValue(c, new GameObject(f.Name).AddComponent<Image>());
-        }
-    }
-
-    static T 造<T>(Action<T> 设置 = null) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        填充(c);
-        设置?.Invoke(c);
-        go.SetActive(true);
-        return c;
-    }
-
     /// The hub (层级) and GamePlay, as the main scene holds them.
     static void 造游戏(Action<层级> 设置 = null)
     {
