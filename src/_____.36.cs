@@ -828,10 +828,49 @@ public partial class 存档 : MonoBehaviour
 
     private void 刷新排队写入操作()
     {
+        // 取出排队的写入操作，一次写入主存档；写盘失败时放回队首，保持原有顺序
+        List<Action<ES3File>> list;
+        lock (_待保存操作)
+        {
+            if (_待保存操作.Count == 0) { return; }
+            list = new List<Action<ES3File>>(_待保存操作);
+            _待保存操作.Clear();
+        }
+        try
+        {
+            安全写入存档(file =>
+            {
+                foreach (Action<ES3File> action in list)
+                {
+                    try { action(file); } catch { }
+                }
+            });
+        }
+        catch
+        {
+            lock (_待保存操作)
+            {
+                _待保存操作.InsertRange(0, list);
+            }
+            throw;
+        }
     }
 
+    /// <summary>
+    /// 排队写入：场景中有存档对象时随下一次保存（或刷新排队写入）一起写盘，没有时立即安全写入
+    /// </summary>
     public static void 排队保存(System.Action<ES3File> 写入操作)
     {
+        if (写入操作 == null) { return; }
+        if (层级.Instance == null || 层级.Instance.存档 == null)
+        {
+            安全写入存档(写入操作);
+            return;
+        }
+        lock (_待保存操作)
+        {
+            _待保存操作.Add(写入操作);
+        }
     }
 
     /// <summary>
@@ -908,6 +947,13 @@ public partial class 存档 : MonoBehaviour
         }
     }
     public void 保存游戏() {
+        // 读档中与读档后保护期内不写盘，内存中的改动由之后的自动保存写入
+        if (!允许存档 || _读档阶段中 || 处于读档后性能保护期(读档后延迟保存保护秒))
+        {
+            return;
+        }
+        this._强制同步保存 = false;
+        this.执行保存游戏();
     }
 
     private void 备份存档文件()

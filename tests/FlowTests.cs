@@ -191,15 +191,15 @@ public partial class FlowTests : GameTest
     // ---- settings ----
 
     [Fact]
-    public void 设置_点屏蔽特效_自动存档写入_重启后仍生效()
+    public void 设置_点屏蔽特效_立即存档_重启后仍生效()
     {
         存档 s = 造存档场景();
         进入战斗(s);
         s.设置.Click_屏蔽特效();
         Assert.True(设置UI.特效已屏蔽);
 
-        // The buttons' own save call does nothing; the battle screen's autosave writes it.
-        Assert.True(Engine.RunUntil(() => ES3.KeyExists("SaveS") && ES3.Load<系统存档类>("SaveS").屏蔽特效, 60 * 15));
+        // The button's own save writes it at once, without waiting for the autosave.
+        Assert.True(ES3.Load<系统存档类>("SaveS").屏蔽特效);
 
         Engine.Reset();
         设置UI.特效已屏蔽 = false;
@@ -242,6 +242,34 @@ public partial class FlowTests : GameTest
         s.Click_存档0();
         Assert.Equal(0, GamePlay.Instance.金币);
         Assert.False(层级.Instance.战斗画面.activeSelf);
+    }
+
+    [Fact]
+    public void 存档_读档后保护期内的保存请求不写盘()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        存档.最近读档完成时间 = Time.realtimeSinceStartup; // a load has just finished
+        s.设置.Click_屏蔽特效();
+        Assert.False(ES3.KeyExists("Save0"));
+    }
+
+    [Fact]
+    public void 图鉴_有存档系统时解锁排队_退出时写盘()
+    {
+        造存档场景();
+        图鉴管理器.Instance = null;
+        new GameObject("图鉴管理器").AddComponent<图鉴管理器>();
+        Engine.Step();
+        EquipBase 剑 = new GameObject("剑").AddComponent<EquipBase>();
+        剑.装备名字 = "旅者之剑";
+        图鉴解锁触发器.触发装备解锁(剑.gameObject);
+        Assert.False(ES3.KeyExists("图鉴_已解锁装备")); // queued for the next save
+
+        // At the title no slot is saved on quitting, but the queued writes are.
+        Application.Quit();
+        Engine.Step();
+        Assert.Contains("旅者之剑", ES3.Load<System.Collections.Generic.List<string>>("图鉴_已解锁装备"));
     }
 
     // ---- quitting ----

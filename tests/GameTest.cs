@@ -16,6 +16,10 @@ public abstract class GameTest : IDisposable
         数据目录 = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable(Application.DataFolderVariable, 数据目录);
         Engine.Reset();
+        // The save class's queue of pending writes and the quit guard are static: each test starts
+        // as a fresh process (a quit left behind would keep Steam from starting in the next test).
+        ((System.Collections.IList)typeof(存档).GetField("_待保存操作", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+        typeof(应用退出守卫).GetProperty(nameof(应用退出守卫.是否正在退出)).SetValue(null, false);
     }
 
     public void Dispose()
