@@ -17,7 +17,7 @@ public partial class FlowTests : GameTest
         foreach (string n in 字段)
         {
             FieldInfo f = c.GetType().GetField(n);
-            MethodInfo m = typeof(FlowTests).GetMethod(nameof(造), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(f.FieldType);
+            MethodInfo m = typeof(GameTest).GetMethod(nameof(造), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(f.FieldType);
             f.SetValue(c, m.Invoke(null, new object[] { null }));
         }
     }
