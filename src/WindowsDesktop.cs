@@ -30,9 +30,6 @@ public class GlobalInput : MonoBehaviour
     [DllImport("user32.dll")]
     private static extern bool ShowWindow(System.IntPtr hWnd, int nCmdShow);
 
-    [DllImport("user32.dll")]
-    private static extern System.IntPtr GetActiveWindow();
-
     private void Awake()
     {
         if (Instance != null && Instance != this)
@@ -116,7 +113,7 @@ public class GlobalInput : MonoBehaviour
         // 隐藏后的窗口不再是进程主窗口，所以句柄在隐藏前记下。
         if (!_窗口已隐藏)
         {
-            _窗口句柄 = 获取窗口句柄();
+            _窗口句柄 = WindowTransparent.获取窗口句柄();
         }
         if (_窗口句柄 == System.IntPtr.Zero)
         {
@@ -139,26 +136,6 @@ public class GlobalInput : MonoBehaviour
             _隐藏时已静音 = false;
             声音.设置全局静音(false);
         }
-    }
-
-    private System.IntPtr 获取窗口句柄()
-    {
-        System.IntPtr 句柄 = System.IntPtr.Zero;
-        try
-        {
-            句柄 = System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle;
-        }
-        catch { }
-
-        if (句柄 == System.IntPtr.Zero)
-        {
-            try
-            {
-                句柄 = GetActiveWindow();
-            }
-            catch { }
-        }
-        return 句柄;
     }
 }
 
@@ -253,7 +230,7 @@ public class WindowTransparent : MonoBehaviour
             SWP_NOMOVE | SWP_NOSIZE | SWP_NOZORDER | SWP_NOACTIVATE | SWP_FRAMECHANGED);
     }
 
-    private System.IntPtr 获取窗口句柄()
+    internal static System.IntPtr 获取窗口句柄()
     {
         System.IntPtr 句柄 = System.IntPtr.Zero;
         try
