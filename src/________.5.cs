@@ -735,31 +735,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
             额外增幅 += 父技能引用.临时伤害倍率 - 1f;
         }
 
-        if (父技能引用 != null && 释放者.类型 == character.角色类型.玩家)
-        {
-            额外增幅 += TalentEffectHelper.获取技能伤害加成(释放者, 父技能引用.技能名);
-            额外增幅 += TalentEffectHelper.获取精确施法伤害加成(释放者);
-        }
-        额外增幅 += TalentEffectHelper.获取血怒伤害加成(释放者);
-        额外增幅 += TalentEffectHelper.获取圣光守护加成(释放者);
-        额外增幅 += TalentEffectHelper.获取剑意加成(释放者);
-        额外增幅 += TalentEffectHelper.获取双持专精加成(释放者);
-        额外增幅 += TalentEffectHelper.获取酸液伤害加成(释放者);
-        额外增幅 += TalentEffectHelper.获取催化增伤(释放者);
-        额外增幅 += TalentEffectHelper.获取兽王嘶吼伤害加成(释放者);
-        额外增幅 += TalentEffectHelper.获取天启伤害加成(释放者);
-
-        if (目标 != null)
-        {
-            额外增幅 += TalentEffectHelper.获取碎颅加成(释放者, 目标);
-            额外增幅 += TalentEffectHelper.获取死亡连射低血加成(释放者, 目标);
-            额外增幅 += TalentEffectHelper.获取鹰眼远距伤害加成(释放者, 目标);
-            额外增幅 += TalentEffectHelper.获取处决加成(释放者, 目标);
-            额外增幅 += TalentEffectHelper.获取燃爆增伤(释放者, 目标);
-            额外增幅 += TalentEffectHelper.获取神罚增伤(释放者, 目标);
-            额外增幅 += TalentEffectHelper.获取审判增伤(释放者, 目标);
-            额外增幅 += TalentEffectHelper.获取处决印增伤(释放者, 目标);
-        }
+        额外增幅 += TalentEffectHelper.获取天赋前置增伤(释放者, 父技能引用, 目标);
 
         if (释放者.类型 == character.角色类型.玩家 &&
             释放者.角色职业 == character.职业.雷法师 &&

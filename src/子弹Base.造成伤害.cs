@@ -455,31 +455,7 @@ public partial class 子弹Base : MonoBehaviour
             额外增幅 += 父技能.临时伤害倍率 - 1f;
         }
 
-        if (父技能 != null && 释放人.类型 == character.角色类型.玩家)
-        {
-            额外增幅 += TalentEffectHelper.获取技能伤害加成(释放人, 父技能.技能名);
-            额外增幅 += TalentEffectHelper.获取精确施法伤害加成(释放人);
-        }
-        额外增幅 += TalentEffectHelper.获取血怒伤害加成(释放人);
-        额外增幅 += TalentEffectHelper.获取圣光守护加成(释放人);
-        额外增幅 += TalentEffectHelper.获取剑意加成(释放人);
-        额外增幅 += TalentEffectHelper.获取双持专精加成(释放人);
-        额外增幅 += TalentEffectHelper.获取酸液伤害加成(释放人);
-        额外增幅 += TalentEffectHelper.获取催化增伤(释放人);
-        额外增幅 += TalentEffectHelper.获取兽王嘶吼伤害加成(释放人);
-        额外增幅 += TalentEffectHelper.获取天启伤害加成(释放人);
-
-        if (目标 != null)
-        {
-            额外增幅 += TalentEffectHelper.获取碎颅加成(释放人, 目标);
-            额外增幅 += TalentEffectHelper.获取死亡连射低血加成(释放人, 目标);
-            额外增幅 += TalentEffectHelper.获取鹰眼远距伤害加成(释放人, 目标);
-            额外增幅 += TalentEffectHelper.获取处决加成(释放人, 目标);
-            额外增幅 += TalentEffectHelper.获取燃爆增伤(释放人, 目标);
-            额外增幅 += TalentEffectHelper.获取神罚增伤(释放人, 目标);
-            额外增幅 += TalentEffectHelper.获取审判增伤(释放人, 目标);
-            额外增幅 += TalentEffectHelper.获取处决印增伤(释放人, 目标);
-        }
+        额外增幅 += TalentEffectHelper.获取天赋前置增伤(释放人, 父技能, 目标);
 
         // 雷法师的雷电领域与球状闪电：1级 +1.4，随技能等级成长。
         if (释放人.类型 == character.角色类型.玩家 &&
