@@ -802,10 +802,10 @@ public static partial class TalentEffectHelper
     /// <param name="技能名">技能名</param>
     /// <returns>伤害加成比例</returns>
     /// <summary>
-    /// 伤害结算前置倍率里的天赋部分（子弹与雷电领域共用）：技能与精确施法、各常驻增伤天赋，
-    /// 以及依目标而定的增伤天赋。
+    /// 伤害结算前置倍率里子弹与雷电领域共用的部分：技能与精确施法、各常驻与依目标而定的增伤天赋，
+    /// 农夫套、战争号角、狙击姿态、暗影突袭、副手词条、魔法增幅与文档条件增伤。
     /// </summary>
-    public static float 获取天赋前置增伤(character 释放者, SkillBase 技能, character 目标)
+    public static float 获取通用前置伤害加成(character 释放者, SkillBase 技能, character 目标, bool 是魔法伤害)
     {
         float 额外增幅 = 0f;
         if (技能 != null && 释放者.类型 == character.角色类型.玩家)
@@ -832,6 +832,50 @@ public static partial class TalentEffectHelper
             额外增幅 += 获取神罚增伤(释放者, 目标);
             额外增幅 += 获取审判增伤(释放者, 目标);
             额外增幅 += 获取处决印增伤(释放者, 目标);
+        }
+
+        if (释放者.类型 == character.角色类型.玩家 && Time.time <= 释放者.农夫套增伤结束时间)
+        {
+            额外增幅 += 0.25f;
+        }
+
+        if (Time.time <= 释放者.战争号角增伤结束时间 && 释放者.战争号角增伤倍率 > 0f)
+        {
+            额外增幅 += 释放者.战争号角增伤倍率;
+        }
+
+        if (技能 != null &&
+            (技能.攻击距离 == SkillBase.距离.远程 ||
+             技能.攻击距离 == SkillBase.距离.全屏))
+        {
+            额外增幅 += 获取狙击姿态伤害加成(释放者);
+        }
+
+        if (目标 != null && 天赋管理器.Instance != null && 目标存在诅咒(目标))
+        {
+            int 暗影突袭点数 = 天赋管理器.Instance.获取天赋点数(释放者, "node_41_sh_shadow_step");
+            if (暗影突袭点数 > 0)
+            {
+                额外增幅 += 暗影突袭点数 * 0.1f;
+            }
+        }
+
+        if (副手词条管理器.Instance != null && 目标 != null)
+        {
+            额外增幅 += 副手词条管理器.Instance.检查金刚拳套(释放者, 目标);
+            额外增幅 += 副手词条管理器.Instance.检查冰霜法球_增伤(释放者, 目标);
+            额外增幅 += 副手词条管理器.Instance.检查神谕水晶(释放者, 目标);
+            额外增幅 += 副手词条管理器.Instance.检查奥术魔典(释放者, 技能);
+        }
+
+        if (是魔法伤害)
+        {
+            额外增幅 += 获取魔法增幅加成(释放者);
+        }
+
+        if (目标 != null)
+        {
+            额外增幅 += 获取文档条件伤害加成(释放者, 技能 != null ? 技能.技能名 : null, 目标);
         }
         return 额外增幅;
     }

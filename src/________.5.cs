@@ -735,7 +735,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
             额外增幅 += 父技能引用.临时伤害倍率 - 1f;
         }
 
-        额外增幅 += TalentEffectHelper.获取天赋前置增伤(释放者, 父技能引用, 目标);
+        额外增幅 += TalentEffectHelper.获取通用前置伤害加成(释放者, 父技能引用, 目标, 是魔法伤害);
 
         if (释放者.类型 == character.角色类型.玩家 &&
             释放者.角色职业 == character.职业.雷法师 &&
@@ -747,53 +747,6 @@ public class 雷电领域伤害控制 : MonoBehaviour
                 // pre-bonus damage by 2.4.
                 额外增幅 += 计算按技能等级成长增伤(1.4f, 父技能引用);
             }
-        }
-
-        if (释放者.类型 == character.角色类型.玩家 && Time.time <= 释放者.农夫套增伤结束时间)
-        {
-            额外增幅 += 0.25f;
-        }
-
-        if (Time.time <= 释放者.战争号角增伤结束时间 && 释放者.战争号角增伤倍率 > 0f)
-        {
-            额外增幅 += 释放者.战争号角增伤倍率;
-        }
-
-        if (父技能引用 != null &&
-            (父技能引用.攻击距离 == SkillBase.距离.远程 ||
-             父技能引用.攻击距离 == SkillBase.距离.全屏))
-        {
-            额外增幅 += TalentEffectHelper.获取狙击姿态伤害加成(释放者);
-        }
-
-        if (目标 != null && 天赋管理器.Instance != null && TalentEffectHelper.目标存在诅咒(目标))
-        {
-            int 暗影突袭点数 = 天赋管理器.Instance.获取天赋点数(释放者, "node_41_sh_shadow_step");
-            if (暗影突袭点数 > 0)
-            {
-                额外增幅 += 暗影突袭点数 * 每层范围加成;
-            }
-        }
-
-        if (副手词条管理器.Instance != null && 目标 != null)
-        {
-            额外增幅 += 副手词条管理器.Instance.检查金刚拳套(释放者, 目标);
-            额外增幅 += 副手词条管理器.Instance.检查冰霜法球_增伤(释放者, 目标);
-            额外增幅 += 副手词条管理器.Instance.检查神谕水晶(释放者, 目标);
-            额外增幅 += 副手词条管理器.Instance.检查奥术魔典(释放者, 父技能引用);
-        }
-
-        if (是魔法伤害)
-        {
-            额外增幅 += TalentEffectHelper.获取魔法增幅加成(释放者);
-        }
-
-        if (目标 != null)
-        {
-            额外增幅 += TalentEffectHelper.获取文档条件伤害加成(
-                释放者,
-                父技能引用 != null ? 父技能引用.技能名 : null,
-                目标);
         }
 
         return 额外增幅;

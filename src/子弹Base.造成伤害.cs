@@ -455,7 +455,7 @@ public partial class 子弹Base : MonoBehaviour
             额外增幅 += 父技能.临时伤害倍率 - 1f;
         }
 
-        额外增幅 += TalentEffectHelper.获取天赋前置增伤(释放人, 父技能, 目标);
+        额外增幅 += TalentEffectHelper.获取通用前置伤害加成(释放人, 父技能, 目标, 是魔法伤害);
 
         // 雷法师的雷电领域与球状闪电：1级 +1.4，随技能等级成长。
         if (释放人.类型 == character.角色类型.玩家 &&
@@ -466,49 +466,6 @@ public partial class 子弹Base : MonoBehaviour
             额外增幅 += 计算按技能等级成长增伤(1.4f, 父技能);
         }
 
-        if (释放人.类型 == character.角色类型.玩家 && Time.time <= 释放人.农夫套增伤结束时间)
-        {
-            额外增幅 += 0.25f;
-        }
-
-        if (Time.time <= 释放人.战争号角增伤结束时间 && 释放人.战争号角增伤倍率 > 0f)
-        {
-            额外增幅 += 释放人.战争号角增伤倍率;
-        }
-
-        if (父技能 != null &&
-            (父技能.攻击距离 == SkillBase.距离.远程 ||
-             父技能.攻击距离 == SkillBase.距离.全屏))
-        {
-            额外增幅 += TalentEffectHelper.获取狙击姿态伤害加成(释放人);
-        }
-
-        if (目标 != null && 天赋管理器.Instance != null && TalentEffectHelper.目标存在诅咒(目标))
-        {
-            int 暗影突袭点数 = 天赋管理器.Instance.获取天赋点数(释放人, "node_41_sh_shadow_step");
-            if (暗影突袭点数 > 0)
-            {
-                额外增幅 += 暗影突袭点数 * 0.1f;
-            }
-        }
-
-        if (副手词条管理器.Instance != null && 目标 != null)
-        {
-            额外增幅 += 副手词条管理器.Instance.检查金刚拳套(释放人, 目标);
-            额外增幅 += 副手词条管理器.Instance.检查冰霜法球_增伤(释放人, 目标);
-            额外增幅 += 副手词条管理器.Instance.检查神谕水晶(释放人, 目标);
-            额外增幅 += 副手词条管理器.Instance.检查奥术魔典(释放人, 父技能);
-        }
-
-        if (是魔法伤害)
-        {
-            额外增幅 += TalentEffectHelper.获取魔法增幅加成(释放人);
-        }
-
-        if (目标 != null)
-        {
-            额外增幅 += TalentEffectHelper.获取文档条件伤害加成(释放人, 父技能 != null ? 父技能.技能名 : null, 目标);
-        }
 
         // 火焰术士来源的伤害按技能追加增伤，目标燃烧时更高。
         if (是玩家火焰术士来源(释放人))
