@@ -512,7 +512,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
         基础伤害 = 计算领域暴击后伤害(目标, 基础伤害, out 是暴击);
         if (基础伤害 <= 0d) return;
 
-        float 最终伤害倍率加成 = 计算领域最终伤害倍率加成(目标, 是暴击);
+        float 最终伤害倍率加成 = 计算领域最终伤害倍率加成(释放者, 目标, 是暴击);
         // A bonus of -0.99 or lower is ignored and leaves damage unscaled. Above that, the
         // multiplier never drops below 0.01.
         if (最终伤害倍率加成 > -0.99f)
@@ -815,7 +815,8 @@ public class 雷电领域伤害控制 : MonoBehaviour
         return 当前伤害 * 总暴击伤害倍率;
     }
 
-    private float 计算领域最终伤害倍率加成(character 目标, bool 是暴击)
+    /// <summary>最终伤害倍率加成（雷电领域与子弹共用）。</summary>
+    internal static float 计算领域最终伤害倍率加成(character 释放者, character 目标, bool 是暴击)
     {
         if (释放者 == null) return 0f;
 

@@ -123,7 +123,7 @@ public partial class 子弹Base : MonoBehaviour
         当前伤害 = 计算暴击后伤害(伤害目标, 当前伤害, 是魔法伤害, out 是暴击);
 
         // ===== 最终倍率 =====
-        float 最终倍率加成 = 计算最终伤害倍率加成(伤害目标, 是暴击);
+        float 最终倍率加成 = 雷电领域伤害控制.计算领域最终伤害倍率加成(释放人, 伤害目标, 是暴击);
         if (最终倍率加成 > -0.99f)
         {
             当前伤害 *= Mathf.Max(0.01f, 1f + 最终倍率加成);
@@ -587,73 +587,6 @@ public partial class 子弹Base : MonoBehaviour
         TalentEffectHelper.尝试触发月神祝福返蓝(释放人);
         // 暴击直接乘以总暴击倍率（不是 1 + 倍率）。
         return 限制伤害到有限值(当前伤害 * 总暴击倍率);
-    }
-
-    private float 计算最终伤害倍率加成(character 目标, bool 是暴击)
-    {
-        if (释放人 == null)
-        {
-            return 0f;
-        }
-
-        float 倍率加成 = 0f;
-        if (释放人.魔法盾 &&
-            释放人.战技 != null &&
-            释放人.战技.技能名 == "魔法护盾")
-        {
-            倍率加成 += 计算按技能等级成长增伤(0.10f, 释放人.战技) + 释放人.战技.等级 * 0.02f;
-        }
-
-        if (释放人.类型 == character.角色类型.玩家)
-        {
-            // 高法力只取最高一档：80% +0.3，50% +0.2，30% +0.1。
-            if (释放人.true_maxMP > 0L)
-            {
-                if (释放人.true_mp >= 释放人.true_maxMP * 0.8f) 倍率加成 += 0.3f;
-                else if (释放人.true_mp >= 释放人.true_maxMP * 0.5f) 倍率加成 += 0.2f;
-                else if (释放人.true_mp >= 释放人.true_maxMP * 0.3f) 倍率加成 += 0.1f;
-            }
-
-            if (是暴击)
-            {
-                float 狂热倍率 = TalentEffectHelper.获取狂热加成(释放人, true);
-                if (狂热倍率 > 0f) 倍率加成 += 狂热倍率;
-            }
-
-            float 战旗增伤 = TalentEffectHelper.获取战旗伤害加成(释放人);
-            if (战旗增伤 > 0f) 倍率加成 += 战旗增伤;
-
-            if (饰品词条管理器.Instance != null)
-            {
-                float 命运骰子倍率 = 饰品词条管理器.Instance.检查命运骰子(释放人);
-                if (Mathf.Abs(命运骰子倍率 - 1f) > 0.0001f)
-                {
-                    倍率加成 += 命运骰子倍率 - 1f;
-                }
-
-                float 刺客印记倍率 = 饰品词条管理器.Instance.检查刺客印记(释放人, 目标);
-                if (Mathf.Abs(刺客印记倍率 - 1f) > 0.0001f)
-                {
-                    倍率加成 += 刺客印记倍率 - 1f;
-                }
-
-                float 狂怒增伤 = 饰品词条管理器.Instance.检查狂怒之戒(释放人);
-                if (狂怒增伤 > 0f) 倍率加成 += 狂怒增伤;
-
-                float 虚空增伤 = 饰品词条管理器.Instance.检查虚空之眼(释放人, 目标);
-                if (虚空增伤 > 0f) 倍率加成 += 虚空增伤;
-            }
-
-            if (目标 != null)
-            {
-                float 破甲增伤 = TalentEffectHelper.获取破甲增伤(目标);
-                if (破甲增伤 > 0f) 倍率加成 += 破甲增伤;
-            }
-
-            if (TalentEffectHelper.是否杀伐激活(释放人)) 倍率加成 += 0.3f;
-        }
-
-        return 倍率加成;
     }
 
     /// <summary>
