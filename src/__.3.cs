@@ -229,7 +229,7 @@ public partial class 背包管理 : MonoBehaviour
     /// <summary>
     /// 把物品放进指定仓库的第一个可用格子。
     /// </summary>
-    private bool 尝试存放到指定仓库(GameObject 物品, int 仓库索引)
+    public bool 尝试存放到指定仓库(GameObject 物品, int 仓库索引)
     {
         Transform 目标仓库 = GamePlay.Instance.安全获取仓库(仓库索引);
         if (目标仓库 == null)

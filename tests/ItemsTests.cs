@@ -476,4 +476,22 @@ public partial class ItemsTests : GameTest
         Assert.Same(旧, 提示.对比提示.对应装备);
         Assert.Contains("防御:11", 提示.对比提示.基本属性.text);
     }
+
+    [Fact]
+    public void 使用菜单拆分放进空格子且无空格时回退()
+    {
+        var bag = 新背包(2);
+        var 矿 = 新物品("铁矿", 1, 7);
+        Assert.True(bag.尝试合并或存放物品(矿.gameObject));
+        var 菜单 = new GameObject("使用菜单").AddComponent<使用菜单>();
+        菜单.背包管理 = bag;
+        bag.使用选中格子 = bag.获取真实仓库格子(0);
+        菜单.点击拆分();
+        Assert.Equal(4, 矿.数量);
+        Assert.Equal(3, bag.获取真实仓库格子(1).获取对应物品(1).GetComponent<Goodsbase>().数量);
+        // Both slots are taken now, so splitting the 4 is undone.
+        菜单.点击拆分();
+        Assert.Equal(4, 矿.数量);
+        Assert.Equal(7, bag.获取物品数量("铁矿"));
+    }
 }
