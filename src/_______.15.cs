@@ -28,7 +28,7 @@ public class 雷霆铠甲_技能 : SkillBase
             }
         }
         GameObject 实例 = null;
-        实例 = 子弹对象池辅助.创建子弹(子弹, 层级.Instance.子弹层.transform.position, Quaternion.identity, 层级.Instance.子弹层);
+        实例 = 子弹对象池辅助.创建子弹(子弹, 层级.Instance.子弹层.transform.position, Quaternion.identity, 释放者.buff);
         if (实例 == null)
         {
             yield break;

@@ -543,4 +543,35 @@ public class SkillsTests : GameTest
         图标.鼠标离开();
         Assert.False(提示.activeSelf);
     }
+
+    [Fact]
+    public void 雷霆铠甲_生效期间重放刷新加成与时长_到时撤回()
+    {
+        建场景();
+        character 骑士 = 建角色("骑士", character.队伍.玩家, Vector3.zero);
+        骑士.true_防御 = 100;
+        雷霆铠甲_技能 铠甲 = 装技能<雷霆铠甲_技能>(骑士, "雷霆铠甲");
+        铠甲.等级 = 1;
+        铠甲.子弹 = 预制体("雷霆铠甲buff", typeof(失去BUFF降属性), typeof(子弹跟随));
+        Engine.Step();
+
+        铠甲.开始释放技能();
+        Engine.Run(40);
+        // 40 + 14 × 等级.
+        Assert.Equal(154, 骑士.true_防御);
+
+        冷却就绪(铠甲);
+        铠甲.开始释放技能();
+        Engine.Run(40);
+        Assert.Equal(154, 骑士.true_防御);
+        Assert.Equal(1, 骑士.buff.childCount);
+
+        // Past the first cast's 16 s, still inside the recast's.
+        Engine.Run(60 * 15);
+        Assert.Equal(154, 骑士.true_防御);
+        Engine.Run(60 * 2);
+        Assert.Equal(100, 骑士.true_防御);
+        Assert.Equal(0, 骑士.buff.childCount);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
