@@ -435,4 +435,40 @@ public partial class ItemsTests
         UnityEngine.EventSystems.EventSystem.current.Click(按钮go);
         Assert.False(勾.activeSelf);
     }
+
+    [Fact]
+    public void 自动锻造按目标模板从工具小包连续锻造()
+    {
+        新背包(1);
+        var 包 = 新锻造工具包();
+        GamePlay.Instance.冒险等级 = 101;
+        var 台 = 新锻造台(out var 槽);
+        var e = 新装备(EquipBase.装备类型.头盔, 3, 10, x => x.图标 = 图());
+        e.标准化词条容器();
+        台.置入指定装备(e);
+        var 器 = 台.获取自动锻造器();
+        台.click_打开自动锻造();
+        Assert.False(器.自动锻造中);
+        var 目标 = 台.gameObject.AddComponent<锻造目标模板>();
+        目标.必需词条.Add("词条_测试甲");
+        目标.黑名单词条.Add("词条_测试乙");
+        目标.连续无提升停机阈值 = 3;
+        var 存货 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条);
+        存货.数量 = 200;
+        包.存放锻造材料(存货.gameObject);
+        int 库存() => GamePlay.Instance.锻造工具小包库存.GetComponentsInChildren<锻造材料base>(true).Sum(m => m.数量);
+        var 乙 = 新词条预制体("词条_测试乙");
+        // Only the blacklisted entry can come: three rounds without improvement, the last two from the kit.
+        槽.材料 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条, 乙);
+        台.click_打开自动锻造();
+        Assert.True(Engine.RunUntil(() => !器.自动锻造中, 600));
+        Assert.Empty(e.词条列表);
+        Assert.Equal(198, 库存());
+        目标.连续无提升停机阈值 = 100;
+        槽.材料 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条, 乙, 新词条预制体("词条_测试甲"));
+        台.click_打开自动锻造();
+        Assert.True(Engine.RunUntil(() => !器.自动锻造中, 6000));
+        Assert.Equal("词条_测试甲", Assert.Single(e.词条列表).词条名称);
+        Assert.Null(槽.材料);
+    }
 }
