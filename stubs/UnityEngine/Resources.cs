@@ -1,10 +1,14 @@
 // Stand-in for UnityEngine.Resources. What Load finds: objects that a start or a test registers
-// under a path (Engine.RegisterResource), and text files (.txt, .json, .csv, .bytes, .xml) under
-// the folder "Resources" beside the program, which answer as TextAssets. The game's own assets
-// do not ship, so every other path answers null.
+// under a path (Engine.RegisterResource), and files under the folder "Resources" beside the
+// program: text files (.txt, .json, .csv, .bytes, .xml) answer as TextAssets, and a .json file
+// asked for as a ScriptableObject class answers as that asset, its fields read by JsonUtility's
+// rules (a prefab field written as {"name", "components": [type names]}: a blank object carrying
+// them). The game's other assets do not ship, so every other path answers null.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -16,10 +20,41 @@ namespace UnityEngine
 
         internal static string Key(string path) => (path ?? "").Replace('\\', '/').Trim('/');
 
+        private sealed class BlankPrefab : JsonConverter<GameObject>
+        {
+            public override bool CanWrite => false;
+
+            public override void WriteJson(JsonWriter writer, GameObject value, JsonSerializer serializer) => throw new NotSupportedException();
+
+            public override GameObject ReadJson(JsonReader reader, Type objectType, GameObject existingValue, bool hasExistingValue, JsonSerializer serializer)
+            {
+                if (reader.TokenType == JsonToken.Null) return null;
+                JObject o = JObject.Load(reader);
+                var types = new List<Type>();
+                foreach (JToken t in (JArray)o["components"] ?? new JArray())
+                    types.Add(FindType((string)t) ?? throw new JsonSerializationException("No component type " + t));
+                return new GameObject((string)o["name"] ?? "", types.ToArray());
+            }
+
+            private static Type FindType(string name)
+            {
+                foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+                    if (a.GetType(name) is Type t) return t;
+                return null;
+            }
+        }
+
+        private static readonly JsonSerializer assetReader = JsonSerializer.Create(new JsonSerializerSettings
+        {
+            ContractResolver = new JsonUtility.FieldsOnly(),
+            Converters = { new BlankPrefab() },
+        });
+
         private static Object FromFile(string path, Type type)
         {
-            if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
             string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) return AssetFromFile(Path.Combine(root, Key(path) + ".json"), path, type);
+            if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
             foreach (string ext in textExtensions)
             {
                 string file = Path.Combine(root, Key(path) + ext);
@@ -30,6 +65,19 @@ namespace UnityEngine
                 return asset;
             }
             return null;
+        }
+
+        // Read as Unity loads an asset: its fields first, then Awake and OnEnable.
+        private static Object AssetFromFile(string file, string path, Type type)
+        {
+            if (!File.Exists(file)) return null;
+            var asset = (ScriptableObject)Activator.CreateInstance(type, true);
+            using (var reader = new StringReader(File.ReadAllText(file))) assetReader.Populate(reader, asset);
+            asset.name = Path.GetFileNameWithoutExtension(file);
+            Engine.SendMessageTo(asset, "Awake");
+            Engine.SendMessageTo(asset, "OnEnable");
+            registered[Key(path)] = new List<Object> { asset };
+            return asset;
         }
 
         public static Object Load(string path) => Load(path, typeof(Object));

@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        private sealed class FieldsOnly : DefaultContractResolver
+        internal sealed class FieldsOnly : DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
