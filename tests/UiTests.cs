@@ -44,35 +44,10 @@ public class UiTests : GameTest
 
     // ---- talents ----
 
-    static TalentNode 节点(string id, StatType stat, float value, ModScale scale, int maxRank = 1)
-    {
-        return new TalentNode { id = id, type = TalentNodeType.Attribute, maxRank = maxRank, mods = new[] { new StatMod { stat = stat, value = value, scale = scale } } };
-    }
-
-    /// The warrior's talent graph as the game loads it (Resources/TalentGraphs): a meditation root,
-    /// an attack node beside it, a far node joined only to the attack node, and the
-    /// bulwark keystone (a special node TalentEffectHelper reads by id) beside the root.
-    static TalentGraph 战士天赋图()
-    {
-        var g = ScriptableObject.CreateInstance<TalentGraph>();
-        g.name = "TalentGraph_Warrior";
-        g.career = character.职业.战士;
-        g.nodes.Add(节点("w_meditation", StatType.Defense, 25, ModScale.Flat));
-        g.nodes.Add(节点("w_attack", StatType.PhysicalDamage, 10, ModScale.Percent, 3));
-        g.nodes.Add(节点("w_far", StatType.Hp, 50, ModScale.Percent));
-        g.nodes.Add(new TalentNode { id = "node_40_bsp_bulwark", type = TalentNodeType.Keystone, maxRank = 5 });
-        g.edges.Add(new Edge { from = "w_meditation", to = "w_attack" });
-        g.edges.Add(new Edge { from = "w_attack", to = "w_far" });
-        g.edges.Add(new Edge { from = "w_meditation", to = "node_40_bsp_bulwark" });
-        Engine.RegisterResource("TalentGraphs/TalentGraph_Warrior", g);
-        return g;
-    }
-
     /// The talent panel opened for a hero: the hub's attribute frame shows the hero, the manager
     /// holds the panel, the runtime spawns one node object per graph node from the node prefab.
     static 天赋UI 打开天赋面板(character 角色)
     {
-        战士天赋图();
         造<层级>(h => h.单独角色属性框 = 造<大角色属性框>(f => f.对应角色 = 角色));
         new GameObject("EventSystem").AddComponent<EventSystem>();
 
@@ -112,8 +87,8 @@ public class UiTests : GameTest
         Assert.Equal(100, 英雄.true_防御);
         Assert.Equal(10, ui.剩余天赋点);
 
-        EventSystem.current.Click(学习按钮(ui, "w_meditation"));
-        EventSystem.current.Click(学习按钮(ui, "w_attack"));
+        EventSystem.current.Click(学习按钮(ui, "war_meditation"));
+        EventSystem.current.Click(学习按钮(ui, "war_attack"));
 
         Assert.Equal(new List<int> { 1, 1, 0, 0 }, 英雄.天赋);
         Assert.Equal(125, 英雄.true_防御);
@@ -130,16 +105,16 @@ public class UiTests : GameTest
         // The learn handler itself refuses, whatever the button shows.
         void 点(string id) => 学习按钮(ui, id).GetComponent<Button>().onClick.Invoke();
 
-        点("w_attack");                       // nothing learned yet: only meditation is open
+        点("war_attack");                     // nothing learned yet: only meditation is open
         Assert.Equal(new List<int> { 0, 0, 0, 0 }, 英雄.天赋);
-        点("w_meditation");
-        点("w_far");                          // joined only to w_attack, which has no points
+        点("war_meditation");
+        点("war_far");                        // joined only to war_attack, which has no points
         Assert.Equal(new List<int> { 1, 0, 0, 0 }, 英雄.天赋);
-        点("w_attack");
-        点("w_attack");                       // rank 2 costs 3 in all: 1 + 3 = 4 = level
+        点("war_attack");
+        点("war_attack");                     // rank 2 costs 3 in all: 1 + 3 = 4 = level
         Assert.Equal(new List<int> { 1, 2, 0, 0 }, 英雄.天赋);
         Assert.Equal(0, ui.剩余天赋点);
-        点("w_far");                          // open now, but no point left
+        点("war_far");                        // open now, but no point left
         Assert.Equal(new List<int> { 1, 2, 0, 0 }, 英雄.天赋);
         Assert.Equal(1200, 英雄.true_最大物理伤害);
     }
@@ -150,8 +125,8 @@ public class UiTests : GameTest
         character 英雄 = 造英雄(character.职业.战士, 10);
         天赋UI ui = 打开天赋面板(英雄);
         ui.重置提示框 = new GameObject("重置提示框");
-        EventSystem.current.Click(学习按钮(ui, "w_meditation"));
-        EventSystem.current.Click(学习按钮(ui, "w_attack"));
+        EventSystem.current.Click(学习按钮(ui, "war_meditation"));
+        EventSystem.current.Click(学习按钮(ui, "war_attack"));
         Assert.Equal(1100, 英雄.true_最大物理伤害);
         new GameObject("声音").AddComponent<声音>();
         var gpGo = new GameObject("GamePlay");
@@ -185,14 +160,14 @@ public class UiTests : GameTest
     [Fact]
     public void 特殊天赋按点数提高防御()
     {
-        character 英雄 = 造英雄(character.职业.战士, 10);
+        character 英雄 = 造英雄(character.职业.主教, 10);
         天赋UI ui = 打开天赋面板(英雄);
-        EventSystem.current.Click(学习按钮(ui, "w_meditation"));
+        EventSystem.current.Click(学习按钮(ui, "bsp_meditation"));
         Engine.Step();
         EventSystem.current.Click(学习按钮(ui, "node_40_bsp_bulwark"));
         Engine.Step();
         EventSystem.current.Click(学习按钮(ui, "node_40_bsp_bulwark"));
-        Assert.Equal(new List<int> { 1, 0, 0, 2 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 1, 0, 0, 0, 2 }, 英雄.天赋);
         Assert.Equal(175, 英雄.true_防御);                // (100 + 25) × (1 + 2 × 0.2)
     }
 
@@ -312,5 +287,19 @@ public class UiTests : GameTest
         Assert.True(图鉴UI.instance.图鉴提示框.activeSelf);
         项.鼠标离开();
         Assert.False(图鉴UI.instance.图鉴提示框.activeSelf);
+    }
+
+    [Fact]
+    public void 每个职业的天赋图从冥想节点连通()
+    {
+        foreach (character.职业 职业 in Enum.GetValues(typeof(character.职业)))
+        {
+            TalentGraph 图 = TalentGraphRuntime.LoadGraphByCareer(职业);
+            Assert.Equal(职业, 图.career);
+            var 已连 = new HashSet<string> { 图.nodes[0].id };
+            Assert.EndsWith("_meditation", 图.nodes[0].id);
+            foreach (Edge e in 图.edges) Assert.True(已连.Contains(e.from) && 已连.Add(e.to), 图.name + ": " + e.to);
+            Assert.Equal(图.nodes.Count, 已连.Count);
+        }
     }
 }
