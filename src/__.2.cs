@@ -3266,9 +3266,9 @@ public class 招募 : MonoBehaviour
                 break;
         }
         int 技能选择 = UnityEngine.Random.Range(0, 3);
-        List<GameObject> 普攻技能列表 = 层级.Instance.技能管理器.获得技能表(选择的职业, "");
-        List<GameObject> 战技技能列表 = 层级.Instance.技能管理器.获得技能表(选择的职业, "");
-        List<GameObject> 被动技能列表 = 层级.Instance.技能管理器.获得技能表(选择的职业, "");
+        List<GameObject> 普攻技能列表 = 层级.Instance.技能管理器.获得技能表(选择的职业, "普通攻击");
+        List<GameObject> 战技技能列表 = 层级.Instance.技能管理器.获得技能表(选择的职业, "战技");
+        List<GameObject> 被动技能列表 = 层级.Instance.技能管理器.获得技能表(选择的职业, "被动技能");
         int 随机技能索引 = UnityEngine.Random.Range(0, 普攻技能列表.Count);
         GameObject 普攻技能 = 普攻技能列表[随机技能索引];
         GameObject 技能图标 = Instantiate(层级.Instance.新角色UI技能图标, 容器.GetChild(序号).GetChild(4));

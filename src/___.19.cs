@@ -995,9 +995,9 @@ public class 金手指 : MonoBehaviour
     {
         if (层级.Instance == null || 层级.Instance.技能管理器 == null) return;
 
-        var 普攻表 = 层级.Instance.技能管理器.获得技能表(职业, "");
-        var 被动表 = 层级.Instance.技能管理器.获得技能表(职业, "");
-        var 战技表 = 层级.Instance.技能管理器.获得技能表(职业, "");
+        var 普攻表 = 层级.Instance.技能管理器.获得技能表(职业, "普通攻击");
+        var 被动表 = 层级.Instance.技能管理器.获得技能表(职业, "被动技能");
+        var 战技表 = 层级.Instance.技能管理器.获得技能表(职业, "战技");
 
         if (角色类.技能表 == null)
         {

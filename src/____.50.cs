@@ -170,9 +170,9 @@ public class 猎头招募 : MonoBehaviour
 
         // 获取对应职业的技能列表
 
-        List<GameObject> 普攻列表 = 层级.Instance.技能管理器.获得技能表(职业类型, "");
-        List<GameObject> 战技列表 = 层级.Instance.技能管理器.获得技能表(职业类型, "");
-        List<GameObject> 被动列表 = 层级.Instance.技能管理器.获得技能表(职业类型, ""); // 随机选择普攻
+        List<GameObject> 普攻列表 = 层级.Instance.技能管理器.获得技能表(职业类型, "普通攻击");
+        List<GameObject> 战技列表 = 层级.Instance.技能管理器.获得技能表(职业类型, "战技");
+        List<GameObject> 被动列表 = 层级.Instance.技能管理器.获得技能表(职业类型, "被动技能"); // 随机选择普攻
 
         int 随机普攻编号 = Random.Range(0, 普攻列表.Count);
         GameObject 普攻 = 普攻列表[随机普攻编号];
