@@ -221,6 +221,7 @@ public partial class 背包管理 : MonoBehaviour
         {
             // Achievement evaluation errors are swallowed so they cannot change the pickup result.
             try { Steam成就管理器.请求装备相关评估(); } catch { }
+            图鉴解锁触发器.触发装备解锁(物品);
         }
 
         return (合并成功 || 存放成功);

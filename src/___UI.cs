@@ -1300,7 +1300,7 @@ public class 锻造台UI : MonoBehaviour
 		词条base original = this.获取随机词条(词条池);
 		词条base 预制体 = UnityEngine.Object.Instantiate<GameObject>(original.gameObject, this.置入装备.词条容器).GetComponent<词条base>();
 		this.置入装备.词条列表.Add(预制体);
-		this.记录添加词条相关进度();
+		this.记录添加词条相关进度(预制体);
 		预制体.父装备 = this.置入装备;
 		预制体.初次生产属性();
 		this.记录自动锻造最新词条(预制体);
@@ -1313,7 +1313,7 @@ public class 锻造台UI : MonoBehaviour
 			词条base original2 = this.获取随机词条(负面池);
 			词条base 负面预制体 = UnityEngine.Object.Instantiate<GameObject>(original2.gameObject, this.置入装备.词条容器).GetComponent<词条base>();
 			this.置入装备.词条列表.Add(负面预制体);
-			this.记录添加词条相关进度();
+			this.记录添加词条相关进度(负面预制体);
 			负面预制体.父装备 = this.置入装备;
 			负面预制体.初次生产属性();
 			this.报告.Add(this.本地化格式(负面提示, new object[] { this.本地化(负面预制体.词条名称) }));
@@ -1436,12 +1436,13 @@ public class 锻造台UI : MonoBehaviour
 			return null;
 		}
 		this.置入装备.词条列表.Add(词条);
-		this.记录添加词条相关进度();
+		this.记录添加词条相关进度(词条);
 		return 词条;
 	}
 
-	private void 记录添加词条相关进度()
+	private void 记录添加词条相关进度(词条base 词条)
 	{
+		图鉴解锁触发器.触发词条解锁(词条);
 		Steam成就管理器.记录添加词条(1);
 		// Errors from the tutorial manager are swallowed so that a tutorial failure cannot abort
 		// forging.
@@ -1870,7 +1871,7 @@ public class 锻造台UI : MonoBehaviour
 								this.移除词条并清理锁定(目标词条);
 								词条base newT = UnityEngine.Object.Instantiate<GameObject>(新预制体.gameObject, this.置入装备.词条容器).GetComponent<词条base>();
 								this.置入装备.词条列表.Add(newT);
-								this.记录添加词条相关进度();
+								this.记录添加词条相关进度(newT);
 								newT.父装备 = this.置入装备;
 								newT.初次生产属性();
 								this.记录自动锻造最新词条(newT);
@@ -2340,7 +2341,7 @@ public class 锻造台UI : MonoBehaviour
 			this.置入装备.词条列表.Add(新词条);
 		}
 		this.记录自动锻造最新词条(新词条);
-		this.记录添加词条相关进度();
+		this.记录添加词条相关进度(新词条);
 		this.置入装备.生成描述(true);
 		return true;
 	}

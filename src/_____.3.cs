@@ -160,7 +160,7 @@ public class 学习技能框 : MonoBehaviour
         }
 
         // 序号 is 1-based, so slot N's shown skill is jnb[randomIndices[N-1]].
-        Instantiate(jnb[序号-1], 目标角色.技能表);
+        图鉴解锁触发器.触发技能解锁(Instantiate(jnb[序号-1], 目标角色.技能表));
         层级.Instance.单独角色属性框.刷新();
         gameObject.SetActive(false);
         层级.Instance.角色框父级.刷新容器();

@@ -846,6 +846,7 @@ public class 锻造工具包 : MonoBehaviour
 
         Goodsbase goodsbase = 物品.GetComponent<Goodsbase>();
         if (goodsbase == null) return;
+        图鉴解锁触发器.触发锻造材料解锁(物品);
 
         Transform 锻造库存容器 = null;
         if (GamePlay.Instance != null && GamePlay.Instance.锻造工具小包库存 != null)
