@@ -207,25 +207,6 @@ public class UiTests : GameTest
     }
 
     [Fact]
-    public void 获得装备解锁图鉴并在下次启动时保留()
-    {
-        图鉴管理器 图鉴 = 启动图鉴();
-        var 剑 = new GameObject("剑").AddComponent<EquipBase>();
-        剑.装备名字 = "旅者之剑";
-        剑.套装 = EquipBase.装备套装.魔术师;
-
-        图鉴解锁触发器.触发装备解锁(剑.gameObject);
-        Assert.True(图鉴.是否已解锁("旅者之剑", 图鉴base.图鉴类型.装备));
-        Assert.True(图鉴.是否已解锁("魔术师", 图鉴base.图鉴类型.套装));
-
-        Engine.Reset(); // the next start
-        图鉴 = 启动图鉴();
-        Assert.True(图鉴.是否已解锁装备("旅者之剑"));
-        Assert.True(图鉴.是否已解锁套装("魔术师"));
-        Assert.False(图鉴.是否已解锁装备("别的剑"));
-    }
-
-    [Fact]
     public void 旧系统存档的图鉴迁移到主存档()
     {
         ES3.Save("图鉴_已解锁装备", new List<string> { "旧剑" }, new ES3Settings("系统存档.es3"));
@@ -312,5 +293,94 @@ public class UiTests : GameTest
         Assert.True(图鉴UI.instance.图鉴提示框.activeSelf);
         项.鼠标离开();
         Assert.False(图鉴UI.instance.图鉴提示框.activeSelf);
+    }
+
+    // ---- the codex unlocked where the player gets things ----
+
+    [Fact]
+    public void 拾取装备解锁装备和套装图鉴_重启后读回()
+    {
+        造游戏();
+        new GameObject("仓库1").transform.SetParent(GamePlay.Instance.transform); // GamePlay's first child
+        GamePlay.Instance.当前选择仓库 = 1;
+        GamePlay.Instance.库存管理 = 造<背包管理>(b => 造<仓库格子>().transform.SetParent(b.背包容器));
+        图鉴管理器 图鉴 = 启动图鉴();
+        var 剑 = new GameObject("剑").AddComponent<EquipBase>();
+        剑.装备名字 = "旅者之剑";
+        剑.套装 = EquipBase.装备套装.魔术师;
+
+        Assert.True(GamePlay.Instance.库存管理.尝试合并或存放物品(剑.gameObject));
+        Assert.True(图鉴.是否已解锁装备("旅者之剑"));
+
+        Engine.Reset(); // the next start
+        图鉴 = 启动图鉴();
+        Assert.True(图鉴.是否已解锁装备("旅者之剑"));
+        Assert.True(图鉴.是否已解锁套装("魔术师"));
+        Assert.False(图鉴.是否已解锁装备("别的剑"));
+    }
+
+    [Fact]
+    public void 锻造加词条解锁词条图鉴()
+    {
+        图鉴管理器 图鉴 = 启动图鉴();
+        var 台 = 造<锻造台UI>();
+        var 槽 = 造<材料项>(m => m.锻造台 = 台);
+        槽.transform.SetParent(台.锻造材料容器);
+        var 盔 = new GameObject("盔").AddComponent<EquipBase>();
+        盔.类型 = EquipBase.装备类型.头盔;
+        盔.标准化词条容器();
+        台.置入指定装备(盔);
+        var 词条 = new GameObject("词条_坚韧").AddComponent<词条base>();
+        词条.词条名称 = "词条_坚韧";
+        槽.材料 = new GameObject("材料").AddComponent<锻造材料base>();
+        槽.材料.锻造类型 = 锻造材料base.锻造材料类型.增加物理词条;
+        槽.材料.专属词条池.Add(词条);
+
+        台.开始锻造();
+        Assert.Single(盔.词条列表);
+        Assert.True(图鉴.是否已解锁词条("词条_坚韧"));
+    }
+
+    [Fact]
+    public void 学会技能解锁技能图鉴()
+    {
+        character 英雄 = 造英雄(character.职业.战士, 10);
+        英雄.技能表 = new GameObject("技能层").transform;
+        new GameObject("立绘").transform.SetParent(英雄.transform);
+        造游戏(h => h.单独角色属性框 = 造<大角色属性框>(f =>   // the hero's panel: equipment slots, skill and learn icons
+        {
+            f.对应角色 = 英雄;
+            foreach (string 槽 in new[] { "头", "手", "上衣", "下衣", "脚", "饰品", "武器", "副手" })
+                typeof(大角色属性框).GetField(槽).SetValue(f, 造<仓库格子>());
+            f.技能预制体.AddComponent<技能图标UI>();
+            f.技能预制体.AddComponent<技能加点管理>();
+            UI物体("图").AddComponent<Image>().transform.SetParent(f.技能预制体.transform);
+            foreach (GameObject 图标 in new[] { f.技能预制体, f.学习预制体 })
+                for (int i = 0; i < 3; i++) UI物体("子" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(图标.transform);
+        }));
+        层级.Instance.角色框父级 = 造<角色框父级>();
+        造<声音>();
+        图鉴管理器 图鉴 = 启动图鉴();
+        GameObject 战技(string 名)
+        {
+            var go = new GameObject(名);
+            go.SetActive(false);
+            go.AddComponent<SkillBase>().技能名 = 名;
+            go.AddComponent<技能成长>();
+            return go;
+        }
+        var 表 = 造<技能层级表>(t => t.战士 = 造<技能表>(b => b.战技 = new List<GameObject> { 战技("旋风斩"), 战技("冲锋"), 战技("怒吼") }));
+        var 框 = 造<学习技能框>(k =>
+        {
+            k.技能表 = 表;
+            foreach (Image 项 in new[] { k.技能层级1, k.技能层级2, k.技能层级3 }) // each shows a description and a name
+                for (int i = 0; i < 2; i++) UI物体("文本").AddComponent<TextMeshProUGUI>().transform.SetParent(项.transform);
+        });
+
+        框.打开(英雄, "战技");
+        框.Click_项目1();
+        string 学会的 = 英雄.技能表.GetChild(0).GetComponent<SkillBase>().技能名;
+        Assert.True(图鉴.是否已解锁技能(学会的));
+        Assert.Single(图鉴.已解锁技能);
     }
 }
