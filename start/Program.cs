@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+
+/// The program's start: loads the main scene on the stand-in engine, runs the frame loop and reads
+/// the player's input as typed lines (README, "Playing"):
+///   Type.Method args          calls the public method on the live component of that type, as the
+///                             scene's button would (int or text arguments after spaces)
+///   Type@object.Method args   the same on the component whose object has that name
+///   Type#2.Method args        the same on the third live one (counted from 0, in scene order)
+///   wait 30                   lets 30 seconds of game time pass
+/// After each line it prints the on-screen texts that changed; at the end of input the game quits
+/// through its own exit (Application.Quit), which saves.
+public static class 启动
+{
+    public static int Main()
+    {
+        运行(Console.In, Console.Out);
+        return 0;
+    }
+
+    public static void 运行(TextReader 输入, TextWriter 输出)
+    {
+        主场景.注册();
+        Engine.Boot(主场景.名称, typeof(GamePlay).Assembly);
+        if (Environment.GetEnvironmentVariable("START_TRACE") != null) Debug.unityLogger.logEnabled = true;
+        var 屏幕 = new Dictionary<TMP_Text, string>();
+        var 文本 = new Dictionary<UnityEngine.UI.Text, string>();
+        int 已报异常 = 0;
+        void 等(float 秒) => Engine.Run((int)Math.Ceiling(秒 / Engine.FrameStep));
+        void 报告()
+        {
+            foreach (TMP_Text t in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
+                if (!屏幕.TryGetValue(t, out string 旧) || 旧 != t.text)
+                {
+                    屏幕[t] = t.text;
+                    if (!string.IsNullOrEmpty(t.text)) 输出.WriteLine("  " + t.name + ": " + t.text);
+                }
+            foreach (UnityEngine.UI.Text t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
+                if (!文本.TryGetValue(t, out string 旧) || 旧 != t.text)
+                {
+                    文本[t] = t.text;
+                    if (!string.IsNullOrEmpty(t.text)) 输出.WriteLine("  " + t.name + ": " + t.text);
+                }
+            for (; 已报异常 < Engine.Exceptions.Count; 已报异常++)
+                输出.WriteLine("  ! " + (Environment.GetEnvironmentVariable("START_TRACE") != null ? Engine.Exceptions[已报异常].ToString() : Engine.Exceptions[已报异常].GetType().Name + ": " + Engine.Exceptions[已报异常].Message.Split('\n')[0]));
+        }
+        等(1f);
+        报告();
+        string 行;
+        while (!Engine.HasQuit && (行 = 输入.ReadLine()) != null)
+        {
+            行 = 行.Trim();
+            if (行.Length == 0 || 行.StartsWith("#")) continue;
+            输出.WriteLine("> " + 行);
+            string[] 词 = 行.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (词[0] == "wait")
+                等(词.Length > 1 ? float.Parse(词[1]) : 1f);
+            else
+            {
+                string 错 = 调用(词);
+                if (错 != null) 输出.WriteLine("  ? " + 错);
+                等(0.5f);
+            }
+            报告();
+        }
+        Application.Quit();
+        Engine.Step();
+        报告();
+    }
+
+    /// `Type.Method args` or `Type@object.Method args`: the public method on the live component.
+    static string 调用(string[] 词)
+    {
+        int 点 = 词[0].LastIndexOf('.');
+        if (点 < 0) return "expected Type.Method";
+        string 类型名 = 词[0].Substring(0, 点), 方法名 = 词[0].Substring(点 + 1), 物体名 = null;
+        int 序 = 0, 艾 = 类型名.IndexOf('@'), 井 = 类型名.IndexOf('#');
+        if (井 >= 0) { 序 = int.Parse(类型名.Substring(井 + 1)); 类型名 = 类型名.Substring(0, 井); }
+        if (艾 >= 0) { 物体名 = 类型名.Substring(艾 + 1); 类型名 = 类型名.Substring(0, 艾); }
+        Type 类型 = typeof(GamePlay).Assembly.GetTypes().FirstOrDefault(t => t.Name == 类型名 && typeof(Component).IsAssignableFrom(t));
+        if (类型 == null) return "no script " + 类型名;
+        Component 组件 = UnityEngine.Object.FindObjectsOfType<Component>()
+            .Where(c => 类型.IsInstanceOfType(c) && (物体名 == null || c.name == 物体名)).Skip(序).FirstOrDefault();
+        if (组件 == null) return "no live " + 类型名 + (物体名 == null ? "" : "@" + 物体名);
+        string[] 参数 = 词.Skip(1).ToArray();
+        MethodInfo 方法 = 类型.GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            .FirstOrDefault(m => m.Name == 方法名 && m.GetParameters().Length >= 参数.Length
+                && m.GetParameters().Skip(参数.Length).All(p => p.IsOptional));
+        if (方法 == null) return "no method " + 类型名 + "." + 方法名 + " taking " + 参数.Length + " argument(s)";
+        ParameterInfo[] 形参 = 方法.GetParameters();
+        var 实参 = new object[形参.Length];
+        for (int i = 0; i < 形参.Length; i++)
+        {
+            Type pt = 形参[i].ParameterType;
+            实参[i] = i >= 参数.Length ? 形参[i].DefaultValue
+                : pt.IsEnum ? Enum.Parse(pt, 参数[i])
+                : Convert.ChangeType(参数[i], pt, System.Globalization.CultureInfo.InvariantCulture);
+        }
+        try { 方法.Invoke(组件, 实参); }
+        catch (TargetInvocationException e)
+        {
+            Engine.Exceptions.Add(e.InnerException);
+            return e.InnerException.GetType().Name + ": " + e.InnerException.Message;
+        }
+        return null;
+    }
+}

@@ -1,0 +1,365 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// The main scene as Unity loads it (its scene file and prefabs are not here): the hub 层级 with each
+/// panel's own script on the object the hub's field names, GamePlay and its warehouses, the save,
+/// the sound, the EventSystem, and the prefabs the first game needs, blank (no art) and carrying
+/// the values a prefab would set. Each unset GameObject / Transform / widget field points at a fresh
+/// object, as the scene's references do; the game's own code does the rest.
+public static class 主场景
+{
+    public const string 名称 = "main";
+
+    /// Prefabs sit under an inactive holder, as assets that are not in the scene.
+    static Transform 库;
+
+    /// While the scene loads, the objects wait here: Unity wires every reference of a scene before
+    /// any of its scripts wakes.
+    static List<GameObject> 待激活;
+
+    public static void 注册() { Engine.SceneBuilders[名称] = () => 建造(); }
+
+    /// The hub, GamePlay, the sound and the settings panel: what every job of the battle needs.
+    public static 层级 建枢纽()
+    {
+        待激活 = new List<GameObject>();
+        层级 h = 枢纽(out _);
+        唤醒();
+        return h;
+    }
+
+    static void 唤醒()
+    {
+        List<GameObject> 列表 = 待激活;
+        待激活 = null;
+        foreach (GameObject go in 列表) go.SetActive(true);
+    }
+
+    static 层级 枢纽(out GamePlay gp)
+    {
+        库 = new GameObject("预制体库").transform;
+        库.gameObject.SetActive(false);
+        if (EventSystem.current == null) new GameObject("EventSystem").AddComponent<EventSystem>();
+        造<声音>();
+        层级 h = 造<层级>(x =>
+        {
+            x.角色表 = 造<角色表>();
+            x.技能管理器 = 造<技能层级表>();
+            x.特殊效果 = 造<特殊效果层>();
+            x.buff层 = 造<buff层级>();
+            // 待战区 and 复活区 sit two levels deep (character.获取层级 reads 待战区.parent.parent).
+            x.待战区.SetParent(new GameObject("待战面板").transform);
+            x.待战区.parent.SetParent(new GameObject("待战根").transform);
+            x.复活区.SetParent(new GameObject("复活面板").transform);
+            x.复活区.parent.SetParent(new GameObject("复活根").transform);
+        });
+        挂<设置UI>(h.设置UI);
+        挂<战斗画面>(h.战斗画面);
+        // GamePlay holds the nine warehouses as its first children.
+        GameObject go = UI物体("GamePlay");
+        for (int i = 1; i <= 9; i++)
+            new GameObject("仓库" + i).transform.SetParent(go.transform);
+        gp = 挂<GamePlay>(go, g =>
+        {
+            g.装备层 = new GameObject("装备层");
+            g.装备层.AddComponent<装备层>();
+            g.套装层 = new GameObject("套装层");
+            g.套装层.AddComponent<套装层>();
+        });
+        var 数字 = new GameObject("伤害数字");
+        数字.transform.SetParent(gp.伤害数字层);
+        数字.AddComponent<伤害数字>().文本 = 数字.AddComponent<TextMeshProUGUI>();
+        数字.SetActive(false);
+        return h;
+    }
+
+    /// The whole main scene: the hub, the title, the save and its panels, and the first game's prefabs.
+    public static 存档 建造()
+    {
+        待激活 = new List<GameObject>();
+        层级 h = 枢纽(out GamePlay gp);
+        补(h, "角色框父级", "单独角色属性框");
+        // The "entered" hint shows its text in the third child.
+        for (int i = 0; i < 3; i++)
+            UI物体("提示" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(h.进入场景提示UI.transform);
+        补(gp, "刷怪", "掉率配置", "资源");
+        挂<招募>(h.招募UI);
+        // The map panel is the scene's "地图", where the drop tables are read.
+        h.地图UI.name = "地图";
+        挂<地图>(h.地图UI);
+        // The classes the demo lets a hero keep: the five the title's second card draws from.
+        gp.demo允许职业表.AddRange(new[] { character.职业.弓箭手, character.职业.法师, character.职业.战士, character.职业.牧师, character.职业.刺客 });
+        挂<标题画面>(h.标题画面, t => t.掉落管理 = gp.掉率配置);
+        h.转职UI.SetActive(false);
+        存档 s = 造<存档>(c =>
+        {
+            c.设置 = h.设置UI.GetComponent<设置UI>();
+            c.角色父 = h.角色框父级;
+            c.控件 = 造<控件>();
+            c.拖拽场景 = 造<拖拽场景>();
+            c.bb = 挂<背包管理>(h.背包);
+            c.冒险ui = 挂<冒险UI>(h.冒险UI, a =>
+            {
+                a.掉率配置 = gp.掉率配置;
+                // Its stat rows: 1 the current value, 2 the next level's.
+                for (int i = 0; i < 9; i++)
+                {
+                    Transform 行 = 子(a.属性容器.gameObject, "行" + i).transform;
+                    for (int j = 0; j < 3; j++) 文本(行, "值" + j);
+                }
+            });
+        });
+        h.存档 = s;
+        s.设置.存档 = s;
+        gp.库存管理 = s.bb;
+        补(s.设置, "监听", "透明", "切换");
+        // The mood resource shows its value in the third child's text.
+        gp.资源.情绪价值_材料 = 造<材料base>();
+        for (int i = 0; i < 3; i++)
+            new GameObject("格" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(gp.资源.情绪价值_材料.transform);
+        预制体(h, gp);
+        唤醒();
+        // The scene opens on the title's first page; the panels are closed until a button opens them.
+        foreach (FieldInfo f in typeof(层级).GetFields())
+            if (f.FieldType == typeof(GameObject) && Array.IndexOf(开着的, f.Name) < 0 && f.GetValue(h) is GameObject 面板 && 面板.transform.parent != 库)
+                面板.SetActive(false);
+        return s;
+    }
+
+    static readonly string[] 开着的 = { "标题画面", "标题第一页", "开始游戏按钮", "木牌锚点" };
+
+    // ---- the prefabs the first game needs (blank: no art) ----
+
+    static void 预制体(层级 h, GamePlay gp)
+    {
+        // The title's hero card: 1 holds the hero, 2 its name, 3 its stats (1: the stat rows,
+        // 3 and 4: HP and MP), 4 the skill icons, 6 the button, 7 the class, 8 its icon, 9 the lock.
+        GameObject 卡 = 放入库(UI物体("新角色卡"));
+        for (int i = 0; i < 10; i++) 子(卡, "子" + i);
+        卡.transform.GetChild(2).gameObject.AddComponent<TextMeshProUGUI>();
+        for (int i = 0; i < 5; i++) 文本(卡.transform.GetChild(3), "属性" + i);
+        for (int i = 0; i < 20; i++) 文本(卡.transform.GetChild(3).GetChild(1), "行" + i);
+        卡.transform.GetChild(6).gameObject.AddComponent<Image>();
+        文本(卡.transform.GetChild(6), "按钮文本");
+        卡.transform.GetChild(7).gameObject.AddComponent<TextMeshProUGUI>();
+        卡.transform.GetChild(7).gameObject.AddComponent<职业文本>();
+        卡.transform.GetChild(8).gameObject.AddComponent<Image>();
+        卡.transform.GetChild(9).gameObject.SetActive(false);
+        卡.AddComponent<创建角色预制体>();
+        h.标题第二页新角色UI = 卡;
+        GameObject 图标 = 放入库(UI物体("技能图标"));
+        子(图标, "图").AddComponent<Image>();
+        文本(图标.transform, "名");
+        图标.AddComponent<技能图标UI>();
+        h.新角色UI技能图标 = 图标;
+
+        // Each class's skills of each kind, and a portrait (hero) per class with its basic attack.
+        foreach (FieldInfo f in typeof(技能层级表).GetFields())
+            if (f.FieldType == typeof(技能表) && Enum.TryParse(f.Name, out character.职业 职业))
+                f.SetValue(h.技能管理器, 技能表(职业));
+        foreach (FieldInfo f in typeof(角色表).GetFields())
+            if (f.Name.EndsWith("立绘表") && Enum.TryParse(f.Name.Replace("立绘表", ""), out character.职业 职业))
+                ((List<GameObject>)f.GetValue(h.角色表)).Add(角色(职业.ToString(), 职业, (SkillBase)h.技能管理器.获得技能表(职业, "普通攻击")[0].GetComponent<SkillBase>()));
+
+        // The first map's monsters and boss, the spawn portal, and a node per map under 场景层.
+        技能表 怪技能 = 技能表(character.职业.战士);
+        GameObject 怪(string 名, int 数量)
+        {
+            GameObject go = 角色(名, character.职业.战士, 怪技能.普攻[0].GetComponent<SkillBase>(), true);
+            go.GetComponent<Monster>().数量 = 数量;
+            return go;
+        }
+        gp.刷怪.精灵之森上.Add(怪("史莱姆", 2));
+        gp.刷怪.精灵之森上.Add(怪("蘑菇", 2));
+        gp.刷怪.精灵之森BOSS表.Add(怪("树王", 1));
+        gp.刷怪.传送门 = 放入库(new GameObject("传送门"));
+        foreach (string 名 in Enum.GetNames(typeof(战斗画面.场景)))
+            new GameObject(名).transform.SetParent(h.场景层);
+
+        // The "start adventure" button over the first hero, and the sleep mark beside it.
+        GameObject 开始 = 放入库(UI物体("开始冒险"));
+        开始.AddComponent<UI跟随角色>();
+        开始冒险 按钮 = 开始.AddComponent<开始冒险>();
+        按钮.睡眠效果 = new List<GameObject>();
+        按钮.勾 = 子(开始, "勾");
+        h.战斗画面.GetComponent<战斗画面>().开始冒险UI = 开始;
+        h.特殊效果.睡觉特效 = 放入库(UI物体("睡觉特效"));
+        h.特殊效果.睡觉特效.AddComponent<UI跟随角色>();
+        放入库(h.进入场景提示UI);
+        // The portrait frame of each hero in the party; its skill icons: 0 and 1 the icon, 2 the name.
+        h.角色框父级.角色头像框预制体 = 预制<角色头像>("角色头像框", 框 =>
+        {
+            框.技能预制体 = 放入库(UI物体("头像技能"));
+            子(框.技能预制体, "图").AddComponent<Image>();
+            子(框.技能预制体, "框").AddComponent<Image>();
+            文本(框.技能预制体.transform, "名");
+            框.技能预制体.AddComponent<技能图标UI>();
+            填充(框.技能预制体.AddComponent<同步技能进度UI>(), 框.技能预制体.transform);
+        }).gameObject;
+        // The shared tooltips under 通用UI.
+        GameObject 通用 = UI物体("通用UI");
+        子(通用, "技能提示").SetActive(false);
+        子(通用, "职业提示框").SetActive(false);
+    }
+
+    /// A class's skill table: one skill of each kind, each with its growth, the active ones with a
+    /// bullet.
+    static 技能表 技能表(character.职业 职业)
+    {
+        技能表 表 = 放入库(new GameObject(职业 + "技能表")).AddComponent<技能表>();
+        填充(表);
+        foreach (SkillBase.种类 种类 in new[] { SkillBase.种类.普攻, SkillBase.种类.战技, SkillBase.种类.终结技 })
+        {
+            GameObject go = 放入库(new GameObject(职业 + "_" + 种类));
+            SkillBase 技能 = go.AddComponent<SkillBase>();
+            技能.技能名 = 职业 + "_" + 种类;
+            技能.技能种类 = 种类;
+            技能.CDtime = 种类 == SkillBase.种类.普攻 ? 1f : 种类 == SkillBase.种类.战技 ? 5f : 20f;
+            GameObject 弹 = 放入库(new GameObject(技能.技能名 + "_子弹"));
+            子弹Base 子弹 = 弹.AddComponent<子弹Base>();
+            子弹.伤害倍率 = 种类 == SkillBase.种类.普攻 ? 100 : 300;
+            子弹.穿透 = 1;
+            子弹.生命周期 = 0.5f;
+            子弹.形态 = 子弹Base.子弹形态.近战;
+            弹.AddComponent<CircleCollider2D>().isTrigger = true;
+            技能.子弹 = 弹;
+            技能成长 成长 = go.AddComponent<技能成长>();
+            成长.技能 = 技能;
+            成长.类型 = 技能成长.升级类型.普通技能;
+            成长.伤害倍率 = 10;
+            成长.消耗金币 = 种类 != SkillBase.种类.终结技;
+            (种类 == SkillBase.种类.普攻 ? 表.普攻 : 种类 == SkillBase.种类.战技 ? 表.战技 : 表.终结技).Add(go);
+        }
+        GameObject 被 = 放入库(new GameObject(职业 + "_被动"));
+        被动技能 被动 = 被.AddComponent<被动技能>();
+        被动.技能名字 = 职业 + "_被动";
+        技能成长 被动成长 = 被.AddComponent<技能成长>();
+        被动成长.被动 = 被动;
+        被动成长.类型 = 技能成长.升级类型.被动技能;
+        表.被动技能.Add(被);
+        return 表;
+    }
+
+    /// A hero (or, with 怪物, a monster) as its prefab holds it: the look with its sorting group,
+    /// the body, the collider and the basic attack.
+    static GameObject 角色(string 名, character.职业 职业, SkillBase 普攻, bool 怪物 = false)
+    {
+        GameObject go = 放入库(new GameObject(名));
+        GameObject 外观 = new GameObject("外观");
+        外观.AddComponent<UnityEngine.Rendering.SortingGroup>().transform.SetParent(go.transform);
+        // The SPUM look: its first child holds the body, the second a part the load hides.
+        new GameObject("身体").transform.SetParent(外观.transform);
+        new GameObject("阴影").transform.SetParent(外观.transform);
+        go.AddComponent<Rigidbody2D>();
+        go.AddComponent<CapsuleCollider2D>();
+        character c = 怪物 ? go.AddComponent<Monster>() : go.AddComponent<character>();
+        c.Cname = 名;
+        c.角色职业 = 职业;
+        c.类型 = 怪物 ? character.角色类型.怪物 : character.角色类型.玩家;
+        c.角色队伍 = 怪物 ? character.队伍.怪物 : character.队伍.玩家;
+        c.level = 1;
+        c.普攻 = 普攻;
+        return go;
+    }
+
+    /// A prefab with T on it, its references inside it.
+    static T 预制<T>(string 名, Action<T> 设置 = null) where T : Component
+    {
+        T c = 放入库(UI物体(名)).AddComponent<T>();
+        填充(c, c.transform);
+        设置?.Invoke(c);
+        return c;
+    }
+
+    static GameObject 放入库(GameObject go)
+    {
+        go.transform.SetParent(库, false);
+        return go;
+    }
+
+    static GameObject 子(GameObject 父, string 名)
+    {
+        GameObject go = UI物体(名);
+        go.transform.SetParent(父.transform, false);
+        return go;
+    }
+
+    static TextMeshProUGUI 文本(Transform 父, string 名) => 子(父.gameObject, 名).AddComponent<TextMeshProUGUI>();
+
+    // ---- filling a component as the scene would ----
+
+    /// Each named field of c gets a fresh component of the field's type, built as 造 builds one.
+    public static void 补(Component c, params string[] 字段)
+    {
+        foreach (string n in 字段)
+        {
+            FieldInfo f = c.GetType().GetField(n);
+            MethodInfo m = typeof(主场景).GetMethod(nameof(造)).MakeGenericMethod(f.FieldType);
+            f.SetValue(c, m.Invoke(null, new object[] { null }));
+        }
+    }
+
+    /// Each unset public field of c points at a fresh object, as a scene's references do (in a
+    /// prefab, an object under 父, so that each copy has its own).
+    public static void 填充(Component c, Transform 父 = null)
+    {
+        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            object v = f.GetValue(c);
+            if (v is UnityEngine.Object o ? o != null : v != null) continue;
+            Type t = f.FieldType;
+            // A scene never holds a null list, array or string: Unity serializes them empty.
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                f.SetValue(c, Activator.CreateInstance(t));
+            else if (t.IsArray)
+                f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+            else if (t == typeof(string))
+                f.SetValue(c, "");
+            // And a [Serializable] class of the game's as a fresh instance.
+            else if (t.IsClass && t.IsSerializable && t.Assembly == typeof(GamePlay).Assembly && t.GetConstructor(Type.EmptyTypes) != null)
+                f.SetValue(c, Activator.CreateInstance(t));
+            // The library's own widgets (Image, Slider, Button...) on a UI object of their own.
+            else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t.Assembly != typeof(GamePlay).Assembly && t != typeof(Transform))
+                f.SetValue(c, 在(UI物体(f.Name), 父).AddComponent(t));
+            else if (f.FieldType == typeof(GameObject))
+                f.SetValue(c, 在(UI物体(f.Name), 父));
+            else if (f.FieldType == typeof(Transform))
+                f.SetValue(c, 在(new GameObject(f.Name), 父).transform);
+        }
+    }
+
+    static GameObject 在(GameObject go, Transform 父)
+    {
+        if (父 != null) go.transform.SetParent(父, false);
+        return go;
+    }
+
+    public static GameObject UI物体(string 名)
+    {
+        var go = new GameObject(名);
+        go.AddComponent<RectTransform>();
+        return go;
+    }
+
+    /// An inactive object with T on it, its fields filled, then woken (Awake runs on activation).
+    public static T 造<T>(Action<T> 设置 = null) where T : Component
+    {
+        return 挂(UI物体(typeof(T).Name), 设置);
+    }
+
+    /// T put on a scene object of the hub, as the scene holds it there.
+    public static T 挂<T>(GameObject go, Action<T> 设置 = null) where T : Component
+    {
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        填充(c);
+        设置?.Invoke(c);
+        if (待激活 != null) 待激活.Add(go); else go.SetActive(true);
+        return c;
+    }
+}
