@@ -954,9 +954,9 @@ public class 标题画面 : MonoBehaviour
 
         int 随机技能 = UnityEngine.Random.Range(0, 3);
 
-        List<GameObject> 可选普攻 = 层级.Instance.技能管理器.获得技能表(选中职业, "");
-        List<GameObject> 可选被动 = 层级.Instance.技能管理器.获得技能表(选中职业, "");
-        List<GameObject> 可选战技 = 层级.Instance.技能管理器.获得技能表(选中职业, "");
+        List<GameObject> 可选普攻 = 层级.Instance.技能管理器.获得技能表(选中职业, "普通攻击");
+        List<GameObject> 可选被动 = 层级.Instance.技能管理器.获得技能表(选中职业, "被动技能");
+        List<GameObject> 可选战技 = 层级.Instance.技能管理器.获得技能表(选中职业, "战技");
         if (可选普攻 != null && 可选普攻.Count > 0)
         {
             int 普攻索引 = UnityEngine.Random.Range(0, 可选普攻.Count);

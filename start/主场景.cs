@@ -87,7 +87,7 @@ public static class 主场景
         // The "entered" hint shows its text in the third child.
         for (int i = 0; i < 3; i++)
             UI物体("提示" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(h.进入场景提示UI.transform);
-        补(gp, "刷怪", "掉率配置", "资源");
+        补(gp, "刷怪", "掉率配置");
         挂<招募>(h.招募UI);
         // The map panel is the scene's "地图", where the drop tables are read.
         h.地图UI.name = "地图";
@@ -103,6 +103,7 @@ public static class 主场景
             c.控件 = 造<控件>();
             c.拖拽场景 = 造<拖拽场景>();
             c.bb = 挂<背包管理>(h.背包);
+            c.新建存档模式选择面板 = 造<模式选择面板>(m => m.旧补偿面板 = 造<一次性补偿面板>());
             c.冒险ui = 挂<冒险UI>(h.冒险UI, a =>
             {
                 a.掉率配置 = gp.掉率配置;
@@ -118,11 +119,23 @@ public static class 主场景
         s.设置.存档 = s;
         gp.库存管理 = s.bb;
         补(s.设置, "监听", "透明", "切换");
-        // The mood resource shows its value in the third child's text.
-        gp.资源.情绪价值_材料 = 造<材料base>();
-        for (int i = 0; i < 3; i++)
-            new GameObject("格" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(gp.资源.情绪价值_材料.transform);
+        // Each panel's own script on the object the hub's field names.
+        挂<商店UI>(h.商店UI);
+        挂<队伍管理>(h.队伍管理ui);
+        挂<锻造台UI>(h.锻造UI);
+        挂<天赋UI>(h.天赋UI);
+        挂<图鉴UI>(h.图鉴ui);
+        挂<家园UI>(h.家园UI);
+        挂<任务UI>(h.任务UI);
+        挂<转职UI>(h.转职UI);
+        gp.资源 = 挂<资源UI>(h.资源UI, r =>
+        {
+            // The mood resource shows its value in the third child's text.
+            r.情绪价值_材料 = 造<材料base>();
+            for (int i = 0; i < 3; i++) 文本(r.情绪价值_材料.transform, "格" + i);
+        });
         预制体(h, gp);
+        连线();
         唤醒();
         // The scene opens on the title's first page; the panels are closed until a button opens them.
         foreach (FieldInfo f in typeof(层级).GetFields())
@@ -131,27 +144,35 @@ public static class 主场景
         return s;
     }
 
+    /// A reference to a script of the game's that the scene left unset points at the one live
+    /// component of that type, as the scene's references do.
+    static void 连线()
+    {
+        var 场景中 = new List<Component>();
+        foreach (Component c in UnityEngine.Object.FindObjectsOfType<Component>(true))
+            if (!c.transform.IsChildOf(库)) 场景中.Add(c);
+        foreach (Component c in 场景中)
+        {
+            if (c.GetType().Assembly != typeof(GamePlay).Assembly) continue;
+            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.Assembly != typeof(GamePlay).Assembly || (UnityEngine.Object)f.GetValue(c) != null) continue;
+                List<Component> 候选 = 场景中.FindAll(x => f.FieldType.IsInstanceOfType(x));
+                if (候选.Count == 1) f.SetValue(c, 候选[0]);
+            }
+        }
+    }
+
     static readonly string[] 开着的 = { "标题画面", "标题第一页", "开始游戏按钮", "木牌锚点" };
 
     // ---- the prefabs the first game needs (blank: no art) ----
 
     static void 预制体(层级 h, GamePlay gp)
     {
-        // The title's hero card: 1 holds the hero, 2 its name, 3 its stats (1: the stat rows,
-        // 3 and 4: HP and MP), 4 the skill icons, 6 the button, 7 the class, 8 its icon, 9 the lock.
-        GameObject 卡 = 放入库(UI物体("新角色卡"));
-        for (int i = 0; i < 10; i++) 子(卡, "子" + i);
-        卡.transform.GetChild(2).gameObject.AddComponent<TextMeshProUGUI>();
-        for (int i = 0; i < 5; i++) 文本(卡.transform.GetChild(3), "属性" + i);
-        for (int i = 0; i < 20; i++) 文本(卡.transform.GetChild(3).GetChild(1), "行" + i);
-        卡.transform.GetChild(6).gameObject.AddComponent<Image>();
-        文本(卡.transform.GetChild(6), "按钮文本");
-        卡.transform.GetChild(7).gameObject.AddComponent<TextMeshProUGUI>();
-        卡.transform.GetChild(7).gameObject.AddComponent<职业文本>();
-        卡.transform.GetChild(8).gameObject.AddComponent<Image>();
-        卡.transform.GetChild(9).gameObject.SetActive(false);
-        卡.AddComponent<创建角色预制体>();
-        h.标题第二页新角色UI = 卡;
+        h.标题第二页新角色UI = 放入库(角色卡("新角色卡"));
+        // The market's three recruit slots are cards of the same layout.
+        招募 市场 = h.招募UI.GetComponent<招募>();
+        for (int i = 0; i < 3; i++) 角色卡("招募格" + i).transform.SetParent(市场.容器, false);
         GameObject 图标 = 放入库(UI物体("技能图标"));
         子(图标, "图").AddComponent<Image>();
         文本(图标.transform, "名");
@@ -201,10 +222,37 @@ public static class 主场景
             框.技能预制体.AddComponent<技能图标UI>();
             填充(框.技能预制体.AddComponent<同步技能进度UI>(), 框.技能预制体.transform);
         }).gameObject;
+        // The coin pool with its coin and diamond.
+        造<货币对象池管理器>(池 =>
+        {
+            池.金币预制体 = 预制<货币拾取>("金币").gameObject;
+            池.钻石预制体 = 预制<货币拾取>("钻石", 钻 => 钻.物品种类 = 货币拾取.种类.钻石).gameObject;
+        });
         // The shared tooltips under 通用UI.
         GameObject 通用 = UI物体("通用UI");
         子(通用, "技能提示").SetActive(false);
         子(通用, "职业提示框").SetActive(false);
+    }
+
+    /// A hero card (the title's, the market's): 1 holds the hero, 2 its name, 3 its stats (1: the
+    /// stat rows, 3 and 4: HP and MP), 4 the skill icons, 6 the button (0 its text, 1 the price,
+    /// 2 the lock text), 7 the class, 8 its icon, 9 the lock, 10 the level.
+    static GameObject 角色卡(string 名)
+    {
+        GameObject 卡 = UI物体(名);
+        for (int i = 0; i < 11; i++) 子(卡, "子" + i);
+        卡.transform.GetChild(2).gameObject.AddComponent<TextMeshProUGUI>();
+        for (int i = 0; i < 5; i++) 文本(卡.transform.GetChild(3), "属性" + i);
+        for (int i = 0; i < 20; i++) 文本(卡.transform.GetChild(3).GetChild(1), "行" + i);
+        卡.transform.GetChild(6).gameObject.AddComponent<Image>();
+        for (int i = 0; i < 3; i++) 文本(卡.transform.GetChild(6), "按钮文本" + i);
+        卡.transform.GetChild(7).gameObject.AddComponent<TextMeshProUGUI>();
+        卡.transform.GetChild(7).gameObject.AddComponent<职业文本>();
+        卡.transform.GetChild(8).gameObject.AddComponent<Image>();
+        卡.transform.GetChild(9).gameObject.SetActive(false);
+        文本(卡.transform.GetChild(10), "等级");
+        卡.AddComponent<创建角色预制体>();
+        return 卡;
     }
 
     /// A class's skill table: one skill of each kind, each with its growth, the active ones with a
