@@ -121,7 +121,14 @@ public static class 主场景
         补(s.设置, "监听", "透明", "切换");
         // Each panel's own script on the object the hub's field names.
         挂<商店UI>(h.商店UI);
-        挂<队伍管理>(h.队伍管理ui);
+        // The team list's entry prefab, kept under the panel (it destroys entries that are not under it).
+        挂<队伍管理>(h.队伍管理ui, t =>
+        {
+            队伍管理项 项 = 预制<队伍管理项>("队伍管理项");
+            项.警告文本.AddComponent<TextMeshProUGUI>();
+            项.transform.SetParent(t.transform, false);
+            t.队伍管理项 = 项.gameObject;
+        });
         挂<锻造台UI>(h.锻造UI);
         挂<天赋UI>(h.天赋UI);
         挂<图鉴UI>(h.图鉴ui);
@@ -136,11 +143,11 @@ public static class 主场景
         });
         预制体(h, gp);
         连线();
-        唤醒();
         // The scene opens on the title's first page; the panels are closed until a button opens them.
         foreach (FieldInfo f in typeof(层级).GetFields())
-            if (f.FieldType == typeof(GameObject) && Array.IndexOf(开着的, f.Name) < 0 && f.GetValue(h) is GameObject 面板 && 面板.transform.parent != 库)
-                面板.SetActive(false);
+            if (f.FieldType == typeof(GameObject) && Array.IndexOf(开着的, f.Name) < 0 && f.GetValue(h) is GameObject 面板)
+                待激活.Remove(面板);
+        唤醒();
         return s;
     }
 

@@ -16,19 +16,9 @@ public class BattleTests : GameTest
 
     public BattleTests()
     {
-        场景 = 造<层级>(h => h.设置UI.AddComponent<设置UI>().显示伤害数字 = true);
-        场景.战斗画面.AddComponent<战斗画面>();
-        游戏 = 造<GamePlay>(g =>
-        {
-            g.装备层 = new GameObject("装备层");
-            g.装备层.AddComponent<装备层>();
-            g.套装层 = new GameObject("套装层");
-            g.套装层.AddComponent<套装层>();
-        });
-        var 数字 = new GameObject("伤害数字");
-        数字.transform.SetParent(游戏.伤害数字层);
-        数字.AddComponent<伤害数字>().文本 = 数字.AddComponent<TextMeshProUGUI>();
-        数字.SetActive(false);
+        场景 = 主场景.建枢纽();
+        场景.设置UI.GetComponent<设置UI>().显示伤害数字 = true;
+        游戏 = GamePlay.Instance;
         伤害统计工具.清空运行时统计();
         Engine.Exceptions.Clear();
     }

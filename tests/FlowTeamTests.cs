@@ -108,10 +108,10 @@ public partial class FlowTests
         return 项;
     }
 
-    /// The team panel with its entry prefab.
+    /// The team panel (the scene holds it with its entry prefab), opened.
     private void 造队伍面板()
     {
-        挂<队伍管理>(层级.Instance.队伍管理ui, c => c.队伍管理项 = 造队伍项(null).gameObject);
+        层级.Instance.队伍管理ui.SetActive(true);
     }
 
     [Fact]

@@ -8,66 +8,22 @@ using Xunit;
 /// speed, the shop (the team's jobs are in FlowTeamTests.cs), and the scene they share.
 public partial class FlowTests : GameTest
 {
-    // ---- the scene the jobs need (there are no scenes here: the objects are built as the scene
-    // would have them, each unset GameObject / Transform / text field pointing at a fresh object) ----
-
-    /// Each named field of c gets a fresh component of the field's type, built as 造 builds one.
-    private static void 补(Component c, params string[] 字段)
-    {
-        foreach (string n in 字段)
-        {
-            FieldInfo f = c.GetType().GetField(n);
-            MethodInfo m = typeof(GameTest).GetMethod(nameof(造), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(f.FieldType);
-            f.SetValue(c, m.Invoke(null, new object[] { null }));
-        }
-    }
+    // ---- the scene the jobs need: the start's builder (start/主场景.cs) builds it as the main
+    // scene holds it ----
 
     /// The hub (层级) and GamePlay, as the main scene holds them.
     private GamePlay 造游戏()
     {
-        造<层级>();
-        造<声音>();
-        // GamePlay holds the nine warehouses as its first children.
-        GameObject go = UI物体("GamePlay");
-        for (int i = 1; i <= 9; i++)
-            new GameObject("仓库" + i).transform.SetParent(go.transform);
-        GamePlay gp = 挂<GamePlay>(go);
+        主场景.建枢纽();
         Engine.Exceptions.Clear();
-        return gp;
+        return GamePlay.Instance;
     }
 
-    /// The hub, GamePlay and the save component with the references the scene gives it.
+    /// The main scene: the hub, GamePlay, the title and the save.
     private 存档 造存档场景()
     {
-        GamePlay gp = 造游戏();
-        层级 h = 层级.Instance;
-        补(h, "角色框父级", "单独角色属性框");
-        // The "entered" hint shows its text in the third child.
-        for (int i = 0; i < 3; i++)
-            UI物体("提示" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(h.进入场景提示UI.transform);
-        挂<战斗画面>(h.战斗画面);
-        挂<招募>(h.招募UI);
-        挂<标题画面>(h.标题画面);
-        h.转职UI.SetActive(false);
-        存档 s = 造<存档>(c =>
-        {
-            c.设置 = 挂<设置UI>(h.设置UI);
-            c.角色父 = h.角色框父级;
-            c.控件 = 造<控件>();
-            c.拖拽场景 = 造<拖拽场景>();
-            c.bb = 挂<背包管理>(h.背包);
-            c.冒险ui = 挂<冒险UI>(h.冒险UI);
-        });
-        h.存档 = s;
-        s.设置.存档 = s;
+        存档 s = 主场景.建造();
         存档.最近读档完成时间 = -999f; // a fresh start: nothing loaded yet
-        gp.库存管理 = s.bb;
-        补(gp, "刷怪", "掉率配置", "资源");
-        补(s.设置, "监听", "透明", "切换");
-        // The mood resource shows its value in the third child's text.
-        gp.资源.情绪价值_材料 = 造<材料base>();
-        for (int i = 0; i < 3; i++)
-            new GameObject("格" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(gp.资源.情绪价值_材料.transform);
         Engine.Step();
         Engine.Exceptions.Clear();
         return s;

@@ -30,54 +30,16 @@ public abstract class GameTest : IDisposable
         try { Directory.Delete(数据目录, true); } catch (IOException) { }
     }
 
-    // ---- the scene the jobs need (there are no scenes here: the objects are built as the scene
-    // would have them, each unset GameObject / Transform / widget field pointing at a fresh object) ----
+    // ---- the scene the jobs need: built by the start's builder (start/主场景.cs), as the main
+    // scene holds it ----
 
-    protected static void 填充(Component c)
-    {
-        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-        {
-            object v = f.GetValue(c);
-            if (v is UnityEngine.Object o ? o != null : v != null) continue;
-            Type t = f.FieldType;
-            // A scene never holds a null list, array or string: Unity serializes them empty.
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
-                f.SetValue(c, Activator.CreateInstance(t));
-            else if (t.IsArray)
-                f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
-            else if (t == typeof(string))
-                f.SetValue(c, "");
-            // The library's own widgets (Image, Slider, Button...) on a UI object of their own.
-            else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t.Assembly != typeof(GamePlay).Assembly && t != typeof(Transform))
-                f.SetValue(c, UI物体(f.Name).AddComponent(t));
-            else if (f.FieldType == typeof(GameObject))
-                f.SetValue(c, UI物体(f.Name));
-            else if (f.FieldType == typeof(Transform))
-                f.SetValue(c, new GameObject(f.Name).transform);
-        }
-    }
+    protected static void 填充(Component c) => 主场景.填充(c);
 
-    protected static GameObject UI物体(string 名)
-    {
-        var go = new GameObject(名);
-        go.AddComponent<RectTransform>();
-        return go;
-    }
+    protected static GameObject UI物体(string 名) => 主场景.UI物体(名);
 
     /// An inactive object with T on it, its fields filled, then woken (Awake runs on activation).
-    protected static T 造<T>(Action<T> 设置 = null) where T : Component
-    {
-        return 挂(UI物体(typeof(T).Name), 设置);
-    }
+    protected static T 造<T>(Action<T> 设置 = null) where T : Component => 主场景.造(设置);
 
     /// T put on a scene object of the hub, as the scene holds it there.
-    protected static T 挂<T>(GameObject go, Action<T> 设置 = null) where T : Component
-    {
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        填充(c);
-        设置?.Invoke(c);
-        go.SetActive(true);
-        return c;
-    }
+    protected static T 挂<T>(GameObject go, Action<T> 设置 = null) where T : Component => 主场景.挂(go, 设置);
 }

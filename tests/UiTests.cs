@@ -16,14 +16,8 @@ public class UiTests : GameTest
     /// The hub (层级) and GamePlay, as the main scene holds them.
     static void 造游戏(Action<层级> 设置 = null)
     {
-        造<层级>(h => { h.设置UI.AddComponent<设置UI>(); 设置?.Invoke(h); });
-        造<GamePlay>(g =>
-        {
-            g.装备层 = new GameObject("装备层");
-            g.装备层.AddComponent<装备层>();
-            g.套装层 = new GameObject("套装层");
-            g.套装层.AddComponent<套装层>();
-        });
+        层级 h = 主场景.建枢纽();
+        设置?.Invoke(h);
     }
 
     static character 造英雄(character.职业 职业, int 等级)
