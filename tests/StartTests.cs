@@ -1,0 +1,23 @@
+using System.IO;
+using Xunit;
+
+/// The program's start: the README's session, fed as typed lines.
+public class StartTests : GameTest
+{
+    [Fact]
+    public void README的会话_新游戏进入精灵之森_波次推进_退出时存档()
+    {
+        var 输出 = new StringWriter();
+        启动.运行(new StringReader(
+            "标题画面.Click_开始游戏\n存档.新建存档 0\n创建角色预制体#1.Click_创建角色\n开始冒险.Click_开始冒险\nwait 60\n"), 输出);
+
+        string 屏幕 = 输出.ToString();
+        Assert.Contains("关卡文本: 难度_简单精灵之森 1-1", 屏幕);
+        Assert.Matches(@"波次文本: 战斗画面_波次[2-5]/5", 屏幕);   // waves were beaten
+        Assert.Matches(@"经验数字: [1-9]\d*/200", 屏幕);      // the hero earned experience
+        Assert.True(UnityEngine.Engine.HasQuit);
+        存档类 存档 = ES3.Load<存档类>("Save0");
+        Assert.Single(存档.玩家区);
+        Assert.True(存档.金币 > 0);
+    }
+}
