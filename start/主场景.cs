@@ -83,7 +83,7 @@ public static class 主场景
     {
         待激活 = new List<GameObject>();
         层级 h = 枢纽(out GamePlay gp);
-        补(h, "角色框父级", "单独角色属性框");
+        补(h, "角色框父级");
         // The "entered" hint shows its text in the third child.
         for (int i = 0; i < 3; i++)
             UI物体("提示" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(h.进入场景提示UI.transform);
@@ -131,7 +131,7 @@ public static class 主场景
         });
         挂<锻造台UI>(h.锻造UI);
         挂<天赋UI>(h.天赋UI);
-        挂<图鉴UI>(h.图鉴ui);
+        挂<图鉴UI>(h.图鉴ui, t => t.图鉴容器.gameObject.AddComponent<GridLayoutGroup>());
         挂<家园UI>(h.家园UI);
         挂<任务UI>(h.任务UI);
         挂<转职UI>(h.转职UI);
@@ -142,6 +142,31 @@ public static class 主场景
             for (int i = 0; i < 3; i++) 文本(r.情绪价值_材料.transform, "格" + i);
         });
         预制体(h, gp);
+        // The hero's panel: its equipment slots and stat boxes (where the scene holds no such
+        // script elsewhere), its stat rows, its skill icon (0 icon, 1 name, 2 level, 3 the "can
+        // upgrade" mark) and the icon of a skill not learnt yet.
+        var 场景中 = new List<Component>(UnityEngine.Object.FindObjectsOfType<Component>(true));
+        h.单独角色属性框 = 造<大角色属性框>(f =>
+        {
+            foreach (FieldInfo 字段 in f.GetType().GetFields())
+                if (typeof(MonoBehaviour).IsAssignableFrom(字段.FieldType) && 字段.FieldType != typeof(character) && 字段.GetValue(f) == null
+                    && !场景中.Exists(x => 字段.FieldType.IsInstanceOfType(x)))
+                    字段.SetValue(f, 造(字段.FieldType));
+            for (int i = 0; i < 20; i++) 文本(f.属性容器.transform, "行" + i);
+            f.学习技能框.SetActive(false); // the learn-skill box is closed
+            f.技能预制体 = 放入库(UI物体("技能图标"));
+            f.技能预制体.AddComponent<技能图标UI>();
+            f.技能预制体.AddComponent<技能加点管理>();
+            子(f.技能预制体, "图").AddComponent<Image>();
+            文本(f.技能预制体.transform, "名");
+            文本(f.技能预制体.transform, "级");
+            子(f.技能预制体, "可升");
+            f.学习预制体 = 放入库(UI物体("学习图标"));
+            f.学习预制体.AddComponent<学习图标>();
+            文本(f.学习预制体.transform, "解锁");
+            子(f.学习预制体, "可学");
+            子(f.学习预制体, "未到");
+        });
         连线();
         // The scene opens on the title's first page; the panels are closed until a button opens them.
         foreach (FieldInfo f in typeof(层级).GetFields())
@@ -348,14 +373,15 @@ public static class 主场景
 
     // ---- filling a component as the scene would ----
 
+    static Component 造(Type t) => (Component)typeof(主场景).GetMethod(nameof(造)).MakeGenericMethod(t).Invoke(null, new object[] { null });
+
     /// Each named field of c gets a fresh component of the field's type, built as 造 builds one.
     public static void 补(Component c, params string[] 字段)
     {
         foreach (string n in 字段)
         {
             FieldInfo f = c.GetType().GetField(n);
-            MethodInfo m = typeof(主场景).GetMethod(nameof(造)).MakeGenericMethod(f.FieldType);
-            f.SetValue(c, m.Invoke(null, new object[] { null }));
+            f.SetValue(c, 造(f.FieldType));
         }
     }
 
