@@ -103,7 +103,13 @@ public static class 主场景
             c.控件 = 造<控件>();
             c.拖拽场景 = 造<拖拽场景>();
             c.bb = 挂<背包管理>(h.背包);
-            c.新建存档模式选择面板 = 造<模式选择面板>(m => m.旧补偿面板 = 造<一次性补偿面板>());
+            c.新建存档模式选择面板 = 造<模式选择面板>(m =>
+            {
+                m.旧补偿面板 = 造<一次性补偿面板>();
+                // Each mode button carries its hover effect.
+                m.生存模式悬停效果 = m.生存模式按钮.gameObject.AddComponent<模式选择悬停效果>();
+                m.休闲模式悬停效果 = m.休闲模式按钮.gameObject.AddComponent<模式选择悬停效果>();
+            });
             c.冒险ui = 挂<冒险UI>(h.冒险UI, a =>
             {
                 a.掉率配置 = gp.掉率配置;
@@ -117,6 +123,8 @@ public static class 主场景
         });
         h.存档 = s;
         s.设置.存档 = s;
+        // The panels that the hub's buttons open one at a time.
+        s.控件.需要隐藏的UI.AddRange(new[] { h.冒险UI, h.资源UI, h.队伍管理ui, h.图鉴ui, h.商店UI, h.招募UI, h.地图UI, h.排行榜UI, h.设置UI });
         gp.库存管理 = s.bb;
         补(s.设置, "监听", "透明", "切换");
         // Each panel's own script on the object the hub's field names.
@@ -130,8 +138,13 @@ public static class 主场景
             t.队伍管理项 = 项.gameObject;
         });
         挂<锻造台UI>(h.锻造UI);
-        挂<天赋UI>(h.天赋UI);
+        // The talent panel: its node container, and the graph runtime that spawns a node per graph
+        // node from the node prefab (its icon, points and learn button); the manager holds the panel.
+        GameObject 节点容器 = 子(h.天赋UI, "天赋容器");
+        h.天赋UI.AddComponent<TalentGraphRuntime>().nodePrefab = 预制<天赋项>("天赋节点", 项 => 项.学习按钮.AddComponent<Button>()).gameObject;
+        造<天赋管理器>(m => m.天赋UI = 挂<天赋UI>(h.天赋UI, t => t.天赋容器 = 节点容器.transform));
         挂<图鉴UI>(h.图鉴ui, t => t.图鉴容器.gameObject.AddComponent<GridLayoutGroup>());
+        造<图鉴管理器>();
         挂<家园UI>(h.家园UI);
         挂<任务UI>(h.任务UI);
         挂<转职UI>(h.转职UI);
@@ -204,7 +217,16 @@ public static class 主场景
         h.标题第二页新角色UI = 放入库(角色卡("新角色卡"));
         // The market's three recruit slots are cards of the same layout.
         招募 市场 = h.招募UI.GetComponent<招募>();
+        市场.容器.SetParent(h.招募UI.transform, false);
         for (int i = 0; i < 3; i++) 角色卡("招募格" + i).transform.SetParent(市场.容器, false);
+        // The headhunter: its loading bar, then each hero box with its one card.
+        挂<招募读条>(h.招募读条框);
+        foreach (GameObject 框 in new[] { h.招募角色框, h.招募角色框2, h.招募角色框3 })
+            挂<猎头招募>(框, l =>
+            {
+                l.容器.SetParent(框.transform, false);
+                角色卡("猎头卡").transform.SetParent(l.容器, false);
+            });
         GameObject 图标 = 放入库(UI物体("技能图标"));
         子(图标, "图").AddComponent<Image>();
         文本(图标.transform, "名");
@@ -264,6 +286,11 @@ public static class 主场景
         GameObject 通用 = UI物体("通用UI");
         子(通用, "技能提示").SetActive(false);
         子(通用, "职业提示框").SetActive(false);
+        // The stat tooltip: 0 its title, 1 its body.
+        GameObject 属性提示 = 子(通用, "属性容器提示框");
+        文本(属性提示.transform, "标题");
+        文本(属性提示.transform, "内容");
+        属性提示.SetActive(false);
     }
 
     /// A hero card (the title's, the market's): 1 holds the hero, 2 its name, 3 its stats (1: the
@@ -282,10 +309,14 @@ public static class 主场景
         卡.transform.GetChild(7).gameObject.AddComponent<职业文本>();
         卡.transform.GetChild(8).gameObject.AddComponent<Image>();
         卡.transform.GetChild(9).gameObject.SetActive(false);
-        文本(卡.transform.GetChild(10), "等级");
-        卡.AddComponent<创建角色预制体>();
+        创建角色预制体 脚本 = 卡.AddComponent<创建角色预制体>();
+        脚本.价格文本 = 卡.transform.GetChild(6).GetChild(1).GetComponent<TextMeshProUGUI>();
+        脚本.等级 = 文本(卡.transform.GetChild(10), "等级");
         return 卡;
     }
+
+    static readonly character.职业[] 法师型 = { character.职业.法师, character.职业.冰法师, character.职业.雷法师, character.职业.炼金术士,
+        character.职业.发明家, character.职业.火焰术士, character.职业.牧师, character.职业.主教, character.职业.神眷者 };
 
     /// A class's skill table: one skill of each kind, each with its growth, the active ones with a
     /// bullet.
@@ -299,6 +330,8 @@ public static class 主场景
             SkillBase 技能 = go.AddComponent<SkillBase>();
             技能.技能名 = 职业 + "_" + 种类;
             技能.技能种类 = 种类;
+            // The caster classes (character's 法师型) cast magic skills.
+            if (Array.IndexOf(法师型, 职业) >= 0) 技能.类型 = SkillBase.技能类型.魔法;
             技能.CDtime = 种类 == SkillBase.种类.普攻 ? 1f : 种类 == SkillBase.种类.战技 ? 5f : 20f;
             GameObject 弹 = 放入库(new GameObject(技能.技能名 + "_子弹"));
             子弹Base 子弹 = 弹.AddComponent<子弹Base>();

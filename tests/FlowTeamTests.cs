@@ -343,72 +343,13 @@ public partial class FlowTests
 
     // ---- rolled recruits: the market's dice and the headhunter ----
 
-    /// The hub's tables as the scene holds them: every class one portrait and one skill of each kind,
-    /// the skill icon prefab (image and name), 通用UI with the tips the icons look up,
-    /// and the bench two levels deep.
-    private static void 造职业与技能表()
-    {
-        GameObject 库 = new GameObject("预制体库");
-        库.SetActive(false);
-        GameObject 预制(string 名) { GameObject go = new GameObject(名); go.transform.SetParent(库.transform); return go; }
-        技能表 表 = 库.AddComponent<技能表>();
-        表.普攻 = new List<GameObject> { 预制("挥砍").AddComponent<SkillBase>().gameObject };
-        表.战技 = new List<GameObject> { 预制("盾击").AddComponent<SkillBase>().gameObject };
-        表.被动技能 = new List<GameObject> { 预制("蛮力").AddComponent<被动技能>().gameObject };
-        层级 h = 层级.Instance;
-        h.技能管理器 = 库.AddComponent<技能层级表>();
-        h.角色表 = 库.AddComponent<角色表>();
-        foreach (var f in typeof(技能层级表).GetFields())
-            if (f.FieldType == typeof(技能表)) f.SetValue(h.技能管理器, 表);
-        foreach (var f in typeof(角色表).GetFields())
-            if (f.FieldType == typeof(List<GameObject>)) f.SetValue(h.角色表, new List<GameObject> { 造英雄("立绘", 库.transform).gameObject });
-        h.新角色UI技能图标.AddComponent<技能图标UI>();
-        UI物体("图").AddComponent<UnityEngine.UI.Image>().transform.SetParent(h.新角色UI技能图标.transform);
-        UI物体("名").AddComponent<TextMeshProUGUI>().transform.SetParent(h.新角色UI技能图标.transform);
-        GameObject 通用UI = new GameObject("通用UI");
-        new GameObject("技能提示").transform.SetParent(通用UI.transform);
-        new GameObject("职业提示框").transform.SetParent(通用UI.transform);
-        // The bench sits two levels deep (character.获取层级 reads 待战区.parent.parent).
-        Transform 队伍 = new GameObject("队伍").transform;
-        new GameObject("待战面板").transform.SetParent(队伍);
-        h.待战区.SetParent(队伍.GetChild(0));
-        GamePlay.Instance.套装层.AddComponent<套装层>();
-    }
-
-    /// A rolled recruit's card: 1 portrait, 2 name, 3 stats (20 under its child 1, hp and mp at 3 and 4),
-    /// 4 skill icons, 6 the buy face (three texts), 7 class, 8 class icon, 9 the lock, 10 the level.
-    private 创建角色预制体 造空招募卡(Transform 容器)
-    {
-        创建角色预制体 卡 = 造<创建角色预制体>();
-        卡.transform.SetParent(容器);
-        for (int i = 0; i < 11; i++)
-            UI物体("子" + i).transform.SetParent(卡.transform);
-        Transform 子(int i) => 卡.transform.GetChild(i);
-        void 文本(Transform 父, int 数) { for (int i = 0; i < 数; i++) UI物体("文本").AddComponent<TextMeshProUGUI>().transform.SetParent(父); }
-        文本(子(3), 5);
-        文本(子(3).GetChild(1), 20);
-        文本(子(6), 3);
-        文本(子(10), 1);
-        子(2).gameObject.AddComponent<TextMeshProUGUI>();
-        子(6).gameObject.AddComponent<UnityEngine.UI.Image>();
-        子(7).gameObject.AddComponent<TextMeshProUGUI>();
-        子(7).gameObject.AddComponent<职业文本>();
-        子(8).gameObject.AddComponent<UnityEngine.UI.Image>();
-        子(9).gameObject.SetActive(false);
-        return 卡;
-    }
-
     [Fact]
     public void 招募_骰子重掷的卡有价格职业技能_买下后英雄带普攻()
     {
         存档 s = 造存档场景();
         进入战斗(s);
-        造职业与技能表();
         GamePlay.Instance.版本 = GamePlay.游戏版本.正式;
         招募 招募 = 层级.Instance.招募UI.GetComponent<招募>();
-        招募.容器 = UI物体("容器").transform;
-        for (int i = 0; i < 3; i++)
-            造空招募卡(招募.容器);
         GamePlay.Instance.金币 = 200;
         Engine.Exceptions.Clear();
 
@@ -422,7 +363,7 @@ public partial class FlowTests
             character 英雄 = 卡.角色.GetComponent<character>();
             Assert.True(卡.价格 >= 100);
             Assert.Equal(英雄.角色职业, 格.GetChild(7).GetComponent<职业文本>().职业);
-            Assert.Equal("挥砍", 卡.普攻.name);
+            Assert.Equal(英雄.角色职业 + "_普攻", 卡.普攻.name);
             Assert.Same(卡.普攻.GetComponent<SkillBase>(), 英雄.普攻);
         }
         Assert.Empty(Engine.Exceptions);
@@ -436,7 +377,7 @@ public partial class FlowTests
         Assert.Same(买下.技能表, 买下.普攻.transform.parent);
         // The purchase re-rolls the market: the card holds a new hero with its skill.
         Assert.NotSame(买下.gameObject, 第一张.角色);
-        Assert.Equal("挥砍", 第一张.普攻.name);
+        Assert.Equal(第一张.角色.GetComponent<character>().角色职业 + "_普攻", 第一张.普攻.name);
     }
 
     [Fact]
@@ -444,18 +385,17 @@ public partial class FlowTests
     {
         存档 s = 造存档场景();
         进入战斗(s);
-        造职业与技能表();
         层级 h = 层级.Instance;
-        h.招募角色框.SetActive(false);
-        创建角色预制体 卡 = 造空招募卡(h.招募角色框.transform);
         Engine.Exceptions.Clear();
 
-        猎头招募 猎头 = 挂<猎头招募>(h.招募角色框, c => c.容器 = h.招募角色框.transform);
+        h.招募角色框.SetActive(true); // as the headhunter's loading bar opens it
         Engine.Step();
 
+        猎头招募 猎头 = h.招募角色框.GetComponent<猎头招募>();
+        创建角色预制体 卡 = 猎头.容器.GetChild(0).GetComponent<创建角色预制体>();
         character 英雄 = 猎头.新角色.GetComponent<character>();
         Assert.Equal(英雄.角色职业, 卡.transform.GetChild(7).GetComponent<职业文本>().职业);
-        Assert.Equal("挥砍", 卡.普攻.name);
+        Assert.Equal(英雄.角色职业 + "_普攻", 卡.普攻.name);
         Assert.Empty(Engine.Exceptions);
 
         猎头.要角色();

@@ -17,6 +17,11 @@ public abstract class GameTest : IDisposable
         数据目录 = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable(Application.DataFolderVariable, 数据目录);
         Engine.Reset();
+        // Each test is a new start: the game's static references to an earlier test's objects go.
+        foreach (Type t in typeof(GamePlay).Assembly.GetTypes())
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+                if (!f.IsInitOnly && !t.ContainsGenericParameters && typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
+                    f.SetValue(null, null);
         // A quit is once a process; the tests run many in one.
         typeof(应用退出守卫).GetProperty("是否正在退出").SetValue(null, false);
         Steamworks.SteamStandIn.Reset();

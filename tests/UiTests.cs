@@ -330,19 +330,8 @@ public class UiTests : GameTest
         character 英雄 = 造英雄(character.职业.战士, 10);
         英雄.技能表 = new GameObject("技能层").transform;
         new GameObject("立绘").transform.SetParent(英雄.transform);
-        造游戏(h => h.单独角色属性框 = 造<大角色属性框>(f =>   // the hero's panel: equipment slots, skill and learn icons
-        {
-            f.对应角色 = 英雄;
-            foreach (string 槽 in new[] { "头", "手", "上衣", "下衣", "脚", "饰品", "武器", "副手" })
-                typeof(大角色属性框).GetField(槽).SetValue(f, 造<仓库格子>());
-            f.技能预制体.AddComponent<技能图标UI>();
-            f.技能预制体.AddComponent<技能加点管理>();
-            UI物体("图").AddComponent<Image>().transform.SetParent(f.技能预制体.transform);
-            foreach (GameObject 图标 in new[] { f.技能预制体, f.学习预制体 })
-                for (int i = 0; i < 3; i++) UI物体("子" + i).AddComponent<TextMeshProUGUI>().transform.SetParent(图标.transform);
-        }));
-        层级.Instance.角色框父级 = 造<角色框父级>();
-        造<声音>();
+        主场景.建造(); // the hero's panel with its skill and learn icons
+        层级.Instance.单独角色属性框.对应角色 = 英雄;
         图鉴管理器 图鉴 = 启动图鉴();
         GameObject 战技(string 名)
         {
