@@ -139,10 +139,16 @@ public static class 主场景
         });
         挂<锻造台UI>(h.锻造UI);
         // The talent panel: its node container, and the graph runtime that spawns a node per graph
-        // node from the node prefab (its icon, points and learn button); the manager holds the panel.
+        // node from the node prefab (its icon, points and learn button); the manager holds the panel
+        // and the node tooltip with its script, closed until a node is hovered.
         GameObject 节点容器 = 子(h.天赋UI, "天赋容器");
         h.天赋UI.AddComponent<TalentGraphRuntime>().nodePrefab = 预制<天赋项>("天赋节点", 项 => 项.学习按钮.AddComponent<Button>()).gameObject;
-        造<天赋管理器>(m => m.天赋UI = 挂<天赋UI>(h.天赋UI, t => t.天赋容器 = 节点容器.transform));
+        造<天赋管理器>(m =>
+        {
+            m.天赋UI = 挂<天赋UI>(h.天赋UI, t => t.天赋容器 = 节点容器.transform);
+            m.天赋提示框 = 造<天赋提示框>().transform;
+            待激活.Remove(m.天赋提示框.gameObject);
+        });
         挂<图鉴UI>(h.图鉴ui, t => t.图鉴容器.gameObject.AddComponent<GridLayoutGroup>());
         造<图鉴管理器>();
         挂<家园UI>(h.家园UI);
