@@ -137,7 +137,19 @@ public static class 主场景
             项.transform.SetParent(t.transform, false);
             t.队伍管理项 = 项.gameObject;
         });
-        挂<锻造台UI>(h.锻造UI);
+        // The forge with its seven gem sockets; a socket's upgrade opens the gem upgrade panel, kept
+        // under the forge where the forge looks for it, its card areas and texts set (its own fields).
+        挂<锻造台UI>(h.锻造UI, t =>
+        {
+            t.挖孔容器.SetParent(t.transform, false);
+            for (int i = 1; i <= 7; i++) { int 索引 = i; 挂<镶嵌项>(子(t.挖孔容器.gameObject, "孔" + i), k => k.镶嵌索引 = 索引); }
+        });
+        挂<升级宝石面板UI>(子(h.锻造UI, "升级宝石面板"), p =>
+        {
+            foreach (FieldInfo f in typeof(升级宝石面板UI).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+                if (f.IsDefined(typeof(SerializeField)) && (f.FieldType == typeof(Transform) || f.FieldType == typeof(TextMeshProUGUI)))
+                    f.SetValue(p, f.FieldType == typeof(Transform) ? 子(p.gameObject, f.Name).transform : 文本(p.transform, f.Name));
+        });
         // The talent panel: its node container, and the graph runtime that spawns a node per graph
         // node from the node prefab (its icon, points and learn button); the manager holds the panel
         // and the node tooltip with its script, closed until a node is hovered.

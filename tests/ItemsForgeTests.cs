@@ -133,32 +133,22 @@ public partial class ItemsTests
     [Fact]
     public void 升级宝石抽中目标牌后品质提升()
     {
-        新背包(1);
-        var 层 = new GameObject("层级").AddComponent<层级>();
-        层.金币金额 = new GameObject("金币").AddComponent<TMPro.TextMeshProUGUI>();
-        层.钻石金额 = new GameObject("钻石").AddComponent<TMPro.TextMeshProUGUI>();
+        主场景.建造().控件.Click_锻造();
         GamePlay.Instance.钻石 = 10000000;
-        var 台 = 新锻造台(out _);
-        var 面板Go = new GameObject("升级宝石面板");
-        面板Go.SetActive(false);
-        面板Go.AddComponent<升级宝石面板UI>();
-        面板Go.transform.SetParent(台.transform);
-        var 抽卡区 = new GameObject("抽卡区", typeof(RectTransform)).transform;   // the scene's draw area
-        typeof(升级宝石面板UI).GetField("抽卡区", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(面板Go.GetComponent<升级宝石面板UI>(), 抽卡区);
+        var 台 = 层级.Instance.锻造UI.GetComponent<锻造台UI>();
         var 宝石 = 新宝石(7, 镶嵌材料.核心属性.物理伤害);
         var e = 新装备(EquipBase.装备类型.武器, 7, 10, x => { x.图标 = 图(); x.开孔1 = true; });
         e.镶嵌宝石1 = 宝石;
         台.置入指定装备(e);
-        var 孔 = 新镶嵌项(台);
-        孔.click_强化();
-        var 面板 = 面板Go.GetComponent<升级宝石面板UI>();
-        Assert.True(面板Go.activeSelf);
+        台.挖孔容器.GetChild(0).GetComponent<镶嵌项>().click_强化();
+        var 面板 = 台.获取升级宝石面板();
+        Assert.True(面板.gameObject.activeSelf);
         // The hundredfold mode draws every frame; one card from 52 must be the heart four.
         面板.click_切换100倍();
         面板.click_开始();
         Assert.True(Engine.RunUntil(() => 宝石.品质 == 8, 3000));
         // The shipped config's card prefab shows the winning draw.
-        Assert.Equal("红桃4", 抽卡区.GetChild(0).GetChild(0).name);
+        Assert.Equal("红桃4", 面板.transform.Find("抽卡区").GetChild(0).GetChild(0).name);
         // Each draw costs one card at 5000 x 0.65, times 0.7: 2275 diamonds, hit or miss.
         long 花费 = 10000000 - GamePlay.Instance.钻石;
         Assert.True(花费 > 0 && 花费 % 2275 == 0, 花费.ToString());

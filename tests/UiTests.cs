@@ -38,36 +38,14 @@ public class UiTests : GameTest
 
     // ---- talents ----
 
-    /// The talent panel opened for a hero: the hub's attribute frame shows the hero, the manager
-    /// holds the panel, the runtime spawns one node object per graph node from the node prefab.
+    /// The talent panel of the start's main scene, opened for a hero from the hero's panel.
     static 天赋UI 打开天赋面板(character 角色)
     {
-        造<层级>(h => h.单独角色属性框 = 造<大角色属性框>(f => f.对应角色 = 角色));
-        new GameObject("EventSystem").AddComponent<EventSystem>();
-
-        var 预制 = new GameObject("节点");
-        var 项 = 预制.AddComponent<天赋项>();
-        项.icon = 预制.AddComponent<Image>();
-        项.当前点数 = new GameObject("点数").AddComponent<TextMeshProUGUI>();
-        项.学习按钮 = new GameObject("学习");
-        项.学习按钮.AddComponent<Image>();
-        项.学习按钮.AddComponent<Button>();
-        项.学习按钮.transform.SetParent(预制.transform);
-        项.当前点数.transform.SetParent(预制.transform);
-        预制.SetActive(false);
-
-        var 面板 = new GameObject("天赋UI");
-        面板.SetActive(false);
-        var 容器 = new GameObject("天赋容器");
-        容器.AddComponent<RectTransform>();
-        容器.transform.SetParent(面板.transform);
-        var rt = 面板.AddComponent<TalentGraphRuntime>();
-        rt.nodePrefab = 预制;
-        var ui = 面板.AddComponent<天赋UI>();
-        造<天赋管理器>(m => m.天赋UI = ui);
-        面板.SetActive(true);
+        主场景.建造();
+        层级.Instance.单独角色属性框.对应角色 = 角色;
+        层级.Instance.单独角色属性框.click_天赋();
         Engine.Step();
-        return ui;
+        return 层级.Instance.天赋UI.GetComponent<天赋UI>();
     }
 
     static GameObject 学习按钮(天赋UI ui, string id) => ui.天赋容器.Find(id).GetComponent<天赋项>().学习按钮;
