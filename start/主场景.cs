@@ -180,6 +180,15 @@ public static class 主场景
             子(f.学习预制体, "可学");
             子(f.学习预制体, "未到");
         });
+        // The bag's cells (after the hero's panel, whose equipment slots are cells of their own).
+        for (int i = 0; i < 45; i++)
+        {
+            仓库格子 格 = 子(gp.库存管理.背包容器.gameObject, "格子" + i).AddComponent<仓库格子>();
+            格.icon = 子(格.gameObject, "icon").AddComponent<Image>();
+            格.背景 = 子(格.gameObject, "背景").AddComponent<Image>();
+            格.空白 = 子(格.gameObject, "空白").AddComponent<Image>();
+            格.数量 = 文本(格.transform, "数量");
+        }
         连线();
         // The scene opens on the title's first page; the panels are closed until a button opens them.
         foreach (FieldInfo f in typeof(层级).GetFields())
@@ -252,6 +261,36 @@ public static class 主场景
         gp.刷怪.精灵之森上.Add(怪("史莱姆", 2));
         gp.刷怪.精灵之森上.Add(怪("蘑菇", 2));
         gp.刷怪.精灵之森BOSS表.Add(怪("树王", 1));
+        // The first map's gear (a sword and a staff, which the first drop picks from, and a piece of
+        // the map's set) in its drop tables (the battle screen's shows gear in the demo) and the
+        // game's gear tables (the save reloads gear from them), the codex's entry, and the drop on
+        // the ground with a material per quality.
+        Sprite 空图 = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        EquipBase 装备(string 名, EquipBase.装备类型 类型, Action<EquipBase> 设置)
+        {
+            EquipBase e = 放入库(new GameObject(名)).AddComponent<EquipBase>();
+            e.装备名字 = 名;
+            e.类型 = 类型;
+            e.品质 = 1;
+            e.图标 = 空图;
+            设置(e);
+            gp.掉率配置.精灵之森掉落表1.Add(e.gameObject);
+            h.战斗画面.GetComponent<战斗画面>().精灵之森掉落.Add(e.gameObject);
+            return e;
+        }
+        造<装备管理>(m =>
+        {
+            m.剑.Add(装备("木剑", EquipBase.装备类型.武器, e => { e.武器 = EquipBase.武器类型.剑; e.最小物理伤害 = 5; e.最大物理伤害 = 8; }));
+            m.法杖.Add(装备("木杖", EquipBase.装备类型.武器, e => { e.武器 = EquipBase.武器类型.杖; e.最小魔法伤害 = 5; e.最大魔法伤害 = 8; }));
+            m.头盔.Add(装备("纵火者头盔", EquipBase.装备类型.头盔, e => { e.套装 = EquipBase.装备套装.纵火者; e.防御 = 5; }));
+        });
+        h.图鉴ui.GetComponent<图鉴UI>().图鉴预制体 = 预制<图鉴项>("图鉴项").gameObject;
+        // The small hint (the forge's locked buttons) shows its text in its first child.
+        文本(h.小提示框.transform, "文本");
+        gp.掉率配置.掉落物预制体 = 预制<掉落物>("掉落物", d =>
+        {
+            for (int i = 0; i < 7; i++) d.材质表.Add(new Material(Shader.Find("UI/Default")));
+        }).gameObject;
         gp.刷怪.传送门 = 放入库(new GameObject("传送门"));
         foreach (string 名 in Enum.GetNames(typeof(战斗画面.场景)))
             new GameObject(名).transform.SetParent(h.场景层);
