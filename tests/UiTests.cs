@@ -100,20 +100,7 @@ public class UiTests : GameTest
         EventSystem.current.Click(学习按钮(ui, "war_meditation"));
         EventSystem.current.Click(学习按钮(ui, "war_attack"));
         Assert.Equal(1100, 英雄.true_最大物理伤害);
-        new GameObject("声音").AddComponent<声音>();
-        var gpGo = new GameObject("GamePlay");
-        gpGo.SetActive(false);
-        new GameObject("仓库1").transform.SetParent(gpGo.transform);
-        var gp = gpGo.AddComponent<GamePlay>();
-        gp.伤害统计面板 = new GameObject("dps");
-        gpGo.SetActive(true);
-        层级.Instance.单独角色属性框.对应角色 = 英雄;      // GamePlay's start showed another character
-        var 提示 = new GameObject("进入场景提示UI");        // the prompt prefab: its text is child 2
-        for (int i = 0; i < 3; i++) new GameObject("子" + i).transform.SetParent(提示.transform);
-        提示.transform.GetChild(2).gameObject.AddComponent<TextMeshProUGUI>();
-        提示.SetActive(false);
-        层级.Instance.进入场景提示UI = 提示;
-
+        GamePlay gp = GamePlay.Instance;
         gp.钻石 = 1999;                                   // level 10 costs 2000
         ui.click_确定重置();
         Assert.Equal(new List<int> { 1, 1, 0, 0 }, 英雄.天赋);
