@@ -10,29 +10,12 @@ public class SkillsTests : GameTest
 
     private void 建场景()
     {
-        场景 = new GameObject("层级").AddComponent<层级>();
-        // The settings panel is closed (inactive): skills only read its scene scale.
-        场景.设置UI = new GameObject("设置UI");
-        场景.设置UI.SetActive(false);
-        场景.设置UI.AddComponent<设置UI>();
-        // The battle screen (closed) holds the current map, which summoned pets scale with.
-        场景.战斗画面 = new GameObject("战斗画面");
-        场景.战斗画面.SetActive(false);
-        场景.战斗画面.AddComponent<战斗画面>();
-        场景.子弹层 = new GameObject("子弹层").transform;
-        场景.玩家层 = new GameObject("玩家层").transform;
-        场景.敌人层 = new GameObject("敌人层").transform;
-        场景.宠物区 = new GameObject("宠物区").transform;
-        场景.宠物层 = new GameObject("宠物层").transform;
-        场景.复活区 = new GameObject("复活区").transform;
-        场景.复活区.SetParent(new GameObject("复活面板").transform);
-        场景.待战区 = new GameObject("待战区").transform;
-        场景.待战区.SetParent(new GameObject("待战面板").transform);
-        场景.待战区.parent.SetParent(new GameObject("待战根").transform);
-        // Prefabs sit under an inactive holder, as assets that are not in the scene.
+        场景 = 主场景.建枢纽();
+        // The test's own prefabs sit under an inactive holder, as assets that are not in the scene.
         GameObject 库 = new GameObject("预制体库");
         库.SetActive(false);
         预制体库 = 库.transform;
+        Engine.Exceptions.Clear();
     }
 
     private character 建角色(string 名, character.队伍 队伍, Vector3 位置, bool 启用 = false)
@@ -108,25 +91,6 @@ public class SkillsTests : GameTest
         Assert.True(火球.CDkey < 火球.CDtime);
     }
 
-    private void 建GamePlay()
-    {
-        // Skills reach GamePlay for its floating numbers and name tables; its title-screen start
-        // needs the whole UI, so it is woken with its damage panel only and then left idle.
-        GameObject go = new GameObject("GamePlay");
-        go.SetActive(false);
-        GamePlay 游戏 = go.AddComponent<GamePlay>();
-        游戏.伤害统计面板 = new GameObject("伤害统计面板");
-        游戏.装备层 = new GameObject("装备层");
-        游戏.装备层.transform.SetParent(预制体库);
-        游戏.装备层.AddComponent<装备层>();
-        游戏.套装层 = new GameObject("套装层");
-        游戏.套装层.transform.SetParent(预制体库);
-        游戏.套装层.AddComponent<套装层>();
-        go.SetActive(true);
-        游戏.enabled = false;
-        Engine.Exceptions.Clear();
-    }
-
     private GameObject 预制体(string 名, params System.Type[] 组件)
     {
         GameObject go = new GameObject(名);
@@ -160,7 +124,6 @@ public class SkillsTests : GameTest
     public void 群体治愈_治疗全队且不超过生命上限()
     {
         建场景();
-        建GamePlay();
         character 牧师 = 建角色("牧师", character.队伍.玩家, Vector3.zero);
         character 战士 = 建角色("战士", character.队伍.玩家, new Vector3(1, 0, 0));
         牧师.true_hp = 990;
@@ -183,7 +146,6 @@ public class SkillsTests : GameTest
     public void 治疗祷言_每秒按等级回复随机队友持续七秒()
     {
         建场景();
-        建GamePlay();
         character 牧师 = 建角色("牧师", character.队伍.玩家, Vector3.zero);
         牧师.true_maxHP = 2000;
         牧师.true_hp = 100;
@@ -209,7 +171,6 @@ public class SkillsTests : GameTest
     public void 战吼_加攻加防到时失效()
     {
         建场景();
-        建GamePlay();
         character 战士 = 建角色("战士", character.队伍.玩家, Vector3.zero, true);
         战士.最小物理伤害 = 战士.最大物理伤害 = 1000;
         战士.防御 = 200;
@@ -239,7 +200,6 @@ public class SkillsTests : GameTest
     public void 骑士侍从_召唤继承主人生命的侍从()
     {
         建场景();
-        建GamePlay();
         character 骑士 = 建角色("骑士", character.队伍.玩家, Vector3.zero);
         骑士.true_最小物理伤害 = 骑士.true_最大物理伤害 = 100;
         骑士侍从_技能 召唤 = 装技能<骑士侍从_技能>(骑士, "骑士侍从");
@@ -355,7 +315,6 @@ public class SkillsTests : GameTest
     public void 战吼_重放替换旧战吼不叠加()
     {
         建场景();
-        建GamePlay();
         character 战士 = 建角色("战士", character.队伍.玩家, Vector3.zero, true);
         战士.最小物理伤害 = 战士.最大物理伤害 = 1000;
         战士.刷新被动和装备属性();
@@ -409,7 +368,6 @@ public class SkillsTests : GameTest
     public void 魔法吞噬_吸每个敌人的蓝_造成暗影伤害_蓝球飞回施法者()
     {
         建场景();
-        建GamePlay();
         character 术士 = 建角色("术士", character.队伍.玩家, Vector3.zero);
         术士.true_mp = 100;
         术士.true_最小物理伤害 = 术士.true_最大物理伤害 = 100;
@@ -453,7 +411,6 @@ public class SkillsTests : GameTest
     public void 冰刃_每把飞向一个活着的敌人_落地才伤害()
     {
         建场景();
-        建GamePlay();
         character 法师 = 建角色("法师", character.队伍.玩家, Vector3.zero);
         法师.true_最小物理伤害 = 法师.true_最大物理伤害 = 100;
         法师.true_最小魔法伤害 = 法师.true_最大魔法伤害 = 100;
@@ -486,7 +443,6 @@ public class SkillsTests : GameTest
     public void 血怒觉醒与战吼_各按不含对方的攻击加成_到时只撤自己()
     {
         建场景();
-        建GamePlay();
         character 战士 = 建角色("战士", character.队伍.玩家, Vector3.zero, true);
         战士.最小物理伤害 = 战士.最大物理伤害 = 1000;
         战士.刷新被动和装备属性();
