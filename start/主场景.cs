@@ -341,7 +341,14 @@ public static class 主场景
         });
         // The shared tooltips under 通用UI.
         GameObject 通用 = UI物体("通用UI");
-        子(通用, "技能提示").SetActive(false);
+        // The skill tooltip: 0 the level and 1 the icon (each in its first child), 3 and 4 marks, 7 to
+        // 11 the texts, 13 the classes (in its third child).
+        GameObject 技能提示 = 子(通用, "技能提示");
+        for (int i = 0; i < 14; i++) 文本(技能提示.transform, "格" + i);
+        文本(技能提示.transform.GetChild(0), "级");
+        子(技能提示.transform.GetChild(1).gameObject, "图").AddComponent<Image>();
+        for (int i = 0; i < 3; i++) 子(技能提示.transform.GetChild(13).gameObject, "职业" + i);
+        技能提示.SetActive(false);
         子(通用, "职业提示框").SetActive(false);
         // The stat tooltip: 0 its title, 1 its body.
         GameObject 属性提示 = 子(通用, "属性容器提示框");

@@ -481,16 +481,8 @@ public class SkillsTests : GameTest
     [Fact]
     public void 技能图标悬停显示技能提示()
     {
-        var 通用UI = new GameObject("通用UI");
-        var 提示 = new GameObject("技能提示", typeof(RectTransform));
-        提示.transform.SetParent(通用UI.transform);
-        for (int i = 0; i < 14; i++)
-        {
-            var 子 = new GameObject("子" + i).AddComponent<TMPro.TextMeshProUGUI>().transform;
-            子.SetParent(提示.transform);
-            for (int j = 0; j < 3; j++) new GameObject("孙" + j).AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(子);
-        }
-        提示.SetActive(false);
+        主场景.建造();
+        GameObject 提示 = GameObject.Find("通用UI").transform.Find("技能提示").gameObject;
         var 图标 = new GameObject("图标").AddComponent<技能图标UI>();
         图标.对应技能 = new GameObject("空技能");
         Engine.Step();
