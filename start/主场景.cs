@@ -70,6 +70,7 @@ public static class 主场景
             g.装备层.AddComponent<装备层>();
             g.套装层 = new GameObject("套装层");
             g.套装层.AddComponent<套装层>();
+            g.警告文字.AddComponent<TextMeshProUGUI>(); // the warning is a text
         });
         var 数字 = new GameObject("伤害数字");
         数字.transform.SetParent(gp.伤害数字层);
@@ -168,9 +169,16 @@ public static class 主场景
         挂<转职UI>(h.转职UI);
         gp.资源 = 挂<资源UI>(h.资源UI, r =>
         {
-            // The mood resource shows its value in the third child's text.
-            r.情绪价值_材料 = 造<材料base>();
-            for (int i = 0; i < 3; i++) 文本(r.情绪价值_材料.transform, "格" + i);
+            // Each resource's anchor: 0 its background, 1 its icon, 2 its count.
+            foreach (FieldInfo f in typeof(资源UI).GetFields())
+                if (f.FieldType == typeof(材料base))
+                {
+                    材料base 锚 = 造<材料base>();
+                    子(锚.gameObject, "底");
+                    子(锚.gameObject, "图标").AddComponent<Image>();
+                    文本(锚.transform, "数量");
+                    f.SetValue(r, 锚);
+                }
         });
         预制体(h, gp);
         // The hero's panel: its equipment slots and stat boxes (where the scene holds no such
@@ -185,6 +193,10 @@ public static class 主场景
                     字段.SetValue(f, 造(字段.FieldType));
             for (int i = 0; i < 20; i++) 文本(f.属性容器.transform, "行" + i);
             f.学习技能框.SetActive(false); // the learn-skill box is closed
+            // Its equipment slots, each for its kind of gear.
+            foreach (var (格, 类型) in new[] { (f.头, EquipBase.装备类型.头盔), (f.手, EquipBase.装备类型.手套), (f.上衣, EquipBase.装备类型.衣服), (f.下衣, EquipBase.装备类型.裤子),
+                (f.脚, EquipBase.装备类型.鞋子), (f.饰品, EquipBase.装备类型.饰品), (f.武器, EquipBase.装备类型.武器), (f.副手, EquipBase.装备类型.副手) })
+            { 格.位置 = 仓库格子.存放位置.属性栏; 格.装备类型 = 类型; }
             f.技能预制体 = 放入库(UI物体("技能图标"));
             f.技能预制体.AddComponent<技能图标UI>();
             f.技能预制体.AddComponent<技能加点管理>();

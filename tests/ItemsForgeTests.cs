@@ -169,7 +169,7 @@ public partial class ItemsTests
     [Fact]
     public void 献祭装备吞掉祭品提升目标等级与属性()
     {
-        var bag = 新背包(4);
+        var bag = 新背包();
         GamePlay.Instance.冒险等级 = 500;
         var 台 = 新锻造台(out _);
         var 面板Go = new GameObject("献祭装备面板");
@@ -247,7 +247,7 @@ public partial class ItemsTests
     [Fact]
     public void 自动合成把低品质宝石合到目标品质()
     {
-        新背包(1);
+        新背包();
         var 包 = 新锻造工具包();
         var 宝石 = 新宝石(1, 镶嵌材料.核心属性.防御);
         宝石.数量 = 300;
@@ -279,7 +279,7 @@ public partial class ItemsTests
     [Fact]
     public void 宝石强化品质不足或钻石不足时不扣钻()
     {
-        新背包(1);
+        新背包();
         var 层 = new GameObject("层级").AddComponent<层级>();
         层.金币金额 = new GameObject("金币").AddComponent<TMPro.TextMeshProUGUI>();
         层.钻石金额 = new GameObject("钻石").AddComponent<TMPro.TextMeshProUGUI>();
@@ -310,7 +310,7 @@ public partial class ItemsTests
     [Fact]
     public void 自动合成无该类宝石时不启动()
     {
-        新背包(1);
+        新背包();
         var 包 = 新锻造工具包();
         var 宝石 = 新宝石(1, 镶嵌材料.核心属性.hp);
         宝石.数量 = 2;
@@ -331,7 +331,7 @@ public partial class ItemsTests
     [Fact]
     public void 献祭不超过佣兵等级两倍的上限()
     {
-        var bag = 新背包(2);
+        var bag = 新背包();
         GamePlay.Instance.冒险等级 = 500;
         var 层 = new GameObject("层级").AddComponent<层级>();
         层.玩家层 = new GameObject("玩家层").transform;
@@ -408,7 +408,7 @@ public partial class ItemsTests
     [Fact]
     public void 锻造工具包的自动合成按钮点击切换开关()
     {
-        新背包(1);
+        新背包();
         var 包 = 新锻造工具包();
         var 按钮go = new GameObject("自动合成", typeof(RectTransform));
         按钮go.AddComponent<UnityEngine.UI.Image>();
@@ -431,7 +431,7 @@ public partial class ItemsTests
     [Fact]
     public void 自动锻造按目标模板从工具小包连续锻造()
     {
-        新背包(1);
+        新背包();
         var 包 = 新锻造工具包();
         GamePlay.Instance.冒险等级 = 101;
         var 台 = 新锻造台(out var 槽);

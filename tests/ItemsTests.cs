@@ -20,29 +20,13 @@ public partial class ItemsTests : GameTest
         return e;
     }
 
-    /// The game object with warehouses as its first children, the sound and the inventory.
-    static 背包管理 新背包(int 格子数)
+    /// The scene's bag, GamePlay with its warehouses and the hero's panel.
+    static 背包管理 新背包() => 主场景.建造().bb;
+
+    /// The bag's next cells taken by distinct items.
+    static void 装满(背包管理 bag, int 件数)
     {
-        new GameObject("声音").AddComponent<声音>();
-        var gpGo = new GameObject("GamePlay");
-        gpGo.SetActive(false);
-        new GameObject("仓库1").transform.SetParent(gpGo.transform);
-        var gp = gpGo.AddComponent<GamePlay>();
-        gp.伤害统计面板 = new GameObject("dps");
-        gpGo.SetActive(true);
-        var bagGo = new GameObject("背包");
-        var 容器 = new GameObject("背包容器").transform;
-        for (int i = 0; i < 格子数; i++)
-        {
-            新格子("格子" + i).transform.SetParent(容器);
-        }
-        var bag = bagGo.AddComponent<背包管理>();
-        bag.背包容器 = 容器;
-        bag.使用物品菜单 = new GameObject("使用物品菜单");
-        bag.限制等级文本 = new GameObject("限制等级").AddComponent<TMPro.TextMeshProUGUI>();
-        gp.库存管理 = bag;
-        gp.当前选择仓库 = 1;
-        return bag;
+        for (int i = 0; i < 件数; i++) Assert.True(bag.尝试合并或存放物品(新物品("填" + i + "_" + Guid.NewGuid(), 1, 1).gameObject));
     }
 
     /// A slot as the scene wires it: icon, background and blank images.
@@ -93,7 +77,7 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 背包收入物品并叠加同名同品质()
     {
-        var bag = 新背包(4);
+        var bag = 新背包();
         var 甲 = 新物品("铁矿", 2, 3);
         Assert.True(bag.尝试合并或存放物品(甲.gameObject));
         var 乙 = 新物品("铁矿", 2, 4);
@@ -110,7 +94,7 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 整理背包按分类品质排序()
     {
-        var bag = 新背包(5);
+        var bag = 新背包();
         var 武器 = 新装备(EquipBase.装备类型.武器, 6, 10);
         var 低头盔 = 新装备(EquipBase.装备类型.头盔, 2, 10);
         var 高头盔 = 新装备(EquipBase.装备类型.头盔, 5, 10);
@@ -125,7 +109,7 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 筛选武器只显示武器与副手()
     {
-        var bag = 新背包(4);
+        var bag = 新背包();
         var 头盔 = 新装备(EquipBase.装备类型.头盔, 2, 10);
         var 副手 = 新装备(EquipBase.装备类型.副手, 2, 10);
         var 矿 = 新物品("铁矿", 1, 2);
@@ -145,7 +129,7 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 一键出售只卖阈值内且未锁定的装备()
     {
-        var bag = 新背包(4);
+        var bag = 新背包();
         var 低 = 新装备(EquipBase.装备类型.头盔, 2, 10);
         var 高 = 新装备(EquipBase.装备类型.头盔, 5, 10);
         var 锁 = 新装备(EquipBase.装备类型.鞋子, 1, 10);
@@ -166,7 +150,7 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 出售条件按并且或者与等级上限组合()
     {
-        var bag = 新背包(4);
+        var bag = 新背包();
         var 高级 = 新装备(EquipBase.装备类型.头盔, 2, 150);
         高级.价值 = 10;
         Assert.True(bag.尝试合并或存放物品(高级.gameObject));
@@ -181,12 +165,9 @@ public partial class ItemsTests : GameTest
         Assert.True(bag.满足统一出售条件(高级.gameObject));
     }
 
-    /// A hero shown in the attribute panel, with its equipment mounts, and the panel's slots.
+    /// A hero shown in the scene's attribute panel, with its equipment mounts.
     static character 新属性框角色()
     {
-        var 层 = new GameObject("层级").AddComponent<层级>();
-        var 框 = new GameObject("属性框").AddComponent<大角色属性框>();
-        层.单独角色属性框 = 框;
         var 角色Go = new GameObject("角色");
         角色Go.SetActive(false);
         var 角色 = 角色Go.AddComponent<character>();
@@ -198,18 +179,14 @@ public partial class ItemsTests : GameTest
             t.SetParent(角色.装备层.transform);
             f.SetValue(角色.装备层, t);
         }
-        框.对应角色 = 角色;
-        var 类型 = new[] { EquipBase.装备类型.头盔, EquipBase.装备类型.武器, EquipBase.装备类型.衣服, EquipBase.装备类型.裤子, EquipBase.装备类型.饰品 };
-        框.头 = 新格子("头"); 框.武器 = 新格子("武器"); 框.上衣 = 新格子("上衣"); 框.下衣 = 新格子("下衣"); 框.饰品 = 新格子("饰品");
-        var 格 = new[] { 框.头, 框.武器, 框.上衣, 框.下衣, 框.饰品 };
-        for (int i = 0; i < 格.Length; i++) { 格[i].位置 = 仓库格子.存放位置.属性栏; 格[i].装备类型 = 类型[i]; }
+        层级.Instance.单独角色属性框.对应角色 = 角色;
         return 角色;
     }
 
     [Fact]
     public void 穿上装备改变英雄属性()
     {
-        var bag = 新背包(4);
+        var bag = 新背包();
         var 角色 = 新属性框角色();
         角色.防御 = 5;
         角色.刷新被动和装备属性();
@@ -231,7 +208,7 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 套装件数随穿戴统计并生效()
     {
-        var bag = 新背包(6);
+        var bag = 新背包();
         var 角色 = 新属性框角色();
         var 套装 = new GameObject("套装层").AddComponent<套装层>();
         套装.transform.SetParent(角色.transform);
@@ -258,31 +235,19 @@ public partial class ItemsTests : GameTest
 
     static Sprite 图() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 
-    /// A drop on the ground as 装备掉率配置 makes it from its drop prefab.
+    /// A drop on the ground as 装备掉率配置 makes it from the scene's drop prefab.
     static 掉落物 新掉落物(GameObject 物品)
     {
-        var 掉落 = 掉落物预制体();
+        var 掉落 = UnityEngine.Object.Instantiate(GamePlay.Instance.掉率配置.掉落物预制体).GetComponent<掉落物>();
         掉落.装备 = 物品;
         掉落.初始化掉落物();
-        return 掉落;
-    }
-
-    static 掉落物 掉落物预制体()
-    {
-        var 掉落 = new GameObject("掉落物", typeof(RectTransform)).AddComponent<掉落物>();
-        掉落.图标 = new GameObject("图标").AddComponent<UnityEngine.UI.Image>();
-        掉落.光柱 = new GameObject("光柱").AddComponent<UnityEngine.UI.Image>();
-        掉落.图标.transform.SetParent(掉落.transform);
-        掉落.光柱.transform.SetParent(掉落.transform);
-        掉落.材质表 = Enumerable.Range(0, 7).Select(i => new Material(Shader.Find("UI/Default"))).ToList();
         return 掉落;
     }
 
     [Fact]
     public void 点击掉落物拾取入背包()
     {
-        var bag = 新背包(2);
-        GamePlay.Instance.锚点 = new GameObject("锚点", typeof(RectTransform));
+        var bag = 新背包();
         var e = 新装备(EquipBase.装备类型.头盔, 4, 10, x => x.图标 = 图());
         var 掉落 = 新掉落物(e.gameObject);
         Assert.True(掉落.光柱.gameObject.activeSelf);
@@ -296,9 +261,7 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 自动拾取按条件出售且背包满时留在地上()
     {
-        var bag = 新背包(1);
-        GamePlay.Instance.锚点 = new GameObject("锚点", typeof(RectTransform));
-        GamePlay.Instance.警告文字 = new GameObject("警告", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>().gameObject;
+        var bag = 新背包();
         bag.自动拾取装备 = true;
         bag.自动出售装备 = true;
         bag.Click_绿();
@@ -314,6 +277,7 @@ public partial class ItemsTests : GameTest
         var 好掉落 = 新掉落物(好.gameObject);
         bag.自动拾取装备方法(好掉落);
         Assert.Same(好.gameObject, bag.获取真实仓库格子(0).获取对应物品(1));
+        装满(bag, 44);
         var 满 = 新装备(EquipBase.装备类型.鞋子, 5, 10, x => x.图标 = 图());
         var 满掉落 = 新掉落物(满.gameObject);
         满掉落.Click_掉落物();
@@ -324,17 +288,12 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 怪物掉落生成随机装备并自动拾取()
     {
-        var bag = 新背包(2);
+        var bag = 新背包();
         bag.自动拾取装备 = true;
-        GamePlay.Instance.锚点 = new GameObject("锚点", typeof(RectTransform));
-        var 层 = new GameObject("层级").AddComponent<层级>();
-        层.掉落层 = new GameObject("掉落层").transform;
-        var 配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
-        GamePlay.Instance.掉率配置 = 配置;
+        var 配置 = GamePlay.Instance.掉率配置;
         配置.稀有 = 100;
         var 盔 = 新装备(EquipBase.装备类型.头盔, 1, 1, x => { x.图标 = 图(); x.防御 = 10; x.装备名字 = "铁盔"; });
         配置.当前掉落表.Add(盔.gameObject);
-        配置.掉落物预制体 = 掉落物预制体().gameObject;
         GamePlay.掉落计数 = 0;
 
         配置.掉落物品(Vector3.zero, 0f, 1f);
@@ -363,11 +322,10 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 背包满时换页存放且无处可放时失败()
     {
-        var bag = 新背包(1);
-        var 仓2 = new GameObject("仓库2").transform;
-        仓2.SetParent(GamePlay.Instance.transform);
-        仓2.SetSiblingIndex(1);
+        var bag = 新背包();
+        var 仓2 = GamePlay.Instance.transform.GetChild(1);
         GamePlay.Instance.已解锁仓库 = 2;
+        装满(bag, 44);
         var 甲 = 新物品("铁矿", 1, 1);
         var 乙 = 新物品("铜矿", 1, 1);
         var 丙 = 新物品("银矿", 1, 1);
@@ -375,6 +333,7 @@ public partial class ItemsTests : GameTest
         Assert.True(bag.尝试合并或存放物品(乙.gameObject));
         Assert.Same(乙.gameObject, bag.获取真实仓库格子(0).获取对应物品(2));
         Assert.Same(仓2, 乙.transform.parent);
+        装满(bag, 44);
         Assert.False(bag.尝试合并或存放物品(丙.gameObject));
         // Stacking still works when every slot is taken.
         Assert.True(bag.尝试合并或存放物品(新物品("铜矿", 1, 4).gameObject));
@@ -384,7 +343,7 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 职业不符不能穿且背包满时卸不下()
     {
-        var bag = 新背包(1);
+        var bag = 新背包();
         var 角色 = 新属性框角色();
         角色.角色职业 = character.职业.刺客;
         var 框 = 层级.Instance.单独角色属性框;
@@ -397,7 +356,7 @@ public partial class ItemsTests : GameTest
         法杖.限制职业.Add(character.职业.刺客);
         bag.直接上装备(框.武器, bag.获取真实仓库格子(0));
         Assert.Same(法杖, 角色.武器);
-        Assert.True(bag.尝试合并或存放物品(新物品("铁矿", 1, 1).gameObject));
+        装满(bag, 45);
         bag.卸装备(框.武器);
         Assert.Same(法杖, 角色.武器);
         Assert.Same(法杖.gameObject, 框.武器.装备物品);
@@ -406,26 +365,11 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 资源掉落飞到资源栏后入账且扣减不为负()
     {
-        新背包(1);
-        var 资源Go = new GameObject("资源UI");
-        资源Go.SetActive(false);
-        var 资源 = 资源Go.AddComponent<资源UI>();
-        GamePlay.Instance.资源 = 资源;
-        // Each resource anchor holds a background, its icon and its count text, in that order.
-        材料base 新锚点(string 名)
-        {
-            var 锚 = new GameObject(名, typeof(RectTransform)).AddComponent<材料base>();
-            new GameObject("底").transform.SetParent(锚.transform);
-            new GameObject("图标").AddComponent<UnityEngine.UI.Image>().transform.SetParent(锚.transform);
-            new GameObject("数量").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(锚.transform);
-            return 锚;
-        }
-        资源.树枝_材料 = 新锚点("树枝");
-        资源.情绪价值_材料 = 新锚点("情绪价值");
-        资源Go.SetActive(true);
+        var 控件 = 主场景.建造().控件;
+        控件.click_资源();
+        var 资源 = GamePlay.Instance.资源;
         var 文本 = 资源.树枝_材料.transform.GetChild(2).GetComponent<TMPro.TextMeshProUGUI>();
-        var 配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
-        配置.掉落物预制体 = 掉落物预制体().gameObject;
+        var 配置 = GamePlay.Instance.掉率配置;
 
         配置.创建资源掉落物(资源UI.资源类型.树枝, Vector3.one, 图());
         Assert.Equal(0, 资源.树枝);
@@ -443,7 +387,7 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 鼠标移到背包装备上显示提示框与对比()
     {
-        var bag = 新背包(2);
+        var bag = 新背包();
         var 角色 = 新属性框角色();
         var 框 = 层级.Instance.单独角色属性框;
         装备提示框 新提示框(string 名)
@@ -480,7 +424,7 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 使用菜单拆分放进空格子且无空格时回退()
     {
-        var bag = 新背包(2);
+        var bag = 新背包();
         var 矿 = 新物品("铁矿", 1, 7);
         Assert.True(bag.尝试合并或存放物品(矿.gameObject));
         var 菜单 = new GameObject("使用菜单").AddComponent<使用菜单>();
@@ -489,7 +433,8 @@ public partial class ItemsTests : GameTest
         菜单.点击拆分();
         Assert.Equal(4, 矿.数量);
         Assert.Equal(3, bag.获取真实仓库格子(1).获取对应物品(1).GetComponent<Goodsbase>().数量);
-        // Both slots are taken now, so splitting the 4 is undone.
+        装满(bag, 43);
+        // Every slot is taken now, so splitting the 4 is undone.
         菜单.点击拆分();
         Assert.Equal(4, 矿.数量);
         Assert.Equal(7, bag.获取物品数量("铁矿"));
