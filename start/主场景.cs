@@ -144,6 +144,16 @@ public static class 主场景
         {
             t.挖孔容器.SetParent(t.transform, false);
             for (int i = 1; i <= 7; i++) { int 索引 = i; 挂<镶嵌项>(子(t.挖孔容器.gameObject, "孔" + i), k => k.镶嵌索引 = 索引); }
+            // Its material slots, and the report line a text.
+            for (int i = 0; i < 3; i++) 挂<材料项>(子(t.锻造材料容器.gameObject, "材料项" + i));
+            t.报告项.AddComponent<TextMeshProUGUI>();
+        });
+        // The sacrifice panel under the forge: its target slot and its offering slots.
+        挂<献祭装备面板UI>(子(h.锻造UI, "献祭装备面板"), p =>
+        {
+            子(p.gameObject, "目标").AddComponent<献祭装备格子>().用途 = 献祭装备格子.格子用途.目标装备;
+            p.祭品容器.SetParent(p.transform, false);
+            for (int i = 0; i < 3; i++) 子(p.祭品容器.gameObject, "祭品" + i).AddComponent<献祭装备格子>().用途 = 献祭装备格子.格子用途.祭品;
         });
         挂<升级宝石面板UI>(子(h.锻造UI, "升级宝石面板"), p =>
         {

@@ -6,29 +6,12 @@ using Xunit;
 /// Items: the forge, gem upgrades, sacrifice and gem merging.
 public partial class ItemsTests
 {
-    static GameObject 图标对象(string 名字) => new GameObject(名字).AddComponent<UnityEngine.UI.Image>().gameObject;
-
-    /// The forge panel with the holders its scene gives it, and one material slot.
+    /// The scene's forge, opened from the hub, and its first material slot.
     static 锻造台UI 新锻造台(out 材料项 槽)
     {
-        var go = new GameObject("锻造台");
-        go.SetActive(false);
-        var 台 = go.AddComponent<锻造台UI>();
-        台.置入装备图标 = 图标对象("置入图标");
-        台.置入装备背景 = 图标对象("置入背景");
-        台.删掉置入图标 = 图标对象("删掉");
-        台.锻造警告 = new GameObject("警告");
-        台.报告项 = new GameObject("报告项", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>().gameObject;
-        foreach (var 名 in new[] { "锻造材料容器", "临时材料容器", "报告容器", "挖孔容器" })
-        {
-            var t = new GameObject(名).transform;
-            t.SetParent(go.transform);
-            typeof(锻造台UI).GetField(名).SetValue(台, t);
-        }
-        槽 = new GameObject("材料项").AddComponent<材料项>();
-        槽.transform.SetParent(台.锻造材料容器);
-        槽.锻造台 = 台;
-        go.SetActive(true);
+        主场景.建造().控件.Click_锻造();
+        var 台 = 层级.Instance.锻造UI.GetComponent<锻造台UI>();
+        槽 = 台.锻造材料容器.GetChild(0).GetComponent<材料项>();
         return 台;
     }
 
@@ -116,26 +99,11 @@ public partial class ItemsTests
         return 宝石;
     }
 
-    /// Socket 1 of the forge as its scene wires it.
-    static 镶嵌项 新镶嵌项(锻造台UI 台)
-    {
-        var go = new GameObject("孔");
-        go.SetActive(false);
-        var 孔 = go.AddComponent<镶嵌项>();
-        孔.镶嵌索引 = 1;
-        孔.锻造台 = 台;
-        孔.背景颜色 = 新格子("背景").icon; 孔.图标 = 新格子("图标").icon; 孔.颜色项 = 新格子("颜色").icon;
-        孔.关闭 = new GameObject("关闭"); 孔.锁 = new GameObject("锁"); 孔.开孔 = new GameObject("开孔");
-        go.SetActive(true);
-        return 孔;
-    }
-
     [Fact]
     public void 升级宝石抽中目标牌后品质提升()
     {
-        主场景.建造().控件.Click_锻造();
+        var 台 = 新锻造台(out _);
         GamePlay.Instance.钻石 = 10000000;
-        var 台 = 层级.Instance.锻造UI.GetComponent<锻造台UI>();
         var 宝石 = 新宝石(7, 镶嵌材料.核心属性.物理伤害);
         var e = 新装备(EquipBase.装备类型.武器, 7, 10, x => { x.图标 = 图(); x.开孔1 = true; });
         e.镶嵌宝石1 = 宝石;
@@ -158,28 +126,14 @@ public partial class ItemsTests
         Assert.Equal(80 * 8, e.镶嵌_物理伤害);
     }
 
-    static 献祭装备格子 新献祭格子(string 名字, Transform 父, 献祭装备格子.格子用途 用途)
-    {
-        var 格 = new GameObject(名字, typeof(RectTransform)).AddComponent<献祭装备格子>();
-        格.用途 = 用途;
-        格.transform.SetParent(父);
-        return 格;
-    }
-
     [Fact]
     public void 献祭装备吞掉祭品提升目标等级与属性()
     {
-        var bag = 新背包();
-        GamePlay.Instance.冒险等级 = 500;
         var 台 = 新锻造台(out _);
-        var 面板Go = new GameObject("献祭装备面板");
-        面板Go.SetActive(false);
-        面板Go.transform.SetParent(台.transform);
-        var 面板 = 面板Go.AddComponent<献祭装备面板UI>();
-        新献祭格子("目标", 面板Go.transform, 献祭装备格子.格子用途.目标装备);
-        var 容器 = new GameObject("祭品容器").transform;
-        容器.SetParent(面板Go.transform);
-        for (int i = 0; i < 3; i++) 新献祭格子("祭品" + i, 容器, 献祭装备格子.格子用途.祭品);
+        var bag = GamePlay.Instance.库存管理;
+        GamePlay.Instance.冒险等级 = 500;
+        var 面板 = 台.获取献祭装备面板();
+        var 面板Go = 面板.gameObject;
 
         var 目标 = 新装备(EquipBase.装备类型.头盔, 3, 50, x => { x.图标 = 图(); x.防御 = 100; });
         台.置入指定装备(目标);
@@ -247,7 +201,7 @@ public partial class ItemsTests
     [Fact]
     public void 自动合成把低品质宝石合到目标品质()
     {
-        新背包();
+        主场景.建枢纽();
         var 包 = 新锻造工具包();
         var 宝石 = 新宝石(1, 镶嵌材料.核心属性.防御);
         宝石.数量 = 300;
@@ -279,20 +233,14 @@ public partial class ItemsTests
     [Fact]
     public void 宝石强化品质不足或钻石不足时不扣钻()
     {
-        新背包();
-        var 层 = new GameObject("层级").AddComponent<层级>();
-        层.金币金额 = new GameObject("金币").AddComponent<TMPro.TextMeshProUGUI>();
-        层.钻石金额 = new GameObject("钻石").AddComponent<TMPro.TextMeshProUGUI>();
         var 台 = 新锻造台(out _);
-        var 面板Go = new GameObject("升级宝石面板");
-        面板Go.SetActive(false);
-        面板Go.AddComponent<升级宝石面板UI>();
-        面板Go.transform.SetParent(台.transform);
+        var 面板 = 台.获取升级宝石面板();
+        var 面板Go = 面板.gameObject;
         var 低 = 新宝石(6, 镶嵌材料.核心属性.hp);
         var e = 新装备(EquipBase.装备类型.武器, 7, 10, x => { x.图标 = 图(); x.开孔1 = true; });
         e.镶嵌宝石1 = 低;
         台.置入指定装备(e);
-        var 孔 = 新镶嵌项(台);
+        var 孔 = 台.挖孔容器.GetChild(0).GetComponent<镶嵌项>();
         孔.click_强化();
         Assert.False(面板Go.activeSelf);
 
@@ -300,7 +248,6 @@ public partial class ItemsTests
         e.镶嵌宝石1 = 高;
         GamePlay.Instance.钻石 = 2000;
         孔.click_强化();
-        var 面板 = 面板Go.GetComponent<升级宝石面板UI>();
         面板.click_开始();
         Engine.Run(120);
         Assert.Equal(2000, GamePlay.Instance.钻石);
@@ -310,7 +257,7 @@ public partial class ItemsTests
     [Fact]
     public void 自动合成无该类宝石时不启动()
     {
-        新背包();
+        主场景.建枢纽();
         var 包 = 新锻造工具包();
         var 宝石 = 新宝石(1, 镶嵌材料.核心属性.hp);
         宝石.数量 = 2;
@@ -331,23 +278,14 @@ public partial class ItemsTests
     [Fact]
     public void 献祭不超过佣兵等级两倍的上限()
     {
-        var bag = 新背包();
+        var 台 = 新锻造台(out _);
+        var bag = GamePlay.Instance.库存管理;
         GamePlay.Instance.冒险等级 = 500;
-        var 层 = new GameObject("层级").AddComponent<层级>();
-        层.玩家层 = new GameObject("玩家层").transform;
         var 佣兵Go = new GameObject("佣兵");
         佣兵Go.SetActive(false);
         佣兵Go.AddComponent<character>().level = 26;
-        佣兵Go.transform.SetParent(层.玩家层);
-        var 台 = 新锻造台(out _);
-        var 面板Go = new GameObject("献祭装备面板");
-        面板Go.SetActive(false);
-        面板Go.transform.SetParent(台.transform);
-        var 面板 = 面板Go.AddComponent<献祭装备面板UI>();
-        新献祭格子("目标", 面板Go.transform, 献祭装备格子.格子用途.目标装备);
-        var 容器 = new GameObject("祭品容器").transform;
-        容器.SetParent(面板Go.transform);
-        for (int i = 0; i < 3; i++) 新献祭格子("祭品" + i, 容器, 献祭装备格子.格子用途.祭品);
+        佣兵Go.transform.SetParent(层级.Instance.玩家层);
+        var 面板 = 台.获取献祭装备面板();
         var 目标 = 新装备(EquipBase.装备类型.头盔, 3, 50, x => { x.图标 = 图(); x.防御 = 100; });
         台.置入指定装备(目标);
         台.click_打开献祭装备();
@@ -368,9 +306,7 @@ public partial class ItemsTests
     {
         var 台 = 新锻造台(out var 槽1);
         台.自动锻造静默模式 = true;
-        var 槽2 = new GameObject("材料项2").AddComponent<材料项>();
-        槽2.transform.SetParent(台.锻造材料容器);
-        槽2.锻造台 = 台;
+        var 槽2 = 台.锻造材料容器.GetChild(1).GetComponent<材料项>();
         var e = 新装备(EquipBase.装备类型.头盔, 3, 10, x => x.图标 = 图());
         e.标准化词条容器();
         台.置入指定装备(e);
@@ -394,11 +330,8 @@ public partial class ItemsTests
     [Fact]
     public void 献祭装备按钮未解锁_悬停显示小提示_离开隐藏()
     {
-        var 层 = new GameObject("层级").AddComponent<层级>();
-        层.小提示框 = new GameObject("小提示框");
-        new GameObject("文本").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(层.小提示框.transform);
-        层.小提示框.SetActive(false);
         var 台 = 新锻造台(out _);
+        var 层 = 层级.Instance;
         台.鼠标进入献祭装备按钮();
         Assert.True(层.小提示框.activeSelf);
         台.鼠标离开献祭装备按钮();
@@ -408,7 +341,7 @@ public partial class ItemsTests
     [Fact]
     public void 锻造工具包的自动合成按钮点击切换开关()
     {
-        新背包();
+        主场景.建枢纽();
         var 包 = 新锻造工具包();
         var 按钮go = new GameObject("自动合成", typeof(RectTransform));
         按钮go.AddComponent<UnityEngine.UI.Image>();
@@ -431,10 +364,9 @@ public partial class ItemsTests
     [Fact]
     public void 自动锻造按目标模板从工具小包连续锻造()
     {
-        新背包();
+        var 台 = 新锻造台(out var 槽);
         var 包 = 新锻造工具包();
         GamePlay.Instance.冒险等级 = 101;
-        var 台 = 新锻造台(out var 槽);
         var e = 新装备(EquipBase.装备类型.头盔, 3, 10, x => x.图标 = 图());
         e.标准化词条容器();
         台.置入指定装备(e);
