@@ -70,6 +70,7 @@ public static class 主场景
             g.装备层.AddComponent<装备层>();
             g.套装层 = new GameObject("套装层");
             g.套装层.AddComponent<套装层>();
+            g.警告文字.AddComponent<TextMeshProUGUI>(); // the warning is a text
         });
         var 数字 = new GameObject("伤害数字");
         数字.transform.SetParent(gp.伤害数字层);
@@ -143,6 +144,16 @@ public static class 主场景
         {
             t.挖孔容器.SetParent(t.transform, false);
             for (int i = 1; i <= 7; i++) { int 索引 = i; 挂<镶嵌项>(子(t.挖孔容器.gameObject, "孔" + i), k => k.镶嵌索引 = 索引); }
+            // Its material slots, and the report line a text.
+            for (int i = 0; i < 3; i++) 挂<材料项>(子(t.锻造材料容器.gameObject, "材料项" + i));
+            t.报告项.AddComponent<TextMeshProUGUI>();
+        });
+        // The sacrifice panel under the forge: its target slot and its offering slots.
+        挂<献祭装备面板UI>(子(h.锻造UI, "献祭装备面板"), p =>
+        {
+            子(p.gameObject, "目标").AddComponent<献祭装备格子>().用途 = 献祭装备格子.格子用途.目标装备;
+            p.祭品容器.SetParent(p.transform, false);
+            for (int i = 0; i < 3; i++) 子(p.祭品容器.gameObject, "祭品" + i).AddComponent<献祭装备格子>().用途 = 献祭装备格子.格子用途.祭品;
         });
         挂<升级宝石面板UI>(子(h.锻造UI, "升级宝石面板"), p =>
         {
@@ -168,9 +179,16 @@ public static class 主场景
         挂<转职UI>(h.转职UI);
         gp.资源 = 挂<资源UI>(h.资源UI, r =>
         {
-            // The mood resource shows its value in the third child's text.
-            r.情绪价值_材料 = 造<材料base>();
-            for (int i = 0; i < 3; i++) 文本(r.情绪价值_材料.transform, "格" + i);
+            // Each resource's anchor: 0 its background, 1 its icon, 2 its count.
+            foreach (FieldInfo f in typeof(资源UI).GetFields())
+                if (f.FieldType == typeof(材料base))
+                {
+                    材料base 锚 = 造<材料base>();
+                    子(锚.gameObject, "底");
+                    子(锚.gameObject, "图标").AddComponent<Image>();
+                    文本(锚.transform, "数量");
+                    f.SetValue(r, 锚);
+                }
         });
         预制体(h, gp);
         // The hero's panel: its equipment slots and stat boxes (where the scene holds no such
@@ -185,6 +203,10 @@ public static class 主场景
                     字段.SetValue(f, 造(字段.FieldType));
             for (int i = 0; i < 20; i++) 文本(f.属性容器.transform, "行" + i);
             f.学习技能框.SetActive(false); // the learn-skill box is closed
+            // Its equipment slots, each for its kind of gear.
+            foreach (var (格, 类型) in new[] { (f.头, EquipBase.装备类型.头盔), (f.手, EquipBase.装备类型.手套), (f.上衣, EquipBase.装备类型.衣服), (f.下衣, EquipBase.装备类型.裤子),
+                (f.脚, EquipBase.装备类型.鞋子), (f.饰品, EquipBase.装备类型.饰品), (f.武器, EquipBase.装备类型.武器), (f.副手, EquipBase.装备类型.副手) })
+            { 格.位置 = 仓库格子.存放位置.属性栏; 格.装备类型 = 类型; }
             f.技能预制体 = 放入库(UI物体("技能图标"));
             f.技能预制体.AddComponent<技能图标UI>();
             f.技能预制体.AddComponent<技能加点管理>();
