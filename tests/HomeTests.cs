@@ -23,35 +23,23 @@ public class HomeTests : GameTest
 
     private 层级 枢纽;
 
-    /// The hub (层级) with the currency labels, and the main game with its resource panel.
+    /// The start's main scene: the hub (层级) with its currency labels and the main game with its
+    /// resource panel.
     private void 搭建主游戏()
     {
-        枢纽 = new GameObject("层级").AddComponent<层级>();
-        枢纽.金币金额 = new GameObject("金币金额").AddComponent<TextMeshProUGUI>();
-        枢纽.钻石金额 = new GameObject("钻石金额").AddComponent<TextMeshProUGUI>();
-        GameObject 主游戏 = new GameObject("GamePlay");
-        主游戏.SetActive(false);
-        游戏 = 主游戏.AddComponent<GamePlay>();
-        游戏.伤害统计面板 = new GameObject("伤害统计面板");
-        GameObject 资源对象 = new GameObject("资源");
-        资源对象.SetActive(false);
-        游戏.资源 = 资源对象.AddComponent<资源UI>();
-        GameObject 情绪材料 = 界面("情绪价值", 资源对象.transform);
-        for (int i = 0; i < 3; i++) 界面("格" + i, 情绪材料.transform);
-        情绪材料.transform.GetChild(2).gameObject.AddComponent<TextMeshProUGUI>();
-        游戏.资源.情绪价值_材料 = 情绪材料.AddComponent<材料base>();
-        主游戏.SetActive(true);
+        主场景.建造();
+        枢纽 = 层级.Instance;
+        游戏 = GamePlay.Instance;
         游戏.enabled = false;
         游戏.冒险等级 = 100;
         Engine.Exceptions.Clear();
-        new GameObject("EventSystem").AddComponent<EventSystem>();
     }
 
     /// The home panel with the references, slot prefabs and configs the scene sets; then one frame
     /// runs Start.
     private 家园管理器 搭建家园(params 建筑配置[] 建筑)
     {
-        搭建主游戏();
+        if (层级.Instance == null) 搭建主游戏();
         预制体库 = new GameObject("预制体库");
         预制体库.SetActive(false);
 
@@ -98,21 +86,6 @@ public class HomeTests : GameTest
         主体.SetActive(true);
         Engine.Step();
         return 家园;
-    }
-
-    /// Sets each UI reference a scene would set (objects, transforms, images, texts, buttons,
-    /// sliders) on a panel component to a child of its own.
-    private static void 接上界面引用(Component 面板)
-    {
-        System.Type[] 界面类型 = { typeof(GameObject), typeof(Transform), typeof(Image), typeof(TextMeshProUGUI), typeof(Button), typeof(Slider) };
-        foreach (System.Reflection.FieldInfo 字段 in 面板.GetType().GetFields())
-        {
-            if (字段.GetValue(面板) as Object != null || !界面类型.Contains(字段.FieldType)) continue;
-            GameObject 子 = 界面(字段.Name, 面板.transform);
-            if (字段.FieldType == typeof(GameObject)) 字段.SetValue(面板, 子);
-            else if (字段.FieldType == typeof(Transform)) 字段.SetValue(面板, 子.transform);
-            else 字段.SetValue(面板, 子.AddComponent(字段.FieldType));
-        }
     }
 
     private 种植槽[] 种植槽们() => 家园.种田容器.GetComponentsInChildren<种植槽>();
@@ -479,7 +452,8 @@ public class HomeTests : GameTest
     {
         ES3.Save("家园存档_新版_1", new 家园存档数据 { 家园币 = 99 });
         ES3.Save("DeletedSave1", true);
-        ES3.Save("SelectSave", 1);
+        搭建主游戏();
+        枢纽.存档.序号 = 1;
         搭建家园();
         Assert.Equal(0, 家园.存档数据.家园币);
         Assert.False(ES3.KeyExists("家园存档_新版_1"));
@@ -487,6 +461,8 @@ public class HomeTests : GameTest
         Engine.Reset();
         ES3.Save("DeletedSave1", false);
         ES3.Save("家园存档_新版_1", "坏数据");
+        搭建主游戏();
+        枢纽.存档.序号 = 1;
         搭建家园();
         家园.存档数据.家园币 = 5;
         ES3File 文件 = new ES3File(true);
@@ -555,21 +531,11 @@ public class HomeTests : GameTest
         搭建主游戏();
         GameObject 库 = new GameObject("预制体库");
         库.SetActive(false);
-        宝箱base 宝箱 = new GameObject("王者宝箱").AddComponent<宝箱base>();
-        宝箱.transform.SetParent(库.transform);
+        宝箱base 宝箱 = 界面("王者宝箱", 库.transform).AddComponent<宝箱base>();
         宝箱.图标 = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
         宝箱.品质 = 1;
         游戏.王者宝箱 = 宝箱.gameObject;
-        掉落物 掉落物模板 = 界面("掉落物", 库.transform).AddComponent<掉落物>();
-        掉落物模板.图标 = 界面("图标", 掉落物模板.transform).AddComponent<Image>();
-        掉落物模板.光柱 = 界面("光柱", 掉落物模板.transform).AddComponent<Image>();
-        掉落物模板.材质表 = new System.Collections.Generic.List<Material> { new Material(Shader.Find("UI/Default")) };
-        游戏.掉率配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
-        游戏.掉率配置.掉落物预制体 = 掉落物模板.gameObject;
-        枢纽.掉落层 = new GameObject("掉落层").transform;
-        枢纽.战斗画面 = new GameObject("战斗画面");
-        枢纽.战斗画面.SetActive(false);
-        枢纽.战斗画面.AddComponent<战斗画面>().当前场景 = 战斗画面.场景.伊甸园;
+        枢纽.战斗画面.GetComponent<战斗画面>().当前场景 = 战斗画面.场景.伊甸园;
         游戏.战斗模式 = true;
         伊甸园管理 伊甸园 = new GameObject("伊甸园").AddComponent<伊甸园管理>();
 
@@ -622,9 +588,8 @@ public class HomeTests : GameTest
     {
         建筑配置 配置 = 矿场();
         搭建家园(配置);
-        new GameObject("声音").AddComponent<声音>();
         建筑信息 信息 = 家园.建筑管理面板.AddComponent<建筑信息>();
-        接上界面引用(信息);
+        主场景.填充(信息, 信息.transform);
         游戏.金币 = 100000;
         游戏.钻石 = 5000;
         游戏.资源.树枝 = 100;
@@ -663,7 +628,7 @@ public class HomeTests : GameTest
     {
         搭建家园();
         兑换面板UI 兑换 = 家园.兑换面板.AddComponent<兑换面板UI>();
-        接上界面引用(兑换);
+        主场景.填充(兑换, 兑换.transform);
         家园.存档数据.家园币 = 1050;
         家园.兑换面板.SetActive(true);
 
