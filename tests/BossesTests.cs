@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Steamworks;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -109,7 +108,6 @@ public class BossesTests : GameTest, IDisposable
     /// The dragon in extreme mode, tier 1, as the anchor sets it up for a fight.
     static 传奇BOSS_龙 极境龙()
     {
-        造<层级>(h => h.设置UI.AddComponent<设置UI>());
         var go = new GameObject("大肌霸龙");
         go.SetActive(false);
         var 龙 = go.AddComponent<传奇BOSS_龙>();
@@ -122,16 +120,12 @@ public class BossesTests : GameTest, IDisposable
         return 龙;
     }
 
-    /// The save system holding slot 1 (not woken: only its data is used).
+    /// The main scene with its save system holding slot 1.
     static 存档类 存档槽()
     {
-        var go = new GameObject("存档");
-        go.SetActive(false);
-        var 存档 = go.AddComponent<存档>();
+        存档 存档 = 主场景.建造();
         存档.序号 = 0;
-        存档.存档1 = new 存档类();
-        层级.Instance.存档 = 存档;
-        return 存档.存档1;
+        return 存档.存档1 = new 存档类();
     }
 
     static character 英雄()
@@ -148,8 +142,8 @@ public class BossesTests : GameTest, IDisposable
     [Fact]
     public void 极境大肌霸龙复活一次_再被击倒后解锁下一个BOSS()
     {
-        传奇BOSS_龙 龙 = 极境龙();
         存档类 存档 = 存档槽();
+        传奇BOSS_龙 龙 = 极境龙();
         龙.类型 = character.角色类型.BOSS;
         龙.是传奇BOSS = true;
         龙.选择难度 = 6;
@@ -174,7 +168,6 @@ public class BossesTests : GameTest, IDisposable
     [Fact]
     public void 难度不足或玩家未胜时不解锁下一个BOSS()
     {
-        极境龙();
         存档类 存档 = 存档槽();
         var 小丑 = new GameObject("悲伤小丑").AddComponent<传奇BOSS_小丑>();
         小丑.凶手 = 英雄();
@@ -192,6 +185,7 @@ public class BossesTests : GameTest, IDisposable
     [Fact]
     public void 非极境传奇BOSS不复活_仍有生命时不死()
     {
+        主场景.建枢纽();
         传奇BOSS_龙 龙 = 极境龙();
         龙.开始死亡();                               // still at full HP: ignored
         Assert.Equal(1000000, 龙.true_hp);
@@ -206,54 +200,19 @@ public class BossesTests : GameTest, IDisposable
 
     // ---- the DLC reward ----
 
-    static 仓库格子 新格子(string 名字)
-    {
-        var 格 = new GameObject(名字).AddComponent<仓库格子>();
-        格.icon = new GameObject("icon").AddComponent<Image>();
-        格.背景 = new GameObject("背景").AddComponent<Image>();
-        格.空白 = new GameObject("空白").AddComponent<Image>();
-        foreach (var c in new Component[] { 格.icon, 格.背景, 格.空白 }) c.transform.SetParent(格.transform);
-        return 格;
-    }
-
-    /// The hub with its save system (slot 1 loaded), GamePlay with a 12-slot inventory, the drop
-    /// table that finds the supporter pack's equipment in Resources, and the claim button.
+    /// The main scene with its save system (slot 1 loaded) and bag, the drop table's supporter pack
+    /// equipment, and the claim button.
     static DLC奖励领取按钮 领奖场景(out 存档类 玩家存档, out 背包管理 背包)
     {
-        造<层级>(h => h.设置UI.AddComponent<设置UI>());
-        new GameObject("声音").AddComponent<声音>();
-        var gpGo = new GameObject("GamePlay");
-        gpGo.SetActive(false);
-        new GameObject("仓库1").transform.SetParent(gpGo.transform);
-        var gp = gpGo.AddComponent<GamePlay>();
-        gp.伤害统计面板 = new GameObject("dps");
-        gpGo.SetActive(true);
-        var 容器 = new GameObject("背包容器").transform;
-        for (int i = 0; i < 12; i++) 新格子("格子" + i).transform.SetParent(容器);
-        背包 = new GameObject("背包").AddComponent<背包管理>();
-        背包.背包容器 = 容器;
-        背包.使用物品菜单 = new GameObject("使用物品菜单");
-        背包.限制等级文本 = new GameObject("限制等级").AddComponent<TextMeshProUGUI>();
-        gp.库存管理 = 背包;
-        gp.当前选择仓库 = 1;
-        gp.掉率配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
-        gp.物品管理 = new GameObject("物品管理").AddComponent<物品管理>();
-        gp.物品管理.物品表 = new List<Goodsbase>();
+        玩家存档 = 存档槽();
+        背包 = GamePlay.Instance.库存管理;
         foreach (string 名 in new[] { "探险者头盔", "探险者衣服", "探险者裤子", "探险者手套", "探险者鞋子", "旅者之剑", "命运骰子" })
         {
             var 装备 = new GameObject(名);
             装备.SetActive(false);
             装备.AddComponent<EquipBase>().装备名字 = 名;
-            Engine.RegisterResource("DLC_Equip/" + 名, 装备);
+            typeof(装备掉率配置).GetField("DLC_" + 名).SetValue(GamePlay.Instance.掉率配置, 装备);
         }
-
-        var 存档go = new GameObject("存档");
-        存档go.SetActive(false);
-        var 存档 = 存档go.AddComponent<存档>();
-        存档.序号 = 0;
-        存档.存档1 = 玩家存档 = new 存档类();
-        存档go.SetActive(true);
-        层级.Instance.存档 = 存档;
         增强SteamDLC检测器.确保实例();
 
         var 按钮go = new GameObject("领取奖励");
@@ -261,7 +220,6 @@ public class BossesTests : GameTest, IDisposable
         按钮go.AddComponent<Button>();
         var 按钮 = 按钮go.AddComponent<DLC奖励领取按钮>();
         按钮.DLCAppId = 支持者包;
-        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
         Engine.Step();
         Engine.Exceptions.Clear();
         return 按钮;
@@ -270,7 +228,7 @@ public class BossesTests : GameTest, IDisposable
     static int 背包物品数(背包管理 背包)
     {
         int n = 0;
-        for (int i = 0; i < 12; i++) if (背包.获取真实仓库格子(i).获取对应物品(1) != null) n++;
+        for (int i = 0; i < 背包.背包容器.childCount; i++) if (背包.获取真实仓库格子(i).获取对应物品(1) != null) n++;
         return n;
     }
 
@@ -298,6 +256,7 @@ public class BossesTests : GameTest, IDisposable
     [Fact]
     public void 极境龙血量降低进入狂暴阶段()
     {
+        主场景.建枢纽();
         传奇BOSS_龙 龙 = 极境龙();
         龙.移动速度 = 4f;
         龙.gameObject.SetActive(true);
@@ -314,30 +273,12 @@ public class BossesTests : GameTest, IDisposable
 
     // ---- an outer domain run ----
 
-    static GamePlay 造GamePlay()
-    {
-        new GameObject("声音").AddComponent<声音>();
-        var gpGo = new GameObject("GamePlay");
-        gpGo.SetActive(false);
-        new GameObject("仓库1").transform.SetParent(gpGo.transform);
-        var gp = gpGo.AddComponent<GamePlay>();
-        gp.伤害统计面板 = new GameObject("dps");
-        gp.装备层 = new GameObject("装备层");
-        gp.装备层.AddComponent<装备层>();
-        gp.套装层 = new GameObject("套装层");
-        gp.套装层.AddComponent<套装层>();
-        gpGo.SetActive(true);
-        gp.掉率配置 = new GameObject("掉率配置").AddComponent<装备掉率配置>();
-        return gp;
-    }
-
     [Fact]
     public void 外域法则神殿_条件不足拒绝_进入后按层数定法则刷本域怪物()
     {
-        造<层级>(h => h.设置UI.AddComponent<设置UI>());
-        GamePlay gp = 造GamePlay();
-        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
-        地图 地图 = 造<地图>();
+        存档 存档 = 主场景.建造();
+        GamePlay gp = GamePlay.Instance;
+        地图 地图 = 层级.Instance.地图UI.GetComponent<地图>();
         var 本域怪 = new GameObject("法则守卫");
         本域怪.SetActive(false);
         本域怪.AddComponent<Monster>().数量 = 1;
@@ -350,6 +291,7 @@ public class BossesTests : GameTest, IDisposable
         外域.法则神殿关卡信息.场景 = 战斗画面.场景.规则神殿;
         外域.法则神殿怪物.Add(本域怪);
         外域go.SetActive(true);
+        存档.控件.Click_地图();                                // the player opens the map
         for (int i = 0; i < 4; i++)
         {
             var 佣兵 = 英雄();
@@ -357,9 +299,7 @@ public class BossesTests : GameTest, IDisposable
             佣兵.套装层 = new GameObject("套装层").AddComponent<套装层>();
             佣兵.transform.SetParent(层级.Instance.玩家层);
         }
-        var 战斗 = 层级.Instance.战斗画面;                   // the battle screen, not shown yet
-        战斗.SetActive(false);
-        var zb = 战斗.AddComponent<战斗画面>();
+        var zb = 层级.Instance.战斗画面.GetComponent<战斗画面>(); // the battle screen, not shown yet
         Engine.Exceptions.Clear();
 
         gp.冒险等级 = 3499;                                 // below the entry level
@@ -374,7 +314,7 @@ public class BossesTests : GameTest, IDisposable
         // The battle starts on floor 3 of the temple: the spawner takes the temple's monsters.
         zb.当前场景 = 战斗画面.场景.规则神殿;
         zb.当前层数 = 3;
-        var 刷怪 = 造<刷怪管理>();
+        var 刷怪 = gp.刷怪;
         刷怪.开始刷怪();
         Assert.Equal(new List<GameObject> { 本域怪 }, 刷怪.当前刷怪表);
         Assert.Equal(外域管理.法则类型.时间法则, 外域管理.当前法则);
@@ -388,8 +328,7 @@ public class BossesTests : GameTest, IDisposable
     [Fact]
     public void 古神半血时古神之躯减伤一段时间后退去()
     {
-        造<层级>(h => h.设置UI.AddComponent<设置UI>());
-        造GamePlay();
+        主场景.建枢纽();
         var go = new GameObject("犹格索托斯");
         go.SetActive(false);
         var 古神 = go.AddComponent<古神BOSS_犹格索托斯>();
@@ -415,8 +354,7 @@ public class BossesTests : GameTest, IDisposable
 
     static 刷怪管理 镜世界战斗(int 波次, params string[] 佣兵名)
     {
-        造<层级>(h => h.设置UI.AddComponent<设置UI>());
-        造GamePlay();
+        主场景.建造();
         foreach (string 名 in 佣兵名)
         {
             var 佣兵 = 英雄();
@@ -425,12 +363,10 @@ public class BossesTests : GameTest, IDisposable
             佣兵.maxhp = 1000;
             佣兵.transform.SetParent(层级.Instance.玩家层);
         }
-        var 战斗 = 层级.Instance.战斗画面;
-        战斗.SetActive(false);
-        var zb = 战斗.AddComponent<战斗画面>();
+        var zb = 层级.Instance.战斗画面.GetComponent<战斗画面>();
         zb.当前场景 = 战斗画面.场景.镜世界;
         zb.当前层数 = 1;
-        var 刷怪 = 造<刷怪管理>();
+        var 刷怪 = GamePlay.Instance.刷怪;
         刷怪.当前波次 = 波次;
         Engine.Exceptions.Clear();
         刷怪.开始刷怪();
@@ -474,8 +410,7 @@ public class BossesTests : GameTest, IDisposable
     [Fact]
     public void 天军犒赏为存活怪物回血()
     {
-        造<层级>(h => h.设置UI.AddComponent<设置UI>());
-        造GamePlay();
+        主场景.建枢纽();
         character 怪(string 名, long hp)
         {
             var go = new GameObject(名);
