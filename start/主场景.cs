@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// the sound, the EventSystem, and the prefabs the first game needs, blank (no art) and carrying
 /// the values a prefab would set. Each unset GameObject / Transform / widget field points at a fresh
 /// object, as the scene's references do; the game's own code does the rest.
-public static class 主场景
+public static partial class 主场景
 {
     public const string 名称 = "main";
 
@@ -229,6 +229,13 @@ public static class 主场景
             格.空白 = 子(格.gameObject, "空白").AddComponent<Image>();
             格.数量 = 文本(格.transform, "数量");
         }
+        // Each part's pieces (start/主场景.<part>.cs).
+        建流程(h, gp, s);
+        建队伍(h, gp, s);
+        建物品(h, gp, s);
+        建锻造(h, gp, s);
+        建首领(h, gp, s);
+        建家园(h, gp, s);
         连线();
         // The scene opens on the title's first page; the panels are closed until a button opens them.
         foreach (FieldInfo f in typeof(层级).GetFields())
@@ -256,6 +263,13 @@ public static class 主场景
             }
         }
     }
+
+    static partial void 建流程(层级 h, GamePlay gp, 存档 s);
+    static partial void 建队伍(层级 h, GamePlay gp, 存档 s);
+    static partial void 建物品(层级 h, GamePlay gp, 存档 s);
+    static partial void 建锻造(层级 h, GamePlay gp, 存档 s);
+    static partial void 建首领(层级 h, GamePlay gp, 存档 s);
+    static partial void 建家园(层级 h, GamePlay gp, 存档 s);
 
     static readonly string[] 开着的 = { "标题画面", "标题第一页", "开始游戏按钮", "木牌锚点" };
 
