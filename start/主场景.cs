@@ -229,6 +229,8 @@ public static partial class 主场景
             格.空白 = 子(格.gameObject, "空白").AddComponent<Image>();
             格.数量 = 文本(格.transform, "数量");
         }
+        // The table of item prefabs that the save reloads items from; the parts fill it.
+        gp.物品管理 = s.物品管理 = 造<物品管理>();
         // Each part's pieces (start/主场景.<part>.cs).
         建流程(h, gp, s);
         建队伍(h, gp, s);
