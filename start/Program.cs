@@ -13,6 +13,8 @@ using UnityEngine;
 ///   Type@object.Method args   the same on the component whose object has that name
 ///   Type#2.Method args        the same on the third live one (counted from 0, in scene order)
 ///   wait 30                   lets 30 seconds of game time pass
+///   click X                   a player's click on the live object X (its name, or a script's
+///                             type on it; X#2 the third such), through the event system
 /// After each line it prints the on-screen texts that changed; at the end of input the game quits
 /// through its own exit (Application.Quit), which saves.
 public static class 启动
@@ -60,6 +62,12 @@ public static class 启动
             string[] 词 = 行.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (词[0] == "wait")
                 等(词.Length > 1 ? float.Parse(词[1]) : 1f);
+            else if (词[0] == "click" && 词.Length > 1)
+            {
+                string 错 = 点击(词[1]);
+                if (错 != null) 输出.WriteLine("  ? " + 错);
+                等(0.5f);
+            }
             else
             {
                 string 错 = 调用(词);
@@ -71,6 +79,18 @@ public static class 启动
         Application.Quit();
         Engine.Step();
         报告();
+    }
+
+    /// `click X`: the pointer comes over the live object X, presses and releases, as a player's click.
+    static string 点击(string 目标)
+    {
+        int 序 = 0, 井 = 目标.IndexOf('#');
+        if (井 >= 0) { 序 = int.Parse(目标.Substring(井 + 1)); 目标 = 目标.Substring(0, 井); }
+        Transform 物体 = UnityEngine.Object.FindObjectsOfType<Transform>()
+            .Where(t => t.name == 目标 || t.GetComponents<Component>().Any(c => c.GetType().Name == 目标)).Skip(序).FirstOrDefault();
+        if (物体 == null) return "no live " + 目标;
+        UnityEngine.EventSystems.EventSystem.current.Click(物体.gameObject);
+        return null;
     }
 
     /// `Type.Method args` or `Type@object.Method args`: the public method on the live component.
