@@ -273,7 +273,7 @@ public static partial class 主场景
     static partial void 建首领(层级 h, GamePlay gp, 存档 s);
     static partial void 建家园(层级 h, GamePlay gp, 存档 s);
 
-    static readonly string[] 开着的 = { "标题画面", "标题第一页", "开始游戏按钮", "木牌锚点" };
+    static readonly string[] 开着的 = { "标题画面", "标题第一页", "开始游戏按钮", "木牌锚点", "家园UI" };
 
     // ---- the prefabs the first game needs (blank: no art) ----
 

@@ -1,0 +1,131 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using 家园系统;
+
+/// The home (家园系统): the manager under the hub's home panel, which it keeps open and moves on and
+/// off screen; on the manager's object the home's bag and the breeding, its scroll view holding the
+/// building slots, the fields, the breeding ground and the sea with the fishing; the panels with
+/// their scripts, the slot and fish prefabs and the scene's configs (the plants come from the
+/// config asset, `Resources/家园配置.json`).
+public static partial class 主场景
+{
+    static partial void 建家园(层级 h, GamePlay gp, 存档 s)
+    {
+        // The panel rests off screen: where the scene left it is the manager's hidden place.
+        h.家园UI.GetComponent<RectTransform>().anchoredPosition = new Vector2(-4000f, 0f);
+        GameObject 主体 = 子(h.家园UI, "家园管理器");
+        家园管理器 m = 主体.AddComponent<家园管理器>();
+        ScrollRect 滚动 = 主体.AddComponent<ScrollRect>();
+        滚动.viewport = 子(主体, "Viewport").GetComponent<RectTransform>();
+        滚动.content = 子(滚动.viewport.gameObject, "Content").GetComponent<RectTransform>();
+        GameObject 内容 = 滚动.content.gameObject;
+        m.滚动视图 = 滚动;
+        m.建筑容器 = 子(内容, "建筑容器").transform;
+        m.种田容器 = 子(内容, "种田容器").transform;
+        m.海洋容器 = 区域(内容, "海洋容器");
+        m.海洋容器.gameObject.AddComponent<捕鱼管理器>();
+        // The breeding ground, where the breeding finds its parts by name: the animals' range, the
+        // fed fruits' layer, the seller's buy button, the pen's size and its enlarge button.
+        GameObject 养殖 = 子(内容, "养殖范围");
+        m.养殖容器 = 养殖.transform;
+        区域(养殖, "行动范围");
+        子(养殖, "果实投喂层");
+        子(子(养殖, "购买NPC"), "购买按钮").AddComponent<Button>();
+        文本(养殖.transform, "容量文本");
+        文本(子(养殖, "扩容按钮").AddComponent<Button>().transform, "扩容费用文本");
+        // The draw: three offers, each its name and its buy button.
+        GameObject 抽动物 = 子(主体, "抽动物");
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject 项 = 子(抽动物, "抽取项" + i);
+            文本(项.transform, "名称");
+            子(项, "购买").AddComponent<Button>();
+        }
+        抽动物.SetActive(false);
+
+        m.建筑槽预制体 = 预制<建筑槽>("建筑槽").gameObject;
+        m.种植槽预制体 = 预制<种植槽>("种植槽").gameObject;
+        m.鱼预制体 = 预制<鱼行为>("鱼").gameObject;
+        // A building or plant card: its button, icon, name and description.
+        GameObject 卡片(string 名)
+        {
+            GameObject 卡 = 预制<Button>(名).gameObject;
+            卡.AddComponent<Image>();
+            子(卡, "图标").AddComponent<Image>();
+            文本(卡.transform, "名称");
+            文本(卡.transform, "内容");
+            return 卡;
+        }
+        m.建筑选择面板 = 面板<建筑选择UI>(主体, "建筑选择面板", 选 => 选.建筑项模板 = 卡片("建筑项"));
+        m.植物选择面板 = 面板<植物选择UI>(主体, "植物选择面板", 选 => 选.植物项模板 = 卡片("植物项"));
+        m.建筑管理面板 = 面板<建筑信息>(主体, "建筑管理面板");
+        m.兑换面板 = 面板<兑换面板UI>(主体, "兑换面板");
+        // Each other unset reference of the manager: an object under it.
+        填充(m, 主体.transform);
+        m.捕鱼天赋面板.SetActive(false);
+        m.海域选择面板.SetActive(false);
+        m.旧版补偿面板.SetActive(false);
+        m.一键铲除确认弹窗.SetActive(false);
+        m.建筑槽数量 = 4;
+        m.种植槽数量 = 6;
+        m.当前版本开放种植功能 = true;
+        m.当前版本开放养殖功能 = true;
+        m.海域配置列表.Add(new 海域配置 { ID = "sea01", 名称 = "浅海", 解锁冒险等级 = 1 });
+        m.海域配置列表.Add(new 海域配置 { ID = "sea02", 名称 = "深海", 解锁冒险等级 = 50, 鱼类品质系数 = 2f });
+        // A building of each kind: gold each minute, a stat for its residents, more pets.
+        m.建筑配置列表.Add(new 建筑配置
+        {
+            ID = "Mine", 名称 = "矿场", 类型 = 建筑类型枚举.产出, 产出类型 = 建筑产出类型.金币,
+            整数增益or产出 = 100, 升级_整数增益or产出 = 50, 产出间隔时间 = 1,
+            修建金币 = 500, 修建木材数量 = 10, 升级金币 = 1000, 升级木材数量 = 20
+        });
+        m.建筑配置列表.Add(new 建筑配置
+        {
+            ID = "Gym", 名称 = "训练场", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.物理攻击,
+            修建金币 = 800, 修建木材数量 = 20, 升级金币 = 1600, 升级木材数量 = 40
+        });
+        m.建筑配置列表.Add(new 建筑配置
+        {
+            ID = "Kennel", 名称 = "宠物屋", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.宠物数量,
+            整数增益or产出 = 2, 修建金币 = 1000, 修建木材数量 = 10
+        });
+
+        // The home's toasts: a template with its text, shown in its container.
+        家园提示 提示 = 子(主体, "家园提示").AddComponent<家园提示>();
+        提示.提示容器 = 提示.transform;
+        提示.提示项模板 = 预制<Image>("提示项").gameObject;
+        文本(提示.提示项模板.transform, "提示");
+        // The bottom bar: talents, harvest all, exchange, seas, the bag.
+        GameObject 底栏 = 子(主体, "底部功能栏");
+        foreach (string 名 in new[] { "天赋", "一键收获", "兑换", "海域", "仓库" }) 子(底栏, 名).AddComponent<Button>();
+        底栏.AddComponent<底部功能栏>();
+        // The home's bag: its panel with the cells' content and its selling area.
+        家园背包管理器 包 = 主体.AddComponent<家园背包管理器>();
+        包.背包面板 = 子(主体, "家园背包");
+        包.背包内容容器 = 子(包.背包面板, "Content").transform;
+        包.出售操作区 = 子(包.背包面板, "出售操作区");
+        包.家园物品项预制体 = 预制<Image>("家园物品项").gameObject;
+        填充(包, 包.出售操作区.transform);
+        主体.AddComponent<养殖管理器>();
+    }
+
+    /// A sized area (the sea, the animals' range), where things are placed at random.
+    static Transform 区域(GameObject 父, string 名)
+    {
+        RectTransform rt = 子(父, 名).GetComponent<RectTransform>();
+        rt.sizeDelta = new Vector2(1200f, 400f);
+        return rt;
+    }
+
+    /// A closed panel of the home carrying its script, its references under it.
+    static GameObject 面板<T>(GameObject 父, string 名, System.Action<T> 设置 = null) where T : Component
+    {
+        GameObject go = 子(父, 名);
+        T c = go.AddComponent<T>();
+        设置?.Invoke(c);
+        填充(c, go.transform);
+        go.SetActive(false);
+        return go;
+    }
+}
