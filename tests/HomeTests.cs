@@ -12,7 +12,6 @@ public class HomeTests : GameTest
 {
     private GamePlay 游戏;
     private 家园管理器 家园;
-    private GameObject 预制体库;
 
     private static GameObject 界面(string 名称, Transform 父 = null)
     {
@@ -35,55 +34,12 @@ public class HomeTests : GameTest
         Engine.Exceptions.Clear();
     }
 
-    /// The home panel with the references, slot prefabs and configs the scene sets; then one frame
-    /// runs Start.
-    private 家园管理器 搭建家园(params 建筑配置[] 建筑)
+    /// The start's home: the manager under the hub's home panel with its parts, slot prefabs and
+    /// configs; then one frame runs Start.
+    private 家园管理器 搭建家园()
     {
         if (层级.Instance == null) 搭建主游戏();
-        预制体库 = new GameObject("预制体库");
-        预制体库.SetActive(false);
-
-        GameObject 根 = 界面("家园根");
-        GameObject 主体 = 界面("家园管理器", 根.transform);
-        主体.SetActive(false);
-        家园 = 主体.AddComponent<家园管理器>();
-        家园.建筑容器 = 界面("建筑容器", 主体.transform).transform;
-        家园.种田容器 = 界面("种田容器", 主体.transform).transform;
-        家园.海洋容器 = 界面("海洋容器", 主体.transform).transform;
-        家园.海洋背景 = 界面("海洋背景", 主体.transform).AddComponent<Image>();
-        家园.海洋前景 = 界面("海洋前景", 主体.transform).AddComponent<Image>();
-        家园.滚动视图 = 界面("滚动视图", 主体.transform).AddComponent<ScrollRect>();
-        家园.资源面板 = 界面("资源面板", 主体.transform);
-        家园.情绪文本 = 界面("情绪文本", 主体.transform).AddComponent<TextMeshProUGUI>();
-        家园.家园币文本 = 界面("家园币文本", 主体.transform).AddComponent<TextMeshProUGUI>();
-        家园.成熟数文本 = 界面("成熟数文本", 主体.transform).AddComponent<TextMeshProUGUI>();
-        foreach (string 名称 in new[] { "兑换面板", "建筑选择面板", "建筑管理面板", "植物选择面板", "捕鱼天赋面板", "海域选择面板" })
-        {
-            GameObject 面板 = 界面(名称, 主体.transform);
-            面板.SetActive(false);
-            typeof(家园管理器).GetField(名称).SetValue(家园, 面板);
-        }
-        家园.建筑槽预制体 = 界面("建筑槽", 预制体库.transform);
-        家园.建筑槽预制体.AddComponent<Image>();
-        家园.建筑槽预制体.AddComponent<建筑槽>();
-        家园.种植槽预制体 = 界面("种植槽", 预制体库.transform);
-        家园.种植槽预制体.AddComponent<Image>();
-        家园.种植槽预制体.AddComponent<种植槽>();
-        家园.鱼预制体 = 界面("鱼", 预制体库.transform);
-        家园.鱼预制体.AddComponent<Image>();
-        家园.鱼预制体.AddComponent<鱼行为>();
-        家园.海洋容器.gameObject.AddComponent<捕鱼管理器>();
-        家园.建筑槽数量 = 3;
-        家园.种植槽数量 = 3;
-        家园.当前版本开放种植功能 = true;
-        家园.当前版本开放养殖功能 = true;
-        家园.海域配置列表.Add(new 海域配置 { ID = "sea01", 名称 = "浅海", 解锁冒险等级 = 1 });
-        家园.海域配置列表.Add(new 海域配置 { ID = "sea02", 名称 = "深海", 解锁冒险等级 = 1, 鱼类品质系数 = 2f });
-        家园.植物配置列表.Add(new 植物配置 { 名称 = "牧草", 等级 = 1 });
-        家园.植物配置列表.Add(new 植物配置 { 名称 = "小麦", 等级 = 2 });
-        家园.植物配置列表.Add(new 植物配置 { 名称 = "玉米", 等级 = 3 });
-        家园.建筑配置列表.AddRange(建筑);
-        主体.SetActive(true);
+        家园 = 家园管理器.Instance;
         Engine.Step();
         return 家园;
     }
@@ -106,7 +62,10 @@ public class HomeTests : GameTest
         Assert.Equal(种植槽状态枚举.空闲, 槽.当前状态);
         Assert.True(游戏.钻石 < 1000000);
 
-        Assert.True(家园.尝试种植到槽位(槽, 1));
+        Engine.Run(10);
+        点击(槽);
+        点击(家园.植物选择面板.GetComponentsInChildren<Button>().First(x => x.name.StartsWith("植物项")));
+        点击(家园.植物选择面板.GetComponent<植物选择UI>().种植按钮);
         Assert.Equal(种植槽状态枚举.生长中, 槽.当前状态);
         Assert.Equal(1000000 - 167, 游戏.金币);
 
@@ -123,20 +82,16 @@ public class HomeTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    private static 建筑配置 矿场() => new 建筑配置
-    {
-        ID = "Mine", 名称 = "矿场", 类型 = 建筑类型枚举.产出, 产出类型 = 建筑产出类型.金币,
-        整数增益or产出 = 100, 升级_整数增益or产出 = 50, 产出间隔时间 = 1,
-        修建金币 = 500, 修建木材数量 = 10, 升级金币 = 1000, 升级木材数量 = 20
-    };
+    /// The scene's mine: 100 gold a minute (+50 a level), 500 gold and 10 wood to build.
+    private 建筑配置 矿场() => 家园.获取建筑配置("Mine");
 
     private 建筑槽[] 建筑槽们() => 家园.建筑容器.GetComponentsInChildren<建筑槽>();
 
     [Fact]
     public void 开垦修建升级后入驻角色按间隔产出()
     {
+        搭建家园();
         建筑配置 配置 = 矿场();
-        搭建家园(配置);
         游戏.金币 = 100000;
         游戏.资源.树枝 = 100;
         建筑槽 槽 = 建筑槽们()[0];
@@ -146,9 +101,10 @@ public class HomeTests : GameTest
         Assert.Equal(100000 - 2000, 游戏.金币);
         Engine.Run(10);
         点击(槽);
-        Assert.True(家园.建筑选择面板.activeSelf);
-
-        家园.修建建筑(槽, 配置);
+        建筑选择UI 选 = 家园.建筑选择面板.GetComponent<建筑选择UI>();
+        点击(选.产出建筑容器.GetChild(0));
+        点击(选.确认按钮);
+        Assert.False(家园.建筑选择面板.activeSelf);
         家园.升级建筑(槽);
         Assert.Equal(建筑状态枚举.已修建, 槽.当前状态);
         Assert.Equal(2, 槽.等级);
@@ -167,8 +123,8 @@ public class HomeTests : GameTest
     [Fact]
     public void 家园存档写入后重新读出田地与建筑()
     {
+        搭建家园();
         建筑配置 配置 = 矿场();
-        搭建家园(配置);
         游戏.金币 = 100000;
         游戏.钻石 = 100000;
         游戏.资源.树枝 = 100;
@@ -184,7 +140,7 @@ public class HomeTests : GameTest
         文件.Sync();
 
         Engine.Reset();
-        搭建家园(配置);
+        搭建家园();
         Assert.Equal(建筑状态枚举.未开垦, 建筑槽们()[0].当前状态);
         Assert.Equal(建筑状态枚举.已修建, 建筑槽们()[1].当前状态);
         Assert.Equal("Mine", 建筑槽们()[1].建筑ID);
@@ -263,7 +219,7 @@ public class HomeTests : GameTest
 
         游戏.金币 = 167 * 2 + 100;
         Assert.Equal(2, 家园.尝试种植全部空格(1));
-        Assert.Equal(new[] { 种植槽状态枚举.生长中, 种植槽状态枚举.生长中, 种植槽状态枚举.空闲 }, 槽.Select(x => x.当前状态));
+        Assert.Equal(new[] { 种植槽状态枚举.生长中, 种植槽状态枚举.生长中, 种植槽状态枚举.空闲 }, 槽.Take(3).Select(x => x.当前状态));
         Assert.Equal(100, 游戏.金币);
     }
 
@@ -295,9 +251,9 @@ public class HomeTests : GameTest
     [Fact]
     public void 木材不够退还金币_拆除返还一半修建费为家园币()
     {
+        搭建家园();
         建筑配置 配置 = 矿场();
         配置.修建金币 = 5001;
-        搭建家园(配置);
         建筑槽 槽 = 建筑槽们()[0];
         游戏.金币 = 100000;
         家园.尝试开垦建筑(槽);
@@ -321,9 +277,8 @@ public class HomeTests : GameTest
     [Fact]
     public void 多人入驻缩短间隔_情绪每点加速三十秒()
     {
+        搭建家园();
         建筑配置 配置 = 矿场();
-        搭建家园(配置);
-        家园.情绪图标 = 界面("情绪图标", 家园.transform).AddComponent<Image>();
         家园.显示家园();
         游戏.金币 = 100000;
         游戏.资源.树枝 = 100;
@@ -349,12 +304,10 @@ public class HomeTests : GameTest
     [Fact]
     public void 增益建筑只加成入驻角色_旧名称引用换成ID()
     {
-        建筑配置 配置 = new 建筑配置
-        {
-            ID = "Gym", 名称 = "训练场", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.物理攻击, 修建金币 = 1
-        };
-        搭建家园(配置);
+        搭建家园();
+        建筑配置 配置 = 家园.获取建筑配置("Gym");
         游戏.金币 = 100000;
+        游戏.资源.树枝 = 100;
         建筑槽 槽 = 建筑槽们()[0];
         家园.尝试开垦建筑(槽);
         家园.修建建筑(槽, 配置);
@@ -495,23 +448,16 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void 抽取面板用简历买下幼崽_长大成年()
+    public void 抽取面板用简历买下幼崽_长大成年_钻石扩容动物栏()
     {
         搭建家园();
-        GameObject 抽动物 = 界面("抽动物", 家园.transform);
-        抽动物.SetActive(false);
-        for (int i = 0; i < 3; i++)
-        {
-            GameObject 卡 = 界面("抽取项" + i, 抽动物.transform);
-            界面("名称", 卡.transform).AddComponent<TextMeshProUGUI>();
-            界面("购买", 卡.transform).AddComponent<Button>();
-        }
+        GameObject 抽动物 = 家园.transform.Find("抽动物").gameObject;
         家园.显示家园();
         Engine.Step();
         养殖管理器 养殖 = 养殖管理器.Instance;
         游戏.资源.简历 = 100000;
 
-        养殖.打开抽取面板();
+        点击(养殖.购买入口按钮);
         Assert.True(抽动物.activeSelf);
         点击(抽动物.transform.GetChild(1).Find("购买"));
         Assert.False(抽动物.activeSelf);
@@ -522,6 +468,13 @@ public class HomeTests : GameTest
         幼崽.出生时间戳 -= 养殖.获取动物配置(幼崽.类型).成长时间秒;
         Engine.Step();
         Assert.Equal(动物阶段.成年, 幼崽.阶段);
+
+        游戏.钻石 = 30000;
+        点击(养殖.扩容按钮);
+        Assert.Equal(6, 家园.存档数据.养殖数据.动物栏容量);
+        Assert.Equal(10000, 游戏.钻石);
+        点击(养殖.扩容按钮);
+        Assert.Equal(6, 家园.存档数据.养殖数据.动物栏容量);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -586,10 +539,9 @@ public class HomeTests : GameTest
     [Fact]
     public void 建筑信息面板_钻石木材升级_拆除按等级返还金币()
     {
+        搭建家园();
         建筑配置 配置 = 矿场();
-        搭建家园(配置);
-        建筑信息 信息 = 家园.建筑管理面板.AddComponent<建筑信息>();
-        主场景.填充(信息, 信息.transform);
+        建筑信息 信息 = 家园.建筑管理面板.GetComponent<建筑信息>();
         游戏.金币 = 100000;
         游戏.钻石 = 5000;
         游戏.资源.树枝 = 100;
@@ -627,8 +579,7 @@ public class HomeTests : GameTest
     public void 兑换面板一百家园币换六钻石_不足一百不换()
     {
         搭建家园();
-        兑换面板UI 兑换 = 家园.兑换面板.AddComponent<兑换面板UI>();
-        主场景.填充(兑换, 兑换.transform);
+        兑换面板UI 兑换 = 家园.兑换面板.GetComponent<兑换面板UI>();
         家园.存档数据.家园币 = 1050;
         家园.兑换面板.SetActive(true);
 
@@ -674,12 +625,10 @@ public class HomeTests : GameTest
     [Fact]
     public void 宠物建筑入驻后资源宠物上限加上建筑增益()
     {
-        建筑配置 配置 = new 建筑配置
-        {
-            ID = "Kennel", 名称 = "宠物屋", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.宠物数量, 整数增益or产出 = 2, 修建金币 = 1
-        };
-        搭建家园(配置);
+        搭建家园();
+        建筑配置 配置 = 家园.获取建筑配置("Kennel");
         游戏.金币 = 100000;
+        游戏.资源.树枝 = 100;
         建筑槽 槽 = 建筑槽们()[0];
         家园.尝试开垦建筑(槽);
         家园.修建建筑(槽, 配置);

@@ -20,4 +20,16 @@ public class StartTests : GameTest
         Assert.Single(存档.玩家区);
         Assert.True(存档.金币 > 0);
     }
+
+    [Fact]
+    public void 新游戏打开家园_点第一块木牌开垦建筑地()
+    {
+        var 输出 = new StringWriter();
+        启动.运行(new StringReader(
+            "标题画面.Click_开始游戏\n存档.新建存档 0\n创建角色预制体#1.Click_创建角色\n开始冒险.Click_开始冒险\n控件.Click_家园\nclick 建筑槽\n"), 输出);
+
+        Assert.True(家园系统.家园管理器.Instance.是否显示);
+        Assert.Contains("提示: 建筑地块已开垦，消耗2,000金币", 输出.ToString());
+        Assert.Equal(家园系统.建筑状态枚举.未修建, 家园系统.家园管理器.Instance.获取所有建筑槽()[0].当前状态);
+    }
 }
