@@ -448,7 +448,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void 抽取面板用简历买下幼崽_长大成年_钻石扩容动物栏()
+    public void 抽取面板用简历买下幼崽_长大成年_每六分钟喝水_钻石扩容动物栏()
     {
         搭建家园();
         GameObject 抽动物 = 家园.transform.Find("抽动物").gameObject;
@@ -468,6 +468,11 @@ public class HomeTests : GameTest
         幼崽.出生时间戳 -= 养殖.获取动物配置(幼崽.类型).成长时间秒;
         Engine.Step();
         Assert.Equal(动物阶段.成年, 幼崽.阶段);
+
+        游戏.资源.水 = 10;
+        幼崽.上次水消耗时间戳 -= 400;
+        Engine.Run(70);
+        Assert.True(游戏.资源.水 < 10);
 
         游戏.钻石 = 30000;
         点击(养殖.扩容按钮);
