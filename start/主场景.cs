@@ -420,17 +420,18 @@ public static partial class 主场景
     static readonly character.职业[] 法师型 = { character.职业.法师, character.职业.冰法师, character.职业.雷法师, character.职业.炼金术士,
         character.职业.发明家, character.职业.火焰术士, character.职业.牧师, character.职业.主教, character.职业.神眷者 };
 
-    /// A class's skill table: one skill of each kind, each with its growth, the active ones with a
-    /// bullet.
+    /// A class's skill table: three skills of each kind (the learn box offers three), each with its
+    /// growth, the active ones with a bullet.
     static 技能表 技能表(character.职业 职业)
     {
         技能表 表 = 放入库(new GameObject(职业 + "技能表")).AddComponent<技能表>();
         填充(表);
         foreach (SkillBase.种类 种类 in new[] { SkillBase.种类.普攻, SkillBase.种类.战技, SkillBase.种类.终结技 })
+        for (int i = 1; i <= 3; i++)
         {
-            GameObject go = 放入库(new GameObject(职业 + "_" + 种类));
+            GameObject go = 放入库(new GameObject(职业 + "_" + 种类 + i));
             SkillBase 技能 = go.AddComponent<SkillBase>();
-            技能.技能名 = 职业 + "_" + 种类;
+            技能.技能名 = 职业 + "_" + 种类 + i;
             技能.技能种类 = 种类;
             // The caster classes (character's 法师型) cast magic skills.
             if (Array.IndexOf(法师型, 职业) >= 0) 技能.类型 = SkillBase.技能类型.魔法;
@@ -450,13 +451,16 @@ public static partial class 主场景
             成长.消耗金币 = 种类 != SkillBase.种类.终结技;
             (种类 == SkillBase.种类.普攻 ? 表.普攻 : 种类 == SkillBase.种类.战技 ? 表.战技 : 表.终结技).Add(go);
         }
-        GameObject 被 = 放入库(new GameObject(职业 + "_被动"));
-        被动技能 被动 = 被.AddComponent<被动技能>();
-        被动.技能名字 = 职业 + "_被动";
-        技能成长 被动成长 = 被.AddComponent<技能成长>();
-        被动成长.被动 = 被动;
-        被动成长.类型 = 技能成长.升级类型.被动技能;
-        表.被动技能.Add(被);
+        for (int i = 1; i <= 3; i++)
+        {
+            GameObject 被 = 放入库(new GameObject(职业 + "_被动" + i));
+            被动技能 被动 = 被.AddComponent<被动技能>();
+            被动.技能名字 = 职业 + "_被动" + i;
+            技能成长 被动成长 = 被.AddComponent<技能成长>();
+            被动成长.被动 = 被动;
+            被动成长.类型 = 技能成长.升级类型.被动技能;
+            表.被动技能.Add(被);
+        }
         return 表;
     }
 

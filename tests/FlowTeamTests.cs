@@ -363,7 +363,7 @@ public partial class FlowTests
             character 英雄 = 卡.角色.GetComponent<character>();
             Assert.True(卡.价格 >= 100);
             Assert.Equal(英雄.角色职业, 格.GetChild(7).GetComponent<职业文本>().职业);
-            Assert.Equal(英雄.角色职业 + "_普攻", 卡.普攻.name);
+            Assert.Contains(卡.普攻, 层级.Instance.技能管理器.获得技能表(英雄.角色职业, "普通攻击"));
             Assert.Same(卡.普攻.GetComponent<SkillBase>(), 英雄.普攻);
         }
         Assert.Empty(Engine.Exceptions);
@@ -377,7 +377,7 @@ public partial class FlowTests
         Assert.Same(买下.技能表, 买下.普攻.transform.parent);
         // The purchase re-rolls the market: the card holds a new hero with its skill.
         Assert.NotSame(买下.gameObject, 第一张.角色);
-        Assert.Equal(第一张.角色.GetComponent<character>().角色职业 + "_普攻", 第一张.普攻.name);
+        Assert.Contains(第一张.普攻, 层级.Instance.技能管理器.获得技能表(第一张.角色.GetComponent<character>().角色职业, "普通攻击"));
     }
 
     [Fact]
@@ -395,7 +395,7 @@ public partial class FlowTests
         创建角色预制体 卡 = 猎头.容器.GetChild(0).GetComponent<创建角色预制体>();
         character 英雄 = 猎头.新角色.GetComponent<character>();
         Assert.Equal(英雄.角色职业, 卡.transform.GetChild(7).GetComponent<职业文本>().职业);
-        Assert.Equal(英雄.角色职业 + "_普攻", 卡.普攻.name);
+        Assert.Contains(卡.普攻, h.技能管理器.获得技能表(英雄.角色职业, "普通攻击"));
         Assert.Empty(Engine.Exceptions);
 
         猎头.要角色();
