@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -80,10 +79,7 @@ public partial class FlowTests
         层级 h = 层级.Instance;
         h.招募角色框.SetActive(false);
         h.招募读条框.SetActive(false);
-        挂<招募读条>(h.招募读条框).gameObject.SetActive(false);
         招募 招募 = h.招募UI.GetComponent<招募>();
-        招募.提示猎头没材料.AddComponent<TextMeshProUGUI>();
-        招募.提示猎头没材料.SetActive(false);
         GamePlay.Instance.资源.简历 = 9;
 
         招募.点击简历招募();
@@ -92,11 +88,16 @@ public partial class FlowTests
         Assert.True(Engine.RunUntil(() => h.招募角色框.activeSelf, 120));
         Assert.False(h.招募读条框.activeSelf);
 
-        // Four résumés are not enough for another.
+        // Four résumés are not enough for another, nor for three at once: the hint says so.
         h.招募角色框.SetActive(false);
         招募.点击简历招募();
         Assert.Equal(4, GamePlay.Instance.资源.简历);
         Assert.True(招募.提示猎头没材料.activeSelf);
+        招募.提示猎头没材料.SetActive(false);
+        招募.点击简历三连招募();
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal(4, GamePlay.Instance.资源.简历);
+        Assert.Equal("招募_简历不足", 招募.提示猎头没材料.GetComponent<TextMeshProUGUI>().text);
     }
 
     // ---- the team ----
@@ -156,6 +157,32 @@ public partial class FlowTests
         character 最后 = 层级.Instance.玩家层.GetChild(0).GetComponent<character>();
         造队伍项(最后).Click_上场();
         Assert.Same(层级.Instance.玩家层, 最后.transform.parent);
+    }
+
+    [Fact]
+    public void 队伍_解雇英雄按等级品质得灵魂石()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        造英雄("甲", 层级.Instance.玩家层);
+        character 乙 = 造英雄("乙", 层级.Instance.玩家层);
+        乙.level = 10;
+        乙.品质 = 3;
+        造队伍面板();
+        Engine.Step();
+        队伍管理项 项 = System.Array.Find(层级.Instance.队伍管理ui.GetComponent<队伍管理>().容器.GetComponentsInChildren<队伍管理项>(), x => x.对应角色 == 乙);
+
+        项.Click_解雇();
+        Transform 提示 = 层级.Instance.解雇提示框.transform;
+        Assert.True(提示.gameObject.activeSelf);
+        Assert.Equal("抽卡_获得", 提示.GetChild(1).GetComponent<TextMeshProUGUI>().text);
+        层级.Instance.Click_解雇角色();
+        Engine.Step();
+
+        // (100 + 10 × 10 × 1.8) × 2 for quality 3.
+        Assert.Equal(560, GamePlay.Instance.资源.灵魂石);
+        Assert.True(乙 == null);
+        Assert.False(提示.gameObject.activeSelf);
     }
 
     // ---- quests (the guide's task chain) ----
@@ -245,85 +272,50 @@ public partial class FlowTests
 
     // ---- class change ----
 
-    /// One class option of the panel: 1 icon/description/name, 2 and 3 the two materials, 4 the button.
-    private static Transform 造职业层级()
-    {
-        Transform 层 = UI物体("职业层级").transform;
-        int[] 子数 = { 0, 3, 2, 2, 1 };
-        for (int i = 0; i < 5; i++)
-        {
-            GameObject 格 = UI物体("格" + i);
-            格.AddComponent<UnityEngine.UI.Image>();
-            格.transform.SetParent(层);
-            for (int j = 0; j < 子数[i]; j++)
-            {
-                GameObject 子 = UI物体("子" + j);
-                if (i == 1 && j == 0) 子.AddComponent<UnityEngine.UI.Image>();
-                else 子.AddComponent<TextMeshProUGUI>();
-                子.transform.SetParent(格.transform);
-            }
-        }
-        return 层;
-    }
-
-    private static GameObject 造材料(string 名字)
-    {
-        GameObject 材料 = new GameObject(名字);
-        材料.AddComponent<Goodsbase>().物品名字 = 名字;
-        return 材料;
-    }
-
-    /// The class-change panel opened on a level 30, quality 2 warrior.
-    private 转职UI 造转职(character 阿尔, int 汉堡)
+    /// The hero panel's class-change button, pressed for a level 50, quality 2 warrior, in the full
+    /// version unless told otherwise.
+    private 转职UI 打开转职(character 阿尔, int 汉堡, GamePlay.游戏版本 版本 = GamePlay.游戏版本.正式)
     {
         层级 h = 层级.Instance;
+        GamePlay.Instance.版本 = 版本;
         阿尔.角色职业 = character.职业.战士;
         阿尔.品质 = 2;
-        阿尔.level = 30;
-        h.单独角色属性框.对应角色 = 阿尔;
+        阿尔.level = 50;
         GamePlay.Instance.资源.狂战士_汉堡 = 汉堡;
         GamePlay.Instance.资源.狂战士_麻绳 = 200;
-        角色表 表 = 造<角色表>();
-        表.战士立绘表.Add(造英雄("战士立绘", null).gameObject);
-        选择角色立绘 选立绘 = 造<选择角色立绘>(c => c.角色表 = 表);
-        h.转职UI.SetActive(false);
-        转职UI 转职 = 挂<转职UI>(h.转职UI, c =>
-        {
-            c.角色 = h.单独角色属性框;
-            c.层 = h;
-            c.控件 = h.存档.控件;
-            c.选择立绘UI = 选立绘.gameObject;
-            c.职业层级1 = 造职业层级();
-            c.职业层级2 = 造职业层级();
-            c.管理 = 造<升级材料管理>(m =>
-            {
-                m.狂战士 = new List<GameObject> { 造材料("汉堡"), 造材料("麻绳") };
-                m.骑士 = new List<GameObject> { 造材料("圣水"), 造材料("曲奇") };
-            });
-            UI物体("文本").AddComponent<TextMeshProUGUI>().transform.SetParent(c.提示确认转职.transform);
-        });
-        选立绘.提示转职UI = 转职;
+        h.单独角色属性框.对应角色 = 阿尔;
         Engine.Exceptions.Clear();
-        return 转职;
+        h.单独角色属性框.Click_转职按钮();
+        Assert.True(h.转职UI.activeSelf);
+        return h.转职UI.GetComponent<转职UI>();
     }
 
     [Fact]
-    public void 转职_战士保持原形象转为狂战士并升一品()
+    public void 转职_战士保持原形象转为狂战士并升一品_扣除材料()
     {
         存档 s = 造存档场景();
         进入战斗(s);
         character 阿尔 = 造英雄("阿尔", 层级.Instance.玩家层);
-        转职UI 转职 = 造转职(阿尔, 200);
+        阿尔.技能表 = new GameObject("技能表").transform;
+        阿尔.技能表.SetParent(阿尔.transform);
+        转职UI 转职 = 打开转职(阿尔, 200);
 
         Assert.Equal(character.职业.狂战士, 转职.职业1);
         转职.Click_转职1();
         转职.Click_确认转职();
         转职.Click_保持原形象();
-
         Assert.Equal(character.职业.狂战士, 阿尔.角色职业);
         Assert.Equal(3, 阿尔.品质);
-        Assert.Equal(30, 阿尔.level);
+        Assert.Equal(50, 阿尔.level);
         Assert.Equal("阿尔", 阿尔.Cname);
+
+        // Then a basic attack and a combat skill or passive of the new class; the materials go.
+        选择角色立绘 选择 = 转职.选择立绘UI.GetComponent<选择角色立绘>();
+        选择.选择技能(1);
+        选择.选择技能(1);
+        Assert.Equal(40, GamePlay.Instance.资源.狂战士_汉堡);
+        Assert.Equal(40, GamePlay.Instance.资源.狂战士_麻绳);
+        Assert.Equal("狂战士_普攻1", 阿尔.普攻.技能名);
     }
 
     [Fact]
@@ -332,13 +324,36 @@ public partial class FlowTests
         存档 s = 造存档场景();
         进入战斗(s);
         character 阿尔 = 造英雄("阿尔", 层级.Instance.玩家层);
-        转职UI 转职 = 造转职(阿尔, 159);
+        转职UI 转职 = 打开转职(阿尔, 159);
 
         Assert.False(转职.转职1材料够1);
         Assert.True(转职.转职1材料够2);
+        Assert.Equal("159/160", 转职.职业层级1.GetChild(2).GetChild(0).GetComponent<TextMeshProUGUI>().text);
         转职.Click_转职1();
         Assert.False(转职.提示确认转职.activeSelf);
         Assert.Equal(character.职业.战士, 阿尔.角色职业);
+    }
+
+    [Fact]
+    public void 转职_试玩版锁住转职选项()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        转职UI 转职 = 打开转职(造英雄("阿尔", 层级.Instance.玩家层), 200, GamePlay.游戏版本.DEMO);
+
+        Assert.Equal("测试_解锁", 转职.职业层级1.Find("版本锁定提示").GetComponent<TextMeshProUGUI>().text);
+        Assert.False(转职.职业层级1.GetChild(4).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void 金手指_场景里有面板_非作弊版打不开()
+    {
+        造存档场景();
+        GameObject 面板 = GamePlay.Instance.金手指;
+        Assert.NotNull(面板.GetComponent<金手指>());
+
+        GamePlay.Instance.Clikc_金手指();
+        Assert.False(面板.activeSelf);
     }
 
     // ---- rolled recruits: the market's dice and the headhunter ----

@@ -492,6 +492,67 @@ public class SkillsTests : GameTest
         Assert.False(提示.activeSelf);
     }
 
+    /// A hero the start's headhunter brought (basic attack, combat skill, passive), its panel open.
+    private character 面板上的英雄(int 等级)
+    {
+        主场景.建造().设置标题态禁止进入战斗(false, "测试");
+        层级 h = 层级.Instance;
+        h.标题画面.SetActive(false);
+        h.战斗画面.SetActive(true);
+        h.招募角色框.SetActive(true);
+        Engine.Step();
+        猎头招募 猎头 = h.招募角色框.GetComponent<猎头招募>();
+        character 英雄 = 猎头.新角色.GetComponent<character>();
+        猎头.要角色();
+        英雄.level = 等级;
+        h.角色框父级.显示并刷新(); // as a loaded game shows the portraits
+        Engine.Run(3);
+        h.角色框父级.角色容器.GetComponentInChildren<角色头像>().Click_点击头像();
+        Engine.Exceptions.Clear();
+        return 英雄;
+    }
+
+    [Fact]
+    public void 技能加点图标悬停显示升级对比_移开收起()
+    {
+        character 英雄 = 面板上的英雄(1);
+        技能加点管理 图标 = 层级.Instance.单独角色属性框.技能栏.GetComponentInChildren<技能加点管理>();
+        技能对比提示 提示 = 层级.Instance.技能对比提示框.GetComponent<技能对比提示>();
+
+        图标.鼠标进入();
+        Assert.True(提示.gameObject.activeSelf);
+        Assert.Equal("技能_" + 英雄.普攻.技能名, 提示.技能名字.text);
+        Assert.Equal("装备详情_下一等级： Lv.2", 提示.升级后技能等级.text);
+        图标.鼠标离开();
+        Engine.Step();
+
+        Assert.False(提示.gameObject.activeSelf);
+        Assert.Equal(0, GameObject.Find("临时层").transform.childCount);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 学习技能_二十级从三个终结技中学一个_图鉴解锁()
+    {
+        character 英雄 = 面板上的英雄(20);
+        大角色属性框 面板 = 层级.Instance.单独角色属性框;
+        学习技能框 框 = 面板.学习技能框.GetComponent<学习技能框>();
+
+        System.Array.Find(面板.技能栏.GetComponentsInChildren<学习图标>(), x => x.技能类型 == "终结技").Click_学习技能();
+        Assert.True(框.gameObject.activeSelf);
+        var 名字 = new HashSet<string>();
+        foreach (var 项 in new[] { 框.技能层级1, 框.技能层级2, 框.技能层级3 })
+            名字.Add(项.transform.GetChild(1).GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Equal(3, 名字.Count);
+        框.Click_项目2();
+        Engine.Step();
+
+        Assert.Contains("技能_" + 英雄.终结技.技能名, 名字);
+        Assert.Contains(英雄.终结技.技能名, 图鉴管理器.Instance.已解锁技能);
+        Assert.False(框.gameObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     [Fact]
     public void 雷霆铠甲_生效期间重放刷新加成与时长_到时撤回()
     {
