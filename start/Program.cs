@@ -13,6 +13,11 @@ using UnityEngine;
 ///   Type@object.Method args   the same on the component whose object has that name
 ///   Type#2.Method args        the same on the third live one (counted from 0, in scene order)
 ///   wait 30                   lets 30 seconds of game time pass
+///   key F5                    presses the key (a KeyCode name; Mouse1 the right button) for one frame
+///   hold LeftShift            keeps the key down; release LeftShift lets it go
+///   set 音效音量控件 0.2       sets the widget on the live object of that name (a Slider's value, a
+///                             Toggle's isOn, a dropdown's index, an input field's text), raising its
+///                             change event as a player's drag, pick or typing would
 /// After each line it prints the on-screen texts that changed; at the end of input the game quits
 /// through its own exit (Application.Quit), which saves.
 public static class 启动
@@ -62,7 +67,9 @@ public static class 启动
                 等(词.Length > 1 ? float.Parse(词[1]) : 1f);
             else
             {
-                string 错 = 调用(词);
+                string 错 = 词[0] == "key" || 词[0] == "hold" || 词[0] == "release" ? 按键(词)
+                    : 词[0] == "set" ? 设值(行.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries))
+                    : 调用(词);
                 if (错 != null) 输出.WriteLine("  ? " + 错);
                 等(0.5f);
             }
@@ -71,6 +78,48 @@ public static class 启动
         Application.Quit();
         Engine.Step();
         报告();
+    }
+
+    /// `key K` (down for one frame, then up), `hold K`, `release K`: the game sees a press in
+    /// GetKeyDown during the next frame, a release in GetKeyUp during the frame after it.
+    static string 按键(string[] 词)
+    {
+        if (词.Length < 2 || !Enum.TryParse(词[1], out KeyCode 键)) return "expected " + 词[0] + " KeyCode";
+        if (词[0] != "release") Engine.PressKey(键);
+        if (词[0] == "key") Engine.Step();
+        if (词[0] != "hold") Engine.ReleaseKey(键);
+        return null;
+    }
+
+    /// `set object value`: the widget on the live object of that name takes the value.
+    static string 设值(string[] 词)
+    {
+        if (词.Length < 2) return "expected set object value";
+        string 值 = 词.Length > 2 ? 词[2] : "";
+        UnityEngine.UI.Selectable 控件 = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>()
+            .FirstOrDefault(c => c.name == 词[1] && (c is UnityEngine.UI.Slider || c is UnityEngine.UI.Toggle || c is TMP_Dropdown || c is TMP_InputField));
+        if (控件 == null) return "no live widget " + 词[1];
+        var 文化 = System.Globalization.CultureInfo.InvariantCulture;
+        try
+        {
+            switch (控件)
+            {
+                case UnityEngine.UI.Slider s: s.value = float.Parse(值, 文化); break;
+                case UnityEngine.UI.Toggle t: t.isOn = bool.Parse(值); break;
+                case TMP_Dropdown d: d.value = int.Parse(值, 文化); break;
+                case TMP_InputField f:
+                    f.text = 值;
+                    f.onEndEdit.Invoke(f.text);   // the typing ends as the field loses focus
+                    break;
+            }
+        }
+        catch (FormatException e) { return e.Message; }
+        catch (Exception e)
+        {
+            Engine.Exceptions.Add(e);
+            return e.GetType().Name + ": " + e.Message;
+        }
+        return null;
     }
 
     /// `Type.Method args` or `Type@object.Method args`: the public method on the live component.
