@@ -95,7 +95,7 @@ public static partial class 主场景
         挂<地图>(h.地图UI);
         // The classes the demo lets a hero keep: the five the title's second card draws from.
         gp.demo允许职业表.AddRange(new[] { character.职业.弓箭手, character.职业.法师, character.职业.战士, character.职业.牧师, character.职业.刺客 });
-        挂<标题画面>(h.标题画面, t => t.掉落管理 = gp.掉率配置);
+        挂<标题画面>(h.标题画面, t => { t.掉落管理 = gp.掉率配置; 语言选项(t); });
         h.转职UI.SetActive(false);
         存档 s = 造<存档>(c =>
         {
