@@ -20,4 +20,24 @@ public class StartTests : GameTest
         Assert.Single(存档.玩家区);
         Assert.True(存档.金币 > 0);
     }
+
+    [Fact]
+    public void 按键行_按住Ctrl再按住F5_设置记下老板键_单帧轻按不算()
+    {
+        var 输出 = new StringWriter();
+        启动.运行(new StringReader(
+            "控件.Click_设置\n设置UI.开始捕获老板键\nhold LeftControl\nkey F5\nhold F5\nrelease F5\nrelease LeftControl\n"), 输出);
+
+        // A tap is up again the frame after it went down, before two keys were held together.
+        Assert.Contains("> key F5\n> hold F5\n  老板键文本: LeftControl+F5\n", 输出.ToString());
+    }
+
+    [Fact]
+    public void 设值行_语言下拉框选法语_选择语言后切换()
+    {
+        启动.运行(new StringReader("set 本地化 6\n标题画面.Click_选择语言\n"), new StringWriter());
+
+        Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
+        Assert.Equal(存档.语言.法语, GamePlay.Instance.语言);
+    }
 }
