@@ -13,7 +13,7 @@ using UnityEngine;
 ///   Type@object.Method args   the same on the component whose object has that name
 ///   Type#2.Method args        the same on the third live one (counted from 0, in scene order)
 ///   wait 30                   lets 30 seconds of game time pass
-///   key F5                    presses the key (a KeyCode name; Mouse1 the right button) for one frame
+///   key F5                    taps the key (a KeyCode name; Mouse1 the right button): down, then up
 ///   hold LeftShift            keeps the key down; release LeftShift lets it go
 ///   set 音效音量控件 0.2       sets the widget on the live object of that name (a Slider's value, a
 ///                             Toggle's isOn, a dropdown's index, an input field's text), raising its
@@ -80,13 +80,14 @@ public static class 启动
         报告();
     }
 
-    /// `key K` (down for one frame, then up), `hold K`, `release K`: the game sees a press in
-    /// GetKeyDown during the next frame, a release in GetKeyUp during the frame after it.
+    /// `key K` (a tap: down in one frame, still held in the next, then up), `hold K`, `release K`:
+    /// the game sees a press in GetKeyDown during the next frame, a release in GetKeyUp during the
+    /// frame after it.
     static string 按键(string[] 词)
     {
         if (词.Length < 2 || !Enum.TryParse(词[1], out KeyCode 键)) return "expected " + 词[0] + " KeyCode";
         if (词[0] != "release") Engine.PressKey(键);
-        if (词[0] == "key") Engine.Step();
+        if (词[0] == "key") Engine.Run(2);
         if (词[0] != "hold") Engine.ReleaseKey(键);
         return null;
     }

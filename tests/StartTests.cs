@@ -22,14 +22,12 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void 按键行_按住Ctrl再按住F5_设置记下老板键_单帧轻按不算()
+    public void 按键行_按住Ctrl再轻按F5_设置记下老板键()
     {
         var 输出 = new StringWriter();
-        启动.运行(new StringReader(
-            "控件.Click_设置\n设置UI.开始捕获老板键\nhold LeftControl\nkey F5\nhold F5\nrelease F5\nrelease LeftControl\n"), 输出);
+        启动.运行(new StringReader("控件.Click_设置\n设置UI.开始捕获老板键\nhold LeftControl\nkey F5\nrelease LeftControl\n"), 输出);
 
-        // A tap is up again the frame after it went down, before two keys were held together.
-        Assert.Contains("> key F5\n> hold F5\n  老板键文本: LeftControl+F5\n", 输出.ToString());
+        Assert.Contains("> key F5\n  老板键文本: LeftControl+F5\n", 输出.ToString());
     }
 
     [Fact]
