@@ -16,7 +16,7 @@ public static partial class 主场景
         市场.提示猎头没材料.SetActive(false);
         // The dismiss box: 0 the description, 1 the soul stones it pays.
         文本(h.解雇提示框.transform, "描述");
-        文本(h.解雇提示框.transform, "数量");
+        文本(h.解雇提示框.transform, "获得");
         h.解雇提示框.SetActive(false);
         // The skill comparison tooltip with its texts; the line spacing spreads the two descriptions.
         h.技能对比提示框.SetActive(false);
