@@ -3,7 +3,9 @@
 // program: text files (.txt, .json, .csv, .bytes, .xml) answer as TextAssets, and a .json file
 // asked for as a ScriptableObject class answers as that asset, its fields read by JsonUtility's
 // rules (a prefab field written as {"name", "components": [type names]}: a blank object carrying
-// them). The game's other assets do not ship, so every other path answers null.
+// them; a reference to a prefab's component written as the prefab's name: that component of the
+// loaded object of that name, as Unity's asset reference points at the prefab; none loaded: null).
+// The game's other assets do not ship, so every other path answers null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,10 +46,28 @@ namespace UnityEngine
             }
         }
 
+        private sealed class PrefabComponentByName : JsonConverter
+        {
+            public override bool CanWrite => false;
+
+            public override bool CanConvert(Type objectType) => typeof(Component).IsAssignableFrom(objectType);
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                if (reader.TokenType == JsonToken.Null) return null;
+                string name = (string)reader.Value;
+                foreach (Object o in Object.FindAll(objectType, true))
+                    if (o.name == name) return o;
+                return null; // a missing reference, as Unity reads one
+            }
+        }
+
         private static readonly JsonSerializer assetReader = JsonSerializer.Create(new JsonSerializerSettings
         {
             ContractResolver = new JsonUtility.FieldsOnly(),
-            Converters = { new BlankPrefab() },
+            Converters = { new BlankPrefab(), new PrefabComponentByName() },
         });
 
         private static Object FromFile(string path, Type type)
