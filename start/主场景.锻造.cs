@@ -61,7 +61,8 @@ public static partial class 主场景
         目标.黑名单词条.Add("词条_铁壁");
 
         // The forge kit beside the bag: its stock cells (icon, quality colour, count), the drag
-        // image, the gem merge slots and the result label (a frame with its text).
+        // image, the gem merge slots, the result label (a frame with its text) and the gem
+        // auto-merge.
         挂<锻造工具包>(s.bb.锻造小包UI, k =>
         {
             k.容器.SetParent(k.transform, false);
@@ -72,6 +73,7 @@ public static partial class 主场景
             foreach (string 名 in new[] { "合成1", "合成2", "合成3", "出品项" })
                 typeof(锻造工具包).GetField(名).SetValue(k, 挂<宝石合成台项>(子(k.gameObject, 名), x => x.是导出项 = 名 == "出品项"));
             文本(子(k.合成结果.gameObject, "框").transform, "文本");
+            k.gameObject.AddComponent<自动合成控制器>();
         });
 
         // The shop: its goods (a diamond pack, a whetstone, a rename card too dear for a first game)
