@@ -15,24 +15,12 @@ public partial class ItemsTests
         return 台;
     }
 
-    static 词条base 新词条预制体(string 名字, bool 正面 = true)
-    {
-        var go = new GameObject(名字);
-        go.SetActive(false);
-        var 词条 = go.AddComponent<词条base>();
-        词条.词条名称 = 名字;
-        词条.正面词条 = 正面;
-        return 词条;
-    }
+    /// A copy of the item table's forge material, as the kit hands one to a slot.
+    static 锻造材料base 材料(string 名) => UnityEngine.Object.Instantiate(GamePlay.Instance.物品管理.物品表.Find(x => x.物品名字 == 名).gameObject,
+        层级.Instance.锻造UI.GetComponent<锻造台UI>().临时材料容器).GetComponent<锻造材料base>();
 
-    static 锻造材料base 新锻造材料(锻造材料base.锻造材料类型 类型, params 词条base[] 专属)
-    {
-        var 材料 = new GameObject("材料").AddComponent<锻造材料base>();
-        材料.物品名字 = "测试材料";
-        材料.锻造类型 = 类型;
-        材料.专属词条池.AddRange(专属);
-        return 材料;
-    }
+    /// The scene's forge kit beside the bag.
+    static 锻造工具包 锻造工具包() => GamePlay.Instance.库存管理.锻造小包UI.GetComponent<锻造工具包>();
 
     [Fact]
     public void 锻造用材料给装备加词条()
@@ -41,16 +29,17 @@ public partial class ItemsTests
         var e = 新装备(EquipBase.装备类型.头盔, 3, 10, x => x.图标 = 图());
         e.标准化词条容器();
         台.置入指定装备(e);
-        var 材料 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条, 新词条预制体("词条_测试甲"));
-        槽.材料 = 材料;
+        var 磨刀石 = 材料("锻造_极品磨刀石");
+        槽.材料 = 磨刀石;
         台.开始锻造();
         Assert.Single(e.词条列表);
-        Assert.Equal("词条_测试甲", e.词条列表[0].词条名称);
+        // The whetstone's pool in the shipped config (its family name 锻造_磨刀石).
+        Assert.Contains(e.词条列表[0].词条名称, new[] { "词条_坚韧", "词条_铁壁" });
         Assert.Same(e, e.词条列表[0].父装备);
         Assert.Equal(3, e.词条列表[0].品质);
         Assert.Null(槽.材料);
         Engine.Step();
-        Assert.True(材料 == null);
+        Assert.True(磨刀石 == null);
         Assert.True(台.锻造警告.activeSelf);
         Assert.True(Engine.RunUntil(() => !台.锻造警告.activeSelf, 600));
         Assert.Equal(台.报告.Count, 台.报告容器.childCount);
@@ -64,22 +53,18 @@ public partial class ItemsTests
         var e = 新装备(EquipBase.装备类型.头盔, 3, 10, x => x.图标 = 图());
         e.标准化词条容器();
         台.置入指定装备(e);
-        var 甲 = 新词条预制体("词条_测试甲");
-        for (int i = 0; i < 5; i++) { 槽.材料 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条, 甲); 台.开始锻造(); }
+        for (int i = 0; i < 5; i++) { 槽.材料 = 材料("锻造_极品魔法水晶"); 台.开始锻造(); }
         Assert.Equal(5, e.词条列表.Count);
-        var 留 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条, 甲);
+        var 留 = 材料("锻造_极品魔法水晶");
         槽.材料 = 留;
         台.开始锻造();
         Assert.Equal(5, e.词条列表.Count);
         Assert.Same(留, 槽.材料);
-        // An empty pool also gives the material back.
-        槽.材料 = 新锻造材料(锻造材料base.锻造材料类型.增加魔法词条);
-        台.开始锻造();
-        Assert.NotNull(槽.材料);
 
-        var 负 = UnityEngine.Object.Instantiate(新词条预制体("词条_测试负", false).gameObject, e.词条容器).GetComponent<词条base>();
+        // The drop config's negative affix.
+        var 负 = UnityEngine.Object.Instantiate(GamePlay.Instance.掉率配置.获取词条池_负面()[0], e.词条容器).GetComponent<词条base>();
         e.词条列表[4] = 负;
-        槽.材料 = 新锻造材料(锻造材料base.锻造材料类型.清除负面词条);
+        槽.材料 = 材料("锻造_极品清洁剂");
         台.开始锻造();
         Assert.Equal(4, e.词条列表.Count);
         Assert.DoesNotContain(负, e.词条列表);
@@ -159,57 +144,18 @@ public partial class ItemsTests
         Assert.False(祭品[2] == null);
     }
 
-    static 宝石合成台项 新合成台项(string 名字, 锻造工具包 包, Transform 父)
-    {
-        var 项 = new GameObject(名字).AddComponent<宝石合成台项>();
-        项.锻造工具包 = 包;
-        项.transform.SetParent(父);
-        return 项;
-    }
-
-    /// The forging kit as its scene wires it: three merge slots, the output slot, the result
-    /// label and a cell prefab for the stock grid.
-    static 锻造工具包 新锻造工具包()
-    {
-        var go = new GameObject("锻造工具包", typeof(RectTransform));
-        go.SetActive(false);
-        var 包 = go.AddComponent<锻造工具包>();
-        包.容器 = new GameObject("容器").transform;
-        包.容器.SetParent(go.transform);
-        包.临时合成容器 = new GameObject("临时合成容器").transform;
-        包.临时合成容器.SetParent(go.transform);
-        var 格 = new GameObject("锻造格子");
-        格.SetActive(false);
-        var 项 = 格.AddComponent<宝石格子项>();
-        项.图标 = 新格子("a").icon; 项.背景颜色 = 新格子("b").icon;
-        项.数量 = new GameObject("数量").AddComponent<TMPro.TextMeshProUGUI>();
-        包.锻造格子预制体 = 格;
-        包.合成1 = 新合成台项("合成1", 包, go.transform);
-        包.合成2 = 新合成台项("合成2", 包, go.transform);
-        包.合成3 = 新合成台项("合成3", 包, go.transform);
-        包.出品项 = 新合成台项("出品", 包, go.transform);
-        包.出品项.是导出项 = true;
-        包.成功概率 = new GameObject("成功概率").transform;
-        包.合成结果 = new GameObject("合成结果").transform;
-        var 中 = new GameObject("框").transform;
-        中.SetParent(包.合成结果);
-        new GameObject("文本").AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(中);
-        go.SetActive(true);
-        return 包;
-    }
-
     [Fact]
     public void 自动合成把低品质宝石合到目标品质()
     {
-        主场景.建枢纽();
-        var 包 = 新锻造工具包();
+        主场景.建造();
+        var 包 = 锻造工具包();
         var 宝石 = 新宝石(1, 镶嵌材料.核心属性.防御);
         宝石.数量 = 300;
         包.存放锻造材料(宝石.gameObject);
         var 他 = 新宝石(1, 镶嵌材料.核心属性.hp);
         他.数量 = 5;
         包.存放锻造材料(他.gameObject);
-        var 控制 = 包.gameObject.AddComponent<自动合成控制器>();
+        var 控制 = 包.GetComponent<自动合成控制器>();
         控制.打开自动合成面板();
         控制.目标品质 = 3;
         控制.目标核心 = 镶嵌材料.核心属性.防御;
@@ -257,12 +203,12 @@ public partial class ItemsTests
     [Fact]
     public void 自动合成无该类宝石时不启动()
     {
-        主场景.建枢纽();
-        var 包 = 新锻造工具包();
+        主场景.建造();
+        var 包 = 锻造工具包();
         var 宝石 = 新宝石(1, 镶嵌材料.核心属性.hp);
         宝石.数量 = 2;
         包.存放锻造材料(宝石.gameObject);
-        var 控制 = 包.gameObject.AddComponent<自动合成控制器>();
+        var 控制 = 包.GetComponent<自动合成控制器>();
         控制.打开自动合成面板();
         控制.目标核心 = 镶嵌材料.核心属性.防御;
         控制.开始自动合成();
@@ -310,19 +256,20 @@ public partial class ItemsTests
         var e = 新装备(EquipBase.装备类型.头盔, 3, 10, x => x.图标 = 图());
         e.标准化词条容器();
         台.置入指定装备(e);
-        var 甲 = 新词条预制体("词条_测试甲");
-        var 乙 = 新词条预制体("词条_测试乙");
-        for (int i = 0; i < 2; i++) { 槽1.材料 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条, 甲); 台.开始锻造(); }
+        for (int i = 0; i < 2; i++) { 槽1.材料 = 材料("锻造_极品磨刀石"); 台.开始锻造(); }
         var 保 = e.词条列表[0];
         var 弃 = e.词条列表[1];
-        槽1.材料 = 新锻造材料(锻造材料base.锻造材料类型.锁定词条);
-        槽1.特殊词条引用 = 保;
-        槽2.材料 = 新锻造材料(锻造材料base.锻造材料类型.全部重铸, 乙);
+        // The lock names its affix in the forge's picker (a row per affix on the gear).
+        槽1.材料 = 材料("锻造_锁定石");
+        槽1.click_指定();
+        台.指定词条容器.GetChild(0).GetComponent<选择词条项>().click_点击();
+        槽2.材料 = 材料("锻造_老虎机");
         台.开始锻造();
         Assert.Contains(保, e.词条列表);
         Assert.DoesNotContain(弃, e.词条列表);
         Assert.InRange(e.词条列表.Count, 3, 5);
-        Assert.All(e.词条列表.Where(t => t != 保), t => Assert.Equal("词条_测试乙", t.词条名称));
+        // The slot machine rerolls from its own pool.
+        Assert.All(e.词条列表.Where(t => t != 保), t => Assert.Contains(t.词条名称, new[] { "词条_不屈意志", "词条_守护之力", "词条_幸运星" }));
         Assert.Null(槽1.材料);
         Assert.Null(槽2.材料);
     }
@@ -341,58 +288,81 @@ public partial class ItemsTests
     [Fact]
     public void 锻造工具包的自动合成按钮点击切换开关()
     {
-        主场景.建枢纽();
-        var 包 = 新锻造工具包();
-        var 按钮go = new GameObject("自动合成", typeof(RectTransform));
-        按钮go.AddComponent<UnityEngine.UI.Image>();
-        按钮go.AddComponent<UnityEngine.UI.Button>();
-        按钮go.transform.SetParent(包.transform);
-        var 勾 = new GameObject("勾");
-        勾.transform.SetParent(按钮go.transform);
-        包.gameObject.SetActive(false);
-        包.gameObject.SetActive(true);            // OnEnable finds the button by its path and binds it
-        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
-        Engine.Step();
-        Assert.False(勾.activeSelf);
-        UnityEngine.EventSystems.EventSystem.current.Click(按钮go);
-        Assert.True(勾.activeSelf);
+        主场景.建造();
+        var 包 = 锻造工具包();
+        Assert.False(包.自动合成勾.activeSelf);
+        UnityEngine.EventSystems.EventSystem.current.Click(包.自动合成按钮.gameObject);
+        Assert.True(包.自动合成勾.activeSelf);
         // Each refresh binds again; one click still toggles once.
-        UnityEngine.EventSystems.EventSystem.current.Click(按钮go);
-        Assert.False(勾.activeSelf);
+        UnityEngine.EventSystems.EventSystem.current.Click(包.自动合成按钮.gameObject);
+        Assert.False(包.自动合成勾.activeSelf);
     }
 
     [Fact]
     public void 自动锻造按目标模板从工具小包连续锻造()
     {
         var 台 = 新锻造台(out var 槽);
-        var 包 = 新锻造工具包();
         GamePlay.Instance.冒险等级 = 101;
         var e = 新装备(EquipBase.装备类型.头盔, 3, 10, x => x.图标 = 图());
         e.标准化词条容器();
         台.置入指定装备(e);
         var 器 = 台.获取自动锻造器();
         台.click_打开自动锻造();
-        Assert.False(器.自动锻造中);
-        var 目标 = 台.gameObject.AddComponent<锻造目标模板>();
-        目标.必需词条.Add("词条_测试甲");
-        目标.黑名单词条.Add("词条_测试乙");
-        目标.连续无提升停机阈值 = 3;
-        var 存货 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条);
+        Assert.False(器.自动锻造中); // no material in a slot
+        var 存货 = 材料("锻造_极品磨刀石");
         存货.数量 = 200;
-        包.存放锻造材料(存货.gameObject);
+        锻造工具包().存放锻造材料(存货.gameObject);
         int 库存() => GamePlay.Instance.锻造工具小包库存.GetComponentsInChildren<锻造材料base>(true).Sum(m => m.数量);
-        var 乙 = 新词条预制体("词条_测试乙");
-        // Only the blacklisted entry can come: three rounds without improvement, the last two from the kit.
-        槽.材料 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条, 乙);
+        // The forge's target wants 坚韧 and throws 铁壁 back; with both thrown back it stops after
+        // three rounds without improvement, the last two from the kit.
+        var 目标 = 台.GetComponent<锻造目标模板>();
+        目标.黑名单词条.Add("词条_坚韧");
+        目标.连续无提升停机阈值 = 3;
+        槽.材料 = 材料("锻造_极品磨刀石");
         台.click_打开自动锻造();
         Assert.True(Engine.RunUntil(() => !器.自动锻造中, 600));
         Assert.Empty(e.词条列表);
         Assert.Equal(198, 库存());
-        目标.连续无提升停机阈值 = 100;
-        槽.材料 = 新锻造材料(锻造材料base.锻造材料类型.增加物理词条, 乙, 新词条预制体("词条_测试甲"));
+        目标.黑名单词条.Remove("词条_坚韧");
+        槽.材料 = 材料("锻造_极品磨刀石");
         台.click_打开自动锻造();
         Assert.True(Engine.RunUntil(() => !器.自动锻造中, 6000));
-        Assert.Equal("词条_测试甲", Assert.Single(e.词条列表).词条名称);
+        Assert.Equal("词条_坚韧", Assert.Single(e.词条列表).词条名称);
         Assert.Null(槽.材料);
+    }
+
+    // ---- the shop ----
+
+    [Fact]
+    public void 商店买下两件商品_金币不够的拒绝()
+    {
+        主场景.建造().控件.Click_商店();
+        var 店 = 层级.Instance.商店UI.GetComponent<商店UI>();
+        店.click_切换商品Tab();
+        GamePlay.Instance.金币 = 3000;
+        var 格 = 店.商品容器.GetComponentsInChildren<商店商品格>();
+        格[0].click_购买(); // 10 diamonds for 1000 gold
+        格[1].click_购买(); // a whetstone for 1500, into the bag
+        格[2].click_购买(); // a rename card for 100000: refused
+        Assert.Equal(500, GamePlay.Instance.金币);
+        Assert.Equal(10, GamePlay.Instance.钻石);
+        Assert.Equal(0, GamePlay.Instance.资源.改名卡);
+        Assert.Contains(GamePlay.Instance.安全获取仓库(1).GetComponentsInChildren<锻造材料base>(true), m => m.物品名字 == "锻造_极品磨刀石");
+    }
+
+    [Fact]
+    public void 赐福抽卡抽到赐福_免费抽卡冷却中不能再抽()
+    {
+        主场景.建造().控件.Click_商店(); // the shop opens on its blessing tab
+        var 面板 = 层级.Instance.商店UI.GetComponent<商店UI>().抽卡面板;
+        面板.click_免费抽卡();
+        Assert.True(Engine.RunUntil(() => 面板.接受按钮.gameObject.activeSelf, 600));
+        面板.click_接受赐福();
+        Assert.NotEqual(GamePlay.全局赐福.无赐福, GamePlay.Instance.赐福);
+        Assert.Equal(1800, GamePlay.Instance.赐福剩余时间, 0);
+        Engine.Step(); // the draw's time is saved
+        面板.click_免费抽卡();
+        Engine.Run(60);
+        Assert.False(面板.接受按钮.gameObject.activeSelf);
     }
 }

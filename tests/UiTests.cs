@@ -270,23 +270,37 @@ public class UiTests : GameTest
     [Fact]
     public void 锻造加词条解锁词条图鉴()
     {
+        主场景.建造().控件.Click_锻造();
         图鉴管理器 图鉴 = 启动图鉴();
-        var 台 = 造<锻造台UI>();
-        var 槽 = 造<材料项>(m => m.锻造台 = 台);
-        槽.transform.SetParent(台.锻造材料容器);
+        var 台 = 层级.Instance.锻造UI.GetComponent<锻造台UI>();
         var 盔 = new GameObject("盔").AddComponent<EquipBase>();
         盔.类型 = EquipBase.装备类型.头盔;
         盔.标准化词条容器();
         台.置入指定装备(盔);
-        var 词条 = new GameObject("词条_坚韧").AddComponent<词条base>();
-        词条.词条名称 = "词条_坚韧";
-        槽.材料 = new GameObject("材料").AddComponent<锻造材料base>();
-        槽.材料.锻造类型 = 锻造材料base.锻造材料类型.增加物理词条;
-        槽.材料.专属词条池.Add(词条);
+        var 槽 = 台.锻造材料容器.GetChild(0).GetComponent<材料项>();
+        槽.材料 = UnityEngine.Object.Instantiate(GamePlay.Instance.物品管理.物品表.Find(x => x.物品名字 == "锻造_极品光明石").gameObject, 台.临时材料容器).GetComponent<锻造材料base>();
 
         台.开始锻造();
-        Assert.Single(盔.词条列表);
-        Assert.True(图鉴.是否已解锁词条("词条_坚韧"));
+        Assert.True(图鉴.是否已解锁词条(Assert.Single(盔.词条列表).词条名称));
+    }
+
+    [Fact]
+    public void 图鉴套装页和词条页列出条目()
+    {
+        主场景.建造().控件.Click_图鉴();
+        var ui = 层级.Instance.图鉴ui.GetComponent<图鉴UI>();
+        List<string> 列出()
+        {
+            var 名 = new List<string>();
+            foreach (Transform 项 in ui.图鉴容器) 名.Add(项.GetComponent<纯文字项>().居中文本.text);
+            return 名;
+        }
+        ui.click_刷新套装图鉴();
+        Assert.Contains("套装_纵火者套装", 列出());
+        ui.click_刷新词条图鉴();
+        Engine.Step(); // the affix rows are made a few a frame
+        Assert.Contains("词条_坚韧", 列出());
+        Assert.Contains("词条_幸运星", 列出());
     }
 
     [Fact]
