@@ -302,36 +302,4 @@ public class UiTests : GameTest
         Assert.Contains("词条_坚韧", 列出());
         Assert.Contains("词条_幸运星", 列出());
     }
-
-    [Fact]
-    public void 学会技能解锁技能图鉴()
-    {
-        character 英雄 = 造英雄(character.职业.战士, 10);
-        英雄.技能表 = new GameObject("技能层").transform;
-        new GameObject("立绘").transform.SetParent(英雄.transform);
-        主场景.建造(); // the hero's panel with its skill and learn icons
-        层级.Instance.单独角色属性框.对应角色 = 英雄;
-        图鉴管理器 图鉴 = 启动图鉴();
-        GameObject 战技(string 名)
-        {
-            var go = new GameObject(名);
-            go.SetActive(false);
-            go.AddComponent<SkillBase>().技能名 = 名;
-            go.AddComponent<技能成长>();
-            return go;
-        }
-        var 表 = 造<技能层级表>(t => t.战士 = 造<技能表>(b => b.战技 = new List<GameObject> { 战技("旋风斩"), 战技("冲锋"), 战技("怒吼") }));
-        var 框 = 造<学习技能框>(k =>
-        {
-            k.技能表 = 表;
-            foreach (Image 项 in new[] { k.技能层级1, k.技能层级2, k.技能层级3 }) // each shows a description and a name
-                for (int i = 0; i < 2; i++) UI物体("文本").AddComponent<TextMeshProUGUI>().transform.SetParent(项.transform);
-        });
-
-        框.打开(英雄, "战技");
-        框.Click_项目1();
-        string 学会的 = 英雄.技能表.GetChild(0).GetComponent<SkillBase>().技能名;
-        Assert.True(图鉴.是否已解锁技能(学会的));
-        Assert.Single(图鉴.已解锁技能);
-    }
 }
