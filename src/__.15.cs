@@ -141,6 +141,7 @@ public partial class 存档 : MonoBehaviour
             if (当前存档 != null)
             {
                 存档.已领取支持者包 = 当前存档.已领取支持者包;
+                存档.新建存档不触发一次性补偿 = 当前存档.新建存档不触发一次性补偿;
             }
             战斗画面 component = 层级.Instance.战斗画面.GetComponent<战斗画面>();
             存档.金币 = GamePlay.Instance.金币;
