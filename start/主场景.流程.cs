@@ -1,0 +1,113 @@
+using System;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// The flow part's pieces of the main scene: the map panel's nodes and its training dummy with the
+/// damage panel, the adventure's challenges and level-up popup, the save slot cards, the exit
+/// dialog, the speed button's text, the DPS rows, the DLC claim button and the mode panel.
+public static partial class 主场景
+{
+    static partial void 建流程(层级 h, GamePlay gp, 存档 s)
+    {
+        // The map panel: a node per map, named by its scene; the info card under the panel, closed
+        // until a node is clicked, with the shared difficulty buttons (0 unlocked, 1 selected,
+        // 2 locked marks) in its "难度" row.
+        地图 图 = h.地图UI.GetComponent<地图>();
+        foreach (战斗画面.场景 场景 in Enum.GetValues(typeof(战斗画面.场景)))
+        {
+            关卡信息 节点 = 子(h.地图UI, 场景.ToString()).AddComponent<关卡信息>();
+            节点.地图 = 图;
+            节点.场景 = 场景;
+        }
+        图.关卡信息.transform.SetParent(h.地图UI.transform, false);
+        图.关卡信息.SetActive(false);
+        图.难度容器.SetParent(子(图.关卡信息, "难度").transform, false);
+        for (int i = 1; i <= 6; i++)
+        {
+            GameObject 按钮 = 子(图.难度容器.gameObject, "难度" + i);
+            按钮.AddComponent<Image>();
+            for (int j = 0; j < 3; j++) 子(按钮, "标记" + j);
+        }
+
+        // The training dummy (its look, body and collider) and its damage panel, a row per hero.
+        GameObject 桩 = 放入库(new GameObject("木桩"));
+        GameObject 外观 = new GameObject("外观");
+        外观.AddComponent<UnityEngine.Rendering.SortingGroup>().transform.SetParent(桩.transform);
+        new GameObject("身体").transform.SetParent(外观.transform);
+        桩.AddComponent<Rigidbody2D>();
+        桩.AddComponent<CapsuleCollider2D>();
+        桩.AddComponent<木桩>().level = 1;
+        图.木桩 = 桩;
+        伤害统计面板 面板 = 图.当前统计面板实例.AddComponent<伤害统计面板>();
+        面板.角色伤害统计项预制体 = 预制<角色伤害统计项>("角色伤害统计项").gameObject;
+        面板.技能伤害项预制体 = 预制<技能伤害项>("技能伤害项").gameObject;
+        填充(面板, 面板.transform);
+        图.当前统计面板实例.SetActive(false);
+
+        // The adventure: the challenge bosses, the four challenge items (each with its portrait
+        // holder holding a placeholder the portrait replaces), and the level-up popup that
+        // GamePlay shows.
+        冒险UI 冒险 = s.冒险ui;
+        SkillBase 普攻 = gp.刷怪.精灵之森BOSS表[0].GetComponent<character>().普攻;
+        foreach (string 名 in new[] { "哥布林王", "骷髅骑士", "沼泽巨魔" })
+            冒险.敌人立绘表.Add(角色(名, character.职业.战士, 普攻, true));
+        冒险.挑战容器.SetParent(冒险.transform, false);
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject 项 = 子(冒险.挑战容器.gameObject, "挑战" + (i + 1));
+            项.AddComponent<Image>();
+            项.AddComponent<Button>();
+            挑战BOSS 挑战 = 项.AddComponent<挑战BOSS>();
+            填充(挑战, 项.transform);
+            new GameObject("立绘").transform.SetParent(挑战.立绘容器);
+        }
+        填充(冒险.单独提示升级.AddComponent<单独升级提示>(), 冒险.单独提示升级.transform);
+        冒险.单独提示升级.SetActive(false);
+        gp.单独提示升级 = 冒险.单独提示升级;
+
+        // The save slot cards: per slot, 0 the empty face, 1 the full face (1 the level, 2 the
+        // name, 4 the portrait holder).
+        s.存档容器 = h.存档容器.transform;
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject 卡 = 子(h.存档容器, "存档卡" + i);
+            子(卡, "空");
+            GameObject 满 = 子(卡, "满");
+            子(满, "底");
+            文本(满.transform, "等级");
+            文本(满.transform, "名称");
+            子(满, "框");
+            子(满, "立绘");
+        }
+
+        挂<退出UI>(h.退出UI);
+        // The speed button: its Button and its text.
+        s.控件.速度按钮.AddComponent<Button>();
+        文本(s.控件.速度按钮.transform, "速度文本");
+
+        // The DPS panel, closed until its icon is clicked: a row per hero (0 name, 1 class,
+        // 2 damage).
+        DPS统计 统计 = gp.dpsUI.AddComponent<DPS统计>();
+        统计.容器 = 子(gp.dpsUI, "容器").transform;
+        for (int i = 0; i < 5; i++)
+        {
+            Transform 行 = 子(统计.容器.gameObject, "行" + i).transform;
+            文本(行, "名字");
+            文本(行, "职业");
+            文本(行, "伤害");
+        }
+        gp.dpsUI.SetActive(false);
+
+        // The supporter pack's claim button, in the settings panel, with its status text.
+        GameObject 领取 = 子(h.设置UI, "DLC奖励领取");
+        领取.AddComponent<Image>();
+        领取.AddComponent<Button>();
+        DLC奖励领取按钮 领取按钮 = 领取.AddComponent<DLC奖励领取按钮>();
+        领取按钮.DLCAppId = 增强SteamDLC检测器.支持者包DLCAppId;
+        领取按钮.DLC诊断文本 = 文本(领取.transform, "DLC状态");
+
+        // The mode panel opens only for a new save (存档.新建存档 → 初始化并检查一次).
+        s.新建存档模式选择面板.面板根.SetActive(false);
+    }
+}
