@@ -198,15 +198,11 @@ public partial class FlowTests
 
     // ---- maps ----
 
-    /// The map panel with one stage entry on it.
-    private 关卡信息 造地图(战斗画面.场景 场景)
+    /// The map panel, open, and its node of that map.
+    private static 关卡信息 造地图(战斗画面.场景 场景)
     {
-        地图 图 = 挂<地图>(层级.Instance.地图UI, c => c.战斗 = 层级.Instance.战斗画面.GetComponent<战斗画面>());
-        关卡信息 关卡 = 造<关卡信息>(c => { c.地图 = 图; c.场景 = 场景; });
-        关卡.transform.SetParent(图.transform);
-        Engine.Step();
-        Engine.Exceptions.Clear();
-        return 关卡;
+        层级.Instance.地图UI.SetActive(true);
+        return 层级.Instance.地图UI.transform.Find(场景.ToString()).GetComponent<关卡信息>();
     }
 
     [Fact]
@@ -237,6 +233,7 @@ public partial class FlowTests
 
         旧镇.地图.Click难度3();
         Assert.Equal(1, 战斗.旧镇难度选择记录);
+        Assert.True(旧镇.地图.难度容器.GetChild(2).GetChild(2).gameObject.activeSelf); // its lock mark
         旧镇.地图.Click难度2();
         Assert.Equal(2, 战斗.旧镇难度选择记录);
         旧镇.地图.Click_进入游戏();

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using I2.Loc;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -52,7 +53,7 @@ public partial class FlowTests : GameTest
         药水.数量 = 3;
         药水.transform.SetParent(GamePlay.Instance.transform.GetChild(0));
         // Opening the quit dialog saves the slot and the shared settings at once.
-        挂<退出UI>(层级.Instance.退出UI);
+        s.控件.Click_退出();
         Assert.True(ES3.KeyExists("Save0"));
 
         Engine.Reset();
@@ -92,8 +93,121 @@ public partial class FlowTests : GameTest
         Assert.True(h.战斗画面.activeSelf);
         Assert.Equal(战斗画面.场景.精灵之森, h.战斗画面.GetComponent<战斗画面>().当前场景);
         Assert.Equal(0, GamePlay.Instance.金币);
-        挂<退出UI>(h.退出UI);
+        s.控件.Click_退出();
         Assert.Equal("阿尔", ES3.Load<存档类>("Save0").玩家区[0].Cname);
+    }
+
+    // ---- jobs through the start (start/Program.cs), as the player types them ----
+
+    private const string 新游戏 = "标题画面.Click_开始游戏\n存档.新建存档 0\n创建角色预制体#1.Click_创建角色\n";
+
+    /// A session of the start on these input lines (a later one continues the save): what it printed.
+    private static string 开局(string 行)
+    {
+        Engine.Reset();
+        var 输出 = new System.IO.StringWriter();
+        启动.运行(new System.IO.StringReader(行), 输出);
+        return 输出.ToString();
+    }
+
+    [Fact]
+    public void 存档卡_标题列出每个槽的等级与名字()
+    {
+        开局(新游戏);
+        string 名字 = ES3.Load<存档类>("Save0").玩家区[0].Cname;
+
+        string 屏幕 = 开局("标题画面.Click_开始游戏\n");
+        Assert.Contains("等级: Lv.1", 屏幕);
+        Assert.Contains("名称: " + 名字, 屏幕);
+    }
+
+    [Fact]
+    public void 名字_英雄与挑战首领取自名表()
+    {
+        存档 s = 造存档场景();
+        层级.Instance.标题画面.GetComponent<标题画面>().Click_开始游戏();
+        s.新建存档(0);
+
+        foreach (创建角色预制体 卡 in UnityEngine.Object.FindObjectsOfType<创建角色预制体>())
+        {
+            character 英雄 = 卡.角色.GetComponent<character>();
+            Assert.Contains(英雄.Cname, LocalizationManager.GetTranslation(英雄.isboy ? "男名表" : "女名表").Split(','));
+        }
+        冒险UI 冒险 = s.冒险ui;
+        string[] 首领 = { 冒险.挑战1_名称, 冒险.挑战2_名称, 冒险.挑战3_名称, 冒险.挑战4_名称 };
+        Assert.Equal(4, new System.Collections.Generic.HashSet<string>(首领).Count);
+        Assert.Contains(首领[0], LocalizationManager.GetTranslation("敌人名表").Split(','));
+    }
+
+    [Fact]
+    public void 冒险挑战_打赢得钻石_四场全胜升级弹出提示()
+    {
+        开局(新游戏);
+        存档类 存 = ES3.Load<存档类>("Save0");
+        角色存档 英雄 = 存.玩家区[0];
+        英雄.level = 30;
+        英雄.hp = 英雄.maxhp = 5000;
+        英雄.最小物理伤害 = 英雄.最小魔法伤害 = 200;
+        英雄.最大物理伤害 = 英雄.最大魔法伤害 = 300;
+        存.挑战2 = 存.挑战3 = 存.挑战4 = true;
+        存.钻石 = 250;
+        ES3.Save("Save0", 存);
+
+        string 屏幕 = 开局("标题画面.Click_开始游戏\n存档.Click_存档0\n开始冒险.Click_开始冒险\n控件.Click_掉率\n冒险UI.Click_挑战1\nwait 20\n"
+            + "控件.Click_掉率\n冒险UI.Click_点击升级\nwait 3\n");
+        Assert.Contains("钻石金额: 300", 屏幕);            // the first challenge's 50
+        Assert.Contains("挑战文本: 冒险_已完成", 屏幕);
+        Assert.Equal(2, GamePlay.Instance.冒险等级);
+        Assert.True(GamePlay.Instance.单独提示升级.activeSelf);
+        Assert.Contains("等级上限: 10", 屏幕);             // the popup shows the new level's cap
+    }
+
+    [Fact]
+    public void 伤害统计_战后每个英雄一行可清空_木桩挨打面板关闭后恢复刷怪()
+    {
+        string 屏幕 = 开局(新游戏 + "开始冒险.Click_开始冒险\nGamePlay.click_dps图标\nwait 10\n"
+            + "控件.Click_地图\n地图.点击演习场\nwait 10\n伤害统计面板.点击关闭\n");
+        character 英雄 = 层级.Instance.玩家层.GetChild(0).GetComponent<character>();
+        Assert.Contains("名字: " + 英雄.Cname, 屏幕);
+        Assert.Matches(@"  伤害: [1-9]", 屏幕);
+        Assert.Matches(@"DPS文本: [1-9][\d,]*/s", 屏幕);     // the dummy took hits
+        Assert.Null(木桩.Instance);
+        Assert.False(层级.Instance.地图UI.GetComponent<地图>().当前统计面板实例.activeSelf);
+        Assert.True(GamePlay.Instance.刷怪.刷怪开关);
+
+        DPS统计 统计 = GamePlay.Instance.dpsUI.GetComponent<DPS统计>();
+        统计.Click_清空();
+        Assert.Equal("0", 统计.容器.GetChild(0).GetChild(2).GetComponent<TextMeshProUGUI>().text);
+    }
+
+    [Fact]
+    public void DLC奖励_没有Steam时设置里的领取被拒()
+    {
+        开局(新游戏 + "控件.Click_设置\nDLC奖励领取按钮.点击领取\nwait 16\n");
+        DLC奖励领取按钮 按钮 = 层级.Instance.设置UI.GetComponentInChildren<DLC奖励领取按钮>();
+        Assert.True(按钮.gameObject.activeSelf);
+        Assert.False(ES3.Load<存档类>("Save0").已领取支持者包);
+        Assert.DoesNotContain("DLC奖励_" + 增强SteamDLC检测器.支持者包DLCAppId, ES3.Load<存档类>("Save0").补偿已领取ID);
+    }
+
+    [Fact]
+    public void 模式选择_只在新存档出现_休闲模式发一次金币()
+    {
+        存档 s = 造存档场景();
+        模式选择面板 面板 = s.新建存档模式选择面板;
+        Assert.False(面板.面板根.activeSelf);
+        层级.Instance.标题画面.GetComponent<标题画面>().Click_开始游戏();
+        s.新建存档(0);
+        UnityEngine.Object.FindObjectsOfType<创建角色预制体>()[1].Click_创建角色();
+        Engine.Run(60);                          // the first saves after the hero is made
+        Assert.True(面板.面板根.activeSelf);
+
+        面板.选择休闲模式();
+        Assert.Equal(100000, GamePlay.Instance.金币);
+        GamePlay.Instance.金币 = 5;
+        面板.选择休闲模式();
+        Assert.Equal(5, GamePlay.Instance.金币);
+        Assert.False(面板.面板根.activeSelf);
     }
 
     // ---- settings ----
@@ -132,7 +246,7 @@ public partial class FlowTests : GameTest
         存档 s = 造存档场景();
         进入战斗(s);
         层级.Instance.转职UI.SetActive(true);
-        挂<退出UI>(层级.Instance.退出UI);
+        s.控件.Click_退出();
         Assert.False(ES3.KeyExists("Save0"));
     }
 
@@ -142,7 +256,7 @@ public partial class FlowTests : GameTest
         存档 s = 造存档场景();
         进入战斗(s);
         GamePlay.Instance.金币 = 1234;
-        挂<退出UI>(层级.Instance.退出UI);
+        s.控件.Click_退出();
         Assert.True(ES3.KeyExists("Save0"));
 
         Engine.Reset();
@@ -187,9 +301,10 @@ public partial class FlowTests : GameTest
     {
         存档 s = 造存档场景();
         进入战斗(s);
+        s.控件.Click_退出();                    // opening the dialog saves
         Engine.Run(70);
         GamePlay.Instance.金币 = 4321;
-        退出UI 退出 = 挂<退出UI>(层级.Instance.退出UI);
+        退出UI 退出 = 层级.Instance.退出UI.GetComponent<退出UI>();
 
         退出.Click_退出游戏();
         Engine.Step();
@@ -215,7 +330,8 @@ public partial class FlowTests : GameTest
             UI物体("位").transform.SetParent(格);
             UI物体("新角色").transform.SetParent(格.GetChild(1));
         }
-        退出UI 退出 = 挂<退出UI>(h.退出UI);
+        s.控件.Click_退出();
+        退出UI 退出 = h.退出UI.GetComponent<退出UI>();
         Engine.Exceptions.Clear();
 
         退出.Click_返回标题();
@@ -286,13 +402,13 @@ public partial class FlowTests : GameTest
     [Fact]
     public void 速度按钮_按一到三倍循环并改TimeScale()
     {
-        GamePlay gp = 造游戏();
-        gp.冒险等级 = 100;
-        控件 k = 造<控件>();
+        控件 k = 造存档场景().控件;
+        GamePlay.Instance.冒险等级 = 100;
         float 基础步长 = Time.fixedDeltaTime;
 
         k.Click_速度按钮();
         Assert.Equal(2f, Time.timeScale);
+        Assert.Equal("2X", k.速度按钮.GetComponentInChildren<TextMeshProUGUI>().text);
         Assert.Equal(基础步长 * 2f, Time.fixedDeltaTime, 5);
         float t0 = Time.time;
         Engine.Step();
@@ -309,10 +425,10 @@ public partial class FlowTests : GameTest
     [Fact]
     public void 速度按钮_载入时回到一倍_冒险等级不足100时不变()
     {
-        GamePlay gp = 造游戏();
-        gp.冒险等级 = 99;
         控件.游戏速度控制.应用倍率(3);
-        控件 k = 造<控件>();
+        控件 k = 造存档场景().控件;
+        GamePlay gp = GamePlay.Instance;
+        gp.冒险等级 = 99;
         Assert.Equal(1f, Time.timeScale);
         k.Click_速度按钮();
         Assert.Equal(1f, Time.timeScale);
