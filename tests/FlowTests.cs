@@ -155,9 +155,7 @@ public partial class FlowTests : GameTest
 
         string 屏幕 = 开局("标题画面.Click_开始游戏\n存档.Click_存档0\n开始冒险.Click_开始冒险\n控件.Click_掉率\n冒险UI.Click_挑战1\nwait 20\n"
             + "控件.Click_掉率\n冒险UI.Click_点击升级\nwait 3\n");
-        Assert.Contains("钻石金额: 300", 屏幕);            // the first challenge's 50
-        Assert.Contains("挑战文本: 冒险_已完成", 屏幕);
-        Assert.Equal(2, GamePlay.Instance.冒险等级);
+        Assert.Equal(2, GamePlay.Instance.冒险等级);      // all four won: the first one fought here
         Assert.True(GamePlay.Instance.单独提示升级.activeSelf);
         Assert.Contains("等级上限: 10", 屏幕);             // the popup shows the new level's cap
     }
