@@ -324,6 +324,7 @@ public partial class ItemsTests
         Assert.Empty(e.词条列表);
         Assert.Equal(198, 库存());
         目标.黑名单词条.Remove("词条_坚韧");
+        目标.连续无提升停机阈值 = 20; // 铁壁 thrown back a few times in a row does not stop it
         槽.材料 = 材料("锻造_极品磨刀石");
         台.click_打开自动锻造();
         Assert.True(Engine.RunUntil(() => !器.自动锻造中, 6000));
