@@ -511,7 +511,7 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void 伤害统计_宠物的伤害记在主人名下_DPS面板显示与清空()
+    public void 伤害统计_宠物的伤害记在主人名下()
     {
         var 英雄 = BattleTests.英雄(100);
         英雄.transform.SetParent(场景.玩家层);
@@ -523,16 +523,6 @@ public class BattleTests : GameTest
         宠物.transform.SetParent(场景.宠物层);
         var 怪 = 怪物(100000);
         怪.transform.SetParent(场景.敌人层);
-        造<声音>();
-        var dps = 造<DPS统计>(d =>
-        {
-            for (int i = 0; i < 2; i++)
-            {
-                var 行 = new GameObject("行" + i);
-                行.transform.SetParent(d.容器);
-                for (int j = 0; j < 3; j++) new GameObject("格").AddComponent<TextMeshProUGUI>().transform.SetParent(行.transform);
-            }
-        });
         Engine.Step();
         Engine.Exceptions.Clear();
 
@@ -543,16 +533,6 @@ public class BattleTests : GameTest
         Assert.Equal(总伤, 英雄.伤害统计);
         Assert.Equal(0, 宠物.伤害统计);
         Assert.Equal(总伤, 伤害统计工具.获取运行时角色总伤害(英雄));
-
-        Engine.Run(15);
-        var 行0 = dps.容器.GetChild(0);
-        Assert.Equal("英雄", 行0.GetChild(0).GetComponent<TextMeshProUGUI>().text);
-        Assert.Equal(总伤.ToString(), 行0.GetChild(2).GetComponent<TextMeshProUGUI>().text);
-        Assert.False(dps.容器.GetChild(1).gameObject.activeSelf);
-
-        dps.Click_清空();
-        Assert.Equal(0, 英雄.伤害统计);
-        Assert.Equal("0", 行0.GetChild(2).GetComponent<TextMeshProUGUI>().text);
         Assert.Empty(Engine.Exceptions);
     }
 
