@@ -13,6 +13,7 @@ using UnityEngine;
 ///   Type@object.Method args   the same on the component whose object has that name
 ///   Type#2.Method args        the same on the third live one (counted from 0, in scene order)
 ///   wait 30                   lets 30 seconds of game time pass
+///   click 外域按钮            clicks the live object of that name (a button) as a player would
 /// After each line it prints the on-screen texts that changed; at the end of input the game quits
 /// through its own exit (Application.Quit), which saves.
 public static class 启动
@@ -60,6 +61,13 @@ public static class 启动
             string[] 词 = 行.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (词[0] == "wait")
                 等(词.Length > 1 ? float.Parse(词[1]) : 1f);
+            else if (词[0] == "click")
+            {
+                // A button whose handler is on a closed panel (the map's 外域按钮): clicked as a player would.
+                GameObject 物体 = UnityEngine.Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.name == 词[1]);
+                if (物体 != null) UnityEngine.EventSystems.EventSystem.current.Click(物体); else 输出.WriteLine("  ? no live object " + 词[1]);
+                等(0.5f);
+            }
             else
             {
                 string 错 = 调用(词);
