@@ -460,9 +460,9 @@ public static partial class 主场景
         return 表;
     }
 
-    /// A hero (or, with 怪物, a monster) as its prefab holds it: the look with its sorting group,
-    /// the body, the collider and the basic attack.
-    static GameObject 角色(string 名, character.职业 职业, SkillBase 普攻, bool 怪物 = false)
+    /// A hero (or, with 怪物, a monster: a Monster or the boss script 类) as its prefab holds it: the
+    /// look with its sorting group, the body, the collider and the basic attack.
+    static GameObject 角色(string 名, character.职业 职业, SkillBase 普攻, bool 怪物 = false, Type 类 = null)
     {
         GameObject go = 放入库(new GameObject(名));
         GameObject 外观 = new GameObject("外观");
@@ -472,7 +472,7 @@ public static partial class 主场景
         new GameObject("阴影").transform.SetParent(外观.transform);
         go.AddComponent<Rigidbody2D>();
         go.AddComponent<CapsuleCollider2D>();
-        character c = 怪物 ? go.AddComponent<Monster>() : go.AddComponent<character>();
+        character c = 怪物 ? (character)go.AddComponent(类 ?? typeof(Monster)) : go.AddComponent<character>();
         c.Cname = 名;
         c.角色职业 = 职业;
         c.类型 = 怪物 ? character.角色类型.怪物 : character.角色类型.玩家;

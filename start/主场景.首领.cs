@@ -1,0 +1,130 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// The bosses' and the outer domains' pieces of the main scene: the legendary bosses' window on the
+/// map, the outer domains' panel (外域) under the map with its entries, tables and the old gods,
+/// and Eden's manager with its rewards.
+public static partial class 主场景
+{
+    static partial void 建首领(层级 h, GamePlay gp, 存档 s)
+    {
+        地图 图 = h.地图UI.GetComponent<地图>();
+        // Monsters (two a wave) and bosses (one) are made as the first map's are, with its monsters'
+        // basic attack.
+        SkillBase 普攻 = gp.刷怪.精灵之森上[0].GetComponent<Monster>().普攻;
+        GameObject 怪(string 名, int 数量 = 1, Type 类 = null)
+        {
+            GameObject go = 角色(名, character.职业.战士, 普攻, true, 类);
+            go.GetComponent<Monster>().数量 = 数量;
+            return go;
+        }
+
+        // The legendary bosses' window on the map (closed until 地图.点击传奇BOSS): the bosses it
+        // offers, a card per boss from the entry prefab (its key cost in the select button), the
+        // portal the boss comes through and the "too few keys" hint; the rest under the window.
+        GameObject 窗口 = 图.传奇BOSSUI;
+        窗口.transform.SetParent(图.transform, false);
+        窗口.SetActive(false);
+        传奇BOSSUI 传奇 = 窗口.AddComponent<传奇BOSSUI>();
+        传奇.大肌霸龙 = 怪("大肌霸龙", 1, typeof(传奇BOSS_龙));
+        传奇.悲伤小丑 = 怪("悲伤小丑", 1, typeof(传奇BOSS_小丑));
+        传奇.Boss项目预制体 = 预制<Boss项目UI项>("Boss项目", p => 文本(p.选择按钮.transform, "钥匙")).gameObject;
+        传奇.传送门 = gp.刷怪.传送门;
+        传奇.提示数量不够 = 子(窗口, "提示数量不够");
+        文本(传奇.提示数量不够.transform, "文本").text = "钥匙不足";
+        填充(传奇, 窗口.transform);
+
+        // The outer domains' panel, a child of the map named 外域 (the map wakes it and hides it;
+        // its entry button, on the map, opens it): the domains' buttons, the tip, the entries that
+        // the map's info card shows, the old gods' graveyard; the law's text on the battle screen.
+        GameObject 面板 = 子(图.gameObject, "外域");
+        面板.SetActive(false);
+        外域管理 外域 = 面板.AddComponent<外域管理>();
+        外域.外域按钮 = 子(图.gameObject, "外域按钮").AddComponent<Button>();
+        外域.外域提示框 = 子(面板, "外域提示框");
+        外域.外域提示文本 = 文本(外域.外域提示框.transform, "外域提示文本");
+        Button 按钮(string 名) => 子(面板, 名).AddComponent<Button>();
+        外域.返回地球按钮 = 按钮("返回地球按钮");
+        外域.创世塔按钮 = 按钮("创世塔按钮");
+        外域.法则神殿按钮 = 按钮("法则神殿按钮");
+        外域.古神墓地按钮 = 按钮("古神墓地按钮");
+        外域.伊甸园按钮 = 按钮("伊甸园按钮");
+        外域.镜世界按钮 = 按钮("镜世界按钮");
+        // An entry per domain, named by the domain's key (the names the map's entries look up).
+        关卡信息 关卡(string 名, 战斗画面.场景 场景)
+        {
+            关卡信息 信息 = 子(面板, 名).AddComponent<关卡信息>();
+            信息.地图 = 图;
+            信息.场景 = 场景;
+            return 信息;
+        }
+        外域.创世塔关卡信息 = 关卡("创世塔", 战斗画面.场景.创世塔);
+        外域.法则神殿关卡信息 = 关卡("法则神殿", 战斗画面.场景.规则神殿);
+        外域.伊甸园关卡信息 = 关卡("伊甸园", 战斗画面.场景.伊甸园);
+        外域.镜世界关卡信息 = 关卡("镜世界", 战斗画面.场景.镜世界);
+        外域.法则描述文本 = 文本(h.战斗画面.transform, "法则描述文本");
+        外域.法则描述文本.gameObject.SetActive(false);
+        // The domains' monsters, and the tables they fall back to (the last maps' and their boss).
+        外域.创世塔怪物.Add(怪("创世守卫", 2));
+        外域.法则神殿怪物.Add(怪("法则守卫", 2));
+        gp.刷怪.天神塔遗迹.Add(怪("遗迹守卫", 2));
+        gp.刷怪.远古竞技场.Add(怪("角斗士", 2));
+        gp.刷怪.远古竞技场BOSS表.Add(怪("竞技场之王"));
+        // The graveyard: its difficulty buttons (each with its label), and a card per old god (its
+        // card button and frame, portrait, name, text and challenge button) holding its boss.
+        GameObject 墓地 = 外域.古神墓地BOSS界面 = 子(面板, "古神墓地BOSS界面");
+        墓地.SetActive(false);
+        外域.古神墓地关闭按钮 = 子(墓地, "关闭").AddComponent<Button>();
+        for (int i = 0; i < 外域.古神难度按钮.Length; i++)
+        {
+            外域.古神难度按钮[i] = 子(墓地, "难度" + (i + 1)).AddComponent<Button>();
+            文本(外域.古神难度按钮[i].transform, "难度名");
+        }
+        外域管理.古神BOSS项 古神(string 名, Type 类)
+        {
+            GameObject 项 = 子(墓地, 名);
+            return new 外域管理.古神BOSS项
+            {
+                项 = 项,
+                项按钮 = 项.AddComponent<Button>(),
+                项目底图 = 项.AddComponent<Image>(),
+                立绘 = 子(项, "立绘").AddComponent<Image>(),
+                名称 = 文本(项.transform, "名称"),
+                介绍 = 文本(项.transform, "介绍"),
+                挑战按钮 = 子(项, "挑战").AddComponent<Button>(),
+                Boss预制体 = 怪(名, 1, 类),
+            };
+        }
+        外域.古神BOSS = new[] { 古神("犹格索托斯", typeof(古神BOSS_犹格索托斯)), 古神("莎布尼古拉丝", typeof(古神BOSS_莎布尼古拉丝)) };
+        外域.传送门 = gp.刷怪.传送门;
+
+        // Eden: its manager with the experience books, and the king's chest (GamePlay's), each an
+        // item of the item table, which the save reloads them from.
+        Sprite 空图 = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        T 物品<T>(string 名, int 品质) where T : Goodsbase
+        {
+            T 已有 = gp.物品管理.物品表.Find(x => x.物品名字 == 名) as T;
+            if (已有 != null) return 已有;
+            T 件 = 放入库(new GameObject(名)).AddComponent<T>();
+            件.物品名字 = 名;
+            件.图标 = 空图;
+            件.品质 = 品质;
+            件.数量 = 1;
+            件.允许使用物品 = 件.允许使用全部 = 件.是消耗品 = true;
+            gp.物品管理.物品表.Add(件);
+            return 件;
+        }
+        造<伊甸园管理>(m =>
+        {
+            m.低级经验书预制体 = 物品<经验书>("低级经验书", 3).gameObject;
+            m.中级经验书预制体 = 物品<经验书>("中级经验书", 4).gameObject;
+            经验书 高级 = 物品<经验书>("高级经验书", 5);
+            高级.最大提升等级数 = 30;
+            m.高级经验书预制体 = 高级.gameObject;
+        });
+        宝箱base 宝箱 = 物品<宝箱base>("王者宝箱", 7);
+        宝箱.等级 = 300;
+        gp.王者宝箱 = 宝箱.gameObject;
+    }
+}
