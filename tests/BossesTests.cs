@@ -16,7 +16,7 @@ public class BossesTests : GameTest, IDisposable
     {
         SteamStandIn.Reset();
         SteamManager.Shutdown(); // its state is static: start each test with the API closed
-        外域管理.根据场景设置当前副本(战斗画面.场景.精灵之森); // static too: start outside the outer domains
+        外域管理.重置外域静态进度(); // static too: start outside the outer domains, no old god beaten
     }
 
     /// Leaves no Steam client, no open API and no outer domain behind for the other tests.
@@ -24,7 +24,7 @@ public class BossesTests : GameTest, IDisposable
     {
         SteamStandIn.Reset();
         SteamManager.Shutdown();
-        外域管理.根据场景设置当前副本(战斗画面.场景.精灵之森);
+        外域管理.重置外域静态进度();
         Dispose();
     }
 
@@ -105,13 +105,15 @@ public class BossesTests : GameTest, IDisposable
 
     // ---- legendary bosses ----
 
-    /// The dragon in extreme mode, tier 1, as the anchor sets it up for a fight.
+    /// The map's legendary boss window in the main scene (the bosses it offers are its prefabs).
+    static 传奇BOSSUI 传奇窗口() => 层级.Instance.地图UI.GetComponent<地图>().传奇BOSSUI.GetComponent<传奇BOSSUI>();
+
+    /// The scene's dragon in extreme mode, tier 1, as the anchor sets it up for a fight.
     static 传奇BOSS_龙 极境龙()
     {
-        var go = new GameObject("大肌霸龙");
+        var go = UnityEngine.Object.Instantiate(传奇窗口().大肌霸龙);
         go.SetActive(false);
-        var 龙 = go.AddComponent<传奇BOSS_龙>();
-        龙.角色队伍 = character.队伍.怪物;
+        var 龙 = go.GetComponent<传奇BOSS_龙>();
         龙.是极境模式 = true;
         龙.极境档位 = 1;
         龙.true_maxHP = 龙.maxhp = 1000000;
@@ -169,7 +171,7 @@ public class BossesTests : GameTest, IDisposable
     public void 难度不足或玩家未胜时不解锁下一个BOSS()
     {
         存档类 存档 = 存档槽();
-        var 小丑 = new GameObject("悲伤小丑").AddComponent<传奇BOSS_小丑>();
+        var 小丑 = UnityEngine.Object.Instantiate(传奇窗口().悲伤小丑).GetComponent<传奇BOSS_小丑>();
         小丑.凶手 = 英雄();
         传奇BOSSUI.尝试按顺序解锁下一个(小丑, 5);  // below difficulty 6
         Assert.False(存档.传奇BOSS_毒蛛王已解锁);
@@ -185,7 +187,7 @@ public class BossesTests : GameTest, IDisposable
     [Fact]
     public void 非极境传奇BOSS不复活_仍有生命时不死()
     {
-        主场景.建枢纽();
+        主场景.建造();
         传奇BOSS_龙 龙 = 极境龙();
         龙.开始死亡();                               // still at full HP: ignored
         Assert.Equal(1000000, 龙.true_hp);
@@ -256,7 +258,7 @@ public class BossesTests : GameTest, IDisposable
     [Fact]
     public void 极境龙血量降低进入狂暴阶段()
     {
-        主场景.建枢纽();
+        主场景.建造();
         传奇BOSS_龙 龙 = 极境龙();
         龙.移动速度 = 4f;
         龙.gameObject.SetActive(true);
@@ -271,7 +273,55 @@ public class BossesTests : GameTest, IDisposable
         Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace.Contains("传奇BOSS基类.Update"));
     }
 
-    // ---- an outer domain run ----
+    [Fact]
+    public void 传奇BOSS钥匙不足时拒绝_足够时开战并扣钥匙()
+    {
+        存档 存档 = 主场景.建造();
+        GamePlay gp = GamePlay.Instance;
+        gp.冒险等级 = 60;
+        存档.控件.Click_地图();
+        层级.Instance.地图UI.GetComponent<地图>().点击传奇BOSS();   // opens the window
+        传奇BOSSUI 窗口 = 传奇窗口();
+        Assert.True(窗口.isActiveAndEnabled);
+
+        窗口.挑战大肌霸龙();                                    // no key
+        Engine.Run(10);
+        Assert.True(窗口.提示数量不够.activeSelf);
+        Assert.Null(层级.Instance.敌人层.GetComponentInChildren<传奇BOSS_龙>());
+
+        gp.资源.遗迹钥匙 = 5;
+        窗口.挑战大肌霸龙();                                    // the easy difficulty costs one key
+        Engine.Run(10);
+        传奇BOSS_龙 龙 = 层级.Instance.敌人层.GetComponentInChildren<传奇BOSS_龙>();
+        Assert.True(龙 != null && 龙.是传奇BOSS && gp.是BOSS战);
+        Assert.Equal(4, gp.资源.遗迹钥匙);
+    }
+
+    // ---- the outer domains ----
+
+    /// Four heroes at level 2000 (the outer domains ask for four), in the player layer.
+    static character 四个佣兵()
+    {
+        character 佣兵 = null;
+        for (int i = 0; i < 4; i++)
+        {
+            佣兵 = 英雄();
+            佣兵.level = 2000;
+            佣兵.套装层 = new GameObject("套装层").AddComponent<套装层>();
+            佣兵.transform.SetParent(层级.Instance.玩家层);
+        }
+        return 佣兵;
+    }
+
+    /// The map opened and, from its 外域 button, the scene's outer domains panel.
+    static 外域管理 打开外域(存档 存档)
+    {
+        存档.控件.Click_地图();
+        外域管理 外域 = 层级.Instance.地图UI.GetComponentInChildren<外域管理>(true);
+        UnityEngine.EventSystems.EventSystem.current.Click(外域.外域按钮.gameObject);
+        Assert.True(外域.isActiveAndEnabled);
+        return 外域;
+    }
 
     [Fact]
     public void 外域法则神殿_条件不足拒绝_进入后按层数定法则刷本域怪物()
@@ -279,26 +329,8 @@ public class BossesTests : GameTest, IDisposable
         存档 存档 = 主场景.建造();
         GamePlay gp = GamePlay.Instance;
         地图 地图 = 层级.Instance.地图UI.GetComponent<地图>();
-        var 本域怪 = new GameObject("法则守卫");
-        本域怪.SetActive(false);
-        本域怪.AddComponent<Monster>().数量 = 1;
-        var 外域go = new GameObject("外域");
-        外域go.SetActive(false);
-        外域go.transform.SetParent(地图.transform);
-        var 外域 = 外域go.AddComponent<外域管理>();
-        外域.法则神殿按钮 = new GameObject("法则神殿按钮").AddComponent<Button>();
-        外域.法则神殿关卡信息 = new GameObject("法则神殿关卡信息").AddComponent<关卡信息>();
-        外域.法则神殿关卡信息.场景 = 战斗画面.场景.规则神殿;
-        外域.法则神殿怪物.Add(本域怪);
-        外域go.SetActive(true);
-        存档.控件.Click_地图();                                // the player opens the map
-        for (int i = 0; i < 4; i++)
-        {
-            var 佣兵 = 英雄();
-            佣兵.level = 2000;
-            佣兵.套装层 = new GameObject("套装层").AddComponent<套装层>();
-            佣兵.transform.SetParent(层级.Instance.玩家层);
-        }
+        四个佣兵();
+        外域管理 外域 = 打开外域(存档);
         var zb = 层级.Instance.战斗画面.GetComponent<战斗画面>(); // the battle screen, not shown yet
         Engine.Exceptions.Clear();
 
@@ -310,17 +342,19 @@ public class BossesTests : GameTest, IDisposable
         UnityEngine.EventSystems.EventSystem.current.Click(外域.法则神殿按钮.gameObject);
         Assert.Equal(外域管理.外域副本.法则神殿, 外域管理.当前副本);
         Assert.Equal(战斗画面.场景.规则神殿, 地图.选择场景);
+        Assert.Equal("防御法则介绍", 外域.法则描述文本.text);      // floor 1's law
 
         // The battle starts on floor 3 of the temple: the spawner takes the temple's monsters.
         zb.当前场景 = 战斗画面.场景.规则神殿;
         zb.当前层数 = 3;
         var 刷怪 = gp.刷怪;
         刷怪.开始刷怪();
-        Assert.Equal(new List<GameObject> { 本域怪 }, 刷怪.当前刷怪表);
+        Assert.Equal(外域.法则神殿怪物, 刷怪.当前刷怪表);
         Assert.Equal(外域管理.法则类型.时间法则, 外域管理.当前法则);
         Engine.Run(60 * 2);                                // portals open, then the wave arrives
         Assert.True(层级.Instance.敌人层.childCount > 0, string.Join("\n", Engine.Exceptions));
         Assert.StartsWith("法则守卫", 层级.Instance.敌人层.GetChild(0).name);
+        Assert.Equal("时间法则介绍", 外域.法则描述文本.text);
     }
 
     // ---- old gods ----
@@ -328,11 +362,10 @@ public class BossesTests : GameTest, IDisposable
     [Fact]
     public void 古神半血时古神之躯减伤一段时间后退去()
     {
-        主场景.建枢纽();
-        var go = new GameObject("犹格索托斯");
+        主场景.建造();
+        var go = UnityEngine.Object.Instantiate(层级.Instance.地图UI.GetComponentInChildren<外域管理>(true).古神BOSS[0].Boss预制体);
         go.SetActive(false);
-        var 古神 = go.AddComponent<古神BOSS_犹格索托斯>();
-        古神.角色队伍 = character.队伍.怪物;
+        var 古神 = go.GetComponent<古神BOSS_犹格索托斯>();
         古神.true_maxHP = 古神.maxhp = 1000000;
         古神.true_hp = 古神.hp = 1000000;
         go.SetActive(true);
@@ -348,6 +381,58 @@ public class BossesTests : GameTest, IDisposable
         Engine.Run(60 * 16);                             // the 15 s window ends
         Assert.Equal(原减伤, 古神.极境全局减伤比例, 3);
         Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace.Contains("古神BOSS基类.Update"));
+    }
+
+    [Fact]
+    public void 古神被击杀后解锁下一难度()
+    {
+        存档 存档 = 主场景.建造();
+        character 佣兵 = 四个佣兵();
+        GamePlay.Instance.冒险等级 = 3500;
+        外域管理 外域 = 打开外域(存档);
+        外域.Click_打开古神墓地();
+        TMPro.TextMeshProUGUI 第二难度 = 外域.古神难度按钮[1].GetComponentInChildren<TMPro.TextMeshProUGUI>();
+        Assert.Equal("???", 第二难度.text);
+        外域.挑战古神BOSS(0);                                   // the first old god, on the lowest difficulty
+        层级.Instance.战斗画面.GetComponent<战斗画面>().当前场景 = 战斗画面.场景.古神墓地; // the battle starts there
+        GamePlay.Instance.刷怪.开始刷怪();
+        Engine.Run(60);
+        var 古神 = 层级.Instance.敌人层.GetComponentInChildren<古神BOSS_犹格索托斯>();
+        Assert.NotNull(古神);
+
+        古神.凶手 = 佣兵;
+        for (int i = 0; i < 10 && 古神.状态 != 角色状态.死亡; i++) { 古神.true_hp = 0; 古神.开始死亡(); } // it revives first
+        Engine.Run(60 * 3);
+        Assert.Equal(2, 外域管理.获取古神难度解锁(0));
+        外域.Click_打开古神墓地();
+        Assert.Equal("古神难度_极境SS", 第二难度.text);
+    }
+
+    // ---- Eden ----
+
+    [Fact]
+    public void 伊甸园_冒险等级不足拒绝_进入后每分钟掉落王者宝箱和经验书()
+    {
+        存档 存档 = 主场景.建造();
+        GamePlay gp = GamePlay.Instance;
+        外域管理 外域 = 打开外域(存档);
+        gp.冒险等级 = 999;
+        UnityEngine.EventSystems.EventSystem.current.Click(外域.伊甸园按钮.gameObject);
+        Assert.Equal(外域管理.外域副本.无, 外域管理.当前副本);
+        Assert.True(外域.外域提示框.activeSelf);                   // the entry condition is shown
+
+        gp.冒险等级 = 1000;
+        UnityEngine.EventSystems.EventSystem.current.Click(外域.伊甸园按钮.gameObject);
+        Assert.Equal(战斗画面.场景.伊甸园, 层级.Instance.地图UI.GetComponent<地图>().选择场景);
+        层级.Instance.战斗画面.GetComponent<战斗画面>().当前场景 = 战斗画面.场景.伊甸园; // the battle starts there
+        gp.战斗模式 = true;
+        gp.刷怪.开始刷怪();
+        Engine.Run(60 * 61);
+        var 掉落 = new List<string>();
+        foreach (Transform t in 层级.Instance.掉落层) 掉落.Add(t.name);
+        Assert.Equal(4, 掉落.Count);                               // a chest and three books a minute
+        Assert.Contains("王者宝箱(Clone)", 掉落);
+        Assert.All(掉落, n => Assert.Matches("王者宝箱|经验书", n));
     }
 
     // ---- the mirror world ----
