@@ -435,6 +435,15 @@ public class BossesTests : GameTest, IDisposable
         Assert.All(掉落, n => Assert.Matches("王者宝箱|经验书", n));
     }
 
+    [Fact]
+    public void 从启动点击外域按钮打开外域_新游戏进伊甸园被拒()
+    {
+        var 输出 = new System.IO.StringWriter();
+        启动.运行(new System.IO.StringReader("标题画面.Click_开始游戏\n存档.新建存档 0\n创建角色预制体#1.Click_创建角色\n"
+            + "控件.Click_地图\nclick 外域按钮\n外域管理.Click_进入伊甸园\n"), 输出);
+        Assert.Contains("> 外域管理.Click_进入伊甸园\n  外域提示文本: 伊甸园解锁条件", 输出.ToString().Replace("\r", ""));
+    }
+
     // ---- the mirror world ----
 
     static 刷怪管理 镜世界战斗(int 波次, params string[] 佣兵名)
