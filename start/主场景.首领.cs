@@ -51,10 +51,10 @@ public static partial class 主场景
         外域.古神墓地按钮 = 按钮("古神墓地按钮");
         外域.伊甸园按钮 = 按钮("伊甸园按钮");
         外域.镜世界按钮 = 按钮("镜世界按钮");
-        // An entry per domain, named by the domain's key (the names the map's entries look up).
+        // An entry per domain (named apart from the map's own node of each map).
         关卡信息 关卡(string 名, 战斗画面.场景 场景)
         {
-            关卡信息 信息 = 子(面板, 名).AddComponent<关卡信息>();
+            关卡信息 信息 = 子(面板, 名 + "关卡信息").AddComponent<关卡信息>();
             信息.地图 = 图;
             信息.场景 = 场景;
             return 信息;
