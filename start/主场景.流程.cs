@@ -106,6 +106,16 @@ public static partial class 主场景
         DLC奖励领取按钮 领取按钮 = 领取.AddComponent<DLC奖励领取按钮>();
         领取按钮.DLCAppId = 增强SteamDLC检测器.支持者包DLCAppId;
         领取按钮.DLC诊断文本 = 文本(领取.transform, "DLC状态");
+        // The pack's gear in the drop config's DLC fields and the game's gear tables (blank).
+        装备管理 装备表 = UnityEngine.Object.FindObjectOfType<装备管理>(true);
+        foreach (var (名, 表) in new[] { ("探险者头盔", 装备表.头盔), ("探险者衣服", 装备表.衣服), ("探险者裤子", 装备表.裤子), ("探险者手套", 装备表.护手),
+            ("探险者鞋子", 装备表.靴子), ("旅者之剑", 装备表.剑), ("命运骰子", 装备表.饰品) })
+        {
+            EquipBase 装备 = 放入库(new GameObject(名)).AddComponent<EquipBase>();
+            装备.装备名字 = 名;
+            表.Add(装备);
+            typeof(装备掉率配置).GetField("DLC_" + 名).SetValue(gp.掉率配置, 装备.gameObject);
+        }
 
         // The mode panel opens only for a new save (存档.新建存档 → 初始化并检查一次).
         s.新建存档模式选择面板.面板根.SetActive(false);

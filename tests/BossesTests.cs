@@ -202,26 +202,14 @@ public class BossesTests : GameTest, IDisposable
 
     // ---- the DLC reward ----
 
-    /// The main scene with its save system (slot 1 loaded) and bag, the drop table's supporter pack
-    /// equipment, and the claim button.
+    /// The main scene with its save system (slot 1 loaded) and bag, and the claim button in the opened settings.
     static DLC奖励领取按钮 领奖场景(out 存档类 玩家存档, out 背包管理 背包)
     {
         玩家存档 = 存档槽();
         背包 = GamePlay.Instance.库存管理;
-        foreach (string 名 in new[] { "探险者头盔", "探险者衣服", "探险者裤子", "探险者手套", "探险者鞋子", "旅者之剑", "命运骰子" })
-        {
-            var 装备 = new GameObject(名);
-            装备.SetActive(false);
-            装备.AddComponent<EquipBase>().装备名字 = 名;
-            typeof(装备掉率配置).GetField("DLC_" + 名).SetValue(GamePlay.Instance.掉率配置, 装备);
-        }
         增强SteamDLC检测器.确保实例();
-
-        var 按钮go = new GameObject("领取奖励");
-        按钮go.AddComponent<Image>();
-        按钮go.AddComponent<Button>();
-        var 按钮 = 按钮go.AddComponent<DLC奖励领取按钮>();
-        按钮.DLCAppId = 支持者包;
+        UnityEngine.Object.FindObjectOfType<控件>().Click_设置();
+        var 按钮 = 层级.Instance.设置UI.GetComponentInChildren<DLC奖励领取按钮>();
         Engine.Step();
         Engine.Exceptions.Clear();
         return 按钮;
