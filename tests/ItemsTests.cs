@@ -40,12 +40,21 @@ public partial class ItemsTests : GameTest
         return 格;
     }
 
+    /// A copy of the scene's item prefab of that name (start/主场景.物品.cs), as drops and the save
+    /// make them.
+    static T 取物品<T>(string 名字, int 数量 = 1) where T : Goodsbase
+    {
+        var g = UnityEngine.Object.Instantiate(GamePlay.Instance.物品管理.物品表.Find(x => x.物品名字 == 名字)).GetComponent<T>();
+        g.数量 = 数量;
+        return g;
+    }
+
+    /// The scene's stackable material under another name and quality.
     static Goodsbase 新物品(string 名字, int 品质, int 数量)
     {
-        var g = new GameObject(名字).AddComponent<Goodsbase>();
+        var g = 取物品<Goodsbase>("铁矿", 数量);
         g.物品名字 = 名字;
         g.品质 = 品质;
-        g.数量 = 数量;
         return g;
     }
 
@@ -390,19 +399,7 @@ public partial class ItemsTests : GameTest
         var bag = 新背包();
         var 角色 = 新属性框角色();
         var 框 = 层级.Instance.单独角色属性框;
-        装备提示框 新提示框(string 名)
-        {
-            var go = new GameObject(名, typeof(RectTransform));
-            go.SetActive(false);
-            var t = go.AddComponent<装备提示框>();
-            foreach (var f in new[] { "装备名", "基本属性", "价值文本", "等级文本" })
-                typeof(装备提示框).GetField(f).SetValue(t, new GameObject(f, typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>());
-            t.大角色框 = 框;
-            return t;
-        }
-        var 提示 = 新提示框("装备提示框");
-        提示.对比提示 = 新提示框("对比提示");
-        层级.Instance.装备提示框 = 提示.gameObject;
+        var 提示 = 层级.Instance.装备提示框.GetComponent<装备提示框>();
         var 旧 = 新装备(EquipBase.装备类型.头盔, 2, 7, x => { x.防御 = 11; x.装备名字 = "旧盔"; });
         var 新 = 新装备(EquipBase.装备类型.头盔, 4, 12, x => { x.防御 = 37; x.装备名字 = "新盔"; x.价值 = 345; });
         Assert.True(bag.尝试合并或存放物品(旧.gameObject));
@@ -422,21 +419,158 @@ public partial class ItemsTests : GameTest
     }
 
     [Fact]
-    public void 使用菜单拆分放进空格子且无空格时回退()
+    public void 点格子开使用菜单拆分_无空格时回退_Shift点击卖出一格()
     {
         var bag = 新背包();
-        var 矿 = 新物品("铁矿", 1, 7);
+        var 矿 = 取物品<Goodsbase>("铁矿", 7);
         Assert.True(bag.尝试合并或存放物品(矿.gameObject));
-        var 菜单 = new GameObject("使用菜单").AddComponent<使用菜单>();
-        菜单.背包管理 = bag;
-        bag.使用选中格子 = bag.获取真实仓库格子(0);
+        bag.获取真实仓库格子(0).Click_this();
+        Assert.True(bag.获取真实仓库格子(0).选中框.activeSelf);
+        var 菜单 = bag.使用物品菜单.GetComponent<使用菜单>();
+        Assert.True(菜单.gameObject.activeSelf);
+        Assert.False(菜单.使用物品.activeSelf); // a material is not used
         菜单.点击拆分();
         Assert.Equal(4, 矿.数量);
         Assert.Equal(3, bag.获取真实仓库格子(1).获取对应物品(1).GetComponent<Goodsbase>().数量);
-        装满(bag, 43);
+        // Shift-click sells the piece in a cell: its count at its price.
+        long 金币 = GamePlay.Instance.金币;
+        Engine.PressKey(KeyCode.LeftShift);
+        bag.获取真实仓库格子(1).Click_this();
+        Engine.ReleaseKey(KeyCode.LeftShift);
+        Assert.Equal(金币 + 3 * 10, GamePlay.Instance.金币);
+        Assert.Null(bag.获取真实仓库格子(1).获取对应物品(1));
+        装满(bag, 44);
         // Every slot is taken now, so splitting the 4 is undone.
+        bag.获取真实仓库格子(0).Click_this();
         菜单.点击拆分();
         Assert.Equal(4, 矿.数量);
-        Assert.Equal(7, bag.获取物品数量("铁矿"));
+        Assert.Equal(4, bag.获取物品数量("铁矿"));
+    }
+
+    [Fact]
+    public void 宝石从锻造小包拖进开了的孔_装备提示里有它的属性()
+    {
+        主场景.建造().控件.Click_锻造();
+        var 台 = 层级.Instance.锻造UI.GetComponent<锻造台UI>();
+        var 剑 = 新装备(EquipBase.装备类型.武器, 3, 1, x => { x.图标 = 图(); x.开孔2 = true; });
+        台.置入指定装备(剑);
+        var 包 = GamePlay.Instance.库存管理.锻造小包UI.GetComponent<锻造工具包>();
+        包.存放锻造材料(取物品<镶嵌材料>("红宝石", 2).gameObject);
+        包.刷新工具包();
+        var 格 = 包.容器.GetChild(0).GetComponent<宝石格子项>();
+        格.开始拖拽();
+        台.挖孔容器.GetChild(1).GetComponent<镶嵌项>().鼠标进入();
+        格.拖拽结束();
+        Assert.Equal("红宝石", 剑.镶嵌宝石2.物品名字);
+        Assert.Equal(80, 剑.镶嵌_物理伤害);
+        Assert.Equal(1, 格.对应物品.数量);
+        台.鼠标进入置入();
+        Assert.Contains("锻造_镶嵌:角色面板_物理攻击+80", 层级.Instance.装备提示框.GetComponent<装备提示框>().基本属性.text);
+    }
+
+    [Fact]
+    public void 遗忘卷轴忘掉普攻_返还一半升级花费并用掉卷轴()
+    {
+        var bag = 新背包();
+        var 角色 = 新属性框角色();
+        角色.普攻 = new GameObject("普攻").AddComponent<SkillBase>();
+        角色.普攻.等级 = 5;
+        角色.普攻.gameObject.AddComponent<技能成长>();
+        var 卷轴 = 取物品<遗忘卷轴>("遗忘卷轴A");
+        Assert.True(bag.尝试合并或存放物品(卷轴.gameObject));
+        bag.获取真实仓库格子(0).Click_this();
+        bag.click_使用物品();
+        Assert.True(GamePlay.Instance.确认使用遗忘卷轴.activeSelf);
+        Engine.Step(); // the panel works out the refund
+        long 金币 = GamePlay.Instance.金币;
+        GamePlay.Instance.确认遗忘卷轴();
+        // Half of the upgrades to level 5 (50, 141, 260 and 400 gold), rounded to even.
+        Assert.Equal(金币 + 426, GamePlay.Instance.金币);
+        Assert.Null(角色.普攻);
+        Assert.False(GamePlay.Instance.确认使用遗忘卷轴.activeSelf);
+        Assert.Equal(0, bag.获取物品数量("遗忘卷轴A"));
+    }
+
+    /// A hero of that class from the scene's portraits, in the save's slot and shown in the hero's
+    /// panel.
+    static character 入队英雄(存档 s, string 名, character.职业 职业)
+    {
+        var 立绘表 = 职业 == character.职业.刺客 ? 层级.Instance.角色表.刺客立绘表 : 层级.Instance.角色表.战士立绘表;
+        var 英雄 = UnityEngine.Object.Instantiate(立绘表[0], 层级.Instance.玩家层).GetComponent<character>();
+        英雄.Cname = 名;
+        英雄.装备层 = 英雄.gameObject.AddComponent<装备层>();
+        s.存档1.玩家区.Add(new 角色存档 { Cname = 名, 角色ID = 英雄.角色ID, 角色职业 = 职业 });
+        层级.Instance.单独角色属性框.对应角色 = 英雄;
+        return 英雄;
+    }
+
+    [Fact]
+    public void 皮肤只换给适配的职业_换上它的立绘()
+    {
+        存档 s = 主场景.建造();
+        s.序号 = 0;
+        s.存档1 = new 存档类();
+        var bag = s.bb;
+        Assert.True(bag.尝试合并或存放物品(取物品<皮肤base>("皮肤_刺客1", 2).gameObject));
+        入队英雄(s, "阿武", character.职业.战士);
+        bag.获取真实仓库格子(0).Click_this();
+        bag.click_使用物品();
+        Assert.True(GamePlay.Instance.确认使用物品.activeSelf);
+        GamePlay.Instance.皮肤_是();
+        // Refused: the panel stays, the skin too.
+        Assert.True(GamePlay.Instance.确认使用物品.activeSelf);
+        Assert.Equal(2, bag.获取物品数量("皮肤_刺客1"));
+
+        var 阿影 = 入队英雄(s, "阿影", character.职业.刺客);
+        GamePlay.Instance.皮肤_是();
+        var 换后 = 层级.Instance.单独角色属性框.对应角色;
+        Assert.NotSame(阿影, 换后);
+        Assert.Equal("阿影", 换后.Cname);
+        Assert.Equal(1, 换后.立绘索引);
+        Assert.Equal(1, s.存档1.玩家区[1].立绘索引);
+        Assert.Equal(1, bag.获取物品数量("皮肤_刺客1"));
+        Assert.False(GamePlay.Instance.确认使用物品.activeSelf);
+    }
+
+    [Fact]
+    public void 背包与锻造小包里各类物品存档后读回_之后照常存档()
+    {
+        存档 s = 主场景.建造();
+        存档.最近读档完成时间 = -999f;
+        s.设置标题态禁止进入战斗(false, "测试");
+        层级.Instance.标题画面.SetActive(false);
+        层级.Instance.战斗画面.SetActive(true);
+        var 英雄 = UnityEngine.Object.Instantiate(层级.Instance.角色表.战士立绘表[0], 层级.Instance.玩家层);
+        var bag = s.bb;
+        foreach (string 名 in new[] { "铁矿", "遗忘卷轴B", "皮肤_刺客1", "幻化_战争女神" })
+            Assert.True(bag.尝试合并或存放物品(取物品<Goodsbase>(名, 3).gameObject));
+        var 剑 = 新装备(EquipBase.装备类型.武器, 3, 1, x => { x.装备名字 = "木剑"; x.武器 = EquipBase.武器类型.剑; x.开孔1 = true; });
+        剑.镶嵌宝石1 = 取物品<镶嵌材料>("蓝宝石");
+        剑.镶嵌宝石1.transform.SetParent(剑.transform);
+        Assert.True(bag.尝试合并或存放物品(剑.gameObject));
+        var 黄 = 取物品<镶嵌材料>("黄宝石", 2);
+        黄.品质 = 8;
+        bag.锻造小包UI.GetComponent<锻造工具包>().存放锻造材料(黄.gameObject);
+        s.保存游戏();
+
+        Engine.Reset();
+        s = 主场景.建造();
+        存档.最近读档完成时间 = -999f;
+        Engine.Step();
+        s.Click_存档0();
+        Engine.Run(10);
+        bag = s.bb;
+        Assert.Equal(new[] { "铁矿", "遗忘卷轴B", "皮肤_刺客1", "幻化_战争女神", "木剑" },
+            Enumerable.Range(0, 5).Select(i => bag.获取真实仓库格子(i).获取对应物品(1)).Select(g => g.GetComponent<EquipBase>()?.装备名字 ?? g.GetComponent<Goodsbase>().物品名字));
+        Assert.Equal(3, bag.获取物品数量("幻化_战争女神"));
+        Assert.Equal(1, bag.获取真实仓库格子(1).获取对应物品(1).GetComponent<遗忘卷轴>().遗忘序号);
+        Assert.Equal(80 * 3, bag.获取真实仓库格子(4).获取对应物品(1).GetComponent<EquipBase>().镶嵌宝石1.魔法伤害);
+        var 读回黄 = Assert.Single(GamePlay.Instance.锻造工具小包库存.GetComponentsInChildren<镶嵌材料>());
+        Assert.Equal((8, 2, 镶嵌材料.核心属性.防御), (读回黄.品质, 读回黄.数量, 读回黄.核心));
+        // Nothing failed to load, so the next save is written.
+        GamePlay.Instance.金币 = 4321;
+        存档.最近读档完成时间 = -999f;
+        s.保存游戏();
+        Assert.Equal(4321, ES3.Load<存档类>("Save0").金币);
     }
 }

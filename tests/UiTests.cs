@@ -167,34 +167,24 @@ public class UiTests : GameTest
         return 记录;
     }
 
-    static 幻化base 幻化(string id, params character.职业[] 职业)
-    {
-        var 外观 = new GameObject("外观_" + id);
-        外观.AddComponent<SpriteRenderer>();
-        外观.SetActive(false);
-        var h = new GameObject(id).AddComponent<幻化base>();
-        h.幻化ID = id;
-        h.幻化预制体 = 外观;
-        h.适配职业.AddRange(职业);
-        return h;
-    }
+    /// The scene's transmog for warriors (start/主场景.物品.cs), as the transmog manager lists it.
+    static 幻化base 战争女神() => 幻化管理器.Instance.幻化物品列表.Find(x => x.幻化ID == "幻化_战争女神");
 
     [Fact]
     public void 幻化应用到英雄的存档和外观()
     {
-        造游戏();
-        character 英雄 = 造英雄(character.职业.法师, 10);
+        主场景.建造();
+        character 英雄 = 造英雄(character.职业.战士, 10);
         英雄.角色ID = 7;
         var 原身 = new GameObject("身体");
         原身.AddComponent<SpriteRenderer>();
         原身.transform.SetParent(英雄.transform);
         角色存档 记录 = 存档中的英雄(英雄);
-        var 管理 = new GameObject("幻化管理器").AddComponent<幻化管理器>();
 
-        Assert.True(管理.应用幻化(英雄, 幻化("幻化_火法师", character.职业.法师)));
+        Assert.True(幻化管理器.Instance.应用幻化(英雄, 战争女神()));
 
         Assert.True(记录.使用幻化);
-        Assert.Equal("幻化_火法师", 记录.当前幻化ID);
+        Assert.Equal("幻化_战争女神", 记录.当前幻化ID);
         Assert.True(英雄.使用幻化);
         Assert.False(原身.activeSelf);
         Assert.NotNull(英雄.transform.Find("__幻化外观层"));
@@ -203,14 +193,13 @@ public class UiTests : GameTest
     [Fact]
     public void 幻化不适配职业或无存档时拒绝()
     {
-        造游戏();
+        主场景.建造();
         character 英雄 = 造英雄(character.职业.法师, 10);
-        var 管理 = new GameObject("幻化管理器").AddComponent<幻化管理器>();
-        Assert.False(管理.可以应用幻化(英雄, 幻化("幻化_魅魔", character.职业.法师), out string 原因));
+        Assert.False(幻化管理器.Instance.可以应用幻化(英雄, 战争女神(), out string 原因));
         Assert.StartsWith("找不到角色存档", 原因);
 
         角色存档 记录 = 存档中的英雄(英雄);
-        Assert.False(管理.应用幻化(英雄, 幻化("幻化_白毛修女", character.职业.牧师)));
+        Assert.False(幻化管理器.Instance.应用幻化(英雄, 战争女神()));
         Assert.False(记录.使用幻化);
     }
 

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+/// The items' pieces of the main scene: the item prefabs of the table that the save reloads items
+/// from (a stack, gems, the forgetting scrolls, the skins, a transmog), the bag's use menu and its
+/// cells' selection frame, and the confirm panels of the scrolls, skins and transmog.
+public static partial class 主场景
+{
+    static partial void 建物品(层级 h, GamePlay gp, 存档 s)
+    {
+        Sprite 空图 = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        T 物品<T>(string 名, int 品质, Action<T> 设置 = null) where T : Goodsbase
+        {
+            T g = 放入库(new GameObject(名)).AddComponent<T>();
+            g.物品名字 = 名;
+            g.品质 = 品质;
+            g.数量 = 1;
+            g.图标 = 空图;
+            设置?.Invoke(g);
+            gp.物品管理.物品表.Add(g);
+            return g;
+        }
+        物品<Goodsbase>("铁矿", 1, g => g.价值 = 10);
+        // Gems of a few qualities, each name with its stat (its value follows its quality).
+        物品<镶嵌材料>("红宝石", 1, g => g.核心 = 镶嵌材料.核心属性.物理伤害);
+        物品<镶嵌材料>("蓝宝石", 3, g => g.核心 = 镶嵌材料.核心属性.魔法伤害);
+        物品<镶嵌材料>("黄宝石", 7, g => g.核心 = 镶嵌材料.核心属性.防御);
+        // The forgetting scrolls: A the basic attack, B the battle skill, C the finisher, D the passive.
+        for (int i = 0; i < 4; i++)
+        {
+            int 序号 = i;
+            物品<遗忘卷轴>("遗忘卷轴" + (char)('A' + i), 3, g => { g.遗忘序号 = 序号; g.价值 = 100; g.允许使用物品 = true; });
+        }
+        // A skin for each class the demo keeps, of quality 3 to 7, in the recruit's skin pool of its
+        // quality; its portrait follows the class's default ones (默认最大值), where 立绘序号 points.
+        招募 市场 = h.招募UI.GetComponent<招募>();
+        for (int i = 0; i < gp.demo允许职业表.Count; i++)
+        {
+            character.职业 职业 = gp.demo允许职业表[i];
+            var 立绘表 = (List<GameObject>)typeof(角色表).GetField(职业 + "立绘表").GetValue(h.角色表);
+            typeof(角色表).GetField(职业 + "默认最大值").SetValue(h.角色表, 立绘表.Count);
+            立绘表.Add(角色(职业 + "1", 职业, 立绘表[0].GetComponent<character>().普攻));
+            皮肤base 皮肤 = 物品<皮肤base>("皮肤_" + 职业 + "1", 3 + i, k => { k.立绘序号 = 1; k.适配职业.Add(职业); k.允许使用物品 = true; });
+            ((List<GameObject>)typeof(招募).GetField("皮肤池" + (3 + i)).GetValue(市场)).Add(皮肤.gameObject);
+        }
+        // A transmog for warriors: a look-only prefab laid over the hero; the transmog manager
+        // lists it (the one the game starts before the scene, else the scene's).
+        GameObject 外观 = 放入库(new GameObject("战争女神外观"));
+        外观.AddComponent<SpriteRenderer>();
+        幻化base 幻化 = 物品<幻化base>("幻化_战争女神", 5, x =>
+        {
+            x.幻化ID = x.物品名字;
+            x.幻化预制体 = 外观;
+            x.效果类型 = 幻化效果类型.战争女神;
+            x.适配职业.Add(character.职业.战士);
+            x.允许使用物品 = true;
+        });
+        (幻化管理器.Instance != null ? 幻化管理器.Instance : 造<幻化管理器>()).幻化物品列表.Add(幻化);
+
+        // The bag's use menu, closed until a cell is clicked, with its buttons.
+        GameObject 菜单 = s.bb.使用物品菜单;
+        菜单.SetActive(false);
+        使用菜单 m = 菜单.AddComponent<使用菜单>();
+        m.背包管理 = s.bb;
+        GameObject 按钮(string 名, UnityAction 点击)
+        {
+            GameObject go = 子(菜单, 名);
+            go.AddComponent<Button>().onClick.AddListener(点击);
+            return go;
+        }
+        m.锁定 = 按钮("锁定", m.点击锁定);
+        m.取消锁定 = 按钮("取消锁定", m.点击取消锁定);
+        m.使用物品 = 按钮("使用物品", s.bb.click_使用物品);
+        m.拆分 = 按钮("拆分", m.点击拆分);
+        // The forge kit beside the bag, closed until its button opens it; it holds GamePlay's
+        // 锻造工具小包库存 (gems and forge materials, saved only while the scene holds the kit): its
+        // cell prefab, its three merge slots and output slot, the drag image, and the rate and
+        // result labels (each text two levels down); nothing is hovered, made or dragged yet.
+        GameObject 小包 = s.bb.锻造小包UI;
+        小包.SetActive(false);
+        锻造工具包 包 = 小包.AddComponent<锻造工具包>();
+        填充(包, 小包.transform);
+        包.鼠标落点项 = 包.出品物品 = 包.当前拖拽物品 = null;
+        包.锻造格子预制体 = 预制<宝石格子项>("锻造格子").gameObject;
+        包.拖拽图片.AddComponent<Image>();
+        包.拖拽图片.SetActive(false);
+        foreach (Transform 标签 in new[] { 包.成功概率, 包.合成结果 }) 文本(子(标签.gameObject, "框").transform, "文本");
+        宝石合成台项 台项(string 名)
+        {
+            宝石合成台项 x = 子(小包, 名).AddComponent<宝石合成台项>();
+            填充(x, x.transform);
+            x.锻造工具包 = 包;
+            return x;
+        }
+        包.合成1 = 台项("合成1");
+        包.合成2 = 台项("合成2");
+        包.合成3 = 台项("合成3");
+        包.出品项 = 台项("出品");
+        包.出品项.是导出项 = true;
+        // The bag's drag ghost shows only while a piece is dragged.
+        s.bb.拖拽替身.gameObject.SetActive(false);
+        // Each bag cell's selection frame, shown on the cell clicked.
+        foreach (Transform 格 in s.bb.背包容器)
+        {
+            GameObject 框 = 子(格.gameObject, "选中框");
+            框.SetActive(false);
+            格.GetComponent<仓库格子>().选中框 = 框;
+        }
+        // The gear tooltip (its name, stats, value and level) and in it the worn piece's to compare,
+        // closed until a piece is hovered.
+        装备提示框 提示框(GameObject go)
+        {
+            go.SetActive(false);
+            装备提示框 t = go.AddComponent<装备提示框>();
+            填充(t, go.transform);
+            t.大角色框 = h.单独角色属性框;
+            return t;
+        }
+        提示框(h.装备提示框).对比提示 = 提示框(子(h.装备提示框, "对比提示"));
+        // The confirm panels, closed until an item is used: the skin and transmog one asks in its
+        // first child; the scroll's shows 0 its text, 1 the refund (0 the gold mark, 1 the diamond).
+        gp.确认使用物品.SetActive(false);
+        文本(gp.确认使用物品.transform, "文本");
+        gp.确认使用遗忘卷轴.SetActive(false);
+        文本(gp.确认使用遗忘卷轴.transform, "描述");
+        GameObject 返还 = 文本(gp.确认使用遗忘卷轴.transform, "返还").gameObject;
+        子(返还, "金币");
+        子(返还, "钻石");
+        gp.确认使用遗忘卷轴.AddComponent<遗忘卷轴UI>();
+    }
+}
