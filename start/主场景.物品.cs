@@ -75,31 +75,6 @@ public static partial class 主场景
         m.取消锁定 = 按钮("取消锁定", m.点击取消锁定);
         m.使用物品 = 按钮("使用物品", s.bb.click_使用物品);
         m.拆分 = 按钮("拆分", m.点击拆分);
-        // The forge kit beside the bag, closed until its button opens it; it holds GamePlay's
-        // 锻造工具小包库存 (gems and forge materials, saved only while the scene holds the kit): its
-        // cell prefab, its three merge slots and output slot, the drag image, and the rate and
-        // result labels (each text two levels down); nothing is hovered, made or dragged yet.
-        GameObject 小包 = s.bb.锻造小包UI;
-        小包.SetActive(false);
-        锻造工具包 包 = 小包.AddComponent<锻造工具包>();
-        填充(包, 小包.transform);
-        包.鼠标落点项 = 包.出品物品 = 包.当前拖拽物品 = null;
-        包.锻造格子预制体 = 预制<宝石格子项>("锻造格子").gameObject;
-        包.拖拽图片.AddComponent<Image>();
-        包.拖拽图片.SetActive(false);
-        foreach (Transform 标签 in new[] { 包.成功概率, 包.合成结果 }) 文本(子(标签.gameObject, "框").transform, "文本");
-        宝石合成台项 台项(string 名)
-        {
-            宝石合成台项 x = 子(小包, 名).AddComponent<宝石合成台项>();
-            填充(x, x.transform);
-            x.锻造工具包 = 包;
-            return x;
-        }
-        包.合成1 = 台项("合成1");
-        包.合成2 = 台项("合成2");
-        包.合成3 = 台项("合成3");
-        包.出品项 = 台项("出品");
-        包.出品项.是导出项 = true;
         // The bag's drag ghost shows only while a piece is dragged.
         s.bb.拖拽替身.gameObject.SetActive(false);
         // Each bag cell's selection frame, shown on the cell clicked.
