@@ -12,7 +12,7 @@ public partial class EquipBase : EquipData
     private 基础属性快照 _基础属性快照;
 
     public const char 固有属性标记 = '\u200B';
-    private static readonly System.Collections.Generic.HashSet<string> 淘汰词条名称集合;
+    private static readonly System.Collections.Generic.HashSet<string> 淘汰词条名称集合 = new System.Collections.Generic.HashSet<string>();
 
     public Sprite 图标;
     public int 价值;
