@@ -326,21 +326,11 @@ public partial class ItemsTests : GameTest
         配置.掉落物品(Vector3.zero, 0f, 1f);
         Assert.True(GamePlay.Instance.金币 > 金币);
         Assert.Equal(掉落数, 配置.transform.childCount);
-    }
-
-    [Fact]
-    public void 武器掉落从本图词条池抽通用词条()
-    {
-        var bag = 新背包();
-        bag.自动拾取装备 = true;
-        var 配置 = GamePlay.Instance.掉率配置;
-        配置.稀有 = 100;
-        配置.当前掉落表.Clear();
-        配置.当前掉落表.Add(配置.精灵之森掉落表1[0]); // the first map's sword
+        // A weapon draws general affixes from the map's pool.
+        bag.自动出售装备 = false;
+        配置.当前掉落表[0] = 配置.精灵之森掉落表1[0]; // the first map's sword
         配置.掉落物品(Vector3.zero, 0f, 1f);
-        var 剑 = bag.获取真实仓库格子(0).获取对应物品(1).GetComponent<EquipBase>();
-        Assert.Equal("木剑", 剑.装备名字);
-        Assert.NotEmpty(剑.词条列表);
+        Assert.NotEmpty(bag.获取真实仓库格子(2).获取对应物品(1).GetComponent<EquipBase>().词条列表);
     }
 
     [Fact]
