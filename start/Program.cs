@@ -18,6 +18,7 @@ using UnityEngine;
 ///   set 音效音量控件 0.2       sets the widget on the live object of that name (a Slider's value, a
 ///                             Toggle's isOn, a dropdown's index, an input field's text), raising its
 ///                             change event as a player's drag, pick or typing would
+///   click 外域按钮            clicks the live object of that name (a button) as a player would
 /// After each line it prints the on-screen texts that changed; at the end of input the game quits
 /// through its own exit (Application.Quit), which saves.
 public static class 启动
@@ -69,6 +70,7 @@ public static class 启动
             {
                 string 错 = 词[0] == "key" || 词[0] == "hold" || 词[0] == "release" ? 按键(词)
                     : 词[0] == "set" ? 设值(行.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries))
+                    : 词[0] == "click" ? 点击(词)
                     : 调用(词);
                 if (错 != null) 输出.WriteLine("  ? " + 错);
                 等(0.5f);
@@ -115,6 +117,21 @@ public static class 启动
             }
         }
         catch (FormatException e) { return e.Message; }
+        catch (Exception e)
+        {
+            Engine.Exceptions.Add(e);
+            return e.GetType().Name + ": " + e.Message;
+        }
+        return null;
+    }
+
+    /// `click object`: the live object of that name is clicked as a player would (a button whose
+    /// handler sits on a closed panel, as the map's 外域按钮 opens the closed 外域).
+    static string 点击(string[] 词)
+    {
+        GameObject 物体 = 词.Length < 2 ? null : UnityEngine.Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.name == 词[1]);
+        if (物体 == null) return "no live object " + (词.Length < 2 ? "" : 词[1]);
+        try { UnityEngine.EventSystems.EventSystem.current.Click(物体); }
         catch (Exception e)
         {
             Engine.Exceptions.Add(e);
