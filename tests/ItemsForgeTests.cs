@@ -71,15 +71,11 @@ public partial class ItemsTests
         Assert.Null(槽.材料);
     }
 
+    /// A copy of the item table's gem of that core, at the given quality.
     static 镶嵌材料 新宝石(int 品质, 镶嵌材料.核心属性 核心)
     {
-        var go = new GameObject("宝石");
-        go.SetActive(false);
-        var 宝石 = go.AddComponent<镶嵌材料>();
-        宝石.物品名字 = "宝石";
+        var 宝石 = UnityEngine.Object.Instantiate(GamePlay.Instance.物品管理.物品表.OfType<镶嵌材料>().First(g => g.核心 == 核心));
         宝石.品质 = 品质;
-        宝石.核心 = 核心;
-        go.SetActive(true);
         宝石.根据品质匹配属性();
         return 宝石;
     }
@@ -152,7 +148,7 @@ public partial class ItemsTests
         var 宝石 = 新宝石(1, 镶嵌材料.核心属性.防御);
         宝石.数量 = 300;
         包.存放锻造材料(宝石.gameObject);
-        var 他 = 新宝石(1, 镶嵌材料.核心属性.hp);
+        var 他 = 新宝石(1, 镶嵌材料.核心属性.魔法伤害);
         他.数量 = 5;
         包.存放锻造材料(他.gameObject);
         var 控制 = 包.GetComponent<自动合成控制器>();
@@ -171,7 +167,7 @@ public partial class ItemsTests
         Assert.Equal(3 * 70, 成品.防御);
         Assert.True(控制.当前尝试次数 >= 4);
         // Other cores are left alone, and nothing waits on the merge slots.
-        Assert.Equal(5, 库存.Single(g => g.核心 == 镶嵌材料.核心属性.hp).数量);
+        Assert.Equal(5, 库存.Single(g => g.核心 == 镶嵌材料.核心属性.魔法伤害).数量);
         Assert.Null(包.合成1.对应材料);
         Assert.Null(包.合成3.对应材料);
     }
@@ -182,7 +178,7 @@ public partial class ItemsTests
         var 台 = 新锻造台(out _);
         var 面板 = 台.获取升级宝石面板();
         var 面板Go = 面板.gameObject;
-        var 低 = 新宝石(6, 镶嵌材料.核心属性.hp);
+        var 低 = 新宝石(6, 镶嵌材料.核心属性.魔法伤害);
         var e = 新装备(EquipBase.装备类型.武器, 7, 10, x => { x.图标 = 图(); x.开孔1 = true; });
         e.镶嵌宝石1 = 低;
         台.置入指定装备(e);
@@ -190,7 +186,7 @@ public partial class ItemsTests
         孔.click_强化();
         Assert.False(面板Go.activeSelf);
 
-        var 高 = 新宝石(7, 镶嵌材料.核心属性.hp);
+        var 高 = 新宝石(7, 镶嵌材料.核心属性.魔法伤害);
         e.镶嵌宝石1 = 高;
         GamePlay.Instance.钻石 = 2000;
         孔.click_强化();
@@ -205,7 +201,7 @@ public partial class ItemsTests
     {
         主场景.建造();
         var 包 = 锻造工具包();
-        var 宝石 = 新宝石(1, 镶嵌材料.核心属性.hp);
+        var 宝石 = 新宝石(1, 镶嵌材料.核心属性.魔法伤害);
         宝石.数量 = 2;
         包.存放锻造材料(宝石.gameObject);
         var 控制 = 包.GetComponent<自动合成控制器>();
@@ -214,7 +210,7 @@ public partial class ItemsTests
         控制.开始自动合成();
         Assert.False(控制.自动合成中);
         // Two gems of the right core are not enough for one merge.
-        控制.目标核心 = 镶嵌材料.核心属性.hp;
+        控制.目标核心 = 镶嵌材料.核心属性.魔法伤害;
         控制.开始自动合成();
         Assert.True(Engine.RunUntil(() => !控制.自动合成中, 60));
         Assert.Equal(0, 控制.当前尝试次数);
