@@ -199,7 +199,9 @@ public class 标题画面 : MonoBehaviour
     {
         try
         {
-            ES3.Save<存档.语言>("语言", lang);
+            // Queued behind GamePlay's first-run write of the system language, which would
+            // otherwise land later and undo the player's choice.
+            存档.排队保存(f => f.Save<存档.语言>("语言", lang));
         }
         catch (Exception e)
         {

@@ -31,11 +31,12 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void 设值行_语言下拉框选法语_选择语言后切换()
+    public void 设值行_语言下拉框选法语_选择语言后切换并存下()
     {
         启动.运行(new StringReader("set 本地化 6\n标题画面.Click_选择语言\n"), new StringWriter());
 
         Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
         Assert.Equal(存档.语言.法语, GamePlay.Instance.语言);
+        Assert.Equal(存档.语言.法语, ES3.Load<存档.语言>("语言"));   // saved at quit, over the first start's system language
     }
 }
