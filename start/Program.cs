@@ -13,8 +13,13 @@ using UnityEngine;
 ///   Type@object.Method args   the same on the component whose object has that name
 ///   Type#2.Method args        the same on the third live one (counted from 0, in scene order)
 ///   wait 30                   lets 30 seconds of game time pass
-///   click X                   a player's click on the live object X (its name, or a script's
-///                             type on it; X#2 the third such), through the event system
+///   key F5                    taps the key (a KeyCode name; Mouse1 the right button): down, then up
+///   hold LeftShift            keeps the key down; release LeftShift lets it go
+///   set 音效音量控件 0.2       sets the widget on the live object of that name (a Slider's value, a
+///                             Toggle's isOn, a dropdown's index, an input field's text), raising its
+///                             change event as a player's drag, pick or typing would
+///   click 外域按钮            clicks the live object of that name (a button) as a player would; or
+///                             the one carrying a script of that name (click 建筑槽); 购买#1 the second
 /// After each line it prints the on-screen texts that changed; at the end of input the game quits
 /// through its own exit (Application.Quit), which saves.
 public static class 启动
@@ -62,15 +67,12 @@ public static class 启动
             string[] 词 = 行.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (词[0] == "wait")
                 等(词.Length > 1 ? float.Parse(词[1]) : 1f);
-            else if (词[0] == "click" && 词.Length > 1)
-            {
-                string 错 = 点击(词[1]);
-                if (错 != null) 输出.WriteLine("  ? " + 错);
-                等(0.5f);
-            }
             else
             {
-                string 错 = 调用(词);
+                string 错 = 词[0] == "key" || 词[0] == "hold" || 词[0] == "release" ? 按键(词)
+                    : 词[0] == "set" ? 设值(行.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries))
+                    : 词[0] == "click" ? 点击(词)
+                    : 调用(词);
                 if (错 != null) 输出.WriteLine("  ? " + 错);
                 等(0.5f);
             }
@@ -81,15 +83,66 @@ public static class 启动
         报告();
     }
 
-    /// `click X`: the pointer comes over the live object X, presses and releases, as a player's click.
-    static string 点击(string 目标)
+    /// `key K` (a tap: down in one frame, still held in the next, then up), `hold K`, `release K`:
+    /// the game sees a press in GetKeyDown during the next frame, a release in GetKeyUp during the
+    /// frame after it.
+    static string 按键(string[] 词)
     {
-        int 序 = 0, 井 = 目标.IndexOf('#');
-        if (井 >= 0) { 序 = int.Parse(目标.Substring(井 + 1)); 目标 = 目标.Substring(0, 井); }
-        Transform 物体 = UnityEngine.Object.FindObjectsOfType<Transform>()
-            .Where(t => t.name == 目标 || t.GetComponents<Component>().Any(c => c.GetType().Name == 目标)).Skip(序).FirstOrDefault();
-        if (物体 == null) return "no live " + 目标;
-        UnityEngine.EventSystems.EventSystem.current.Click(物体.gameObject);
+        if (词.Length < 2 || !Enum.TryParse(词[1], out KeyCode 键)) return "expected " + 词[0] + " KeyCode";
+        if (词[0] != "release") Engine.PressKey(键);
+        if (词[0] == "key") Engine.Run(2);
+        if (词[0] != "hold") Engine.ReleaseKey(键);
+        return null;
+    }
+
+    /// `set object value`: the widget on the live object of that name takes the value.
+    static string 设值(string[] 词)
+    {
+        if (词.Length < 2) return "expected set object value";
+        string 值 = 词.Length > 2 ? 词[2] : "";
+        UnityEngine.UI.Selectable 控件 = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>()
+            .FirstOrDefault(c => c.name == 词[1] && (c is UnityEngine.UI.Slider || c is UnityEngine.UI.Toggle || c is TMP_Dropdown || c is TMP_InputField));
+        if (控件 == null) return "no live widget " + 词[1];
+        var 文化 = System.Globalization.CultureInfo.InvariantCulture;
+        try
+        {
+            switch (控件)
+            {
+                case UnityEngine.UI.Slider s: s.value = float.Parse(值, 文化); break;
+                case UnityEngine.UI.Toggle t: t.isOn = bool.Parse(值); break;
+                case TMP_Dropdown d: d.value = int.Parse(值, 文化); break;
+                case TMP_InputField f:
+                    f.text = 值;
+                    f.onEndEdit.Invoke(f.text);   // the typing ends as the field loses focus
+                    break;
+            }
+        }
+        catch (FormatException e) { return e.Message; }
+        catch (Exception e)
+        {
+            Engine.Exceptions.Add(e);
+            return e.GetType().Name + ": " + e.Message;
+        }
+        return null;
+    }
+
+    /// `click object`: the live object of that name is clicked as a player would (a button whose
+    /// handler sits on a closed panel, as the map's 外域按钮 opens the closed 外域); or the object
+    /// carrying a script of that type (a home's slot, a fish); `object#n` the n-th such.
+    static string 点击(string[] 词)
+    {
+        string 名 = 词.Length < 2 ? "" : 词[1];
+        int 序 = 0, 井 = 名.IndexOf('#');
+        if (井 >= 0 && int.TryParse(名.Substring(井 + 1), out 序)) 名 = 名.Substring(0, 井);
+        GameObject 物体 = UnityEngine.Object.FindObjectsOfType<GameObject>()
+            .Where(g => g.name == 名 || g.GetComponents<Component>().Any(c => c.GetType().Name == 名)).Skip(序).FirstOrDefault();
+        if (物体 == null) return "no live object " + 名;
+        try { UnityEngine.EventSystems.EventSystem.current.Click(物体); }
+        catch (Exception e)
+        {
+            Engine.Exceptions.Add(e);
+            return e.GetType().Name + ": " + e.Message;
+        }
         return null;
     }
 

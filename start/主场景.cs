@@ -95,7 +95,7 @@ public static partial class 主场景
         挂<地图>(h.地图UI);
         // The classes the demo lets a hero keep: the five the title's second card draws from.
         gp.demo允许职业表.AddRange(new[] { character.职业.弓箭手, character.职业.法师, character.职业.战士, character.职业.牧师, character.职业.刺客 });
-        挂<标题画面>(h.标题画面, t => t.掉落管理 = gp.掉率配置);
+        挂<标题画面>(h.标题画面, t => { t.掉落管理 = gp.掉率配置; 语言选项(t); });
         h.转职UI.SetActive(false);
         存档 s = 造<存档>(c =>
         {
@@ -420,17 +420,18 @@ public static partial class 主场景
     static readonly character.职业[] 法师型 = { character.职业.法师, character.职业.冰法师, character.职业.雷法师, character.职业.炼金术士,
         character.职业.发明家, character.职业.火焰术士, character.职业.牧师, character.职业.主教, character.职业.神眷者 };
 
-    /// A class's skill table: one skill of each kind, each with its growth, the active ones with a
-    /// bullet.
+    /// A class's skill table: three skills of each kind (the learn box offers three), each with its
+    /// growth, the active ones with a bullet.
     static 技能表 技能表(character.职业 职业)
     {
         技能表 表 = 放入库(new GameObject(职业 + "技能表")).AddComponent<技能表>();
         填充(表);
         foreach (SkillBase.种类 种类 in new[] { SkillBase.种类.普攻, SkillBase.种类.战技, SkillBase.种类.终结技 })
+        for (int i = 1; i <= 3; i++)
         {
-            GameObject go = 放入库(new GameObject(职业 + "_" + 种类));
+            GameObject go = 放入库(new GameObject(职业 + "_" + 种类 + i));
             SkillBase 技能 = go.AddComponent<SkillBase>();
-            技能.技能名 = 职业 + "_" + 种类;
+            技能.技能名 = 职业 + "_" + 种类 + i;
             技能.技能种类 = 种类;
             // The caster classes (character's 法师型) cast magic skills.
             if (Array.IndexOf(法师型, 职业) >= 0) 技能.类型 = SkillBase.技能类型.魔法;
@@ -450,19 +451,22 @@ public static partial class 主场景
             成长.消耗金币 = 种类 != SkillBase.种类.终结技;
             (种类 == SkillBase.种类.普攻 ? 表.普攻 : 种类 == SkillBase.种类.战技 ? 表.战技 : 表.终结技).Add(go);
         }
-        GameObject 被 = 放入库(new GameObject(职业 + "_被动"));
-        被动技能 被动 = 被.AddComponent<被动技能>();
-        被动.技能名字 = 职业 + "_被动";
-        技能成长 被动成长 = 被.AddComponent<技能成长>();
-        被动成长.被动 = 被动;
-        被动成长.类型 = 技能成长.升级类型.被动技能;
-        表.被动技能.Add(被);
+        for (int i = 1; i <= 3; i++)
+        {
+            GameObject 被 = 放入库(new GameObject(职业 + "_被动" + i));
+            被动技能 被动 = 被.AddComponent<被动技能>();
+            被动.技能名字 = 职业 + "_被动" + i;
+            技能成长 被动成长 = 被.AddComponent<技能成长>();
+            被动成长.被动 = 被动;
+            被动成长.类型 = 技能成长.升级类型.被动技能;
+            表.被动技能.Add(被);
+        }
         return 表;
     }
 
-    /// A hero (or, with 怪物, a monster) as its prefab holds it: the look with its sorting group,
-    /// the body, the collider and the basic attack.
-    static GameObject 角色(string 名, character.职业 职业, SkillBase 普攻, bool 怪物 = false)
+    /// A hero (or, with 怪物, a monster: a Monster or the boss script 类) as its prefab holds it: the
+    /// look with its sorting group, the body, the collider and the basic attack.
+    static GameObject 角色(string 名, character.职业 职业, SkillBase 普攻, bool 怪物 = false, Type 类 = null)
     {
         GameObject go = 放入库(new GameObject(名));
         GameObject 外观 = new GameObject("外观");
@@ -472,7 +476,7 @@ public static partial class 主场景
         new GameObject("阴影").transform.SetParent(外观.transform);
         go.AddComponent<Rigidbody2D>();
         go.AddComponent<CapsuleCollider2D>();
-        character c = 怪物 ? go.AddComponent<Monster>() : go.AddComponent<character>();
+        character c = 怪物 ? (character)go.AddComponent(类 ?? typeof(Monster)) : go.AddComponent<character>();
         c.Cname = 名;
         c.角色职业 = 职业;
         c.类型 = 怪物 ? character.角色类型.怪物 : character.角色类型.玩家;

@@ -22,6 +22,25 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void 按键行_按住Ctrl再轻按F5_设置记下老板键()
+    {
+        var 输出 = new StringWriter();
+        启动.运行(new StringReader("控件.Click_设置\n设置UI.开始捕获老板键\nhold LeftControl\nkey F5\nrelease LeftControl\n"), 输出);
+
+        Assert.Contains("> key F5\n  老板键文本: LeftControl+F5\n", 输出.ToString());
+    }
+
+    [Fact]
+    public void 设值行_语言下拉框选法语_选择语言后切换并存下()
+    {
+        启动.运行(new StringReader("set 本地化 6\n标题画面.Click_选择语言\n"), new StringWriter());
+
+        Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
+        Assert.Equal(存档.语言.法语, GamePlay.Instance.语言);
+        Assert.Equal(存档.语言.法语, ES3.Load<存档.语言>("语言"));   // saved at quit, over the first start's system language
+    }
+
+    [Fact]
     public void 新游戏打开家园_点第一块木牌开垦建筑地()
     {
         var 输出 = new StringWriter();

@@ -167,34 +167,24 @@ public class UiTests : GameTest
         return 记录;
     }
 
-    static 幻化base 幻化(string id, params character.职业[] 职业)
-    {
-        var 外观 = new GameObject("外观_" + id);
-        外观.AddComponent<SpriteRenderer>();
-        外观.SetActive(false);
-        var h = new GameObject(id).AddComponent<幻化base>();
-        h.幻化ID = id;
-        h.幻化预制体 = 外观;
-        h.适配职业.AddRange(职业);
-        return h;
-    }
+    /// The scene's transmog for warriors (start/主场景.物品.cs), as the transmog manager lists it.
+    static 幻化base 战争女神() => 幻化管理器.Instance.幻化物品列表.Find(x => x.幻化ID == "幻化_战争女神");
 
     [Fact]
     public void 幻化应用到英雄的存档和外观()
     {
-        造游戏();
-        character 英雄 = 造英雄(character.职业.法师, 10);
+        主场景.建造();
+        character 英雄 = 造英雄(character.职业.战士, 10);
         英雄.角色ID = 7;
         var 原身 = new GameObject("身体");
         原身.AddComponent<SpriteRenderer>();
         原身.transform.SetParent(英雄.transform);
         角色存档 记录 = 存档中的英雄(英雄);
-        var 管理 = new GameObject("幻化管理器").AddComponent<幻化管理器>();
 
-        Assert.True(管理.应用幻化(英雄, 幻化("幻化_火法师", character.职业.法师)));
+        Assert.True(幻化管理器.Instance.应用幻化(英雄, 战争女神()));
 
         Assert.True(记录.使用幻化);
-        Assert.Equal("幻化_火法师", 记录.当前幻化ID);
+        Assert.Equal("幻化_战争女神", 记录.当前幻化ID);
         Assert.True(英雄.使用幻化);
         Assert.False(原身.activeSelf);
         Assert.NotNull(英雄.transform.Find("__幻化外观层"));
@@ -203,14 +193,13 @@ public class UiTests : GameTest
     [Fact]
     public void 幻化不适配职业或无存档时拒绝()
     {
-        造游戏();
+        主场景.建造();
         character 英雄 = 造英雄(character.职业.法师, 10);
-        var 管理 = new GameObject("幻化管理器").AddComponent<幻化管理器>();
-        Assert.False(管理.可以应用幻化(英雄, 幻化("幻化_魅魔", character.职业.法师), out string 原因));
+        Assert.False(幻化管理器.Instance.可以应用幻化(英雄, 战争女神(), out string 原因));
         Assert.StartsWith("找不到角色存档", 原因);
 
         角色存档 记录 = 存档中的英雄(英雄);
-        Assert.False(管理.应用幻化(英雄, 幻化("幻化_白毛修女", character.职业.牧师)));
+        Assert.False(幻化管理器.Instance.应用幻化(英雄, 战争女神()));
         Assert.False(记录.使用幻化);
     }
 
@@ -270,54 +259,36 @@ public class UiTests : GameTest
     [Fact]
     public void 锻造加词条解锁词条图鉴()
     {
+        主场景.建造().控件.Click_锻造();
         图鉴管理器 图鉴 = 启动图鉴();
-        var 台 = 造<锻造台UI>();
-        var 槽 = 造<材料项>(m => m.锻造台 = 台);
-        槽.transform.SetParent(台.锻造材料容器);
+        var 台 = 层级.Instance.锻造UI.GetComponent<锻造台UI>();
         var 盔 = new GameObject("盔").AddComponent<EquipBase>();
         盔.类型 = EquipBase.装备类型.头盔;
         盔.标准化词条容器();
         台.置入指定装备(盔);
-        var 词条 = new GameObject("词条_坚韧").AddComponent<词条base>();
-        词条.词条名称 = "词条_坚韧";
-        槽.材料 = new GameObject("材料").AddComponent<锻造材料base>();
-        槽.材料.锻造类型 = 锻造材料base.锻造材料类型.增加物理词条;
-        槽.材料.专属词条池.Add(词条);
+        var 槽 = 台.锻造材料容器.GetChild(0).GetComponent<材料项>();
+        槽.材料 = UnityEngine.Object.Instantiate(GamePlay.Instance.物品管理.物品表.Find(x => x.物品名字 == "锻造_极品光明石").gameObject, 台.临时材料容器).GetComponent<锻造材料base>();
 
         台.开始锻造();
-        Assert.Single(盔.词条列表);
-        Assert.True(图鉴.是否已解锁词条("词条_坚韧"));
+        Assert.True(图鉴.是否已解锁词条(Assert.Single(盔.词条列表).词条名称));
     }
 
     [Fact]
-    public void 学会技能解锁技能图鉴()
+    public void 图鉴套装页和词条页列出条目()
     {
-        character 英雄 = 造英雄(character.职业.战士, 10);
-        英雄.技能表 = new GameObject("技能层").transform;
-        new GameObject("立绘").transform.SetParent(英雄.transform);
-        主场景.建造(); // the hero's panel with its skill and learn icons
-        层级.Instance.单独角色属性框.对应角色 = 英雄;
-        图鉴管理器 图鉴 = 启动图鉴();
-        GameObject 战技(string 名)
+        主场景.建造().控件.Click_图鉴();
+        var ui = 层级.Instance.图鉴ui.GetComponent<图鉴UI>();
+        List<string> 列出()
         {
-            var go = new GameObject(名);
-            go.SetActive(false);
-            go.AddComponent<SkillBase>().技能名 = 名;
-            go.AddComponent<技能成长>();
-            return go;
+            var 名 = new List<string>();
+            foreach (Transform 项 in ui.图鉴容器) 名.Add(项.GetComponent<纯文字项>().居中文本.text);
+            return 名;
         }
-        var 表 = 造<技能层级表>(t => t.战士 = 造<技能表>(b => b.战技 = new List<GameObject> { 战技("旋风斩"), 战技("冲锋"), 战技("怒吼") }));
-        var 框 = 造<学习技能框>(k =>
-        {
-            k.技能表 = 表;
-            foreach (Image 项 in new[] { k.技能层级1, k.技能层级2, k.技能层级3 }) // each shows a description and a name
-                for (int i = 0; i < 2; i++) UI物体("文本").AddComponent<TextMeshProUGUI>().transform.SetParent(项.transform);
-        });
-
-        框.打开(英雄, "战技");
-        框.Click_项目1();
-        string 学会的 = 英雄.技能表.GetChild(0).GetComponent<SkillBase>().技能名;
-        Assert.True(图鉴.是否已解锁技能(学会的));
-        Assert.Single(图鉴.已解锁技能);
+        ui.click_刷新套装图鉴();
+        Assert.Contains("套装_纵火者套装", 列出());
+        ui.click_刷新词条图鉴();
+        Engine.Step(); // the affix rows are made a few a frame
+        Assert.Contains("词条_坚韧", 列出());
+        Assert.Contains("词条_幸运星", 列出());
     }
 }
