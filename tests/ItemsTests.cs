@@ -326,9 +326,10 @@ public partial class ItemsTests : GameTest
         配置.掉落物品(Vector3.zero, 0f, 1f);
         Assert.True(GamePlay.Instance.金币 > 金币);
         Assert.Equal(掉落数, 配置.transform.childCount);
-        // A weapon draws general affixes from the map's pool.
+        // A weapon draws general affixes from the map's pool (quality 7 draws some).
         bag.自动出售装备 = false;
         配置.当前掉落表[0] = 配置.精灵之森掉落表1[0]; // the first map's sword
+        GamePlay.掉落计数 = 399;
         配置.掉落物品(Vector3.zero, 0f, 1f);
         Assert.NotEmpty(bag.获取真实仓库格子(2).获取对应物品(1).GetComponent<EquipBase>().词条列表);
     }
