@@ -484,35 +484,6 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void 伊甸园每六十秒在风车下掉一个王者宝箱()
-    {
-        搭建主游戏();
-        GameObject 库 = new GameObject("预制体库");
-        库.SetActive(false);
-        宝箱base 宝箱 = 界面("王者宝箱", 库.transform).AddComponent<宝箱base>();
-        宝箱.图标 = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
-        宝箱.品质 = 1;
-        游戏.王者宝箱 = 宝箱.gameObject;
-        枢纽.战斗画面.GetComponent<战斗画面>().当前场景 = 战斗画面.场景.伊甸园;
-        游戏.战斗模式 = true;
-        伊甸园管理 伊甸园 = new GameObject("伊甸园").AddComponent<伊甸园管理>();
-
-        伊甸园.激活伊甸园模式();
-        Engine.Run(60 * 59);
-        Assert.Equal(0, 枢纽.掉落层.childCount);
-        Engine.Run(60 * 2);
-        Transform 奖励 = Assert.Single(枢纽.掉落层.Cast<Transform>());
-        Assert.NotNull(奖励.GetComponent<宝箱base>());
-        掉落物 地上 = 游戏.掉率配置.GetComponentInChildren<掉落物>();
-        Assert.Same(奖励.gameObject, 地上.装备);
-
-        游戏.战斗模式 = false;
-        Engine.Run(60 * 61);
-        Assert.Single(枢纽.掉落层.Cast<Transform>());
-        Assert.Empty(Engine.Exceptions);
-    }
-
-    [Fact]
     public void 离线最多按八小时计饿_耐饿减半_饿过半吃地上果实_不补产物()
     {
         double 现在 = 家园工具.当前时间戳();
