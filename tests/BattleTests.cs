@@ -1,12 +1,10 @@
 using System;
 using System.Linq;
-using System.Reflection;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
 /// The battle part's jobs: a bullet hits and deals damage (crit, dodge, armour), death, buffs,
-/// waves of monsters, skill growth and damage statistics.
+/// waves of monsters and damage statistics.
 public class BattleTests : GameTest
 {
     // ---- the scene (no scenes here: built as the main scene holds it) ----
@@ -373,143 +371,6 @@ public class BattleTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    /// The character panel of the hero, its skill icons built from the icon prefab (0 icon,
-    /// 1 name, 2 level, 3 the "can upgrade" mark) and the tooltip the icons fill.
-    大角色属性框 角色面板(character 角色)
-    {
-        var 图标 = 预制体("技能图标");
-        图标.AddComponent<技能图标UI>();
-        图标.AddComponent<技能加点管理>();
-        new GameObject("图").AddComponent<UnityEngine.UI.Image>().transform.SetParent(图标.transform);
-        new GameObject("名").AddComponent<TextMeshProUGUI>().transform.SetParent(图标.transform);
-        new GameObject("级").AddComponent<TextMeshProUGUI>().transform.SetParent(图标.transform);
-        new GameObject("可升").transform.SetParent(图标.transform);
-        var 学习 = 预制体("学习图标");                  // for the skills not learnt yet
-        学习.AddComponent<学习图标>();
-        new GameObject("解锁").AddComponent<TextMeshProUGUI>().transform.SetParent(学习.transform);
-        new GameObject("可学").transform.SetParent(学习.transform);
-        new GameObject("未到").transform.SetParent(学习.transform);
-        var 提示 = 场景.技能对比提示框.AddComponent<技能对比提示>();
-        填充(提示);
-        提示.textComponent1 = 提示.原技能描述;
-        提示.textComponent2 = 提示.升级后技能描述;
-        new GameObject("临时层");
-        new GameObject("技能提示").transform.SetParent(new GameObject("通用UI").transform);
-        var 面板 = 造<大角色属性框>(f =>
-        {
-            f.对应角色 = 角色;
-            f.技能预制体 = 图标;
-            f.学习预制体 = 学习;
-            f.可转职职业表 = new System.Collections.Generic.List<character.职业>();
-            foreach (FieldInfo 字段 in f.GetType().GetFields())      // equipment slots, stats box
-                if (typeof(MonoBehaviour).IsAssignableFrom(字段.FieldType) && 字段.FieldType != typeof(character) && 字段.GetValue(f) == null)
-                {
-                    var 槽 = new GameObject(字段.Name);
-                    槽.SetActive(false);
-                    var c = 槽.AddComponent(字段.FieldType);
-                    填充(c);
-                    字段.SetValue(f, c);
-                }
-        });
-        面板.学习技能框.SetActive(false);              // the learn-skill box is closed
-        场景.单独角色属性框 = 面板;
-        Engine.Step();
-        Engine.Exceptions.Clear();
-        return 面板;
-    }
-
-    static 技能加点管理 图标(大角色属性框 面板, SkillBase 技能) =>
-        面板.技能栏.GetComponentsInChildren<技能加点管理>().Single(i => i.对应技能 == 技能.gameObject && i != null);
-
-    static SkillBase 可成长技能(SkillBase.种类 种类, float CD, float 冷却减少)
-    {
-        var go = 预制体(种类.ToString());
-        var 技能 = go.AddComponent<SkillBase>();
-        技能.技能名 = 种类.ToString();
-        技能.技能种类 = 种类;
-        技能.CDtime = CD;
-        var 成长 = go.AddComponent<技能成长>();
-        成长.类型 = 技能成长.升级类型.普通技能;
-        成长.冷却减少 = 冷却减少;
-        成长.最小冷却限制 = 0.5f;
-        return 技能;
-    }
-
-    [Fact]
-    public void 技能加点_点图标花金币升一级并缩短冷却()
-    {
-        var 英雄 = BattleTests.英雄();
-        英雄.level = 10;
-        英雄.普攻 = 可成长技能(SkillBase.种类.普攻, 2f, 0.1f);
-        英雄.transform.SetParent(场景.玩家层);
-        英雄.实例化技能();
-        游戏.增加金币(1000);
-        var 面板 = 角色面板(英雄);
-        面板.刷新();                                   // the panel opens
-        var 加点 = 图标(面板, 英雄.普攻);
-        Assert.True(加点.transform.GetChild(3).gameObject.activeSelf);
-        var 左键 = new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left };
-
-        加点.鼠标进入();
-        加点.OnPointerDown(左键);
-        加点.OnPointerUp(左键);
-        Engine.Step();
-
-        Assert.Equal(2, 英雄.普攻.等级);
-        Assert.Equal(1000 - 50, 游戏.金币);           // 普攻 at level 1: 50 x 1^1.5
-        Assert.Equal(1.9f, 英雄.普攻.CDtime, 4);
-        Assert.Equal("2", 图标(面板, 英雄.普攻).transform.GetChild(2).GetComponent<TextMeshProUGUI>().text);
-        Assert.Empty(Engine.Exceptions);
-    }
-
-    [Fact]
-    public void 技能加点规则_等级需求_余额_钻石_上限_冷却下限()
-    {
-        var 英雄 = BattleTests.英雄();
-        英雄.level = 3;
-        英雄.普攻 = 可成长技能(SkillBase.种类.普攻, 0.55f, 0.1f);
-        英雄.终结技 = 可成长技能(SkillBase.种类.终结技, 10f, 0f);
-        英雄.transform.SetParent(场景.玩家层);
-        英雄.实例化技能();
-        英雄.普攻.等级 = 2;                            // needs character level 4
-        var 面板 = 角色面板(英雄);
-        面板.刷新();
-        游戏.增加金币(1000);
-
-        void 点(SkillBase 技能) { var i = 图标(面板, 技能); i.鼠标进入(); i.技能点击(); Engine.Step(); }
-
-        点(英雄.普攻);
-        Assert.Equal(2, 英雄.普攻.等级);
-        Assert.Equal(1000, 游戏.金币);
-
-        英雄.level = 10;
-        游戏.减少金币(1000);
-        点(英雄.普攻);                                 // 141 gold needed, none left
-        Assert.Equal(2, 英雄.普攻.等级);
-
-        游戏.增加金币(1000);
-        点(英雄.普攻);
-        Assert.Equal(3, 英雄.普攻.等级);
-        Assert.Equal(1000 - 141, 游戏.金币);          // 50 x 2^1.5
-        Assert.Equal(0.5f, 英雄.普攻.CDtime, 4);      // 0.55 - 0.1 stops at the 0.5 floor
-
-        // the ultimate costs diamonds (25 x 1^2) and needs level 5
-        游戏.增加钻石(100);
-        点(英雄.终结技);
-        Assert.Equal(2, 英雄.终结技.等级);
-        Assert.Equal(75, 游戏.钻石);
-        Assert.Equal(1000 - 141, 游戏.金币);
-
-        // at the character's skill level cap nothing more is learnt
-        英雄.level = 100;
-        Assert.True(英雄.技能等级上限 >= 10);
-        英雄.普攻.等级 = 英雄.技能等级上限;
-        点(英雄.普攻);
-        Assert.Equal(英雄.技能等级上限, 英雄.普攻.等级);
-        Assert.Equal(1000 - 141, 游戏.金币);
-        Assert.Empty(Engine.Exceptions);
-    }
-
     [Fact]
     public void 伤害统计_宠物的伤害记在主人名下()
     {
@@ -561,38 +422,6 @@ public class BattleTests : GameTest
         Assert.Same(场景.复活区, 英雄.transform.parent);
         Assert.False(英雄.gameObject.activeSelf);
         Assert.Same(场景.玩家层, 队友.transform.parent);
-        Assert.Empty(Engine.Exceptions);
-    }
-
-    [Fact]
-    public void 被动技能_加攻击并按等级放大_加点后刷新()
-    {
-        var 英雄 = BattleTests.英雄();
-        英雄.level = 10;
-        英雄.最小物理伤害 = 英雄.最大物理伤害 = 100;
-        var 被动样 = 预制体("蛮力");
-        var 被动 = 被动样.AddComponent<被动技能>();
-        被动.技能名字 = "蛮力";
-        被动.最小物理伤害 = 被动.最大物理伤害 = 50;
-        var 成长 = 被动样.AddComponent<技能成长>();
-        成长.类型 = 技能成长.升级类型.被动技能;
-        成长.升级倍率 = 10;
-        英雄.被动技能 = 被动;
-        英雄.transform.SetParent(场景.玩家层);
-        英雄.实例化技能();
-        英雄.刷新被动和装备属性();
-        Assert.Equal(152, 英雄.true_最小物理伤害);     // (100 + 50) x 1.015
-
-        var 面板 = 角色面板(英雄);
-        面板.刷新();
-        游戏.增加金币(1000);
-        var 加点 = 面板.技能栏.GetComponentsInChildren<技能加点管理>().Single(i => i.对应技能 == 英雄.被动技能.gameObject);
-        加点.鼠标进入();
-        加点.技能点击();
-
-        Assert.Equal(2, 英雄.被动技能.等级);
-        Assert.Equal(1000 - 100, 游戏.金币);
-        Assert.Equal(165, 英雄.true_最小物理伤害);     // (100 + 60) x 1.03
         Assert.Empty(Engine.Exceptions);
     }
 

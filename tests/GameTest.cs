@@ -38,8 +38,6 @@ public abstract class GameTest : IDisposable
     // ---- the scene the jobs need: built by the start's builder (start/主场景.cs), as the main
     // scene holds it ----
 
-    protected static void 填充(Component c) => 主场景.填充(c);
-
     protected static GameObject UI物体(string 名) => 主场景.UI物体(名);
 
     /// An inactive object with T on it, its fields filled, then woken (Awake runs on activation).

@@ -554,6 +554,113 @@ public class SkillsTests : GameTest
     }
 
     [Fact]
+    public void 技能加点_点图标花金币升一级并缩短冷却()
+    {
+        character 英雄 = 面板上的英雄(10);
+        英雄.普攻.GetComponent<技能成长>().冷却减少 = 0.1f;
+        GamePlay.Instance.增加金币(1000);
+        Engine.Step(); // the panel marks what the gold now pays for
+        Transform 技能栏 = 层级.Instance.单独角色属性框.技能栏;
+        技能加点管理 加点 = 技能栏.GetComponentInChildren<技能加点管理>();
+        Assert.True(加点.transform.GetChild(3).gameObject.activeSelf);
+        var 左键 = new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left };
+
+        加点.鼠标进入();
+        加点.OnPointerDown(左键);
+        加点.OnPointerUp(左键);
+        Engine.Step();
+
+        Assert.Equal(2, 英雄.普攻.等级);
+        Assert.Equal(1000 - 50, GamePlay.Instance.金币); // 普攻 at level 1: 50 x 1^1.5
+        Assert.Equal(0.9f, 英雄.普攻.CDtime, 4); // the builder's 1 s less 0.1
+        Assert.Equal("2", 技能栏.GetComponentInChildren<技能加点管理>().transform.GetChild(2).GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 技能加点规则_等级需求_余额_钻石_上限_冷却下限()
+    {
+        character 英雄 = 面板上的英雄(20);
+        大角色属性框 面板 = 层级.Instance.单独角色属性框;
+        System.Array.Find(面板.技能栏.GetComponentsInChildren<学习图标>(), x => x.技能类型 == "终结技").Click_学习技能();
+        面板.学习技能框.GetComponent<学习技能框>().Click_项目1();
+        Engine.Step();
+        英雄.level = 3;
+        英雄.普攻.等级 = 2; // needs character level 4
+        英雄.普攻.CDtime = 0.55f;
+        技能成长 成长 = 英雄.普攻.GetComponent<技能成长>();
+        成长.冷却减少 = 0.1f;
+        成长.最小冷却限制 = 0.5f;
+        GamePlay 游戏 = GamePlay.Instance;
+        游戏.增加金币(1000);
+
+        void 点(SkillBase 技能)
+        {
+            技能加点管理 i = System.Array.Find(面板.技能栏.GetComponentsInChildren<技能加点管理>(), x => x.对应技能 == 技能.gameObject);
+            i.鼠标进入();
+            i.技能点击();
+            Engine.Step();
+        }
+
+        点(英雄.普攻);
+        Assert.Equal(2, 英雄.普攻.等级);
+        Assert.Equal(1000, 游戏.金币);
+
+        英雄.level = 10;
+        游戏.减少金币(1000);
+        点(英雄.普攻); // 141 gold needed, none left
+        Assert.Equal(2, 英雄.普攻.等级);
+
+        游戏.增加金币(1000);
+        点(英雄.普攻);
+        Assert.Equal(3, 英雄.普攻.等级);
+        Assert.Equal(1000 - 141, 游戏.金币); // 50 x 2^1.5
+        Assert.Equal(0.5f, 英雄.普攻.CDtime, 4); // 0.55 - 0.1 stops at the 0.5 floor
+
+        // The ultimate costs diamonds (25 x 1^2) and needs level 5.
+        游戏.增加钻石(100);
+        点(英雄.终结技);
+        Assert.Equal(2, 英雄.终结技.等级);
+        Assert.Equal(75, 游戏.钻石);
+        Assert.Equal(1000 - 141, 游戏.金币);
+
+        // At the character's skill level cap nothing more is learnt, though level and gold would do.
+        英雄.level = 10000;
+        游戏.增加金币(1000000);
+        Assert.True(英雄.技能等级上限 >= 10);
+        英雄.普攻.等级 = 英雄.技能等级上限;
+        点(英雄.普攻);
+        Assert.Equal(英雄.技能等级上限, 英雄.普攻.等级);
+        Assert.Equal(1000 - 141 + 1000000, 游戏.金币);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 被动技能_加攻击并按等级放大_加点后刷新()
+    {
+        character 英雄 = 面板上的英雄(10);
+        大角色属性框 面板 = 层级.Instance.单独角色属性框;
+        System.Array.Find(面板.技能栏.GetComponentsInChildren<学习图标>(), x => x.技能类型 == "被动技能").Click_学习技能();
+        面板.学习技能框.GetComponent<学习技能框>().Click_项目1();
+        Engine.Step();
+        英雄.最小物理伤害 = 英雄.最大物理伤害 = 100;
+        英雄.被动技能.最小物理伤害 = 英雄.被动技能.最大物理伤害 = 50;
+        英雄.被动技能.GetComponent<技能成长>().升级倍率 = 10;
+        英雄.刷新被动和装备属性();
+        Assert.Equal(152, 英雄.true_最小物理伤害); // (100 + 50) x 1.015
+
+        GamePlay.Instance.增加金币(1000);
+        技能加点管理 加点 = System.Array.Find(面板.技能栏.GetComponentsInChildren<技能加点管理>(), i => i.对应技能 == 英雄.被动技能.gameObject);
+        加点.鼠标进入();
+        加点.技能点击();
+
+        Assert.Equal(2, 英雄.被动技能.等级);
+        Assert.Equal(1000 - 100, GamePlay.Instance.金币);
+        Assert.Equal(165, 英雄.true_最小物理伤害); // (100 + 60) x 1.03
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void 雷霆铠甲_生效期间重放刷新加成与时长_到时撤回()
     {
         建场景();
