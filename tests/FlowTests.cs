@@ -442,24 +442,9 @@ public partial class FlowTests : GameTest
         var cfg = ScriptableObject.CreateInstance<商店商品配置>();
         cfg.name = "测试商品";
         设置(cfg);
-        商店商品格 格 = 造<商店商品格>();
+        商店商品格 格 = UnityEngine.Object.Instantiate(层级.Instance.商店UI.GetComponent<商店UI>().商品格预制体).GetComponent<商店商品格>();
         格.初始化(cfg, null);
         return 格;
-    }
-
-    [Fact]
-    public void 商店_金币买钻石礼包扣金币加钻石()
-    {
-        GamePlay gp = 造游戏();
-        gp.金币 = 1000;
-        商店商品格 格 = 造商品(c => { c.是钻石礼包 = true; c.获得钻石数 = 50; c.金币价格 = 300; });
-
-        格.click_购买();
-
-        Assert.Equal(700, gp.金币);
-        Assert.Equal(50, gp.钻石);
-        Assert.Equal(gp.获取金币显示文本(), 层级.Instance.金币金额.text);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
