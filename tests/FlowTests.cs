@@ -12,14 +12,6 @@ public partial class FlowTests : GameTest
     // ---- the scene the jobs need: the start's builder (start/主场景.cs) builds it as the main
     // scene holds it ----
 
-    /// The hub (层级) and GamePlay, as the main scene holds them.
-    private GamePlay 造游戏()
-    {
-        主场景.建枢纽();
-        Engine.Exceptions.Clear();
-        return GamePlay.Instance;
-    }
-
     /// The main scene: the hub, GamePlay, the title and the save.
     private 存档 造存档场景()
     {
