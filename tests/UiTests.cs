@@ -13,13 +13,6 @@ public class UiTests : GameTest
 {
     // ---- the scene (no scenes here: built as the main scene holds it) ----
 
-    /// The hub (层级) and GamePlay, as the main scene holds them.
-    static void 造游戏(Action<层级> 设置 = null)
-    {
-        层级 h = 主场景.建枢纽();
-        设置?.Invoke(h);
-    }
-
     static character 造英雄(character.职业 职业, int 等级)
     {
         var go = new GameObject("英雄");
@@ -206,11 +199,7 @@ public class UiTests : GameTest
     [Fact]
     public void 图鉴项悬停显示图鉴提示框_离开隐藏()
     {
-        var ui = new GameObject("图鉴UI");
-        ui.SetActive(false);
-        图鉴UI.instance = ui.AddComponent<图鉴UI>();
-        图鉴UI.instance.图鉴提示框 = new GameObject("图鉴提示框");
-        图鉴UI.instance.图鉴提示框.SetActive(false);
+        主场景.建造().控件.Click_图鉴();
         var 项 = new GameObject("图鉴_剑").AddComponent<图鉴base>();
         项.鼠标进入();
         Assert.True(图鉴UI.instance.图鉴提示框.activeSelf);
@@ -237,23 +226,21 @@ public class UiTests : GameTest
     [Fact]
     public void 拾取装备解锁装备和套装图鉴_重启后读回()
     {
-        造游戏();
-        new GameObject("仓库1").transform.SetParent(GamePlay.Instance.transform); // GamePlay's first child
-        GamePlay.Instance.当前选择仓库 = 1;
-        GamePlay.Instance.库存管理 = 造<背包管理>(b => 造<仓库格子>().transform.SetParent(b.背包容器));
-        图鉴管理器 图鉴 = 启动图鉴();
-        var 剑 = new GameObject("剑").AddComponent<EquipBase>();
-        剑.装备名字 = "旅者之剑";
-        剑.套装 = EquipBase.装备套装.魔术师;
+        主场景.建造();
+        Engine.Step();
+        EquipBase 盔 = UnityEngine.Object.Instantiate(UnityEngine.Object.FindObjectOfType<装备管理>(true).头盔.Find(e => e.装备名字 == "纵火者头盔"));
 
-        Assert.True(GamePlay.Instance.库存管理.尝试合并或存放物品(剑.gameObject));
-        Assert.True(图鉴.是否已解锁装备("旅者之剑"));
+        Assert.True(GamePlay.Instance.库存管理.尝试合并或存放物品(盔.gameObject));
+        Assert.True(图鉴管理器.Instance.是否已解锁装备("纵火者头盔"));
 
+        Application.Quit(); // the writes queued until the quit
+        Engine.Step();
         Engine.Reset(); // the next start
-        图鉴 = 启动图鉴();
-        Assert.True(图鉴.是否已解锁装备("旅者之剑"));
-        Assert.True(图鉴.是否已解锁套装("魔术师"));
-        Assert.False(图鉴.是否已解锁装备("别的剑"));
+        主场景.建造();
+        Engine.Step();
+        Assert.True(图鉴管理器.Instance.是否已解锁装备("纵火者头盔"));
+        Assert.True(图鉴管理器.Instance.是否已解锁套装("纵火者"));
+        Assert.False(图鉴管理器.Instance.是否已解锁装备("木剑"));
     }
 
     [Fact]
