@@ -7,13 +7,11 @@ public partial class FlowTests
 {
     // ---- recruiting ----
 
-    /// A recruit card of the market, its hero standing in it as 创建随机角色项 leaves one.
+    /// A copy of the market's recruit card, its hero standing in it as 创建随机角色项 leaves one.
     private 创建角色预制体 造招募卡(string 名字, int 价格)
     {
-        创建角色预制体 卡 = 造<创建角色预制体>(c => c.价格 = 价格);
-        for (int i = 0; i < 10; i++)
-            UI物体("子" + i).transform.SetParent(卡.transform);
-        卡.transform.GetChild(9).gameObject.SetActive(false);
+        创建角色预制体 卡 = UnityEngine.Object.Instantiate(层级.Instance.招募UI.GetComponent<招募>().容器.GetChild(0).GetComponent<创建角色预制体>());
+        卡.价格 = 价格;
         卡.角色 = 造英雄(名字, 卡.transform.GetChild(1)).gameObject;
         return 卡;
     }
@@ -104,8 +102,10 @@ public partial class FlowTests
 
     private 队伍管理项 造队伍项(character 角色)
     {
-        队伍管理项 项 = 造<队伍管理项>(c => { c.对应角色 = 角色; c.队伍管理 = 层级.Instance.队伍管理ui.GetComponent<队伍管理>(); });
-        项.警告文本.AddComponent<TextMeshProUGUI>();
+        队伍管理 队伍 = 层级.Instance.队伍管理ui.GetComponent<队伍管理>();
+        队伍管理项 项 = UnityEngine.Object.Instantiate(队伍.队伍管理项, 队伍.transform).GetComponent<队伍管理项>();
+        项.对应角色 = 角色;
+        项.队伍管理 = 队伍;
         return 项;
     }
 

@@ -270,9 +270,6 @@ public partial class FlowTests : GameTest
     public void 图鉴_有存档系统时解锁排队_退出时写盘()
     {
         造存档场景();
-        图鉴管理器.Instance = null;
-        new GameObject("图鉴管理器").AddComponent<图鉴管理器>();
-        Engine.Step();
         EquipBase 剑 = new GameObject("剑").AddComponent<EquipBase>();
         剑.装备名字 = "旅者之剑";
         图鉴解锁触发器.触发装备解锁(剑.gameObject);
