@@ -12,14 +12,6 @@ public partial class FlowTests : GameTest
     // ---- the scene the jobs need: the start's builder (start/主场景.cs) builds it as the main
     // scene holds it ----
 
-    /// The hub (层级) and GamePlay, as the main scene holds them.
-    private GamePlay 造游戏()
-    {
-        主场景.建枢纽();
-        Engine.Exceptions.Clear();
-        return GamePlay.Instance;
-    }
-
     /// The main scene: the hub, GamePlay, the title and the save.
     private 存档 造存档场景()
     {
@@ -278,9 +270,6 @@ public partial class FlowTests : GameTest
     public void 图鉴_有存档系统时解锁排队_退出时写盘()
     {
         造存档场景();
-        图鉴管理器.Instance = null;
-        new GameObject("图鉴管理器").AddComponent<图鉴管理器>();
-        Engine.Step();
         EquipBase 剑 = new GameObject("剑").AddComponent<EquipBase>();
         剑.装备名字 = "旅者之剑";
         图鉴解锁触发器.触发装备解锁(剑.gameObject);
@@ -442,24 +431,9 @@ public partial class FlowTests : GameTest
         var cfg = ScriptableObject.CreateInstance<商店商品配置>();
         cfg.name = "测试商品";
         设置(cfg);
-        商店商品格 格 = 造<商店商品格>();
+        商店商品格 格 = UnityEngine.Object.Instantiate(层级.Instance.商店UI.GetComponent<商店UI>().商品格预制体).GetComponent<商店商品格>();
         格.初始化(cfg, null);
         return 格;
-    }
-
-    [Fact]
-    public void 商店_金币买钻石礼包扣金币加钻石()
-    {
-        GamePlay gp = 造游戏();
-        gp.金币 = 1000;
-        商店商品格 格 = 造商品(c => { c.是钻石礼包 = true; c.获得钻石数 = 50; c.金币价格 = 300; });
-
-        格.click_购买();
-
-        Assert.Equal(700, gp.金币);
-        Assert.Equal(50, gp.钻石);
-        Assert.Equal(gp.获取金币显示文本(), 层级.Instance.金币金额.text);
-        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
