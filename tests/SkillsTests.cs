@@ -640,9 +640,12 @@ public class SkillsTests : GameTest
     {
         character 英雄 = 面板上的英雄(10);
         大角色属性框 面板 = 层级.Instance.单独角色属性框;
-        System.Array.Find(面板.技能栏.GetComponentsInChildren<学习图标>(), x => x.技能类型 == "被动技能").Click_学习技能();
-        面板.学习技能框.GetComponent<学习技能框>().Click_项目1();
-        Engine.Step();
+        if (英雄.被动技能 == null) // a better hero comes with its passive
+        {
+            System.Array.Find(面板.技能栏.GetComponentsInChildren<学习图标>(), x => x.技能类型 == "被动技能").Click_学习技能();
+            面板.学习技能框.GetComponent<学习技能框>().Click_项目1();
+            Engine.Step();
+        }
         英雄.最小物理伤害 = 英雄.最大物理伤害 = 100;
         英雄.被动技能.最小物理伤害 = 英雄.被动技能.最大物理伤害 = 50;
         英雄.被动技能.GetComponent<技能成长>().升级倍率 = 10;
