@@ -321,7 +321,7 @@ public static partial class 主场景
         // the map's set) in its drop tables (the battle screen's shows gear in the demo) and the
         // game's gear tables (the save reloads gear from them), the codex's entry, and the drop on
         // the ground with a material per quality.
-        Sprite 空图 = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        Sprite 空图 = 空白图();
         EquipBase 装备(string 名, EquipBase.装备类型 类型, Action<EquipBase> 设置)
         {
             EquipBase e = 放入库(new GameObject(名)).AddComponent<EquipBase>();
@@ -493,6 +493,22 @@ public static partial class 主场景
         填充(c, c.transform);
         设置?.Invoke(c);
         return c;
+    }
+
+    /// Missing art: a blank sprite.
+    static Sprite 空白图() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+
+    /// An item prefab of the scene's item table (物品管理), under the name the code and the save use.
+    static T 物品<T>(GamePlay gp, string 名, int 品质, Action<T> 设置 = null) where T : Goodsbase
+    {
+        T g = 放入库(new GameObject(名)).AddComponent<T>();
+        g.物品名字 = 名;
+        g.品质 = 品质;
+        g.数量 = 1;
+        g.图标 = 空白图();
+        设置?.Invoke(g);
+        gp.物品管理.物品表.Add(g);
+        return g;
     }
 
     static GameObject 放入库(GameObject go)

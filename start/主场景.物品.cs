@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -11,28 +10,16 @@ public static partial class 主场景
 {
     static partial void 建物品(层级 h, GamePlay gp, 存档 s)
     {
-        Sprite 空图 = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-        T 物品<T>(string 名, int 品质, Action<T> 设置 = null) where T : Goodsbase
-        {
-            T g = 放入库(new GameObject(名)).AddComponent<T>();
-            g.物品名字 = 名;
-            g.品质 = 品质;
-            g.数量 = 1;
-            g.图标 = 空图;
-            设置?.Invoke(g);
-            gp.物品管理.物品表.Add(g);
-            return g;
-        }
-        物品<Goodsbase>("铁矿", 1, g => g.价值 = 10);
+        物品<Goodsbase>(gp, "铁矿", 1, g => g.价值 = 10);
         // Gems of a few qualities, each name with its stat (its value follows its quality).
-        物品<镶嵌材料>("红宝石", 1, g => g.核心 = 镶嵌材料.核心属性.物理伤害);
-        物品<镶嵌材料>("蓝宝石", 3, g => g.核心 = 镶嵌材料.核心属性.魔法伤害);
-        物品<镶嵌材料>("黄宝石", 7, g => g.核心 = 镶嵌材料.核心属性.防御);
+        物品<镶嵌材料>(gp, "红宝石", 1, g => g.核心 = 镶嵌材料.核心属性.物理伤害);
+        物品<镶嵌材料>(gp, "蓝宝石", 3, g => g.核心 = 镶嵌材料.核心属性.魔法伤害);
+        物品<镶嵌材料>(gp, "黄宝石", 7, g => g.核心 = 镶嵌材料.核心属性.防御);
         // The forgetting scrolls: A the basic attack, B the battle skill, C the finisher, D the passive.
         for (int i = 0; i < 4; i++)
         {
             int 序号 = i;
-            物品<遗忘卷轴>("遗忘卷轴" + (char)('A' + i), 3, g => { g.遗忘序号 = 序号; g.价值 = 100; g.允许使用物品 = true; });
+            物品<遗忘卷轴>(gp, "遗忘卷轴" + (char)('A' + i), 3, g => { g.遗忘序号 = 序号; g.价值 = 100; g.允许使用物品 = true; });
         }
         // A skin for each class the demo keeps, of quality 3 to 7, in the recruit's skin pool of its
         // quality; its portrait follows the class's default ones (默认最大值), where 立绘序号 points.
@@ -43,14 +30,14 @@ public static partial class 主场景
             var 立绘表 = (List<GameObject>)typeof(角色表).GetField(职业 + "立绘表").GetValue(h.角色表);
             typeof(角色表).GetField(职业 + "默认最大值").SetValue(h.角色表, 立绘表.Count);
             立绘表.Add(角色(职业 + "1", 职业, 立绘表[0].GetComponent<character>().普攻));
-            皮肤base 皮肤 = 物品<皮肤base>("皮肤_" + 职业 + "1", 3 + i, k => { k.立绘序号 = 1; k.适配职业.Add(职业); k.允许使用物品 = true; });
+            皮肤base 皮肤 = 物品<皮肤base>(gp, "皮肤_" + 职业 + "1", 3 + i, k => { k.立绘序号 = 1; k.适配职业.Add(职业); k.允许使用物品 = true; });
             ((List<GameObject>)typeof(招募).GetField("皮肤池" + (3 + i)).GetValue(市场)).Add(皮肤.gameObject);
         }
         // A transmog for warriors: a look-only prefab laid over the hero; the transmog manager
         // lists it (the one the game starts before the scene, else the scene's).
         GameObject 外观 = 放入库(new GameObject("战争女神外观"));
         外观.AddComponent<SpriteRenderer>();
-        幻化base 幻化 = 物品<幻化base>("幻化_战争女神", 5, x =>
+        幻化base 幻化 = 物品<幻化base>(gp, "幻化_战争女神", 5, x =>
         {
             x.幻化ID = x.物品名字;
             x.幻化预制体 = 外观;

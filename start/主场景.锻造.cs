@@ -11,8 +11,6 @@ public static partial class 主场景
 {
     static partial void 建锻造(层级 h, GamePlay gp, 存档 s)
     {
-        Sprite 空图 = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-
         // The affixes: the first map's pool holds the positive ones as general weapon affixes and
         // one negative.
         GameObject 词条(string 名, bool 正面)
@@ -31,19 +29,14 @@ public static partial class 主场景
 
         // The forge materials, each kind the forge asks for; the adding ones draw from the pools of
         // the shipped config, the lock and the cleaner name an affix on the gear.
-        void 材料(string 名, 锻造材料base.锻造材料类型 类型, int 品质, bool 指定词条 = false)
-        {
-            锻造材料base m = 放入库(new GameObject(名)).AddComponent<锻造材料base>();
-            m.物品名字 = 名;
-            m.主描述 = 名 + "描述";
-            m.锻造类型 = 类型;
-            m.品质 = 品质;
-            m.数量 = 1;
-            m.图标 = 空图;
-            m.是否指定词条 = 指定词条;
-            m.指定基础词条 = false;
-            gp.物品管理.物品表.Add(m);
-        }
+        void 材料(string 名, 锻造材料base.锻造材料类型 类型, int 品质, bool 指定词条 = false) =>
+            物品<锻造材料base>(gp, 名, 品质, m =>
+            {
+                m.主描述 = 名 + "描述";
+                m.锻造类型 = 类型;
+                m.是否指定词条 = 指定词条;
+                m.指定基础词条 = false;
+            });
         材料("锻造_极品磨刀石", 锻造材料base.锻造材料类型.增加物理词条, 5);
         材料("锻造_极品魔法水晶", 锻造材料base.锻造材料类型.增加魔法词条, 5);
         材料("锻造_极品光明石", 锻造材料base.锻造材料类型.增加辅助词条, 5);
@@ -106,7 +99,7 @@ public static partial class 主场景
             赐福base b = go.AddComponent<赐福base>();
             b.赐福 = 种类;
             b.数值 = 数值;
-            b.背景图 = 空图;
+            b.背景图 = 空白图();
             return go;
         }
         挂<赐福抽卡面板>(店.赐福面板, p =>

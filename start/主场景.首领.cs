@@ -101,29 +101,17 @@ public static partial class 主场景
 
         // Eden: its manager with the experience books, and the king's chest (GamePlay's), each an
         // item of the item table, which the save reloads them from.
-        Sprite 空图 = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-        T 物品<T>(string 名, int 品质) where T : Goodsbase
-        {
-            T 已有 = gp.物品管理.物品表.Find(x => x.物品名字 == 名) as T;
-            if (已有 != null) return 已有;
-            T 件 = 放入库(new GameObject(名)).AddComponent<T>();
-            件.物品名字 = 名;
-            件.图标 = 空图;
-            件.品质 = 品质;
-            件.数量 = 1;
-            件.允许使用物品 = 件.允许使用全部 = 件.是消耗品 = true;
-            gp.物品管理.物品表.Add(件);
-            return 件;
-        }
+        T 消耗品<T>(string 名, int 品质) where T : Goodsbase =>
+            物品<T>(gp, 名, 品质, 件 => 件.允许使用物品 = 件.允许使用全部 = 件.是消耗品 = true);
         造<伊甸园管理>(m =>
         {
-            m.低级经验书预制体 = 物品<经验书>("低级经验书", 3).gameObject;
-            m.中级经验书预制体 = 物品<经验书>("中级经验书", 4).gameObject;
-            经验书 高级 = 物品<经验书>("高级经验书", 5);
+            m.低级经验书预制体 = 消耗品<经验书>("低级经验书", 3).gameObject;
+            m.中级经验书预制体 = 消耗品<经验书>("中级经验书", 4).gameObject;
+            经验书 高级 = 消耗品<经验书>("高级经验书", 5);
             高级.最大提升等级数 = 30;
             m.高级经验书预制体 = 高级.gameObject;
         });
-        宝箱base 宝箱 = 物品<宝箱base>("王者宝箱", 7);
+        宝箱base 宝箱 = 消耗品<宝箱base>("王者宝箱", 7);
         宝箱.等级 = 300;
         gp.王者宝箱 = 宝箱.gameObject;
     }
