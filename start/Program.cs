@@ -118,11 +118,7 @@ public static class 启动
             }
         }
         catch (FormatException e) { return e.Message; }
-        catch (Exception e)
-        {
-            Engine.Exceptions.Add(e);
-            return e.GetType().Name + ": " + e.Message;
-        }
+        catch (Exception e) { return 报错(e); }
         return null;
     }
 
@@ -138,11 +134,7 @@ public static class 启动
             .Where(g => g.name == 名 || g.GetComponents<Component>().Any(c => c.GetType().Name == 名)).Skip(序).FirstOrDefault();
         if (物体 == null) return "no live object " + 名;
         try { UnityEngine.EventSystems.EventSystem.current.Click(物体); }
-        catch (Exception e)
-        {
-            Engine.Exceptions.Add(e);
-            return e.GetType().Name + ": " + e.Message;
-        }
+        catch (Exception e) { return 报错(e); }
         return null;
     }
 
@@ -175,11 +167,14 @@ public static class 启动
                 : Convert.ChangeType(参数[i], pt, System.Globalization.CultureInfo.InvariantCulture);
         }
         try { 方法.Invoke(组件, 实参); }
-        catch (TargetInvocationException e)
-        {
-            Engine.Exceptions.Add(e.InnerException);
-            return e.InnerException.GetType().Name + ": " + e.InnerException.Message;
-        }
+        catch (TargetInvocationException e) { return 报错(e.InnerException); }
         return null;
+    }
+
+    /// What a script threw on a line: kept with the frame loop's exceptions, and its `?` text.
+    static string 报错(Exception e)
+    {
+        Engine.Exceptions.Add(e);
+        return e.GetType().Name + ": " + e.Message;
     }
 }
