@@ -88,8 +88,9 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines(false);
             Broadcast("LateUpdate");
-            ResumeCoroutines(true);
+            // What was destroyed this frame is gone before the end-of-frame coroutines resume.
             RunDestroyQueue();
+            ResumeCoroutines(true);
             SceneManager.RunPendingLoads();
             if (quitRequested) Quit();
             if (--compactCountdown <= 0) Compact();
