@@ -170,7 +170,8 @@ public partial class FlowTests
         乙.品质 = 3;
         造队伍面板();
         Engine.Step();
-        队伍管理项 项 = System.Array.Find(层级.Instance.队伍管理ui.GetComponent<队伍管理>().容器.GetComponentsInChildren<队伍管理项>(), x => x.对应角色 == 乙);
+        Transform 容器 = 层级.Instance.队伍管理ui.GetComponent<队伍管理>().容器;
+        队伍管理项 项 = System.Array.Find(容器.GetComponentsInChildren<队伍管理项>(), x => x.对应角色 == 乙);
 
         项.Click_解雇();
         Transform 提示 = 层级.Instance.解雇提示框.transform;
@@ -183,6 +184,9 @@ public partial class FlowTests
         Assert.Equal(560, GamePlay.Instance.资源.灵魂石);
         Assert.True(乙 == null);
         Assert.False(提示.gameObject.activeSelf);
+        // The open list, refreshed at the end of that frame, drops his entry by the next.
+        Engine.Step();
+        Assert.DoesNotContain(容器.GetComponentsInChildren<队伍管理项>(), x => ReferenceEquals(x.对应角色, 乙));
     }
 
     // ---- quests (the guide's task chain) ----
