@@ -4,7 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// The team's and the hero panel's pieces of the main scene: the headhunter's hint, the dismiss box,
-/// the skill comparison tooltip, the learn-skill box, the class change and the cheat panel.
+/// the skill comparison tooltip, the learn-skill box, the class change, the rebirth and the
+/// cheat panel.
 public static partial class 主场景
 {
     static partial void 建队伍(层级 h, GamePlay gp, 存档 s)
@@ -78,6 +79,22 @@ public static partial class 主场景
         选择.背包 = s.bb;
         选项(选择.技能层级1, 选择.技能层级2, 选择.技能层级3);
         转职.选择立绘UI = 立绘;
+        // The rebirth (转职UI in its rebirth mode): the hero panel's button, shown from the rebirth
+        // level; the rebirth list under the class change, a class item each (its 图标, 职业名 and 选择
+        // button), the confirm box in it with its text and buttons; the picker stays where it is.
+        框.转生按钮.AddComponent<Button>();
+        框.转生界面控制器 = 转职;
+        框.转生界面UI = 转职.转生界面UI;
+        转职.转生界面UI.transform.SetParent(转职.transform, false);
+        转职.转生职业容器.SetParent(转职.转生界面UI.transform, false);
+        转职.转生职业项预制体 = 放入库(UI物体("转生职业项"));
+        子(转职.转生职业项预制体, "图标").AddComponent<Image>();
+        文本(转职.转生职业项预制体.transform, "职业名");
+        子(转职.转生职业项预制体, "选择").AddComponent<Button>();
+        转职.提示确认转生.transform.SetParent(转职.转生界面UI.transform, false);
+        foreach (Component 件 in new Component[] { 转职.确认转生文本, 转职.确认转生按钮, 转职.取消转生按钮 })
+            件.transform.SetParent(转职.提示确认转生.transform, false);
+        转职.转生立绘宿主UI = h.转职UI;
         // The cheat panel, closed: GamePlay opens it only in the cheat build (作弊版).
         金手指 金 = 挂<金手指>(gp.金手指, g => { g.材料管理 = 转职.管理; g.转职UI = 转职; g.资源ui = gp.资源; });
         待激活.Remove(金.gameObject);
