@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// The team's and the hero panel's pieces of the main scene: the headhunter's hint, the dismiss box,
-/// the skill comparison tooltip, the learn-skill box, the class change, the rebirth and the
-/// cheat panel.
+/// the skill comparison tooltip, the learn-skill box, the class change, the rebirth, the rename box
+/// and the cheat panel.
 public static partial class 主场景
 {
     static partial void 建队伍(层级 h, GamePlay gp, 存档 s)
@@ -95,6 +95,12 @@ public static partial class 主场景
         foreach (Component 件 in new Component[] { 转职.确认转生文本, 转职.确认转生按钮, 转职.取消转生按钮 })
             件.transform.SetParent(转职.提示确认转生.transform, false);
         转职.转生立绘宿主UI = h.转职UI;
+        // The rename box (closed), under the hero panel: the name's input field.
+        改名框 改名 = 框.改名框.AddComponent<改名框>();
+        改名.输入框 = 子(框.改名框, "改名输入框").AddComponent<TMP_InputField>();
+        改名.角色框 = 框;
+        框.改名框.transform.SetParent(框.transform, false);
+        框.改名框.SetActive(false);
         // The cheat panel, closed: GamePlay opens it only in the cheat build (作弊版).
         金手指 金 = 挂<金手指>(gp.金手指, g => { g.材料管理 = 转职.管理; g.转职UI = 转职; g.资源ui = gp.资源; });
         待激活.Remove(金.gameObject);
