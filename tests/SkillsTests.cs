@@ -663,6 +663,57 @@ public class SkillsTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // ---- the hero panel's rename and rebirth ----
+
+    [Fact]
+    public void 改名_没有改名卡不开_有卡改名用掉卡并存档()
+    {
+        character 英雄 = 面板上的英雄(1);
+        大角色属性框 面板 = 层级.Instance.单独角色属性框;
+        面板.Click_改名();
+        Assert.False(面板.改名框.activeSelf);
+
+        GamePlay.Instance.资源.改名卡 = 1;
+        面板.Click_改名();
+        改名框 框 = 面板.改名框.GetComponent<改名框>();
+        框.输入框.text = "新名字";
+        框.确定();
+        Engine.Step();
+
+        Assert.Equal("新名字", 英雄.Cname);
+        Assert.Equal(0, GamePlay.Instance.资源.改名卡);
+        Assert.False(框.gameObject.activeSelf);
+        Assert.Contains(ES3.Load<存档类>("Save0").玩家区, x => x.Cname == "新名字");
+    }
+
+    [Fact]
+    public void 转生_五千级重生为一级战士_品质升一_低一级不给转生()
+    {
+        character 英雄 = 面板上的英雄(4999);
+        大角色属性框 面板 = 层级.Instance.单独角色属性框;
+        转职UI 转职 = 层级.Instance.转职UI.GetComponent<转职UI>();
+        面板.Click_转生按钮();
+        Assert.False(面板.转生按钮.activeSelf);
+        Assert.False(转职.gameObject.activeSelf);
+
+        英雄.level = 5000;
+        int 品质 = 英雄.品质;
+        面板.刷新();
+        UnityEngine.EventSystems.EventSystem.current.Click(面板.转生按钮);
+        UnityEngine.EventSystems.EventSystem.current.Click(转职.转生职业容器.Find("转生职业项_战士/选择").gameObject);
+        UnityEngine.EventSystems.EventSystem.current.Click(转职.确认转生按钮.gameObject);
+        选择角色立绘 选择 = 转职.选择立绘UI.GetComponent<选择角色立绘>();
+        for (int i = 0; i < 3; i++) 选择.选择立绘1(); // the portrait, the basic attack, the combat skill
+        Engine.Step();
+
+        character 新 = 面板.对应角色;
+        Assert.True(英雄 == null);
+        Assert.Equal(character.职业.战士, 新.角色职业);
+        Assert.Equal((1, 1, 品质 + 1), (新.level, 新.转生次数, 新.品质));
+        Assert.Equal("战士_普攻1", 新.普攻.技能名);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     [Fact]
     public void 雷霆铠甲_生效期间重放刷新加成与时长_到时撤回()
     {
