@@ -4,8 +4,9 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// The items' pieces of the main scene: the item prefabs of the table that the save reloads items
-/// from (a stack, gems, the forgetting scrolls, the skins, a transmog), the bag's use menu and its
-/// cells' selection frame, and the confirm panels of the scrolls, skins and transmog.
+/// from (a stack, gems, the forgetting scrolls, the skins, a transmog, the legendary chests), the
+/// bag's use menu and its cells' selection frame, and the confirm panels of the scrolls, skins and
+/// transmog.
 public static partial class 主场景
 {
     static partial void 建物品(层级 h, GamePlay gp, 存档 s)
@@ -46,7 +47,15 @@ public static partial class 主场景
             x.允许使用物品 = true;
         });
         (幻化管理器.Instance != null ? 幻化管理器.Instance : 造<幻化管理器>()).幻化物品列表.Add(幻化);
-
+        // The legendary bosses' other chests (GamePlay's; the king's is in 主场景.首领.cs), of the
+        // king's quality, items of the item table, which the save reloads them from: 污秽 (difficulty
+        // 6) at the level its description names (400; its gear 400 to 500), 勇者 at the chest's own
+        // default level (100).
+        宝箱base 宝箱(string 名) => 物品<宝箱base>(gp, 名, 7, x => x.允许使用物品 = x.允许使用全部 = x.是消耗品 = true);
+        宝箱base 污秽 = 宝箱("污秽宝箱");
+        污秽.等级 = 400;
+        gp.污秽宝箱 = 污秽.gameObject;
+        gp.勇者宝箱 = 宝箱("勇者宝箱").gameObject;
         // The bag's use menu, closed until a cell is clicked, with its buttons.
         GameObject 菜单 = s.bb.使用物品菜单;
         菜单.SetActive(false);

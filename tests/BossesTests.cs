@@ -142,7 +142,7 @@ public class BossesTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void 极境大肌霸龙复活一次_再被击倒后解锁下一个BOSS()
+    public void 极境大肌霸龙复活一次_再被击倒后解锁下一个BOSS_污秽宝箱入包()
     {
         存档类 存档 = 存档槽();
         传奇BOSS_龙 龙 = 极境龙();
@@ -165,6 +165,7 @@ public class BossesTests : GameTest, IDisposable
         Assert.Equal(1, 龙._极境已复活次数);
         Assert.True(存档.传奇BOSS_悲伤小丑已解锁);
         Assert.True(传奇BOSSUI.悲伤小丑已解锁());
+        Assert.Equal(1, GamePlay.Instance.库存管理.获取物品数量("污秽宝箱")); // difficulty 6's chest, in the bag
     }
 
     [Fact]
