@@ -5,8 +5,8 @@ using UnityEngine.UI;
 
 /// The items' pieces of the main scene: the item prefabs of the table that the save reloads items
 /// from (a stack, gems, the forgetting scrolls, the skins, a transmog, the legendary chests), the
-/// bag's use menu and its cells' selection frame, and the confirm panels of the scrolls, skins and
-/// transmog.
+/// use-count popup, the bag's use menu and its cells' selection frame, and the
+/// confirm panels of the scrolls, skins and transmog.
 public static partial class 主场景
 {
     static partial void 建物品(层级 h, GamePlay gp, 存档 s)
@@ -56,6 +56,15 @@ public static partial class 主场景
         污秽.等级 = 400;
         gp.污秽宝箱 = 污秽.gameObject;
         gp.勇者宝箱 = 宝箱("勇者宝箱").gameObject;
+        // The use-count popup of the chests and experience books, closed until an item asks for a
+        // count: 0 its text, 数量Slider (the count, its 标题 the count's text), the 是 and 否 buttons.
+        GameObject 数量弹窗 = 子(h.gameObject, "确认使用物品数量UI");
+        数量弹窗.SetActive(false);
+        文本(数量弹窗.transform, "描述");
+        文本(子(数量弹窗, "数量Slider").AddComponent<Slider>().transform, "标题");
+        子(数量弹窗, "是").AddComponent<Button>();
+        子(数量弹窗, "否").AddComponent<Button>();
+        数量弹窗.AddComponent<确认使用物品数量UI>();
         // The bag's use menu, closed until a cell is clicked, with its buttons.
         GameObject 菜单 = s.bb.使用物品菜单;
         菜单.SetActive(false);
