@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 /// The items' pieces of the main scene: the item prefabs of the table that the save reloads items
 /// from (a stack, gems, the forgetting scrolls, the skins, a transmog, the legendary chests), the
-/// use-count popup, the bag's use menu and its cells' selection frame, and the
+/// use-count popup, the item tooltip, the bag's use menu and its cells' selection frame, and the
 /// confirm panels of the scrolls, skins and transmog.
 public static partial class 主场景
 {
@@ -65,6 +65,18 @@ public static partial class 主场景
         子(数量弹窗, "是").AddComponent<Button>();
         子(数量弹窗, "否").AddComponent<Button>();
         数量弹窗.AddComponent<确认使用物品数量UI>();
+        // The item tooltip (gems, materials, a bag item), a UI object closed until an item is
+        // hovered: 0 the icon, 1 the name, 2 the description, 3 the value (in its first child),
+        // 4 the quality.
+        GameObject 物品提示 = h.物品提示.gameObject;
+        物品提示.SetActive(false);
+        h.物品提示 = 物品提示.AddComponent<RectTransform>();
+        子(物品提示, "图标").AddComponent<Image>();
+        文本(h.物品提示, "名字");
+        文本(h.物品提示, "描述");
+        文本(子(物品提示, "价值").transform, "数值");
+        文本(h.物品提示, "品质");
+
         // The bag's use menu, closed until a cell is clicked, with its buttons.
         GameObject 菜单 = s.bb.使用物品菜单;
         菜单.SetActive(false);
