@@ -5,7 +5,8 @@ using UnityEngine.UI;
 
 /// The flow part's pieces of the main scene: the map panel's nodes and its training dummy with the
 /// damage panel, the adventure's challenges and level-up popup, the save slot cards, the exit
-/// dialog, the speed button's text, the DPS rows, the DLC claim button and the mode panel.
+/// dialog, the speed button's text, the DPS rows, the boss's health bar, the DLC claim button and
+/// the mode panel.
 public static partial class 主场景
 {
     static partial void 建流程(层级 h, GamePlay gp, 存档 s)
@@ -98,6 +99,14 @@ public static partial class 主场景
             文本(行, "伤害");
         }
         gp.dpsUI.SetActive(false);
+
+        // The boss's health bar, hidden until a boss comes (Monster shows it): its fill, its
+        // health text and the boss's name.
+        血条 条 = gp.血条.AddComponent<血条>();
+        条.图片 = 子(gp.血条, "填充").AddComponent<Image>();
+        条.生命数字 = 文本(gp.血条.transform, "BOSS生命");
+        条.名字 = 文本(gp.血条.transform, "BOSS名字");
+        gp.血条.SetActive(false);
 
         // The supporter pack's claim button, in the settings panel, with its status text.
         GameObject 领取 = 子(h.设置UI, "DLC奖励领取");

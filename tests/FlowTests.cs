@@ -200,6 +200,16 @@ public partial class FlowTests : GameTest
         Assert.False(面板.面板根.activeSelf);
     }
 
+    [Fact]
+    public void 首领血条_树王出场显示名字与掉血()
+    {
+        string 屏幕 = 开局(新游戏 + "开始冒险.Click_开始冒险\nwait 40\n" + string.Concat(System.Linq.Enumerable.Repeat("wait 1\n", 50)));
+        Assert.Matches(@"BOSS名字: \S", 屏幕);
+        var 血 = System.Text.RegularExpressions.Regex.Matches(屏幕, @"BOSS生命: ([\d,]+)/");
+        Assert.True(血.Count >= 2);
+        Assert.True(long.Parse(血[血.Count - 1].Groups[1].Value.Replace(",", "")) < long.Parse(血[0].Groups[1].Value.Replace(",", "")));
+    }
+
     // ---- settings ----
 
     [Fact]
