@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// The flow part's pieces of the main scene: the map panel's nodes and its training dummy with the
 /// damage panel, the adventure's challenges and level-up popup, the save slot cards, the exit
 /// dialog, the speed button's text, the DPS rows, the boss's health bar, the DLC claim button and
-/// the mode panel.
+/// the mode panel's leisure bonus.
 public static partial class 主场景
 {
     static partial void 建流程(层级 h, GamePlay gp, 存档 s)
@@ -126,7 +126,10 @@ public static partial class 主场景
             typeof(装备掉率配置).GetField("DLC_" + 名).SetValue(gp.掉率配置, 装备.gameObject);
         }
 
-        // The mode panel opens only for a new save (存档.新建存档 → 初始化并检查一次).
+        // The mode panel opens only for a new save (存档.新建存档 → 初始化并检查一次); leisure mode
+        // grants its bonus once, before the floor of 100,000 gold and diamonds that both modes get.
         s.新建存档模式选择面板.面板根.SetActive(false);
+        s.新建存档模式选择面板.旧补偿面板.补偿金币 = 200000;
+        s.新建存档模式选择面板.旧补偿面板.补偿钻石 = 200000;
     }
 }

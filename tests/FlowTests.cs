@@ -181,7 +181,7 @@ public partial class FlowTests : GameTest
     }
 
     [Fact]
-    public void 模式选择_只在新存档出现_休闲模式发一次金币()
+    public void 模式选择_只在新存档出现_休闲模式发一次补偿()
     {
         存档 s = 造存档场景();
         模式选择面板 面板 = s.新建存档模式选择面板;
@@ -193,7 +193,8 @@ public partial class FlowTests : GameTest
         Assert.True(面板.面板根.activeSelf);
 
         面板.选择休闲模式();
-        Assert.Equal(100000, GamePlay.Instance.金币);
+        Assert.Equal(200000, GamePlay.Instance.金币);   // the bonus, above the floor both modes get
+        Assert.Equal(200000, GamePlay.Instance.钻石);
         GamePlay.Instance.金币 = 5;
         面板.选择休闲模式();
         Assert.Equal(5, GamePlay.Instance.金币);
