@@ -5,8 +5,8 @@ using UnityEngine.UI;
 
 /// The flow part's pieces of the main scene: the map panel's nodes and its training dummy with the
 /// damage panel, the adventure's challenges and level-up popup, the save slot cards, the exit
-/// dialog, the speed button's text, the DPS rows, the boss's health bar, the DLC claim button and
-/// the mode panel's leisure bonus.
+/// dialog, the speed button's text, the DPS rows, the boss's health bar, the DLC claim button with
+/// the DLC detector, the mode panel's leisure bonus.
 public static partial class 主场景
 {
     static partial void 建流程(层级 h, GamePlay gp, 存档 s)
@@ -115,6 +115,8 @@ public static partial class 主场景
         DLC奖励领取按钮 领取按钮 = 领取.AddComponent<DLC奖励领取按钮>();
         领取按钮.DLCAppId = 增强SteamDLC检测器.支持者包DLCAppId;
         领取按钮.DLC诊断文本 = 文本(领取.transform, "DLC状态");
+        // The DLC detector that the claim asks (its Awake sets Instance).
+        造<增强SteamDLC检测器>();
         // The pack's gear in the drop config's DLC fields and the game's gear tables (blank).
         装备管理 装备表 = UnityEngine.Object.FindObjectOfType<装备管理>(true);
         foreach (var (名, 表) in new[] { ("探险者头盔", 装备表.头盔), ("探险者衣服", 装备表.衣服), ("探险者裤子", 装备表.裤子), ("探险者手套", 装备表.护手),

@@ -176,6 +176,7 @@ public partial class FlowTests : GameTest
         开局(新游戏 + "控件.Click_设置\nDLC奖励领取按钮.点击领取\nwait 16\n");
         DLC奖励领取按钮 按钮 = 层级.Instance.设置UI.GetComponentInChildren<DLC奖励领取按钮>();
         Assert.True(按钮.gameObject.activeSelf);
+        Assert.Contains("最终判定=False", 按钮.DLC诊断文本.text);   // the scene's detector answered: not owned
         Assert.False(ES3.Load<存档类>("Save0").已领取支持者包);
         Assert.DoesNotContain("DLC奖励_" + 增强SteamDLC检测器.支持者包DLCAppId, ES3.Load<存档类>("Save0").补偿已领取ID);
     }
