@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// The flow part's pieces of the main scene: the map panel's nodes and its training dummy with the
 /// damage panel, the adventure's challenges and level-up popup, the save slot cards, the exit
 /// dialog, the speed button's text, the DPS rows, the boss's health bar, the DLC claim button with
-/// the DLC detector, the mode panel's leisure bonus.
+/// the DLC detector, the mode panel's leisure bonus and the wishlist sign.
 public static partial class 主场景
 {
     static partial void 建流程(层级 h, GamePlay gp, 存档 s)
@@ -133,5 +133,13 @@ public static partial class 主场景
         s.新建存档模式选择面板.面板根.SetActive(false);
         s.新建存档模式选择面板.旧补偿面板.补偿金币 = 200000;
         s.新建存档模式选择面板.旧补偿面板.补偿钻石 = 200000;
+
+        // The wishlist sign on its anchor in the hub, on the battle screen (the claim is the loaded
+        // save's, so the sign refreshes as a game opens): the sign, and its button, hidden once claimed.
+        h.木牌锚点.transform.SetParent(h.战斗画面.transform, false);
+        奖励木牌 木牌 = 挂<奖励木牌>(h.木牌锚点);
+        木牌.木牌.transform.SetParent(h.木牌锚点.transform, false);
+        木牌.按钮.transform.SetParent(木牌.木牌.transform, false);
+        木牌.按钮.AddComponent<Button>().onClick.AddListener(木牌.Click_点击木牌);
     }
 }

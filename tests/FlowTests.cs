@@ -212,6 +212,17 @@ public partial class FlowTests : GameTest
         Assert.True(long.Parse(血[血.Count - 1].Groups[1].Value.Replace(",", "")) < long.Parse(血[0].Groups[1].Value.Replace(",", "")));
     }
 
+    [Fact]
+    public void 愿望单木牌_点一次得一千金币_重启后仍已领取()
+    {
+        开局(新游戏 + "click 按钮\n奖励木牌.Click_点击木牌\n");
+        Assert.Equal(1000, GamePlay.Instance.金币);
+
+        string 屏幕 = 开局("标题画面.Click_开始游戏\n存档.Click_存档0\nwait 2\nclick 按钮\n");
+        Assert.Contains("? no live object 按钮", 屏幕);      // the loaded save's claim hides the button
+        Assert.Equal(1000, GamePlay.Instance.金币);
+    }
+
     // ---- settings ----
 
     [Fact]
