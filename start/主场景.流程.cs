@@ -5,7 +5,8 @@ using UnityEngine.UI;
 
 /// The flow part's pieces of the main scene: the map panel's nodes and its training dummy with the
 /// damage panel, the adventure's challenges and level-up popup, the save slot cards, the exit
-/// dialog, the speed button's text, the DPS rows, the DLC claim button and the mode panel.
+/// dialog, the speed button's text, the DPS rows, the boss's health bar, the DLC claim button with
+/// the DLC detector, the mode panel's leisure bonus and the wishlist sign.
 public static partial class 主场景
 {
     static partial void 建流程(层级 h, GamePlay gp, 存档 s)
@@ -99,6 +100,14 @@ public static partial class 主场景
         }
         gp.dpsUI.SetActive(false);
 
+        // The boss's health bar, hidden until a boss comes (Monster shows it): its fill, its
+        // health text and the boss's name.
+        血条 条 = gp.血条.AddComponent<血条>();
+        条.图片 = 子(gp.血条, "填充").AddComponent<Image>();
+        条.生命数字 = 文本(gp.血条.transform, "BOSS生命");
+        条.名字 = 文本(gp.血条.transform, "BOSS名字");
+        gp.血条.SetActive(false);
+
         // The supporter pack's claim button, in the settings panel, with its status text.
         GameObject 领取 = 子(h.设置UI, "DLC奖励领取");
         领取.AddComponent<Image>();
@@ -106,6 +115,8 @@ public static partial class 主场景
         DLC奖励领取按钮 领取按钮 = 领取.AddComponent<DLC奖励领取按钮>();
         领取按钮.DLCAppId = 增强SteamDLC检测器.支持者包DLCAppId;
         领取按钮.DLC诊断文本 = 文本(领取.transform, "DLC状态");
+        // The DLC detector that the claim asks (its Awake sets Instance).
+        造<增强SteamDLC检测器>();
         // The pack's gear in the drop config's DLC fields and the game's gear tables (blank).
         装备管理 装备表 = UnityEngine.Object.FindObjectOfType<装备管理>(true);
         foreach (var (名, 表) in new[] { ("探险者头盔", 装备表.头盔), ("探险者衣服", 装备表.衣服), ("探险者裤子", 装备表.裤子), ("探险者手套", 装备表.护手),
@@ -117,7 +128,18 @@ public static partial class 主场景
             typeof(装备掉率配置).GetField("DLC_" + 名).SetValue(gp.掉率配置, 装备.gameObject);
         }
 
-        // The mode panel opens only for a new save (存档.新建存档 → 初始化并检查一次).
+        // The mode panel opens only for a new save (存档.新建存档 → 初始化并检查一次); leisure mode
+        // grants its bonus once, before the floor of 100,000 gold and diamonds that both modes get.
         s.新建存档模式选择面板.面板根.SetActive(false);
+        s.新建存档模式选择面板.旧补偿面板.补偿金币 = 200000;
+        s.新建存档模式选择面板.旧补偿面板.补偿钻石 = 200000;
+
+        // The wishlist sign on its anchor in the hub, on the battle screen (the claim is the loaded
+        // save's, so the sign refreshes as a game opens): the sign, and its button, hidden once claimed.
+        h.木牌锚点.transform.SetParent(h.战斗画面.transform, false);
+        奖励木牌 木牌 = 挂<奖励木牌>(h.木牌锚点);
+        木牌.木牌.transform.SetParent(h.木牌锚点.transform, false);
+        木牌.按钮.transform.SetParent(木牌.木牌.transform, false);
+        木牌.按钮.AddComponent<Button>().onClick.AddListener(木牌.Click_点击木牌);
     }
 }

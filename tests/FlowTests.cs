@@ -176,12 +176,13 @@ public partial class FlowTests : GameTest
         开局(新游戏 + "控件.Click_设置\nDLC奖励领取按钮.点击领取\nwait 16\n");
         DLC奖励领取按钮 按钮 = 层级.Instance.设置UI.GetComponentInChildren<DLC奖励领取按钮>();
         Assert.True(按钮.gameObject.activeSelf);
+        Assert.Contains("最终判定=False", 按钮.DLC诊断文本.text);   // the scene's detector answered: not owned
         Assert.False(ES3.Load<存档类>("Save0").已领取支持者包);
         Assert.DoesNotContain("DLC奖励_" + 增强SteamDLC检测器.支持者包DLCAppId, ES3.Load<存档类>("Save0").补偿已领取ID);
     }
 
     [Fact]
-    public void 模式选择_只在新存档出现_休闲模式发一次金币()
+    public void 模式选择_只在新存档出现_休闲模式发一次补偿()
     {
         存档 s = 造存档场景();
         模式选择面板 面板 = s.新建存档模式选择面板;
@@ -193,11 +194,33 @@ public partial class FlowTests : GameTest
         Assert.True(面板.面板根.activeSelf);
 
         面板.选择休闲模式();
-        Assert.Equal(100000, GamePlay.Instance.金币);
+        Assert.Equal(200000, GamePlay.Instance.金币);   // the bonus, above the floor both modes get
+        Assert.Equal(200000, GamePlay.Instance.钻石);
         GamePlay.Instance.金币 = 5;
         面板.选择休闲模式();
         Assert.Equal(5, GamePlay.Instance.金币);
         Assert.False(面板.面板根.activeSelf);
+    }
+
+    [Fact]
+    public void 首领血条_树王出场显示名字与掉血()
+    {
+        string 屏幕 = 开局(新游戏 + "开始冒险.Click_开始冒险\nwait 40\n" + string.Concat(System.Linq.Enumerable.Repeat("wait 1\n", 50)));
+        Assert.Matches(@"BOSS名字: \S", 屏幕);
+        var 血 = System.Text.RegularExpressions.Regex.Matches(屏幕, @"BOSS生命: ([\d,]+)/");
+        Assert.True(血.Count >= 2);
+        Assert.True(long.Parse(血[血.Count - 1].Groups[1].Value.Replace(",", "")) < long.Parse(血[0].Groups[1].Value.Replace(",", "")));
+    }
+
+    [Fact]
+    public void 愿望单木牌_点一次得一千金币_重启后仍已领取()
+    {
+        开局(新游戏 + "click 按钮\n奖励木牌.Click_点击木牌\n");
+        Assert.Equal(1000, GamePlay.Instance.金币);
+
+        string 屏幕 = 开局("标题画面.Click_开始游戏\n存档.Click_存档0\nwait 2\nclick 按钮\n");
+        Assert.Contains("? no live object 按钮", 屏幕);      // the loaded save's claim hides the button
+        Assert.Equal(1000, GamePlay.Instance.金币);
     }
 
     // ---- settings ----
