@@ -58,7 +58,7 @@ public static partial class 主场景
         }
         m.建筑选择面板 = 面板<建筑选择UI>(主体, "建筑选择面板", 选 => 选.建筑项模板 = 卡片("建筑项"));
         m.植物选择面板 = 面板<植物选择UI>(主体, "植物选择面板", 选 => 选.植物项模板 = 卡片("植物项"));
-        m.建筑管理面板 = 面板<建筑信息>(主体, "建筑管理面板");
+        m.建筑管理面板 = 面板<建筑信息>(主体, "建筑管理面板", 建筑信息面板);
         m.兑换面板 = 面板<兑换面板UI>(主体, "兑换面板");
         // Each other unset reference of the manager: an object under it.
         填充(m, 主体.transform);
@@ -84,6 +84,12 @@ public static partial class 主场景
             ID = "Gym", 名称 = "训练场", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.物理攻击,
             修建金币 = 800, 修建木材数量 = 20, 升级金币 = 1600, 升级木材数量 = 40
         });
+        // The expedition tent: its output is the chosen expedition's (建筑信息's 远征容器).
+        m.建筑配置列表.Add(new 建筑配置
+        {
+            ID = "Tent", 名称 = "远征营帐", 类型 = 建筑类型枚举.产出, 产出间隔时间 = 1,
+            修建金币 = 800, 修建木材数量 = 20, 升级金币 = 1000, 升级木材数量 = 20
+        });
         m.建筑配置列表.Add(new 建筑配置
         {
             ID = "Kennel", 名称 = "宠物屋", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.宠物数量,
@@ -107,6 +113,38 @@ public static partial class 主场景
         包.家园物品项预制体 = 预制<Image>("家园物品项").gameObject;
         填充(包, 包.出售操作区.transform);
         主体.AddComponent<养殖管理器>();
+    }
+
+    /// The building panel (建筑信息): its first child the frame that slides up while the heroes are
+    /// listed; the four resident slots (入驻角色项: the hero's face or the empty one, a portrait holder,
+    /// name, level and class) under 入住容器; the hero row prefab (入住选择角色项) that fills the list;
+    /// under the expedition panel the tent's expeditions (远征选择项 with its image, its label the
+    /// first child), unlocked one a level: a map, what it brings each round, and what a level adds.
+    static void 建筑信息面板(建筑信息 信息)
+    {
+        子(信息.gameObject, "框");
+        信息.入住容器 = 子(信息.gameObject, "入住容器").transform;
+        for (int i = 0; i < 4; i++)
+        {
+            入驻角色项 项 = 子(信息.入住容器.gameObject, "入驻" + i).AddComponent<入驻角色项>();
+            填充(项, 项.transform);
+            项.建筑信息UI = 信息;
+        }
+        信息.入住_选择_角色项 = 预制<入住选择角色项>("入住选择角色项").gameObject;
+        信息.选择远征UI = 子(信息.gameObject, "选择远征");
+        信息.远征容器 = 子(信息.选择远征UI, "远征容器").transform;
+        foreach (var (场景, 产出, 值, 升级) in new[] { (战斗画面.场景.精灵之森, 建筑项.产出类型.金币, 200, 100),
+            (战斗画面.场景.旧镇, 建筑项.产出类型.钻石, 5, 2), (战斗画面.场景.女妖花园, 建筑项.产出类型.树枝, 10, 5) })
+        {
+            GameObject go = 子(信息.远征容器.gameObject, 场景.ToString());
+            go.AddComponent<Image>();
+            文本(go.transform, "名称");
+            远征选择项 项 = go.AddComponent<远征选择项>();
+            项.场景 = 场景;
+            项.产出 = 产出;
+            项.产出值 = 值;
+            项.升级值 = 升级;
+        }
     }
 
     /// A sized area (the sea, the animals' range), where things are placed at random.
