@@ -60,6 +60,7 @@ public static partial class 主场景
         m.植物选择面板 = 面板<植物选择UI>(主体, "植物选择面板", 选 => 选.植物项模板 = 卡片("植物项"));
         m.建筑管理面板 = 面板<建筑信息>(主体, "建筑管理面板", 建筑信息面板);
         m.兑换面板 = 面板<兑换面板UI>(主体, "兑换面板");
+        家园面板(m, 主体);
         // Each other unset reference of the manager: an object under it.
         填充(m, 主体.transform);
         m.捕鱼天赋面板.SetActive(false);
@@ -145,6 +146,28 @@ public static partial class 主场景
             项.产出值 = 值;
             项.升级值 = 升级;
         }
+    }
+
+    /// The bottom bar's panels: the fishing talent tree (天赋树UI; its nodes, named by their ids,
+    /// come from one blank node prefab: an image with its name); the sea choice (海域选择UI; its
+    /// list under 卡片滚动区/Viewport, where the code looks, a card a sea from the card prefab with
+    /// its name, quality and unlock texts); the shovel-all popup with its two buttons.
+    static void 家园面板(家园管理器 m, GameObject 主体)
+    {
+        GameObject 节点 = 预制<Image>("捕鱼天赋节点").gameObject;
+        文本(节点.transform, "名称");
+        m.捕鱼天赋面板 = 面板<天赋树UI>(主体, "捕鱼天赋面板", t => t.小型节点预制体 = t.显著节点预制体 = t.基石节点预制体 = 节点);
+        m.海域选择面板 = 面板<海域选择UI>(主体, "海域选择面板", 选 =>
+        {
+            选.海域列表容器 = 子(子(子(选.gameObject, "卡片滚动区"), "Viewport"), "海域列表容器").transform;
+            GameObject 卡 = 预制<Button>("海域项").gameObject;
+            卡.AddComponent<Image>();
+            foreach (string 名 in new[] { "名称", "品质文本", "解锁文本" }) 文本(卡.transform, 名);
+            选.海域项模板 = 选.海域项模板预制体 = 卡;
+        });
+        m.一键铲除确认弹窗 = 子(主体, "一键铲除确认弹窗");
+        子(m.一键铲除确认弹窗, "确认铲除").AddComponent<Button>().onClick.AddListener(m.一键铲除_确认);
+        子(m.一键铲除确认弹窗, "取消铲除").AddComponent<Button>().onClick.AddListener(m.一键铲除_取消);
     }
 
     /// A sized area (the sea, the animals' range), where things are placed at random.
