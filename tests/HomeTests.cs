@@ -121,6 +121,35 @@ public class HomeTests : GameTest
     }
 
     [Fact]
+    public void 英雄经建筑面板入驻矿场每分钟产金币_卸下后停产()
+    {
+        搭建家园();
+        游戏.金币 = 100000;
+        游戏.资源.树枝 = 100;
+        character 英雄 = Object.Instantiate(枢纽.角色表.战士立绘表[0], 枢纽.玩家层).GetComponent<character>();
+        建筑槽 槽 = 建筑槽们()[0];
+        家园.尝试开垦建筑(槽);
+        家园.修建建筑(槽, 矿场());
+        Engine.Run(10);
+
+        点击(槽);
+        建筑信息 信息 = 家园.建筑管理面板.GetComponent<建筑信息>();
+        入驻角色项 位 = 信息.入住容器.GetChild(0).GetComponent<入驻角色项>();
+        位.打开选择角色();
+        信息.选择角色容器.GetComponentInChildren<入住选择角色项>().点击入驻();
+        Assert.Same(英雄, 位.角色);
+        long 入驻时 = 游戏.金币;
+        Engine.RunUntil(() => 游戏.金币 > 入驻时, 4000);
+        Assert.Equal(入驻时 + 100, 游戏.金币);
+
+        位.点击卸下佣兵();
+        Assert.Null(槽.入驻角色[0]);
+        Engine.Run(60 * 70);
+        Assert.Equal(入驻时 + 100, 游戏.金币);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void 家园存档写入后重新读出田地与建筑()
     {
         搭建家园();
@@ -595,6 +624,45 @@ public class HomeTests : GameTest
         鱼行为[] 鱼群 = 家园.海洋容器.GetComponentsInChildren<鱼行为>();
         Assert.NotEmpty(鱼群);
         Assert.All(鱼群, 鱼 => Assert.Equal(2f, 鱼.品质系数));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 底栏面板_深海五十级才可选_天赋节点学习_一键铲除经弹窗确认()
+    {
+        搭建家园();
+        Transform 底栏 = 家园.transform.Find("底部功能栏");
+        Button 项(GameObject 面板, string 名) => 面板.GetComponentsInChildren<Button>().First(x => x.name == 名);
+        游戏.冒险等级 = 49;
+        点击(底栏.Find("海域"));
+        点击(项(家园.海域选择面板, "海域项_sea02"));
+        Assert.Equal("sea01", 家园.存档数据.捕鱼数据.当前海域);
+        游戏.冒险等级 = 50;
+        点击(底栏.Find("海域"));
+        点击(底栏.Find("海域"));
+        点击(项(家园.海域选择面板, "海域项_sea02"));
+        Assert.Equal("sea02", 家园.存档数据.捕鱼数据.当前海域);
+
+        捕鱼管理器 渔场 = 捕鱼管理器.Instance;
+        int 价格 = 渔场.获取天赋学习费用("D00");
+        家园.存档数据.家园币 = 价格 - 1;
+        点击(底栏.Find("天赋"));
+        点击(项(家园.捕鱼天赋面板, "D00"));
+        Assert.Equal(0, 渔场.获取天赋等级("D00"));
+        家园.存档数据.家园币 = 价格;
+        点击(项(家园.捕鱼天赋面板, "D00"));
+        Assert.Equal(1, 渔场.获取天赋等级("D00"));
+        Assert.Equal(0, 家园.存档数据.家园币);
+
+        游戏.钻石 = 100000;
+        游戏.金币 = 100000;
+        种植槽 槽 = 种植槽们()[0];
+        家园.尝试开垦种植槽(槽);
+        家园.尝试种植到槽位(槽, 1);
+        家园.一键铲除();
+        点击(家园.一键铲除确认弹窗.transform.Find("确认铲除"));
+        Assert.Equal(种植槽状态枚举.空闲, 槽.当前状态);
+        Assert.False(家园.一键铲除确认弹窗.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 
