@@ -317,10 +317,19 @@ public static partial class 主场景
         gp.刷怪.精灵之森上.Add(怪("史莱姆", 2));
         gp.刷怪.精灵之森上.Add(怪("蘑菇", 2));
         gp.刷怪.精灵之森BOSS表.Add(怪("树王", 1));
-        // The first map's gear (a sword and a staff, which the first drop picks from, and a piece of
-        // the map's set) in its drop tables (the battle screen's shows gear in the demo) and the
-        // game's gear tables (the save reloads gear from them), the codex's entry, and the drop on
-        // the ground with a material per quality.
+        // Each other map of the map panel (旧镇 to 远古竞技场): a monster in its first wave table (its
+        // 上 table, or its one table) and its boss, named by the map; 天神塔遗迹's and 远古竞技场's
+        // monsters and 远古竞技场's boss are the bosses' part's (start/主场景.首领.cs).
+        List<GameObject> 表(object 对象, string 名) => (List<GameObject>)对象.GetType().GetField(名)?.GetValue(对象);
+        for (战斗画面.场景 图 = 战斗画面.场景.旧镇; 图 <= 战斗画面.场景.远古竞技场; 图++)
+        {
+            if (图 < 战斗画面.场景.天神塔遗迹) (表(gp.刷怪, 图 + "上") ?? 表(gp.刷怪, 图.ToString())).Add(怪(图 + "怪物", 2));
+            if (图 < 战斗画面.场景.远古竞技场) 表(gp.刷怪, 图 + "BOSS表").Add(怪(图 + "首领", 1));
+        }
+        // The gear (a sword and a staff, which the first drop picks from, and a piece of the first
+        // map's set) in every map's drop tables (the drop config's 掉落表N, the battle screen's
+        // 掉落, which shows gear in the demo) and the game's gear tables (the save reloads gear from
+        // them), the codex's entry, and the drop on the ground with a material per quality.
         Sprite 空图 = 空白图();
         EquipBase 装备(string 名, EquipBase.装备类型 类型, Action<EquipBase> 设置)
         {
@@ -330,8 +339,11 @@ public static partial class 主场景
             e.品质 = 1;
             e.图标 = 空图;
             设置(e);
-            gp.掉率配置.精灵之森掉落表1.Add(e.gameObject);
-            h.战斗画面.GetComponent<战斗画面>().精灵之森掉落.Add(e.gameObject);
+            for (战斗画面.场景 图 = 战斗画面.场景.精灵之森; 图 <= 战斗画面.场景.远古竞技场; 图++)
+            {
+                表(gp.掉率配置, 图 + "掉落表" + ((int)图 + 1)).Add(e.gameObject);
+                表(h.战斗画面.GetComponent<战斗画面>(), 图 + "掉落").Add(e.gameObject);
+            }
             return e;
         }
         造<装备管理>(m =>
