@@ -153,6 +153,32 @@ public partial class FlowTests : GameTest
     }
 
     [Fact]
+    public void 旧镇_场景的怪物来战被打死_掉下旧镇的装备()
+    {
+        开局(新游戏);
+        存档类 存 = ES3.Load<存档类>("Save0");
+        存.冒险等级 = 5;                                   // 旧镇 opens at adventure level 5
+        角色存档 英雄 = 存.玩家区[0];
+        英雄.最小物理伤害 = 英雄.最小魔法伤害 = 2000;
+        英雄.最大物理伤害 = 英雄.最大魔法伤害 = 3000;
+        ES3.Save("Save0", 存);
+
+        string 屏幕 = 开局("标题画面.Click_开始游戏\n存档.Click_存档0\n控件.Click_地图\n关卡信息@旧镇.鼠标点击\n地图.Click_进入游戏\n"
+            + "开始冒险.Click_开始冒险\nwait 20\n");
+        刷怪管理 刷怪 = GamePlay.Instance.刷怪;
+        Assert.Contains("关卡文本: 难度_简单旧镇 2-1", 屏幕);
+        Assert.NotEmpty(刷怪.当前刷怪表);
+        Assert.Equal(刷怪.旧镇上, 刷怪.当前刷怪表);          // the scene's 旧镇 monsters
+        Assert.Matches(@"经验数字: [1-9]\d*/", 屏幕);        // killed
+        Assert.Matches(@"波次文本: 战斗画面_波次[2-5]/5", 屏幕);
+        // The first kill drops a weapon of 旧镇's drop pool, which holds its own table's gear, not
+        // only the sword and staff that the pool of a map with no gear borrows.
+        var 池 = GamePlay.Instance.掉率配置.当前掉落表.ConvertAll(x => x.GetComponent<EquipBase>());
+        Assert.Contains(层级.Instance.掉落层.GetComponentInChildren<EquipBase>(true).装备名字, 池.ConvertAll(e => e.装备名字));
+        Assert.Contains(池, e => e.类型 != EquipBase.装备类型.武器);
+    }
+
+    [Fact]
     public void 伤害统计_战后每个英雄一行可清空_木桩挨打面板关闭后恢复刷怪()
     {
         string 屏幕 = 开局(新游戏 + "开始冒险.Click_开始冒险\nGamePlay.click_dps图标\nwait 10\n"
