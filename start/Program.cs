@@ -15,6 +15,8 @@ using UnityEngine;
 ///   wait 30                   lets 30 seconds of game time pass
 ///   key F5                    taps the key (a KeyCode name; Mouse1 the right button): down, then up
 ///   hold LeftShift            keeps the key down; release LeftShift lets it go
+///   pointer 640 360           puts the pointer at that screen point (pixels from the bottom left,
+///                             as Input.mousePosition), where a following key Mouse0 clicks
 ///   set 音效音量控件 0.2       sets the widget on the live object of that name (a Slider's value, a
 ///                             Toggle's isOn, a dropdown's index, an input field's text), raising its
 ///                             change event as a player's drag, pick or typing would
@@ -72,6 +74,7 @@ public static class 启动
                 string 错 = 词[0] == "key" || 词[0] == "hold" || 词[0] == "release" ? 按键(词)
                     : 词[0] == "set" ? 设值(行.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries))
                     : 词[0] == "click" ? 点击(词)
+                    : 词[0] == "pointer" ? 指针(词)
                     : 调用(词);
                 if (错 != null) 输出.WriteLine("  ? " + 错);
                 等(0.5f);
@@ -92,6 +95,16 @@ public static class 启动
         if (词[0] != "release") Engine.PressKey(键);
         if (词[0] == "key") Engine.Run(2);
         if (词[0] != "hold") Engine.ReleaseKey(键);
+        return null;
+    }
+
+    /// `pointer x y`: the pointer moves to that screen point; the game reads it in Input.mousePosition.
+    static string 指针(string[] 词)
+    {
+        var 文化 = System.Globalization.CultureInfo.InvariantCulture;
+        if (词.Length < 3 || !float.TryParse(词[1], System.Globalization.NumberStyles.Float, 文化, out float x)
+            || !float.TryParse(词[2], System.Globalization.NumberStyles.Float, 文化, out float y)) return "expected pointer x y";
+        Engine.SetMousePosition(new Vector3(x, y, 0f));
         return null;
     }
 
