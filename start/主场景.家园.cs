@@ -107,6 +107,12 @@ public static partial class 主场景
         包.家园物品项预制体 = 预制<Image>("家园物品项").gameObject;
         填充(包, 包.出售操作区.transform);
         主体.AddComponent<养殖管理器>();
+
+        // Feeding: the fed fruits' layer covers the animals' range, so a fruit lands where the
+        // pointer clicks in it; the bottom bar sits below the range, so a click on its buttons
+        // (the bag's, which chooses the fruit) puts none there.
+        ((RectTransform)养殖.transform.Find("果实投喂层")).sizeDelta = ((RectTransform)养殖.transform.Find("行动范围")).sizeDelta;
+        底栏.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -300f);
     }
 
     /// A sized area (the sea, the animals' range), where things are placed at random.
