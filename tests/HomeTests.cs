@@ -613,4 +613,60 @@ public class HomeTests : GameTest
         Assert.Equal(12, 游戏.资源.宠物数量);
         Assert.Equal(200, 游戏.资源.情绪价值上限);
     }
+
+    [Fact]
+    public void 中文下修建缺金币的提示说出缺什么()
+    {
+        搭建家园();
+        标题画面 标题 = Object.FindObjectOfType<标题画面>(true);
+        标题.本地化.value = 0;                               // 简体中文, as the title's dropdown offers it
+        标题.Click_选择语言();
+        建筑槽 槽 = 建筑槽们()[0];
+        游戏.金币 = 2000;
+        家园.尝试开垦建筑(槽);
+        家园.修建建筑(槽, 矿场());
+
+        Assert.True(Engine.RunUntil(() => 家园提示.Instance.提示容器.GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == "金币不足"), 600));
+        Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
+    }
+
+    [Fact]
+    public void 选中果实点在动物范围里放下_饿了的动物吃掉_范围外不放()
+    {
+        搭建家园();
+        家园.显示家园();
+        Engine.Step();
+        游戏.资源.简历 = 100000;
+        点击(养殖管理器.Instance.购买入口按钮);
+        点击(家园.transform.Find("抽动物").GetChild(0).Find("购买"));
+        动物存档 动物 = Assert.Single(家园.存档数据.养殖数据.动物列表);
+        养殖区存档 养殖 = 家园.存档数据.养殖数据;
+        家园.存档数据.背包数据.果实数量[(int)果实类型.牧草果] = 1;
+        点击(家园.transform.Find("底部功能栏/仓库"));            // the bag opens with the fruit chosen
+        Engine.Step();
+
+        // A left click at a screen point; the animals' range spans -600..600 x -200..200 there.
+        void 点(float x, float y)
+        {
+            Engine.SetMousePosition(new Vector3(x, y, 0f));
+            Engine.PressKey(KeyCode.Mouse0);
+            Engine.Run(2);
+            Engine.ReleaseKey(KeyCode.Mouse0);
+            Engine.Step();
+        }
+        点(960f, 540f);
+        Assert.Empty(养殖.投喂果实列表);
+        float 动物X = 家园.GetComponentInChildren<动物行为>().GetComponent<RectTransform>().anchoredPosition.x;
+        float x = 动物X > 0f ? 动物X - 400f : 动物X + 400f;        // clear of the animal
+        点(x, 0f);
+        投喂果实存档 果实 = Assert.Single(养殖.投喂果实列表);
+        Assert.Equal(x, 果实.位置X);
+        Assert.Equal(0, 家园.存档数据.背包数据.果实数量[(int)果实类型.牧草果]);
+
+        动物.饥饿值 = 50f;
+        Assert.True(Engine.RunUntil(() => 养殖.投喂果实列表.Count == 0, 1200));
+        Assert.Equal(1, 家园.存档数据.背包数据.粪便数量);
+        Assert.True(动物.饥饿值 > 50f);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
