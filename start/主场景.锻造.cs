@@ -54,8 +54,8 @@ public static partial class 主场景
         目标.黑名单词条.Add("词条_铁壁");
 
         // The forge kit beside the bag: its stock cells (icon, quality colour, count), the drag
-        // image, the gem merge slots, the result label (a frame with its text) and the gem
-        // auto-merge.
+        // image, the gem merge slots, the odds and the result labels (each a frame with its text)
+        // and the gem auto-merge.
         挂<锻造工具包>(s.bb.锻造小包UI, k =>
         {
             k.容器.SetParent(k.transform, false);
@@ -65,7 +65,7 @@ public static partial class 主场景
             k.鼠标落点项 = k.当前拖拽物品 = k.出品物品 = null; // nothing dragged, hovered or made yet
             foreach (string 名 in new[] { "合成1", "合成2", "合成3", "出品项" })
                 typeof(锻造工具包).GetField(名).SetValue(k, 挂<宝石合成台项>(子(k.gameObject, 名), x => x.是导出项 = 名 == "出品项"));
-            文本(子(k.合成结果.gameObject, "框").transform, "文本");
+            foreach (Transform 标签 in new[] { k.成功概率, k.合成结果 }) 文本(子(标签.gameObject, "框").transform, "文本");
             k.gameObject.AddComponent<自动合成控制器>();
         });
 
