@@ -52,6 +52,11 @@ public static partial class 主场景
         锻造目标模板 目标 = h.锻造UI.AddComponent<锻造目标模板>();
         目标.必需词条.Add("词条_坚韧");
         目标.黑名单词条.Add("词条_铁壁");
+        // The auto-forge's entry button on the forge (its Button comes with it), its background the
+        // graphic that the forge greys below the unlock level; the forge finds it by its name.
+        GameObject 自动锻造 = 子(h.锻造UI, "自动锻造按钮");
+        自动锻造.AddComponent<自动锻造按钮入口>();
+        自动锻造.GetComponent<Button>().targetGraphic = 自动锻造.AddComponent<Image>();
 
         // The forge kit beside the bag: its stock cells (icon, quality colour, count), the drag
         // image, the gem merge slots, the odds and the result labels (each a frame with its text)
