@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.ParticleSystem (its modules, MinMaxCurve, MinMaxGradient, Burst),
-// ParticleSystemRenderer and their enums. The modules are views onto their system, as in Unity:
-// a value set through a copy of a module stays on the system. Play, Stop, Clear and Emit keep the
-// playing state and a particle count; no particles are simulated or drawn.
+// ParticleSystemRenderer (added with each ParticleSystem, as in Unity) and their enums. The
+// modules are views onto their system, as in Unity: a value set through a copy of a module stays
+// on the system. Play, Stop, Clear and Emit keep the playing state and a particle count; no
+// particles are simulated or drawn.
 using System;
 using System.Collections.Generic;
 
@@ -23,6 +24,7 @@ namespace UnityEngine
 
     public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, TwoColors = 2, TwoGradients = 3, RandomColor = 4 }
 
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public class ParticleSystem : Component
     {
         // ---- values that vary: a constant, two constants, or a curve ----
