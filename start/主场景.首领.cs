@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// The bosses' and the outer domains' pieces of the main scene: the legendary bosses' window on the
 /// map, the outer domains' panel (外域) under the map with its entries, tables and the old gods,
-/// and Eden's manager with its rewards.
+/// and Eden's manager with its rewards and its windmill.
 public static partial class 主场景
 {
     static partial void 建首领(层级 h, GamePlay gp, 存档 s)
@@ -114,5 +114,9 @@ public static partial class 主场景
         宝箱base 宝箱 = 消耗品<宝箱base>("王者宝箱", 7);
         宝箱.等级 = 300;
         gp.王者宝箱 = 宝箱.gameObject;
+        // Eden's windmill in its map node's first layer (伊甸园/0/风车), the rewards dropping beneath
+        // it, and its bar, whose fill (进度条/进度条) grows toward the next chest.
+        GameObject 风车 = 子(子(h.场景层.Find("伊甸园").gameObject, "0"), "风车");
+        子(子(风车, "进度条"), "进度条").AddComponent<Image>();
     }
 }

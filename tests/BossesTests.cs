@@ -399,7 +399,7 @@ public class BossesTests : GameTest, IDisposable
     // ---- Eden ----
 
     [Fact]
-    public void 伊甸园_冒险等级不足拒绝_进入后每分钟掉落王者宝箱和经验书()
+    public void 伊甸园_冒险等级不足拒绝_进入后风车进度条走满时掉落王者宝箱和经验书()
     {
         存档 存档 = 主场景.建造();
         GamePlay gp = GamePlay.Instance;
@@ -415,7 +415,12 @@ public class BossesTests : GameTest, IDisposable
         层级.Instance.战斗画面.GetComponent<战斗画面>().当前场景 = 战斗画面.场景.伊甸园; // the battle starts there
         gp.战斗模式 = true;
         gp.刷怪.开始刷怪();
-        Engine.Run(60 * 61);
+        // The windmill's bar fills toward the next chest, and starts again after it.
+        Image 进度 = 层级.Instance.场景层.Find("伊甸园/0/风车/进度条/进度条").GetComponent<Image>();
+        Engine.Run(60 * 30);
+        Assert.InRange(进度.fillAmount, 0.4f, 0.6f);
+        Engine.Run(60 * 31);
+        Assert.InRange(进度.fillAmount, 0f, 0.1f);
         var 掉落 = new List<string>();
         foreach (Transform t in 层级.Instance.掉落层) 掉落.Add(t.name);
         Assert.Equal(4, 掉落.Count);                               // a chest and three books a minute
