@@ -328,6 +328,50 @@ public partial class ItemsTests
         Assert.Null(槽.材料);
     }
 
+    [Fact]
+    public void 自动锻造按钮入口_冒险等级不到101拒绝_之后开始自动锻造()
+    {
+        var 台 = 新锻造台(out var 槽);
+        var e = 新装备(EquipBase.装备类型.头盔, 3, 10, x => x.图标 = 图());
+        e.标准化词条容器();
+        台.置入指定装备(e);
+        槽.材料 = 材料("锻造_极品磨刀石");
+        // The scene's entry button on the forge, clicked as a player would.
+        var 按钮 = 台.GetComponentInChildren<自动锻造按钮入口>().gameObject;
+        GamePlay.Instance.冒险等级 = 100;
+        UnityEngine.EventSystems.EventSystem.current.Click(按钮);
+        Assert.True(层级.Instance.小提示框.activeSelf);
+        Assert.NotNull(槽.材料);
+        GamePlay.Instance.冒险等级 = 101;
+        UnityEngine.EventSystems.EventSystem.current.Click(按钮);
+        Assert.Null(槽.材料); // the first round forged with the slot's whetstone
+    }
+
+    [Fact]
+    public void 合成台三颗宝石显示成功率_合成得高一品质宝石()
+    {
+        新锻造台(out _);
+        var 包 = 锻造工具包();
+        var 宝石 = 新宝石(1, 镶嵌材料.核心属性.防御);
+        宝石.数量 = 3;
+        包.存放锻造材料(宝石.gameObject);
+        GamePlay.Instance.资源.废料 = 30; // quality 1's 70%, with the scrap's 30: sure
+        // Each gem dragged from the kit's cell onto a merge slot.
+        foreach (var 合成 in new[] { 包.合成1, 包.合成2, 包.合成3 })
+        {
+            var 格 = 包.容器.GetComponentInChildren<宝石格子项>();
+            格.开始拖拽();
+            合成.鼠标进入();
+            格.拖拽结束();
+        }
+        Engine.Exceptions.Clear();
+        Engine.Step();
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal("100%", 包.成功概率.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+        包.click_合成();
+        Assert.Contains(GamePlay.Instance.锻造工具小包库存.GetComponentsInChildren<镶嵌材料>(true), g => g.品质 == 2 && g.数量 == 1);
+    }
+
     // ---- the shop ----
 
     [Fact]
