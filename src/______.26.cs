@@ -779,9 +779,10 @@ public class 选择角色立绘 : MonoBehaviour
             Debug.Log($"转职时设置新角色品质: {转职目标品质}");
             int 原始等级 = 角色组件.level;
 
-            // Level, quality and rebirth count are written again after 初始化属性 so they hold whatever
-            // it writes. Rebirth starts again at level 1.
+            // Name, level, quality and rebirth count are written again after 初始化属性 so they hold
+            // whatever it writes. Rebirth starts again at level 1.
             角色组件.初始化属性();
+            角色组件.Cname = 原角色.Cname;
             角色组件.level = 转生模式 ? 1 : 原始等级;
             角色组件.品质 = 转职目标品质;
             角色组件.转生次数 = 转生模式 ? Mathf.Clamp(转生目标次数, 0, 2) : 原角色.转生次数;
