@@ -320,6 +320,24 @@ public partial class FlowTests
     }
 
     [Fact]
+    public void 转职_换立绘转为狂战士_名字不变()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        转职UI 转职 = 打开转职(造英雄("阿尔", 层级.Instance.玩家层), 200);
+        转职.Click_转职1();
+        转职.Click_确认转职();
+        转职.Click_不保持原形象();
+        选择角色立绘 选择 = 转职.选择立绘UI.GetComponent<选择角色立绘>();
+        for (int i = 0; i < 3; i++) 选择.选择立绘1(); // the portrait, the basic attack, the combat skill
+        Engine.Step();
+
+        character 新 = 层级.Instance.单独角色属性框.对应角色;
+        Assert.Equal(character.职业.狂战士, 新.角色职业);
+        Assert.Equal("阿尔", 新.Cname);
+    }
+
+    [Fact]
     public void 转职_材料不够时不弹确认()
     {
         存档 s = 造存档场景();

@@ -697,6 +697,7 @@ public class SkillsTests : GameTest
         Assert.False(转职.gameObject.activeSelf);
 
         英雄.level = 5000;
+        英雄.Cname = "阿尔"; // not in the name table, which a new draw takes from
         int 品质 = 英雄.品质;
         面板.刷新();
         UnityEngine.EventSystems.EventSystem.current.Click(面板.转生按钮);
@@ -710,6 +711,7 @@ public class SkillsTests : GameTest
         Assert.True(英雄 == null);
         Assert.Equal(character.职业.战士, 新.角色职业);
         Assert.Equal((1, 1, 品质 + 1), (新.level, 新.转生次数, 新.品质));
+        Assert.Equal("阿尔", 新.Cname);
         Assert.Equal("战士_普攻1", 新.普攻.技能名);
         Assert.Empty(Engine.Exceptions);
     }
