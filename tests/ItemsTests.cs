@@ -332,6 +332,9 @@ public partial class ItemsTests : GameTest
         GamePlay.掉落计数 = 399;
         配置.掉落物品(Vector3.zero, 0f, 1f);
         Assert.NotEmpty(bag.获取真实仓库格子(2).获取对应物品(1).GetComponent<EquipBase>().词条列表);
+        // Its tooltip names it from the term table.
+        bag.获取真实仓库格子(2).鼠标进入();
+        Assert.Contains(">Wooden Sword<", 层级.Instance.装备提示框.GetComponent<装备提示框>().装备名.text);
     }
 
     [Fact]

@@ -272,7 +272,7 @@ public class UiTests : GameTest
             return 名;
         }
         ui.click_刷新套装图鉴();
-        Assert.Contains("套装_纵火者套装", 列出());
+        Assert.Contains("Arsonist Set", 列出());
         ui.click_刷新词条图鉴();
         Engine.Step(); // the affix rows are made a few a frame
         Assert.Contains("词条_坚韧", 列出());
