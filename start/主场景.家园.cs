@@ -85,10 +85,12 @@ public static partial class 主场景
             ID = "Gym", 名称 = "训练场", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.物理攻击,
             修建金币 = 800, 修建木材数量 = 20, 升级金币 = 1600, 升级木材数量 = 40
         });
-        // The expedition tent: its output is the chosen expedition's (建筑信息's 远征容器).
+        // The expedition tent: its output is the chosen expedition's (建筑信息's 远征容器); with none
+        // chosen, the first expedition's (精灵之森's gold), which its card and panel show.
         m.建筑配置列表.Add(new 建筑配置
         {
-            ID = "Tent", 名称 = "远征营帐", 类型 = 建筑类型枚举.产出, 产出间隔时间 = 1,
+            ID = "Tent", 名称 = "远征营帐", 类型 = 建筑类型枚举.产出, 产出类型 = 建筑产出类型.金币,
+            整数增益or产出 = 200, 升级_整数增益or产出 = 100, 产出间隔时间 = 1,
             修建金币 = 800, 修建木材数量 = 20, 升级金币 = 1000, 升级木材数量 = 20
         });
         m.建筑配置列表.Add(new 建筑配置

@@ -102,6 +102,10 @@ public class HomeTests : GameTest
         Engine.Run(10);
         点击(槽);
         建筑选择UI 选 = 家园.建筑选择面板.GetComponent<建筑选择UI>();
+        // The expedition tent's card: its name and the first expedition's 200 gold a minute.
+        string 营帐卡 = 选.产出建筑容器.GetChild(1).Find("内容").GetComponent<TMP_Text>().text;
+        Assert.Contains("<b>Expedition Tent</b>", 营帐卡);
+        Assert.Contains("200", 营帐卡);
         点击(选.产出建筑容器.GetChild(0));
         点击(选.确认按钮);
         Assert.False(家园.建筑选择面板.activeSelf);
