@@ -13,7 +13,8 @@ public static partial class 主场景
     {
         // The map panel: a node per map, named by its scene; the info card under the panel, closed
         // until a node is clicked, with the shared difficulty buttons (0 unlocked, 1 selected,
-        // 2 locked marks) in its "难度" row.
+        // 2 locked marks) in its "难度" row, each a Button, and its enter button (hidden while the
+        // map is locked).
         地图 图 = h.地图UI.GetComponent<地图>();
         foreach (战斗画面.场景 场景 in Enum.GetValues(typeof(战斗画面.场景)))
         {
@@ -24,12 +25,16 @@ public static partial class 主场景
         图.关卡信息.transform.SetParent(h.地图UI.transform, false);
         图.关卡信息.SetActive(false);
         图.难度容器.SetParent(子(图.关卡信息, "难度").transform, false);
+        UnityEngine.Events.UnityAction[] 难度点击 = { 图.Click难度1, 图.Click难度2, 图.Click难度3, 图.Click难度4, 图.Click难度5, 图.Click难度6 };
         for (int i = 1; i <= 6; i++)
         {
             GameObject 按钮 = 子(图.难度容器.gameObject, "难度" + i);
             按钮.AddComponent<Image>();
+            按钮.AddComponent<Button>().onClick.AddListener(难度点击[i - 1]);
             for (int j = 0; j < 3; j++) 子(按钮, "标记" + j);
         }
+        图.进入游戏.transform.SetParent(图.关卡信息.transform, false);
+        图.进入游戏.AddComponent<Button>().onClick.AddListener(图.Click_进入游戏);
 
         // The training dummy (its look, body and collider) and its damage panel, a row per hero.
         GameObject 桩 = 放入库(new GameObject("木桩"));

@@ -163,7 +163,7 @@ public partial class FlowTests : GameTest
         英雄.最大物理伤害 = 英雄.最大魔法伤害 = 3000;
         ES3.Save("Save0", 存);
 
-        string 屏幕 = 开局("标题画面.Click_开始游戏\n存档.Click_存档0\n控件.Click_地图\n关卡信息@旧镇.鼠标点击\n地图.Click_进入游戏\n"
+        string 屏幕 = 开局("标题画面.Click_开始游戏\n存档.Click_存档0\n控件.Click_地图\n关卡信息@旧镇.鼠标点击\nclick 进入游戏\n"
             + "开始冒险.Click_开始冒险\nwait 20\n");
         刷怪管理 刷怪 = GamePlay.Instance.刷怪;
         Assert.Contains("关卡文本: 难度_简单旧镇 2-1", 屏幕);
