@@ -377,7 +377,7 @@ public class 关卡信息 : MonoBehaviour, IPointerEnterHandler, IEventSystemHan
             var 最高记录层 = 0;
             // Takes the best of the current-floor record and the highest-floor record over every
             // difficulty in the range.
-            for (var 难度索引 = 需求难度起始; 难度索引 <= 需求难度结束; 难度索引++)
+            for (var 难度索引 = 需求难度起始 - 1; 难度索引 < 需求难度结束; 难度索引++)
             {
                 var 记录层 = combat.安全获取层数记录(前置场景, 难度索引);
                 var 最高层 = combat.安全获取最高层数(前置场景, 难度索引);

@@ -271,6 +271,22 @@ public partial class FlowTests
         Assert.Equal(2, 战斗.当前场景难度);
     }
 
+    [Fact]
+    public void 地图_旧镇普通50层开女妖花园_简单50层不开()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        关卡信息 花园 = 造地图(战斗画面.场景.女妖花园);
+        战斗画面 战斗 = 层级.Instance.战斗画面.GetComponent<战斗画面>();
+
+        战斗.安全设置最高层数(战斗画面.场景.旧镇, 0, 50);      // 简单
+        花园.鼠标点击();
+        Assert.False(花园.地图.进入游戏.activeSelf);
+        战斗.安全设置最高层数(战斗画面.场景.旧镇, 1, 50);      // 普通
+        花园.鼠标点击();
+        Assert.True(花园.地图.进入游戏.activeSelf);
+    }
+
     // ---- class change ----
 
     /// The hero panel's class-change button, pressed for a level 50, quality 2 warrior, in the full
