@@ -260,14 +260,16 @@ public partial class FlowTests
         关卡信息 旧镇 = 造地图(战斗画面.场景.旧镇);
         战斗画面 战斗 = 层级.Instance.战斗画面.GetComponent<战斗画面>();
         战斗.旧镇难度解锁 = 2;
+        GamePlay.Instance.冒险等级 = 5;                     // 旧镇 opens: its buttons show
         旧镇.鼠标点击();
+        var 事件 = UnityEngine.EventSystems.EventSystem.current;
 
-        旧镇.地图.Click难度3();
+        事件.Click(旧镇.地图.难度容器.GetChild(2).gameObject);
         Assert.Equal(1, 战斗.旧镇难度选择记录);
         Assert.True(旧镇.地图.难度容器.GetChild(2).GetChild(2).gameObject.activeSelf); // its lock mark
-        旧镇.地图.Click难度2();
+        事件.Click(旧镇.地图.难度容器.GetChild(1).gameObject);
         Assert.Equal(2, 战斗.旧镇难度选择记录);
-        旧镇.地图.Click_进入游戏();
+        事件.Click(旧镇.地图.进入游戏);
         Assert.Equal(2, 战斗.当前场景难度);
     }
 
