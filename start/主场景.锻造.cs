@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// The forge's pieces of the main scene: the affix prefabs (in the drop config's pool config,
 /// where the forge, the drops, the save and the codex look them up), the forge materials in the
 /// item table (their pools: Resources/锻造词条池配置.json), the forge's picker, kit and auto-forge
-/// target, the shop's goods and blessing draw, the codex's text item.
+/// target, the materials' tooltip, the shop's goods and blessing draw, the codex's text item.
 public static partial class 主场景
 {
     static partial void 建锻造(层级 h, GamePlay gp, 存档 s)
@@ -73,6 +73,9 @@ public static partial class 主场景
             foreach (Transform 标签 in new[] { k.成功概率, k.合成结果 }) 文本(子(标签.gameObject, "框").transform, "文本");
             k.gameObject.AddComponent<自动合成控制器>();
         });
+        // The forge materials' tooltip on the hub, its text inside it; it hides itself at start,
+        // until a kit material is hovered.
+        挂<锻造材料提示框>(子(h.gameObject, "锻造材料提示框"), t => t.内容文本.transform.SetParent(t.transform, false));
 
         // The shop: its goods (a diamond pack, a whetstone, a rename card too dear for a first game)
         // in a cell each, and the blessing draw with its blessings (0 name, 1 description, 2 the
