@@ -372,6 +372,23 @@ public partial class ItemsTests
         Assert.Contains(GamePlay.Instance.锻造工具小包库存.GetComponentsInChildren<镶嵌材料>(true), g => g.品质 == 2 && g.数量 == 1);
     }
 
+    [Fact]
+    public void 锻造小包里悬停磨刀石显示材料提示_悬停宝石显示宝石提示()
+    {
+        新锻造台(out _);
+        var 包 = 锻造工具包();
+        包.存放锻造材料(材料("锻造_极品磨刀石").gameObject);
+        包.存放锻造材料(新宝石(1, 镶嵌材料.核心属性.防御).gameObject);
+        var 格 = 包.容器.GetComponentsInChildren<宝石格子项>();
+        var 提示 = 锻造材料提示框.instance;
+        格.First(x => x.对应物品 is 锻造材料base).鼠标进入();
+        Assert.True(提示.gameObject.activeSelf);
+        Assert.Contains("锻造_极品磨刀石", 提示.内容文本.text);
+        格.First(x => x.对应物品 is 镶嵌材料).鼠标进入();
+        Assert.False(提示.gameObject.activeSelf);
+        Assert.True(层级.Instance.物品提示.gameObject.activeSelf);
+    }
+
     // ---- the shop ----
 
     [Fact]
