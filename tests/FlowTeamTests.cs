@@ -342,7 +342,7 @@ public partial class FlowTests
         进入战斗(s);
         转职UI 转职 = 打开转职(造英雄("阿尔", 层级.Instance.玩家层), 200, GamePlay.游戏版本.DEMO);
 
-        Assert.Equal("测试_解锁", 转职.职业层级1.Find("版本锁定提示").GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("Unlocks in the full version", 转职.职业层级1.Find("版本锁定提示").GetComponent<TextMeshProUGUI>().text);
         Assert.False(转职.职业层级1.GetChild(4).gameObject.activeSelf);
     }
 

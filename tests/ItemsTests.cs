@@ -416,12 +416,12 @@ public partial class ItemsTests : GameTest
         Assert.True(提示.gameObject.activeSelf);
         Assert.Same(新, 提示.对应装备);
         Assert.StartsWith("Lv.12/", 提示.等级文本.text);
-        Assert.Contains("防御:37", 提示.基本属性.text);
+        Assert.Contains("Defense:37", 提示.基本属性.text);
         Assert.Equal("345", 提示.价值文本.text);
         // The worn helmet is shown beside it for comparison.
         Assert.True(提示.对比提示.gameObject.activeSelf);
         Assert.Same(旧, 提示.对比提示.对应装备);
-        Assert.Contains("防御:11", 提示.对比提示.基本属性.text);
+        Assert.Contains("Defense:11", 提示.对比提示.基本属性.text);
     }
 
     [Fact]
@@ -471,7 +471,7 @@ public partial class ItemsTests : GameTest
         Assert.Equal(80, 剑.镶嵌_物理伤害);
         Assert.Equal(1, 格.对应物品.数量);
         台.鼠标进入置入();
-        Assert.Contains("锻造_镶嵌:角色面板_物理攻击+80", 层级.Instance.装备提示框.GetComponent<装备提示框>().基本属性.text);
+        Assert.Contains("锻造_镶嵌:Physical Attack+80", 层级.Instance.装备提示框.GetComponent<装备提示框>().基本属性.text);
     }
 
     [Fact]

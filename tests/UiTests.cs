@@ -98,7 +98,7 @@ public class UiTests : GameTest
         ui.click_确定重置();
         Assert.Equal(new List<int> { 1, 1, 0, 0 }, 英雄.天赋);
         Assert.Equal(1999, gp.钻石);
-        Assert.Equal("家园新版_钻石不足", 层级.Instance.子弹层.GetChild(0).GetChild(2).GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("Not enough diamonds", 层级.Instance.子弹层.GetChild(0).GetChild(2).GetComponent<TextMeshProUGUI>().text);
 
         gp.钻石 = 2500;
         ui.click_确定重置();
