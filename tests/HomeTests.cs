@@ -293,6 +293,7 @@ public class HomeTests : GameTest
         Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
         Assert.Equal(开垦后, 游戏.金币);
         Assert.Equal(9, 游戏.资源.树枝);
+        Assert.True(Engine.RunUntil(() => 家园提示.Instance.提示容器.GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == "Not enough wood"), 600));
 
         游戏.资源.树枝 = 10;
         家园.修建建筑(槽, 配置);
