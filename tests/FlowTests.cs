@@ -166,7 +166,7 @@ public partial class FlowTests : GameTest
         string 屏幕 = 开局("标题画面.Click_开始游戏\n存档.Click_存档0\n控件.Click_地图\n关卡信息@旧镇.鼠标点击\nclick 进入游戏\n"
             + "开始冒险.Click_开始冒险\nwait 20\n");
         刷怪管理 刷怪 = GamePlay.Instance.刷怪;
-        Assert.Contains("关卡文本: 难度_简单Old Town 2-1", 屏幕);
+        Assert.Contains("关卡文本: EasyOld Town 2-1", 屏幕);
         Assert.NotEmpty(刷怪.当前刷怪表);
         Assert.Equal(刷怪.旧镇上, 刷怪.当前刷怪表);          // the scene's 旧镇 monsters
         Assert.Matches(@"经验数字: [1-9]\d*/", 屏幕);        // killed

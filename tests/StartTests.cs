@@ -12,8 +12,8 @@ public class StartTests : GameTest
             "标题画面.Click_开始游戏\n存档.新建存档 0\n创建角色预制体#1.Click_创建角色\n开始冒险.Click_开始冒险\nwait 60\n"), 输出);
 
         string 屏幕 = 输出.ToString();
-        Assert.Contains("关卡文本: 难度_简单Elf Forest 1-1", 屏幕);
-        Assert.Matches(@"波次文本: 战斗画面_波次[2-5]/5|关卡文本: 难度_简单Elf Forest 1-2", 屏幕);   // waves were beaten
+        Assert.Contains("关卡文本: EasyElf Forest 1-1", 屏幕);
+        Assert.Matches(@"波次文本: 战斗画面_波次[2-5]/5|关卡文本: EasyElf Forest 1-2", 屏幕);   // waves were beaten
         Assert.Matches(@"经验数字: [1-9]\d*/|  等级: [2-9]", 屏幕);      // the hero earned experience
         Assert.True(UnityEngine.Engine.HasQuit);
         存档类 存档 = ES3.Load<存档类>("Save0");
