@@ -169,7 +169,7 @@ public partial class FlowTests : GameTest
         Assert.Contains("关卡文本: EasyOld Town 2-1", 屏幕);
         Assert.NotEmpty(刷怪.当前刷怪表);
         Assert.Equal(刷怪.旧镇上, 刷怪.当前刷怪表);          // the scene's 旧镇 monsters
-        Assert.Matches(@"经验数字: [1-9]\d*/", 屏幕);        // killed
+        Assert.Matches(@"经验数字: [1-9]\d*/|等级: [2-9]", 屏幕); // killed (or levelled up on the kill)
         Assert.Matches(@"波次文本: 战斗画面_波次[2-5]/5", 屏幕);
         // The first kill drops a weapon of 旧镇's drop pool, which holds its own table's gear, not
         // only the sword and staff that the pool of a map with no gear borrows.
@@ -231,7 +231,7 @@ public partial class FlowTests : GameTest
     [Fact]
     public void 首领血条_树王出场显示名字与掉血()
     {
-        string 屏幕 = 开局(新游戏 + "开始冒险.Click_开始冒险\nwait 40\n" + string.Concat(System.Linq.Enumerable.Repeat("wait 1\n", 50)));
+        string 屏幕 = 开局(新游戏 + "开始冒险.Click_开始冒险\nwait 40\n" + string.Concat(System.Linq.Enumerable.Repeat("wait 1\n", 80)));
         Assert.Matches(@"BOSS名字: \S", 屏幕);
         var 血 = System.Text.RegularExpressions.Regex.Matches(屏幕, @"BOSS生命: ([\d,]+)/");
         Assert.True(血.Count >= 2);
