@@ -523,6 +523,10 @@ public static partial class 主场景
         return g;
     }
 
+    /// An item of the item table that is used up, all at once if the player likes (chests, books).
+    static T 消耗品<T>(GamePlay gp, string 名, int 品质) where T : Goodsbase =>
+        物品<T>(gp, 名, 品质, 件 => 件.允许使用物品 = 件.允许使用全部 = 件.是消耗品 = true);
+
     static GameObject 放入库(GameObject go)
     {
         go.transform.SetParent(库, false);

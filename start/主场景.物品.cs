@@ -51,7 +51,7 @@ public static partial class 主场景
         // king's quality, items of the item table, which the save reloads them from: 污秽 (difficulty
         // 6) at the level its description names (400; its gear 400 to 500), 勇者 at the chest's own
         // default level (100).
-        宝箱base 宝箱(string 名) => 物品<宝箱base>(gp, 名, 7, x => x.允许使用物品 = x.允许使用全部 = x.是消耗品 = true);
+        宝箱base 宝箱(string 名) => 消耗品<宝箱base>(gp, 名, 7);
         宝箱base 污秽 = 宝箱("污秽宝箱");
         污秽.等级 = 400;
         gp.污秽宝箱 = 污秽.gameObject;

@@ -101,17 +101,15 @@ public static partial class 主场景
 
         // Eden: its manager with the experience books, and the king's chest (GamePlay's), each an
         // item of the item table, which the save reloads them from.
-        T 消耗品<T>(string 名, int 品质) where T : Goodsbase =>
-            物品<T>(gp, 名, 品质, 件 => 件.允许使用物品 = 件.允许使用全部 = 件.是消耗品 = true);
         造<伊甸园管理>(m =>
         {
-            m.低级经验书预制体 = 消耗品<经验书>("低级经验书", 3).gameObject;
-            m.中级经验书预制体 = 消耗品<经验书>("中级经验书", 4).gameObject;
-            经验书 高级 = 消耗品<经验书>("高级经验书", 5);
+            m.低级经验书预制体 = 消耗品<经验书>(gp, "低级经验书", 3).gameObject;
+            m.中级经验书预制体 = 消耗品<经验书>(gp, "中级经验书", 4).gameObject;
+            经验书 高级 = 消耗品<经验书>(gp, "高级经验书", 5);
             高级.最大提升等级数 = 30;
             m.高级经验书预制体 = 高级.gameObject;
         });
-        宝箱base 宝箱 = 消耗品<宝箱base>("王者宝箱", 7);
+        宝箱base 宝箱 = 消耗品<宝箱base>(gp, "王者宝箱", 7);
         宝箱.等级 = 300;
         gp.王者宝箱 = 宝箱.gameObject;
         // Eden's windmill in its map node's first layer (伊甸园/0/风车), the rewards dropping beneath
