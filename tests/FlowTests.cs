@@ -231,7 +231,13 @@ public partial class FlowTests : GameTest
     [Fact]
     public void 首领血条_树王出场显示名字与掉血()
     {
-        string 屏幕 = 开局(新游戏 + "开始冒险.Click_开始冒险\nwait 40\n" + string.Concat(System.Linq.Enumerable.Repeat("wait 1\n", 80)));
+        开局(新游戏);
+        // A hero of fixed damage: a strong draw killed the boss within one line, its bar seen once.
+        存档类 存 = ES3.Load<存档类>("Save0");
+        存.玩家区[0].最小物理伤害 = 存.玩家区[0].最小魔法伤害 = 25;
+        存.玩家区[0].最大物理伤害 = 存.玩家区[0].最大魔法伤害 = 25;
+        ES3.Save("Save0", 存);
+        string 屏幕 = 开局("标题画面.Click_开始游戏\n存档.Click_存档0\n开始冒险.Click_开始冒险\nwait 40\n" + string.Concat(System.Linq.Enumerable.Repeat("wait 1\n", 80)));
         Assert.Matches(@"BOSS名字: \S", 屏幕);
         var 血 = System.Text.RegularExpressions.Regex.Matches(屏幕, @"BOSS生命: ([\d,]+)/");
         Assert.True(血.Count >= 2);
