@@ -21,7 +21,10 @@ using UnityEngine;
 ///                             Toggle's isOn, a dropdown's index, an input field's text), raising its
 ///                             change event as a player's drag, pick or typing would
 ///   click 外域按钮            clicks the live object of that name (a button) as a player would; or
-///                             the one carrying a script of that name (click 建筑槽); 购买#1 the second
+///                             the one carrying a script of that name (click 建筑槽); 购买#1 the second;
+///                             click 格子 right, with the right button
+///   drag 任务UI 200 0 right   drags the live object of that name by that many pixels (x y), with the
+///                             left button or, with right, the right one
 /// After each line it prints the on-screen texts that changed; at the end of input the game quits
 /// through its own exit (Application.Quit), which saves.
 public static class 启动
@@ -74,6 +77,7 @@ public static class 启动
                 string 错 = 词[0] == "key" || 词[0] == "hold" || 词[0] == "release" ? 按键(词)
                     : 词[0] == "set" ? 设值(行.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries))
                     : 词[0] == "click" ? 点击(词)
+                    : 词[0] == "drag" ? 拖动(词)
                     : 词[0] == "pointer" ? 指针(词)
                     : 调用(词);
                 if (错 != null) 输出.WriteLine("  ? " + 错);
@@ -140,15 +144,37 @@ public static class 启动
     /// carrying a script of that type (a home's slot, a fish); `object#n` the n-th such.
     static string 点击(string[] 词)
     {
-        string 名 = 词.Length < 2 ? "" : 词[1];
-        int 序 = 0, 井 = 名.IndexOf('#');
-        if (井 >= 0 && int.TryParse(名.Substring(井 + 1), out 序)) 名 = 名.Substring(0, 井);
-        GameObject 物体 = UnityEngine.Object.FindObjectsOfType<GameObject>()
-            .Where(g => g.name == 名 || g.GetComponents<Component>().Any(c => c.GetType().Name == 名)).Skip(序).FirstOrDefault();
-        if (物体 == null) return "no live object " + 名;
-        try { UnityEngine.EventSystems.EventSystem.current.Click(物体); }
+        GameObject 物体 = 找物体(词.Length < 2 ? "" : 词[1]);
+        if (物体 == null) return "no live object " + 词.ElementAtOrDefault(1);
+        try { UnityEngine.EventSystems.EventSystem.current.Click(物体, 键(词.Last())); }
         catch (Exception e) { return 报错(e); }
         return null;
+    }
+
+    /// `drag object x y` (`right`: with the right button): the live object of that name is dragged
+    /// by that many pixels, as a player's drag.
+    static string 拖动(string[] 词)
+    {
+        var 文化 = System.Globalization.CultureInfo.InvariantCulture;
+        if (词.Length < 4 || !float.TryParse(词[2], System.Globalization.NumberStyles.Float, 文化, out float x)
+            || !float.TryParse(词[3], System.Globalization.NumberStyles.Float, 文化, out float y)) return "expected drag object x y";
+        GameObject 物体 = 找物体(词[1]);
+        if (物体 == null) return "no live object " + 词[1];
+        try { UnityEngine.EventSystems.EventSystem.current.Drag(物体, new Vector2(x, y), 键(词.Last())); }
+        catch (Exception e) { return 报错(e); }
+        return null;
+    }
+
+    static UnityEngine.EventSystems.PointerEventData.InputButton 键(string 词) =>
+        词 == "right" ? UnityEngine.EventSystems.PointerEventData.InputButton.Right : UnityEngine.EventSystems.PointerEventData.InputButton.Left;
+
+    /// The live object of that name, or the one carrying a script of that name; `name#n` the n-th such.
+    static GameObject 找物体(string 名)
+    {
+        int 序 = 0, 井 = 名.IndexOf('#');
+        if (井 >= 0 && int.TryParse(名.Substring(井 + 1), out 序)) 名 = 名.Substring(0, 井);
+        return UnityEngine.Object.FindObjectsOfType<GameObject>()
+            .Where(g => g.name == 名 || g.GetComponents<Component>().Any(c => c.GetType().Name == 名)).Skip(序).FirstOrDefault();
     }
 
     /// `Type.Method args` or `Type@object.Method args`: the public method on the live component.

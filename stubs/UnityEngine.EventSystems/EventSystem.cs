@@ -139,10 +139,10 @@ namespace UnityEngine.EventSystems
 
         // A player's drag that starts on target and moves the pointer by delta: press, begin drag,
         // drag, end drag and release; no click follows a drag.
-        public void Drag(GameObject target, Vector2 delta)
+        public void Drag(GameObject target, Vector2 delta, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
             Hover(target);
-            PointerEventData eventData = NewEventData(target, PointerEventData.InputButton.Left);
+            PointerEventData eventData = NewEventData(target, button);
             GameObject pressed = ExecuteEvents.ExecuteHierarchy(target, eventData, ExecuteEvents.pointerDownHandler);
             if (pressed == null)
                 pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
@@ -155,7 +155,7 @@ namespace UnityEngine.EventSystems
             ExecuteEvents.Execute(dragged, eventData, ExecuteEvents.endDragHandler);
             ExecuteEvents.Execute(pressed, eventData, ExecuteEvents.pointerUpHandler);
             Input.mousePosition = eventData.position;
-            PressAndRelease(PointerEventData.InputButton.Left);
+            PressAndRelease(button);
         }
 
         // A turn of the mouse wheel over target.
