@@ -55,7 +55,7 @@ public class UiTests : GameTest
         EventSystem.current.Click(学习按钮(ui, "war_meditation"));
         EventSystem.current.Click(学习按钮(ui, "war_attack"));
 
-        Assert.Equal(new List<int> { 1, 1, 0, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 1, 1, 0, 0 }, 英雄.天赋.GetRange(0, 4));
         Assert.Equal(125, 英雄.true_防御);
         Assert.Equal(1100, 英雄.true_最大物理伤害);
         Assert.Equal(8, ui.剩余天赋点);
@@ -71,16 +71,16 @@ public class UiTests : GameTest
         void 点(string id) => 学习按钮(ui, id).GetComponent<Button>().onClick.Invoke();
 
         点("war_attack");                     // nothing learned yet: only meditation is open
-        Assert.Equal(new List<int> { 0, 0, 0, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 0, 0, 0, 0 }, 英雄.天赋.GetRange(0, 4));
         点("war_meditation");
         点("war_far");                        // joined only to war_attack, which has no points
-        Assert.Equal(new List<int> { 1, 0, 0, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 1, 0, 0, 0 }, 英雄.天赋.GetRange(0, 4));
         点("war_attack");
         点("war_attack");                     // rank 2 costs 3 in all: 1 + 3 = 4 = level
-        Assert.Equal(new List<int> { 1, 2, 0, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 1, 2, 0, 0 }, 英雄.天赋.GetRange(0, 4));
         Assert.Equal(0, ui.剩余天赋点);
         点("war_far");                        // open now, but no point left
-        Assert.Equal(new List<int> { 1, 2, 0, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 1, 2, 0, 0 }, 英雄.天赋.GetRange(0, 4));
         Assert.Equal(1200, 英雄.true_最大物理伤害);
     }
 
@@ -96,13 +96,13 @@ public class UiTests : GameTest
         GamePlay gp = GamePlay.Instance;
         gp.钻石 = 1999;                                   // level 10 costs 2000
         ui.click_确定重置();
-        Assert.Equal(new List<int> { 1, 1, 0, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 1, 1, 0, 0 }, 英雄.天赋.GetRange(0, 4));
         Assert.Equal(1999, gp.钻石);
         Assert.Equal("Not enough diamonds", 层级.Instance.子弹层.GetChild(0).GetChild(2).GetComponent<TextMeshProUGUI>().text);
 
         gp.钻石 = 2500;
         ui.click_确定重置();
-        Assert.Equal(new List<int> { 0, 0, 0, 0 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 0, 0, 0, 0 }, 英雄.天赋.GetRange(0, 4));
         Assert.Equal(500, gp.钻石);
         Assert.Equal(10, ui.剩余天赋点);
         Assert.Equal(1000, 英雄.true_最大物理伤害);
@@ -119,8 +119,26 @@ public class UiTests : GameTest
         EventSystem.current.Click(学习按钮(ui, "node_40_bsp_bulwark"));
         Engine.Step();
         EventSystem.current.Click(学习按钮(ui, "node_40_bsp_bulwark"));
-        Assert.Equal(new List<int> { 1, 0, 0, 0, 2 }, 英雄.天赋);
+        Assert.Equal(new List<int> { 1, 0, 0, 0, 2 }, 英雄.天赋.GetRange(0, 5));
         Assert.Equal(175, 英雄.true_防御);                // (100 + 25) × (1 + 2 × 0.2)
+    }
+
+    [Fact]
+    public void 代码读取的天赋节点从冥想连通后可学()
+    {
+        character 英雄 = 造英雄(character.职业.弓箭手, 10);
+        天赋UI ui = 打开天赋面板(英雄);
+        void 点(string id) => 学习按钮(ui, id).GetComponent<Button>().onClick.Invoke();
+        int 点数(string id) { Engine.Step(); return 天赋管理器.Instance.获取天赋点数(英雄, id); }
+
+        点("arch_meditation");
+        点("node_18_pet");                    // joined only to node_12_hp_core, which has no points
+        Assert.Equal(0, 点数("node_18_pet"));
+        点("node_12_hp_core");
+        点("node_18_pet");
+        Assert.Equal(1, 点数("node_12_hp_core"));
+        Assert.Equal(1, 点数("node_18_pet"));
+        Assert.Equal(1020, 英雄.true_maxHP);            // hp_core: 2% a rank
     }
 
     // ---- the codex ----
