@@ -356,7 +356,7 @@ public partial class 背包管理 : MonoBehaviour
         _拾取静默中 = true;
         try
         {
-            bool 已入库 = 尝试合并或存放物品(物品);
+            bool 已入库 = 尝试存放拾取掉落物(物品);
             // Display work happens only when the item stays in the inventory (the sale returned
             // false) and no outer batch is running. Inside a batch, cell sync waits for
             // `结束批量拾取静默`.

@@ -359,6 +359,21 @@ public partial class ItemsTests : GameTest
     }
 
     [Fact]
+    public void 背包满时拾取的掉落物_收藏页允许拾取才放进收藏页()
+    {
+        var bag = 新背包();
+        装满(bag, 45);
+        var 盔 = 新装备(EquipBase.装备类型.头盔, 4, 10, x => x.图标 = 图());
+        var 掉落 = 新掉落物(盔.gameObject);
+        掉落.Click_掉落物();
+        Assert.False(掉落.已拾取);
+        bag.Click_收藏页允许拾取();
+        掉落.Click_掉落物();
+        Assert.True(掉落.已拾取);
+        Assert.Same(盔.gameObject, bag.获取真实仓库格子(0).获取对应物品(GamePlay.藏品仓库索引));
+    }
+
+    [Fact]
     public void 职业不符不能穿且背包满时卸不下()
     {
         var bag = 新背包();
