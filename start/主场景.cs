@@ -148,12 +148,23 @@ public static partial class 主场景
             for (int i = 0; i < 3; i++) 挂<材料项>(子(t.锻造材料容器.gameObject, "材料项" + i));
             t.报告项.AddComponent<TextMeshProUGUI>();
         });
-        // The sacrifice panel under the forge: its target slot and its offering slots.
+        // The sacrifice panel under the forge: its target slot and its offering slots, each with the
+        // children a slot binds by name (its icon, 背景, 等级文本, 空白, 锁).
         挂<献祭装备面板UI>(子(h.锻造UI, "献祭装备面板"), p =>
         {
-            子(p.gameObject, "目标").AddComponent<献祭装备格子>().用途 = 献祭装备格子.格子用途.目标装备;
+            void 格子(GameObject 父, string 名, 献祭装备格子.格子用途 用途)
+            {
+                GameObject go = 子(父, 名);
+                子(go, "icon").AddComponent<Image>();
+                子(go, "背景").AddComponent<Image>();
+                文本(go.transform, "等级文本");
+                子(go, "空白");
+                子(go, "锁");
+                go.AddComponent<献祭装备格子>().用途 = 用途;
+            }
+            格子(p.gameObject, "目标", 献祭装备格子.格子用途.目标装备);
             p.祭品容器.SetParent(p.transform, false);
-            for (int i = 0; i < 3; i++) 子(p.祭品容器.gameObject, "祭品" + i).AddComponent<献祭装备格子>().用途 = 献祭装备格子.格子用途.祭品;
+            for (int i = 0; i < 3; i++) 格子(p.祭品容器.gameObject, "祭品" + i, 献祭装备格子.格子用途.祭品);
         });
         挂<升级宝石面板UI>(子(h.锻造UI, "升级宝石面板"), p =>
         {
@@ -220,7 +231,10 @@ public static partial class 主场景
             子(f.学习预制体, "可学");
             子(f.学习预制体, "未到");
         });
-        // The bag's cells (after the hero's panel, whose equipment slots are cells of their own).
+        // The bag's cells (after the hero's panel, whose equipment slots are cells of their own), in
+        // the bag with its search box.
+        gp.库存管理.背包容器.SetParent(h.背包.transform, false);
+        gp.库存管理.筛选输入框.transform.SetParent(h.背包.transform, false);
         for (int i = 0; i < 45; i++)
         {
             仓库格子 格 = 子(gp.库存管理.背包容器.gameObject, "格子" + i).AddComponent<仓库格子>();

@@ -48,6 +48,9 @@ public static partial class 主场景
         // the auto-forge's target: the whetstone's 坚韧, 铁壁 thrown back.
         锻造台UI 台 = h.锻造UI.GetComponent<锻造台UI>();
         台.指定词条项 = 预制<选择词条项>("指定词条项", x => 文本(x.transform, "文本")).gameObject;
+        // The picker's rows sit in its container, in the picker, closed until a lock names an affix.
+        台.指定词条容器.SetParent(台.指定词条UI.transform, false);
+        台.指定词条UI.SetActive(false);
         foreach (Transform 槽 in 台.锻造材料容器) 文本(槽.GetComponent<材料项>().指定.transform, "文本");
         锻造目标模板 目标 = h.锻造UI.AddComponent<锻造目标模板>();
         目标.必需词条.Add("词条_坚韧");
@@ -57,6 +60,12 @@ public static partial class 主场景
         GameObject 自动锻造 = 子(h.锻造UI, "自动锻造按钮");
         自动锻造.AddComponent<自动锻造按钮入口>();
         自动锻造.GetComponent<Button>().targetGraphic = 自动锻造.AddComponent<Image>();
+        // The sacrifice's entry button on the forge, its background and text in it; its entry script
+        // opens the sacrifice panel through the forge it sits under.
+        台.献祭装备入口按钮.transform.SetParent(h.锻造UI.transform, false);
+        台.献祭装备入口按钮背景.transform.SetParent(台.献祭装备入口按钮.transform, false);
+        台.献祭装备入口按钮文本.transform.SetParent(台.献祭装备入口按钮.transform, false);
+        台.献祭装备入口按钮.gameObject.AddComponent<献祭装备按钮入口>();
 
         // The forge kit beside the bag: its stock cells (icon, quality colour, count), the drag
         // image, the gem merge slots, the odds and the result labels (each a frame with its text)
