@@ -91,6 +91,13 @@ public static partial class 主场景
         // The speed button: its Button and its text.
         s.控件.速度按钮.AddComponent<Button>();
         文本(s.控件.速度按钮.transform, "速度文本");
+        // The hub's hover tooltips, in the hub's tooltip box (its text in its first child): the speed
+        // button's hint while it is locked (控件 sets its term), the gold's and diamonds' full figures.
+        文本(h.介绍提示框.transform, "文本");
+        h.介绍提示框.SetActive(false);
+        s.控件.速度按钮.AddComponent<资料介绍提示框>();
+        h.金币金额.gameObject.AddComponent<货币提示框>();
+        h.钻石金额.gameObject.AddComponent<货币提示框>().类型 = 货币提示框.货币类型.钻石;
 
         // The DPS panel, closed until its icon is clicked: a row per hero (0 name, 1 class,
         // 2 damage).
