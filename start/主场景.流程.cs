@@ -87,6 +87,12 @@ public static partial class 主场景
             子(满, "立绘");
         }
 
+        // The quest panel in the hub's main canvas (the object of its canvas scaler), moved by a
+        // right-button drag (its 拖拽UI).
+        h.主画布缩放器.gameObject.AddComponent<Canvas>();
+        h.任务UI.transform.SetParent(h.主画布缩放器.transform, false);
+        h.任务UI.AddComponent<拖拽UI>();
+
         挂<退出UI>(h.退出UI);
         // The speed button: its Button and its text.
         s.控件.速度按钮.AddComponent<Button>();

@@ -227,6 +227,28 @@ public partial class FlowTests
         Assert.Equal(2000, GamePlay.Instance.金币);
     }
 
+    [Fact]
+    public void 任务_右键拖动任务面板移动它并推进移动窗口一步_左键拖动不算()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        新手引导管理器 引导 = 造<新手引导管理器>();
+        Engine.Step();
+        引导.当前任务序号 = 7;
+        s.控件.Click_任务();
+        RectTransform 面板 = 层级.Instance.任务UI.GetComponent<RectTransform>();
+        Vector2 原位 = 面板.anchoredPosition;
+        var 事件 = UnityEngine.EventSystems.EventSystem.current;
+
+        事件.Drag(面板.gameObject, new Vector2(200, 0));
+        Assert.Equal(原位, 面板.anchoredPosition);
+        Assert.Equal(7, 引导.当前任务序号);
+
+        事件.Drag(面板.gameObject, new Vector2(200, 0), UnityEngine.EventSystems.PointerEventData.InputButton.Right);
+        Assert.Equal(原位 + new Vector2(200, 0), 面板.anchoredPosition);
+        Assert.Equal(8, 引导.当前任务序号);
+    }
+
     // ---- maps ----
 
     /// The map panel, open, and its node of that map.
