@@ -92,6 +92,24 @@ public static partial class 主场景
         m.取消锁定 = 按钮("取消锁定", m.点击取消锁定);
         m.使用物品 = 按钮("使用物品", s.bb.click_使用物品);
         m.拆分 = 按钮("拆分", m.点击拆分);
+        // The bag's page bar in the bag (刷新解锁 shows its children as pages 1 to 9): each page an
+        // Image and a button with its 点击容器 (its number, its price in gold, 10,000 more a page) and
+        // the children it switches: 0 the lock, 1 the number, 2 the price, 3 the hover highlight.
+        s.bb.解锁层.SetParent(h.背包.transform, false);
+        for (int i = 1; i <= 9; i++)
+        {
+            GameObject 页 = 子(s.bb.解锁层.gameObject, "页" + i);
+            页.AddComponent<Image>();
+            点击容器 容器 = 页.AddComponent<点击容器>();
+            容器.背包管理 = s.bb;
+            容器.序号 = i;
+            容器.金额 = (i - 1) * 10000;
+            子(页, "锁");
+            文本(页.transform, "数字");
+            文本(页.transform, "价格").text = 容器.金额.ToString("N0");
+            子(页, "高亮");
+            页.AddComponent<Button>().onClick.AddListener(容器.clikc_this);
+        }
         // The bag's drag ghost shows only while a piece is dragged.
         s.bb.拖拽替身.gameObject.SetActive(false);
         // Each bag cell's selection frame, shown on the cell clicked.
