@@ -67,37 +67,54 @@ public static partial class 主场景
         m.海域选择面板.SetActive(false);
         m.旧版补偿面板.SetActive(false);
         m.一键铲除确认弹窗.SetActive(false);
-        m.建筑槽数量 = 4;
-        m.种植槽数量 = 6;
         m.当前版本开放种植功能 = true;
         m.当前版本开放养殖功能 = true;
-        m.海域配置列表.Add(new 海域配置 { ID = "sea01", 名称 = "浅海", 解锁冒险等级 = 1 });
-        m.海域配置列表.Add(new 海域配置 { ID = "sea02", 名称 = "深海", 解锁冒险等级 = 50, 鱼类品质系数 = 2f });
-        // A building of each kind: gold each minute, a stat for its residents, more pets.
-        m.建筑配置列表.Add(new 建筑配置
+        // The code's six seas (家园本地化.海域名称: sea01..sea06), each opening at the levels the code
+        // keeps them to (规范化海域解锁等级: 50 the second, 10 more each after), its fish better.
+        string[] 海域 = { "初始海域", "清溪海域", "深蓝海域", "风暴海域", "极寒海域", "深渊海域" };
+        for (int i = 0; i < 海域.Length; i++)
+            m.海域配置列表.Add(new 海域配置 { ID = "sea0" + (i + 1), 名称 = 海域[i], 解锁冒险等级 = i == 0 ? 1 : 40 + 10 * i, 鱼类品质系数 = i + 1 });
+        // The buildings the code names (家园本地化.英文建筑名映射: the English ID, the Chinese name): an
+        // output building pays each minute with a resident (the tent: its chosen expedition's, with
+        // none chosen the first's, 精灵之森's gold), a buff building raises its residents' stat (the
+        // hut the pets, the shack the 情绪价值 cap); 英雄公寓 has no function, 魅魔会所 makes 情绪价值.
+        foreach (var (ID, 名称, 增益, 产出, 值) in new[]
         {
-            ID = "Mine", 名称 = "矿场", 类型 = 建筑类型枚举.产出, 产出类型 = 建筑产出类型.金币,
-            整数增益or产出 = 100, 升级_整数增益or产出 = 50, 产出间隔时间 = 1,
-            修建金币 = 500, 修建木材数量 = 10, 升级金币 = 1000, 升级木材数量 = 20
-        });
-        m.建筑配置列表.Add(new 建筑配置
+            ("Cactus", "仙人掌", 增益属性枚举.生命回复, 建筑产出类型.无, 0),
+            ("ADV's Guild", "冒险者公会", 增益属性枚举.无, 建筑产出类型.简历, 2),
+            ("Ice Tree", "冰之树", 增益属性枚举.冰霜掌握, 建筑产出类型.无, 0),
+            ("Icicle", "冰锥", 增益属性枚举.暴击概率, 建筑产出类型.无, 0),
+            ("Assassin Statue", "刺客之王像", 增益属性枚举.暴击伤害, 建筑产出类型.无, 0),
+            ("Blackstone", "黑石", 增益属性枚举.防御, 建筑产出类型.无, 0),
+            ("Demon Statue", "恶魔像", 增益属性枚举.黑暗掌握, 建筑产出类型.无, 0),
+            ("Food Stall", "美食摊", 增益属性枚举.无, 建筑产出类型.金币, 100),
+            ("Phoenix Tree", "凤凰树", 增益属性枚举.火焰掌握, 建筑产出类型.无, 0),
+            ("Well", "水井", 增益属性枚举.无, 建筑产出类型.水, 10),
+            ("Goddess Statue", "女神像", 增益属性枚举.神圣掌握, 建筑产出类型.无, 0),
+            ("Soulstone", "大灵魂石", 增益属性枚举.无, 建筑产出类型.灵魂石, 100),
+            ("Lava", "熔岩", 增益属性枚举.火焰掌握, 建筑产出类型.无, 0),
+            ("Love Shack", "爱心小屋", 增益属性枚举.情绪价值上限, 建筑产出类型.无, 0),
+            ("Minotaur Statue", "牛头人像", 增益属性枚举.物理攻击, 建筑产出类型.无, 0),
+            ("Beast Hut", "驯兽小屋", 增益属性枚举.宠物数量, 建筑产出类型.无, 2),
+            ("Farm", "农田", 增益属性枚举.无, 建筑产出类型.树枝, 10),
+            ("Magic Tree", "魔法树", 增益属性枚举.魔法攻击, 建筑产出类型.无, 0),
+            ("Hero's Apt", "英雄公寓", 增益属性枚举.无, 建筑产出类型.无, 0),
+            ("Expedition Tent", "远征营帐", 增益属性枚举.无, 建筑产出类型.金币, 200),
+            ("Forge", "锻造炉", 增益属性枚举.无, 建筑产出类型.废料, 10),
+            ("Windrock", "风岩", 增益属性枚举.移动速度, 建筑产出类型.无, 0),
+            ("Fish Pond", "鱼塘", 增益属性枚举.无, 建筑产出类型.金币, 100),
+            ("Succubus Club", "魅魔会所", 增益属性枚举.无, 建筑产出类型.情绪价值, 2),
+            ("Lonely Snowman", "孤独雪人", 增益属性枚举.冰霜掌握, 建筑产出类型.无, 0)
+        })
         {
-            ID = "Gym", 名称 = "训练场", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.物理攻击,
-            修建金币 = 800, 修建木材数量 = 20, 升级金币 = 1600, 升级木材数量 = 40
-        });
-        // The expedition tent: its output is the chosen expedition's (建筑信息's 远征容器); with none
-        // chosen, the first expedition's (精灵之森's gold), which its card and panel show.
-        m.建筑配置列表.Add(new 建筑配置
-        {
-            ID = "Tent", 名称 = "远征营帐", 类型 = 建筑类型枚举.产出, 产出类型 = 建筑产出类型.金币,
-            整数增益or产出 = 200, 升级_整数增益or产出 = 100, 产出间隔时间 = 1,
-            修建金币 = 800, 修建木材数量 = 20, 升级金币 = 1000, 升级木材数量 = 20
-        });
-        m.建筑配置列表.Add(new 建筑配置
-        {
-            ID = "Kennel", 名称 = "宠物屋", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.宠物数量,
-            整数增益or产出 = 2, 修建金币 = 1000, 修建木材数量 = 10
-        });
+            bool 产出类 = 产出 != 建筑产出类型.无;
+            m.建筑配置列表.Add(new 建筑配置
+            {
+                ID = ID, 名称 = 名称, 类型 = 产出类 ? 建筑类型枚举.产出 : 增益 != 增益属性枚举.无 ? 建筑类型枚举.增益 : 建筑类型枚举.其他,
+                产出类型 = 产出, 增益属性 = 增益, 整数增益or产出 = 值, 升级_整数增益or产出 = 值 / 2, 产出间隔时间 = 产出类 ? 1 : 0,
+                修建金币 = 产出类 ? 500 : 800, 修建木材数量 = 产出类 ? 10 : 20, 升级金币 = 产出类 ? 1000 : 1600, 升级木材数量 = 产出类 ? 20 : 40
+            });
+        }
 
         // The home's toasts: a template with its text, shown in its container.
         家园提示 提示 = 子(主体, "家园提示").AddComponent<家园提示>();

@@ -35,11 +35,14 @@ public class HomeTests : GameTest
     }
 
     /// The start's home: the manager under the hub's home panel with its parts, slot prefabs and
-    /// configs; then one frame runs Start.
+    /// configs, four building slots and six fields (the scene's 33 and 45 slow the long runs of
+    /// frames down); then one frame runs Start.
     private 家园管理器 搭建家园()
     {
         if (层级.Instance == null) 搭建主游戏();
         家园 = 家园管理器.Instance;
+        家园.建筑槽数量 = 4;
+        家园.种植槽数量 = 6;
         Engine.Step();
         return 家园;
     }
@@ -82,8 +85,8 @@ public class HomeTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    /// The scene's mine: 100 gold a minute (+50 a level), 500 gold and 10 wood to build.
-    private 建筑配置 矿场() => 家园.获取建筑配置("Mine");
+    /// The scene's food stall: 100 gold a minute (+50 a level), 500 gold and 10 wood to build.
+    private 建筑配置 美食摊() => 家园.获取建筑配置("Food Stall");
 
     private 建筑槽[] 建筑槽们() => 家园.建筑容器.GetComponentsInChildren<建筑槽>();
 
@@ -91,7 +94,7 @@ public class HomeTests : GameTest
     public void 开垦修建升级后入驻角色按间隔产出()
     {
         搭建家园();
-        建筑配置 配置 = 矿场();
+        建筑配置 配置 = 美食摊();
         游戏.金币 = 100000;
         游戏.资源.树枝 = 100;
         建筑槽 槽 = 建筑槽们()[0];
@@ -103,10 +106,10 @@ public class HomeTests : GameTest
         点击(槽);
         建筑选择UI 选 = 家园.建筑选择面板.GetComponent<建筑选择UI>();
         // The expedition tent's card: its name and the first expedition's 200 gold a minute.
-        string 营帐卡 = 选.产出建筑容器.GetChild(1).Find("内容").GetComponent<TMP_Text>().text;
+        string 营帐卡 = 选.产出建筑容器.GetChild(5).Find("内容").GetComponent<TMP_Text>().text;
         Assert.Contains("<b>Expedition Tent</b>", 营帐卡);
         Assert.Contains("200", 营帐卡);
-        点击(选.产出建筑容器.GetChild(0));
+        点击(选.产出建筑容器.GetChild(1));
         点击(选.确认按钮);
         Assert.False(家园.建筑选择面板.activeSelf);
         家园.升级建筑(槽);
@@ -125,7 +128,29 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void 英雄经建筑面板入驻矿场每分钟产金币_卸下后停产()
+    public void 引导第十三步修好英雄公寓后推进()
+    {
+        搭建家园();
+        新手引导管理器 引导 = new GameObject("新手引导管理器").AddComponent<新手引导管理器>();
+        Engine.Step();
+        引导.当前任务序号 = 13;
+        游戏.金币 = 100000;
+        游戏.资源.树枝 = 100;
+        建筑槽 槽 = 建筑槽们()[0];
+        点击(槽);
+        Engine.Run(10);
+        点击(槽);
+        建筑选择UI 选 = 家园.建筑选择面板.GetComponent<建筑选择UI>();
+        点击(选.特殊建筑容器.GetChild(0));
+        点击(选.确认按钮);
+
+        Assert.Equal("英雄公寓", 槽.获取配置().名称);
+        Assert.Equal(14, 引导.当前任务序号);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 英雄经建筑面板入驻美食摊每分钟产金币_卸下后停产()
     {
         搭建家园();
         游戏.金币 = 100000;
@@ -133,7 +158,7 @@ public class HomeTests : GameTest
         character 英雄 = Object.Instantiate(枢纽.角色表.战士立绘表[0], 枢纽.玩家层).GetComponent<character>();
         建筑槽 槽 = 建筑槽们()[0];
         家园.尝试开垦建筑(槽);
-        家园.修建建筑(槽, 矿场());
+        家园.修建建筑(槽, 美食摊());
         Engine.Run(10);
 
         点击(槽);
@@ -157,7 +182,7 @@ public class HomeTests : GameTest
     public void 家园存档写入后重新读出田地与建筑()
     {
         搭建家园();
-        建筑配置 配置 = 矿场();
+        建筑配置 配置 = 美食摊();
         游戏.金币 = 100000;
         游戏.钻石 = 100000;
         游戏.资源.树枝 = 100;
@@ -176,7 +201,7 @@ public class HomeTests : GameTest
         搭建家园();
         Assert.Equal(建筑状态枚举.未开垦, 建筑槽们()[0].当前状态);
         Assert.Equal(建筑状态枚举.已修建, 建筑槽们()[1].当前状态);
-        Assert.Equal("Mine", 建筑槽们()[1].建筑ID);
+        Assert.Equal("Food Stall", 建筑槽们()[1].建筑ID);
         Assert.Equal(种植槽状态枚举.生长中, 种植槽们()[2].当前状态);
         Assert.Equal(2, 种植槽们()[2].植物等级);
         Assert.Equal(7, 家园.存档数据.背包数据.果实数量[(int)果实类型.小麦果]);
@@ -285,7 +310,7 @@ public class HomeTests : GameTest
     public void 木材不够退还金币_拆除返还一半修建费为家园币()
     {
         搭建家园();
-        建筑配置 配置 = 矿场();
+        建筑配置 配置 = 美食摊();
         配置.修建金币 = 5001;
         建筑槽 槽 = 建筑槽们()[0];
         游戏.金币 = 100000;
@@ -312,7 +337,7 @@ public class HomeTests : GameTest
     public void 多人入驻缩短间隔_情绪每点加速三十秒()
     {
         搭建家园();
-        建筑配置 配置 = 矿场();
+        建筑配置 配置 = 美食摊();
         家园.显示家园();
         游戏.金币 = 100000;
         游戏.资源.树枝 = 100;
@@ -339,7 +364,7 @@ public class HomeTests : GameTest
     public void 增益建筑只加成入驻角色_旧名称引用换成ID()
     {
         搭建家园();
-        建筑配置 配置 = 家园.获取建筑配置("Gym");
+        建筑配置 配置 = 家园.获取建筑配置("Minotaur Statue");
         游戏.金币 = 100000;
         游戏.资源.树枝 = 100;
         建筑槽 槽 = 建筑槽们()[0];
@@ -550,7 +575,7 @@ public class HomeTests : GameTest
     public void 建筑信息面板_钻石木材升级_拆除按等级返还金币()
     {
         搭建家园();
-        建筑配置 配置 = 矿场();
+        建筑配置 配置 = 美食摊();
         建筑信息 信息 = 家园.建筑管理面板.GetComponent<建筑信息>();
         游戏.金币 = 100000;
         游戏.钻石 = 5000;
@@ -675,7 +700,7 @@ public class HomeTests : GameTest
     public void 宠物建筑入驻后资源宠物上限加上建筑增益()
     {
         搭建家园();
-        建筑配置 配置 = 家园.获取建筑配置("Kennel");
+        建筑配置 配置 = 家园.获取建筑配置("Beast Hut");
         游戏.金币 = 100000;
         游戏.资源.树枝 = 100;
         建筑槽 槽 = 建筑槽们()[0];
@@ -697,7 +722,7 @@ public class HomeTests : GameTest
         建筑槽 槽 = 建筑槽们()[0];
         游戏.金币 = 2000;
         家园.尝试开垦建筑(槽);
-        家园.修建建筑(槽, 矿场());
+        家园.修建建筑(槽, 美食摊());
 
         Assert.True(Engine.RunUntil(() => 家园提示.Instance.提示容器.GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == "金币不足"), 600));
         Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
