@@ -16,7 +16,8 @@ using UnityEngine;
 ///   key F5                    taps the key (a KeyCode name; Mouse1 the right button): down, then up
 ///   hold LeftShift            keeps the key down; release LeftShift lets it go
 ///   pointer 640 360           puts the pointer at that screen point (pixels from the bottom left,
-///                             as Input.mousePosition), where a following key Mouse0 clicks
+///                             as Input.mousePosition), where a following key Mouse0 clicks;
+///   pointer 种植槽#1            the pointer moves onto the live object of that name (a hover)
 ///   set 音效音量控件 0.2       sets the widget on the live object of that name (a Slider's value, a
 ///                             Toggle's isOn, a dropdown's index, an input field's text), raising its
 ///                             change event as a player's drag, pick or typing would
@@ -103,8 +104,17 @@ public static class 启动
     }
 
     /// `pointer x y`: the pointer moves to that screen point; the game reads it in Input.mousePosition.
+    /// `pointer object`: it moves onto the live object of that name (or carrying that script).
     static string 指针(string[] 词)
     {
+        if (词.Length == 2)
+        {
+            GameObject 物体 = 找物体(词[1]);
+            if (物体 == null) return "no live object " + 词[1];
+            try { UnityEngine.EventSystems.EventSystem.current.Hover(物体); }
+            catch (Exception e) { return 报错(e); }
+            return null;
+        }
         var 文化 = System.Globalization.CultureInfo.InvariantCulture;
         if (词.Length < 3 || !float.TryParse(词[1], System.Globalization.NumberStyles.Float, 文化, out float x)
             || !float.TryParse(词[2], System.Globalization.NumberStyles.Float, 文化, out float y)) return "expected pointer x y";

@@ -33,15 +33,38 @@ public static partial class 主场景
         子(子(养殖, "购买NPC"), "购买按钮").AddComponent<Button>();
         文本(养殖.transform, "容量文本");
         文本(子(养殖, "扩容按钮").AddComponent<Button>().transform, "扩容费用文本");
-        // The draw: three offers, each its name and its buy button.
+        // The draw: three offers, each its name, its description and its buy button with its label;
+        // the refresh button with its label and its cost (the last text).
         GameObject 抽动物 = 子(主体, "抽动物");
         for (int i = 0; i < 3; i++)
         {
             GameObject 项 = 子(抽动物, "抽取项" + i);
             文本(项.transform, "名称");
-            子(项, "购买").AddComponent<Button>();
+            文本(项.transform, "动物描述");
+            带字按钮(项, "购买");
         }
+        文本(带字按钮(抽动物, "刷新").transform, "费用");
         抽动物.SetActive(false);
+        // An animal's info box (a right click on it): its name, quality, description, portrait
+        // holder, sell and close buttons; inside it the sale's confirmation with its title, text
+        // and buttons.
+        GameObject 属性框 = 子(主体, "动物属性框");
+        foreach (string 名 in new[] { "名称", "品质", "动物描述" }) 文本(属性框.transform, 名);
+        子(属性框, "立绘容器");
+        GameObject 出售确认 = 子(属性框, "出售确认面板");
+        foreach (string 名 in new[] { "标题", "描述" }) 文本(出售确认.transform, 名);
+        带字按钮(属性框, "出售");
+        带字按钮(属性框, "取消");
+        带字按钮(出售确认, "确认");
+        带字按钮(出售确认, "取消");
+        属性框.SetActive(false);
+        // The fields' tooltip: its script binds it to the fields as it wakes, then hides it.
+        种植槽Tooltip初始化器 田提示 = 子(主体, "种植槽Tooltip").AddComponent<种植槽Tooltip初始化器>();
+        田提示.图标节点 = 子(田提示.gameObject, "图标").AddComponent<Image>();
+        田提示.名称节点 = 文本(田提示.transform, "名称");
+        田提示.状态节点 = 文本(田提示.transform, "状态");
+        田提示.产出节点 = 文本(田提示.transform, "产出");
+        田提示.家园币节点 = 文本(田提示.transform, "家园币");
 
         m.建筑槽预制体 = 预制<建筑槽>("建筑槽").gameObject;
         m.种植槽预制体 = 预制<种植槽>("种植槽").gameObject;
@@ -60,12 +83,20 @@ public static partial class 主场景
         m.植物选择面板 = 面板<植物选择UI>(主体, "植物选择面板", 选 => 选.植物项模板 = 卡片("植物项"));
         m.建筑管理面板 = 面板<建筑信息>(主体, "建筑管理面板", 建筑信息面板);
         m.兑换面板 = 面板<兑换面板UI>(主体, "兑换面板");
+        // The old version's compensation: its title, text, amount and claim button under 主体.
+        m.旧版补偿面板 = 面板<旧版补偿UI>(主体, "旧版补偿面板", 补 =>
+        {
+            GameObject 框 = 子(补.gameObject, "主体");
+            文本(框.transform, "标题");
+            文本(框.transform, "说明");
+            补.补偿数额文本 = 文本(框.transform, "补偿数额");
+            补.领取按钮 = 带字按钮(框, "领取补偿按钮");
+        });
         家园面板(m, 主体);
         // Each other unset reference of the manager: an object under it.
         填充(m, 主体.transform);
         m.捕鱼天赋面板.SetActive(false);
         m.海域选择面板.SetActive(false);
-        m.旧版补偿面板.SetActive(false);
         m.一键铲除确认弹窗.SetActive(false);
         m.当前版本开放种植功能 = true;
         m.当前版本开放养殖功能 = true;
@@ -193,6 +224,14 @@ public static partial class 主场景
         m.一键铲除确认弹窗 = 子(主体, "一键铲除确认弹窗");
         子(m.一键铲除确认弹窗, "确认铲除").AddComponent<Button>().onClick.AddListener(m.一键铲除_确认);
         子(m.一键铲除确认弹窗, "取消铲除").AddComponent<Button>().onClick.AddListener(m.一键铲除_取消);
+    }
+
+    /// A button with its label.
+    static Button 带字按钮(GameObject 父, string 名)
+    {
+        Button b = 子(父, 名).AddComponent<Button>();
+        文本(b.transform, "文本");
+        return b;
     }
 
     /// A sized area (the sea, the animals' range), where things are placed at random.

@@ -729,6 +729,57 @@ public class HomeTests : GameTest
     }
 
     [Fact]
+    public void 抽取面板刷新换三只_右键动物打开属性框_确认后出售()
+    {
+        搭建家园();
+        家园.显示家园();
+        Engine.Step();
+        Transform 抽动物 = 家园.transform.Find("抽动物");
+        游戏.资源.简历 = 100;
+        点击(养殖管理器.Instance.购买入口按钮);
+        Assert.StartsWith("Cost: ", 抽动物.Find("抽取项0/动物描述").GetComponent<TMP_Text>().text.Split('\n')[1]);
+        Assert.Equal("Buy", 抽动物.Find("抽取项0/购买").GetComponentInChildren<TMP_Text>().text);
+
+        点击(抽动物.Find("刷新"));
+        Assert.Equal(100 - 18, 游戏.资源.简历);
+        点击(抽动物.Find("抽取项0/购买"));
+        动物存档 动物 = Assert.Single(家园.存档数据.养殖数据.动物列表);
+        long 钻石 = 游戏.钻石;
+
+        EventSystem.current.Click(家园.GetComponentInChildren<动物行为>().gameObject, PointerEventData.InputButton.Right);
+        Transform 属性框 = 家园.transform.Find("动物属性框");
+        Assert.True(属性框.gameObject.activeSelf);
+        Assert.NotEmpty(属性框.Find("名称").GetComponent<TMP_Text>().text);
+        点击(属性框.Find("出售"));
+        点击(属性框.Find("出售确认面板/确认"));
+        Assert.Empty(家园.存档数据.养殖数据.动物列表);
+        Assert.True(游戏.钻石 > 钻石);
+        Assert.False(属性框.gameObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 指针移到生长中的田显示提示_未开垦的不显示()
+    {
+        搭建家园();
+        游戏.钻石 = 100000;
+        游戏.金币 = 100000;
+        种植槽[] 槽 = 种植槽们();
+        家园.尝试开垦种植槽(槽[0]);
+        家园.尝试种植到槽位(槽[0], 1);
+        GameObject 提示 = 家园.transform.Find("种植槽Tooltip").gameObject;
+        Assert.False(提示.activeSelf);
+
+        EventSystem.current.Hover(槽[0].gameObject);
+        Assert.True(提示.activeSelf);
+        Assert.NotEmpty(提示.transform.Find("名称").GetComponent<TMP_Text>().text);
+        Assert.StartsWith("Growing", 提示.transform.Find("状态").GetComponent<TMP_Text>().text);
+        EventSystem.current.Hover(槽[1].gameObject);
+        Assert.False(提示.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void 选中果实点在动物范围里放下_饿了的动物吃掉_范围外不放()
     {
         搭建家园();
