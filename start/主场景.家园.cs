@@ -33,15 +33,38 @@ public static partial class 主场景
         子(子(养殖, "购买NPC"), "购买按钮").AddComponent<Button>();
         文本(养殖.transform, "容量文本");
         文本(子(养殖, "扩容按钮").AddComponent<Button>().transform, "扩容费用文本");
-        // The draw: three offers, each its name and its buy button.
+        // The draw: three offers, each its name, its description and its buy button with its label;
+        // the refresh button with its label and its cost (the last text).
         GameObject 抽动物 = 子(主体, "抽动物");
         for (int i = 0; i < 3; i++)
         {
             GameObject 项 = 子(抽动物, "抽取项" + i);
             文本(项.transform, "名称");
-            子(项, "购买").AddComponent<Button>();
+            文本(项.transform, "动物描述");
+            带字按钮(项, "购买");
         }
+        文本(带字按钮(抽动物, "刷新").transform, "费用");
         抽动物.SetActive(false);
+        // An animal's info box (a right click on it): its name, quality, description, portrait
+        // holder, sell and close buttons; inside it the sale's confirmation with its title, text
+        // and buttons.
+        GameObject 属性框 = 子(主体, "动物属性框");
+        foreach (string 名 in new[] { "名称", "品质", "动物描述" }) 文本(属性框.transform, 名);
+        子(属性框, "立绘容器");
+        GameObject 出售确认 = 子(属性框, "出售确认面板");
+        foreach (string 名 in new[] { "标题", "描述" }) 文本(出售确认.transform, 名);
+        带字按钮(属性框, "出售");
+        带字按钮(属性框, "取消");
+        带字按钮(出售确认, "确认");
+        带字按钮(出售确认, "取消");
+        属性框.SetActive(false);
+        // The fields' tooltip: its script binds it to the fields as it wakes, then hides it.
+        种植槽Tooltip初始化器 田提示 = 子(主体, "种植槽Tooltip").AddComponent<种植槽Tooltip初始化器>();
+        田提示.图标节点 = 子(田提示.gameObject, "图标").AddComponent<Image>();
+        田提示.名称节点 = 文本(田提示.transform, "名称");
+        田提示.状态节点 = 文本(田提示.transform, "状态");
+        田提示.产出节点 = 文本(田提示.transform, "产出");
+        田提示.家园币节点 = 文本(田提示.transform, "家园币");
 
         m.建筑槽预制体 = 预制<建筑槽>("建筑槽").gameObject;
         m.种植槽预制体 = 预制<种植槽>("种植槽").gameObject;
@@ -60,44 +83,69 @@ public static partial class 主场景
         m.植物选择面板 = 面板<植物选择UI>(主体, "植物选择面板", 选 => 选.植物项模板 = 卡片("植物项"));
         m.建筑管理面板 = 面板<建筑信息>(主体, "建筑管理面板", 建筑信息面板);
         m.兑换面板 = 面板<兑换面板UI>(主体, "兑换面板");
+        // The old version's compensation: its title, text, amount and claim button under 主体.
+        m.旧版补偿面板 = 面板<旧版补偿UI>(主体, "旧版补偿面板", 补 =>
+        {
+            GameObject 框 = 子(补.gameObject, "主体");
+            文本(框.transform, "标题");
+            文本(框.transform, "说明");
+            补.补偿数额文本 = 文本(框.transform, "补偿数额");
+            补.领取按钮 = 带字按钮(框, "领取补偿按钮");
+        });
         家园面板(m, 主体);
         // Each other unset reference of the manager: an object under it.
         填充(m, 主体.transform);
         m.捕鱼天赋面板.SetActive(false);
         m.海域选择面板.SetActive(false);
-        m.旧版补偿面板.SetActive(false);
         m.一键铲除确认弹窗.SetActive(false);
-        m.建筑槽数量 = 4;
-        m.种植槽数量 = 6;
         m.当前版本开放种植功能 = true;
         m.当前版本开放养殖功能 = true;
-        m.海域配置列表.Add(new 海域配置 { ID = "sea01", 名称 = "浅海", 解锁冒险等级 = 1 });
-        m.海域配置列表.Add(new 海域配置 { ID = "sea02", 名称 = "深海", 解锁冒险等级 = 50, 鱼类品质系数 = 2f });
-        // A building of each kind: gold each minute, a stat for its residents, more pets.
-        m.建筑配置列表.Add(new 建筑配置
+        // The code's six seas (家园本地化.海域名称: sea01..sea06), each opening at the levels the code
+        // keeps them to (规范化海域解锁等级: 50 the second, 10 more each after), its fish better.
+        string[] 海域 = { "初始海域", "清溪海域", "深蓝海域", "风暴海域", "极寒海域", "深渊海域" };
+        for (int i = 0; i < 海域.Length; i++)
+            m.海域配置列表.Add(new 海域配置 { ID = "sea0" + (i + 1), 名称 = 海域[i], 解锁冒险等级 = i == 0 ? 1 : 40 + 10 * i, 鱼类品质系数 = i + 1 });
+        // The buildings the code names (家园本地化.英文建筑名映射: the English ID, the Chinese name): an
+        // output building pays each minute with a resident (the tent: its chosen expedition's, with
+        // none chosen the first's, 精灵之森's gold), a buff building raises its residents' stat (the
+        // hut the pets, the shack the 情绪价值 cap); 英雄公寓 has no function, 魅魔会所 makes 情绪价值.
+        foreach (var (ID, 名称, 增益, 产出, 值) in new[]
         {
-            ID = "Mine", 名称 = "矿场", 类型 = 建筑类型枚举.产出, 产出类型 = 建筑产出类型.金币,
-            整数增益or产出 = 100, 升级_整数增益or产出 = 50, 产出间隔时间 = 1,
-            修建金币 = 500, 修建木材数量 = 10, 升级金币 = 1000, 升级木材数量 = 20
-        });
-        m.建筑配置列表.Add(new 建筑配置
+            ("Cactus", "仙人掌", 增益属性枚举.生命回复, 建筑产出类型.无, 0),
+            ("ADV's Guild", "冒险者公会", 增益属性枚举.无, 建筑产出类型.简历, 2),
+            ("Ice Tree", "冰之树", 增益属性枚举.冰霜掌握, 建筑产出类型.无, 0),
+            ("Icicle", "冰锥", 增益属性枚举.暴击概率, 建筑产出类型.无, 0),
+            ("Assassin Statue", "刺客之王像", 增益属性枚举.暴击伤害, 建筑产出类型.无, 0),
+            ("Blackstone", "黑石", 增益属性枚举.防御, 建筑产出类型.无, 0),
+            ("Demon Statue", "恶魔像", 增益属性枚举.黑暗掌握, 建筑产出类型.无, 0),
+            ("Food Stall", "美食摊", 增益属性枚举.无, 建筑产出类型.金币, 100),
+            ("Phoenix Tree", "凤凰树", 增益属性枚举.火焰掌握, 建筑产出类型.无, 0),
+            ("Well", "水井", 增益属性枚举.无, 建筑产出类型.水, 10),
+            ("Goddess Statue", "女神像", 增益属性枚举.神圣掌握, 建筑产出类型.无, 0),
+            ("Soulstone", "大灵魂石", 增益属性枚举.无, 建筑产出类型.灵魂石, 100),
+            ("Lava", "熔岩", 增益属性枚举.火焰掌握, 建筑产出类型.无, 0),
+            ("Love Shack", "爱心小屋", 增益属性枚举.情绪价值上限, 建筑产出类型.无, 0),
+            ("Minotaur Statue", "牛头人像", 增益属性枚举.物理攻击, 建筑产出类型.无, 0),
+            ("Beast Hut", "驯兽小屋", 增益属性枚举.宠物数量, 建筑产出类型.无, 2),
+            ("Farm", "农田", 增益属性枚举.无, 建筑产出类型.树枝, 10),
+            ("Magic Tree", "魔法树", 增益属性枚举.魔法攻击, 建筑产出类型.无, 0),
+            ("Hero's Apt", "英雄公寓", 增益属性枚举.无, 建筑产出类型.无, 0),
+            ("Expedition Tent", "远征营帐", 增益属性枚举.无, 建筑产出类型.金币, 200),
+            ("Forge", "锻造炉", 增益属性枚举.无, 建筑产出类型.废料, 10),
+            ("Windrock", "风岩", 增益属性枚举.移动速度, 建筑产出类型.无, 0),
+            ("Fish Pond", "鱼塘", 增益属性枚举.无, 建筑产出类型.金币, 100),
+            ("Succubus Club", "魅魔会所", 增益属性枚举.无, 建筑产出类型.情绪价值, 2),
+            ("Lonely Snowman", "孤独雪人", 增益属性枚举.冰霜掌握, 建筑产出类型.无, 0)
+        })
         {
-            ID = "Gym", 名称 = "训练场", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.物理攻击,
-            修建金币 = 800, 修建木材数量 = 20, 升级金币 = 1600, 升级木材数量 = 40
-        });
-        // The expedition tent: its output is the chosen expedition's (建筑信息's 远征容器); with none
-        // chosen, the first expedition's (精灵之森's gold), which its card and panel show.
-        m.建筑配置列表.Add(new 建筑配置
-        {
-            ID = "Tent", 名称 = "远征营帐", 类型 = 建筑类型枚举.产出, 产出类型 = 建筑产出类型.金币,
-            整数增益or产出 = 200, 升级_整数增益or产出 = 100, 产出间隔时间 = 1,
-            修建金币 = 800, 修建木材数量 = 20, 升级金币 = 1000, 升级木材数量 = 20
-        });
-        m.建筑配置列表.Add(new 建筑配置
-        {
-            ID = "Kennel", 名称 = "宠物屋", 类型 = 建筑类型枚举.增益, 增益属性 = 增益属性枚举.宠物数量,
-            整数增益or产出 = 2, 修建金币 = 1000, 修建木材数量 = 10
-        });
+            bool 产出类 = 产出 != 建筑产出类型.无;
+            m.建筑配置列表.Add(new 建筑配置
+            {
+                ID = ID, 名称 = 名称, 类型 = 产出类 ? 建筑类型枚举.产出 : 增益 != 增益属性枚举.无 ? 建筑类型枚举.增益 : 建筑类型枚举.其他,
+                产出类型 = 产出, 增益属性 = 增益, 整数增益or产出 = 值, 升级_整数增益or产出 = 值 / 2, 产出间隔时间 = 产出类 ? 1 : 0,
+                修建金币 = 产出类 ? 500 : 800, 修建木材数量 = 产出类 ? 10 : 20, 升级金币 = 产出类 ? 1000 : 1600, 升级木材数量 = 产出类 ? 20 : 40
+            });
+        }
 
         // The home's toasts: a template with its text, shown in its container.
         家园提示 提示 = 子(主体, "家园提示").AddComponent<家园提示>();
@@ -176,6 +224,14 @@ public static partial class 主场景
         m.一键铲除确认弹窗 = 子(主体, "一键铲除确认弹窗");
         子(m.一键铲除确认弹窗, "确认铲除").AddComponent<Button>().onClick.AddListener(m.一键铲除_确认);
         子(m.一键铲除确认弹窗, "取消铲除").AddComponent<Button>().onClick.AddListener(m.一键铲除_取消);
+    }
+
+    /// A button with its label.
+    static Button 带字按钮(GameObject 父, string 名)
+    {
+        Button b = 子(父, 名).AddComponent<Button>();
+        文本(b.transform, "文本");
+        return b;
     }
 
     /// A sized area (the sea, the animals' range), where things are placed at random.
