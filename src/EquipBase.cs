@@ -54,9 +54,14 @@ public partial class EquipBase : EquipData
     private float 上次镶嵌更新时间;
     private const float 最小更新间隔 = 0.1f;
 
-    private static readonly System.Collections.Generic.Dictionary<string, string> 职业专属词条映射;
-    private static readonly System.Collections.Generic.HashSet<string> 需保留手写描述词条;
-    private static readonly System.Collections.Generic.HashSet<string> 禁用统一描述源词条;
+    private static readonly System.Collections.Generic.Dictionary<string, string> 职业专属词条映射 = new System.Collections.Generic.Dictionary<string, string>();
+    // The affixes whose text code formats their template in an order of its own (a count and a
+    // resource, a label and a count, an effect name), which the unified description cannot fill.
+    private static readonly System.Collections.Generic.HashSet<string> 需保留手写描述词条 = new System.Collections.Generic.HashSet<string>
+    {
+        "词条_溢出", "词条_抗生素", "词条_骨折", "词条_惊吓", "词条_金币磁铁", "词条_金牌"
+    };
+    private static readonly System.Collections.Generic.HashSet<string> 禁用统一描述源词条 = new System.Collections.Generic.HashSet<string>();
     private const string 词条描述CSV资源名前缀 = "桌面副本物语：放置好时光1.1-Game text-Text";
     private static readonly System.Collections.Generic.HashSet<string> 需使用CSV描述键;
     private static bool csv描述已尝试加载;

@@ -19,6 +19,9 @@ public partial class ItemsTests
     static 锻造材料base 材料(string 名) => UnityEngine.Object.Instantiate(GamePlay.Instance.物品管理.物品表.Find(x => x.物品名字 == 名).gameObject,
         层级.Instance.锻造UI.GetComponent<锻造台UI>().临时材料容器).GetComponent<锻造材料base>();
 
+    /// The affix names of a forge material's pool in the shipped config.
+    static string[] 材料词条池(string 名) => 锻造词条池配置.获取配置().获取材料配置(名).词条池.Select(x => x.词条名称).ToArray();
+
     /// The scene's forge kit beside the bag.
     static 锻造工具包 锻造工具包() => GamePlay.Instance.库存管理.锻造小包UI.GetComponent<锻造工具包>();
 
@@ -34,7 +37,7 @@ public partial class ItemsTests
         台.开始锻造();
         Assert.Single(e.词条列表);
         // The whetstone's pool in the shipped config (its family name 锻造_磨刀石).
-        Assert.Contains(e.词条列表[0].词条名称, new[] { "词条_坚韧", "词条_铁壁" });
+        Assert.Contains(e.词条列表[0].词条名称, 材料词条池("锻造_极品磨刀石"));
         Assert.Same(e, e.词条列表[0].父装备);
         Assert.Equal(3, e.词条列表[0].品质);
         Assert.Null(槽.材料);
@@ -265,7 +268,7 @@ public partial class ItemsTests
         Assert.DoesNotContain(弃, e.词条列表);
         Assert.InRange(e.词条列表.Count, 3, 5);
         // The slot machine rerolls from its own pool.
-        Assert.All(e.词条列表.Where(t => t != 保), t => Assert.Contains(t.词条名称, new[] { "词条_不屈意志", "词条_守护之力", "词条_幸运星" }));
+        Assert.All(e.词条列表.Where(t => t != 保), t => Assert.Contains(t.词条名称, 材料词条池("锻造_老虎机")));
         Assert.Null(槽1.材料);
         Assert.Null(槽2.材料);
     }
@@ -306,24 +309,25 @@ public partial class ItemsTests
         台.click_打开自动锻造();
         Assert.False(器.自动锻造中); // no material in a slot
         var 存货 = 材料("锻造_极品磨刀石");
-        存货.数量 = 200;
+        存货.数量 = 1000;
         锻造工具包().存放锻造材料(存货.gameObject);
         int 库存() => GamePlay.Instance.锻造工具小包库存.GetComponentsInChildren<锻造材料base>(true).Sum(m => m.数量);
-        // The forge's target wants 坚韧 and throws 铁壁 back; with both thrown back it stops after
-        // three rounds without improvement, the last two from the kit.
+        // The forge's target wants 坚韧 and throws 铁壁 back; with the whetstone's whole pool thrown
+        // back it stops after three rounds without improvement, the last two from the kit.
         var 目标 = 台.GetComponent<锻造目标模板>();
-        目标.黑名单词条.Add("词条_坚韧");
+        目标.黑名单词条.AddRange(材料词条池("锻造_极品磨刀石"));
         目标.连续无提升停机阈值 = 3;
         槽.材料 = 材料("锻造_极品磨刀石");
         台.click_打开自动锻造();
         Assert.True(Engine.RunUntil(() => !器.自动锻造中, 600));
         Assert.Empty(e.词条列表);
-        Assert.Equal(198, 库存());
+        Assert.Equal(998, 库存());
+        // All but 坚韧 thrown back, many times in a row, until it comes.
         目标.黑名单词条.Remove("词条_坚韧");
-        目标.连续无提升停机阈值 = 20; // 铁壁 thrown back a few times in a row does not stop it
+        目标.连续无提升停机阈值 = 目标.最大尝试次数 = 1000;
         槽.材料 = 材料("锻造_极品磨刀石");
         台.click_打开自动锻造();
-        Assert.True(Engine.RunUntil(() => !器.自动锻造中, 6000));
+        Assert.True(Engine.RunUntil(() => !器.自动锻造中, 100000));
         Assert.Equal("词条_坚韧", Assert.Single(e.词条列表).词条名称);
         Assert.Null(槽.材料);
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
@@ -274,8 +275,13 @@ public class UiTests : GameTest
         ui.click_刷新套装图鉴();
         Assert.Contains("Arsonist Set", 列出());
         ui.click_刷新词条图鉴();
-        Engine.Step(); // the affix rows are made a few a frame
-        Assert.Contains("词条_坚韧", 列出());
-        Assert.Contains("词条_幸运星", 列出());
+        // The affix rows are made a few a frame; each positive affix of the builder's pools is listed
+        // by its name in the term table (the codex leaves out the negative ones and those of 诸神黄昏's
+        // maps alone).
+        int 行数;
+        do { 行数 = 列出().Count; Engine.Step(); } while (列出().Count > 行数);
+        var 池 = GamePlay.Instance.掉率配置.词条池;
+        foreach (GameObject 词条 in 池.获取全部词条预制体().Where(x => x.GetComponent<词条base>().正面词条 && !池.获取词条掉落场景(x).Any(外域管理.是诸神黄昏场景)))
+            Assert.Contains(I2.Loc.LocalizationManager.GetTranslation(词条.GetComponent<词条base>().词条名称), 列出());
     }
 }
