@@ -582,4 +582,39 @@ public partial class ItemsTests : GameTest
         s.保存游戏();
         Assert.Equal(4321, ES3.Load<存档类>("Save0").金币);
     }
+
+    [Fact]
+    public void 饰品的类词条在战斗中生效()
+    {
+        主场景.建造();
+        Engine.Boot(); // [RuntimeInitializeOnLoadMethod] creates the accessory affixes' manager
+        // The builder's thorn belt, of its own class, on an accessory the hero wears.
+        var 饰品 = 新装备(EquipBase.装备类型.饰品, 3, 10);
+        饰品.标准化词条容器();
+        var 词条 = UnityEngine.Object.Instantiate(GamePlay.Instance.掉率配置.获取词条池_饰品().Find(x => x.name == "饰品_荆棘腰带"), 饰品.词条容器)
+            .GetComponent<饰品词条_荆棘腰带>();
+        词条.父装备 = 饰品;
+        词条.初次生产属性();
+        饰品.词条列表.Add(词条);
+        var 英雄 = new GameObject("英雄").AddComponent<character>();
+        英雄.类型 = character.角色类型.玩家;
+        英雄.角色队伍 = character.队伍.玩家;
+        英雄.true_hp = 英雄.true_maxHP = 1000;
+        英雄.饰品 = 饰品;
+        var 怪 = new GameObject("怪物").AddComponent<Monster>();
+        怪.类型 = character.角色类型.怪物;
+        怪.角色队伍 = character.队伍.怪物;
+        怪.true_hp = 怪.true_maxHP = 1000;
+        怪.true_最小物理伤害 = 怪.true_最大物理伤害 = 100;
+        Engine.Step();
+        var 子弹 = new GameObject("子弹").AddComponent<子弹Base>();
+        子弹.释放人 = 怪;
+        子弹.伤害倍率 = 100;
+        子弹.穿透 = 1;
+        子弹.形态 = 子弹Base.子弹形态.直接发射;
+        子弹.造成伤害(英雄);
+        // The hit lands and the belt throws a share of it back at the monster.
+        Assert.True(英雄.true_hp < 1000);
+        Assert.True(怪.true_hp < 1000);
+    }
 }
