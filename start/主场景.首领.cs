@@ -1,10 +1,12 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// The bosses' and the outer domains' pieces of the main scene: the legendary bosses' window on the
-/// map, the outer domains' panel (外域) under the map with its entries, tables and the old gods,
-/// and Eden's manager with its rewards and its windmill.
+/// map with its eight bosses, the outer domains' panel (外域) under the map with its entries, tables
+/// and the old gods, its two sub-maps (东方大陆, 诸神黄昏), Eden's prompt, and Eden's manager with its
+/// rewards and its windmill.
 public static partial class 主场景
 {
     static partial void 建首领(层级 h, GamePlay gp, 存档 s)
@@ -29,6 +31,23 @@ public static partial class 主场景
         传奇BOSSUI 传奇 = 窗口.AddComponent<传奇BOSSUI>();
         传奇.大肌霸龙 = 怪("大肌霸龙", 1, typeof(传奇BOSS_龙));
         传奇.悲伤小丑 = 怪("悲伤小丑", 1, typeof(传奇BOSS_小丑));
+        // Their reward sets, as the base class's comment names them.
+        传奇.大肌霸龙.GetComponent<传奇BOSS基类>().奖励套装名称Key = "SetName_圣龙宝藏";
+        传奇.悲伤小丑.GetComponent<传奇BOSS基类>().奖励套装名称Key = "SetName_小丑的诡计";
+        // The six after the clown, each with its own skills' effect prefabs (blank objects).
+        GameObject 传奇怪(string 名, Type 类)
+        {
+            GameObject go = 怪(名, 1, 类);
+            foreach (FieldInfo f in 类.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                if (f.FieldType == typeof(GameObject)) f.SetValue(go.GetComponent(类), 放入库(new GameObject(名 + "_" + f.Name)));
+            return go;
+        }
+        传奇.毒蛛王 = 传奇怪("毒蛛王", typeof(传奇BOSS_毒蛛王));
+        传奇.医生 = 传奇怪("医生", typeof(传奇BOSS_医生));
+        传奇.深红女爵 = 传奇怪("深红女爵", typeof(传奇BOSS_深红女爵));
+        传奇.虚空之主 = 传奇怪("虚空之主", typeof(传奇BOSS_虚空之主));
+        传奇.巫女 = 传奇怪("巫女", typeof(传奇BOSS_巫女));
+        传奇.恐怖小鹿 = 传奇怪("恐怖小鹿", typeof(传奇BOSS_恐怖小鹿));
         传奇.Boss项目预制体 = 预制<Boss项目UI项>("Boss项目", p => 文本(p.选择按钮.transform, "钥匙")).gameObject;
         传奇.传送门 = gp.刷怪.传送门;
         传奇.提示数量不够 = 子(窗口, "提示数量不够");

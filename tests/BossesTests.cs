@@ -201,6 +201,41 @@ public class BossesTests : GameTest, IDisposable
         Assert.True(龙.免疫秒杀与处决);
     }
 
+    [Fact]
+    public void 小丑之后的六个传奇BOSS从卡片开战_地狱S击败后解锁下一个()
+    {
+        存档类 玩家存档 = 存档槽();
+        GamePlay gp = GamePlay.Instance;
+        gp.冒险等级 = 60;
+        gp.资源.遗迹钥匙 = 1000;
+        玩家存档.传奇BOSS_悲伤小丑已解锁 = 玩家存档.传奇BOSS_毒蛛王已解锁 = true;
+        character 佣兵 = 英雄();
+        佣兵.transform.SetParent(层级.Instance.玩家层);
+        Type[] 类 = { typeof(传奇BOSS_毒蛛王), typeof(传奇BOSS_医生), typeof(传奇BOSS_深红女爵), typeof(传奇BOSS_虚空之主), typeof(传奇BOSS_巫女), typeof(传奇BOSS_恐怖小鹿) };
+        for (int i = 0; i < 类.Length; i++)
+        {
+            层级.Instance.存档.控件.Click_地图();
+            层级.Instance.地图UI.GetComponent<地图>().点击传奇BOSS();
+            传奇BOSSUI 窗口 = 传奇窗口();
+            窗口.选择难度地狱S();
+            Boss项目UI项 卡 = 窗口.Boss项目容器.GetChild(i + 2).GetComponent<Boss项目UI项>();
+            if (i + 3 < 窗口.Boss项目容器.childCount)                // the next card is locked: no challenge button
+                Assert.False(窗口.Boss项目容器.GetChild(i + 3).GetComponent<Boss项目UI项>().选择按钮.gameObject.activeSelf);
+            UnityEngine.EventSystems.EventSystem.current.Click(卡.选择按钮.gameObject);
+            Engine.Run(10);
+            传奇BOSS基类 boss = Array.Find(层级.Instance.敌人层.GetComponentsInChildren<传奇BOSS基类>(), b => b.GetType() == 类[i]);
+            Assert.True(boss != null && boss.是传奇BOSS, 类[i].Name + "\n" + string.Join("\n", Engine.Exceptions));
+            Engine.Run(60 * 4);                                     // it uses its skills
+            boss.凶手 = 佣兵;
+            boss.true_hp = 0;
+            boss.开始死亡();
+            Engine.Run(60 * 3);
+            Assert.True(i + 1 < 类.Length ? 传奇BOSSUI.BOSS已解锁((传奇BOSSUI.传奇BOSS类型)(i + 3)) : 传奇BOSSUI.极境模式已解锁());
+        }
+        Assert.Equal(6, gp.库存管理.获取物品数量("污秽宝箱"));
+        Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace.Contains("传奇BOSS"));
+    }
+
     // ---- the DLC reward ----
 
     /// The main scene with its save system (slot 1 loaded) and bag, and the claim button in the opened settings.
