@@ -71,17 +71,17 @@ public static partial class 主场景
         外域.伊甸园按钮 = 按钮("伊甸园按钮");
         外域.镜世界按钮 = 按钮("镜世界按钮");
         // An entry per domain (named apart from the map's own node of each map).
-        关卡信息 关卡(string 名, 战斗画面.场景 场景)
+        关卡信息 关卡(GameObject 父, string 名, 战斗画面.场景 场景)
         {
-            关卡信息 信息 = 子(面板, 名 + "关卡信息").AddComponent<关卡信息>();
+            关卡信息 信息 = 子(父, 名 + "关卡信息").AddComponent<关卡信息>();
             信息.地图 = 图;
             信息.场景 = 场景;
             return 信息;
         }
-        外域.创世塔关卡信息 = 关卡("创世塔", 战斗画面.场景.创世塔);
-        外域.法则神殿关卡信息 = 关卡("法则神殿", 战斗画面.场景.规则神殿);
-        外域.伊甸园关卡信息 = 关卡("伊甸园", 战斗画面.场景.伊甸园);
-        外域.镜世界关卡信息 = 关卡("镜世界", 战斗画面.场景.镜世界);
+        外域.创世塔关卡信息 = 关卡(面板, "创世塔", 战斗画面.场景.创世塔);
+        外域.法则神殿关卡信息 = 关卡(面板, "法则神殿", 战斗画面.场景.规则神殿);
+        外域.伊甸园关卡信息 = 关卡(面板, "伊甸园", 战斗画面.场景.伊甸园);
+        外域.镜世界关卡信息 = 关卡(面板, "镜世界", 战斗画面.场景.镜世界);
         外域.法则描述文本 = 文本(h.战斗画面.transform, "法则描述文本");
         外域.法则描述文本.gameObject.SetActive(false);
         // The domains' monsters, and the tables they fall back to (the last maps' and their boss).
@@ -117,6 +117,41 @@ public static partial class 主场景
         }
         外域.古神BOSS = new[] { 古神("犹格索托斯", typeof(古神BOSS_犹格索托斯)), 古神("莎布尼古拉丝", typeof(古神BOSS_莎布尼古拉丝)) };
         外域.传送门 = gp.刷怪.传送门;
+
+        // The outer domains' two sub-maps, children of the map beside 外域 (closed until their
+        // buttons on the map open them): each its own manager with its tip, and the buttons and
+        // entries of its two areas, which ask for their DLC.
+        外域管理 子地图(string 名, Func<外域管理, UnityEngine.Events.UnityAction> 打开)
+        {
+            GameObject 子面板 = 子(图.gameObject, 名);
+            子面板.SetActive(false);
+            外域管理 管理 = 子面板.AddComponent<外域管理>();
+            管理.外域按钮 = 子(图.gameObject, 名 + "按钮").AddComponent<Button>();
+            管理.外域按钮.onClick.AddListener(打开(管理));
+            管理.外域提示框 = 子(子面板, "外域提示框");
+            管理.外域提示文本 = 文本(管理.外域提示框.transform, "外域提示文本");
+            return 管理;
+        }
+        外域管理 东方 = 子地图("东方大陆", m => m.Click_打开东方大陆);
+        东方.南天门按钮 = 子(东方.gameObject, "南天门按钮").AddComponent<Button>();
+        东方.花果山按钮 = 子(东方.gameObject, "花果山按钮").AddComponent<Button>();
+        东方.南天门关卡信息 = 关卡(东方.gameObject, "南天门", 战斗画面.场景.南天门);
+        东方.花果山关卡信息 = 关卡(东方.gameObject, "花果山", 战斗画面.场景.花果山);
+        外域管理 黄昏 = 子地图("诸神黄昏", m => m.Click_打开诸神黄昏);
+        黄昏.彩虹桥按钮 = 子(黄昏.gameObject, "彩虹桥按钮").AddComponent<Button>();
+        黄昏.阿斯加德按钮 = 子(黄昏.gameObject, "阿斯加德按钮").AddComponent<Button>();
+        黄昏.彩虹桥关卡信息 = 关卡(黄昏.gameObject, "彩虹桥", 战斗画面.场景.彩虹桥);
+        黄昏.阿斯加德关卡信息 = 关卡(黄昏.gameObject, "阿斯加德", 战斗画面.场景.阿斯加德);
+
+        // Eden's prompt under the map, which an unlocked Eden's node opens: its buttons 是 and 否,
+        // found by name as it wakes, and its question; woken once, then hidden until asked.
+        GameObject 伊甸提示 = UI物体("进入伊甸园提示框");
+        子(伊甸提示, "是").AddComponent<Button>();
+        子(伊甸提示, "否").AddComponent<Button>();
+        文本(伊甸提示.transform, "文本").text = "进入伊甸园？";
+        伊甸提示.AddComponent<进入伊甸园提示框>();
+        伊甸提示.SetActive(false);
+        伊甸提示.transform.SetParent(图.transform, false);
 
         // Eden: its manager with the experience books, and the king's chest (GamePlay's), each an
         // item of the item table, which the save reloads them from.
