@@ -473,6 +473,38 @@ public class BossesTests : GameTest, IDisposable
         Assert.Contains("> 外域管理.Click_进入伊甸园\n  外域提示文本: 伊甸园解锁条件", 输出.ToString().Replace("\r", ""));
     }
 
+    [Fact]
+    public void 从启动打开两个子地图_区域无DLC被拒()
+    {
+        var 输出 = new System.IO.StringWriter();
+        启动.运行(new System.IO.StringReader("标题画面.Click_开始游戏\n存档.新建存档 0\n创建角色预制体#1.Click_创建角色\n"
+            + "控件.Click_地图\nclick 东方大陆按钮\nclick 南天门按钮\nclick 诸神黄昏按钮\nclick 彩虹桥按钮\n"), 输出);
+        string 屏幕 = 输出.ToString().Replace("\r", "");
+        Assert.Contains("> click 南天门按钮\n  外域提示文本: 需要激活东方神话DLC", 屏幕);
+        Assert.Contains("> click 彩虹桥按钮\n  外域提示文本: 需要激活诸神黄昏DLC", 屏幕);
+    }
+
+    [Fact]
+    public void 解锁的伊甸园节点先询问_否关闭_是进入伊甸园()
+    {
+        存档槽();
+        层级.Instance.存档.设置标题态禁止进入战斗(false, "测试");   // a game is loaded
+        GamePlay.Instance.冒险等级 = 1000;
+        层级.Instance.存档.控件.Click_地图();
+        地图 地图 = 层级.Instance.地图UI.GetComponent<地图>();
+        关卡信息 伊甸园 = 地图.transform.Find("伊甸园").GetComponent<关卡信息>();
+        GameObject 提示 = 地图.transform.Find("进入伊甸园提示框").gameObject;
+        Assert.False(提示.activeSelf);
+        伊甸园.鼠标点击();
+        Assert.True(提示.activeSelf);
+        UnityEngine.EventSystems.EventSystem.current.Click(提示.transform.Find("否").gameObject);
+        Assert.False(提示.activeSelf);
+        伊甸园.鼠标点击();
+        UnityEngine.EventSystems.EventSystem.current.Click(提示.transform.Find("是").gameObject);
+        Assert.Equal(战斗画面.场景.伊甸园, 层级.Instance.战斗画面.GetComponent<战斗画面>().当前场景);
+        Assert.False(地图.gameObject.activeSelf);
+    }
+
     // ---- the mirror world ----
 
     static 刷怪管理 镜世界战斗(int 波次, params string[] 佣兵名)
