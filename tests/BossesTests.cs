@@ -17,6 +17,8 @@ public class BossesTests : GameTest, IDisposable
         SteamStandIn.Reset();
         SteamManager.Shutdown(); // its state is static: start each test with the API closed
         外域管理.重置外域静态进度(); // static too: start outside the outer domains, no old god beaten
+        // The legendary window's last choice (boss, difficulty) is kept in statics for the session: none yet.
+        typeof(传奇BOSSUI).GetField("运行时已缓存上次选择", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
     }
 
     /// Leaves no Steam client, no open API and no outer domain behind for the other tests.
