@@ -17,6 +17,8 @@ public class BossesTests : GameTest, IDisposable
         SteamStandIn.Reset();
         SteamManager.Shutdown(); // its state is static: start each test with the API closed
         外域管理.重置外域静态进度(); // static too: start outside the outer domains, no old god beaten
+        // The legendary window's last choice (boss, difficulty) is kept in statics for the session: none yet.
+        typeof(传奇BOSSUI).GetField("运行时已缓存上次选择", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
     }
 
     /// Leaves no Steam client, no open API and no outer domain behind for the other tests.
@@ -199,6 +201,41 @@ public class BossesTests : GameTest, IDisposable
         Assert.Equal(0, 龙.true_hp);
         Assert.Equal(0, 龙._极境已复活次数);
         Assert.True(龙.免疫秒杀与处决);
+    }
+
+    [Fact]
+    public void 小丑之后的六个传奇BOSS从卡片开战_地狱S击败后解锁下一个()
+    {
+        存档类 玩家存档 = 存档槽();
+        GamePlay gp = GamePlay.Instance;
+        gp.冒险等级 = 60;
+        gp.资源.遗迹钥匙 = 1000;
+        玩家存档.传奇BOSS_悲伤小丑已解锁 = 玩家存档.传奇BOSS_毒蛛王已解锁 = true;
+        character 佣兵 = 英雄();
+        佣兵.transform.SetParent(层级.Instance.玩家层);
+        Type[] 类 = { typeof(传奇BOSS_毒蛛王), typeof(传奇BOSS_医生), typeof(传奇BOSS_深红女爵), typeof(传奇BOSS_虚空之主), typeof(传奇BOSS_巫女), typeof(传奇BOSS_恐怖小鹿) };
+        for (int i = 0; i < 类.Length; i++)
+        {
+            层级.Instance.存档.控件.Click_地图();
+            层级.Instance.地图UI.GetComponent<地图>().点击传奇BOSS();
+            传奇BOSSUI 窗口 = 传奇窗口();
+            窗口.选择难度地狱S();
+            Boss项目UI项 卡 = 窗口.Boss项目容器.GetChild(i + 2).GetComponent<Boss项目UI项>();
+            if (i + 3 < 窗口.Boss项目容器.childCount)                // the next card is locked: no challenge button
+                Assert.False(窗口.Boss项目容器.GetChild(i + 3).GetComponent<Boss项目UI项>().选择按钮.gameObject.activeSelf);
+            UnityEngine.EventSystems.EventSystem.current.Click(卡.选择按钮.gameObject);
+            Engine.Run(10);
+            传奇BOSS基类 boss = Array.Find(层级.Instance.敌人层.GetComponentsInChildren<传奇BOSS基类>(), b => b.GetType() == 类[i]);
+            Assert.True(boss != null && boss.是传奇BOSS, 类[i].Name + "\n" + string.Join("\n", Engine.Exceptions));
+            Engine.Run(60 * 4);                                     // it uses its skills
+            boss.凶手 = 佣兵;
+            boss.true_hp = 0;
+            boss.开始死亡();
+            Engine.Run(60 * 3);
+            Assert.True(i + 1 < 类.Length ? 传奇BOSSUI.BOSS已解锁((传奇BOSSUI.传奇BOSS类型)(i + 3)) : 传奇BOSSUI.极境模式已解锁());
+        }
+        Assert.Equal(6, gp.库存管理.获取物品数量("污秽宝箱"));
+        Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace.Contains("传奇BOSS"));
     }
 
     // ---- the DLC reward ----
@@ -436,6 +473,38 @@ public class BossesTests : GameTest, IDisposable
         启动.运行(new System.IO.StringReader("标题画面.Click_开始游戏\n存档.新建存档 0\n创建角色预制体#1.Click_创建角色\n"
             + "控件.Click_地图\nclick 外域按钮\n外域管理.Click_进入伊甸园\n"), 输出);
         Assert.Contains("> 外域管理.Click_进入伊甸园\n  外域提示文本: 伊甸园解锁条件", 输出.ToString().Replace("\r", ""));
+    }
+
+    [Fact]
+    public void 从启动打开两个子地图_区域无DLC被拒()
+    {
+        var 输出 = new System.IO.StringWriter();
+        启动.运行(new System.IO.StringReader("标题画面.Click_开始游戏\n存档.新建存档 0\n创建角色预制体#1.Click_创建角色\n"
+            + "控件.Click_地图\nclick 东方大陆按钮\nclick 南天门按钮\nclick 诸神黄昏按钮\nclick 彩虹桥按钮\n"), 输出);
+        string 屏幕 = 输出.ToString().Replace("\r", "");
+        Assert.Contains("> click 南天门按钮\n  外域提示文本: 需要激活东方神话DLC", 屏幕);
+        Assert.Contains("> click 彩虹桥按钮\n  外域提示文本: 需要激活诸神黄昏DLC", 屏幕);
+    }
+
+    [Fact]
+    public void 解锁的伊甸园节点先询问_否关闭_是进入伊甸园()
+    {
+        存档槽();
+        层级.Instance.存档.设置标题态禁止进入战斗(false, "测试");   // a game is loaded
+        GamePlay.Instance.冒险等级 = 1000;
+        层级.Instance.存档.控件.Click_地图();
+        地图 地图 = 层级.Instance.地图UI.GetComponent<地图>();
+        关卡信息 伊甸园 = 地图.transform.Find("伊甸园").GetComponent<关卡信息>();
+        GameObject 提示 = 地图.transform.Find("进入伊甸园提示框").gameObject;
+        Assert.False(提示.activeSelf);
+        伊甸园.鼠标点击();
+        Assert.True(提示.activeSelf);
+        UnityEngine.EventSystems.EventSystem.current.Click(提示.transform.Find("否").gameObject);
+        Assert.False(提示.activeSelf);
+        伊甸园.鼠标点击();
+        UnityEngine.EventSystems.EventSystem.current.Click(提示.transform.Find("是").gameObject);
+        Assert.Equal(战斗画面.场景.伊甸园, 层级.Instance.战斗画面.GetComponent<战斗画面>().当前场景);
+        Assert.False(地图.gameObject.activeSelf);
     }
 
     // ---- the mirror world ----
