@@ -284,6 +284,26 @@ public static partial class 主场景
         招募 市场 = h.招募UI.GetComponent<招募>();
         市场.容器.SetParent(h.招募UI.transform, false);
         for (int i = 0; i < 3; i++) 角色卡("招募格" + i).transform.SetParent(市场.容器, false);
+        // Its pages under the panel (the mercenaries, the lucky market, the draws' rewards, closed
+        // until a draw, its cards in their container); the reward card a prefab: its icon, quality
+        // colour, name and text.
+        foreach (GameObject 页 in new[] { 市场.佣兵市场UI, 市场.幸运集市UI, 市场.奖励UI }) 页.transform.SetParent(h.招募UI.transform, false);
+        市场.奖励UI.SetActive(false);
+        市场.奖励容器.SetParent(市场.奖励UI.transform, false);
+        填充(放入库(市场.奖励项).AddComponent<抽取奖励项>(), 市场.奖励项.transform);
+        // The activity page, found by its names as the recruit binds it: per pool its ten and fifty
+        // buttons and its odds text, its hint box (closed) with a text; its button beside the pages.
+        GameObject 活动 = 子(h.招募UI, "活动面板");
+        活动.SetActive(false);
+        for (int i = 1; i <= 3; i++)
+        {
+            GameObject 池 = 子(活动, "活动池" + i);
+            子(池, "活动池" + i + "十连").AddComponent<Button>();
+            子(池, "活动池" + i + "五十连").AddComponent<Button>();
+            文本(池.transform, "活动池" + i + "说明");
+        }
+        文本(子(活动, "提示框").transform, "提示文本").transform.parent.gameObject.SetActive(false);
+        子(h.招募UI, "活动按钮").AddComponent<Button>();
         // The headhunter: its loading bar, then each hero box with its one card.
         挂<招募读条>(h.招募读条框);
         foreach (GameObject 框 in new[] { h.招募角色框, h.招募角色框2, h.招募角色框3 })

@@ -29,13 +29,14 @@ public static partial class 主场景
 
         // The forge materials, each kind the forge asks for; the adding ones draw from the pools of
         // the shipped config, the lock and the cleaner name an affix on the gear.
-        void 材料(string 名, 锻造材料base.锻造材料类型 类型, int 品质, bool 指定词条 = false) =>
+        void 材料(string 名, 锻造材料base.锻造材料类型 类型, int 品质, bool 指定词条 = false, float 负面概率 = 0) =>
             物品<锻造材料base>(gp, 名, 品质, m =>
             {
                 m.主描述 = 名 + "描述";
                 m.锻造类型 = 类型;
                 m.是否指定词条 = 指定词条;
                 m.指定基础词条 = false;
+                m.负面概率 = 负面概率;
             });
         材料("锻造_极品磨刀石", 锻造材料base.锻造材料类型.增加物理词条, 5);
         材料("锻造_极品魔法水晶", 锻造材料base.锻造材料类型.增加魔法词条, 5);
@@ -43,6 +44,17 @@ public static partial class 主场景
         材料("锻造_极品清洁剂", 锻造材料base.锻造材料类型.清除负面词条, 5);
         材料("锻造_锁定石", 锻造材料base.锻造材料类型.锁定词条, 6, true);
         材料("锻造_老虎机", 锻造材料base.锻造材料类型.全部重铸, 6);
+        // The lower ones that the materials' texts name, each with its chance of a negative affix:
+        // the poor cleaner (quality 1), the polluted stones below the 极品 ones, the good cleaner.
+        材料("锻造_劣质清洁剂", 锻造材料base.锻造材料类型.清除负面词条, 1, 负面概率: 0.5f);
+        材料("锻造_污染的磨刀石", 锻造材料base.锻造材料类型.增加物理词条, 3, 负面概率: 0.25f);
+        材料("锻造_污染的魔法水晶", 锻造材料base.锻造材料类型.增加魔法词条, 3, 负面概率: 0.25f);
+        材料("锻造_污染的光明石", 锻造材料base.锻造材料类型.增加辅助词条, 3, 负面概率: 0.25f);
+        材料("锻造_优质清洁剂", 锻造材料base.锻造材料类型.清除负面词条, 4, 负面概率: 0.125f);
+        // The recruit's forge draw picks from the item table's forge materials and its gems.
+        招募 市场 = h.招募UI.GetComponent<招募>();
+        foreach (Goodsbase g in gp.物品管理.物品表)
+            (g is 锻造材料base ? 市场.锻造材料池 : g is 镶嵌材料 ? 市场.宝石池 : null)?.Add(g.gameObject);
 
         // The forge: the affix picker's row (0 its text), each slot's "chosen" tag (0 its text), and
         // the auto-forge's target: the whetstone's 坚韧, 铁壁 thrown back.
@@ -78,8 +90,8 @@ public static partial class 主场景
         挂<锻造材料提示框>(子(h.gameObject, "锻造材料提示框"), t => t.内容文本.transform.SetParent(t.transform, false));
 
         // The shop: its goods (a diamond pack, a whetstone, a rename card too dear for a first game)
-        // in a cell each, and the blessing draw with its blessings (0 name, 1 description, 2 the
-        // hold fill) and its qualities.
+        // in a cell each, and the blessing draw (off, as the code has it: the tab sells blessings)
+        // with its blessings (0 name, 1 description, 2 the hold fill) and its qualities.
         商店UI 店 = h.商店UI.GetComponent<商店UI>();
         店.商品面板.transform.SetParent(店.transform, false);
         店.赐福面板.transform.SetParent(店.transform, false);
@@ -112,7 +124,6 @@ public static partial class 主场景
         }
         挂<赐福抽卡面板>(店.赐福面板, p =>
         {
-            p.启用抽卡模式 = true;
             p.赐福表.Add(赐福(GamePlay.全局赐福.火之王赐福, 10));
             p.赐福表.Add(赐福(GamePlay.全局赐福.冰之王赐福, 10));
             p.赐福表.Add(赐福(GamePlay.全局赐福.战争之王赐福, 15));
@@ -121,6 +132,31 @@ public static partial class 主场景
                 p.品质列表.Add(new 赐福抽卡面板.品质配置 { 品质 = (赐福抽卡面板.卡牌品质)i, 权重 = 权重[i], 数值倍率 = 倍率[i] });
         });
         gp.放大卡牌赐福.AddComponent<Image>();
+
+        // The blessing tab's direct sale: each blessing of the draw's table as goods, for gold
+        // (普通), for home coins (精品) and, legendary (传说), for the home's fruit; the code names
+        // them. Its auto-renew toggle and texts sit in the goods panel, which shows the sale.
+        foreach (GameObject 卡 in 店.赐福面板.GetComponent<赐福抽卡面板>().赐福表)
+            foreach (var (品质, 金币, 家园币, 果实) in new[] { (0, 1000, 0, 0), (2, 0, 6000, 0), (3, 0, 0, 10) })
+                店.商品列表.Add(商品("赐福_" + 卡.name + "_" + 品质, 金币, c =>
+                {
+                    c.显示名Key = "";
+                    c.是赐福商品 = true;
+                    c.赐福预制体 = 卡;
+                    c.赐福品质 = 品质;
+                    c.赐福家园币价格 = 家园币;
+                    if (果实 > 0) c.传奇赐福家园物品需求.Add(new 赐福家园物品需求 { 类型 = 赐福家园物品需求.物品类型.果实, 果实类型 = 家园系统.果实类型.牧草果, 数量 = 果实 });
+                }));
+        foreach (Component 续费 in new Component[] { 店.赐福直售_自动续费勾, 店.赐福直售_自动续费文本, 店.赐福直售_续费价格文本 })
+            续费.transform.SetParent(店.商品面板.transform, false);
+
+        // The skin tab: a cell for each skin of the item table, for diamonds by its quality.
+        店.皮肤面板.transform.SetParent(店.transform, false);
+        店.皮肤容器 = 子(店.皮肤面板, "皮肤容器").transform;
+        填充(放入库(店.皮肤格预制体).AddComponent<商店商品格>(), 店.皮肤格预制体.transform);
+        foreach (Goodsbase g in gp.物品管理.物品表)
+            if (g is 皮肤base)
+                店.皮肤列表.Add(商品(g.物品名字, 0, c => { c.物品预制体 = g.gameObject; c.钻石价格 = 10000 * g.品质; }));
 
         // The codex's text item (its centred, left and right texts), for the sets and affixes.
         h.图鉴ui.GetComponent<图鉴UI>().纯文本项预制体 = 预制<纯文字项>("纯文本项").gameObject;
