@@ -456,4 +456,83 @@ public partial class FlowTests
         Assert.Same(英雄.技能表, 英雄.普攻.transform.parent);
         Assert.False(h.招募角色框.activeSelf);
     }
+
+    // ---- the lucky market's draws and the activity page ----
+
+    [Fact]
+    public void 招募_锻造十连进工具包_卡片有名领取收起_灵魂石不够不抽()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay.Instance.资源.灵魂石 = 9000;
+        s.控件.Click_招募();
+        招募 招募 = 层级.Instance.招募UI.GetComponent<招募>();
+        Engine.Exceptions.Clear();
+
+        招募.click_十连抽取锻造();
+        Engine.Run(600); // the cards show one by one
+
+        Assert.Equal(200, GamePlay.Instance.资源.灵魂石);
+        int 件数 = 0;
+        foreach (Transform 件 in GamePlay.Instance.锻造工具小包库存) 件数 += 件.GetComponent<Goodsbase>().数量;
+        Assert.Equal(10, 件数);
+        抽取奖励项[] 卡 = 招募.奖励容器.GetComponentsInChildren<抽取奖励项>();
+        Assert.Equal(10, 卡.Length);
+        Assert.All(卡, k => Assert.NotEqual("", k.奖励名.text));
+        招募.click_领取();
+        Assert.False(卡[0].gameObject.activeInHierarchy);
+        招募.click_抽取锻造材料();
+        Assert.Equal(200, GamePlay.Instance.资源.灵魂石);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 招募_活动页卡池十连扣钻石给皮肤_钻石不够不抽()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay.Instance.钻石 = 1000000;
+        s.控件.Click_招募();
+        招募 招募 = 层级.Instance.招募UI.GetComponent<招募>();
+        Engine.Exceptions.Clear();
+
+        招募.click_活动();
+        Transform 活动页 = 层级.Instance.招募UI.transform.Find("活动面板");
+        Assert.True(活动页.gameObject.activeSelf);
+        Assert.False(招募.佣兵市场UI.activeSelf);
+        活动页.Find("活动池1/活动池1十连").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Engine.Run(600);
+
+        Assert.Equal(120000, GamePlay.Instance.钻石);
+        int 皮肤数 = 0;
+        foreach (皮肤base 皮肤 in GamePlay.Instance.安全获取仓库(1).GetComponentsInChildren<皮肤base>(true)) 皮肤数 += 皮肤.数量;
+        Assert.Equal(10, 皮肤数);
+        招募.click_活动池1十连();
+        Assert.Equal(120000, GamePlay.Instance.钻石);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 招募_幸运集市页与十倍在下次存档后仍在()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        s.存档1 = new 存档类(); // the slot in memory, which the recruit writes its page into
+        造英雄("阿尔", 层级.Instance.玩家层); // a slot with a hero, which the title loads
+        s.控件.Click_招募();
+        招募 招募 = 层级.Instance.招募UI.GetComponent<招募>();
+        招募.click_购买10倍();
+        招募.click_幸运集市();
+        s.控件.Click_退出(); // opening the quit dialog saves the slot again
+
+        Engine.Reset();
+        s = 造存档场景();
+        s.Click_存档0();
+        Engine.Run(3);
+        s.控件.Click_招募();
+        招募 = 层级.Instance.招募UI.GetComponent<招募>();
+        Assert.True(招募.幸运集市UI.activeSelf);
+        Assert.False(招募.佣兵市场UI.activeSelf);
+        Assert.True(招募.幸运集市_购买10倍_勾.activeSelf);
+    }
 }

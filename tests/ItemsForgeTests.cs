@@ -397,6 +397,7 @@ public partial class ItemsTests
         主场景.建造().控件.Click_商店();
         var 店 = 层级.Instance.商店UI.GetComponent<商店UI>();
         店.click_切换商品Tab();
+        Engine.Step(); // the blessing tab's cells, in the same container, go at the frame's end
         GamePlay.Instance.金币 = 3000;
         var 格 = 店.商品容器.GetComponentsInChildren<商店商品格>();
         格[0].click_购买(); // 10 diamonds for 1000 gold
@@ -409,10 +410,57 @@ public partial class ItemsTests
     }
 
     [Fact]
+    public void 商店皮肤页买下皮肤进背包_钻石不够的拒绝()
+    {
+        主场景.建造().控件.Click_商店();
+        var 店 = 层级.Instance.商店UI.GetComponent<商店UI>();
+        店.click_切换皮肤Tab();
+        var 格 = 店.皮肤容器.GetComponentsInChildren<商店商品格>();
+        Assert.Equal(GamePlay.Instance.物品管理.物品表.Count(x => x is 皮肤base), 格.Length);
+        GamePlay.Instance.钻石 = 格[0].配置.钻石价格 + 格[1].配置.钻石价格 - 1;
+        格[0].click_购买();
+        格[1].click_购买(); // one diamond short: refused
+        Assert.Equal(格[1].配置.钻石价格 - 1, GamePlay.Instance.钻石);
+        var 皮肤 = GamePlay.Instance.安全获取仓库(1).GetComponentsInChildren<皮肤base>(true);
+        Assert.Equal(格[0].配置.物品预制体.GetComponent<皮肤base>().物品名字, Assert.Single(皮肤).物品名字);
+    }
+
+    [Fact]
+    public void 商店赐福页直售_金币与家园币买下生效_传说赐福缺家园物品拒绝()
+    {
+        主场景.建造().控件.Click_商店(); // the shop opens on its blessing tab, which sells them
+        Engine.Step(); // the home's manager starts with its save data
+        var 格 = 层级.Instance.商店UI.GetComponent<商店UI>().商品容器.GetComponentsInChildren<商店商品格>();
+        Assert.All(格, x => Assert.True(x.配置.是赐福商品));
+        var 金币格 = 格.First(x => x.配置.金币价格 > 0);
+        var 家园币格 = 格.First(x => x.配置.赐福家园币价格 > 0);
+        var 传奇格 = 格.First(x => x.配置.传奇赐福家园物品需求.Count > 0);
+        var 家园 = 家园系统.家园管理器.Instance;
+        GamePlay.Instance.金币 = 金币格.配置.金币价格;
+        家园.存档数据.家园币 = 家园币格.配置.赐福家园币价格;
+
+        金币格.click_购买();
+        Assert.Equal(0, GamePlay.Instance.金币);
+        Assert.Equal(金币格.配置.赐福预制体.GetComponent<赐福base>().赐福, GamePlay.Instance.赐福);
+        家园币格.click_购买();
+        Assert.Equal(0, 家园.存档数据.家园币);
+        Assert.Equal(家园币格.配置.赐福品质, GamePlay.Instance.赐福品质);
+        传奇格.click_购买(); // no fruit in the home's bag: refused
+        Assert.Equal(家园币格.配置.赐福品质, GamePlay.Instance.赐福品质);
+        var 需求 = 传奇格.配置.传奇赐福家园物品需求[0];
+        家园系统.家园背包管理器.Instance.添加果实(需求.果实类型, 需求.数量);
+        传奇格.click_购买();
+        Assert.Equal(3, GamePlay.Instance.赐福品质);
+        Assert.Equal(0, 家园系统.家园背包管理器.Instance.获取果实数量(需求.果实类型));
+    }
+
+    [Fact]
     public void 赐福抽卡抽到赐福_免费抽卡冷却中不能再抽()
     {
-        主场景.建造().控件.Click_商店(); // the shop opens on its blessing tab
+        存档 s = 主场景.建造();
         var 面板 = 层级.Instance.商店UI.GetComponent<商店UI>().抽卡面板;
+        面板.启用抽卡模式 = true; // the old draw, off by default
+        s.控件.Click_商店(); // the shop opens on its blessing tab
         面板.click_免费抽卡();
         Assert.True(Engine.RunUntil(() => 面板.接受按钮.gameObject.activeSelf, 600));
         面板.click_接受赐福();
