@@ -232,6 +232,7 @@ public static partial class 主场景
         // The table of item prefabs that the save reloads items from; the parts fill it.
         gp.物品管理 = s.物品管理 = 造<物品管理>();
         // Each part's pieces (start/主场景.<part>.cs).
+        建装备(h, gp, s);
         建流程(h, gp, s);
         建队伍(h, gp, s);
         建物品(h, gp, s);
@@ -266,6 +267,7 @@ public static partial class 主场景
         }
     }
 
+    static partial void 建装备(层级 h, GamePlay gp, 存档 s);
     static partial void 建流程(层级 h, GamePlay gp, 存档 s);
     static partial void 建队伍(层级 h, GamePlay gp, 存档 s);
     static partial void 建物品(层级 h, GamePlay gp, 存档 s);
@@ -320,38 +322,13 @@ public static partial class 主场景
         // Each other map of the map panel (旧镇 to 远古竞技场): a monster in its first wave table (its
         // 上 table, or its one table) and its boss, named by the map; 天神塔遗迹's and 远古竞技场's
         // monsters and 远古竞技场's boss are the bosses' part's (start/主场景.首领.cs).
-        List<GameObject> 表(object 对象, string 名) => (List<GameObject>)对象.GetType().GetField(名)?.GetValue(对象);
         for (战斗画面.场景 图 = 战斗画面.场景.旧镇; 图 <= 战斗画面.场景.远古竞技场; 图++)
         {
             if (图 < 战斗画面.场景.天神塔遗迹) (表(gp.刷怪, 图 + "上") ?? 表(gp.刷怪, 图.ToString())).Add(怪(图 + "怪物", 2));
             if (图 < 战斗画面.场景.远古竞技场) 表(gp.刷怪, 图 + "BOSS表").Add(怪(图 + "首领", 1));
         }
-        // The gear (a sword and a staff, which the first drop picks from, and a piece of the first
-        // map's set) in every map's drop tables (the drop config's 掉落表N, the battle screen's
-        // 掉落, which shows gear in the demo) and the game's gear tables (the save reloads gear from
-        // them), the codex's entry, and the drop on the ground with a material per quality.
-        Sprite 空图 = 空白图();
-        EquipBase 装备(string 名, EquipBase.装备类型 类型, Action<EquipBase> 设置)
-        {
-            EquipBase e = 放入库(new GameObject(名)).AddComponent<EquipBase>();
-            e.装备名字 = 名;
-            e.类型 = 类型;
-            e.品质 = 1;
-            e.图标 = 空图;
-            设置(e);
-            for (战斗画面.场景 图 = 战斗画面.场景.精灵之森; 图 <= 战斗画面.场景.远古竞技场; 图++)
-            {
-                表(gp.掉率配置, 图 + "掉落表" + ((int)图 + 1)).Add(e.gameObject);
-                表(h.战斗画面.GetComponent<战斗画面>(), 图 + "掉落").Add(e.gameObject);
-            }
-            return e;
-        }
-        造<装备管理>(m =>
-        {
-            m.剑.Add(装备("木剑", EquipBase.装备类型.武器, e => { e.武器 = EquipBase.武器类型.剑; e.最小物理伤害 = 5; e.最大物理伤害 = 8; }));
-            m.法杖.Add(装备("木杖", EquipBase.装备类型.武器, e => { e.武器 = EquipBase.武器类型.杖; e.最小魔法伤害 = 5; e.最大魔法伤害 = 8; }));
-            m.头盔.Add(装备("纵火者头盔", EquipBase.装备类型.头盔, e => { e.套装 = EquipBase.装备套装.纵火者; e.防御 = 5; }));
-        });
+        // The codex's entry, and the drop on the ground with a material per quality (the gear:
+        // start/主场景.装备.cs).
         h.图鉴ui.GetComponent<图鉴UI>().图鉴预制体 = 预制<图鉴项>("图鉴项").gameObject;
         // The small hint (the forge's locked buttons) shows its text in its first child.
         文本(h.小提示框.transform, "文本");
@@ -526,6 +503,9 @@ public static partial class 主场景
     /// An item of the item table that is used up, all at once if the player likes (chests, books).
     static T 消耗品<T>(GamePlay gp, string 名, int 品质) where T : Goodsbase =>
         物品<T>(gp, 名, 品质, 件 => 件.允许使用物品 = 件.允许使用全部 = 件.是消耗品 = true);
+
+    /// The list field of that name on a component (a map's monster or drop table).
+    static List<GameObject> 表(object 对象, string 名) => (List<GameObject>)对象.GetType().GetField(名)?.GetValue(对象);
 
     static GameObject 放入库(GameObject go)
     {

@@ -129,6 +129,7 @@ public static partial class 主场景
         {
             EquipBase 装备 = 放入库(new GameObject(名)).AddComponent<EquipBase>();
             装备.装备名字 = 名;
+            if (名.StartsWith("探险者")) 装备.套装 = EquipBase.装备套装.探险者;
             表.Add(装备);
             typeof(装备掉率配置).GetField("DLC_" + 名).SetValue(gp.掉率配置, 装备.gameObject);
         }

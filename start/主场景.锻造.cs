@@ -116,6 +116,11 @@ public static partial class 主场景
             p.赐福表.Add(赐福(GamePlay.全局赐福.火之王赐福, 10));
             p.赐福表.Add(赐福(GamePlay.全局赐福.冰之王赐福, 10));
             p.赐福表.Add(赐福(GamePlay.全局赐福.战争之王赐福, 15));
+            p.赐福表.Add(赐福(GamePlay.全局赐福.夜之王赐福, 10));
+            p.赐福表.Add(赐福(GamePlay.全局赐福.自然之王赐福, 10));
+            p.赐福表.Add(赐福(GamePlay.全局赐福.骑士之王赐福, 10));
+            p.赐福表.Add(赐福(GamePlay.全局赐福.法师之王赐福, 10));
+            p.赐福表.Add(赐福(GamePlay.全局赐福.死亡之王赐福, 10));
             float[] 权重 = { 0.6f, 0.25f, 0.1f, 0.05f }, 倍率 = { 1f, 1.5f, 2f, 3f };
             for (int i = 0; i < 4; i++)
                 p.品质列表.Add(new 赐福抽卡面板.品质配置 { 品质 = (赐福抽卡面板.卡牌品质)i, 权重 = 权重[i], 数值倍率 = 倍率[i] });
