@@ -242,6 +242,34 @@ public partial class ItemsTests : GameTest
         Assert.Equal(10 + 100, 角色.true_最小物理伤害);
     }
 
+    [Fact]
+    public void 穿上场景的五件农夫套装_提示计五件_作物长成治疗英雄()
+    {
+        存档 s = 主场景.建造();
+        s.序号 = 0;
+        s.存档1 = new 存档类();
+        var bag = s.bb;
+        var 英雄 = 入队英雄(s, "阿农", character.职业.战士);
+        Engine.Step(); // the hero copies the scene's set layer
+        装备管理 表 = UnityEngine.Object.FindObjectOfType<装备管理>(true);
+        var 件 = new[] { 表.头盔, 表.衣服, 表.裤子, 表.靴子, 表.护手 }
+            .Select(l => UnityEngine.Object.Instantiate(l.Find(e => e.套装 == EquipBase.装备套装.农夫))).ToArray();
+        foreach (var e in 件) Assert.True(bag.尝试合并或存放物品(e.gameObject));
+        var 框 = 层级.Instance.单独角色属性框;
+        var 目标 = new[] { 框.头, 框.上衣, 框.下衣, 框.脚, 框.手 };
+        for (int i = 0; i < 件.Length; i++) bag.直接上装备(目标[i], bag.获取真实仓库格子(i));
+        Assert.Equal(5, 英雄.套装层.获取套装件数(EquipBase.装备套装.农夫));
+        Assert.Contains("(5/5)", 英雄.套装层.获取完整描述(EquipBase.装备套装.农夫));
+        // Within the planting interval the scene's crop grows at his feet; ripe, it heals him.
+        英雄.maxhp = 1000;
+        英雄.刷新被动和装备属性();
+        英雄.true_hp = 1;
+        var 农夫 = 英雄.套装层.农夫;
+        Assert.True(Engine.RunUntil(() => 农夫.植物列表.Count > 0, 60 * 15));
+        Assert.NotNull(农夫.植物列表[0].GetComponent<农夫植物生长>());
+        Assert.True(Engine.RunUntil(() => 英雄.true_hp > 1, 60 * 15));
+    }
+
     static Sprite 图() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 
     /// A drop on the ground as 装备掉率配置 makes it from the scene's drop prefab.
