@@ -208,6 +208,8 @@ public class BossesTests : GameTest, IDisposable
     {
         玩家存档 = 存档槽();
         背包 = GamePlay.Instance.库存管理;
+        // A hero in the party (the pack's 探险者 pieces are set pieces, whose description names the first as wearer).
+        UnityEngine.Object.Instantiate(层级.Instance.角色表.战士立绘表[0], 层级.Instance.玩家层);
         增强SteamDLC检测器.确保实例();
         UnityEngine.Object.FindObjectOfType<控件>().Click_设置();
         var 按钮 = 层级.Instance.设置UI.GetComponentInChildren<DLC奖励领取按钮>();
