@@ -423,4 +423,22 @@ public partial class ItemsTests
         Engine.Run(60);
         Assert.False(面板.接受按钮.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void 死亡之王赐福_怪物死时英雄回血()
+    {
+        主场景.建造();
+        var 面板 = 层级.Instance.商店UI.GetComponent<商店UI>().抽卡面板;
+        var 卡 = 面板.赐福表.Select(g => g.GetComponent<赐福base>()).Single(b => b.赐福 == GamePlay.全局赐福.死亡之王赐福);
+        GamePlay.Instance.获得赐福(卡);
+        var 英雄 = UnityEngine.Object.Instantiate(层级.Instance.角色表.战士立绘表[0], 层级.Instance.玩家层).GetComponent<character>();
+        var 怪 = UnityEngine.Object.Instantiate(GamePlay.Instance.刷怪.精灵之森上[0], 层级.Instance.敌人层).GetComponent<character>();
+        Engine.Step();
+        英雄.true_maxHP = 1000;
+        英雄.true_hp = 1;
+        怪.true_hp = 0;
+        怪.开始死亡();
+        Assert.True(Engine.RunUntil(() => 英雄.true_hp > 1, 600));
+        Assert.Equal(1 + 卡.数值, 英雄.true_hp);
+    }
 }
