@@ -432,48 +432,82 @@ public static partial class 主场景
     static readonly character.职业[] 法师型 = { character.职业.法师, character.职业.冰法师, character.职业.雷法师, character.职业.炼金术士,
         character.职业.发明家, character.职业.火焰术士, character.职业.牧师, character.职业.主教, character.职业.神眷者 };
 
-    /// A class's skill table: three skills of each kind (the learn box offers three), each with its
-    /// growth, the active ones with a bullet.
+    /// A class's skill table: three skills of each kind (the learn box offers three), the career's own
+    /// (start/主场景.技能.cs) first, plain ones in the rest, each with its growth, the active ones
+    /// with a bullet.
     static 技能表 技能表(character.职业 职业)
     {
         技能表 表 = 放入库(new GameObject(职业 + "技能表")).AddComponent<技能表>();
         填充(表);
         foreach (SkillBase.种类 种类 in new[] { SkillBase.种类.普攻, SkillBase.种类.战技, SkillBase.种类.终结技 })
-        for (int i = 1; i <= 3; i++)
         {
-            GameObject go = 放入库(new GameObject(职业 + "_" + 种类 + i));
-            SkillBase 技能 = go.AddComponent<SkillBase>();
-            技能.技能名 = 职业 + "_" + 种类 + i;
-            技能.技能种类 = 种类;
-            // The caster classes (character's 法师型) cast magic skills.
-            if (Array.IndexOf(法师型, 职业) >= 0) 技能.类型 = SkillBase.技能类型.魔法;
-            技能.CDtime = 种类 == SkillBase.种类.普攻 ? 1f : 种类 == SkillBase.种类.战技 ? 5f : 20f;
-            GameObject 弹 = 放入库(new GameObject(技能.技能名 + "_子弹"));
-            子弹Base 子弹 = 弹.AddComponent<子弹Base>();
-            子弹.伤害倍率 = 种类 == SkillBase.种类.普攻 ? 100 : 300;
-            子弹.穿透 = 1;
-            子弹.生命周期 = 0.5f;
-            子弹.形态 = 子弹Base.子弹形态.近战;
-            弹.AddComponent<CircleCollider2D>().isTrigger = true;
-            技能.子弹 = 弹;
-            技能成长 成长 = go.AddComponent<技能成长>();
-            成长.技能 = 技能;
-            成长.类型 = 技能成长.升级类型.普通技能;
-            成长.伤害倍率 = 10;
-            成长.消耗金币 = 种类 != SkillBase.种类.终结技;
-            (种类 == SkillBase.种类.普攻 ? 表.普攻 : 种类 == SkillBase.种类.战技 ? 表.战技 : 表.终结技).Add(go);
+            List<GameObject> 列 = 种类 == SkillBase.种类.普攻 ? 表.普攻 : 种类 == SkillBase.种类.战技 ? 表.战技 : 表.终结技;
+            列.AddRange(职业技能表(职业, 种类));
+            for (int i = 1; 列.Count < 3; i++) 列.Add(普通技能(职业, 种类, i));
         }
+        职业被动.TryGetValue(职业, out string[] 被动名);
         for (int i = 1; i <= 3; i++)
         {
-            GameObject 被 = 放入库(new GameObject(职业 + "_被动" + i));
+            string 名 = 被动名 != null && i <= 被动名.Length ? 被动名[i - 1] : 职业 + "_被动" + i;
+            GameObject 被 = 放入库(new GameObject(名));
             被动技能 被动 = 被.AddComponent<被动技能>();
-            被动.技能名字 = 职业 + "_被动" + i;
-            技能成长 被动成长 = 被.AddComponent<技能成长>();
+            被动.技能名字 = 名;
+            被动.icon = 空白图();
+            技能成长 被动成长 = (技能成长)被.AddComponent(成长类(名));
             被动成长.被动 = 被动;
             被动成长.类型 = 技能成长.升级类型.被动技能;
             表.被动技能.Add(被);
         }
         return 表;
+    }
+
+    /// A plain skill of a kind, named <career>_<kind>N.
+    static GameObject 普通技能(character.职业 职业, SkillBase.种类 种类, int i)
+    {
+        GameObject go = 放入库(new GameObject(职业 + "_" + 种类 + i));
+        SkillBase 技能 = go.AddComponent<SkillBase>();
+        技能.技能名 = go.name;
+        设技能(技能, 职业, 种类);
+        技能.子弹 = 子弹预制(技能.技能名, 种类);
+        加成长(go, 技能, typeof(技能成长));
+        return go;
+    }
+
+    static void 设技能(SkillBase 技能, character.职业 职业, SkillBase.种类 种类)
+    {
+        技能.技能种类 = 种类;
+        技能.icon = 空白图();
+        // The caster classes (character's 法师型) cast magic skills.
+        if (Array.IndexOf(法师型, 职业) >= 0) 技能.类型 = SkillBase.技能类型.魔法;
+        技能.CDtime = 种类 == SkillBase.种类.普攻 ? 1f : 种类 == SkillBase.种类.战技 ? 5f : 20f;
+    }
+
+    /// A plain melee bullet.
+    static GameObject 子弹预制(string 名, SkillBase.种类 种类)
+    {
+        GameObject 弹 = 放入库(new GameObject(名 + "_子弹"));
+        设子弹(弹.AddComponent<子弹Base>(), 种类);
+        return 弹;
+    }
+
+    static void 设子弹(子弹Base 子弹, SkillBase.种类 种类)
+    {
+        if (子弹 == null) return;
+        子弹.伤害倍率 = 种类 == SkillBase.种类.普攻 ? 100 : 300;
+        子弹.穿透 = 1;
+        子弹.生命周期 = 0.5f;
+        子弹.形态 = 子弹Base.子弹形态.近战;
+        子弹.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+    }
+
+    /// A skill's growth: a level's damage, paid in gold but for the finishers.
+    static void 加成长(GameObject go, SkillBase 技能, Type 类)
+    {
+        技能成长 成长 = (技能成长)go.AddComponent(类);
+        成长.技能 = 技能;
+        成长.类型 = 技能成长.升级类型.普通技能;
+        成长.伤害倍率 = 10;
+        成长.消耗金币 = 技能.技能种类 != SkillBase.种类.终结技;
     }
 
     /// A hero (or, with 怪物, a monster: a Monster or the boss script 类) as its prefab holds it: the

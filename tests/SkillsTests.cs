@@ -746,4 +746,122 @@ public class SkillsTests : GameTest
         Assert.Equal(0, 骑士.buff.childCount);
         Assert.Empty(Engine.Exceptions);
     }
+
+    // ---- each career's own skills, from its table in the builder, learnt and cast from the start ----
+
+    /// Typed lines for the start; a line "学习 X" opens the first learn icon and clicks the item that
+    /// shows skill X (the box offers its three in random order, as a player reads them).
+    private sealed class 学习行 : System.IO.TextReader
+    {
+        private readonly Queue<string> 行;
+        private readonly System.Action 开始;
+        private string 待选;
+        public 学习行(System.Action 开始, params string[] 行) { this.开始 = 开始; this.行 = new Queue<string>(行); }
+
+        public override string ReadLine()
+        {
+            开始?.Invoke();
+            if (待选 != null)
+            {
+                学习技能框 框 = 层级.Instance.单独角色属性框.学习技能框.GetComponent<学习技能框>();
+                var 项 = new[] { 框.技能层级1, 框.技能层级2, 框.技能层级3 };
+                int i = System.Array.FindIndex(项, x => x.transform.GetChild(1).GetComponent<TMPro.TextMeshProUGUI>().text == "技能_" + 待选);
+                待选 = null;
+                return "学习技能框.Click_项目" + (i + 1);
+            }
+            if (行.Count == 0) return null;
+            string l = 行.Dequeue();
+            if (!l.StartsWith("学习 ")) return l;
+            待选 = l.Substring(3);
+            return "学习图标#0.Click_学习技能";
+        }
+    }
+
+    /// A new game, then its save holds a level 20 hero of the career for each pair of skills (its
+    /// career's first basic attack, nothing else learnt); a second start continues it: each hero's
+    /// portrait, then its pair learnt, then the battle. What the second start printed.
+    private string 职业开局(character.职业 职业, (string 战技, string 终结技)[] 各人, System.Action 开始, params string[] 战斗)
+    {
+        启动.运行(new System.IO.StringReader("标题画面.Click_开始游戏\n存档.新建存档 0\n创建角色预制体#1.Click_创建角色\n"), new System.IO.StringWriter());
+        Engine.Reset();
+        存档类 存档 = ES3.Load<存档类>("Save0");
+        string 样 = Newtonsoft.Json.JsonConvert.SerializeObject(存档.玩家区[0]);
+        存档.玩家区.Clear();
+        var 行 = new List<string> { "标题画面.Click_开始游戏", "存档.Click_存档0" };
+        for (int i = 0; i < 各人.Length; i++)
+        {
+            角色存档 英雄 = Newtonsoft.Json.JsonConvert.DeserializeObject<角色存档>(样);
+            英雄.Cname += i;
+            英雄.角色ID = 100 + i;
+            英雄.角色职业 = 英雄.立绘职业 = 职业;
+            英雄.level = 20;
+            英雄.普攻 = new 技能存档 { 技能名 = 职业 + "_普攻1", 技能等级 = 1 };
+            英雄.战技 = 英雄.终结技 = 英雄.被动技能 = null;
+            英雄.hp = 50;
+            存档.玩家区.Add(英雄);
+            行.Add("角色头像#" + i + ".Click_点击头像");
+            if (各人[i].战技 != null) 行.Add("学习 " + 各人[i].战技);
+            if (各人[i].终结技 != null) 行.Add("学习 " + 各人[i].终结技);
+        }
+        ES3.Save("Save0", 存档);
+        行.AddRange(战斗);
+        var 输出 = new System.IO.StringWriter();
+        启动.运行(new 学习行(开始, 行.ToArray()), 输出);
+        return 输出.ToString();
+    }
+
+    /// What each hero's learnt skills were seen doing so far: "技能:伤害" (its damage recorded),
+    /// ":增益" (its buff on the hero), ":治疗" (the hero healed), ":闪避" (the hero's dodge raised),
+    /// ":落点" (its bullet on the field).
+    private static void 记见效(HashSet<string> 见效)
+    {
+        if (层级.Instance == null) return;
+        foreach (Transform t in 层级.Instance.玩家层)
+        {
+            character c = t.GetComponent<character>();
+            if (c == null) continue;
+            var 伤害 = 伤害统计工具.获取运行时角色技能伤害(c);
+            foreach (SkillBase 技能 in new[] { c.战技, c.终结技 })
+            {
+                if (技能 == null) continue;
+                string 名 = 技能.技能名;
+                if (伤害 != null && 伤害.TryGetValue(名, out long 值) && 值 > 0) 见效.Add(名 + ":伤害");
+                foreach (Transform b in c.buff) if (b.name.StartsWith(名)) 见效.Add(名 + ":增益");
+                if (c.治疗统计 > 0) 见效.Add(名 + ":治疗");
+                if (c.true_闪避率 > 0) 见效.Add(名 + ":闪避");
+                foreach (Transform b in 层级.Instance.子弹层) if (b.name.StartsWith(名) && b.gameObject.activeSelf) 见效.Add(名 + ":落点");
+            }
+        }
+    }
+
+    [Fact]
+    public void 职业技能_五个试玩职业的英雄从学习框学会本职业的技能_在演习场施放见效()
+    {
+        var 表 = new (character.职业 职业, (string, string)[] 各人, string[] 效果)[]
+        {
+            (character.职业.战士, new[] { ("冲锋", "剑刃风暴"), ("战吼", (string)null) }, new[] { "冲锋:伤害", "剑刃风暴:伤害", "战吼:增益" }),
+            (character.职业.刺客, new[] { ("影袭", "盗贼之王"), ("淬毒", (string)null), ("闪现", (string)null) },
+                new[] { "影袭:伤害", "盗贼之王:增益", "淬毒:增益", "闪现:闪避" }),
+            (character.职业.法师, new[] { ("魔法护盾", "魔法剑阵") }, new[] { "魔法护盾:增益", "魔法剑阵:伤害" }),
+            (character.职业.牧师, new[] { ("治疗祷言", "神圣禁锢"), ("群体治愈", (string)null), ("神圣屏障", (string)null) },
+                new[] { "治疗祷言:治疗", "神圣禁锢:落点", "群体治愈:治疗", "神圣屏障:伤害" }),
+            (character.职业.弓箭手, new[] { ("箭矢雨", (string)null) }, new[] { "箭矢雨:伤害" }),
+        };
+        var 战斗 = new List<string> { "控件.Click_地图", "地图.点击演习场" };
+        for (int i = 0; i < 60; i++) 战斗.Add("wait 0.25");
+        foreach (var (职业, 各人, 效果) in 表)
+        {
+            var 见效 = new HashSet<string>();
+            string 屏幕 = 职业开局(职业, 各人, () => 记见效(见效), 战斗.ToArray());
+
+            foreach (var (战技, 终结技) in 各人)
+            {
+                Assert.Contains("名称: 技能_" + 战技, 屏幕);               // offered in the learn box
+                if (终结技 != null) Assert.Contains("名称: 技能_" + 终结技, 屏幕);
+            }
+            foreach (string 效 in 效果) Assert.Contains(效, 见效);
+            Assert.Matches(@"伤害文本: [1-9][\d,]* ×", 屏幕);               // the dummy's skill rows
+            Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
+        }
+    }
 }
