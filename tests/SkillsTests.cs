@@ -778,9 +778,10 @@ public class SkillsTests : GameTest
     }
 
     /// A new game, then its save holds a level 20 hero of the career for each pair of skills (its
-    /// career's first basic attack, nothing else learnt); a second start continues it: each hero's
-    /// portrait, then its pair learnt, then the battle. What the second start printed.
-    private string 职业开局(character.职业 职业, (string 战技, string 终结技)[] 各人, System.Action 开始, params string[] 战斗)
+    /// career's first basic attack, nothing else learnt, low on health; 改 changes the rest); a second
+    /// start continues it: each hero's portrait, then its pair learnt, then the battle. What the
+    /// second start printed.
+    private string 职业开局(character.职业 职业, (string 战技, string 终结技)[] 各人, System.Action 开始, System.Action<int, 角色存档> 改, params string[] 战斗)
     {
         启动.运行(new System.IO.StringReader("标题画面.Click_开始游戏\n存档.新建存档 0\n创建角色预制体#1.Click_创建角色\n"), new System.IO.StringWriter());
         Engine.Reset();
@@ -798,6 +799,7 @@ public class SkillsTests : GameTest
             英雄.普攻 = new 技能存档 { 技能名 = 职业 + "_普攻1", 技能等级 = 1 };
             英雄.战技 = 英雄.终结技 = 英雄.被动技能 = null;
             英雄.hp = 50;
+            改?.Invoke(i, 英雄);
             存档.玩家区.Add(英雄);
             行.Add("角色头像#" + i + ".Click_点击头像");
             if (各人[i].战技 != null) 行.Add("学习 " + 各人[i].战技);
@@ -852,7 +854,7 @@ public class SkillsTests : GameTest
         foreach (var (职业, 各人, 效果) in 表)
         {
             var 见效 = new HashSet<string>();
-            string 屏幕 = 职业开局(职业, 各人, () => 记见效(见效), 战斗.ToArray());
+            string 屏幕 = 职业开局(职业, 各人, () => 记见效(见效), null, 战斗.ToArray());
 
             foreach (var (战技, 终结技) in 各人)
             {
@@ -863,5 +865,47 @@ public class SkillsTests : GameTest
             Assert.Matches(@"伤害文本: [1-9][\d,]* ×", 屏幕);               // the dummy's skill rows
             Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
         }
+    }
+
+    [Fact]
+    public void 职业技能_测试解开试玩锁_猎人从学习框学会本职业的野猪_召出野猪()
+    {
+        Monster 野猪 = null;
+        void 看宠物()
+        {
+            // The test lifts the demo's class lock by its own call, as the class change's test does.
+            GamePlay.Instance.版本 = GamePlay.游戏版本.正式;
+            foreach (Monster m in 层级.Instance.宠物层.GetComponentsInChildren<Monster>())
+                if (m.召唤技能名 == "野猪") 野猪 = m;
+        }
+        string 屏幕 = 职业开局(character.职业.猎人, new[] { ("野猪", (string)null) }, 看宠物, null,
+            "控件.Click_地图", "地图.点击演习场", "wait 2", "wait 2", "wait 2");
+
+        character 猎人 = 层级.Instance.玩家层.GetComponentInChildren<character>();
+        Assert.Equal(character.职业.猎人, 猎人.角色职业);
+        Assert.IsType<野猪_技能>(猎人.战技);
+        Assert.NotNull(野猪);
+        Assert.Same(猎人, 野猪.主人);
+        Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
+    }
+
+    [Fact]
+    public void 被动技能_战士被动表里的连击_五十级每次施放多放一次()
+    {
+        string[] 被动 = { "连击", "战士_被动2" };
+        var 战斗 = new List<string> { "控件.Click_地图", "地图.点击演习场" };
+        for (int i = 0; i < 10; i++) 战斗.Add("wait 1");
+        string 屏幕 = 职业开局(character.职业.战士, new[] { ((string)null, (string)null), (null, null) }, null,
+            (i, 英雄) => 英雄.被动技能 = new 技能存档 { 技能名 = 被动[i], 技能等级 = 50, 是被动 = true }, 战斗.ToArray());
+
+        character[] 英雄们 = 层级.Instance.玩家层.GetComponentsInChildren<character>();
+        character 连击者 = System.Array.Find(英雄们, c => c.被动技能 != null && c.被动技能.技能名字 == "连击");
+        character 对照 = System.Array.Find(英雄们, c => c.被动技能 != null && c.被动技能.技能名字 == "战士_被动2");
+        Assert.IsType<连击成长>(连击者.被动技能.GetComponent<技能成长>());
+        int 连击命中 = 伤害统计工具.获取运行时角色技能命中(连击者, "战士_普攻1");
+        int 对照命中 = 伤害统计工具.获取运行时角色技能命中(对照, "战士_普攻1");
+        // 0.05 + 0.02 × 50 = 1.05: one sure extra cast (and a 5% chance of a third).
+        Assert.True(对照命中 > 0 && 连击命中 >= 对照命中 * 3 / 2, 连击命中 + " / " + 对照命中);
+        Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
     }
 }
