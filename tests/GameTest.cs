@@ -24,6 +24,8 @@ public abstract class GameTest : IDisposable
                     f.SetValue(null, null);
         // A quit is once a process; the tests run many in one.
         typeof(应用退出守卫).GetProperty("是否正在退出").SetValue(null, false);
+        // And so is the last load's time: a save is held back for a while after a load.
+        存档.最近读档完成时间 = -999f;
         Steamworks.SteamStandIn.Reset();
         // The save class's queue of pending writes is static too: each test starts with it empty.
         ((System.Collections.IList)typeof(存档).GetField("_待保存操作", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();

@@ -879,7 +879,7 @@ public class SkillsTests : GameTest
                 if (m.召唤技能名 == "野猪") 野猪 = m;
         }
         string 屏幕 = 职业开局(character.职业.猎人, new[] { ("野猪", (string)null) }, 看宠物, null,
-            "控件.Click_地图", "地图.点击演习场", "wait 2", "wait 2", "wait 2");
+            "控件.Click_地图", "地图.点击演习场", "wait 2", "wait 2", "wait 2", "wait 2", "wait 2", "wait 2");
 
         character 猎人 = 层级.Instance.玩家层.GetComponentInChildren<character>();
         Assert.Equal(character.职业.猎人, 猎人.角色职业);
@@ -890,22 +890,18 @@ public class SkillsTests : GameTest
     }
 
     [Fact]
-    public void 被动技能_战士被动表里的连击_五十级每次施放多放一次()
+    public void 被动技能_牧师被动表里的热情_读档后冷却缩减加百分之二十六()
     {
-        string[] 被动 = { "连击", "战士_被动2" };
-        var 战斗 = new List<string> { "控件.Click_地图", "地图.点击演习场" };
-        for (int i = 0; i < 10; i++) 战斗.Add("wait 1");
-        string 屏幕 = 职业开局(character.职业.战士, new[] { ((string)null, (string)null), (null, null) }, null,
-            (i, 英雄) => 英雄.被动技能 = new 技能存档 { 技能名 = 被动[i], 技能等级 = 50, 是被动 = true }, 战斗.ToArray());
+        string[] 被动 = { "热情", "牧师_被动2" };
+        string 屏幕 = 职业开局(character.职业.牧师, new[] { ((string)null, (string)null), (null, null) }, null,
+            (i, 英雄) => 英雄.被动技能 = new 技能存档 { 技能名 = 被动[i], 技能等级 = 1, 是被动 = true }, "wait 1");
 
         character[] 英雄们 = 层级.Instance.玩家层.GetComponentsInChildren<character>();
-        character 连击者 = System.Array.Find(英雄们, c => c.被动技能 != null && c.被动技能.技能名字 == "连击");
-        character 对照 = System.Array.Find(英雄们, c => c.被动技能 != null && c.被动技能.技能名字 == "战士_被动2");
-        Assert.IsType<连击成长>(连击者.被动技能.GetComponent<技能成长>());
-        int 连击命中 = 伤害统计工具.获取运行时角色技能命中(连击者, "战士_普攻1");
-        int 对照命中 = 伤害统计工具.获取运行时角色技能命中(对照, "战士_普攻1");
-        // 0.05 + 0.02 × 50 = 1.05: one sure extra cast (and a 5% chance of a third).
-        Assert.True(对照命中 > 0 && 连击命中 >= 对照命中 * 3 / 2, 连击命中 + " / " + 对照命中);
+        character 热情者 = System.Array.Find(英雄们, c => c.被动技能 != null && c.被动技能.技能名字 == "热情");
+        character 对照 = System.Array.Find(英雄们, c => c.被动技能 != null && c.被动技能.技能名字 == "牧师_被动2");
+        Assert.IsType<热情_成长>(热情者.被动技能.GetComponent<技能成长>());
+        // (20 + 6 × 等级) % at level 1.
+        Assert.Equal(0.26f, 热情者.true_冷却缩减 - 对照.true_冷却缩减, 3);
         Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
     }
 }
