@@ -461,55 +461,6 @@ public static partial class 主场景
         return 表;
     }
 
-    /// A plain skill of a kind, named <career>_<kind>N.
-    static GameObject 普通技能(character.职业 职业, SkillBase.种类 种类, int i)
-    {
-        GameObject go = 放入库(new GameObject(职业 + "_" + 种类 + i));
-        SkillBase 技能 = go.AddComponent<SkillBase>();
-        技能.技能名 = go.name;
-        设技能(技能, 职业, 种类);
-        技能.子弹 = 子弹预制(技能.技能名, 种类);
-        加成长(go, 技能, typeof(技能成长));
-        return go;
-    }
-
-    static void 设技能(SkillBase 技能, character.职业 职业, SkillBase.种类 种类)
-    {
-        技能.技能种类 = 种类;
-        技能.icon = 空白图();
-        // The caster classes (character's 法师型) cast magic skills.
-        if (Array.IndexOf(法师型, 职业) >= 0) 技能.类型 = SkillBase.技能类型.魔法;
-        技能.CDtime = 种类 == SkillBase.种类.普攻 ? 1f : 种类 == SkillBase.种类.战技 ? 5f : 20f;
-    }
-
-    /// A plain melee bullet.
-    static GameObject 子弹预制(string 名, SkillBase.种类 种类)
-    {
-        GameObject 弹 = 放入库(new GameObject(名 + "_子弹"));
-        设子弹(弹.AddComponent<子弹Base>(), 种类);
-        return 弹;
-    }
-
-    static void 设子弹(子弹Base 子弹, SkillBase.种类 种类)
-    {
-        if (子弹 == null) return;
-        子弹.伤害倍率 = 种类 == SkillBase.种类.普攻 ? 100 : 300;
-        子弹.穿透 = 1;
-        子弹.生命周期 = 0.5f;
-        子弹.形态 = 子弹Base.子弹形态.近战;
-        子弹.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
-    }
-
-    /// A skill's growth: a level's damage, paid in gold but for the finishers.
-    static void 加成长(GameObject go, SkillBase 技能, Type 类)
-    {
-        技能成长 成长 = (技能成长)go.AddComponent(类);
-        成长.技能 = 技能;
-        成长.类型 = 技能成长.升级类型.普通技能;
-        成长.伤害倍率 = 10;
-        成长.消耗金币 = 技能.技能种类 != SkillBase.种类.终结技;
-    }
-
     /// A hero (or, with 怪物, a monster: a Monster or the boss script 类) as its prefab holds it: the
     /// look with its sorting group, the body, the collider and the basic attack.
     static GameObject 角色(string 名, character.职业 职业, SkillBase 普攻, bool 怪物 = false, Type 类 = null)

@@ -842,8 +842,9 @@ public class SkillsTests : GameTest
         var 表 = new (character.职业 职业, (string, string)[] 各人, string[] 效果)[]
         {
             (character.职业.战士, new[] { ("冲锋", "剑刃风暴"), ("战吼", (string)null) }, new[] { "冲锋:伤害", "剑刃风暴:伤害", "战吼:增益" }),
-            (character.职业.刺客, new[] { ("影袭", "盗贼之王"), ("淬毒", (string)null), ("闪现", (string)null) },
-                new[] { "影袭:伤害", "盗贼之王:增益", "淬毒:增益", "闪现:闪避" }),
+            (character.职业.刺客, new[] { ("影袭", "盗贼之王"), ("淬毒", (string)null) }, new[] { "影袭:伤害", "盗贼之王:增益", "淬毒:增益" }),
+            // Alone: its dodge lasts 3 s, and any stat refresh (刷新被动和装备属性) resets it.
+            (character.职业.刺客, new[] { ("闪现", (string)null) }, new[] { "闪现:闪避" }),
             (character.职业.法师, new[] { ("魔法护盾", "魔法剑阵") }, new[] { "魔法护盾:增益", "魔法剑阵:伤害" }),
             (character.职业.牧师, new[] { ("治疗祷言", "神圣禁锢"), ("群体治愈", (string)null), ("神圣屏障", (string)null) },
                 new[] { "治疗祷言:治疗", "神圣禁锢:落点", "群体治愈:治疗", "神圣屏障:伤害" }),
