@@ -851,7 +851,7 @@ public class SkillsTests : GameTest
             (character.职业.弓箭手, new[] { ("箭矢雨", (string)null) }, new[] { "箭矢雨:伤害" }),
         };
         var 战斗 = new List<string> { "控件.Click_地图", "地图.点击演习场" };
-        for (int i = 0; i < 60; i++) 战斗.Add("wait 0.25");
+        for (int i = 0; i < 150; i++) 战斗.Add("wait 0.1");
         foreach (var (职业, 各人, 效果) in 表)
         {
             var 见效 = new HashSet<string>();
