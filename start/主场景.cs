@@ -183,7 +183,15 @@ public static partial class 主场景
             m.天赋提示框 = 造<天赋提示框>().transform;
             待激活.Remove(m.天赋提示框.gameObject);
         });
-        挂<图鉴UI>(h.图鉴ui, t => t.图鉴容器.gameObject.AddComponent<GridLayoutGroup>());
+        // The codex, its grid, and its tooltip (0 the title, 1 the text) under it, closed until an entry is hovered.
+        挂<图鉴UI>(h.图鉴ui, t =>
+        {
+            t.图鉴容器.gameObject.AddComponent<GridLayoutGroup>();
+            t.图鉴提示框.transform.SetParent(t.transform, false);
+            文本(t.图鉴提示框.transform, "标题");
+            文本(t.图鉴提示框.transform, "描述");
+            t.图鉴提示框.SetActive(false);
+        });
         造<图鉴管理器>();
         挂<家园UI>(h.家园UI);
         挂<任务UI>(h.任务UI);
