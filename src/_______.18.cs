@@ -26,7 +26,7 @@ public class 神圣禁锢_技能 : SkillBase
         {
             foreach (Transform 敌人 in 层级.Instance.敌人层)
             {
-                子弹对象池辅助.创建子弹(子弹, 敌人.position + new Vector3(0, 0.3f, 0), Quaternion.identity, 层级.Instance.子弹层);
+                创建自由子弹(子弹, 敌人.position + new Vector3(0, 0.3f, 0));
             }
         }
     }

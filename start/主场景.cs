@@ -247,6 +247,7 @@ public static partial class 主场景
         gp.物品管理 = s.物品管理 = 造<物品管理>();
         // Each part's pieces (start/主场景.<part>.cs).
         建装备(h, gp, s);
+        建技能(h, gp, s);
         建流程(h, gp, s);
         建队伍(h, gp, s);
         建物品(h, gp, s);
@@ -282,6 +283,7 @@ public static partial class 主场景
     }
 
     static partial void 建装备(层级 h, GamePlay gp, 存档 s);
+    static partial void 建技能(层级 h, GamePlay gp, 存档 s);
     static partial void 建流程(层级 h, GamePlay gp, 存档 s);
     static partial void 建队伍(层级 h, GamePlay gp, 存档 s);
     static partial void 建物品(层级 h, GamePlay gp, 存档 s);

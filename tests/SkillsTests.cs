@@ -847,7 +847,7 @@ public class SkillsTests : GameTest
             (character.职业.刺客, new[] { ("闪现", (string)null) }, new[] { "闪现:闪避" }),
             (character.职业.法师, new[] { ("魔法护盾", "魔法剑阵") }, new[] { "魔法护盾:增益", "魔法剑阵:伤害" }),
             (character.职业.牧师, new[] { ("治疗祷言", "神圣禁锢"), ("群体治愈", (string)null), ("神圣屏障", (string)null) },
-                new[] { "治疗祷言:治疗", "神圣禁锢:落点", "群体治愈:治疗", "神圣屏障:伤害" }),
+                new[] { "治疗祷言:治疗", "神圣禁锢:落点", "神圣禁锢:伤害", "群体治愈:治疗", "神圣屏障:伤害" }),
             (character.职业.弓箭手, new[] { ("箭矢雨", (string)null) }, new[] { "箭矢雨:伤害" }),
         };
         var 战斗 = new List<string> { "控件.Click_地图", "地图.点击演习场" };
@@ -903,6 +903,20 @@ public class SkillsTests : GameTest
         Assert.IsType<热情_成长>(热情者.被动技能.GetComponent<技能成长>());
         // (20 + 6 × 等级) % at level 1.
         Assert.Equal(0.26f, 热情者.true_冷却缩减 - 对照.true_冷却缩减, 3);
+        Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
+    }
+
+    [Fact]
+    public void 淬毒_刺客的淬毒让普攻给怪物上毒_毒伤记在淬毒下()
+    {
+        var 见效 = new HashSet<string>();
+        var 战斗 = new List<string> { "开始冒险.Click_开始冒险" };
+        for (int i = 0; i < 15; i++) 战斗.Add("wait 1");
+        // 淬毒 from the save at level 17: each basic attack poisons (20% + 5% a level).
+        string 屏幕 = 职业开局(character.职业.刺客, new[] { ((string)null, (string)null) }, () => 记见效(见效),
+            (i, 英雄) => 英雄.战技 = new 技能存档 { 技能名 = "淬毒", 技能等级 = 17 }, 战斗.ToArray());
+
+        Assert.Contains("淬毒:伤害", 见效);
         Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
     }
 }
