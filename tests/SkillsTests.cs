@@ -521,7 +521,7 @@ public class SkillsTests : GameTest
 
         图标.鼠标进入();
         Assert.True(提示.gameObject.activeSelf);
-        Assert.Equal("技能_" + 英雄.普攻.技能名, 提示.技能名字.text);
+        Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("技能_" + 英雄.普攻.技能名), 提示.技能名字.text);
         Assert.Equal("装备详情_下一等级： Lv.2", 提示.升级后技能等级.text);
         图标.鼠标离开();
         Engine.Step();
@@ -547,7 +547,7 @@ public class SkillsTests : GameTest
         框.Click_项目2();
         Engine.Step();
 
-        Assert.Contains("技能_" + 英雄.终结技.技能名, 名字);
+        Assert.Contains(I2.Loc.LocalizationManager.GetTranslation("技能_" + 英雄.终结技.技能名), 名字);
         Assert.Contains(英雄.终结技.技能名, 图鉴管理器.Instance.已解锁技能);
         Assert.False(框.gameObject.activeSelf);
         Assert.Empty(Engine.Exceptions);
@@ -765,7 +765,7 @@ public class SkillsTests : GameTest
             {
                 学习技能框 框 = 层级.Instance.单独角色属性框.学习技能框.GetComponent<学习技能框>();
                 var 项 = new[] { 框.技能层级1, 框.技能层级2, 框.技能层级3 };
-                int i = System.Array.FindIndex(项, x => x.transform.GetChild(1).GetComponent<TMPro.TextMeshProUGUI>().text == "技能_" + 待选);
+                int i = System.Array.FindIndex(项, x => x.transform.GetChild(1).GetComponent<TMPro.TextMeshProUGUI>().text == I2.Loc.LocalizationManager.GetTranslation("技能_" + 待选));
                 待选 = null;
                 return "学习技能框.Click_项目" + (i + 1);
             }
@@ -859,8 +859,8 @@ public class SkillsTests : GameTest
 
             foreach (var (战技, 终结技) in 各人)
             {
-                Assert.Contains("名称: 技能_" + 战技, 屏幕);               // offered in the learn box
-                if (终结技 != null) Assert.Contains("名称: 技能_" + 终结技, 屏幕);
+                Assert.Contains("名称: " + I2.Loc.LocalizationManager.GetTranslation("技能_" + 战技), 屏幕);               // offered in the learn box
+                if (终结技 != null) Assert.Contains("名称: " + I2.Loc.LocalizationManager.GetTranslation("技能_" + 终结技), 屏幕);
             }
             foreach (string 效 in 效果) Assert.Contains(效, 见效);
             Assert.Matches(@"伤害文本: [1-9][\d,]* ×", 屏幕);               // the dummy's skill rows
