@@ -521,7 +521,7 @@ public class SkillsTests : GameTest
 
         图标.鼠标进入();
         Assert.True(提示.gameObject.activeSelf);
-        Assert.Equal("技能_" + 英雄.普攻.技能名, 提示.技能名字.text);
+        Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("技能_" + 英雄.普攻.技能名), 提示.技能名字.text);
         Assert.Equal("装备详情_下一等级： Lv.2", 提示.升级后技能等级.text);
         图标.鼠标离开();
         Engine.Step();
@@ -547,7 +547,7 @@ public class SkillsTests : GameTest
         框.Click_项目2();
         Engine.Step();
 
-        Assert.Contains("技能_" + 英雄.终结技.技能名, 名字);
+        Assert.Contains(I2.Loc.LocalizationManager.GetTranslation("技能_" + 英雄.终结技.技能名), 名字);
         Assert.Contains(英雄.终结技.技能名, 图鉴管理器.Instance.已解锁技能);
         Assert.False(框.gameObject.activeSelf);
         Assert.Empty(Engine.Exceptions);
@@ -765,7 +765,7 @@ public class SkillsTests : GameTest
             {
                 学习技能框 框 = 层级.Instance.单独角色属性框.学习技能框.GetComponent<学习技能框>();
                 var 项 = new[] { 框.技能层级1, 框.技能层级2, 框.技能层级3 };
-                int i = System.Array.FindIndex(项, x => x.transform.GetChild(1).GetComponent<TMPro.TextMeshProUGUI>().text == "技能_" + 待选);
+                int i = System.Array.FindIndex(项, x => x.transform.GetChild(1).GetComponent<TMPro.TextMeshProUGUI>().text == I2.Loc.LocalizationManager.GetTranslation("技能_" + 待选));
                 待选 = null;
                 return "学习技能框.Click_项目" + (i + 1);
             }
@@ -847,7 +847,7 @@ public class SkillsTests : GameTest
             (character.职业.刺客, new[] { ("闪现", (string)null) }, new[] { "闪现:闪避" }),
             (character.职业.法师, new[] { ("魔法护盾", "魔法剑阵") }, new[] { "魔法护盾:增益", "魔法剑阵:伤害" }),
             (character.职业.牧师, new[] { ("治疗祷言", "神圣禁锢"), ("群体治愈", (string)null), ("神圣屏障", (string)null) },
-                new[] { "治疗祷言:治疗", "神圣禁锢:落点", "群体治愈:治疗", "神圣屏障:伤害" }),
+                new[] { "治疗祷言:治疗", "神圣禁锢:落点", "神圣禁锢:伤害", "群体治愈:治疗", "神圣屏障:伤害" }),
             (character.职业.弓箭手, new[] { ("箭矢雨", (string)null) }, new[] { "箭矢雨:伤害" }),
         };
         var 战斗 = new List<string> { "控件.Click_地图", "地图.点击演习场" };
@@ -859,8 +859,8 @@ public class SkillsTests : GameTest
 
             foreach (var (战技, 终结技) in 各人)
             {
-                Assert.Contains("名称: 技能_" + 战技, 屏幕);               // offered in the learn box
-                if (终结技 != null) Assert.Contains("名称: 技能_" + 终结技, 屏幕);
+                Assert.Contains("名称: " + I2.Loc.LocalizationManager.GetTranslation("技能_" + 战技), 屏幕);               // offered in the learn box
+                if (终结技 != null) Assert.Contains("名称: " + I2.Loc.LocalizationManager.GetTranslation("技能_" + 终结技), 屏幕);
             }
             foreach (string 效 in 效果) Assert.Contains(效, 见效);
             Assert.Matches(@"伤害文本: [1-9][\d,]* ×", 屏幕);               // the dummy's skill rows
@@ -903,6 +903,20 @@ public class SkillsTests : GameTest
         Assert.IsType<热情_成长>(热情者.被动技能.GetComponent<技能成长>());
         // (20 + 6 × 等级) % at level 1.
         Assert.Equal(0.26f, 热情者.true_冷却缩减 - 对照.true_冷却缩减, 3);
+        Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
+    }
+
+    [Fact]
+    public void 淬毒_刺客的淬毒让普攻给怪物上毒_毒伤记在淬毒下()
+    {
+        var 见效 = new HashSet<string>();
+        var 战斗 = new List<string> { "开始冒险.Click_开始冒险" };
+        for (int i = 0; i < 15; i++) 战斗.Add("wait 1");
+        // 淬毒 from the save at level 17: each basic attack poisons (20% + 5% a level).
+        string 屏幕 = 职业开局(character.职业.刺客, new[] { ((string)null, (string)null) }, () => 记见效(见效),
+            (i, 英雄) => 英雄.战技 = new 技能存档 { 技能名 = "淬毒", 技能等级 = 17 }, 战斗.ToArray());
+
+        Assert.Contains("淬毒:伤害", 见效);
         Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
     }
 }
