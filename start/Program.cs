@@ -115,9 +115,7 @@ public static class 启动
             catch (Exception e) { return 报错(e); }
             return null;
         }
-        var 文化 = System.Globalization.CultureInfo.InvariantCulture;
-        if (词.Length < 3 || !float.TryParse(词[1], System.Globalization.NumberStyles.Float, 文化, out float x)
-            || !float.TryParse(词[2], System.Globalization.NumberStyles.Float, 文化, out float y)) return "expected pointer x y";
+        if (词.Length < 3 || !两数(词[1], 词[2], out float x, out float y)) return "expected pointer x y";
         Engine.SetMousePosition(new Vector3(x, y, 0f));
         return null;
     }
@@ -165,14 +163,21 @@ public static class 启动
     /// by that many pixels, as a player's drag.
     static string 拖动(string[] 词)
     {
-        var 文化 = System.Globalization.CultureInfo.InvariantCulture;
-        if (词.Length < 4 || !float.TryParse(词[2], System.Globalization.NumberStyles.Float, 文化, out float x)
-            || !float.TryParse(词[3], System.Globalization.NumberStyles.Float, 文化, out float y)) return "expected drag object x y";
+        if (词.Length < 4 || !两数(词[2], 词[3], out float x, out float y)) return "expected drag object x y";
         GameObject 物体 = 找物体(词[1]);
         if (物体 == null) return "no live object " + 词[1];
         try { UnityEngine.EventSystems.EventSystem.current.Drag(物体, new Vector2(x, y), 键(词.Last())); }
         catch (Exception e) { return 报错(e); }
         return null;
+    }
+
+    /// Two numbers as typed (a point, a distance), read the same on every machine.
+    static bool 两数(string 甲, string 乙, out float x, out float y)
+    {
+        var 文化 = System.Globalization.CultureInfo.InvariantCulture;
+        y = 0f;
+        return float.TryParse(甲, System.Globalization.NumberStyles.Float, 文化, out x)
+            && float.TryParse(乙, System.Globalization.NumberStyles.Float, 文化, out y);
     }
 
     static UnityEngine.EventSystems.PointerEventData.InputButton 键(string 词) =>

@@ -352,11 +352,12 @@ public static partial class 主场景
             if (f.Name.EndsWith("立绘表") && Enum.TryParse(f.Name.Replace("立绘表", ""), out character.职业 职业))
                 ((List<GameObject>)f.GetValue(h.角色表)).Add(角色(职业.ToString(), 职业, (SkillBase)h.技能管理器.获得技能表(职业, "普通攻击")[0].GetComponent<SkillBase>()));
 
-        // The first map's monsters and boss, the spawn portal, and a node per map under 场景层.
-        技能表 怪技能 = 技能表(character.职业.战士);
+        // The first map's monsters and boss (a warrior's plain basic attack), the spawn portal, and a
+        // node per map under 场景层.
+        SkillBase 怪普攻 = 普通技能(character.职业.战士, SkillBase.种类.普攻, 1).GetComponent<SkillBase>();
         GameObject 怪(string 名, int 数量)
         {
-            GameObject go = 角色(名, character.职业.战士, 怪技能.普攻[0].GetComponent<SkillBase>(), true);
+            GameObject go = 角色(名, character.职业.战士, 怪普攻, true);
             go.GetComponent<Monster>().数量 = 数量;
             return go;
         }
@@ -535,6 +536,15 @@ public static partial class 主场景
 
     /// The list field of that name on a component (a map's monster or drop table).
     static List<GameObject> 表(object 对象, string 名) => (List<GameObject>)对象.GetType().GetField(名)?.GetValue(对象);
+
+    /// A buff layer's damage-over-time prefab, named by its type, a tick each 间隔 seconds.
+    static GameObject 持续伤害Buff(Buff.buff类型 类型, float 间隔) => 预制<Buff>(类型.ToString(), b =>
+    {
+        b.buff名 = 类型.ToString();
+        b.类型 = 类型;
+        b.形式 = Buff.生效形式.持续伤害;
+        b.伤害间隔 = 间隔;
+    }).gameObject;
 
     static GameObject 放入库(GameObject go)
     {

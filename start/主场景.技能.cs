@@ -136,13 +136,7 @@ public static partial class 主场景
     static partial void 建技能(层级 h, GamePlay gp, 存档 s)
     {
         // 淬毒's poison (and the other poisons' hits), the buff layer's 中毒: damage over time, a tick each 0.5 s.
-        h.buff层.中毒 = 预制<Buff>("中毒", b =>
-        {
-            b.buff名 = "中毒";
-            b.类型 = Buff.buff类型.中毒;
-            b.形式 = Buff.生效形式.持续伤害;
-            b.伤害间隔 = 0.5f;
-        }).gameObject;
+        h.buff层.中毒 = 持续伤害Buff(Buff.buff类型.中毒, 0.5f);
     }
 
     /// A career's own skills of a kind, each as its prefab holds it.

@@ -98,13 +98,7 @@ public static partial class 主场景
         层.黑童话.狼人预制体 = 随从("狼人");
         层.亡灵之主.小骷髅预制体 = 角色("小骷髅", character.职业.战士, h.技能管理器.获得技能表(character.职业.战士, "普通攻击")[0].GetComponent<SkillBase>(), true);
         // 蛮王's bleed, the buff layer's 流血: damage over time, a tick a second.
-        h.buff层.流血 = 预制<Buff>("流血", b =>
-        {
-            b.buff名 = "流血";
-            b.类型 = Buff.buff类型.流血;
-            b.形式 = Buff.生效形式.持续伤害;
-            b.伤害间隔 = 1f;
-        }).gameObject;
+        h.buff层.流血 = 持续伤害Buff(Buff.buff类型.流血, 1f);
         // 魔术师's rabbit (GamePlay makes it in its 兔子层): its look, its coin text, its animator.
         gp.兔子预制体 = 预制<兔子>("兔子", r => r.gameObject.AddComponent<Animator>()).gameObject;
         // What sets load from Resources: 恶魔's and 邪教徒's particles (blank), 炼丹师's furnace.
