@@ -474,7 +474,7 @@ public class BossesTests : GameTest, IDisposable
         var 输出 = new System.IO.StringWriter();
         启动.运行(new System.IO.StringReader("标题画面.Click_开始游戏\n存档.新建存档 0\n创建角色预制体#1.Click_创建角色\n"
             + "控件.Click_地图\nclick 外域按钮\n外域管理.Click_进入伊甸园\n"), 输出);
-        Assert.Contains("> 外域管理.Click_进入伊甸园\n  外域提示文本: 伊甸园解锁条件", 输出.ToString().Replace("\r", ""));
+        Assert.Contains("> 外域管理.Click_进入伊甸园\n  外域提示文本: Unlock: adventure level 1000", 输出.ToString().Replace("\r", ""));
     }
 
     [Fact]
@@ -484,8 +484,8 @@ public class BossesTests : GameTest, IDisposable
         启动.运行(new System.IO.StringReader("标题画面.Click_开始游戏\n存档.新建存档 0\n创建角色预制体#1.Click_创建角色\n"
             + "控件.Click_地图\nclick 东方大陆按钮\nclick 南天门按钮\nclick 诸神黄昏按钮\nclick 彩虹桥按钮\n"), 输出);
         string 屏幕 = 输出.ToString().Replace("\r", "");
-        Assert.Contains("> click 南天门按钮\n  外域提示文本: 需要激活东方神话DLC", 屏幕);
-        Assert.Contains("> click 彩虹桥按钮\n  外域提示文本: 需要激活诸神黄昏DLC", 屏幕);
+        Assert.Contains("> click 南天门按钮\n  外域提示文本: Requires the Eastern Myths DLC", 屏幕);
+        Assert.Contains("> click 彩虹桥按钮\n  外域提示文本: Requires the Ragnarok DLC", 屏幕);
     }
 
     [Fact]

@@ -95,7 +95,7 @@ public partial class FlowTests
         招募.点击简历三连招募();
         Assert.Empty(Engine.Exceptions);
         Assert.Equal(4, GamePlay.Instance.资源.简历);
-        Assert.Equal("招募_简历不足", 招募.提示猎头没材料.GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("Not enough résumés", 招募.提示猎头没材料.GetComponent<TextMeshProUGUI>().text);
     }
 
     // ---- the team ----
@@ -176,7 +176,7 @@ public partial class FlowTests
         项.Click_解雇();
         Transform 提示 = 层级.Instance.解雇提示框.transform;
         Assert.True(提示.gameObject.activeSelf);
-        Assert.Equal("抽卡_获得", 提示.GetChild(1).GetComponent<TextMeshProUGUI>().text);
+        Assert.Matches(@"^Gain \d+ talent value$", 提示.GetChild(1).GetComponent<TextMeshProUGUI>().text);
         层级.Instance.Click_解雇角色();
         Engine.Step();
 

@@ -170,7 +170,7 @@ public partial class FlowTests : GameTest
         Assert.NotEmpty(刷怪.当前刷怪表);
         Assert.Equal(刷怪.旧镇上, 刷怪.当前刷怪表);          // the scene's 旧镇 monsters
         Assert.Matches(@"经验数字: [1-9]\d*/|等级: [2-9]", 屏幕); // killed (or levelled up on the kill)
-        Assert.Matches(@"波次文本: 战斗画面_波次[2-5]/5", 屏幕);
+        Assert.Matches(@"波次文本: Wave [2-5]/5", 屏幕);
         // The first kill drops a weapon of 旧镇's drop pool, which holds its own table's gear, not
         // only the sword and staff that the pool of a map with no gear borrows.
         var 池 = GamePlay.Instance.掉率配置.当前掉落表.ConvertAll(x => x.GetComponent<EquipBase>());

@@ -100,7 +100,7 @@ public partial class ItemsTests
         面板.click_开始();
         Assert.True(Engine.RunUntil(() => 宝石.品质 == 8, 3000));
         // The shipped config's card prefab shows the winning draw.
-        Assert.Equal("红桃4", 面板.transform.Find("抽卡区").GetChild(0).GetChild(0).name);
+        Assert.Equal("Hearts4", 面板.transform.Find("抽卡区").GetChild(0).GetChild(0).name);
         // Each draw costs one card at 5000 x 0.65, times 0.7: 2275 diamonds, hit or miss.
         long 花费 = 10000000 - GamePlay.Instance.钻石;
         Assert.True(花费 > 0 && 花费 % 2275 == 0, 花费.ToString());

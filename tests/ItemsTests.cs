@@ -517,7 +517,7 @@ public partial class ItemsTests : GameTest
         Assert.Equal(80, 剑.镶嵌_物理伤害);
         Assert.Equal(1, 格.对应物品.数量);
         台.鼠标进入置入();
-        Assert.Contains("锻造_镶嵌:Physical Attack+80", 层级.Instance.装备提示框.GetComponent<装备提示框>().基本属性.text);
+        Assert.Contains("Socketed:Physical Attack+80", 层级.Instance.装备提示框.GetComponent<装备提示框>().基本属性.text);
     }
 
     [Fact]

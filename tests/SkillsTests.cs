@@ -522,7 +522,7 @@ public class SkillsTests : GameTest
         图标.鼠标进入();
         Assert.True(提示.gameObject.activeSelf);
         Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("技能_" + 英雄.普攻.技能名), 提示.技能名字.text);
-        Assert.Equal("装备详情_下一等级： Lv.2", 提示.升级后技能等级.text);
+        Assert.Equal("Next level： Lv.2", 提示.升级后技能等级.text);
         图标.鼠标离开();
         Engine.Step();
 

@@ -13,7 +13,7 @@ public class StartTests : GameTest
 
         string 屏幕 = 输出.ToString();
         Assert.Contains("关卡文本: EasyElf Forest 1-1", 屏幕);
-        Assert.Matches(@"波次文本: 战斗画面_波次[2-5]/5|关卡文本: EasyElf Forest 1-2", 屏幕);   // waves were beaten
+        Assert.Matches(@"波次文本: Wave [2-5]/5|关卡文本: EasyElf Forest 1-2", 屏幕);   // waves were beaten
         Assert.Matches(@"经验数字: [1-9]\d*/|  等级: [2-9]", 屏幕);      // the hero earned experience
         Assert.True(UnityEngine.Engine.HasQuit);
         存档类 存档 = ES3.Load<存档类>("Save0");
