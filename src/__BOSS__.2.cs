@@ -161,6 +161,7 @@ public abstract class 传奇BOSS基类 : Monster
     private float _极境基础移动速度 = -1f;
     private float _极境下次持续回血时间 = -1f;
     private int _极境当前狂暴阶段 = -1;
+    private bool _特殊行为已推迟;
 
     /// <summary>
     /// Hides the base static; it stops any running legendary shake as soon as shaking is disabled.
@@ -809,10 +810,11 @@ public abstract class 传奇BOSS基类 : Monster
             return;
         }
 
-        // While attacking, the next special is clamped to 0.18–0.35 s and the timer moved to 85%
-        // of it, so the special follows right after the attack ends. The clown is exempt.
-        if (状态 == 角色状态.攻击 && !(this is 传奇BOSS_小丑))
+        // While attacking, the next special is held back once: clamped to 0.18–0.35 s and the
+        // timer moved to 85% of it, so it runs soon after, attacking or not. The clown is exempt.
+        if (状态 == 角色状态.攻击 && !(this is 传奇BOSS_小丑) && !_特殊行为已推迟)
         {
+            _特殊行为已推迟 = true;
             下次特殊行为时间 = Mathf.Min(Mathf.Max(0.18f, 下次特殊行为时间), 0.35f);
             特殊行为计时器 = Mathf.Max(特殊行为计时器, 下次特殊行为时间 * 0.85f);
             return;
@@ -850,6 +852,7 @@ public abstract class 传奇BOSS基类 : Monster
         float 频率系数 = Mathf.Max(0.2f, 机制频率倍率 * 运行时难度机制频率倍率);
         下次特殊行为时间 = Mathf.Max(0.1f, 下次特殊行为时间 / 频率系数);
 
+        _特殊行为已推迟 = false;
         执行特殊攻击();
     }
 

@@ -29,12 +29,7 @@ public static partial class 主场景
         窗口.transform.SetParent(图.transform, false);
         窗口.SetActive(false);
         传奇BOSSUI 传奇 = 窗口.AddComponent<传奇BOSSUI>();
-        传奇.大肌霸龙 = 怪("大肌霸龙", 1, typeof(传奇BOSS_龙));
-        传奇.悲伤小丑 = 怪("悲伤小丑", 1, typeof(传奇BOSS_小丑));
-        // Their reward sets, as the base class's comment names them.
-        传奇.大肌霸龙.GetComponent<传奇BOSS基类>().奖励套装名称Key = "SetName_圣龙宝藏";
-        传奇.悲伤小丑.GetComponent<传奇BOSS基类>().奖励套装名称Key = "SetName_小丑的诡计";
-        // The six after the clown, each with its own skills' effect prefabs (blank objects).
+        // The eight bosses, each with its own skills' effect prefabs (blank objects).
         GameObject 传奇怪(string 名, Type 类)
         {
             GameObject go = 怪(名, 1, 类);
@@ -42,6 +37,11 @@ public static partial class 主场景
                 if (f.FieldType == typeof(GameObject)) f.SetValue(go.GetComponent(类), 放入库(new GameObject(名 + "_" + f.Name)));
             return go;
         }
+        传奇.大肌霸龙 = 传奇怪("大肌霸龙", typeof(传奇BOSS_龙));
+        传奇.悲伤小丑 = 传奇怪("悲伤小丑", typeof(传奇BOSS_小丑));
+        // Their reward sets, as the base class's comment names them.
+        传奇.大肌霸龙.GetComponent<传奇BOSS基类>().奖励套装名称Key = "SetName_圣龙宝藏";
+        传奇.悲伤小丑.GetComponent<传奇BOSS基类>().奖励套装名称Key = "SetName_小丑的诡计";
         传奇.毒蛛王 = 传奇怪("毒蛛王", typeof(传奇BOSS_毒蛛王));
         传奇.医生 = 传奇怪("医生", typeof(传奇BOSS_医生));
         传奇.深红女爵 = 传奇怪("深红女爵", typeof(传奇BOSS_深红女爵));
