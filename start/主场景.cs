@@ -477,7 +477,8 @@ public static partial class 主场景
             被动.icon = 空白图();
             技能成长 被动成长 = (技能成长)被.AddComponent(成长类(名));
             被动成长.被动 = 被动;
-            被动成长.类型 = 技能成长.升级类型.被动技能;
+            // A growth class that writes the passive's main text keeps it (被动技能.生成描述).
+            被动成长.类型 = 被动成长.GetType() == typeof(技能成长) ? 技能成长.升级类型.被动技能 : 技能成长.升级类型.特殊被动技能;
             表.被动技能.Add(被);
         }
         return 表;
