@@ -649,6 +649,7 @@ public class SkillsTests : GameTest
         英雄.最小物理伤害 = 英雄.最大物理伤害 = 100;
         英雄.被动技能.最小物理伤害 = 英雄.被动技能.最大物理伤害 = 50;
         英雄.被动技能.GetComponent<技能成长>().升级倍率 = 10;
+        英雄.被动技能.GetComponent<技能成长>().类型 = 技能成长.升级类型.被动技能; // a passive that grows by its stats (a named one's is 特殊)
         英雄.刷新被动和装备属性();
         Assert.Equal(152, 英雄.true_最小物理伤害); // (100 + 50) x 1.015
 
