@@ -382,8 +382,17 @@ public static partial class 主场景
             for (int i = 0; i < 7; i++) d.材质表.Add(new Material(Shader.Find("UI/Default")));
         }).gameObject;
         gp.刷怪.传送门 = 放入库(new GameObject("传送门"));
+        // Each map node's ground layer "1", a tilemap whose collider (a box) has its top at the floor line (-2.7).
         foreach (string 名 in Enum.GetNames(typeof(战斗画面.场景)))
-            new GameObject(名).transform.SetParent(h.场景层);
+        {
+            GameObject 地面 = new GameObject("1");
+            地面.transform.SetParent(new GameObject(名).transform);
+            地面.transform.parent.SetParent(h.场景层);
+            地面.AddComponent<UnityEngine.Tilemaps.Tilemap>();
+            BoxCollider2D 碰撞体 = 地面.AddComponent<BoxCollider2D>();
+            碰撞体.size = new Vector2(40f, 10f);
+            碰撞体.offset = new Vector2(0f, -7.7f);
+        }
 
         // The "start adventure" button over the first hero, and the sleep mark beside it.
         GameObject 开始 = 放入库(UI物体("开始冒险"));
@@ -494,7 +503,7 @@ public static partial class 主场景
         new GameObject("身体").transform.SetParent(外观.transform);
         new GameObject("阴影").transform.SetParent(外观.transform);
         go.AddComponent<Rigidbody2D>();
-        go.AddComponent<CapsuleCollider2D>();
+        go.AddComponent<CapsuleCollider2D>().offset = new Vector2(0f, 0.5f); // the feet at the pivot
         character c = 怪物 ? (character)go.AddComponent(类 ?? typeof(Monster)) : go.AddComponent<character>();
         c.Cname = 名;
         c.角色职业 = 职业;

@@ -446,7 +446,7 @@ public class BattleTests : GameTest
         var 怪们 = Enumerable.Range(0, 3).Select(i =>
         {
             var m = 怪物(1000);
-            m.gameObject.AddComponent<Rigidbody2D>();
+            m.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic; // held in the air, where the bullet flies
             m.gameObject.AddComponent<CapsuleCollider2D>();
             m.transform.SetParent(场景.敌人层);
             m.transform.localPosition = new Vector3(i * 0.2f, 0, 0);

@@ -3,7 +3,10 @@
 // queries (OverlapCircle, OverlapPoint, Raycast) test the shapes of the enabled colliders on
 // active objects for real (boxes and capsules by their axis-aligned bounds). The frame loop runs
 // a simple step after each FixedUpdate (Physics2D.Step): simulated bodies that are not Static move
-// by their velocity (no gravity, damping or pushing apart: nothing here stops a fall), then every
+// by their velocity, Dynamic ones after gravity × gravityScale is added to it (no damping); a
+// Dynamic body's solid collider that then meets a solid collider of no body or of a Static or
+// Kinematic one (layer matrix and excludeLayers honoured) is put on top of it and stops falling
+// (no other pushing apart, nor between Dynamic bodies), then every
 // pair of overlapping colliders that Unity would let meet (a non-Static body on one side for a
 // trigger, a Dynamic one for a collision; layer matrix and excludeLayers honoured) gets
 // OnTriggerEnter2D/Stay2D/Exit2D or OnCollisionEnter2D/Stay2D/Exit2D on the scripts of both
@@ -262,6 +265,8 @@ namespace UnityEngine
 
         private static readonly bool[,] ignored = new bool[32, 32];
 
+        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+
         public static void IgnoreLayerCollision(int layer1, int layer2) => IgnoreLayerCollision(layer1, layer2, true);
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
@@ -296,6 +301,7 @@ namespace UnityEngine
             {
                 var rb = (Rigidbody2D)o;
                 if (!rb.simulated || rb.bodyType == RigidbodyType2D.Static) continue;
+                if (rb.bodyType == RigidbodyType2D.Dynamic) rb.linearVelocity += gravity * rb.gravityScale * dt;
                 Vector2 v = rb.linearVelocity;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0f;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0f;
@@ -312,6 +318,23 @@ namespace UnityEngine
                 if (rb != null && !rb.simulated) continue;
                 live.Add(c);
                 bodies.Add(rb);
+            }
+            // A Dynamic body that meets a solid collider of no body, a Static or a Kinematic one lands on it.
+            for (int i = 0; i < live.Count; i++)
+            {
+                Collider2D a = live[i];
+                Rigidbody2D ra = bodies[i];
+                if (ra == null || ra.bodyType != RigidbodyType2D.Dynamic || a.isTrigger) continue;
+                for (int j = 0; j < live.Count; j++)
+                {
+                    Collider2D b = live[j];
+                    Rigidbody2D rbb = bodies[j];
+                    if (b.isTrigger || (rbb != null && rbb.bodyType == RigidbodyType2D.Dynamic)) continue;
+                    int la = a.gameObject.layer, lb = b.gameObject.layer;
+                    if (ignored[la, lb] || Excludes(a, ra, lb) || Excludes(b, rbb, la) || !Touch(a, b)) continue;
+                    ra.position += new Vector2(0f, b.bounds.max.y - a.bounds.min.y);
+                    if (ra.linearVelocity.y < 0f) ra.linearVelocity = new Vector2(ra.linearVelocity.x, 0f);
+                }
             }
 
             var events = new List<KeyValuePair<Contact, string>>();
