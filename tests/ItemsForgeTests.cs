@@ -387,7 +387,7 @@ public partial class ItemsTests
         var 提示 = 锻造材料提示框.instance;
         格.First(x => x.对应物品 is 锻造材料base).鼠标进入();
         Assert.True(提示.gameObject.activeSelf);
-        Assert.Contains("锻造_极品磨刀石", 提示.内容文本.text);
+        Assert.Contains("Superb Whetstone", 提示.内容文本.text);
         格.First(x => x.对应物品 is 镶嵌材料).鼠标进入();
         Assert.False(提示.gameObject.activeSelf);
         Assert.True(层级.Instance.物品提示.gameObject.activeSelf);
