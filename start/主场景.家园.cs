@@ -30,6 +30,10 @@ public static partial class 主场景
         m.养殖容器 = 养殖.transform;
         区域(养殖, "行动范围");
         子(养殖, "果实投喂层");
+        // The animals' products in the item table, under the names the breeding gives their prefabs,
+        // each named by its term, which the home's bag shows.
+        foreach (string 产物 in new[] { "鸡蛋", "鸭蛋", "猪蛋", "羊毛", "牛奶" })
+            物品<家园物品>(gp, 产物, 1, g => g.物品名字 = "家园_产物_" + 产物);
         子(子(养殖, "购买NPC"), "购买按钮").AddComponent<Button>();
         文本(养殖.transform, "容量文本");
         文本(子(养殖, "扩容按钮").AddComponent<Button>().transform, "扩容费用文本");
