@@ -16,6 +16,9 @@ public static partial class 主场景
         // 2 locked marks) in its "难度" row, each a Button, and its enter button (hidden while the
         // map is locked).
         地图 图 = h.地图UI.GetComponent<地图>();
+        // The panel is closed at load, so its Awake waits for the first open; the scene file holds
+        // the drop level table that Awake fills from the map's own code already.
+        typeof(地图).GetMethod("应用正式掉落等级关键点内置配置", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(图, null);
         foreach (战斗画面.场景 场景 in Enum.GetValues(typeof(战斗画面.场景)))
         {
             关卡信息 节点 = 子(h.地图UI, 场景.ToString()).AddComponent<关卡信息>();

@@ -179,6 +179,26 @@ public partial class FlowTests : GameTest
     }
 
     [Fact]
+    public void 掉落等级_没开过地图_后面层的装备按地图的掉落表定级()
+    {
+        开局(新游戏);
+        存档类 存 = ES3.Load<存档类>("Save0");
+        存.当前层数 = 存.精灵之森层数记录[0] = 存.精灵之森最高层数[0] = 80;
+        存.自动拾取装备 = true;
+        角色存档 英雄 = 存.玩家区[0];
+        英雄.最小物理伤害 = 英雄.最小魔法伤害 = 英雄.最大物理伤害 = 英雄.最大魔法伤害 = 1000000;
+        英雄.hp = 英雄.maxhp = 2000000000;
+        ES3.Save("Save0", 存);
+
+        // The map panel is never opened: the drops picked up read the table the scene holds in it.
+        开局("标题画面.Click_开始游戏\n存档.Click_存档0\n开始冒险.Click_开始冒险\nwait 120\n");
+        Assert.True(层级.Instance.地图UI.GetComponent<地图>().尝试查询掉落等级范围(战斗画面.场景.精灵之森, 1, 80, out int 最低, out int 最高));
+        EquipBase[] 掉落 = GamePlay.Instance.transform.GetChild(0).GetComponentsInChildren<EquipBase>(true);
+        Assert.NotEmpty(掉落);
+        foreach (EquipBase 件 in 掉落) Assert.InRange(件.等级, Math.Max(2, 最低), 最高);
+    }
+
+    [Fact]
     public void 伤害统计_战后每个英雄一行可清空_木桩挨打面板关闭后恢复刷怪()
     {
         string 屏幕 = 开局(新游戏 + "开始冒险.Click_开始冒险\nGamePlay.click_dps图标\nwait 10\n"
