@@ -183,10 +183,13 @@ public static partial class 主场景
             m.天赋提示框 = 造<天赋提示框>().transform;
             待激活.Remove(m.天赋提示框.gameObject);
         });
-        // The codex, its grid, and its tooltip (0 the title, 1 the text) under it, closed until an entry is hovered.
+        // The codex, its grid, its search box in its filter row, and its tooltip (0 the title, 1 the
+        // text) under it, closed until an entry is hovered.
         挂<图鉴UI>(h.图鉴ui, t =>
         {
             t.图鉴容器.gameObject.AddComponent<GridLayoutGroup>();
+            t.筛选根.transform.SetParent(t.transform, false);
+            t.筛选输入框.transform.SetParent(t.筛选根.transform, false);
             t.图鉴提示框.transform.SetParent(t.transform, false);
             文本(t.图鉴提示框.transform, "标题");
             文本(t.图鉴提示框.transform, "描述");
