@@ -210,6 +210,11 @@ public static partial class 主场景
                 p.品质列表.Add(new 赐福抽卡面板.品质配置 { 品质 = (赐福抽卡面板.卡牌品质)i, 权重 = 权重[i], 数值倍率 = 倍率[i] });
         });
         gp.放大卡牌赐福.AddComponent<Image>();
+        // The blessing's name, text and time left sit on its card, hidden with it; a loaded save's
+        // blessing shows its card from the blessing table.
+        foreach (Component 文 in new Component[] { gp.赐福名称, gp.赐福描述, gp.卡牌倒计时文本 })
+            文.transform.SetParent(gp.卡牌赐福.transform, false);
+        gp.赐福预制体表.AddRange(店.赐福面板.GetComponent<赐福抽卡面板>().赐福表.ConvertAll(卡 => 卡.GetComponent<赐福base>()));
 
         // The blessing tab's direct sale: each blessing of the draw's table as goods, for gold
         // (普通), for home coins (精品) and, legendary (传说), for the home's fruit; the code names
