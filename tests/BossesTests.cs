@@ -433,7 +433,7 @@ public class BossesTests : GameTest, IDisposable
         Engine.Run(60 * 3);
         Assert.Equal(2, 外域管理.获取古神难度解锁(0));
         外域.Click_打开古神墓地();
-        Assert.Equal("古神难度_极境SS", 第二难度.text);
+        Assert.Equal("Extreme SS", 第二难度.text);
     }
 
     // ---- Eden ----
