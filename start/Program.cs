@@ -120,13 +120,15 @@ public static class 启动
         return null;
     }
 
-    /// `set object value`: the widget on the live object of that name takes the value.
+    /// `set object value`: the widget on the live object of that name takes the value; of two live ones
+    /// (the bag's and the codex's search box), the one drawn on top, the later in the hierarchy.
     static string 设值(string[] 词)
     {
         if (词.Length < 2) return "expected set object value";
         string 值 = 词.Length > 2 ? 词[2] : "";
         UnityEngine.UI.Selectable 控件 = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Selectable>()
-            .FirstOrDefault(c => c.name == 词[1] && (c is UnityEngine.UI.Slider || c is UnityEngine.UI.Toggle || c is TMP_Dropdown || c is TMP_InputField));
+            .Where(c => c.name == 词[1] && (c is UnityEngine.UI.Slider || c is UnityEngine.UI.Toggle || c is TMP_Dropdown || c is TMP_InputField))
+            .OrderBy(c => 绘制序(c.transform), StringComparer.Ordinal).LastOrDefault();
         if (控件 == null) return "no live widget " + 词[1];
         var 文化 = System.Globalization.CultureInfo.InvariantCulture;
         try
@@ -146,6 +148,9 @@ public static class 启动
         catch (Exception e) { return 报错(e); }
         return null;
     }
+
+    /// Where an object stands in the hierarchy, which draws it: its sibling places from the root down.
+    static string 绘制序(Transform t) => t == null ? "" : 绘制序(t.parent) + t.GetSiblingIndex().ToString("D6") + "/";
 
     /// `click object`: the live object of that name is clicked as a player would (a button whose
     /// handler sits on a closed panel, as the map's 外域按钮 opens the closed 外域); or the object
