@@ -238,6 +238,32 @@ public class BossesTests : GameTest, IDisposable
         Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace.Contains("传奇BOSS"));
     }
 
+    [Fact]
+    public void 毒蛛王贴身攻击英雄时仍放出特殊技能()
+    {
+        存档类 玩家存档 = 存档槽();
+        GamePlay gp = GamePlay.Instance;
+        gp.冒险等级 = 60;
+        gp.资源.遗迹钥匙 = 5;
+        玩家存档.传奇BOSS_悲伤小丑已解锁 = 玩家存档.传奇BOSS_毒蛛王已解锁 = true;
+        // A hero that neither falls nor fells the boss.
+        character 佣兵 = UnityEngine.Object.Instantiate(层级.Instance.角色表.战士立绘表[0], 层级.Instance.玩家层).GetComponent<character>();
+        佣兵.最小物理伤害 = 佣兵.最大物理伤害 = 1;
+        佣兵.maxhp = 佣兵.hp = 佣兵.true_maxHP = 佣兵.true_hp = 2000000000;
+        层级.Instance.存档.控件.Click_地图();
+        层级.Instance.地图UI.GetComponent<地图>().点击传奇BOSS();
+        传奇BOSSUI 窗口 = 传奇窗口();
+        窗口.选择难度简单();
+        UnityEngine.EventSystems.EventSystem.current.Click(窗口.Boss项目容器.GetChild(2).GetComponent<Boss项目UI项>().选择按钮.gameObject);
+        Engine.Run(10);
+        传奇BOSS_毒蛛王 蛛王 = 层级.Instance.敌人层.GetComponentInChildren<传奇BOSS_毒蛛王>();
+        佣兵.transform.position = 蛛王.transform.position;   // in its reach before its first special (2 s)
+
+        // Attacking the hero without pause, it still uses its specials: their effects come.
+        Assert.True(Engine.RunUntil(() => Array.Exists(UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None), t => t.name.StartsWith("毒蛛王_") && t.name.EndsWith("(Clone)")), 60 * 10));
+        Assert.Equal(角色状态.攻击, 蛛王.状态);
+    }
+
     // ---- the DLC reward ----
 
     /// The main scene with its save system (slot 1 loaded) and bag, and the claim button in the opened settings.
