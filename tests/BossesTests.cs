@@ -238,21 +238,25 @@ public class BossesTests : GameTest, IDisposable
         Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace.Contains("传奇BOSS"));
     }
 
-    [Fact]
-    public void 毒蛛王贴身攻击英雄时仍放出特殊技能()
+    /// A warrior in the party that neither falls nor fells the boss, keys, and the legendary window opened from the map.
+    static 传奇BOSSUI 英雄开传奇窗口(out character 佣兵)
     {
-        存档类 玩家存档 = 存档槽();
-        GamePlay gp = GamePlay.Instance;
-        gp.冒险等级 = 60;
-        gp.资源.遗迹钥匙 = 5;
-        玩家存档.传奇BOSS_悲伤小丑已解锁 = 玩家存档.传奇BOSS_毒蛛王已解锁 = true;
-        // A hero that neither falls nor fells the boss.
-        character 佣兵 = UnityEngine.Object.Instantiate(层级.Instance.角色表.战士立绘表[0], 层级.Instance.玩家层).GetComponent<character>();
+        GamePlay.Instance.冒险等级 = 60;
+        GamePlay.Instance.资源.遗迹钥匙 = 5;
+        佣兵 = UnityEngine.Object.Instantiate(层级.Instance.角色表.战士立绘表[0], 层级.Instance.玩家层).GetComponent<character>();
         佣兵.最小物理伤害 = 佣兵.最大物理伤害 = 1;
         佣兵.maxhp = 佣兵.hp = 佣兵.true_maxHP = 佣兵.true_hp = 2000000000;
         层级.Instance.存档.控件.Click_地图();
         层级.Instance.地图UI.GetComponent<地图>().点击传奇BOSS();
-        传奇BOSSUI 窗口 = 传奇窗口();
+        return 传奇窗口();
+    }
+
+    [Fact]
+    public void 毒蛛王贴身攻击英雄时仍放出特殊技能()
+    {
+        存档类 玩家存档 = 存档槽();
+        玩家存档.传奇BOSS_悲伤小丑已解锁 = 玩家存档.传奇BOSS_毒蛛王已解锁 = true;
+        传奇BOSSUI 窗口 = 英雄开传奇窗口(out character 佣兵);
         窗口.选择难度简单();
         UnityEngine.EventSystems.EventSystem.current.Click(窗口.Boss项目容器.GetChild(2).GetComponent<Boss项目UI项>().选择按钮.gameObject);
         Engine.Run(10);
@@ -262,6 +266,21 @@ public class BossesTests : GameTest, IDisposable
         // Attacking the hero without pause, it still uses its specials: their effects come.
         Assert.True(Engine.RunUntil(() => Array.Exists(UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None), t => t.name.StartsWith("毒蛛王_") && t.name.EndsWith("(Clone)")), 60 * 10));
         Assert.Equal(角色状态.攻击, 蛛王.状态);
+    }
+
+    [Fact]
+    public void 被传奇BOSS击飞的英雄落回地面()
+    {
+        存档槽();
+        英雄开传奇窗口(out character 佣兵).挑战大肌霸龙();
+        Engine.Run(10);
+        传奇BOSS_龙 龙 = 层级.Instance.敌人层.GetComponentInChildren<传奇BOSS_龙>();   // its own first special comes at 2 s
+        typeof(传奇BOSS基类).GetMethod("执行击飞效果", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(龙, null);
+        Engine.Run(30);
+        Assert.True(佣兵.transform.position.y > -2f);          // thrown up, then down to -4.27 at 0.8 s
+        Engine.Run(20);
+        // From then on it stands on the floor line, not sinking below it.
+        Assert.False(Engine.RunUntil(() => Mathf.Abs(佣兵.transform.position.y + 2.7f) > 0.01f, 40));
     }
 
     // ---- the DLC reward ----
