@@ -908,6 +908,19 @@ public class SkillsTests : GameTest
     }
 
     [Fact]
+    public void 剑刃风暴_一次施放对木桩命中多次()
+    {
+        string 屏幕 = 职业开局(character.职业.战士, new[] { ((string)null, (string)null) }, null,
+            (i, 英雄) => { 英雄.终结技 = new 技能存档 { 技能名 = "剑刃风暴", 技能等级 = 1 }; 英雄.冷却缩减 = 0; }, "控件.Click_地图", "地图.点击演习场", "wait 15");
+
+        character 战士 = 层级.Instance.玩家层.GetComponentInChildren<character>();
+        // Cast once in the 15 s (its cooldown is 20 s, none taken off): its storm strikes the dummy each 0.3 s of its 5 s.
+        Assert.True(战士.终结技.CDkey < 战士.终结技.CDtime);
+        Assert.True(伤害统计工具.获取运行时角色技能命中(战士, "剑刃风暴") > 1);
+        Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
+    }
+
+    [Fact]
     public void 淬毒_刺客的淬毒让普攻给怪物上毒_毒伤记在淬毒下()
     {
         var 见效 = new HashSet<string>();
@@ -918,6 +931,28 @@ public class SkillsTests : GameTest
             (i, 英雄) => 英雄.战技 = new 技能存档 { 技能名 = "淬毒", 技能等级 = 17 }, 战斗.ToArray());
 
         Assert.Contains("淬毒:伤害", 见效);
+        Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
+    }
+
+    [Fact]
+    public void 淬毒_刺客带着淬毒的增益不减移速()
+    {
+        // Her move speed and her companion's (no 淬毒) while 淬毒's buff is on her.
+        var 移速 = new List<(float 她, float 对照)>();
+        void 看移速()
+        {
+            if (层级.Instance == null) return;
+            character[] 英雄们 = 层级.Instance.玩家层.GetComponentsInChildren<character>();
+            character 她 = System.Array.Find(英雄们, c => c.战技 != null), 对照 = System.Array.Find(英雄们, c => c.战技 == null);
+            if (她 != null && 对照 != null && 她.buff.Find("淬毒_子弹") != null) 移速.Add((她.true_移动速度, 对照.true_移动速度));
+        }
+        var 战斗 = new List<string> { "控件.Click_地图", "地图.点击演习场" };
+        for (int i = 0; i < 20; i++) 战斗.Add("wait 0.5");
+        string 屏幕 = 职业开局(character.职业.刺客, new[] { ((string)null, (string)null), (null, null) }, 看移速,
+            (i, 英雄) => 英雄.战技 = i == 0 ? new 技能存档 { 技能名 = "淬毒", 技能等级 = 1 } : null, 战斗.ToArray());
+
+        Assert.NotEmpty(移速);
+        Assert.All(移速, v => Assert.Equal(v.对照, v.她));
         Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
     }
 }
