@@ -388,9 +388,9 @@ public static partial class 主场景
         // Each map node's ground layer "1", a tilemap whose collider (a box) has its top at the floor line (-2.7).
         foreach (string 名 in Enum.GetNames(typeof(战斗画面.场景)))
         {
-            GameObject 地面 = new GameObject("1");
-            地面.transform.SetParent(new GameObject(名).transform);
-            地面.transform.parent.SetParent(h.场景层);
+            GameObject 节点 = new GameObject(名), 地面 = new GameObject("1");
+            节点.transform.SetParent(h.场景层);
+            地面.transform.SetParent(节点.transform);
             地面.AddComponent<UnityEngine.Tilemaps.Tilemap>();
             BoxCollider2D 碰撞体 = 地面.AddComponent<BoxCollider2D>();
             碰撞体.size = new Vector2(40f, 10f);

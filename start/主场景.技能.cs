@@ -169,8 +169,11 @@ public static partial class 主场景
             // Its bullet lasts while the skill holds it (a sword hovering, a seal on each enemy) and
             // its buff as long as a 寄生物's (10 s); one striking every 0.3 s over its life pierces each
             // strike, and 淬毒's buff on its caster poisons her hits without slowing her.
-            if (技能.子弹.GetComponent<子弹Base>() is 子弹Base b) b.生命周期 = 5f;
-            if (技能.子弹.GetComponent<子弹Base>() is 子弹Base 持续 && 持续 is 剑刃风暴 or 凋零领域 or 燃烧光环) 持续.穿透 = (int)(持续.生命周期 / 0.3f) + 1;
+            if (技能.子弹.GetComponent<子弹Base>() is 子弹Base b)
+            {
+                b.生命周期 = 5f;
+                if (b is 剑刃风暴 or 凋零领域 or 燃烧光环) b.穿透 = (int)(b.生命周期 / 0.3f) + 1;
+            }
             if (技能.子弹.GetComponent<Buff>() is Buff buff) buff.持续时间 = 10f;
             if (技能.子弹.GetComponent<淬毒BUFF>() is 淬毒BUFF 淬毒buff) 淬毒buff.形式 = Buff.生效形式.自定义;
         }
