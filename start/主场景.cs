@@ -433,7 +433,13 @@ public static partial class 主场景
         子(技能提示.transform.GetChild(1).gameObject, "图").AddComponent<Image>();
         for (int i = 0; i < 3; i++) 子(技能提示.transform.GetChild(13).gameObject, "职业" + i);
         技能提示.SetActive(false);
-        子(通用, "职业提示框").SetActive(false);
+        // The career tooltip: 1 the name (its icon in its first child), 2 the description, 4 and 5 the
+        // two advanced careers' icons, 7 and 8 their names (each in its first child).
+        GameObject 职业提示 = 子(通用, "职业提示框");
+        for (int i = 0; i < 9; i++) 子(职业提示, "格" + i).AddComponent(i == 4 || i == 5 ? typeof(Image) : typeof(TextMeshProUGUI));
+        子(职业提示.transform.GetChild(1).gameObject, "图").AddComponent<Image>();
+        for (int i = 7; i < 9; i++) 文本(职业提示.transform.GetChild(i), "名");
+        职业提示.SetActive(false);
         // The stat tooltip: 0 its title, 1 its body.
         GameObject 属性提示 = 子(通用, "属性容器提示框");
         文本(属性提示.transform, "标题");
