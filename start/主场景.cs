@@ -230,7 +230,7 @@ public static partial class 主场景
                 (f.脚, EquipBase.装备类型.鞋子), (f.饰品, EquipBase.装备类型.饰品), (f.武器, EquipBase.装备类型.武器), (f.副手, EquipBase.装备类型.副手) })
             { 格.位置 = 仓库格子.存放位置.属性栏; 格.装备类型 = 类型; }
             f.技能预制体 = 放入库(UI物体("技能图标"));
-            f.技能预制体.AddComponent<技能图标UI>();
+            f.技能预制体.AddComponent<技能图标UI>().职业图标 = h.新角色UI技能图标.GetComponent<技能图标UI>().职业图标;
             f.技能预制体.AddComponent<技能加点管理>();
             子(f.技能预制体, "图").AddComponent<Image>();
             文本(f.技能预制体.transform, "名");
@@ -344,7 +344,12 @@ public static partial class 主场景
         GameObject 图标 = 放入库(UI物体("技能图标"));
         子(图标, "图").AddComponent<Image>();
         文本(图标.transform, "名");
-        图标.AddComponent<技能图标UI>();
+        // A skill icon's class in the skill tooltip's class row: 0 its icon, 2 its name.
+        GameObject 职业图标 = 放入库(UI物体("职业图标"));
+        子(职业图标, "图").AddComponent<Image>();
+        子(职业图标, "框");
+        文本(职业图标.transform, "名");
+        图标.AddComponent<技能图标UI>().职业图标 = 职业图标;
         h.新角色UI技能图标 = 图标;
 
         // Each class's skills of each kind, and a portrait (hero) per class with its basic attack.
@@ -414,7 +419,7 @@ public static partial class 主场景
             子(框.技能预制体, "图").AddComponent<Image>();
             子(框.技能预制体, "框").AddComponent<Image>();
             文本(框.技能预制体.transform, "名");
-            框.技能预制体.AddComponent<技能图标UI>();
+            框.技能预制体.AddComponent<技能图标UI>().职业图标 = 职业图标;
             填充(框.技能预制体.AddComponent<同步技能进度UI>(), 框.技能预制体.transform);
         }).gameObject;
         // The coin pool with its coin and diamond.
@@ -484,6 +489,8 @@ public static partial class 主场景
             List<GameObject> 列 = 种类 == SkillBase.种类.普攻 ? 表.普攻 : 种类 == SkillBase.种类.战技 ? 表.战技 : 表.终结技;
             列.AddRange(职业技能表(职业, 种类));
             for (int i = 1; 列.Count < 3; i++) 列.Add(普通技能(职业, 种类, i));
+            // Each skill and passive names the career whose table holds it (the skill tooltip's class row).
+            列.ForEach(技 => 技.GetComponent<SkillBase>().可用职业 = new List<character.职业> { 职业 });
         }
         职业被动.TryGetValue(职业, out string[] 被动名);
         for (int i = 1; i <= 3; i++)
@@ -493,6 +500,7 @@ public static partial class 主场景
             被动技能 被动 = 被.AddComponent<被动技能>();
             被动.技能名字 = 名;
             被动.icon = 空白图();
+            被动.可用职业 = new List<character.职业> { 职业 };
             技能成长 被动成长 = (技能成长)被.AddComponent(成长类(名));
             被动成长.被动 = 被动;
             // A growth class that writes the passive's main text keeps it (被动技能.生成描述).
