@@ -22,6 +22,21 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void 标题卡悬停职业和技能_提示框显示职业名不抛()
+    {
+        var 输出 = new StringWriter();
+        启动.运行(new StringReader("标题画面.Click_开始游戏\n存档.新建存档 0\n职业文本#0.鼠标进入\n职业文本#0.鼠标离开\n技能图标UI#0.鼠标进入\n"), 输出);
+
+        string 屏幕 = 输出.ToString(), 悬停 = 屏幕.Substring(屏幕.IndexOf("> 职业文本#0.鼠标进入"));
+        string 职业 = System.Text.RegularExpressions.Regex.Match(悬停, "  格1: (.+)\n").Groups[1].Value;
+        Assert.NotEqual("", 职业);
+        Assert.False(UnityEngine.GameObject.Find("通用UI").transform.Find("职业提示框").gameObject.activeSelf);
+        // The skill tooltip's class row names the card's career.
+        Assert.Contains("\n  名: " + 职业 + "\n", 悬停.Substring(悬停.IndexOf("> 技能图标UI#0")));
+        Assert.DoesNotContain("  ! ", 悬停);
+    }
+
+    [Fact]
     public void 按键行_按住Ctrl再轻按F5_设置记下老板键()
     {
         var 输出 = new StringWriter();
