@@ -230,7 +230,7 @@ public static partial class 主场景
                 (f.脚, EquipBase.装备类型.鞋子), (f.饰品, EquipBase.装备类型.饰品), (f.武器, EquipBase.装备类型.武器), (f.副手, EquipBase.装备类型.副手) })
             { 格.位置 = 仓库格子.存放位置.属性栏; 格.装备类型 = 类型; }
             f.技能预制体 = 放入库(UI物体("技能图标"));
-            f.技能预制体.AddComponent<技能图标UI>();
+            f.技能预制体.AddComponent<技能图标UI>().职业图标 = h.新角色UI技能图标.GetComponent<技能图标UI>().职业图标;
             f.技能预制体.AddComponent<技能加点管理>();
             子(f.技能预制体, "图").AddComponent<Image>();
             文本(f.技能预制体.transform, "名");
@@ -344,7 +344,12 @@ public static partial class 主场景
         GameObject 图标 = 放入库(UI物体("技能图标"));
         子(图标, "图").AddComponent<Image>();
         文本(图标.transform, "名");
-        图标.AddComponent<技能图标UI>();
+        // A skill icon's class in the skill tooltip's class row: 0 its icon, 2 its name.
+        GameObject 职业图标 = 放入库(UI物体("职业图标"));
+        子(职业图标, "图").AddComponent<Image>();
+        子(职业图标, "框");
+        文本(职业图标.transform, "名");
+        图标.AddComponent<技能图标UI>().职业图标 = 职业图标;
         h.新角色UI技能图标 = 图标;
 
         // Each class's skills of each kind, and a portrait (hero) per class with its basic attack.
@@ -414,7 +419,7 @@ public static partial class 主场景
             子(框.技能预制体, "图").AddComponent<Image>();
             子(框.技能预制体, "框").AddComponent<Image>();
             文本(框.技能预制体.transform, "名");
-            框.技能预制体.AddComponent<技能图标UI>();
+            框.技能预制体.AddComponent<技能图标UI>().职业图标 = 职业图标;
             填充(框.技能预制体.AddComponent<同步技能进度UI>(), 框.技能预制体.transform);
         }).gameObject;
         // The coin pool with its coin and diamond.
@@ -433,7 +438,13 @@ public static partial class 主场景
         子(技能提示.transform.GetChild(1).gameObject, "图").AddComponent<Image>();
         for (int i = 0; i < 3; i++) 子(技能提示.transform.GetChild(13).gameObject, "职业" + i);
         技能提示.SetActive(false);
-        子(通用, "职业提示框").SetActive(false);
+        // The career tooltip: 1 the name (its icon in its first child), 2 the description, 4 and 5 the
+        // two advanced careers' icons, 7 and 8 their names (each in its first child).
+        GameObject 职业提示 = 子(通用, "职业提示框");
+        for (int i = 0; i < 9; i++) 子(职业提示, "格" + i).AddComponent(i == 4 || i == 5 ? typeof(Image) : typeof(TextMeshProUGUI));
+        子(职业提示.transform.GetChild(1).gameObject, "图").AddComponent<Image>();
+        for (int i = 7; i < 9; i++) 文本(职业提示.transform.GetChild(i), "名");
+        职业提示.SetActive(false);
         // The stat tooltip: 0 its title, 1 its body.
         GameObject 属性提示 = 子(通用, "属性容器提示框");
         文本(属性提示.transform, "标题");
@@ -478,6 +489,8 @@ public static partial class 主场景
             List<GameObject> 列 = 种类 == SkillBase.种类.普攻 ? 表.普攻 : 种类 == SkillBase.种类.战技 ? 表.战技 : 表.终结技;
             列.AddRange(职业技能表(职业, 种类));
             for (int i = 1; 列.Count < 3; i++) 列.Add(普通技能(职业, 种类, i));
+            // Each skill and passive names the career whose table holds it (the skill tooltip's class row).
+            列.ForEach(技 => 技.GetComponent<SkillBase>().可用职业 = new List<character.职业> { 职业 });
         }
         职业被动.TryGetValue(职业, out string[] 被动名);
         for (int i = 1; i <= 3; i++)
@@ -487,6 +500,7 @@ public static partial class 主场景
             被动技能 被动 = 被.AddComponent<被动技能>();
             被动.技能名字 = 名;
             被动.icon = 空白图();
+            被动.可用职业 = new List<character.职业> { 职业 };
             技能成长 被动成长 = (技能成长)被.AddComponent(成长类(名));
             被动成长.被动 = 被动;
             // A growth class that writes the passive's main text keeps it (被动技能.生成描述).
