@@ -607,9 +607,15 @@ public static partial class 主场景
             // And a [Serializable] class of the game's as a fresh instance.
             else if (t.IsClass && t.IsSerializable && t.Assembly == typeof(GamePlay).Assembly && t.GetConstructor(Type.EmptyTypes) != null)
                 f.SetValue(c, Activator.CreateInstance(t));
-            // The library's own widgets (Image, Slider, Button...) on a UI object of their own.
+            // The library's own widgets (Image, Slider, Button...) on a UI object of their own; a
+            // control with its graphic (an Image), which the pointer's raycast meets.
             else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t.Assembly != typeof(GamePlay).Assembly && t != typeof(Transform))
-                f.SetValue(c, 在(UI物体(f.Name), 父).AddComponent(t));
+            {
+                GameObject go = 在(UI物体(f.Name), 父);
+                Component 件 = go.AddComponent(t);
+                if (件 is Selectable 控件) 控件.targetGraphic = go.AddComponent<Image>();
+                f.SetValue(c, 件);
+            }
             else if (f.FieldType == typeof(GameObject))
                 f.SetValue(c, 在(UI物体(f.Name), 父));
             else if (f.FieldType == typeof(Transform))

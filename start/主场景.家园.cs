@@ -174,6 +174,11 @@ public static partial class 主场景
         // (the bag's, which chooses the fruit) puts none there.
         ((RectTransform)养殖.transform.Find("果实投喂层")).sizeDelta = ((RectTransform)养殖.transform.Find("行动范围")).sizeDelta;
         底栏.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -300f);
+        // The bag's panel is a canvas of its own, whose raycaster the home asks, so that a click
+        // on its buttons puts no fruit there; it sits in the range's lower part, below the feeding.
+        包.背包面板.AddComponent<Canvas>();
+        包.背包面板.AddComponent<GraphicRaycaster>();
+        包.背包面板.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -150f);
     }
 
     /// The building panel (建筑信息): its first child the frame that slides up while the heroes are

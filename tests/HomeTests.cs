@@ -818,4 +818,21 @@ public class HomeTests : GameTest
         Assert.True(动物.饥饿值 > 50f);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void 选中果实时点范围里的家园按钮不放果实()
+    {
+        搭建家园();
+        家园.显示家园();
+        Engine.Step();
+        家园.存档数据.背包数据.果实数量[(int)果实类型.牧草果] = 2;
+        点击(家园.transform.Find("底部功能栏/仓库"));            // the bag opens with the fruit chosen
+        Engine.Step();
+
+        点击(家园背包管理器.Instance.出售当前按钮);               // sells one, in the animals' range
+        Engine.Run(2);
+        Assert.Equal(1, 家园.存档数据.背包数据.果实数量[(int)果实类型.牧草果]);
+        Assert.Empty(家园.存档数据.养殖数据.投喂果实列表);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
