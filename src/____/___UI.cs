@@ -989,7 +989,7 @@ namespace 家园系统
                 int price = fishMgr != null ? fishMgr.获取天赋学习费用(id) : cfg.价格;
                 string levelText = $"{家园本地化.取("背包_等级", "等级")}：{level}/{Mathf.Max(1, maxLevel)}";
                 string priceText = isMax
-                    ? $"{levelText}\n{家园本地化.取("技能加点_等级上限提示", "已满级")}"
+                    ? $"{levelText}\n{家园本地化.格式("技能加点_等级上限提示", "已满级", maxLevel)}"
                     : $"{levelText}\n{家园本地化.格式("家园新版_费用", price)}";
                 悬浮价格.text = $"<color=#6B3A0A>{priceText}</color>";
             }
@@ -997,7 +997,7 @@ namespace 家园系统
             {
                 bool canRefund = unlocked && fishMgr != null && fishMgr.天赋是否可退回(id);
                 int refund = fishMgr != null ? fishMgr.获取天赋退回金额(id) : Mathf.Max(1, cfg.价格 / 2);
-                string stateText = unlocked ? (isMax ? 家园本地化.取("技能加点_等级上限提示", "已满级") : 家园本地化.取("家园新版_状态已解锁"))
+                string stateText = unlocked ? (isMax ? 家园本地化.格式("技能加点_等级上限提示", "已满级", maxLevel) : 家园本地化.取("家园新版_状态已解锁"))
                     : (isRelease ? 正式版解锁短文本() : (canUnlock ? 家园本地化.取("家园新版_状态可解锁") : 家园本地化.取("家园新版_状态未解锁")));
                 string stateColor = isMax ? "#8B6914" : (unlocked ? "#8B6914" : (canUnlock ? "#2E7D32" : "#5A4A3A"));
                 string hint = canUnlock ? $"\n<color=#2E7D32>{家园本地化.取("捕鱼_左键学习")}</color>" : (canRefund ? $"\n<color=#8B2500>{家园本地化.格式("捕鱼_右键退回", refund)}</color>" : "");
