@@ -34,9 +34,9 @@ public static partial class 主场景
         // each named by its term, which the home's bag shows.
         foreach (string 产物 in new[] { "鸡蛋", "鸭蛋", "猪蛋", "羊毛", "牛奶" })
             物品<家园物品>(gp, 产物, 1, g => g.物品名字 = "家园_产物_" + 产物);
-        子(子(养殖, "购买NPC"), "购买按钮").AddComponent<Button>();
+        按钮(子(养殖, "购买NPC"), "购买按钮");
         文本(养殖.transform, "容量文本");
-        文本(子(养殖, "扩容按钮").AddComponent<Button>().transform, "扩容费用文本");
+        文本(按钮(养殖, "扩容按钮").transform, "扩容费用文本");
         // The draw: three offers, each its name, its description and its buy button with its label;
         // the refresh button with its label and its cost (the last text).
         GameObject 抽动物 = 子(主体, "抽动物");
@@ -174,10 +174,15 @@ public static partial class 主场景
         // (the bag's, which chooses the fruit) puts none there.
         ((RectTransform)养殖.transform.Find("果实投喂层")).sizeDelta = ((RectTransform)养殖.transform.Find("行动范围")).sizeDelta;
         底栏.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -300f);
-        // The bag's panel is a canvas of its own, whose raycaster the home asks, so that a click
-        // on its buttons puts no fruit there; it sits in the range's lower part, below the feeding.
-        包.背包面板.AddComponent<Canvas>();
-        包.背包面板.AddComponent<GraphicRaycaster>();
+        // The bag's panel, the breeding ground (the seller's and the enlarge buttons), the draw and
+        // the animal's box are each a canvas of its own, whose raycaster the home asks, so that a
+        // click on their buttons puts no fruit there; the bag sits in the range's lower part, below
+        // the feeding.
+        foreach (GameObject 画布 in new[] { 包.背包面板, 养殖, 抽动物, 属性框 })
+        {
+            画布.AddComponent<Canvas>();
+            画布.AddComponent<GraphicRaycaster>();
+        }
         包.背包面板.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -150f);
     }
 
@@ -235,10 +240,18 @@ public static partial class 主场景
         子(m.一键铲除确认弹窗, "取消铲除").AddComponent<Button>().onClick.AddListener(m.一键铲除_取消);
     }
 
+    /// A button with its graphic (an Image, its targetGraphic), which the pointer's raycast meets.
+    static Button 按钮(GameObject 父, string 名)
+    {
+        Button b = 子(父, 名).AddComponent<Button>();
+        b.targetGraphic = b.gameObject.AddComponent<Image>();
+        return b;
+    }
+
     /// A button with its label.
     static Button 带字按钮(GameObject 父, string 名)
     {
-        Button b = 子(父, 名).AddComponent<Button>();
+        Button b = 按钮(父, 名);
         文本(b.transform, "文本");
         return b;
     }
