@@ -415,7 +415,7 @@ public class BossesTests : GameTest, IDisposable
         UnityEngine.EventSystems.EventSystem.current.Click(外域.法则神殿按钮.gameObject);
         Assert.Equal(外域管理.外域副本.法则神殿, 外域管理.当前副本);
         Assert.Equal(战斗画面.场景.规则神殿, 地图.选择场景);
-        Assert.Equal("防御法则介绍", 外域.法则描述文本.text);      // floor 1's law
+        Assert.StartsWith("Defence Law:", 外域.法则描述文本.text);  // floor 1's law
 
         // The battle starts on floor 3 of the temple: the spawner takes the temple's monsters.
         zb.当前场景 = 战斗画面.场景.规则神殿;
@@ -427,7 +427,7 @@ public class BossesTests : GameTest, IDisposable
         Engine.Run(60 * 2);                                // portals open, then the wave arrives
         Assert.True(层级.Instance.敌人层.childCount > 0, string.Join("\n", Engine.Exceptions));
         Assert.StartsWith("法则守卫", 层级.Instance.敌人层.GetChild(0).name);
-        Assert.Equal("时间法则介绍", 外域.法则描述文本.text);
+        Assert.StartsWith("Time Law:", 外域.法则描述文本.text);
     }
 
     // ---- old gods ----
