@@ -702,6 +702,7 @@ public class SkillsTests : GameTest
         int 品质 = 英雄.品质;
         面板.刷新();
         UnityEngine.EventSystems.EventSystem.current.Click(面板.转生按钮);
+        Engine.Step();                                     // the list's first build is gone
         UnityEngine.EventSystems.EventSystem.current.Click(转职.转生职业容器.Find("转生职业项_战士/选择").gameObject);
         UnityEngine.EventSystems.EventSystem.current.Click(转职.确认转生按钮.gameObject);
         选择角色立绘 选择 = 转职.选择立绘UI.GetComponent<选择角色立绘>();

@@ -124,10 +124,14 @@ namespace UnityEngine.EventSystems
             GameObject pressed = ExecuteEvents.ExecuteHierarchy(target, eventData, ExecuteEvents.pointerDownHandler);
             if (pressed == null)
                 pressed = clickHandler;
+            // The press's frame runs first: scripts polling Input see the button go down while
+            // what was pressed is still there; the release and the click come on the next.
+            Input.Press(KeyCode.Mouse0 + (int)button);
+            Engine.Step();
             ExecuteEvents.Execute(pressed, eventData, ExecuteEvents.pointerUpHandler);
             if (pressed != null && pressed == clickHandler)
                 ExecuteEvents.Execute(pressed, eventData, ExecuteEvents.pointerClickHandler);
-            PressAndRelease(button);
+            Input.Release(KeyCode.Mouse0 + (int)button);
         }
 
         // Scripts that poll Input see the same press and release on the next frame.
