@@ -184,6 +184,9 @@ public static partial class 主场景
             画布.AddComponent<GraphicRaycaster>();
         }
         包.背包面板.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -150f);
+        // The seller and the enlarge button stand in the range's upper corners, clear of the feeding.
+        ((RectTransform)养殖.transform.Find("购买NPC")).anchoredPosition = new Vector2(-500f, 150f);
+        ((RectTransform)养殖.transform.Find("扩容按钮")).anchoredPosition = new Vector2(500f, 150f);
     }
 
     /// The building panel (建筑信息): its first child the frame that slides up while the heroes are
