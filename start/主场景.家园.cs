@@ -174,11 +174,11 @@ public static partial class 主场景
         // (the bag's, which chooses the fruit) puts none there.
         ((RectTransform)养殖.transform.Find("果实投喂层")).sizeDelta = ((RectTransform)养殖.transform.Find("行动范围")).sizeDelta;
         底栏.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -300f);
-        // The bag's panel, the breeding ground (the seller's and the enlarge buttons), the draw and
-        // the animal's box are each a canvas of its own, whose raycaster the home asks, so that a
-        // click on their buttons puts no fruit there; the bag sits in the range's lower part, below
-        // the feeding.
-        foreach (GameObject 画布 in new[] { 包.背包面板, 养殖, 抽动物, 属性框 })
+        // The bag's panel, the breeding ground (the seller's and the enlarge buttons), the draw, the
+        // animal's box and the shovel-all popup are each a canvas of its own, whose raycaster the
+        // home asks, so that a click on their buttons puts no fruit there; the bag sits in the
+        // range's lower part, below the feeding.
+        foreach (GameObject 画布 in new[] { 包.背包面板, 养殖, 抽动物, 属性框, m.一键铲除确认弹窗 })
         {
             画布.AddComponent<Canvas>();
             画布.AddComponent<GraphicRaycaster>();
@@ -239,8 +239,8 @@ public static partial class 主场景
             选.海域项模板 = 选.海域项模板预制体 = 卡;
         });
         m.一键铲除确认弹窗 = 子(主体, "一键铲除确认弹窗");
-        子(m.一键铲除确认弹窗, "确认铲除").AddComponent<Button>().onClick.AddListener(m.一键铲除_确认);
-        子(m.一键铲除确认弹窗, "取消铲除").AddComponent<Button>().onClick.AddListener(m.一键铲除_取消);
+        按钮(m.一键铲除确认弹窗, "确认铲除").onClick.AddListener(m.一键铲除_确认);
+        按钮(m.一键铲除确认弹窗, "取消铲除").onClick.AddListener(m.一键铲除_取消);
     }
 
     /// A button with its graphic (an Image, its targetGraphic), which the pointer's raycast meets.
