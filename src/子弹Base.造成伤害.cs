@@ -10,7 +10,7 @@ public partial class 子弹Base : MonoBehaviour
 
     /// <summary>
     /// 子弹命中结算（唯一的主伤害入口）。
-    /// 顺序：守卫 → 闪避 → 伤害类型 → 基础伤害与固定附加 → 前置倍率 → 暴击 → 最终倍率 → 传奇BOSS倍率
+    /// 顺序：守卫 → 闪避 → 伤害类型 → 基础伤害与固定附加 → 前置倍率 → 暴击 → 最终倍率 → 法则神殿倍率 → 传奇BOSS倍率
     /// → 护甲/护盾/受击结算 → 扣血 → 飘字与统计 → 命中效果 → 击退/额外伤害/弹射 → 穿透与销毁。
     /// </summary>
     public virtual void 造成伤害(character 伤害目标)
@@ -128,6 +128,8 @@ public partial class 子弹Base : MonoBehaviour
         {
             当前伤害 *= Mathf.Max(0.01f, 1f + 最终倍率加成);
         }
+        // 法则神殿物理/魔法法则：按已定的伤害类型调整对敌伤害。
+        当前伤害 *= 外域管理.获取对敌伤害倍率(伤害目标, 是魔法伤害);
 
         if (释放人.类型 == character.角色类型.玩家 && GamePlay.Instance != null && GamePlay.Instance.一刀必杀)
         {
@@ -517,6 +519,11 @@ public partial class 子弹Base : MonoBehaviour
         if (释放人 == null || 当前伤害 <= 0f)
         {
             return 0f;
+        }
+        // 法则神殿防御法则：敌人免疫暴击，不判定暴击，也不消耗必定暴击次数。
+        if (外域管理.敌人免疫暴击伤害(目标))
+        {
+            return 当前伤害;
         }
 
         float 额外暴击率 = 0f;

@@ -430,6 +430,42 @@ public class BossesTests : GameTest, IDisposable
         Assert.StartsWith("Time Law:", 外域.法则描述文本.text);
     }
 
+    [Fact]
+    public void 外域法则神殿_防御法则下必定的暴击不暴击_物理法则下物理命中只剩五分之一()
+    {
+        存档 存档 = 主场景.建造();
+        四个佣兵();
+        GamePlay.Instance.冒险等级 = 3500;
+        UnityEngine.EventSystems.EventSystem.current.Click(打开外域(存档).法则神殿按钮.gameObject); // floor 1: the Defence law
+        层级.Instance.设置UI.GetComponent<设置UI>().显示伤害数字 = true;
+        var zb = 层级.Instance.战斗画面.GetComponent<战斗画面>();
+        character 英雄 = BossesTests.英雄();
+        英雄.true_最小物理伤害 = 英雄.true_最大物理伤害 = 100;
+        英雄.true_暴击伤害 = 1f;
+        英雄.true_暴击概率 = 1.25f;                    // always a crit: x2, and the 0.25 overflow x4 adds 1
+        var 怪 = new GameObject("法则守卫").AddComponent<Monster>();
+        怪.类型 = character.角色类型.怪物;
+        怪.角色队伍 = character.队伍.怪物;
+        怪.true_hp = 怪.true_maxHP = 100000;
+        long 命中(int 层数)
+        {
+            zb.当前层数 = 层数;
+            Engine.Run(13);                            // a monster takes one hit per 0.2 s
+            long 前 = 怪.true_hp;
+            var b = new GameObject("子弹").AddComponent<子弹Base>();
+            b.释放人 = 英雄;
+            b.伤害倍率 = 100;
+            b.穿透 = 1;
+            b.造成伤害(怪);
+            return 前 - 怪.true_hp;
+        }
+
+        Assert.Equal(100, 命中(1));
+        Assert.Equal(伤害数字.伤害类型.普通, GamePlay.Instance.伤害数字层.GetChild(0).GetComponent<伤害数字>().文字类型);
+        Assert.Equal(300, 命中(2));                    // the Space law: the crit
+        Assert.Equal(60, 命中(4));                     // the Physical law: a physical hit x0.2
+    }
+
     // ---- old gods ----
 
     [Fact]
