@@ -271,6 +271,7 @@ public class Buff : MonoBehaviour
         // 🔥 生成时检查免疫 — 若触发角色免疫此 Buff，立即中止不进入运行态
         if (触发角色 != null && 触发角色.应免疫该Buff(this, 释放角色))
         {
+            触发角色 = null;
             结束并回收();
             return;
         }
@@ -292,6 +293,7 @@ public class Buff : MonoBehaviour
 
         if (触发角色 != null && 形式 == 生效形式.减速 && TalentEffectHelper.亡者步免疫减速(触发角色))
         {
+            触发角色 = null;
             结束并回收();
             return;
         }
@@ -630,7 +632,7 @@ public class Buff : MonoBehaviour
                 if (形式 == 生效形式.停止行为 || 类型 == buff类型.冻结 || 类型 == buff类型.眩晕)
                 {
                     // BOSS 50% 后免疫以上状态：直接回收此 buff
-                    结束并回收();
+                    if (!_已执行结束清理) 结束并回收();
                     return;
                 }
             }
@@ -656,7 +658,7 @@ public class Buff : MonoBehaviour
                         // Damage needs a caster. If the caster has gone, the buff ends.
                         if (释放角色 == null)
                         {
-                            结束并回收();
+                            if (!_已执行结束清理) 结束并回收();
                             return;
                         }
 
