@@ -740,6 +740,7 @@ public static class DLC敌人AI增强
         // 连环冲击（落点随玩家中心）
         for (int 浪 = 0; 浪 < 3; 浪++)
         {
+            if (演出失效(怪物, st)) yield break;
             生成特效(暗影新星, 玩家中心(), 1.1f * 缩放);
             对玩家AOE(怪物, 玩家中心(), 1.5f * 缩放, 0.09f);
             摄像机震动(0.12f, 0.14f * 缩放);
@@ -762,6 +763,7 @@ public static class DLC敌人AI增强
 
         生成特效(旋风, 怪物.transform.localPosition, 1.5f * 缩放);
         yield return new WaitForSeconds(0.6f);
+        if (演出失效(怪物, st)) yield break;
 
         Vector3 撞 = 玩家中心();
         Vector3 终点 = 限制范围(撞 + Vector3.right * 0.4f * 缩放);
@@ -797,6 +799,7 @@ public static class DLC敌人AI增强
         }
 
         yield return new WaitForSeconds(0.8f);
+        if (演出失效(怪物, st)) yield break;
 
         foreach (var 预警 in 预警列表)
         {
@@ -828,6 +831,7 @@ public static class DLC敌人AI增强
         GameObject 黑洞 = 生成特效(黑洞紫, 中心, 2.0f * 缩放);
         for (int 拍 = 0; 拍 < 5; 拍++)
         {
+            if (演出失效(怪物, st)) yield break;
             对玩家AOE(怪物, 中心, 2.0f * 缩放, 0.055f);
             // After five beats the hole is 0.92⁵ ≈ 0.66 of its size, so 2.0 × scale becomes about
             // 1.32 × scale.
@@ -835,6 +839,7 @@ public static class DLC敌人AI增强
             yield return new WaitForSeconds(0.35f);
         }
 
+        if (演出失效(怪物, st)) yield break;
         生成特效(新星红, 中心, 1.8f * 缩放);
         对玩家AOE(怪物, 中心, 1.9f * 缩放, 0.12f);
         摄像机震动(0.25f, 0.2f * 缩放);
@@ -882,6 +887,7 @@ public static class DLC敌人AI增强
     {
         float 缩放 = 场景缩放();
         yield return new WaitForSeconds(0.55f);
+        if (演出失效(怪物, st)) yield break;
 
         Vector3 足底 = 怪物.transform.localPosition;
         生成特效(地表爆炸, 足底, 2.3f * 缩放);
@@ -904,6 +910,7 @@ public static class DLC敌人AI增强
     {
         float 缩放 = 场景缩放();
         yield return new WaitForSeconds(0.4f);
+        if (演出失效(怪物, st)) yield break;
         播放抛物(陨石弹, 怪物.transform.localPosition, 玩家中心(), 0.35f, 1.5f, 0.4f, 1.0f * 缩放);
         yield return new WaitForSeconds(0.35f);
         生成特效(地表爆炸, 玩家中心(), 1.3f * 缩放);
@@ -924,6 +931,7 @@ public static class DLC敌人AI增强
 
         for (int 协 = 0; 协 < 3; 协++)
         {
+            if (演出失效(怪物, st)) yield break;
             Vector3 目标 = 玩家中心() + new Vector3(0f, UnityEngine.Random.Range(-0.4f, 0.4f) * 缩放, 0f);
             播放抛物(陨石弹, 怪物.transform.localPosition, 限制范围(目标), 0.18f, 0.2f, 0f, 0.7f * 缩放);
             yield return new WaitForSeconds(0.18f);
@@ -946,6 +954,7 @@ public static class DLC敌人AI增强
 
         for (int 链 = 0; 链 < 3; 链++)
         {
+            if (演出失效(怪物, st)) yield break;
             Vector3 落 = 玩家中心() + new Vector3(UnityEngine.Random.Range(-1.2f, 1.2f) * 缩放, 0f, 0f);
             生成特效(闪电蓝, 限制范围(落), 1.2f * 缩放);
             对玩家AOE(怪物, 落, 1.2f * 缩放, 0.09f);
@@ -969,6 +978,7 @@ public static class DLC敌人AI增强
     {
         float 缩放 = 场景缩放();
         yield return new WaitForSeconds(0.4f);
+        if (演出失效(怪物, st)) yield break;
         Vector3 中心 = 玩家中心();
         生成特效(新特效, 中心, 1.5f * 缩放);
         摄像机震动(0.18f, 0.15f * 缩放);
@@ -1378,9 +1388,11 @@ public static class DLC敌人AI增强
         var 相机 = UnityEngine.Camera.main;
         if (相机 == null || 强度 <= 0f) return;
         Transform t = 相机.transform;
+        t.DOKill();
         Vector3 位 = t.localPosition;
         t.DOShakePosition(时长, 强度, 20)
-         .OnComplete(() => t.localPosition = 位);
+         .OnComplete(() => t.localPosition = 位)
+         .OnKill(() => t.localPosition = 位);
     }
 
     private static GameObject 生成特效(GameObject 预制体, Vector3 位置, float 缩放)
