@@ -417,7 +417,10 @@ public partial class EquipBase : EquipData
         // Inactive traits are included. Each one gets its 父装备 back-reference set here.
         词条base[] 所有词条 = 词条容器.GetComponentsInChildren<词条base>(true);
         if (所有词条 == null || 所有词条.Length == 0)
+        {
+            词条列表?.Clear();
             return;
+        }
 
         if (词条列表 == null)
             词条列表 = new System.Collections.Generic.List<词条base>();
