@@ -577,18 +577,19 @@ public static partial class TalentEffectHelper
     }
 
     /// <summary>
-    /// The speed captured at the start is written back after the wait, so any other change to 移动速度
-    /// made during the window is lost on restore. The boosted speed is never below 0.5.
+    /// The amount added at the start is taken back after the wait, so overlapping boosts and other
+    /// changes to 移动速度 made during the window are kept. The boosted speed is never below 0.5.
     /// </summary>
     private static System.Collections.IEnumerator 应用临时加速(character 角色, float 加成比例, float 持续时间)
     {
         if (角色 == null) yield break;
         float 原速 = 角色.true_移动速度;
         角色.true_移动速度 = Mathf.Max(0.5f, 原速 * (1f + Mathf.Max(0f, 加成比例)));
+        float 增量 = 角色.true_移动速度 - 原速;
         yield return new WaitForSeconds(持续时间);
         // This is Unity's null check, so a character destroyed during the wait is left untouched.
         if (角色 != null)
-            角色.true_移动速度 = 原速;
+            角色.true_移动速度 -= 增量;
     }
     
     #endregion
