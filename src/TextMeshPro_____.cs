@@ -298,12 +298,12 @@ public class TextMeshPro符号法显示 : MonoBehaviour
         else
         {
             // 西方短标度法
-            if (数值 >= 10000000000000000) // 10^16
+            if (数值 >= 1000000000000000000) // 10^18
             {
-                // Here Qi counts units of 10^16 and Qa counts units of 10^15. For example,
-                // 2.5×10^16 gives "2Qi 5Qa".
-                long qi = 数值 / 10000000000000000;
-                long remainder = 数值 % 10000000000000000;
+                // Here Qi counts units of 10^18 and Qa counts units of 10^15. For example,
+                // 2.5×10^18 gives "2Qi 500Qa".
+                long qi = 数值 / 1000000000000000000;
+                long remainder = 数值 % 1000000000000000000;
                 if (remainder >= 1000000000000000)
                 {
                     long qa = remainder / 1000000000000000;
@@ -311,7 +311,7 @@ public class TextMeshPro符号法显示 : MonoBehaviour
                 }
                 else if (remainder > 0)
                 {
-                    double qiDecimal = remainder / 10000000000000000.0;
+                    double qiDecimal = remainder / 1000000000000000000.0;
                     return $"{qi + qiDecimal:F1}Qi";
                 }
                 else
