@@ -45,6 +45,7 @@ public class UIAutoEnhancer : MonoBehaviour
     private UIEnhancementManager enhancementManager;
     private bool isScanRunning;
     private bool hasQueuedScan;
+    private bool hasInterruptedScan;
     private int lastScannedSceneHandle = InvalidSceneHandle;
     
     // 单例模式
@@ -101,10 +102,22 @@ public class UIAutoEnhancer : MonoBehaviour
         }
     }
 
+    void OnEnable()
+    {
+        // A scan cut off by a disable is queued again.
+        if (hasInterruptedScan)
+        {
+            hasInterruptedScan = false;
+            QueueSceneScan(SceneManager.GetActiveScene());
+        }
+    }
+
     void OnDisable()
     {
-        // Clears the guard so a scan that is cut off does not block later scans.
+        // Clears the guards so a scan that is cut off does not block later scans.
+        hasInterruptedScan = hasQueuedScan;
         isScanRunning = false;
+        hasQueuedScan = false;
     }
     
     void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -308,6 +321,15 @@ public class UIAutoEnhancer : MonoBehaviour
         if (obj.name.Contains("NoEnhance") || obj.name.Contains("忽略增强"))
         {
             return true;
+        }
+
+        // 检查排除标签
+        foreach (var excludeTag in excludeTags)
+        {
+            if (!string.IsNullOrEmpty(excludeTag) && obj.tag == excludeTag)
+            {
+                return true;
+            }
         }
         
         return false;
