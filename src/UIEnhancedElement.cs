@@ -148,7 +148,7 @@ public class UIEnhancedElement : MonoBehaviour,
         {
             manager.PlayClickAnimation(gameObject, OnClickComplete);
         }
-        else if (useLocalSettings)
+        else
         {
             PlayLocalClickUp();
         }
