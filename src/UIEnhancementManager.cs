@@ -46,7 +46,7 @@ public class UIEnhancementManager : MonoBehaviour
     public bool enableBreathingEffect;
     
     [Header("动画参数")]
-    [Range(0.1f, 1f)]
+    [Range(0.1f, 2f)]
     public float hoverScaleFactor = 1.1f;
     
     [Range(0.1f, 1f)]
