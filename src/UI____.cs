@@ -31,9 +31,9 @@ public class UI跟随角色 : MonoBehaviour
 
         Vector3 目标世界位置 = 目标对象.position + 偏移坐标;
 
-        // Moves under 0.01 world units are skipped, and 上次位置 is only updated once a move passes
-        // that threshold.
-        if (Vector3.Distance(目标世界位置, 上次位置) < 0.01f) return;
+        // In world mode, moves under 0.01 world units are skipped, and 上次位置 is only updated once a move passes
+        // that threshold. Screen mode always recomputes, since the camera may move on its own.
+        if (!是屏幕坐标 && Vector3.Distance(目标世界位置, 上次位置) < 0.01f) return;
         上次位置 = 目标世界位置;
 
         if (是屏幕坐标)
