@@ -620,8 +620,8 @@ public partial class 存档 : MonoBehaviour
                 }
             }
             // Bag items keep their child index as their slot index. Gems and then materials are
-            // appended after them, numbered from the count of bag items already saved. For
-            // example, 3 bag items saved means the first gem gets slot index 3.
+            // appended after them, numbered from one past the highest bag slot index saved. For
+            // example, bag items saved in slots 0 to 2 mean the first gem gets slot index 3.
             if (GamePlay.Instance.库存管理.锻造小包UI.GetComponent<锻造工具包>() != null)
             {
                 // Scrap is stored again at top level and is 0 when GamePlay or its resources are
@@ -647,7 +647,7 @@ public partial class 存档 : MonoBehaviour
                         }
                     }
                 }
-                int 下一格子索引 = 存档.锻造工具小包库存.Count;
+                int 下一格子索引 = 存档.锻造工具小包库存.Count > 0 ? 存档.锻造工具小包库存.Max(x => x.格子索引) + 1 : 0;
                 if (GamePlay.Instance.临时宝石库存 != null)
                 {
                     for (int i = 0; i < GamePlay.Instance.临时宝石库存.childCount; i++)
