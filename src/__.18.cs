@@ -114,7 +114,7 @@ public partial class 存档 : MonoBehaviour
             }
         }
 
-        if (当前存档.待战区 != null && 当前存档.待战区.Count > 0)
+        if (当前存档 != null && 当前存档.待战区 != null && 当前存档.待战区.Count > 0)
         {
             foreach (var 角色存档 in 当前存档.待战区)
             {
