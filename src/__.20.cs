@@ -499,13 +499,16 @@ public partial class 存档 : MonoBehaviour
                     }
 
                     // During the scan, only an exact, case-sensitive name returns a result.
-                    // Case-insensitive or normalized forms are served from the cache on later
-                    // calls.
+                    // Case-insensitive or normalized forms are looked up in the cache after the
+                    // scan.
                     if (goods.物品名字 == 物品名)
                         return prefab;
                 }
             }
         }
+        if (_掉落表物品缓存.TryGetValue(物品名, out cached)) return cached;
+        string 规范化名 = 规范化存档键(物品名);
+        if (!string.IsNullOrEmpty(规范化名) && _掉落表物品缓存.TryGetValue(规范化名, out cached)) return cached;
         return null;
     }
 
