@@ -803,6 +803,7 @@ public abstract class 古神BOSS基类 : 传奇BOSS基类
         _古神原始冷却缩减 = true_冷却缩减;
         // The total is capped at 0.7. For example, 0.6 + 0.2 gives 0.7.
         true_冷却缩减 = Mathf.Clamp(true_冷却缩减 + 深渊主宰冷却缩减, 0f, 0.7f);
+        _古神下次深渊主宰回血时间 = Time.time + 1f;
         Vector3 飞字位置 = transform.position + Vector3.up * 0.5f;
         GamePlay.Instance.发射飞字(飞字位置, 伤害数字.伤害类型.暴击, 传奇BOSS基类.取本地化文本("成就名_22") + "！");
         回复传奇BOSS生命_无次数限制(0.45f, true);
