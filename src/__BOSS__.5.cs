@@ -68,7 +68,7 @@ public class 镜像BOSS标记 : MonoBehaviour
         var 幻化层 = transform.Find("__幻化外观层");
         if (幻化层 != null)
         {
-            幻化层.GetComponentsInChildren<SpriteRenderer>(true, 列表);
+            列表.AddRange(幻化层.GetComponentsInChildren<SpriteRenderer>(true));
         }
         return 列表;
     }
