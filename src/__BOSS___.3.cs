@@ -64,6 +64,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
         _极境下次弹幕波次时间 = -1f;
         _极境下次追尾针时间 = -1f;
         _结界激活 = false;
+        if (_正在执行技能) 技能结束恢复();
     }
 
     protected override void 极境强化初始化()
@@ -178,6 +179,12 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
         _正在执行技能 = false;
         状态 = 角色状态.闲置;
         结束通用传奇技能演出();
+    }
+
+    private void 绑定技能序列(Sequence seq)
+    {
+        seq.SetLink(gameObject, LinkBehaviour.KillOnDisable);
+        seq.OnUpdate(() => { if (状态 == 角色状态.死亡) seq.Kill(); });
     }
 
     private void 刷新极境符卡弹幕状态()
@@ -651,6 +658,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
             播放博丽结界演出(获取玩家中心位置(), 1.15f, true);
             对所有玩家附加封印(2, 10f);
         });
+        绑定技能序列(seq);
         seq.AppendInterval(0.5f);
         seq.OnComplete(() => 技能结束恢复());
     }
@@ -667,6 +675,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
         float 单次伤害 = _强化模式 ? 0.18f : 0.14f;
         
         Sequence seq = DOTween.Sequence();
+        绑定技能序列(seq);
         for (int i = 0; i < 弹幕数量; i++)
         {
             Vector3 局部位置 = new Vector3(UnityEngine.Random.Range(-5f, 5f) * 缩放值, UnityEngine.Random.Range(-2.5f, 玩家实际移速上限倍率) * 缩放值, 0f);
@@ -696,7 +705,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
         }
 
         float 总时长 = 玩家实际移速上限倍率 + 弹幕数量 * 0.1f + 0.5f;
-        seq.AppendInterval(总时长);
+        seq.AppendInterval(Mathf.Max(0f, 总时长 - seq.Duration(false)));
         seq.OnComplete(() => 技能结束恢复());
     }
     
@@ -746,6 +755,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
             对范围内玩家附加封印(目标位置, 2.5f * 缩放值, 2, 12f); // 追踪弹额外附加2层封印
             播放特效(灵力特效预制体, 目标位置);
         });
+        绑定技能序列(seq);
         
         seq.AppendInterval(0.5f);
         seq.OnComplete(() => 技能结束恢复());
@@ -763,6 +773,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
         float 单次伤害 = _强化模式 ? 0.22f : 0.16f;
         
         Sequence seq = DOTween.Sequence();
+        绑定技能序列(seq);
         for (int i = 0; i < 星星数量; i++)
         {
             Vector3 局部位置 = new Vector3(UnityEngine.Random.Range(-4.5f, 4.5f) * 缩放值, UnityEngine.Random.Range(-2.5f, 1f) * 缩放值, 0f);
@@ -794,7 +805,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
         }
         
         float 总时长 = 0.2f + 星星数量 * 0.2f + 0.8f + 0.5f;
-        seq.AppendInterval(总时长);
+        seq.AppendInterval(Mathf.Max(0f, 总时长 - seq.Duration(false)));
         seq.OnComplete(() => 技能结束恢复());
     }
     
@@ -840,6 +851,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
             播放特效(符卡特效预制体, transform.localPosition);
             执行全屏伤害(_强化模式 ? 0.16f : 0.12f);
         });
+        绑定技能序列(seq);
         
         seq.AppendInterval(0.3f);
         seq.OnComplete(() => 技能结束恢复());
@@ -919,6 +931,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
             // 自身回复
             回复传奇BOSS生命(_强化模式 ? 0.06f : 0.03f);
         });
+        绑定技能序列(seq);
         
         seq.AppendInterval(玩家实际移速上限倍率);
         seq.OnComplete(() => 技能结束恢复());
