@@ -110,7 +110,7 @@ public class 传奇BOSS_医生 : 传奇BOSS基类
 
     /// <summary>
     /// Deflection needs all of these: 极境 mode, a living player as the shooter, no active window, an
-    /// expired cooldown and no backflip. After that, any one of a locked skill name, a dense volley
+    /// expired cooldown, no running skill and no backflip. After that, any one of a locked skill name, a dense volley
     /// or a heavy single shot is enough.
     /// </summary>
     private bool 应该触发极境弹反(子弹Base 子弹, character 攻击者)
@@ -125,7 +125,7 @@ public class 传奇BOSS_医生 : 传奇BOSS基类
             return false;
         }
 
-        if (_极境弹反中 || Time.time < _极境弹反冷却到期时间 || _正在后空翻)
+        if (_极境弹反中 || Time.time < _极境弹反冷却到期时间 || _正在后空翻 || _正在执行技能)
         {
             return false;
         }
@@ -423,7 +423,7 @@ public class 传奇BOSS_医生 : 传奇BOSS基类
         // Example with 5 blades: 0.3 + 1.25 + 0.8 + 0.5 = 2.85 s. The last impact is at 0.3 + 4 ×
         // 0.25 + 0.8 = 2.1 s.
         float 投掷总时长 = 0.3f + 刀数 * 0.25f + 0.8f + 0.5f;
-        序列.AppendInterval(投掷总时长);
+        序列.AppendInterval(Mathf.Max(0f, 投掷总时长 - 序列.Duration(false)));
         序列.OnComplete(() => { 技能结束恢复(); });
     }
 
