@@ -275,7 +275,7 @@ public class 传奇BOSS_深红女爵 : 传奇BOSS基类
             seq.InsertCallback(延迟 + 0.8f, () =>
             {
                 播放攻击表现(false);
-                对范围内玩家造成伤害(捕获位置, 玩家实际移速上限倍率 * 缩放值, 单次伤害);
+                对范围内玩家造成伤害(捕获位置, 1.6f * 缩放值, 单次伤害);
                 播放特效(鲜血特效预制体, 捕获位置);
                 // 附加血债并小幅回复
                 对范围内玩家附加血债(捕获位置, 1.6f * 缩放值, 1, 10f);
@@ -286,7 +286,7 @@ public class 传奇BOSS_深红女爵 : 传奇BOSS基类
         // This is sized so the skill lock lasts past the final impact. With 7 shots, 0.4 + 1.05 +
         // 0.8 + 0.5 = 2.75s.
         float 总持续时间 = 0.4f + 弹点数量 * 0.15f + 0.8f + 0.5f;
-        seq.AppendInterval(总持续时间)
+        seq.AppendInterval(Mathf.Max(0f, 总持续时间 - seq.Duration(false)))
             .OnComplete(() => 技能结束恢复());
     }
 
