@@ -375,7 +375,7 @@ public class 传奇BOSS_恐怖小鹿 : 传奇BOSS基类
         // With 5 normal vines, the last strikes at 0.25 + 4 × 0.25 + 1 = 2.25. This sum is one
         // step plus 0.35s longer, at 2.85.
         float 总时长 = 0.25f + 藤蔓次数 * (是极境模式 ? 0.17f : 0.25f) + (是极境模式 ? 0.72f : 1f) + 0.35f;
-        缠绕序列.AppendInterval(总时长)
+        缠绕序列.AppendInterval(Mathf.Max(0f, 总时长 - 缠绕序列.Duration(false)))
             .OnComplete(() =>
             {
                 技能结束恢复();

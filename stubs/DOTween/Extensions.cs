@@ -177,6 +177,14 @@ namespace DG.Tweening
             return t != null && t.active;
         }
 
+        /// <summary>Length of the tween without its delay; with includeLoops, of all its loops (infinite: -1).</summary>
+        public static float Duration(this Tween t, bool includeLoops = true)
+        {
+            if (t == null || !t.active) return 0f;
+            if (!includeLoops) return t.duration;
+            return t.loops < 0 ? -1f : t.FullDuration;
+        }
+
         /// <summary>For a coroutine: yields until the tween has completed or is killed.</summary>
         public static YieldInstruction WaitForCompletion(this Tween t)
         {
