@@ -48,7 +48,7 @@ public class 古神BOSS_奈亚拉托提普 : 古神BOSS基类
         播放古神特效(混沌特效, transform.position, 0.26f, 0.4f);
         // 闪烁
         var sr = GetComponent<SpriteRenderer>();
-        if (sr != null) sr.DOFade(0.3f, 0.1f).SetLoops(3, LoopType.Yoyo).SetLink(gameObject);
+        if (sr != null) sr.DOFade(0.3f, 0.1f).SetLoops(4, LoopType.Yoyo).SetLink(gameObject);
         安全摄像机震动(0.06f, 攻击摄像机震动 * 0.35f, 10);
     }
 
