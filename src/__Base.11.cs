@@ -72,8 +72,8 @@ public partial class 子弹Base : MonoBehaviour
                 break;
             }
 
-            // Child 0 is taken as the oldest because newly parented children are appended last.
-            Transform 最旧临时技能 = 临时技能表.GetChild(0);
+            // Children from index 0 upward are taken as the oldest because newly parented children are appended last.
+            Transform 最旧临时技能 = 临时技能表.GetChild(i);
             if (最旧临时技能 != null)
             {
                 UnityEngine.Object.Destroy(最旧临时技能.gameObject);
