@@ -101,7 +101,10 @@ public class 增强Steam状态管理器 : MonoBehaviour
 
     private void Update()
     {
-        // 状态轮询已关闭，需要时通过「强制重新初始化」手动触发。
+        // 常规状态轮询已关闭，仅在初始化中时定期检查结果；需要时通过「强制重新初始化」手动触发。
+        if (当前状态 != Steam状态.初始化中 || Time.unscaledTime < _下次Update驱动时间) return;
+        _下次Update驱动时间 = Time.unscaledTime + Update驱动间隔秒;
+        执行状态检查();
     }
 
     private void OnDestroy()
