@@ -16,7 +16,7 @@ public class 赐福UI : MonoBehaviour
 }
 
 
-public class 赐福base : MonoBehaviour, UnityEngine.EventSystems.IPointerEnterHandler, UnityEngine.EventSystems.IPointerExitHandler,UnityEngine.EventSystems.IPointerUpHandler
+public class 赐福base : MonoBehaviour, UnityEngine.EventSystems.IPointerEnterHandler, UnityEngine.EventSystems.IPointerExitHandler,UnityEngine.EventSystems.IPointerUpHandler, UnityEngine.EventSystems.IPointerDownHandler
 {
     public 商店UI 商店;
     public Sprite 背景图;
@@ -48,6 +48,10 @@ public class 赐福base : MonoBehaviour, UnityEngine.EventSystems.IPointerEnterH
         在范围内 = false;
     }
     
+    public void OnPointerDown(UnityEngine.EventSystems.PointerEventData eventData)
+    {
+    }
+
     public void OnPointerUp(UnityEngine.EventSystems.PointerEventData eventData)
     {
         持续按的时间 = 0;
