@@ -150,6 +150,7 @@ public class 转职UI : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
+		层 = 层级.Instance;
 		绑定确认转生按钮();
 		if (转生模式)
 		{
@@ -176,7 +177,6 @@ public class 转职UI : MonoBehaviour
 		{
 			选择立绘UI.SetActive(false);
 		}
-		层 = 层级.Instance;
 	}
 
 	public void Click_关闭()
