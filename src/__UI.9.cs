@@ -168,6 +168,8 @@ public class 资源UI : MonoBehaviour
             case 资源UI.资源类型.橡木: return 橡木 >= 需要数量;
             case 资源UI.资源类型.胡桃: return 胡桃 >= 需要数量;
             case 资源UI.资源类型.银木: return 银木 >= 需要数量;
+            case 资源UI.资源类型.水: return 水 >= 需要数量;
+            case 资源UI.资源类型.废料: return 废料 >= 需要数量;
             default: return false;
         }
     }
@@ -245,6 +247,12 @@ public class 资源UI : MonoBehaviour
                 break;
             case 资源UI.资源类型.银木:
                 银木 = Mathf.Max(0, 银木 - 扣减数量);
+                break;
+            case 资源UI.资源类型.水:
+                水 = Mathf.Max(0, 水 - 扣减数量);
+                break;
+            case 资源UI.资源类型.废料:
+                废料 = Mathf.Max(0, 废料 - 扣减数量);
                 break;
         }
     }
