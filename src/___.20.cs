@@ -37,13 +37,14 @@ public class 材料项:MonoBehaviour
             // the warning is added. The return skips drawing it.
             if (锻造台 != null && 锻造台.置入装备 != null && !材料.是否适配装备(锻造台.置入装备))
             {
+                锻造材料base 不适配材料 = 材料;
                 删掉材料();
                 if (锻造台.报告 != null)
                 {
                     // The mismatch text gets the material name and equipment type, and the whole
                     // text then fills the warning template.
                     string equipType = 本地化("装备类型_" + 锻造台.置入装备.类型.ToString());
-                    string materialName = 本地化(材料.物品名字);
+                    string materialName = 本地化(不适配材料.物品名字);
                     锻造台.报告.Add(string.Format(本地化("锻造_警告"),
                         string.Format(本地化("锻造_材料不适配装备"), materialName, equipType)));
                 }
