@@ -576,8 +576,13 @@ public class 建筑项 : MonoBehaviour
         GetComponent<Image>().sprite = 图标;
         建筑名文本.text = 本地化建筑名(建筑名称);
         显示材质();
-        // Seeds the duration in seconds. 时间统计 later rescales it by residents.
-        cdtime = 产出间隔时间 * 60;
+        // Seeds the duration in seconds while no progress is kept. A load restores cdkey first and
+        // leaves the synced minutes in cdtime, which 时间统计 takes as unset, keeping the progress.
+        // 时间统计 later rescales the duration by residents.
+        if (cdkey <= 0f)
+        {
+            cdtime = 产出间隔时间 * 60;
+        }
         刷新允许修建提示();
         应用建筑VFX();
     }
