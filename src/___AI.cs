@@ -639,8 +639,8 @@ public class 赤焰号AI : MonoBehaviour
         _正在执行技能 = false;
         _目标 = null;
         清理全部特效();
-        // This kills tweens targeting the transform: punch, move and rotate.
-        DOTween.Kill(transform);
+        // This completes and kills tweens targeting the transform: punch, move and rotate.
+        DOTween.Kill(transform, true);
     }
 
     private void OnDestroy()
