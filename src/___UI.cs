@@ -1308,7 +1308,7 @@ public class 锻造台UI : MonoBehaviour
 		List<词条base> 负面池 = this.获取全负面词条();
 		// Random.value lies in [0,1]. For example, 负面概率 = 0.25 adds a negative entry in about 1 of
 		// 4 forges, and 0 never does.
-		if ((double)UnityEngine.Random.value < (double)mi.材料.负面概率 && 负面池 != null && 负面池.Count > 0)
+		if ((double)UnityEngine.Random.value < (double)mi.材料.负面概率 && 负面池 != null && 负面池.Count > 0 && this.置入装备.词条列表.Count < 5)
 		{
 			词条base original2 = this.获取随机词条(负面池);
 			词条base 负面预制体 = UnityEngine.Object.Instantiate<GameObject>(original2.gameObject, this.置入装备.词条容器).GetComponent<词条base>();
@@ -1470,19 +1470,19 @@ public class 锻造台UI : MonoBehaviour
 
 	private void 执行全部重铸(材料项 mi, HashSet<string> 禁锻造集合)
 	{
-		// The list is copied with ToList first because RemoveEntry changes 词条列表, and the foreach
-		// would otherwise be walking a list that is being modified. Locked entries survive the
-		// reforge.
-		foreach (词条base 现有词条 in this.置入装备.词条列表.Where((词条base t) => t != null && !this.锻造锁定词条.Contains(t)).ToList<词条base>())
-		{
-			this.RemoveEntry(this.置入装备, 现有词条);
-		}
 		List<词条base> 正面池 = this.获取当前锻造材料词条池(mi, 禁锻造集合);
 		if (正面池.Count == 0)
 		{
 			this.报告.Add(this.本地化格式("锻造_提示", new object[] { this.本地化("锻造_无可用词条池无法重铸") }));
 			this.消耗本材料(mi);
 			return;
+		}
+		// The list is copied with ToList first because RemoveEntry changes 词条列表, and the foreach
+		// would otherwise be walking a list that is being modified. Locked entries survive the
+		// reforge.
+		foreach (词条base 现有词条 in this.置入装备.词条列表.Where((词条base t) => t != null && !this.锻造锁定词条.Contains(t)).ToList<词条base>())
+		{
+			this.RemoveEntry(this.置入装备, 现有词条);
 		}
 		// Random.Range on ints excludes the upper bound, so the roll is 2, 3 or 4. It is then
 		// clamped to the free slots left by locked entries. For example, with 3 locked entries the
