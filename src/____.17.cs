@@ -46,6 +46,9 @@ public class 骨盾卫士 : SkillBase
     private readonly Dictionary<GameObject, Queue<GameObject>> _特效对象池 = new Dictionary<GameObject, Queue<GameObject>>();
     private readonly Dictionary<GameObject, GameObject> _活跃特效映射 = new Dictionary<GameObject, GameObject>();
     private readonly List<GameObject> _活跃特效列表 = new List<GameObject>();
+    private readonly Dictionary<Monster, float> _减速原始速度 = new Dictionary<Monster, float>();
+    private readonly Dictionary<Monster, Color> _减速原始颜色 = new Dictionary<Monster, Color>();
+    private readonly Dictionary<Monster, int> _减速层数 = new Dictionary<Monster, int>();
 
     /// <summary>
     /// 护卫数据
@@ -390,19 +393,38 @@ public class 骨盾卫士 : SkillBase
         if (敌人 == null)
             yield break;
 
-        // Speed and colour are captured before the slow and restored after it ends.
-        float 原始速度 = 敌人.移动速度;
-        敌人.移动速度 *= (1f - 减速效果);
+        // Speed and colour are captured before the first slow and restored after the last one ends.
+        SpriteRenderer sr = 敌人.GetComponent<SpriteRenderer>();
+        if (!_减速层数.ContainsKey(敌人))
+        {
+            _减速原始速度[敌人] = 敌人.移动速度;
+            _减速原始颜色[敌人] = sr != null ? sr.color : Color.white;
+            _减速层数[敌人] = 0;
+            敌人.移动速度 *= (1f - 减速效果);
+        }
+        _减速层数[敌人]++;
 
         // 显示冰冻效果
-        SpriteRenderer sr = 敌人.GetComponent<SpriteRenderer>();
-        Color 原始颜色 = sr != null ? sr.color : Color.white;
         if (sr != null)
         {
             sr.color = new Color(0.5f, 0.5f, 1f);  // 冰蓝色
         }
 
         yield return new WaitForSeconds(减速持续时间);
+
+        if (!_减速层数.TryGetValue(敌人, out int 层数))
+            yield break;
+        层数--;
+        if (层数 > 0)
+        {
+            _减速层数[敌人] = 层数;
+            yield break;
+        }
+        float 原始速度 = _减速原始速度[敌人];
+        Color 原始颜色 = _减速原始颜色[敌人];
+        _减速层数.Remove(敌人);
+        _减速原始速度.Remove(敌人);
+        _减速原始颜色.Remove(敌人);
 
         // The enemy may be destroyed during the wait, so it is checked again before restoring.
         if (敌人 != null)
@@ -633,6 +655,19 @@ public class 骨盾卫士 : SkillBase
         技能激活中 = false;
         清理所有护卫();
         StopAllCoroutines();
+
+        foreach (var 项 in _减速原始速度)
+        {
+            if (项.Key == null)
+                continue;
+            项.Key.移动速度 = 项.Value;
+            SpriteRenderer 敌人精灵 = 项.Key.GetComponent<SpriteRenderer>();
+            if (敌人精灵 != null && _减速原始颜色.TryGetValue(项.Key, out Color 颜色))
+                敌人精灵.color = 颜色;
+        }
+        _减速原始速度.Clear();
+        _减速原始颜色.Clear();
+        _减速层数.Clear();
 
         // Iterates backwards because 归还特效对象 removes the entry from this list.
         for (int i = _活跃特效列表.Count - 1; i >= 0; i--)
