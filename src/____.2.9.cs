@@ -1,15 +1,23 @@
 using UnityEngine;
 using I2.Loc;
+using System.Collections.Generic;
 
 public class 凋零领域 : 子弹Base
 {
     /// <summary>
-    /// Starting at 1 makes the first frame of contact deal damage at once. The timer is shared by
-    /// every target in the zone.
+    /// Starting at 1 makes the first frame of contact deal damage at once. It is the starting value
+    /// of each target's own timer in the zone.
     /// </summary>
     private float 计时器 = 1;
+    private readonly Dictionary<Collider2D, float> 目标计时 = new Dictionary<Collider2D, float>();
     private 子弹跟随 跟随组件;
     private SpriteRenderer[] _释放者精灵缓存;
+
+    protected override void OnEnable()
+    {
+        目标计时.Clear();
+        base.OnEnable();
+    }
 
     // Update is called once per frame
     void Update()
@@ -110,12 +118,15 @@ public class 凋零领域 : 子弹Base
         if ((other.CompareTag("Player") && 释放人.gameObject.CompareTag("Monster"))
             || (other.CompareTag("Monster") && 释放人.gameObject.CompareTag("Player")))
         {
-            计时器 += Time.deltaTime;
-            if (计时器 >= 0.3f)
+            float 目标时间;
+            if (!目标计时.TryGetValue(other, out 目标时间)) 目标时间 = 计时器;
+            目标时间 += Time.deltaTime;
+            if (目标时间 >= 0.3f)
             {
                 造成伤害(other.GetComponent<character>());
-                计时器 = 0;
+                目标时间 = 0;
             }
+            目标计时[other] = 目标时间;
             // The zone switches out of tracking mode once it touches an opposing target.
             if (this.形态 == 子弹Base.子弹形态.追踪敌人)
             {
