@@ -7,6 +7,8 @@ public class 盗贼之王 : SkillBase
     private const float 持续秒数 = 5f;
     private Coroutine _移除协程;
     private Coroutine _光效协程;
+    private Color[] _光效原色;
+    private character _光效角色;
     // 记住当前Buff对象引用，重复施放时先结算移除旧对象
     private GameObject _当前Buff对象;
 
@@ -108,6 +110,7 @@ public class 盗贼之王 : SkillBase
         {
             StopCoroutine(_光效协程);
             _光效协程 = null;
+            恢复光效原色();
         }
 
         //销毁Buff对象（旧对象在重复施放时也会安全销毁，避免遗留泄漏）
@@ -159,6 +162,8 @@ public class 盗贼之王 : SkillBase
             if (角色.精灵表[i] != null)
                 原色[i] = 角色.精灵表[i].color;
         }
+        _光效原色 = 原色;
+        _光效角色 = 角色;
 
         float t = 0f;
         while (t < 持续)
@@ -185,6 +190,20 @@ public class 盗贼之王 : SkillBase
 
         // Clears the handle so a later cast does not stop a finished coroutine.
         _光效协程 = null;
+        _光效原色 = null;
+    }
+
+    private void 恢复光效原色()
+    {
+        if (_光效原色 != null && _光效角色 != null && _光效角色.精灵表 != null)
+        {
+            for (int i = 0; i < _光效原色.Length && i < _光效角色.精灵表.Count; i++)
+            {
+                if (_光效角色.精灵表[i] != null)
+                    _光效角色.精灵表[i].color = _光效原色[i];
+            }
+        }
+        _光效原色 = null;
     }
 
     private void OnDisable()
