@@ -423,6 +423,8 @@ public class 建筑信息 : MonoBehaviour
             Debug.LogWarning("[建筑信息] 刷新建筑信息失败：未找到旧版当前建筑");
             return;
         }
+        当前建筑槽 = null;
+        最近新版槽位 = null;
 
         图标.sprite = 当前建筑.GetComponent<Image>().sprite;
         名称.text = 建筑项.本地化建筑名(当前建筑.建筑名称);
@@ -976,7 +978,8 @@ public class 建筑信息 : MonoBehaviour
     {
         // Only the first four display slots map to residents. This display refresh also writes the
         // back-reference and the 1-based 入驻序号 onto each resident.
-        建筑项 当前建筑 = this.家园UI.建筑容器.GetChild(this.家园UI.选择建筑索引).GetComponent<建筑项>();
+        建筑项 当前建筑 = 获取当前旧版建筑_安全();
+        if (当前建筑 == null) return;
 
         for (int i = 0; i < 槽位列表.Count; i++)
         {
