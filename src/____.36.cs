@@ -39,6 +39,7 @@ public class 使用菜单 : MonoBehaviour
     }
     public void 刷新选中物品()
     {
+        拆分.SetActive(true);
         if (背包管理.选中物品.GetComponent<Goodsbase>().允许使用物品)
         {
             使用物品.SetActive(true);
