@@ -39,9 +39,9 @@ public class 法老套装 : 套装效果
     public float 获取燃烧伤害加成()
 	{
 		// Each tier returns its total fraction, not an amount to add to the tier below. Checks run
-		// highest first, so 5 pieces gives 1.0 and never 0.3.
-		if (套装件数 >= 5) return 1.0f;  // 3 + 4 + 5
-		if (套装件数 >= 4) return 0.5f;  // 3 + 4
+		// highest first, so 5 pieces gives 1.3 and never 0.3.
+		if (套装件数 >= 5) return 1.3f;  // 3 + 4 + 5
+		if (套装件数 >= 4) return 0.8f;  // 3 + 4
 		if (套装件数 >= 3) return 0.3f;  // 3
 		return 0f;
 	}
