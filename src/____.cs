@@ -822,6 +822,11 @@ public class 关卡信息 : MonoBehaviour, IPointerEnterHandler, IEventSystemHan
         }
 
         var zb = 层级.Instance.战斗画面.GetComponent<战斗画面>();
+        if (!(当前难度解锁 && 显示难度面板 && 难度容器 != null))
+        {
+            地图.记录层 = 当前场景 == 战斗画面.场景.伊甸园 ? 1 : zb.安全获取层数记录(当前场景, 难度);
+            地图.记录波次 = 当前场景 == 战斗画面.场景.伊甸园 ? 1 : zb.安全获取波次记录(当前场景, 难度);
+        }
         var 外域普通场景 = 外域管理.是外域普通场景(当前场景);
         // 外域 scenes show at least floor 1, taken from the larger of the loaded record and the
         // stored highest, and skip the corrections below.
