@@ -1205,7 +1205,7 @@ namespace 家园系统
                 全局Tooltip图标.color = Color.white;
                 if (显示图标)
                 {
-                    int 阶段索引 = 当前状态 == 种植槽状态枚举.成熟 ? 4 : Mathf.Clamp(当前阶段, 0, 配置.生长阶段图.Length - 1);
+                    int 阶段索引 = Mathf.Clamp(当前状态 == 种植槽状态枚举.成熟 ? 4 : 当前阶段, 0, 配置.生长阶段图.Length - 1);
                     if (配置.生长阶段图[阶段索引] != null)
                     {
                         全局Tooltip图标.sprite = 配置.生长阶段图[阶段索引];
