@@ -225,6 +225,7 @@ namespace 家园系统
             // Reads the rarity scale set just before this coroutine starts, so the scale must be
             // assigned before StartCoroutine.
             Vector3 目标缩放 = _rect.localScale;
+            目标缩放.x = Mathf.Abs(目标缩放.x) * (_面朝右 ? 1 : -1);
             _rect.localScale = 目标缩放 * 0.3f;
 
             while (t < 0.4f)
@@ -718,6 +719,7 @@ namespace 家园系统
                 if (_减速剩余 <= 0f)
                 {
                     _被减速 = false;
+                    _减速比例 = 0f;
                     清除状态色调();
                 }
             }
@@ -735,6 +737,7 @@ namespace 家园系统
                 if (_灼烧剩余 <= 0f)
                 {
                     _被灼烧 = false;
+                    _灼烧伤害 = 0;
                     清除状态色调();
                 }
             }
@@ -752,6 +755,7 @@ namespace 家园系统
                 if (_中毒剩余 <= 0f)
                 {
                     _被中毒 = false;
+                    _中毒伤害 = 0;
                     清除状态色调();
                 }
             }
