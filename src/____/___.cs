@@ -638,8 +638,8 @@ namespace 家园系统
             }
 
             // 重新启动点击反馈前先停掉协程，避免上一次弹跳留下的缩放叠加
-            StopAllCoroutines();
-            StartCoroutine(点击反馈());
+            停止缩放动画();
+            _点击反馈协程 = StartCoroutine(点击反馈());
 
             // 记录按下位置/指针 ID，用于后续 Up 阶段判定是否构成有效点击（非拖拽）
             _按下指针ID = eventData?.pointerId ?? -1;
@@ -828,8 +828,17 @@ namespace 家园系统
 
         private void 播放弹跳动画()
         {
-            StopAllCoroutines();
-            StartCoroutine(弹跳协程());
+            停止缩放动画();
+            _弹跳协程 = StartCoroutine(弹跳协程());
+        }
+
+        private Coroutine _点击反馈协程;
+        private Coroutine _弹跳协程;
+
+        private void 停止缩放动画()
+        {
+            if (_点击反馈协程 != null) { StopCoroutine(_点击反馈协程); _点击反馈协程 = null; }
+            if (_弹跳协程 != null) { StopCoroutine(_弹跳协程); _弹跳协程 = null; }
         }
 
         private IEnumerator 弹跳协程()
@@ -1069,8 +1078,24 @@ namespace 家园系统
         // 点击加速：暂存点击产生的进度，之后统一应用
         private float _待加速秒数;
 
+        // 飞行中的情绪粒子与拖尾（挂在共享容器下，需由本槽位负责清理）
+        private readonly List<GameObject> _飞行粒子 = new List<GameObject>();
+
+        private void OnEnable()
+        {
+            if (_运转特效激活 && _运转特效协程 == null) _运转特效协程 = StartCoroutine(运转特效循环());
+            if (允许建造提示 != null && 允许建造提示.activeSelf) 设置允许建造提示(true);
+        }
+
         private void OnDisable()
         {
+            _允许建造动效 = null;
+            _运转特效协程 = null;
+            for (int i = 0; i < _飞行粒子.Count; i++)
+            {
+                if (_飞行粒子[i] != null) Destroy(_飞行粒子[i]);
+            }
+            _飞行粒子.Clear();
             // Pending click seconds are folded into the timer when the slot is disabled so they
             // are not lost. They still count only while the slot is producing.
             if (_待加速秒数 > 0f)
@@ -1106,7 +1131,7 @@ namespace 家园系统
             bool 到达产出点 = 原计时 < 新CD && _产出计时 >= 新CD;
             if (!到达产出点 && 家园管理器.可播放家园视觉表现())
             {
-                StartCoroutine(Q弹反馈协程());
+                启动Q弹反馈();
             }
         }
 
@@ -1123,8 +1148,19 @@ namespace 家园系统
             加速进度(秒数);
             if (家园管理器.可播放家园视觉表现())
             {
-                StartCoroutine(Q弹反馈协程());
+                启动Q弹反馈();
             }
+        }
+
+        private Coroutine _Q弹协程;
+        private Vector3 _Q弹原始缩放;
+
+        private void 启动Q弹反馈()
+        {
+            Transform 目标 = 建筑图标 != null ? 建筑图标.transform : transform;
+            if (_Q弹协程 != null) { StopCoroutine(_Q弹协程); 目标.localScale = _Q弹原始缩放; }
+            _Q弹原始缩放 = 目标.localScale;
+            _Q弹协程 = StartCoroutine(Q弹反馈协程());
         }
 
         private IEnumerator Q弹反馈协程()
@@ -1144,6 +1180,7 @@ namespace 家园系统
                 yield return null;
             }
             目标.localScale = 原始缩放;
+            _Q弹协程 = null;
         }
 
         // 播放产出的情绪价值粒子飞出动画
@@ -1226,6 +1263,8 @@ namespace 家园系统
             Vector2 终点 = (Vector2)容器.InverseTransformPoint(终点世界位置);
 
             GameObject go = new GameObject("情绪飞行粒子", typeof(RectTransform), typeof(CanvasRenderer), typeof(Image), typeof(CanvasGroup));
+            _飞行粒子.RemoveAll(o => o == null);
+            _飞行粒子.Add(go);
             go.transform.SetParent(容器, false);
             RectTransform rt = go.GetComponent<RectTransform>();
             rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(0.5f, 0.5f);
@@ -1322,6 +1361,7 @@ namespace 家园系统
 
             GameObject trailGo = new GameObject("情绪拖尾", typeof(RectTransform), typeof(CanvasRenderer), typeof(Image), typeof(CanvasGroup));
             trailGo.transform.SetParent(容器, false);
+            _飞行粒子.Add(trailGo);
             RectTransform trailRT = trailGo.GetComponent<RectTransform>();
             trailRT.anchorMin = trailRT.anchorMax = trailRT.pivot = new Vector2(0.5f, 0.5f);
             trailRT.sizeDelta = new Vector2(28f, 28f);
