@@ -3452,9 +3452,9 @@ namespace 家园系统
             if (Cfg != null && Cfg.修建金币 > 0)
             {
                 // Refunds half of the build cost, rounded down by integer division (5001 becomes
-                // 2500). It is credited through 增加家园币, which also fires the home-coin events.
+                // 2500). It is credited back as gold through 家园工具.增加金币.
                 int 返还金额 = Cfg.修建金币 / 2;
-                增加家园币(返还金额);
+                家园工具.增加金币(返还金额);
                 家园提示.显示(家园本地化.格式("家园新版_返还金币提示", "{0}: {1}{2}",
                     家园本地化.取("词_返还", "返还"),
                     家园工具.格式化数字(返还金额), 家园本地化.取("通用_金币", "金币")), 提示类型.信息);
