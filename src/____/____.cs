@@ -114,6 +114,7 @@ namespace 家园系统
             {
                 StopCoroutine(_状态机协程);
                 _状态机协程 = null;
+                _待启动协程 = true;
             }
             清理运行时表情();
         }
@@ -634,6 +635,7 @@ namespace 家园系统
 
             Transform 目标 = 动物图标.transform;
             Vector3 起始缩放 = _立绘基础缩放;
+            起始缩放.x = Mathf.Sign(目标.localScale.x) * Mathf.Abs(_立绘基础缩放.x);
             float 已过时间 = 0f;
             while (已过时间 < 1f)
             {
