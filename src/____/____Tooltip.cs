@@ -24,15 +24,15 @@ namespace 家园系统
         private static Canvas _根Canvas;
 
         /// <summary>
-        /// Returns empty text for an empty key. A translation that comes back empty, or equal to
-        /// the key itself, is treated as untranslated and also gives empty text.
+        /// Returns the fallback text for an empty key. A translation that comes back empty, or equal
+        /// to the key itself, is treated as untranslated and gives the fallback text too.
         /// </summary>
         private static string L(string key, string fallback)
         {
-            if (string.IsNullOrEmpty(key)) return string.Empty;
+            if (string.IsNullOrEmpty(key)) return fallback ?? string.Empty;
             string v = LocalizationManager.GetTranslation(key);
             if (!string.IsNullOrEmpty(v) && v != key) return v;
-            return string.Empty;
+            return fallback ?? string.Empty;
         }
 
         /// <summary>
