@@ -670,6 +670,7 @@ namespace 家园系统
             StopAllCoroutines();
             _海域切换协程 = null;
             _点击顿帧中 = false;
+            _当前球闪数量 = 0;
             重置捕获运行状态();
             清空活跃鱼();
             清空对象池(_水花池);
@@ -1732,7 +1733,10 @@ namespace 家园系统
             {
                 // On-kill talents roll only when this hit killed the fish. Each talent rolls
                 // independently, so several can fire from one kill.
-                捕获鱼(鱼);
+                if (_活跃鱼.Contains(鱼))
+                {
+                    捕获鱼(鱼);
+                }
 
                 if (_连锁概率 > 0 && UnityEngine.Random.value < _连锁概率)
                 连锁攻击(鱼.transform.position, 伤害);
