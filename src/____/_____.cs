@@ -1895,6 +1895,18 @@ namespace 家园系统
                 _当前候选.Clear();
                 关闭抽取面板();
             }
+            else
+            {
+                资源UI 资源对象 = GamePlay.Instance?.资源;
+                if (资源对象 != null)
+                {
+                    资源对象.简历 += 获取动物购买简历价格(cfg, 候选.品质);
+                    资源对象.刷新资源();
+                    家园管理器.Instance?.保存存档();
+                    刷新购买入口简历提示();
+                    刷新抽取面板刷新费用显示();
+                }
+            }
         }
 
         private void 设置按钮文本(Button 按钮, string 文本)
@@ -2508,7 +2520,7 @@ namespace 家园系统
             {
                 Vector2 候选点 = new Vector2(UnityEngine.Random.Range(最小X, 最大X), UnityEngine.Random.Range(最小Y, 最大Y));
 
-                if (使用矩形碰撞体 && 养殖区边界 != null && Physics2D.OverlapPoint(养殖区边界.TransformPoint(候选点)) != null)
+                if (使用矩形碰撞体 && 养殖区边界 != null && !点在行动范围内(候选点))
                 {
                     continue;
                 }
@@ -4195,13 +4207,13 @@ namespace 家园系统
                 if (经过小时 >= 0.1)
                 {
                     float 总消耗 = (float)经过小时 * 配置.每小时水消耗;
-                    if (总消耗 > 0)
+                    if (总消耗 >= 1f)
                     {
                         if (GamePlay.Instance?.资源 != null)
                         {
                             // A partial shortage uses up whatever water remains and applies no
                             // hunger penalty. The penalty applies only when nothing can be taken.
-                            int 消耗量 = Mathf.Min(GamePlay.Instance.资源.水, Mathf.CeilToInt(总消耗));
+                            int 消耗量 = Mathf.Min(GamePlay.Instance.资源.水, Mathf.FloorToInt(总消耗));
                             if (消耗量 > 0)
                             {
                                 GamePlay.Instance.资源.水 -= 消耗量;
