@@ -35,8 +35,8 @@ namespace 家园系统
         public TextMeshProUGUI 饲料消耗文本;
         public Button 确认按钮;
 
-        private static string L(string key, string fallback) { return 家园本地化.取(key, string.Empty); }
-        private static string LF(string key, string fallback, params object[] args) { return 家园本地化.格式(key, string.Empty, args); }
+        private static string L(string key, string fallback) { return 家园本地化.取(key, fallback); }
+        private static string LF(string key, string fallback, params object[] args) { return 家园本地化.格式(key, fallback, args); }
 
         private void Awake()
         {
