@@ -72,14 +72,14 @@ namespace 家园系统
         private static string 取I2文本(string key, string fallback)
         {
             string value = I2.Loc.LocalizationManager.GetTranslation(key, true, 0, true, false);
-            // A missing key, or a translation that just echoes the key, gives an empty string
+            // A missing key, or a translation that just echoes the key, gives the fallback text
             // rather than the key itself.
             if (!string.IsNullOrEmpty(value) && value != key)
             {
                 return value;
             }
 
-            return string.Empty;
+            return fallback;
         }
 
         private static string 格式I2文本(string key, string fallback, params object[] args)
