@@ -66,8 +66,12 @@ public class 圣骑士套装 : 套装效果
         else
         {
             // 随机选择一个队友
-            int 索引 = UnityEngine.Random.Range(0, 队友缓存.Count);
-            目标 = 队友缓存[索引];
+            队友缓存.RemoveAll(队友 => 队友 == null || 队友.true_hp <= 0L);
+            if (队友缓存.Count > 0)
+            {
+                int 索引 = UnityEngine.Random.Range(0, 队友缓存.Count);
+                目标 = 队友缓存[索引];
+            }
         }
 
         if (目标 != null)
