@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using I2.Loc;
 using UnityEngine;
@@ -871,7 +872,7 @@ public class 天赋提示框 : MonoBehaviour
 					{
 						return text2;
 					}
-					if (float.TryParse(text2, out var result))
+					if (float.TryParse(text2, NumberStyles.Float, CultureInfo.InvariantCulture, out var result))
 					{
 						return (result * (float)倍率).ToString("0.##");
 					}
@@ -1545,7 +1546,7 @@ public class 天赋提示框 : MonoBehaviour
 			{
 				num *= 100f;
 			}
-			else if (num < 1f)
+			else if (t.加成浮点值 < 1f)
 			{
 				num *= 100f;
 				flag = true;
@@ -1562,7 +1563,7 @@ public class 天赋提示框 : MonoBehaviour
 			Match match = Regex.Match(t.天赋描述, "(\\d+(\\.\\d+)?)\\s*%?");
 			if (match.Success)
 			{
-				float.TryParse(match.Groups[1].Value, out num);
+				float.TryParse(match.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out num);
 				num *= (float)倍率;
 				flag = t.天赋描述.Contains("%");
 			}
