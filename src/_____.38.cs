@@ -307,7 +307,7 @@ public class 幻化管理器 : MonoBehaviour
 
     public bool 移除幻化(string 角色名称)
     {
-        角色存档 角色存档 = 层级.Instance?.存档?.获取角色存档(角色名称);
+        尝试查找目标角色存档(null, 角色名称, out 角色存档 角色存档);
         if (角色存档 == null)
         {
             Debug.LogWarning("[幻化] 找不到角色存档: " + 角色名称);
@@ -336,7 +336,7 @@ public class 幻化管理器 : MonoBehaviour
 
     public bool 验证并修正角色幻化(string 角色名称)
     {
-        角色存档 角色存档 = 层级.Instance?.存档?.获取角色存档(角色名称);
+        尝试查找目标角色存档(null, 角色名称, out 角色存档 角色存档);
         if (角色存档 == null)
         {
             // A missing save record counts as valid. False means the stored skin ID no longer
@@ -348,7 +348,7 @@ public class 幻化管理器 : MonoBehaviour
             return true;
         }
         幻化base 幻化 = 查找幻化物品(角色存档.当前幻化ID);
-        if (幻化 == null)
+        if (幻化 == null && 幻化缓存.Count > 0)
         {
             Debug.LogWarning("[幻化] 找不到幻化物品: " + 角色存档.当前幻化ID + "，移除幻化");
             移除幻化(角色名称);
