@@ -109,6 +109,7 @@ public class 音效管理器 : MonoBehaviour
         if (可用音源 != null)
         {
             可用音源.transform.position = position;
+            可用音源.spatialBlend = 1f;
             可用音源.clip = clip;
             可用音源.volume = volume;
             可用音源.Play();
