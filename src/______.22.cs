@@ -14,6 +14,9 @@ public class 血月特效增强 : MonoBehaviour
     // 射线容器（用于旋转效果）
     private GameObject 射线容器;
     
+    // 圆形精灵缓存
+    private Sprite 圆形精灵缓存;
+    
     // 血雾粒子参数
     [Header("血雾粒子")]
     public int 血雾粒子数 = 50;
@@ -68,7 +71,10 @@ public class 血月特效增强 : MonoBehaviour
     
     void Start()
     {
-
+        StartCoroutine(生成血雾粒子());
+        创建血光射线();
+        StartCoroutine(生成血珠下落());
+        StartCoroutine(生成脉冲光环());
     }
     
     #region 血雾粒子效果
@@ -190,8 +196,9 @@ public class 血月特效增强 : MonoBehaviour
         // 设置方向
         float rad = 角度 * Mathf.Deg2Rad;
         Vector3 direction = new Vector3(Mathf.Cos(rad), Mathf.Sin(rad), 0);
-        lr.SetPosition(0, 射线容器.transform.position);
-        lr.SetPosition(1, 射线容器.transform.position + direction * 射线长度);
+        lr.useWorldSpace = false;
+        lr.SetPosition(0, Vector3.zero);
+        lr.SetPosition(1, direction * 射线长度);
     }
     
     IEnumerator 旋转射线()
@@ -321,7 +328,11 @@ public class 血月特效增强 : MonoBehaviour
     /// </summary>
     private Sprite 创建圆形精灵()
     {
-        // Each call allocates a new 32×32 texture and sprite.
+        // The first call allocates a 32×32 texture and sprite; later calls reuse them.
+        if (圆形精灵缓存 != null)
+        {
+            return 圆形精灵缓存;
+        }
         int size = 32;
         Texture2D texture = new Texture2D(size, size);
         Color[] pixels = new Color[size * size];
@@ -345,7 +356,17 @@ public class 血月特效增强 : MonoBehaviour
         texture.Apply();
 
         // The pivot is centred, so scaling grows the sprite around the object's position.
-        return Sprite.Create(texture, new Rect(0, 0, size, size), new Vector2(0.5f, 0.5f));
+        圆形精灵缓存 = Sprite.Create(texture, new Rect(0, 0, size, size), new Vector2(0.5f, 0.5f));
+        return 圆形精灵缓存;
+    }
+
+    private void OnDestroy()
+    {
+        if (圆形精灵缓存 != null)
+        {
+            Destroy(圆形精灵缓存.texture);
+            Destroy(圆形精灵缓存);
+        }
     }
 
     #endregion
