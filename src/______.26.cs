@@ -829,7 +829,7 @@ public class 选择角色立绘 : MonoBehaviour
 
             if (转生模式)
             {
-                角色组件.品质 = Mathf.Clamp(保存的品质 + 1, 1, 10);
+                角色组件.品质 = 转职目标品质;
                 // The skill level cap rises by 100 over the original character's, so 200 becomes
                 // 300.
                 角色组件.技能等级上限 = 原始角色引用.GetComponent<character>().技能等级上限 + 100;
@@ -994,6 +994,7 @@ public class 选择角色立绘 : MonoBehaviour
         // Captured here because the final step clears 转生模式 before the achievement and tutorial
         // hooks below check it.
         bool 当前为转生流程 = 转生模式;
+        bool 当前为最终选择 = 当前阶段 == 阶段.选择战技;
 
         // 实例化对应的技能预制体到角色控制器上
         if (jnb[序号 - 1].GetComponent<SkillBase>())
@@ -1166,13 +1167,13 @@ public class 选择角色立绘 : MonoBehaviour
         // The panel and container refresh after both the basic-attack pick and the final pick.
         层级.Instance.单独角色属性框.刷新();
         层级.Instance.角色框父级.刷新容器();
-        if (!当前为转生流程 && 层级.Instance.单独角色属性框.对应角色 != null)
+        if (当前为最终选择 && !当前为转生流程 && 层级.Instance.单独角色属性框.对应角色 != null)
         {
             // Uses the class recorded when the portrait was clicked. Achievement errors are
             // swallowed so they never block the result.
             try { Steam成就管理器.记录二阶转职(原始角色职业, 层级.Instance.单独角色属性框.对应角色.角色职业, 1); } catch { }
         }
-        if (!当前为转生流程)
+        if (当前为最终选择 && !当前为转生流程)
         {
             try { 新手引导管理器.Instance?.转职完成(); } catch { }
         }
@@ -1265,6 +1266,11 @@ public class 选择角色立绘 : MonoBehaviour
         保护属性角色.暴击概率 = Mathf.Max(保护属性角色.暴击概率, 旧暴击概率);
         保护属性角色.暴击伤害 = Mathf.Max(保护属性角色.暴击伤害, 旧暴击伤害);
         保护属性角色.闪避率 = Mathf.Max(保护属性角色.闪避率, 旧闪避率);
+        保护属性角色.已保留职业 = 原始角色引用.已保留职业;
+        保护属性角色.转生次数 = 原始角色引用.转生次数;
+        保护属性角色.exp = 原始角色引用.exp;
+        保护属性角色.maxexp = 原始角色引用.maxexp;
+        保护属性角色.isboy = 原始角色引用.isboy;
         // From here 对应角色 is the original object, so the skill clearing and the later phases work
         // on it.
         对应角色 = 原始角色引用.gameObject;
