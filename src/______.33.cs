@@ -30,6 +30,7 @@ public class 内存监控工具 : MonoBehaviour
     private int 上次GC次数;
     private float 监控开始时间;
     private long 监控开始内存;
+    private int 监控开始GC次数;
 
     // 历史记录
     private List<float> 内存历史 = new List<float>();
@@ -49,6 +50,7 @@ public class 内存监控工具 : MonoBehaviour
         监控开始内存 = System.GC.GetTotalMemory(false);
         上次总内存 = 监控开始内存;
         上次GC次数 = System.GC.CollectionCount(0);
+        监控开始GC次数 = 上次GC次数;
     }
 
     private void Update()
@@ -105,11 +107,11 @@ public class 内存监控工具 : MonoBehaviour
 
         // 计算增长率
         long 内存增长 = 当前总内存 - 监控开始内存;
-        int GC增长 = 当前GC次数 - 上次GC次数;
+        int GC增长 = 当前GC次数 - 监控开始GC次数;
         // For example, 12 MB of growth over 180 s gives 12 / 3 = 4 MB per minute. A runtime of
         // zero yields 0 instead of dividing by zero.
         float 内存增长速率 = 运行时间 > 0 ? (内存增长 / 1024f / 1024f) / (运行时间 / 60f) : 0f;
-        float GC频率速率 = 运行时间 > 0 ? (当前GC次数 - System.GC.CollectionCount(0) + GC增长) / (运行时间 / 60f) : 0f;
+        float GC频率速率 = 运行时间 > 0 ? GC增长 / (运行时间 / 60f) : 0f;
 
         // 构建显示文本
         sb.Clear();
