@@ -30,16 +30,12 @@ public static class 协程优化工具
     }
 
     /// <summary>
-    /// 获取缓存的 WaitForSecondsRealtime 实例（不受游戏倍率影响）。
+    /// 获取新的 WaitForSecondsRealtime 实例（不受游戏倍率影响）。
     /// </summary>
     public static WaitForSecondsRealtime 实时等待(float 秒)
     {
-        if (!_实时等待缓存.TryGetValue(秒, out WaitForSecondsRealtime ws))
-        {
-            ws = new WaitForSecondsRealtime(秒);
-            _实时等待缓存[秒] = ws;
-        }
-        return ws;
+        // Realtime waits keep their own end time, so each caller gets its own instance.
+        return new WaitForSecondsRealtime(秒);
     }
 
     /// <summary>
