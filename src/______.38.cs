@@ -481,6 +481,11 @@ public static class 幻化效果辅助
                 {
                     通过子弹链造成王之宝库伤害(效果归属, 发射.目标, 临时技能, 技能, 发射.落点);
                 }
+
+                if (i < 发射列表.Count - 1)
+                {
+                    yield return new WaitForSeconds(王之宝库剑雨间隔);
+                }
             }
         }
         finally
