@@ -234,6 +234,7 @@ public class 跟随鼠标移动 : MonoBehaviour
             
             bool 需要修正 = false;
             Vector2 修正量 = Vector2.zero;
+            float 左溢出 = 0f, 右溢出 = 0f, 下溢出 = 0f, 上溢出 = 0f;
             
             Vector2[] 所有角点 = new Vector2[] { 左下屏幕, 右下屏幕, 左上屏幕, 右上屏幕 };
             
@@ -243,31 +244,32 @@ public class 跟随鼠标移动 : MonoBehaviour
                 
                 if (角点.x < 边距)
                 {
-                    修正量.x += (边距 - 角点.x);
+                    左溢出 = Mathf.Max(左溢出, 边距 - 角点.x);
                     需要修正 = true;
                 }
                 
                 if (角点.x > (Screen.width - 边距))
                 {
-                    修正量.x -= (角点.x - (Screen.width - 边距));
+                    右溢出 = Mathf.Max(右溢出, 角点.x - (Screen.width - 边距));
                     需要修正 = true;
                 }
                 
                 if (角点.y < 边距)
                 {
-                    修正量.y += (边距 - 角点.y);
+                    下溢出 = Mathf.Max(下溢出, 边距 - 角点.y);
                     需要修正 = true;
                 }
                 
                 if (角点.y > (Screen.height - 边距))
                 {
-                    修正量.y -= (角点.y - (Screen.height - 边距));
+                    上溢出 = Mathf.Max(上溢出, 角点.y - (Screen.height - 边距));
                     需要修正 = true;
                 }
             }
             
             if (!需要修正) break;
             
+            修正量 = new Vector2(左溢出 - 右溢出, 下溢出 - 上溢出);
             目标屏幕 += 修正量;
         }
     }
