@@ -1824,6 +1824,10 @@ using UnityEngine.UI;
                     {
                         //将当前装备放回背包
                         卸下装备到背包(当前装备.gameObject);
+                        if (!上次卸下成功)
+                        {
+                            return false;
+                        }
                     }
                 }
                 
@@ -1840,9 +1844,12 @@ using UnityEngine.UI;
             }
         }
         
+        private bool 上次卸下成功;
+
         //卸下装备到背包
         private void 卸下装备到背包(GameObject 装备物品)
         {
+            上次卸下成功 = false;
             if (装备物品 == null) return;
             
             try
@@ -1865,6 +1872,7 @@ using UnityEngine.UI;
                         if (!格子.检测对应物品存在(i))
                         {
                             格子.储存物品(i, 装备物品);
+                            上次卸下成功 = true;
                             return;
                         }
                     }
