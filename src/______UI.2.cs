@@ -877,7 +877,7 @@ public class 升级宝石面板UI : MonoBehaviour
 
         float 缩放后单张宽度 = 单张宽度 * 单张缩放;
         float 重叠距离 = 卡牌数量 > 1 ? Mathf.Min(标准重叠容差 * 单张缩放, (可用宽度 - 缩放后单张宽度) / (卡牌数量 - 1)) : 0f;
-        float 横向步长 = 缩放后单张宽度 - 重叠距离;
+        float 横向步长 = 重叠距离;
         float 起始X = -(卡牌数量 > 1 ? 缩放后单张宽度 + 重叠距离 * (卡牌数量 - 1) : 缩放后单张宽度) * 0.5f + 缩放后单张宽度 * 0.5f;
         // Angles spread evenly from -扇形角度 to +扇形角度. Example: 22 degrees with 5 cards gives -22,
         // -11, 0, 11, 22.
