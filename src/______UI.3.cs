@@ -536,7 +536,7 @@ public class 献祭装备面板UI : MonoBehaviour
             播放献祭爆发(格子rt.position, 品质);
 
             Sequence 飞行 = DOTween.Sequence()
-                .SetId(献祭动画ID)
+                .SetId(献祭动画ID).SetUpdate(true)
                 .AppendInterval(0.08f)
                 .Append(幻影rt.DOScale(1.3f, 0.1f).SetEase(Ease.OutQuad))
                 .Append(幻影rt.DOScale(0.15f, 0.35f).SetEase(Ease.InBack))
@@ -557,7 +557,7 @@ public class 献祭装备面板UI : MonoBehaviour
             // 0.1 + 0.35 = 0.53 s) before the stats change.
             if (i < 总数 - 1)
             {
-                yield return new WaitForSeconds(0.1f);
+                yield return new WaitForSecondsRealtime(0.1f);
             }
             else
             {
@@ -604,10 +604,10 @@ public class 献祭装备面板UI : MonoBehaviour
             {
                 播放献祭爆发(目标rt.position, 目标.品质);
 
-                yield return new WaitForSeconds(0.15f);
+                yield return new WaitForSecondsRealtime(0.15f);
 
                 Sequence 弹跳 = DOTween.Sequence()
-                    .SetId(献祭动画ID)
+                    .SetId(献祭动画ID).SetUpdate(true)
                     .Append(目标rt.DOScale(1.5f, 0.12f).SetEase(Ease.OutQuad))
                     .Append(目标rt.DOScale(0.9f, 0.08f).SetEase(Ease.InQuad))
                     .Append(目标rt.DOScale(1.1f, 0.1f).SetEase(Ease.OutQuad))
@@ -834,7 +834,7 @@ public class 献祭装备面板UI : MonoBehaviour
 
         foreach (var (格子, 索引, 装备) in 可用列表)
         {
-            if (祭品装备.Count >= 最大祭品数量)
+            if (获取空位索引() < 0)
             {
                 break;
             }
