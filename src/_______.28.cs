@@ -87,7 +87,7 @@ public static class 子弹对象池辅助
             // 对象池不可用或创建失败，直接实例化
             var 新建子弹 = Object.Instantiate(子弹预制体, 目标父对象);
             新建子弹.transform.position = 位置;
-            新建子弹.transform.localRotation = 旋转;
+            新建子弹.transform.localRotation = 旋转.Equals(default(Quaternion)) ? Quaternion.identity : 旋转;
             
             // 重置物理
             var rb = 新建子弹.GetComponent<Rigidbody2D>();
@@ -121,7 +121,7 @@ public static class 子弹对象池辅助
             // 异常时回退到直接实例化
             var 新建子弹 = Object.Instantiate(子弹预制体, 目标父对象);
             新建子弹.transform.position = 位置;
-            新建子弹.transform.localRotation = 旋转;
+            新建子弹.transform.localRotation = 旋转.Equals(default(Quaternion)) ? Quaternion.identity : 旋转;
             
             var rb = 新建子弹.GetComponent<Rigidbody2D>();
             if (rb != null)
