@@ -80,7 +80,7 @@ public class 货币对象池管理器 : MonoBehaviour
     private void Awake()
     {
         // 单例初始化
-        if (_实例 == null)
+        if (_实例 == null || _实例 == this)
         {
             _实例 = this;
             // collectionCheck makes releasing an object that is already in a pool throw. Beyond
