@@ -74,9 +74,32 @@ public class 凋零领域特效增强 : MonoBehaviour
         
     void Start()
     {
+        StartCoroutine(生成死亡雾气());
+        创建暗影射线();
+        StartCoroutine(生成骷髅粒子());
+        StartCoroutine(生成死亡脉冲());
+        
         // Destroying the GameObject also stops every coroutine this component started and removes
         // all spawned children.
         Destroy(gameObject, 特效持续时间);
+    }
+    
+    void OnDestroy()
+    {
+        foreach (SpriteRenderer sr in GetComponentsInChildren<SpriteRenderer>(true))
+        {
+            释放精灵(sr);
+        }
+    }
+    
+    private void 释放精灵(SpriteRenderer sr)
+    {
+        if (sr != null && sr.sprite != null)
+        {
+            Destroy(sr.sprite.texture);
+            Destroy(sr.sprite);
+            sr.sprite = null;
+        }
     }
     
     IEnumerator 生成死亡雾气()
@@ -133,6 +156,7 @@ public class 凋零领域特效增强 : MonoBehaviour
             yield return null;
         }
         
+        释放精灵(sr);
         Destroy(obj);
     }
     
@@ -194,8 +218,9 @@ public class 凋零领域特效增强 : MonoBehaviour
         float 弧度 = 角度 * Mathf.Deg2Rad;
         Vector3 方向 = new Vector3(Mathf.Cos(弧度), Mathf.Sin(弧度), 0f);
         
-        lr.SetPosition(0, 射线容器.transform.position);
-        lr.SetPosition(1, 射线容器.transform.position + 方向 * 射线长度);
+        lr.useWorldSpace = false;
+        lr.SetPosition(0, Vector3.zero);
+        lr.SetPosition(1, 方向 * 射线长度);
     }
     
     IEnumerator 旋转射线()
@@ -262,6 +287,7 @@ public class 凋零领域特效增强 : MonoBehaviour
             yield return null;
         }
         
+        释放精灵(sr);
         Destroy(obj);
     }
     
@@ -307,6 +333,7 @@ public class 凋零领域特效增强 : MonoBehaviour
             yield return null;
         }
         
+        释放精灵(sr);
         Destroy(obj);
     }
     
