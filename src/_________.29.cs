@@ -79,6 +79,7 @@ public class 锻造工具小包管理器 : MonoBehaviour
             {
                 // 相同物品则合并数量
                 物品合并字典[itemKey].数量 += childGoodsbase.数量;
+                childGoodsbase.数量 = 0;
                 需要移除的物品列表.Add(childTransform);
             }
             else
@@ -203,6 +204,7 @@ public class 锻造工具小包管理器 : MonoBehaviour
             if (childGoodsbase.数量 <= 剩余消耗数量)
             {
                 剩余消耗数量 -= childGoodsbase.数量;
+                childGoodsbase.数量 = 0;
                 // 销毁整个物品对象
                 Destroy(childTransform.gameObject);
             }
