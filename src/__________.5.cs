@@ -324,11 +324,12 @@ public sealed class 特效屏蔽运行时同步器 : MonoBehaviour
         {
             return;
         }
+        bool 正在播放 = 粒子.isPlaying;
         // Stopping with clear, then calling Clear, removes particles already emitted on the system
         // and its children.
         粒子.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
         粒子.Clear(true);
-        if (_被屏蔽粒子集.Add(粒子))
+        if (正在播放 && _被屏蔽粒子集.Add(粒子))
         {
             _被屏蔽粒子.Add(粒子);
         }
