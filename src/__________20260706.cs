@@ -78,6 +78,7 @@ public class 火球术技能 : SkillBase
 					else
 					{
 						Debug.LogError("[技能系统] 创建子弹失败: " + ((实际子弹 != null) ? 实际子弹.name : "未知子弹"));
+						continue;
 					}
 					if (攻击距离 == 距离.远程)
 					{
