@@ -262,11 +262,13 @@ public class 词条base : MonoBehaviour
             case "词条_绩效奖金":
                 // Diamonds are given on about 30% of rolls, gold otherwise.
                 额外获得 = Random.value > 0.7f ? 额外获得_资源.钻石 : 额外获得_资源.金币;
+                额外获得数量 = 生成资源词条数量();
                 break;
 
             case "词条_赔偿":
             case "词条_保护费":
                 目标生命 = Random.value <= 0.5f;
+                额外获得数量 = 生成资源词条数量();
                 break;
         }
 
