@@ -351,7 +351,7 @@ public partial class character : CharacterBase
 
 		// 根据品质控制基础范围
 		float 暴击率 = 暴击率基础 * (品质加成系数 / 2.8f);
-		float 闪避率 = 闪避率基础 * (品质加成系数 / 2.8f);
+		float 闪避率数值 = 闪避率基础 * (品质加成系数 / 2.8f);
 		// Dividing by 2.8 means 品质 7 (factor 2.8) keeps the raw roll, while 品质 1 keeps about 36%
 		// of it.
 		float 暴伤倍率 = 暴伤倍率基础 * (品质加成系数 / 2.8f);
@@ -363,7 +363,7 @@ public partial class character : CharacterBase
 				暴击率 = UnityEngine.Random.Range(35f, 40f) * (品质加成系数 / 2.8f);
 				break;
 			case 职业类型.敏捷型: // 闪避率稍高
-				闪避率 = UnityEngine.Random.Range(35f, 40f) * (品质加成系数 / 2.8f);
+				闪避率数值 = UnityEngine.Random.Range(35f, 40f) * (品质加成系数 / 2.8f);
 				break;
 			case 职业类型.法师型: // 冷却缩减加成
 				// Only 法师型 gets a non-zero roll, so every other type starts with 冷却缩减 at 0.
@@ -377,7 +377,7 @@ public partial class character : CharacterBase
 
 		// 计算最终属性
 		暴击概率 = Mathf.Round(暴击率 * 100) / 10000;
-		闪避率 = Mathf.Round(闪避率 * 100) / 10000;
+		this.闪避率 = Mathf.Round(闪避率数值 * 100) / 10000;
 		// ×100, round, /10000 turns a percentage into a fraction with four decimals. A 280
 		// crit-damage roll at 品质 1 gives 280/2.8 = 100, which becomes 1.0.
 		暴击伤害 = Mathf.Round(暴伤倍率 * 100) / 10000;
