@@ -29,10 +29,10 @@ public partial class character : CharacterBase
         switch (this.正在入驻.增益)
         {
             case 建筑项.增益属性.hp:
-                this.true_hp = 是百分比 ? this.SafeMulInt(this.true_hp, 主档位乘数) : this.true_hp + 整数增益or产出;
+                this.true_maxHP = 是百分比 ? ClampToPositiveLong(安全四舍五入到Long(this.true_maxHP * (1.0 + 浮加))) : ClampToPositiveLong(this.true_maxHP + 整数增益or产出);
                 break;
             case 建筑项.增益属性.mp:
-                this.true_mp = 是百分比 ? this.SafeMulInt(this.true_mp, 主档位乘数) : this.true_mp + 整数增益or产出;
+                this.true_maxMP = 是百分比 ? ClampToPositiveLong(安全四舍五入到Long(this.true_maxMP * (1.0 + 浮加))) : ClampToPositiveLong(this.true_maxMP + 整数增益or产出);
                 break;
             case 建筑项.增益属性.魔法回复:
                 this.true_MP回复 = 是百分比 ? this.SafeMulInt(this.true_MP回复, 主档位乘数) : this.true_MP回复 + 整数增益or产出;
