@@ -508,7 +508,7 @@ public partial class character : CharacterBase
             int 治疗术治疗量 = TalentEffectHelper.获取治疗术治疗量(this);
             if (治疗术治疗量 > 0)
             {
-                治疗术计时器 += Time.deltaTime;
+                治疗术计时器 += 实际逻辑延迟;
                 if (治疗术计时器 >= 5f)
                 {
                     治疗术计时器 = 0f;
