@@ -606,7 +606,7 @@ public partial class character : CharacterBase
 
     public static long 计算防御后伤害(character 目标, long 原始伤害, character 攻击者 = null, float 防御k = 150f, float 最低伤害比例 = -1f, bool 应用攻击者最终增伤 = true, bool 伤害来源为远程攻击 = false)
     {
-        long 护甲减伤后输出 = 计算护甲减伤后伤害(目标, 原始伤害, 防御k, 最低伤害比例);
+        long 护甲减伤后输出 = 计算护甲减伤后伤害(目标, 原始伤害, 防御k, 最低伤害比例, 攻击者);
         return 结算最终受击伤害(目标, 护甲减伤后输出, 攻击者, true, 应用攻击者最终增伤, 伤害来源为远程攻击);
     }
 
