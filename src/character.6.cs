@@ -219,6 +219,11 @@ public partial class character : CharacterBase
             return;
         }
 
+        if (类型 == 角色类型.玩家 && 状态 == 角色状态.死亡)
+        {
+            return;
+        }
+
         if (类型 == 角色类型.玩家 && 尝试触发凤凰羽毛复活())
         {
             return;
@@ -275,8 +280,8 @@ public partial class character : CharacterBase
             return;
         }
 
-        // Every save and revive check above runs before this guard. A character already marked
-        // dead still goes through them each time it is called.
+        // Every save and revive check above runs before this guard. A non-player character already
+        // marked dead still goes through them each time it is called.
         if (状态 == 角色状态.死亡)
         {
             return;
@@ -588,13 +593,14 @@ public partial class character : CharacterBase
             }
             else if (GamePlay.Instance != null && GamePlay.Instance.掉率配置 != null)
             {
-                if (!兼容结算无专属脚本的传奇BOSS掉落(bossMonster))
+                bool 已兼容掉落 = 兼容结算无专属脚本的传奇BOSS掉落(bossMonster);
+                if (!已兼容掉落)
                 {
                     GamePlay.Instance.掉率配置.掉落物品(transform.position, 1f, 1f);
                 }
 
                 int 实际难度 = bossMonster.传奇难度 >= 2 ? bossMonster.传奇难度 : 传奇BOSSUI.获取最近选择难度();
-                if (实际难度 >= 5)
+                if (实际难度 >= 5 && !已兼容掉落)
                 {
                     GameObject 额外宝箱 = 获取传奇额外宝箱预制体(实际难度);
                     if (额外宝箱 != null)
@@ -781,7 +787,7 @@ public partial class character : CharacterBase
             GameObject 额外宝箱 = 获取传奇额外宝箱预制体(实际难度);
             if (额外宝箱 != null)
             {
-                掉落宝箱物品(额外宝箱, 1);
+                掉落宝箱物品(额外宝箱, 1 + 诸神黄昏词条辅助.获取丰饶额外宝箱());
             }
         }
 
