@@ -505,12 +505,10 @@ public partial class character : CharacterBase
         true_hp = ClampLong(安全四舍五入到Long((double)true_maxHP * 刷新前生命比例), 1, true_maxHP);
         true_mp = true_maxMP;
 
-        maxhp = true_maxHP;
         // The base fields are refilled to full here. Health is then set again from the ratio after
         // the extension-layer reset, so the ratio value is the one that stands.
-        hp = maxhp;
-        maxmp = true_maxMP;
-        mp = maxmp;
+        hp = true_maxHP;
+        mp = true_maxMP;
         以当前生命上限重置扩展层();
         true_hp = ClampLong(安全四舍五入到Long((double)true_maxHP * 刷新前生命比例), 1, true_maxHP);
     }
