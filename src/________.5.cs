@@ -1259,7 +1259,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
         for (int i = 0; i < 超出数量; i++)
         {
             if (临时技能表.childCount <= 0) break;
-            Transform 旧子物体 = 临时技能表.GetChild(0);
+            Transform 旧子物体 = 临时技能表.GetChild(i);
             if (旧子物体 != null)
             {
                 Object.Destroy(旧子物体.gameObject);
