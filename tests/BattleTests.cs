@@ -144,6 +144,18 @@ public class BattleTests : GameTest
     }
 
     [Fact]
+    public void 新角色按品质掷出闪避率()
+    {
+        var c = new GameObject("新兵").AddComponent<character>();
+        c.角色队伍 = character.队伍.玩家;
+        c.品质 = 7;                                   // factor 2.8 keeps the 25-40% roll whole
+        Engine.Step();
+
+        c.初始化属性();
+        Assert.InRange(c.闪避率, 0.25f, 0.40f);
+    }
+
+    [Fact]
     public void 击杀怪物_死亡后给经验并移除()
     {
         var 英雄 = BattleTests.英雄(500);
@@ -270,6 +282,33 @@ public class BattleTests : GameTest
         bs.buff = 晕; bs.触发概率 = 0f;
         bs.判断触发BUff();
         Assert.Single(身上Buff(怪));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 结束式伤害Buff在施放者离场后到期_只回池一次()
+    {
+        var 英雄 = BattleTests.英雄();
+        var 甲 = 怪物(100000);
+        var 乙 = 怪物(100000);
+        var 爆 = Buff预制体("引爆", Buff.buff类型.自定义, Buff.生效形式.持续伤害, Buff.buff形式.结束式, 1f, 10);
+        var bs = new GameObject("施法").AddComponent<BuffSkill>();
+        bs.buff = 爆; bs.触发概率 = 1f; bs.目标角色 = 甲.gameObject; bs.释放角色 = 英雄.gameObject;
+        Engine.Step();
+
+        bs.判断触发BUff();
+        Assert.Single(身上Buff(甲));
+        UnityEngine.Object.Destroy(英雄.gameObject);   // the caster is gone when it ends
+        Engine.Run(90);
+        Assert.Empty(身上Buff(甲));
+
+        // each target gets a buff of its own
+        bs.释放角色 = BattleTests.英雄().gameObject;
+        bs.判断触发BUff();
+        bs.目标角色 = 乙.gameObject;
+        bs.判断触发BUff();
+        Assert.Single(身上Buff(甲));
+        Assert.Single(身上Buff(乙));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -423,6 +462,27 @@ public class BattleTests : GameTest
         Assert.False(英雄.gameObject.activeSelf);
         Assert.Same(场景.玩家层, 队友.transform.parent);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 阵亡英雄再次结算死亡_商业保险只赔一次()
+    {
+        var 英雄 = BattleTests.英雄();
+        英雄.level = 10;
+        英雄.transform.SetParent(场景.玩家层);
+        var 保险 = new GameObject("词条").AddComponent<词条base>();
+        保险.词条名称 = "词条_商业保险";
+        保险.属性增伤百分比 = 10f;                    // level x10 gold
+        英雄.饰品 = new GameObject("饰品").AddComponent<EquipBase>();
+        英雄.饰品.词条列表.Add(保险);
+        Engine.Step();
+        long 前 = 游戏.金币;
+
+        英雄.true_hp = 0;
+        英雄.开始死亡();
+        英雄.开始死亡();          // a boss's health check calls it again while he still lies in the player layer
+        Assert.Equal(角色状态.死亡, 英雄.状态);
+        Assert.Equal(前 + 100, 游戏.金币);
     }
 
     [Fact]
