@@ -311,6 +311,20 @@ public partial class FlowTests
         Assert.True(花园.地图.进入游戏.activeSelf);
     }
 
+    [Fact]
+    public void 地图_看过精灵之森10层再点未解锁的旧镇_旧镇不记进度()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        战斗画面 战斗 = 层级.Instance.战斗画面.GetComponent<战斗画面>();
+        战斗.当前层数 = 10;                                  // in 精灵之森, saved at each click
+        造地图(战斗画面.场景.精灵之森).鼠标点击();
+        造地图(战斗画面.场景.旧镇).鼠标点击();             // locked: 冒险等级 below 5
+
+        Assert.False(层级.Instance.地图UI.GetComponent<地图>().进入游戏.activeSelf);
+        Assert.Equal(1, 战斗.安全获取最高层数(战斗画面.场景.旧镇, 0));
+    }
+
     // ---- class change ----
 
     /// The hero panel's class-change button, pressed for a level 50, quality 2 warrior, in the full
