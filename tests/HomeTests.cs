@@ -307,7 +307,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void 木材不够退还金币_拆除返还一半修建费为家园币()
+    public void 木材不够退还金币_拆除返还一半修建费为金币()
     {
         搭建家园();
         建筑配置 配置 = 美食摊();
@@ -329,8 +329,8 @@ public class HomeTests : GameTest
         Assert.Equal(开垦后 - 5001, 游戏.金币);
         家园.拆除建筑(槽);
         Assert.Equal(建筑状态枚举.未修建, 槽.当前状态);
-        Assert.Equal(2500, 家园.存档数据.家园币);
-        Assert.Equal(开垦后 - 5001, 游戏.金币);
+        Assert.Equal(0, 家园.存档数据.家园币);
+        Assert.Equal(开垦后 - 5001 + 2500, 游戏.金币);
     }
 
     [Fact]
@@ -507,7 +507,7 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void 抽取面板用简历买下幼崽_长大成年_每六分钟喝水_钻石扩容动物栏()
+    public void 抽取面板用简历买下幼崽_长大成年_每小时喝五滴水_钻石扩容动物栏()
     {
         搭建家园();
         GameObject 抽动物 = 家园.transform.Find("抽动物").gameObject;
@@ -531,7 +531,10 @@ public class HomeTests : GameTest
         游戏.资源.水 = 10;
         幼崽.上次水消耗时间戳 -= 400;
         Engine.Run(70);
-        Assert.True(游戏.资源.水 < 10);
+        Assert.Equal(10, 游戏.资源.水);                    // 400 s: about half a drop
+        幼崽.上次水消耗时间戳 -= 400;
+        Engine.Run(70);
+        Assert.Equal(9, 游戏.资源.水);
 
         游戏.钻石 = 30000;
         点击(养殖.扩容按钮);
