@@ -254,6 +254,23 @@ public class HomeTests : GameTest
     }
 
     [Fact]
+    public void 点击后电击打死同一条鱼只捕获一次()
+    {
+        搭建家园();
+        foreach (鱼类配置 鱼种 in 家园.鱼类配置列表) 鱼种.生命值 = 16;   // a click's 15 leaves one
+        家园.显示家园();
+        Engine.Run(120);
+        家园.存档数据.家园币 = 1000000;
+        Assert.True(捕鱼管理器.Instance.解锁天赋("W00"));          // the shock: 1 to the fish near a hit
+
+        鱼行为 鱼 = 家园.海洋容器.GetComponentsInChildren<鱼行为>().Last(x => !x.已死亡);   // spawned after: 16 points
+        点击(鱼);
+        Assert.True(鱼.已死亡);
+        Assert.Equal(家园.海洋容器.GetComponentsInChildren<鱼行为>().Count(x => x.已死亡), 家园.存档数据.捕鱼数据.总捕获数);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void 种植未解锁或钱不够时不开垦不种植()
     {
         搭建家园();
@@ -546,6 +563,24 @@ public class HomeTests : GameTest
     }
 
     [Fact]
+    public void 抽取面板开着时动物栏满了_购买不花简历()
+    {
+        搭建家园();
+        家园.显示家园();
+        Engine.Step();
+        游戏.资源.简历 = 100000;
+        点击(养殖管理器.Instance.购买入口按钮);
+        养殖区存档 养殖 = 家园.存档数据.养殖数据;
+        for (int i = 0; i < 养殖.动物栏容量; i++)                 // bred meanwhile
+            养殖.动物列表.Add(new 动物存档 { 唯一ID = "仔" + i, 类型 = 动物类型.gui, 阶段 = 动物阶段.幼体, 出生时间戳 = 家园工具.当前时间戳() });
+
+        点击(家园.transform.Find("抽动物").GetChild(0).Find("购买"));
+        Assert.Equal(养殖.动物栏容量, 养殖.动物列表.Count);
+        Assert.Equal(100000, 游戏.资源.简历);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void 离线最多按八小时计饿_耐饿减半_饿过半吃地上果实_不补产物()
     {
         double 现在 = 家园工具.当前时间戳();
@@ -779,6 +814,12 @@ public class HomeTests : GameTest
         Assert.StartsWith("Growing", 提示.transform.Find("状态").GetComponent<TMP_Text>().text);
         EventSystem.current.Hover(槽[1].gameObject);
         Assert.False(提示.activeSelf);
+
+        槽[0].获取配置().生长阶段图 = new Sprite[3];          // a plant drawn in three stages
+        槽[0].加速生长(100000);
+        Assert.True(Engine.RunUntil(() => 槽[0].当前状态 == 种植槽状态枚举.成熟, 120));
+        EventSystem.current.Hover(槽[0].gameObject);
+        Assert.True(提示.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 
