@@ -212,6 +212,17 @@ public partial class ItemsTests : GameTest
         Assert.Null(角色.头盔);
         Assert.Equal(5, 角色.true_防御);
         Assert.Same(盔.gameObject, 源.获取对应物品(1));
+        // Dragged off the panel onto the bag's first page button, it is stored and no longer worn.
+        bag.直接上装备(层级.Instance.单独角色属性框.头, 源);
+        var 头 = 层级.Instance.单独角色属性框.头;
+        GamePlay.Instance.Click_打开背包();
+        头.开始拖拽();
+        bag.解锁层.GetChild(0).GetComponent<点击容器>().进入容器();
+        头.结束拖拽();
+        Assert.Same(盔.gameObject, 源.获取对应物品(1));
+        Assert.Null(头.装备物品);
+        Assert.Null(角色.头盔);
+        Assert.Equal(5, 角色.true_防御);
     }
 
     [Fact]
