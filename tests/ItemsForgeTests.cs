@@ -49,6 +49,25 @@ public partial class ItemsTests
     }
 
     [Fact]
+    public void 不适配装备的材料拖进槽_退回小包并警告()
+    {
+        var 台 = 新锻造台(out var 槽);
+        台.置入指定装备(新装备(EquipBase.装备类型.头盔, 3, 10, x => x.图标 = 图()));
+        var 包 = 锻造工具包();
+        var 石 = 材料("锻造_极品磨刀石");
+        石.适配装备类型列表.Add(EquipBase.装备类型.武器);
+        包.存放锻造材料(石.gameObject);
+        包.刷新工具包();
+        var 格 = 包.容器.GetComponentInChildren<宝石格子项>();
+        格.开始拖拽();
+        槽.鼠标进入();
+        格.拖拽结束();
+        Assert.Null(槽.材料);
+        Assert.Contains(台.报告, x => x.Contains("Superb Whetstone"));
+        Assert.Equal(1, GamePlay.Instance.锻造工具小包库存.GetComponentsInChildren<锻造材料base>(true).Sum(m => m.数量));
+    }
+
+    [Fact]
     public void 锻造满五词条退还材料且清洁剂清除负面()
     {
         var 台 = 新锻造台(out var 槽);
