@@ -163,6 +163,21 @@ public partial class ItemsTests
     }
 
     [Fact]
+    public void 献祭自动放入只取祭品格子放得下的_其余留在背包()
+    {
+        var 台 = 新锻造台(out _);
+        var bag = GamePlay.Instance.库存管理;
+        GamePlay.Instance.冒险等级 = 500;
+        var 面板 = 台.获取献祭装备面板();
+        台.置入指定装备(新装备(EquipBase.装备类型.头盔, 3, 50, x => x.图标 = 图()));
+        台.click_打开献祭装备();
+        for (int i = 0; i < 5; i++) Assert.True(bag.尝试合并或存放物品(新装备(EquipBase.装备类型.衣服, 3, 50).gameObject));
+        面板.自动放入();
+        // The scene's panel has three offering slots: the other two pieces stay in the bag.
+        Assert.Equal(2, Enumerable.Range(0, 5).Count(i => bag.获取真实仓库格子(i).获取对应物品(1) != null));
+    }
+
+    [Fact]
     public void 自动合成把低品质宝石合到目标品质()
     {
         主场景.建造();
