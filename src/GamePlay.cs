@@ -49,6 +49,7 @@ public class GamePlay : MonoBehaviour
     private const long 万亿 = 1000000000000L;
     private const long 千万亿 = 1000000000000000L;
     private const long 亿亿 = 10000000000000000L;
+    private const long 百亿亿 = 1000000000000000000L;
     private const int 万 = 10000;
     private const int 千万 = 10000000;
     private const int 亿 = 100000000;
@@ -3217,11 +3218,11 @@ public class GamePlay : MonoBehaviour
     /// </summary>
     private string 格式化数值显示_国际(long 数值)
     {
-        // 10^16 (Qi)
-        if (数值 >= 亿亿)
+        // 10^18 (Qi)
+        if (数值 >= 百亿亿)
         {
-            long qi = 数值 / 亿亿;
-            long 剩余 = 数值 % 亿亿;
+            long qi = 数值 / 百亿亿;
+            long 剩余 = 数值 % 百亿亿;
             if (剩余 >= 千万亿)
             {
                 long qa = 剩余 / 千万亿;
@@ -3229,7 +3230,7 @@ public class GamePlay : MonoBehaviour
             }
             else if (剩余 > 0)
             {
-                double qiValue = (double)剩余 / 亿亿;
+                double qiValue = (double)剩余 / 百亿亿;
                 return string.Format("{0:F1}Qi", qi + qiValue);
             }
             return string.Format("{0}Qi", qi);
