@@ -15,6 +15,9 @@ public class 血怒觉醒_技能 : SkillBase
     private float _当前暴伤加成 = 0f;
     private Coroutine _移除协程;
     private Coroutine _普攻冷却协程;
+    private Coroutine _光效协程;
+    private Color[] _光效原色;
+    private character _光效角色;
     private SkillBase _被动普攻技能;
 
     public override void 生成主描述()
@@ -87,7 +90,7 @@ public class 血怒觉醒_技能 : SkillBase
             _移除协程 = StartCoroutine(延迟移除血怒加成(持续时间));
 
             // 启动血怒红光呼吸效果（独立协程，持续时间结束后恢复原色）
-            StartCoroutine(血怒呼吸光效(释放者, 持续时间));
+            _光效协程 = StartCoroutine(血怒呼吸光效(释放者, 持续时间));
         }
     }
 
@@ -100,6 +103,13 @@ public class 血怒觉醒_技能 : SkillBase
         {
             StopCoroutine(_移除协程);
             _移除协程 = null;
+        }
+
+        if (_光效协程 != null)
+        {
+            StopCoroutine(_光效协程);
+            _光效协程 = null;
+            恢复光效原色();
         }
 
         if (_当前加成角色 != null)
@@ -142,6 +152,8 @@ public class 血怒觉醒_技能 : SkillBase
             if (角色.精灵表[i] != null)
                 原色[i] = 角色.精灵表[i].color;
         }
+        _光效原色 = 原色;
+        _光效角色 = 角色;
 
         float t = 0f;
         while (t < 持续时间)
@@ -169,6 +181,21 @@ public class 血怒觉醒_技能 : SkillBase
                 角色.精灵表[i].color = 原色[i];
             }
         }
+        _光效协程 = null;
+        _光效原色 = null;
+    }
+
+    private void 恢复光效原色()
+    {
+        if (_光效原色 != null && _光效角色 != null && _光效角色.精灵表 != null)
+        {
+            for (int i = 0; i < _光效原色.Length && i < _光效角色.精灵表.Count; i++)
+            {
+                if (_光效角色.精灵表[i] != null)
+                    _光效角色.精灵表[i].color = _光效原色[i];
+            }
+        }
+        _光效原色 = null;
     }
 
     private void OnDisable()
