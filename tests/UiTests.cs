@@ -142,6 +142,24 @@ public class UiTests : GameTest
         Assert.Equal(1020, 英雄.true_maxHP);            // hp_core: 2% a rank
     }
 
+    [Fact]
+    public void 亡者步三秒内触发两次_到期后移速回到原值()
+    {
+        主场景.建造();
+        character 英雄 = 造英雄(character.职业.守墓人, 10);
+        int 序号 = TalentGraphRuntime.LoadGraphByCareer(character.职业.守墓人).nodes.FindIndex(n => n.id == "node_41_gk_plague_land");
+        英雄.天赋 = new List<int>(new int[序号 + 1]) { [序号] = 3 };
+        英雄.gameObject.SetActive(true);
+        Engine.Step();
+        英雄.true_移动速度 = 2f;
+
+        TalentEffectHelper.触发亡者步(英雄);          // +18% for 3 s
+        Engine.Run(60);
+        TalentEffectHelper.触发亡者步(英雄);          // again within the 3 s
+        Engine.Run(300);
+        Assert.Equal(2f, 英雄.true_移动速度, 3);
+    }
+
     // ---- the codex ----
 
     static 图鉴管理器 启动图鉴()
@@ -238,6 +256,40 @@ public class UiTests : GameTest
             foreach (Edge e in 图.edges) Assert.True(已连.Contains(e.from) && 已连.Add(e.to), 图.name + ": " + e.to);
             Assert.Equal(图.nodes.Count, 已连.Count);
         }
+    }
+
+    [Fact]
+    public void 保持原形象转职保留经验()
+    {
+        主场景.建造().设置标题态禁止进入战斗(false, "测试");
+        Engine.Step();
+        层级.Instance.标题画面.SetActive(false);
+        层级.Instance.战斗画面.SetActive(true);
+        character 阿尔 = 造英雄(character.职业.战士, 50);
+        阿尔.品质 = 2;
+        阿尔.exp = 1234;
+        GamePlay.Instance.版本 = GamePlay.游戏版本.正式;
+        GamePlay.Instance.资源.狂战士_汉堡 = GamePlay.Instance.资源.狂战士_麻绳 = 200;
+        层级.Instance.单独角色属性框.对应角色 = 阿尔;
+        层级.Instance.单独角色属性框.Click_转职按钮();
+        转职UI 转职 = 层级.Instance.转职UI.GetComponent<转职UI>();
+        转职.Click_转职1();
+        转职.Click_确认转职();
+        转职.Click_保持原形象();
+
+        Assert.Equal(character.职业.狂战士, 阿尔.角色职业);
+        Assert.Equal(1234, 阿尔.exp);
+    }
+
+    [Fact]
+    public void 西文大数字按短标度显示()
+    {
+        I2.Loc.LocalizationManager.CurrentLanguage = "English";
+        var 文本 = new GameObject("数").AddComponent<TextMeshProUGUI>();
+        文本.gameObject.AddComponent<TextMeshPro符号法显示>().设置数值(25_000_000_000_000_000L);
+        Assert.Equal("25Qa", 文本.text);                // without GamePlay: the component's own formatter
+        主场景.建造();
+        Assert.Equal("25Qa", GamePlay.Instance.获取符号法显示文本(25_000_000_000_000_000L));
     }
 
     // ---- the codex unlocked where the player gets things ----
