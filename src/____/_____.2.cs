@@ -270,10 +270,10 @@ namespace 家园系统
             return key;
         }
 
-        // 统一从 I2.Loc 读取，读不到直接忽略 fallback
+        // 统一从 I2.Loc 读取，读不到用 fallback
         public static string 取(string key, string fallback)
         {
-            return 取严格(key) ?? string.Empty;
+            return 取严格(key) ?? fallback ?? string.Empty;
         }
 
         public static string 取(string key)
