@@ -231,7 +231,7 @@ public class 传奇BOSS_毒蛛王 : 传奇BOSS基类
 
         // With 5 webs: 0.3 + 1.25 + 1 + 0.5 = 3.05 s.
         float 总时间 = 0.3f + 蛛网数量 * 0.25f + 1f + 0.5f;
-        缠绕.AppendInterval(总时间);
+        缠绕.AppendInterval(Mathf.Max(0f, 总时间 - 缠绕.Duration(false)));
         缠绕.OnComplete(() => 技能结束恢复());
     }
 
