@@ -3596,6 +3596,7 @@ public class SkillBase : MonoBehaviour
             else
             {
                 Debug.LogError($"[技能系统] 创建子弹失败: {子弹?.name ?? "未知子弹"}");
+                continue;
             }
 
             // 近战技能特殊处理
