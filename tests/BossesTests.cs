@@ -64,6 +64,7 @@ public class BossesTests : GameTest, IDisposable
         Engine.Run(60 * 3);
         Assert.True(SteamManager.Initialized);
         Assert.True(状态.获取Steam初始化状态());
+        Assert.True(状态.是否处于健康状态());      // the manager's own state left 初始化中
     }
 
     [Fact]
@@ -671,5 +672,25 @@ public class BossesTests : GameTest, IDisposable
         Assert.Equal(620, 施法者.true_hp);                 // +12% of max
         Assert.Equal(1000, 伤员.true_hp);                  // capped at max
         Assert.Equal(0, 死者.true_hp);
+    }
+
+    [Fact]
+    public void 诸神黄昏小怪蓄力时死去_熔岩爆裂不再伤到英雄()
+    {
+        主场景.建枢纽();
+        层级.Instance.战斗画面.GetComponent<战斗画面>().当前场景 = 战斗画面.场景.彩虹桥;
+        character 佣兵 = 英雄();
+        佣兵.transform.SetParent(层级.Instance.玩家层);
+        var 怪 = new GameObject("火巨人").AddComponent<Monster>();
+        怪.transform.SetParent(层级.Instance.敌人层);
+        怪.Cname = "火巨人";
+        怪.角色队伍 = character.队伍.怪物;
+        Engine.Step();
+        怪.true_hp = 怪.true_maxHP = 1000;
+        DLC敌人AI增强.尝试驱动技能(怪, 10f);            // its turn: the lava burst at its feet winds up 0.55 s
+        怪.true_hp = 0;                                // and it dies meanwhile
+        怪.状态 = 角色状态.死亡;
+        Engine.Run(60);
+        Assert.Equal(1000, 佣兵.true_hp);
     }
 }
