@@ -490,6 +490,13 @@ public class BossesTests : GameTest, IDisposable
         古神.true_hp = 500000;
         Engine.Run(60 * 16);                             // the 15 s window ends
         Assert.Equal(原减伤, 古神.极境全局减伤比例, 3);
+
+        character 佣兵 = 英雄();
+        佣兵.transform.SetParent(层级.Instance.玩家层);
+        佣兵.true_mp = 佣兵.true_maxMP = 500;
+        古神.true_hp = 200000;                          // a quarter: phase 3
+        Engine.Run(70);                                  // it drains 3% of the heroes' mana each second
+        Assert.Equal(485, 佣兵.true_mp);
         Assert.DoesNotContain(Engine.Exceptions, e => e.StackTrace.Contains("古神BOSS基类.Update"));
     }
 
