@@ -223,7 +223,7 @@ public partial class character : CharacterBase
                             }
                             if (经验结算玩家数量 == 2)
                             {
-                                基础经验 = (long)(基础经验 * 2);
+                                基础经验 = 基础经验 * 2;
                             }
                             if (经验结算玩家数量 == 3)
                             {

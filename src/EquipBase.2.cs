@@ -164,7 +164,7 @@ public partial class EquipBase : EquipData
 
         // Level 20 gives 1 + 1 + √20/15 ≈ 2.298. Level 0 gives 1.
         float 成长系数 = 1.0f + (等级 / 20.0f) + (Mathf.Sqrt(等级) / 15.0f);
-        float 覆盖加成 = 1.0f + (Mathf.Max(0, (int)this.品质 - 1) * 0.15f);
+        float 覆盖加成 = 1.0f + (Mathf.Max(0, this.品质 - 1) * 0.15f);
 
         float 上限系数 = 1.84f;
 

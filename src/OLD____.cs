@@ -611,12 +611,12 @@ public partial class 背包管理 : MonoBehaviour
         if (!右键格子.判断允许放置装备(装备, 当前角色)) return;
 
         // 上装备放大动画
-        ((RectTransform)对应装备格子.GetComponent<RectTransform>()).DOScale(1.3f, 0.3f).OnComplete(() =>
+        对应装备格子.GetComponent<RectTransform>().DOScale(1.3f, 0.3f).OnComplete(() =>
         {
             if (对应装备格子 != null && 对应装备格子.gameObject.activeInHierarchy)
             {
                 声音.Instance.播放SE(声音.Instance.放置音效);
-                ((RectTransform)对应装备格子.GetComponent<RectTransform>()).DOScale(1f, 0.3f);
+                对应装备格子.GetComponent<RectTransform>().DOScale(1f, 0.3f);
             }
         });
 
@@ -674,15 +674,15 @@ public partial class 背包管理 : MonoBehaviour
         if (!允许交换) return;
 
         // 成功装备动画
-        ((RectTransform)右键格子.GetComponent<RectTransform>()).DOScale(1.3f, 0.3f);
-        ((RectTransform)对应装备格子.GetComponent<RectTransform>()).DOScale(1.3f, 0.3f).OnComplete(() =>
+        右键格子.GetComponent<RectTransform>().DOScale(1.3f, 0.3f);
+        对应装备格子.GetComponent<RectTransform>().DOScale(1.3f, 0.3f).OnComplete(() =>
         {
             if (对应装备格子 != null && 对应装备格子.gameObject.activeInHierarchy &&
                 右键格子 != null && 右键格子.gameObject.activeInHierarchy)
             {
                 声音.Instance.播放SE(声音.Instance.放置音效);
-                ((RectTransform)对应装备格子.GetComponent<RectTransform>()).DOScale(1f, 0.3f);
-                ((RectTransform)右键格子.GetComponent<RectTransform>()).DOScale(1f, 0.3f);
+                对应装备格子.GetComponent<RectTransform>().DOScale(1f, 0.3f);
+                右键格子.GetComponent<RectTransform>().DOScale(1f, 0.3f);
             }
         });
     }

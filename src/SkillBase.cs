@@ -3621,9 +3621,9 @@ public class SkillBase : MonoBehaviour
             {
                 // Facing left adds 180. Example: with 加角度 5, the third bullet (i = 2) turns 10°
                 // further.
-                朝向角度值 = (int)(释放者当前朝向左()
+                朝向角度值 = 释放者当前朝向左()
                     ? 180 + 朝向角度 + i * 加角度
-                    : 朝向角度 + i * 加角度);
+                    : 朝向角度 + i * 加角度;
             }
 
             if (攻击距离 == 距离.近战)

@@ -52,7 +52,7 @@ public partial class 存档 : MonoBehaviour
         {
             if (this.设置 != null)
             {
-                this.设置.显示设置 = (设置UI.显示模式)默认存档.显示设置;
+                this.设置.显示设置 = 默认存档.显示设置;
                 this.设置.场景缩放 = 默认存档.场景缩放;
                 this.设置.UI缩放 = 默认存档.UI缩放;
                 // The scales are applied only after all three fields are set from the defaults.

@@ -391,7 +391,7 @@ public partial class 存档 : MonoBehaviour
         {
             GamePlay.Instance.恢复赐福UI();
         }
-        层级.Instance.设置UI.GetComponent<设置UI>().显示设置 = (设置UI.显示模式)当前存档数据.显示设置;
+        层级.Instance.设置UI.GetComponent<设置UI>().显示设置 = 当前存档数据.显示设置;
         方案.精灵之森难度解锁 = 当前存档数据.精灵之森难度解锁;
         方案.旧镇难度解锁 = 当前存档数据.旧镇难度解锁;
         方案.女妖花园难度解锁 = 当前存档数据.女妖花园难度解锁;

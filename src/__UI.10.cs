@@ -259,7 +259,7 @@ public class 商店UI : MonoBehaviour
             if (GamePlay.Instance.赐福 != GamePlay.全局赐福.无赐福)
             {
                 int 价格 = 赐福抽卡面板.获取续费价格(
-                    (赐福抽卡面板.卡牌品质)((int)GamePlay.Instance.赐福品质));
+                    (赐福抽卡面板.卡牌品质)GamePlay.Instance.赐福品质);
                 赐福直售_续费价格文本.text = 家园系统.家园工具.格式化数字(价格);
             }
             else

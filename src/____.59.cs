@@ -131,7 +131,7 @@ public class 月亮套装 : 套装效果
         if (施法者 == null || 套装件数 < 1) return 0L;
 
         // 计算回蓝量：真实最大MP × 回蓝比例（至少1点，避免四舍五入成0）
-        long rawGain = (long)character.安全四舍五入到Long(施法者.true_maxMP * 获取施法回蓝比例());
+        long rawGain = character.安全四舍五入到Long(施法者.true_maxMP * 获取施法回蓝比例());
         long mpGain = System.Math.Max(1L, rawGain);
 
         // 记录回蓝前MP

@@ -53,7 +53,7 @@ public class 材料base : MonoBehaviour,IPointerEnterHandler,IPointerExitHandler
         当前提示来源 = this;
         当前提示框 = 层级.Instance.资源提示框;
         当前提示框.SetActive(true);
-        ((TextMeshProUGUI)层级.Instance.资源提示框.transform.GetChild(0).GetComponent<TextMeshProUGUI>()).text = L(材料名称);
+        层级.Instance.资源提示框.transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = L(材料名称);
 
         var 描述文本 = 层级.Instance.资源提示框.transform.GetChild(1).GetComponent<TextMeshProUGUI>();
         // Drop-info text takes priority. The class-item and plain descriptions apply only when no

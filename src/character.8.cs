@@ -476,8 +476,8 @@ public partial class character : CharacterBase
             // while below 500 stacks. Example: template 10, a 3-stack buff dealing 30 with 4 s
             // left becomes 4 stacks, 40 per 0.5 s tick, 19 s left. At 500 stacks only the time is
             // extended.
-            待施加中毒Buff.持续时间 = Mathf.Min(5000f, (float)待施加中毒Buff.持续时间 + 15f);
-            待施加中毒Buff.剩余时间 = Mathf.Min(5000f, (float)待施加中毒Buff.剩余时间 + 15f);
+            待施加中毒Buff.持续时间 = Mathf.Min(5000f, 待施加中毒Buff.持续时间 + 15f);
+            待施加中毒Buff.剩余时间 = Mathf.Min(5000f, 待施加中毒Buff.剩余时间 + 15f);
             int 当前层数 = Mathf.Clamp(待施加中毒Buff.层数, 0, 500);
             if (当前层数 < 500)
             {
