@@ -441,9 +441,8 @@ public class 套装层 : MonoBehaviour
         {
             case EquipBase.装备套装.纵火者:
                 {
-                    bool flag = this.纵火者 != null;
                     int result;
-                    if (flag)
+                    if (this.纵火者 != null)
                     {
                         result = this.纵火者.套装件数;
                     }
@@ -455,9 +454,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.倒吊人:
                 {
-                    bool flag2 = this.倒吊人 != null;
                     int result;
-                    if (flag2)
+                    if (this.倒吊人 != null)
                     {
                         result = this.倒吊人.套装件数;
                     }
@@ -469,9 +467,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.蛮王:
                 {
-                    bool flag3 = this.蛮王 != null;
                     int result;
-                    if (flag3)
+                    if (this.蛮王 != null)
                     {
                         result = this.蛮王.套装件数;
                     }
@@ -483,9 +480,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.魔术师:
                 {
-                    bool flag4 = this.魔术师 != null;
                     int result;
-                    if (flag4)
+                    if (this.魔术师 != null)
                     {
                         result = this.魔术师.套装件数;
                     }
@@ -497,9 +493,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.门之钥:
                 {
-                    bool flag5 = this.门之钥 != null;
                     int result;
-                    if (flag5)
+                    if (this.门之钥 != null)
                     {
                         result = this.门之钥.套装件数;
                     }
@@ -511,9 +506,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.雪王:
                 {
-                    bool flag6 = 雪王 != null;
                     int result;
-                    if (flag6)
+                    if (雪王 != null)
                     {
                         result = 雪王.套装件数;
                     }
@@ -525,9 +519,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.龙王:
                 {
-                    bool flag7 = 龙王 != null;
                     int result;
-                    if (flag7)
+                    if (龙王 != null)
                     {
                         result = 龙王.套装件数;
                     }
@@ -539,9 +532,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.小丑:
                 {
-                    bool flag8 = 小丑 != null;
                     int result;
-                    if (flag8)
+                    if (小丑 != null)
                     {
                         result = 小丑.套装件数;
                     }
@@ -553,9 +545,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.星辰祭司:
                 {
-                    bool flag9 = 星辰祭司 != null;
                     int result;
-                    if (flag9)
+                    if (星辰祭司 != null)
                     {
                         result = 星辰祭司.套装件数;
                     }
@@ -567,9 +558,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.农夫:
                 {
-                    bool flag10 = 农夫 != null;
                     int result;
-                    if (flag10)
+                    if (农夫 != null)
                     {
                         result = 农夫.套装件数;
                     }
@@ -581,9 +571,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.亡灵之主:
                 {
-                    bool flag11 = 亡灵之主 != null;
                     int result;
-                    if (flag11)
+                    if (亡灵之主 != null)
                     {
                         result = 亡灵之主.套装件数;
                     }
@@ -595,9 +584,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.符卡:
                 {
-                    bool flag12 = 符卡 != null;
                     int result;
-                    if (flag12)
+                    if (符卡 != null)
                     {
                         result = 符卡.套装件数;
                     }
@@ -609,9 +597,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.血族亲王:
                 {
-                    bool flag13 = 血族亲王 != null;
                     int result;
-                    if (flag13)
+                    if (血族亲王 != null)
                     {
                         result = 血族亲王.套装件数;
                     }
@@ -623,9 +610,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.剑圣:
                 {
-                    bool flag14 = 剑圣 != null;
                     int result;
-                    if (flag14)
+                    if (剑圣 != null)
                     {
                         result = 剑圣.套装件数;
                     }
@@ -637,9 +623,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.黑童话:
                 {
-                    bool flag15 = 黑童话 != null;
                     int result;
-                    if (flag15)
+                    if (黑童话 != null)
                     {
                         result = 黑童话.套装件数;
                     }
@@ -651,9 +636,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.酒仙:
                 {
-                    bool flag16 = 酒仙 != null;
                     int result;
-                    if (flag16)
+                    if (酒仙 != null)
                     {
                         result = 酒仙.套装件数;
                     }
@@ -665,9 +649,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.邪教徒:
                 {
-                    bool flag17 = 邪教徒 != null;
                     int result;
-                    if (flag17)
+                    if (邪教徒 != null)
                     {
                         result = 邪教徒.套装件数;
                     }
@@ -679,9 +662,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.欺诈者:
                 {
-                    bool flag18 = 欺诈者 != null;
                     int result;
-                    if (flag18)
+                    if (欺诈者 != null)
                     {
                         result = 欺诈者.套装件数;
                     }
@@ -693,9 +675,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.执政官:
                 {
-                    bool flag19 = 执政官 != null;
                     int result;
-                    if (flag19)
+                    if (执政官 != null)
                     {
                         result = 执政官.套装件数;
                     }
@@ -707,9 +688,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.恶魔:
                 {
-                    bool flag20 = 恶魔 != null;
                     int result;
-                    if (flag20)
+                    if (恶魔 != null)
                     {
                         result = 恶魔.套装件数;
                     }
@@ -721,9 +701,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.法老:
                 {
-                    bool flag21 = 法老 != null;
                     int result;
-                    if (flag21)
+                    if (法老 != null)
                     {
                         result = 法老.套装件数;
                     }
@@ -735,9 +714,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.圣骑士:
                 {
-                    bool flag22 = 圣骑士 != null;
                     int result;
-                    if (flag22)
+                    if (圣骑士 != null)
                     {
                         result = 圣骑士.套装件数;
                     }
@@ -749,9 +727,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.吸血鬼:
                 {
-                    bool flag23 = 吸血鬼 != null;
                     int result;
-                    if (flag23)
+                    if (吸血鬼 != null)
                     {
                         result = 吸血鬼.套装件数;
                     }
@@ -763,9 +740,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.月亮:
                 {
-                    bool flag24 = 月亮 != null;
                     int result;
-                    if (flag24)
+                    if (月亮 != null)
                     {
                         result = 月亮.套装件数;
                     }
@@ -777,9 +753,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.愚者:
                 {
-                    bool flag25 = 愚者 != null;
                     int result;
-                    if (flag25)
+                    if (愚者 != null)
                     {
                         result = 愚者.套装件数;
                     }
@@ -791,9 +766,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.猎魔人:
                 {
-                    bool flag26 = 猎魔人 != null;
                     int result;
-                    if (flag26)
+                    if (猎魔人 != null)
                     {
                         result = 猎魔人.套装件数;
                     }
@@ -805,9 +779,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.探险者:
                 {
-                    bool flag27 = 探险者 != null;
                     int result;
-                    if (flag27)
+                    if (探险者 != null)
                     {
                         result = 探险者.套装件数;
                     }
@@ -819,9 +792,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.黑山羊:
                 {
-                    bool flag28 = 黑山羊 != null;
                     int result;
-                    if (flag28)
+                    if (黑山羊 != null)
                     {
                         result = 黑山羊.套装件数;
                     }
@@ -833,9 +805,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.元素博士:
                 {
-                    bool flag29 = 元素博士 != null;
                     int result;
-                    if (flag29)
+                    if (元素博士 != null)
                     {
                         result = 元素博士.套装件数;
                     }
@@ -847,9 +818,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.大圣:
                 {
-                    bool flag30 = 大圣 != null;
                     int result;
-                    if (flag30)
+                    if (大圣 != null)
                     {
                         result = 大圣.套装件数;
                     }
@@ -861,9 +831,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.炼丹师:
                 {
-                    bool flag31 = 炼丹师 != null;
                     int result;
-                    if (flag31)
+                    if (炼丹师 != null)
                     {
                         result = 炼丹师.套装件数;
                     }
@@ -875,9 +844,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.战神:
                 {
-                    bool flag32 = 战神 != null;
                     int result;
-                    if (flag32)
+                    if (战神 != null)
                     {
                         result = 战神.套装件数;
                     }
@@ -889,9 +857,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.冰霜巨人:
                 {
-                    bool flag33 = 冰霜巨人 != null;
                     int result;
-                    if (flag33)
+                    if (冰霜巨人 != null)
                     {
                         result = 冰霜巨人.套装件数;
                     }
@@ -903,9 +870,8 @@ public class 套装层 : MonoBehaviour
                 }
             case EquipBase.装备套装.毒师:
                 {
-                    bool flag34 = 毒师 != null;
                     int result;
-                    if (flag34)
+                    if (毒师 != null)
                     {
                         result = 毒师.套装件数;
                     }
@@ -1092,8 +1058,7 @@ public class 套装层 : MonoBehaviour
                 {
                     // This set is null-checked and refreshed before any text is read, so its
                     // description strings reflect the current state.
-                    bool flag = 小丑 == null;
-                    if (flag)
+                    if (小丑 == null)
                     {
                         return "";
                     }
@@ -1151,8 +1116,7 @@ public class 套装层 : MonoBehaviour
                     // return an empty string when no component is bound, and they refresh the
                     // texts before reading one.
                     套装效果 套装效果 = this.获取新套装效果(t);
-                    bool flag2 = 套装效果 == null;
-                    if (flag2)
+                    if (套装效果 == null)
                     {
                         return "";
                     }
