@@ -337,14 +337,14 @@ public partial class EquipBase : EquipData
         {
             foreach (词条base 词条base in this.词条列表)
             {
-                bool flag = this.是唯一词条(词条base);
+                bool 唯一 = this.是唯一词条(词条base);
                 // Positive traits get a red name and negative ones a grey name.
                 string text5 = "<color=#FF6266>[" + this.本地化(词条base.词条名称) + "]</color>";
                 if (!词条base.正面词条)
                 {
                     text5 = "<color=#a6b6b9>[" + this.本地化(词条base.词条名称) + "]</color>";
                 }
-                if (flag)
+                if (唯一)
                 {
                     text5 += text4;
                 }

@@ -268,7 +268,7 @@ public class 冒险UI : MonoBehaviour
 	{
 		// A null argument means "use whether the current dungeon is Eden". The grey material and
 		// the tooltip fall back to the map UI's.
-		bool flag = 强制禁用 ?? 伊甸园按钮禁用提示.当前副本为伊甸园();
+		bool 禁用 = 强制禁用 ?? 伊甸园按钮禁用提示.当前副本为伊甸园();
 		if (黑白材质 == null && 层级.Instance != null && 层级.Instance.地图UI != null)
 		{
 			地图 component = 层级.Instance.地图UI.GetComponent<地图>();
@@ -293,49 +293,47 @@ public class 冒险UI : MonoBehaviour
 					{
 						button = child.GetComponentInChildren<Button>(true);
 					}
-					伊甸园按钮禁用提示.设置按钮禁用(button, flag, 黑白材质, 提示框);
+					伊甸园按钮禁用提示.设置按钮禁用(button, 禁用, 黑白材质, 提示框);
 					挑战BOSS component2 = child.GetComponent<挑战BOSS>();
 					if (component2 != null)
 					{
-						伊甸园按钮禁用提示.设置图形禁用(component2.按钮, flag, 黑白材质);
-						bool flag2;
-						int num = i;
-						if (num != 0)
+						伊甸园按钮禁用提示.设置图形禁用(component2.按钮, 禁用, 黑白材质);
+						bool 已完成;
+						if (i != 0)
 						{
-							if (num != 1)
+							if (i != 1)
 							{
-								if (num != 2)
+								if (i != 2)
 								{
-									if (num != 3)
+									if (i != 3)
 									{
-										flag2 = false;
+										已完成 = false;
 									}
 									else
 									{
-										flag2 = this.挑战4;
+										已完成 = this.挑战4;
 									}
 								}
 								else
 								{
-									flag2 = this.挑战3;
+									已完成 = this.挑战3;
 								}
 							}
 							else
 							{
-								flag2 = this.挑战2;
+								已完成 = this.挑战2;
 							}
 						}
 						else
 						{
-							flag2 = this.挑战1;
+							已完成 = this.挑战1;
 						}
-						bool 已完成 = flag2;
-						this.刷新挑战按钮状态(component2, button, 已完成, flag);
+						this.刷新挑战按钮状态(component2, button, 已完成, 禁用);
 					}
 				}
 			}
 		}
-		伊甸园按钮禁用提示.设置按钮禁用(this.查找自动挑战按钮(), flag, 黑白材质, 提示框);
+		伊甸园按钮禁用提示.设置按钮禁用(this.查找自动挑战按钮(), 禁用, 黑白材质, 提示框);
 	}
 
 	private Button 查找自动挑战按钮()
@@ -1566,8 +1564,8 @@ public class 冒险UI : MonoBehaviour
 
 	private bool 尝试执行冒险升级(bool 自动模式)
 	{
-		bool flag = this.挑战1 && this.挑战2 && this.挑战3 && this.挑战4;
-		if (GamePlay.Instance == null || !flag || !GamePlay.Instance.检查钻石余额(this.消耗钻石))
+		bool 挑战全部完成 = this.挑战1 && this.挑战2 && this.挑战3 && this.挑战4;
+		if (GamePlay.Instance == null || !挑战全部完成 || !GamePlay.Instance.检查钻石余额(this.消耗钻石))
 		{
 			return false;
 		}

@@ -440,8 +440,8 @@ public class 符卡套装 : 套装效果
 			寻敌刷新倒计时 -= deltaTime;
 			// A dead, zero-HP or inactive target forces an immediate re-search instead of waiting
 			// for the countdown.
-			bool flag = 当前目标 == null || 当前目标.true_hp <= 0 || 当前目标.状态 == 角色状态.死亡 || !当前目标.gameObject.activeInHierarchy;
-			if (寻敌刷新倒计时 <= 0f || flag)
+			bool 目标失效 = 当前目标 == null || 当前目标.true_hp <= 0 || 当前目标.状态 == 角色状态.死亡 || !当前目标.gameObject.activeInHierarchy;
+			if (寻敌刷新倒计时 <= 0f || 目标失效)
 			{
 				当前目标 = 获取最近有效敌人(子弹.transform.position);
 				// Re-search every 0.08 s while nothing is found, every 0.18 s once a target is

@@ -373,12 +373,12 @@ public class 赐福抽卡面板 : MonoBehaviour
     /// </summary>
     private void 刷新面板状态()
     {
-        bool flag = _当前抽到的赐福 != null;
+        bool 已抽到 = _当前抽到的赐福 != null;
         if (待抽区 != null)
-            待抽区.SetActive(!flag);
+            待抽区.SetActive(!已抽到);
         if (展示区 != null)
-            展示区.SetActive(flag);
-        if (flag)
+            展示区.SetActive(已抽到);
+        if (已抽到)
         {
             if (接受按钮 != null)
             {
@@ -395,9 +395,9 @@ public class 赐福抽卡面板 : MonoBehaviour
         }
         else
         {
-            bool flag2 = 免费冷却结束();
+            bool 免费可用 = 免费冷却结束();
             if (免费抽卡按钮 != null)
-                免费抽卡按钮.interactable = flag2;
+                免费抽卡按钮.interactable = 免费可用;
             刷新重抽按钮();
         }
         刷新当前赐福续费价格();

@@ -16,16 +16,16 @@ public class 战神降临_技能 : SkillBase
     public override IEnumerator 释放技能()
     {
         yield return new WaitForSeconds(0.5f);
-        bool flag = false;
+        bool 已有战神buff = false;
         foreach (object obj in this.释放者.buff)
         {
             if (((Transform)obj).GetComponent<战神_buff>() != null)
             {
-                flag = true;
+                已有战神buff = true;
                 break;
             }
         }
-        if (!flag)
+        if (!已有战神buff)
         {
             GameObject 大法 = 子弹对象池辅助.创建子弹(this.子弹, this.释放者.transform.position, Quaternion.identity, this.释放者.buff);
             if (大法 == null) yield break;

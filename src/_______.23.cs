@@ -40,75 +40,75 @@ public class 入住选择角色项 : MonoBehaviour
 			UnityEngine.Object.Destroy(this.立绘容器.GetChild(0).gameObject);
 		}
 		对应角色.改变颜色(character.角色颜色.普通);
-		bool flag = false;
-		Vector3 vector = Vector3.one;
-		GameObject gameObject = null;
-		GameObject gameObject2 = 幻化UI立绘工具.创建立绘容器(this.立绘容器, "");
+		bool 使用幻化特效 = false;
+		Vector3 立绘源缩放 = Vector3.one;
+		GameObject 新立绘 = null;
+		GameObject 立绘框 = 幻化UI立绘工具.创建立绘容器(this.立绘容器, "");
 		if (对应角色.使用幻化 && !string.IsNullOrEmpty(对应角色.当前幻化资源路径))
 		{
-			GameObject gameObject3 = Resources.Load<GameObject>(对应角色.当前幻化资源路径);
-			if (gameObject3 != null)
+			GameObject 幻化预制体 = Resources.Load<GameObject>(对应角色.当前幻化资源路径);
+			if (幻化预制体 != null)
 			{
-				gameObject = UnityEngine.Object.Instantiate<GameObject>(gameObject3, gameObject2.transform);
-				vector = gameObject3.transform.localScale;
-				flag = true;
+				新立绘 = UnityEngine.Object.Instantiate<GameObject>(幻化预制体, 立绘框.transform);
+				立绘源缩放 = 幻化预制体.transform.localScale;
+				使用幻化特效 = true;
 			}
 		}
-		if (gameObject == null)
+		if (新立绘 == null)
 		{
 			Transform 可见立绘源 = this.获取可见立绘源();
 			if (对应角色.使用幻化 && 可见立绘源 == 对应角色.transform.Find("__幻化外观层"))
 			{
-				flag = true;
+				使用幻化特效 = true;
 			}
-			gameObject = UnityEngine.Object.Instantiate<GameObject>(可见立绘源.gameObject, gameObject2.transform);
-			vector = 可见立绘源.localScale;
+			新立绘 = UnityEngine.Object.Instantiate<GameObject>(可见立绘源.gameObject, 立绘框.transform);
+			立绘源缩放 = 可见立绘源.localScale;
 		}
-		UI立绘特效清理工具.处理为UI立绘(gameObject, false);
-		gameObject.SetActive(true);
-		gameObject.transform.localRotation = Quaternion.identity;
-		SpriteRenderer[] componentsInChildren = gameObject.GetComponentsInChildren<SpriteRenderer>(true);
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		UI立绘特效清理工具.处理为UI立绘(新立绘, false);
+		新立绘.SetActive(true);
+		新立绘.transform.localRotation = Quaternion.identity;
+		SpriteRenderer[] 子立绘数组 = 新立绘.GetComponentsInChildren<SpriteRenderer>(true);
+		for (int i = 0; i < 子立绘数组.Length; i++)
 		{
-			if (componentsInChildren[i] != null)
+			if (子立绘数组[i] != null)
 			{
-				componentsInChildren[i].enabled = true;
+				子立绘数组[i].enabled = true;
 			}
 		}
-		Animator component = gameObject.GetComponent<Animator>();
-		if (component != null)
+		Animator 动画组件 = 新立绘.GetComponent<Animator>();
+		if (动画组件 != null)
 		{
-			component.enabled = true;
-			component.Play(flag ? "闲置" : "IDLE", 0, 0f);
+			动画组件.enabled = true;
+			动画组件.Play(使用幻化特效 ? "闲置" : "IDLE", 0, 0f);
 		}
-		float num = (flag ? 30f : 75f);
-		float num2 = (flag ? 0.2f : -0.35f);
-		float y = num * num2;
-		Vector3 vector2 = new Vector3(0f, y, 0f);
-		Vector3 vector3 = 入住选择角色项.计算UI立绘缩放(vector, num);
-		if (flag)
+		float 基准倍率 = (使用幻化特效 ? 30f : 75f);
+		float 位置修正系数 = (使用幻化特效 ? 0.2f : -0.35f);
+		float Y轴偏移 = 基准倍率 * 位置修正系数;
+		Vector3 立绘框位置 = new Vector3(0f, Y轴偏移, 0f);
+		Vector3 缩放 = 入住选择角色项.计算UI立绘缩放(立绘源缩放, 基准倍率);
+		if (使用幻化特效)
 		{
-			float num3 = 1f;
-			Vector3 zero = Vector3.zero;
-			幻化皮肤偏移 component2 = gameObject.GetComponent<幻化皮肤偏移>();
-			if (component2 != null)
+			float 额外缩放 = 1f;
+			Vector3 偏移 = Vector3.zero;
+			幻化皮肤偏移 皮肤偏移 = 新立绘.GetComponent<幻化皮肤偏移>();
+			if (皮肤偏移 != null)
 			{
-				num3 = Mathf.Max(0.01f, component2.UI立绘缩放);
-				zero = component2.UI立绘偏移;
+				额外缩放 = Mathf.Max(0.01f, 皮肤偏移.UI立绘缩放);
+				偏移 = 皮肤偏移.UI立绘偏移;
 			}
 			else
 			{
-				幻化UI立绘工具.尝试获取配置(对应角色, out num3, out zero);
+				幻化UI立绘工具.尝试获取配置(对应角色, out 额外缩放, out 偏移);
 			}
-			vector3.x = -vector3.x;
-			vector3 *= num3;
-			vector2 += new Vector3(zero.x * num, zero.y * num, zero.z);
+			缩放.x = -缩放.x;
+			缩放 *= 额外缩放;
+			立绘框位置 += new Vector3(偏移.x * 基准倍率, 偏移.y * 基准倍率, 偏移.z);
 		}
-		gameObject2.transform.localScale = vector3;
-		gameObject2.transform.localPosition = vector2;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = Vector3.zero;
-		this.配置UI立绘排序(gameObject);
+		立绘框.transform.localScale = 缩放;
+		立绘框.transform.localPosition = 立绘框位置;
+		新立绘.transform.localScale = Vector3.one;
+		新立绘.transform.localPosition = Vector3.zero;
+		this.配置UI立绘排序(新立绘);
 		if (this.建筑信息UI != null && this.建筑信息UI.当前建筑槽 != null)
 		{
 			if (对应角色.正在入驻 != null)
@@ -116,10 +116,10 @@ public class 入住选择角色项 : MonoBehaviour
 				this.入驻信息.text = LOr("家园_" + 对应角色.正在入驻.建筑名称, 对应角色.正在入驻.建筑名称);
 				return;
 			}
-			string text = this.获取新版入驻建筑名(对应角色);
-			if (text != null)
+			string 新版建筑名 = this.获取新版入驻建筑名(对应角色);
+			if (新版建筑名 != null)
 			{
-				this.入驻信息.text = text;
+				this.入驻信息.text = 新版建筑名;
 				return;
 			}
 			this.入驻信息.text = LOr("家园_未入驻", "未入驻");
