@@ -34,33 +34,32 @@ public class DPS统计 : MonoBehaviour
 
 	public void 刷新显示()
 	{
-		int num = 0;
+		int 已填行数 = 0;
 		if (层级.Instance.玩家层.childCount > 0)
 		{
 			for (int i = 0; i < 层级.Instance.玩家层.childCount; i++)
 			{
-				character component = 层级.Instance.玩家层.GetChild(i).GetComponent<character>();
-				if (component != null && num < this.容器.childCount)
+				character 角色 = 层级.Instance.玩家层.GetChild(i).GetComponent<character>();
+				if (角色 != null && 已填行数 < this.容器.childCount)
 				{
-					Transform child = this.容器.GetChild(num);
-					TextMeshProUGUI component2 = child.GetChild(0).GetComponent<TextMeshProUGUI>();
-					TextMeshProUGUI component3 = child.GetChild(1).GetComponent<TextMeshProUGUI>();
-					TextMeshProUGUI component4 = child.GetChild(2).GetComponent<TextMeshProUGUI>();
-					component2.text = component.Cname;
-					component3.text = global::I2.Loc.LocalizationManager.GetTranslation("职业_" + component.角色职业.ToString(), true, 0, true, false, null, null, true);
-					if (component.治疗统计 > 0L)
+					Transform child = this.容器.GetChild(已填行数);
+					TextMeshProUGUI 名字文本 = child.GetChild(0).GetComponent<TextMeshProUGUI>();
+					TextMeshProUGUI 职业文本 = child.GetChild(1).GetComponent<TextMeshProUGUI>();
+					TextMeshProUGUI 伤害文本 = child.GetChild(2).GetComponent<TextMeshProUGUI>();
+					名字文本.text = 角色.Cname;
+					职业文本.text = global::I2.Loc.LocalizationManager.GetTranslation("职业_" + 角色.角色职业.ToString(), true, 0, true, false, null, null, true);
+					if (角色.治疗统计 > 0L)
 					{
-						string text = GamePlay.Instance.格式化伤害数值显示(component.伤害统计.ToString());
-						string text2 = GamePlay.Instance.格式化伤害数值显示(component.治疗统计.ToString());
-						component4.text = text + "(<color=#24B000>+" + text2 + "</color>)";
+						string 伤害 = GamePlay.Instance.格式化伤害数值显示(角色.伤害统计.ToString());
+						string 治疗 = GamePlay.Instance.格式化伤害数值显示(角色.治疗统计.ToString());
+						伤害文本.text = 伤害 + "(<color=#24B000>+" + 治疗 + "</color>)";
 					}
 					else
 					{
-						string text3 = GamePlay.Instance.格式化伤害数值显示(component.伤害统计.ToString());
-						component4.text = text3;
+						伤害文本.text = GamePlay.Instance.格式化伤害数值显示(角色.伤害统计.ToString());
 					}
 					child.gameObject.SetActive(true);
-					num++;
+					已填行数++;
 				}
 			}
 		}
@@ -68,32 +67,31 @@ public class DPS统计 : MonoBehaviour
 		{
 			for (int j = 0; j < 层级.Instance.复活区.childCount; j++)
 			{
-				character component5 = 层级.Instance.复活区.GetChild(j).GetComponent<character>();
-				if (component5 != null && num < this.容器.childCount)
+				character 角色 = 层级.Instance.复活区.GetChild(j).GetComponent<character>();
+				if (角色 != null && 已填行数 < this.容器.childCount)
 				{
-					Transform child2 = this.容器.GetChild(num);
-					TextMeshProUGUI component6 = child2.GetChild(0).GetComponent<TextMeshProUGUI>();
-					TextMeshProUGUI component7 = child2.GetChild(1).GetComponent<TextMeshProUGUI>();
-					TextMeshProUGUI component8 = child2.GetChild(2).GetComponent<TextMeshProUGUI>();
-					component6.text = component5.Cname;
-					component7.text = global::I2.Loc.LocalizationManager.GetTranslation("职业_" + component5.角色职业.ToString(), true, 0, true, false, null, null, true);
-					if (component5.治疗统计 > 0L)
+					Transform child = this.容器.GetChild(已填行数);
+					TextMeshProUGUI 名字文本 = child.GetChild(0).GetComponent<TextMeshProUGUI>();
+					TextMeshProUGUI 职业文本 = child.GetChild(1).GetComponent<TextMeshProUGUI>();
+					TextMeshProUGUI 伤害文本 = child.GetChild(2).GetComponent<TextMeshProUGUI>();
+					名字文本.text = 角色.Cname;
+					职业文本.text = global::I2.Loc.LocalizationManager.GetTranslation("职业_" + 角色.角色职业.ToString(), true, 0, true, false, null, null, true);
+					if (角色.治疗统计 > 0L)
 					{
-						string text4 = GamePlay.Instance.格式化伤害数值显示(component5.伤害统计.ToString());
-						string text5 = GamePlay.Instance.格式化伤害数值显示(component5.治疗统计.ToString());
-						component8.text = text4 + "(<color=#24B000>+" + text5 + "</color>)";
+						string 伤害 = GamePlay.Instance.格式化伤害数值显示(角色.伤害统计.ToString());
+						string 治疗 = GamePlay.Instance.格式化伤害数值显示(角色.治疗统计.ToString());
+						伤害文本.text = 伤害 + "(<color=#24B000>+" + 治疗 + "</color>)";
 					}
 					else
 					{
-						string text6 = GamePlay.Instance.格式化伤害数值显示(component5.伤害统计.ToString());
-						component8.text = text6;
+						伤害文本.text = GamePlay.Instance.格式化伤害数值显示(角色.伤害统计.ToString());
 					}
-					child2.gameObject.SetActive(true);
-					num++;
+					child.gameObject.SetActive(true);
+					已填行数++;
 				}
 			}
 		}
-		for (int k = num; k < this.容器.childCount; k++)
+		for (int k = 已填行数; k < this.容器.childCount; k++)
 		{
 			this.容器.GetChild(k).gameObject.SetActive(false);
 		}

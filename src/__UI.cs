@@ -170,24 +170,24 @@ public class 冒险UI : MonoBehaviour
 		// current values from 掉率配置.
 		this.冒险等级 = GamePlay.Instance.冒险等级 + 1;
 		this.等级上限 = this.冒险等级 * 5;
-		int num = this.冒险等级;
+		int 等级 = this.冒险等级;
 		// Example for next level 1: 普通 35, 优质 25, 稀有 15, 超凡 1, 史诗 0.07, 传说 0.042, 神器 0.007 (%). 普通
 		// reaches its cap of 40 at level 3 (41 clamped), 优质 its cap of 30 at level 4, 稀有 its cap
 		// of 20 at level 6.
-		float num2 = 35f + (float)Mathf.Min(num - 1, 2) * 3f;
-		float num3 = 25f + (float)Mathf.Min(num - 1, 3) * 2f;
-		float num4 = 15f + (float)Mathf.Min(num - 1, 5) * 1f;
-		float num5 = 1f + (float)(num - 1) * 0.5f;
-		float num6 = (0.05f + (float)(num - 1) * 0.02f) * 1.4f;
-		float num7 = (0.03f + (float)(num - 1) * 0.005f) * 1.4f;
-		float num8 = (0.005f + (float)(num - 1) * 0.001f) * 1.4f;
-		this.普通 = Mathf.Min(num2, 40f);
-		this.优质 = Mathf.Min(num3, 30f);
-		this.稀有 = Mathf.Min(num4, 20f);
-		this.超凡 = Mathf.Min(num5, 10f);
-		this.史诗 = Mathf.Min(num6, 7f);
-		this.传说 = Mathf.Min(num7, 4.2f);
-		this.神器 = Mathf.Min(num8, 1.4f);
+		float 普通掉率 = 35f + (float)Mathf.Min(等级 - 1, 2) * 3f;
+		float 优质掉率 = 25f + (float)Mathf.Min(等级 - 1, 3) * 2f;
+		float 稀有掉率 = 15f + (float)Mathf.Min(等级 - 1, 5) * 1f;
+		float 超凡掉率 = 1f + (float)(等级 - 1) * 0.5f;
+		float 史诗掉率 = (0.05f + (float)(等级 - 1) * 0.02f) * 1.4f;
+		float 传说掉率 = (0.03f + (float)(等级 - 1) * 0.005f) * 1.4f;
+		float 神器掉率 = (0.005f + (float)(等级 - 1) * 0.001f) * 1.4f;
+		this.普通 = Mathf.Min(普通掉率, 40f);
+		this.优质 = Mathf.Min(优质掉率, 30f);
+		this.稀有 = Mathf.Min(稀有掉率, 20f);
+		this.超凡 = Mathf.Min(超凡掉率, 10f);
+		this.史诗 = Mathf.Min(史诗掉率, 7f);
+		this.传说 = Mathf.Min(传说掉率, 4.2f);
+		this.神器 = Mathf.Min(神器掉率, 1.4f);
 	}
 
 	/// <summary>
@@ -576,19 +576,19 @@ public class 冒险UI : MonoBehaviour
 			{
 				','
 			};
-			foreach (string text in this.敌人名表.Split(separator, StringSplitOptions.None))
+			foreach (string 片段 in this.敌人名表.Split(separator, StringSplitOptions.None))
 			{
-				string text2 = text.Trim();
-				if (!string.IsNullOrEmpty(text2))
+				string 名字 = 片段.Trim();
+				if (!string.IsNullOrEmpty(名字))
 				{
-					list.Add(text2);
+					list.Add(名字);
 				}
 			}
 		}
-		string text3 = LocalizationManager.GetTranslation("通用_神秘BOSS", true, 0, true, false, null, null, true);
-		if (string.IsNullOrEmpty(text3))
+		string 神秘BOSS名 = LocalizationManager.GetTranslation("通用_神秘BOSS", true, 0, true, false, null, null, true);
+		if (string.IsNullOrEmpty(神秘BOSS名))
 		{
-			text3 = "神秘BOSS";
+			神秘BOSS名 = "神秘BOSS";
 		}
 		string[] array = new string[4];
 		if (list.Count > 0)
@@ -599,14 +599,14 @@ public class 冒险UI : MonoBehaviour
 			for (int j = 0; j < 4; j++)
 			{
 				int index = j % list.Count;
-				string text4 = list[index];
+				string 名字 = list[index];
 				if (list.Count < 4 && j >= list.Count)
 				{
-					array[j] = text4 + " " + (j + 1).ToString();
+					array[j] = 名字 + " " + (j + 1).ToString();
 				}
 				else
 				{
-					array[j] = text4;
+					array[j] = 名字;
 				}
 			}
 		}
@@ -615,7 +615,7 @@ public class 冒险UI : MonoBehaviour
 			// No localized names: all four use the mystery BOSS label.
 			for (int k = 0; k < 4; k++)
 			{
-				array[k] = text3;
+				array[k] = 神秘BOSS名;
 			}
 		}
 		this.挑战1_名称 = array[0];
@@ -677,8 +677,8 @@ public class 冒险UI : MonoBehaviour
 		}
 		// Protection lasts 0.8 s from spawn. It is written again after the setup calls below, so
 		// this expiry stands whatever those calls do to the field.
-		float num = Time.time + 0.8f;
-		component2.挑战BOSS出生保护到期时间 = num;
+		float 保护到期时间 = Time.time + 0.8f;
+		component2.挑战BOSS出生保护到期时间 = 保护到期时间;
 		// The object name is only a placeholder; for challenge indexes 1 to 4 it is replaced by
 		// the rolled challenge name below.
 		component.Cname = gameObject.name;
@@ -689,15 +689,14 @@ public class 冒险UI : MonoBehaviour
 		component.变成BOSS();
 		this.挑战BOSS(component, 序号);
 		component.重置战斗行为状态(true);
-		component2.挑战BOSS出生保护到期时间 = num;
-		int num2 = 序号;
-		if (num2 != 1)
+		component2.挑战BOSS出生保护到期时间 = 保护到期时间;
+		if (序号 != 1)
 		{
-			if (num2 != 2)
+			if (序号 != 2)
 			{
-				if (num2 != 3)
+				if (序号 != 3)
 				{
-					if (num2 == 4)
+					if (序号 == 4)
 					{
 						component.Cname = this.挑战4_名称;
 					}
@@ -735,33 +734,33 @@ public class 冒险UI : MonoBehaviour
 		// which adds 1 to its 0-based index.
 		boss.奖励钻石 = GamePlay.Instance.冒险等级 * 50 * 序号;
 		boss.挑战序号 = 序号;
-		int num = Monster.获取冒险挑战有效等级(GamePlay.Instance.冒险等级);
-		long num2;
+		int 有效等级 = Monster.获取冒险挑战有效等级(GamePlay.Instance.冒险等级);
+		long 有效血量;
 		// At effective level 1 the health is fixed: 300 for the first challenge, 500 for the
 		// others.
-		if (num == 1)
+		if (有效等级 == 1)
 		{
-			num2 = ((序号 == 1) ? 300L : 500L);
+			有效血量 = ((序号 == 1) ? 300L : 500L);
 		}
 		else
 		{
-			num2 = Monster.计算冒险挑战最终有效血量(num);
+			有效血量 = Monster.计算冒险挑战最终有效血量(有效等级);
 		}
-		boss.设置扩展有效最大生命(Math.Max(1L, num2), true);
+		boss.设置扩展有效最大生命(Math.Max(1L, 有效血量), true);
 		// Damage bonus scales with effective level and index, e.g. level 5, challenge 4 adds 1200
 		// to max and 400 to min damage.
-		long num3 = 60L * (long)num * (long)Mathf.Max(1, 序号);
-		long num4 = 20L * (long)num * (long)Mathf.Max(1, 序号);
-		long num5 = Math.Max(1L, boss.true_最大物理伤害 + num3);
-		long num6 = Math.Max(1L, boss.true_最小物理伤害 + num4);
-		long num7 = Math.Max(1L, boss.true_最大魔法伤害 + num3);
-		long num8 = Math.Max(1L, boss.true_最小魔法伤害 + num4);
+		long 最大伤害加成 = 60L * (long)有效等级 * (long)Mathf.Max(1, 序号);
+		long 最小伤害加成 = 20L * (long)有效等级 * (long)Mathf.Max(1, 序号);
+		long 最大物理伤害 = Math.Max(1L, boss.true_最大物理伤害 + 最大伤害加成);
+		long 最小物理伤害 = Math.Max(1L, boss.true_最小物理伤害 + 最小伤害加成);
+		long 最大魔法伤害 = Math.Max(1L, boss.true_最大魔法伤害 + 最大伤害加成);
+		long 最小魔法伤害 = Math.Max(1L, boss.true_最小魔法伤害 + 最小伤害加成);
 		// Sums are done in long and clamped to int.MaxValue so a large bonus cannot wrap negative
 		// when stored.
-		boss.true_最大物理伤害 = ((num5 > 2147483647L) ? int.MaxValue : ((int)num5));
-		boss.true_最小物理伤害 = ((num6 > 2147483647L) ? int.MaxValue : ((int)num6));
-		boss.true_最大魔法伤害 = ((num7 > 2147483647L) ? int.MaxValue : ((int)num7));
-		boss.true_最小魔法伤害 = ((num8 > 2147483647L) ? int.MaxValue : ((int)num8));
+		boss.true_最大物理伤害 = ((最大物理伤害 > int.MaxValue) ? int.MaxValue : ((int)最大物理伤害));
+		boss.true_最小物理伤害 = ((最小物理伤害 > int.MaxValue) ? int.MaxValue : ((int)最小物理伤害));
+		boss.true_最大魔法伤害 = ((最大魔法伤害 > int.MaxValue) ? int.MaxValue : ((int)最大魔法伤害));
+		boss.true_最小魔法伤害 = ((最小魔法伤害 > int.MaxValue) ? int.MaxValue : ((int)最小魔法伤害));
 		// Current and max hp are copied from the true values after the effective max was set, so
 		// the BOSS starts at full health.
 		boss.hp = boss.true_hp;
