@@ -451,13 +451,13 @@ public static partial class TalentEffectHelper
             string 技能名2 = 子弹.父技能.技能名;
             // 吸血统一在命中阶段结算
             if (技能名2 == "血刃" || 技能名2 == "死神掌握" || 技能名2 == "血月降临" || 技能名2 == "死神镰刀" || 技能名2 == "灵魂抽取") {
-                int 吸血伤害 = (int)Mathf.Min((float)子弹.伤害倍率, 2147483647f);
+                int 吸血伤害 = (int)Mathf.Min((float)子弹.伤害倍率, int.MaxValue);
                 if (吸血伤害 < 1) 吸血伤害 = 1;
                 应用技能吸血(释放者, 吸血伤害, 技能名2);
             }
 
             if (技能名2 == "魔法吞噬") {
-                int 回蓝伤害 = (int)Mathf.Min((float)子弹.伤害倍率, 2147483647f);
+                int 回蓝伤害 = (int)Mathf.Min((float)子弹.伤害倍率, int.MaxValue);
                 if (回蓝伤害 < 1) 回蓝伤害 = 1;
                 应用技能回蓝(释放者, 回蓝伤害, 技能名2);
             }

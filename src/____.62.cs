@@ -333,7 +333,7 @@ public class 符卡套装 : 套装效果
 					float num3 = 角度 * (MathF.PI / 180f);
 					Vector3 direction = new Vector3(Mathf.Cos(num3), Mathf.Sin(num3), 0f);
 					Vector3 发射位置 = 中心 + direction * 0.12f;
-					float 朝向角 = Mathf.Atan2(direction.y, direction.x) * 57.29578f;
+					float 朝向角 = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
 					Quaternion rotation = Quaternion.Euler(0f, 0f, 朝向角);
 					GameObject gameObject = 子弹对象池辅助.创建子弹(符卡子弹预制体, 发射位置, rotation, 层级.Instance.子弹层);
 					if (!(gameObject == null))
@@ -467,7 +467,7 @@ public class 符卡套装 : 套装效果
 			float sqrMagnitude = vector.sqrMagnitude;
 			if (sqrMagnitude > 0.0001f)
 			{
-				float z = Mathf.Atan2(vector.y, vector.x) * 57.29578f;
+				float z = Mathf.Atan2(vector.y, vector.x) * Mathf.Rad2Deg;
 				子弹.transform.rotation = Quaternion.Euler(0f, 0f, z);
 			}
 			// Speed ramps 0.68 → 1.02 over the first 4.2 s of tracking, then stays at 1.02.

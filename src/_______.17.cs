@@ -146,7 +146,7 @@ public class 炎魔降临_技能 : SkillBase
 		{
 			float z = ((num == 1) ? 0f : (((float)i - (float)(num - 1) * 0.5f) * num2));
 			Vector2 normalized = (Quaternion.Euler(0f, 0f, z) * 火球方向).normalized;
-			float z2 = Mathf.Atan2(normalized.y, normalized.x) * 57.29578f;
+			float z2 = Mathf.Atan2(normalized.y, normalized.x) * Mathf.Rad2Deg;
 			GameObject gameObject = 创建自由子弹(子弹, 发射点);
 			if (gameObject == null)
 			{

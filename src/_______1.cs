@@ -81,7 +81,7 @@ public class 魔法剑阵_技能 : SkillBase
 					if (剑 != null)
 					{
 						Vector3 dir = (Vector2)(目标.transform.position - 剑.transform.position).normalized;
-						float 目标角度 = Mathf.Atan2(dir.y, dir.x) * 57.29578f;
+						float 目标角度 = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
 						剑.transform.DORotate(new Vector3(0f, 0f, 目标角度), 0.2f, RotateMode.Fast);
 					}
 				}
@@ -147,7 +147,7 @@ public class 魔法剑阵_技能 : SkillBase
 			局部目标 = 剑.transform.localPosition + 方向 * 10f;
 		}
 		Sequence seq = DOTween.Sequence();
-		float 目标角度 = Mathf.Atan2(方向.y, 方向.x) * 57.29578f;
+		float 目标角度 = Mathf.Atan2(方向.y, 方向.x) * Mathf.Rad2Deg;
 		seq.Append(剑.transform.DORotate(new Vector3(0f, 0f, 目标角度), 0.1f, RotateMode.Fast));
 		seq.Append(剑.transform.DOLocalMove(局部目标, 剑飞行时间).SetEase(Ease.InCubic));
 		// On arrival the sword runs its landing hit check and destroys itself, or goes back to the
