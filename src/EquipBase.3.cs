@@ -332,27 +332,27 @@ public partial class EquipBase : EquipData
         string text3 = "";
         // The unique-trait tag is fetched once. It is appended after the bracketed name of every
         // trait that 是唯一词条 reports.
-        string text4 = this.获取唯一词条标签();
+        string 唯一词条标签 = this.获取唯一词条标签();
         if (this.词条列表.Count > 0)
         {
             foreach (词条base 词条base in this.词条列表)
             {
                 bool 唯一 = this.是唯一词条(词条base);
                 // Positive traits get a red name and negative ones a grey name.
-                string text5 = "<color=#FF6266>[" + this.本地化(词条base.词条名称) + "]</color>";
+                string 词条名文本 = "<color=#FF6266>[" + this.本地化(词条base.词条名称) + "]</color>";
                 if (!词条base.正面词条)
                 {
-                    text5 = "<color=#a6b6b9>[" + this.本地化(词条base.词条名称) + "]</color>";
+                    词条名文本 = "<color=#a6b6b9>[" + this.本地化(词条base.词条名称) + "]</color>";
                 }
                 if (唯一)
                 {
-                    text5 += text4;
+                    词条名文本 += 唯一词条标签;
                 }
                 // Magic immunity is matched by name before the type switch, so it always gets this
                 // fixed description, whatever its 类型 is.
                 if (词条base.词条名称 == "词条_魔法免疫")
                 {
-                    this.武器词条表 = this.武器词条表 + "\n" + text5 + LocalizationManager.GetTranslation("词条_魔法免疫描述", true, 0, true, false, null, null, true);
+                    this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + LocalizationManager.GetTranslation("词条_魔法免疫描述", true, 0, true, false, null, null, true);
                 }
                 else
                 {
@@ -379,7 +379,7 @@ public partial class EquipBase : EquipData
                             float num = 词条base.属性增伤百分比 * 50f;
                             text7 = num.ToString("F2") + "*" + LocalizationManager.GetTranslation("雇佣_佣兵总数", true, 0, true, false, null, null, true);
                         }
-                        this.武器词条表 = this.武器词条表 + "\n" + text5 + this.生成通用附加伤害描述(词条base, text7);
+                        this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + this.生成通用附加伤害描述(词条base, text7);
                         break;
                     }
                     case 词条base.词条类型.吸血:
@@ -389,7 +389,7 @@ public partial class EquipBase : EquipData
                         string text8 = "<color=#FF6266>" + this.本地化("角色面板_吸血") + "*" + 词条base.吸血衰减率.ToString("F2") + "</color>";
                         float num = 词条base.自定义浮点一 * 100f;
                         string arg = num.ToString("F2");
-                        this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("武器词条_通用吸血", true, 0, true, false, null, null, true), arg, text8);
+                        this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("武器词条_通用吸血", true, 0, true, false, null, null, true), arg, text8);
                         break;
                     }
                     case 词条base.词条类型.特殊效果:
@@ -399,7 +399,7 @@ public partial class EquipBase : EquipData
                         // skipped entirely. A case added there has no effect for such traits.
                         if (this.应优先使用统一词条描述(词条base, text9))
                         {
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + text9 + this.获取职业专属标记(词条base.词条名称);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + text9 + this.获取职业专属标记(词条base.词条名称);
                             break;
                         }
                         string text10 = 词条base.词条名称;
@@ -417,14 +417,14 @@ public partial class EquipBase : EquipData
                             string arg2 = num.ToString("F2") + "%";
                             num = 词条base.自定义浮点一 * 100f;
                             string text6 = this.本地化("角色面板_物理攻击") + "*" + num.ToString("F2") + "%";
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("武器词条_剑魂描述", true, 0, true, false, null, null, true), arg2, text6);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("武器词条_剑魂描述", true, 0, true, false, null, null, true), arg2, text6);
                             break;
                         }
                         case "武器词条_追魂":
                         {
                             num = 词条base.属性增伤百分比 * 100f;
                             string arg5 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("武器词条_追魂描述", true, 0, true, false, null, null, true), arg5);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("武器词条_追魂描述", true, 0, true, false, null, null, true), arg5);
                             break;
                         }
                         case "武器词条_献祭仪式":
@@ -438,7 +438,7 @@ public partial class EquipBase : EquipData
                             string thirdValue = num.ToString("F2");
                             // Both rituals share this path. The key is the trait name plus "描述",
                             // and three fractions, each ×100, fill {0} to {2}.
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true), firstValue, secondValue, thirdValue);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true), firstValue, secondValue, thirdValue);
                             break;
                         }
                         case "词条_兽王虐杀":
@@ -457,74 +457,74 @@ public partial class EquipBase : EquipData
                             // 0.123 gives "12.30%" and "*24". The "+attribute*scale" part is
                             // appended after the formatted template, outside it.
                             string scaleText = ((int)(词条base.属性增伤百分比 * 200f)).ToString();
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("武器词条_通用附加伤害", true, 0, true, false, null, null, true), petName, percentText + "%") + "+" + attributeName + "*" + scaleText;
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("武器词条_通用附加伤害", true, 0, true, false, null, null, true), petName, percentText + "%") + "+" + attributeName + "*" + scaleText;
                             break;
                         }
                         case "词条_溢出":
                             // text3 names the resource: HP when 目标生命 is true, otherwise MP.
                             text3 = (词条base.目标生命 ? this.本地化("通用_生命值") : this.本地化("通用_魔法值"));
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_溢出描述", true, 0, true, false, null, null, true), 词条base.额外获得数量, text3);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_溢出描述", true, 0, true, false, null, null, true), 词条base.额外获得数量, text3);
                             break;
                         case "词条_勒索":
                             // Diamonds are shown only for the diamond enum value; every other
                             // value shows gold.
                             text3 = ((词条base.额外获得 == 词条base.额外获得_资源.钻石) ? this.本地化("通用_钻石") : this.本地化("通用_金币"));
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + this.格式化资源获得描述(true, 词条base.额外获得数量, text3);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + this.格式化资源获得描述(true, 词条base.额外获得数量, text3);
                             break;
                         case "词条_抗生素":
                             text3 = (词条base.目标生命 ? this.本地化("通用_生命值") : this.本地化("通用_魔法值"));
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_抗生素描述", true, 0, true, false, null, null, true), 词条base.额外获得数量, text3);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_抗生素描述", true, 0, true, false, null, null, true), 词条base.额外获得数量, text3);
                             break;
                         case "词条_绩效奖金":
                             text3 = ((词条base.额外获得 == 词条base.额外获得_资源.钻石) ? this.本地化("通用_钻石") : this.本地化("通用_金币"));
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + this.格式化资源获得描述(false, 词条base.额外获得数量, text3);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + this.格式化资源获得描述(false, 词条base.额外获得数量, text3);
                             break;
                         case "词条_骨折":
                             text3 = (词条base.目标生命 ? this.本地化("通用_生命值") : this.本地化("通用_魔法值"));
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_骨折描述", true, 0, true, false, null, null, true), 词条base.额外获得数量, text3);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_骨折描述", true, 0, true, false, null, null, true), 词条base.额外获得数量, text3);
                             break;
                         case "词条_赔偿":
                             text3 = (词条base.目标生命 ? this.本地化("通用_生命值") : this.本地化("通用_魔法值"));
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + this.格式化资源损失描述(true, 词条base.额外获得数量, text3);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + this.格式化资源损失描述(true, 词条base.额外获得数量, text3);
                             break;
                         case "词条_惊吓":
                             text3 = (词条base.目标生命 ? this.本地化("通用_生命值") : this.本地化("通用_魔法值"));
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_惊吓描述", true, 0, true, false, null, null, true), 词条base.额外获得数量, text3);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_惊吓描述", true, 0, true, false, null, null, true), 词条base.额外获得数量, text3);
                             break;
                         case "词条_保护费":
                             text3 = (词条base.目标生命 ? this.本地化("通用_生命值") : this.本地化("通用_魔法值"));
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + this.格式化资源损失描述(false, 词条base.额外获得数量, text3);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + this.格式化资源损失描述(false, 词条base.额外获得数量, text3);
                             break;
                         case "武器词条_左撇子":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("武器词条_左撇子描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("武器词条_左撇子描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "武器词条_武器淬毒":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("武器词条_武器淬毒描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("武器词条_武器淬毒描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_奢侈品":
                             // This value is shown without ×100, like 刺客印记, 火焰剑 and 兔子炸弹 below. 剑神
                             // and 商业保险 also skip the ×100 and show no decimals.
                             text2 = 词条base.属性增伤百分比.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_奢侈品描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_奢侈品描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_嫁祸":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_嫁祸描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_嫁祸描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_龟壳":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_龟壳描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_龟壳描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_皇帝的新装":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_皇帝的新装描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_皇帝的新装描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_稳重":
                         case "词条_无力":
@@ -572,7 +572,7 @@ public partial class EquipBase : EquipData
                             // is the name plus "描述", and the value is ×100 with two decimals.
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_凝固":
                         case "词条_合金圣光":
@@ -586,7 +586,7 @@ public partial class EquipBase : EquipData
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
                             // Same as the previous group, with the class-exclusive marker added.
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true), text2) + this.获取职业专属标记(text10);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true), text2) + this.获取职业专属标记(text10);
                             break;
                         case "词条_堕落圣杯":
                         {
@@ -595,7 +595,7 @@ public partial class EquipBase : EquipData
                             // The percent sign goes inside the dark-mastery text here, so the
                             // template gets one preformatted argument.
                             string darkText = LocalizationManager.GetTranslation("角色面板_黑暗掌握", true, 0, true, false, null, null, true) + "*" + text2 + "%";
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_堕落圣杯描述", true, 0, true, false, null, null, true), darkText) + this.获取职业专属标记("词条_堕落圣杯");
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_堕落圣杯描述", true, 0, true, false, null, null, true), darkText) + this.获取职业专属标记("词条_堕落圣杯");
                             break;
                         }
                         case "词条_冰球":
@@ -603,17 +603,17 @@ public partial class EquipBase : EquipData
                             text2 = num.ToString("F2");
                             // Here the "%" is appended to the argument itself, not left to the
                             // template.
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_冰球描述", true, 0, true, false, null, null, true), text2 + "%") + this.获取职业专属标记("词条_冰球");
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_冰球描述", true, 0, true, false, null, null, true), text2 + "%") + this.获取职业专属标记("词条_冰球");
                             break;
                         case "词条_智能圣杯":
                         case "词条_克莱因杯":
                         case "词条_万剑归宗":
                             // These templates are used without string.Format, so any braces in
                             // them are shown literally.
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true) + this.获取职业专属标记(text10);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true) + this.获取职业专属标记(text10);
                             break;
                         case "词条_色诱之术":
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + LocalizationManager.GetTranslation("词条_色诱之术描述", true, 0, true, false, null, null, true);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + LocalizationManager.GetTranslation("词条_色诱之术描述", true, 0, true, false, null, null, true);
                             break;
                         case "词条_狂暴打击":
                         case "词条_余震":
@@ -623,7 +623,7 @@ public partial class EquipBase : EquipData
                             num = 词条base.自定义浮点一 * 100f;
                             // The second value is ×100 with no decimals, so 0.3 shows as "30". The
                             // next group uses two decimals and the lethal-strike case uses one.
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true), text2, num.ToString("F0"));
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true), text2, num.ToString("F0"));
                             break;
                         case "词条_技能增幅":
                         case "词条_守护之力":
@@ -636,7 +636,7 @@ public partial class EquipBase : EquipData
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
                             num = 词条base.自定义浮点一 * 100f;
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true), text2, num.ToString("F2"));
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true), text2, num.ToString("F2"));
                             break;
                         case "词条_穿甲弹":
                         case "词条_圣盾守护":
@@ -644,13 +644,13 @@ public partial class EquipBase : EquipData
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
                             num = 词条base.自定义浮点一 * 100f;
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true), text2, num.ToString("F2")) + this.获取职业专属标记(text10);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation(text10 + "描述", true, 0, true, false, null, null, true), text2, num.ToString("F2")) + this.获取职业专属标记(text10);
                             break;
                         case "词条_致命一击":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
                             num = 词条base.自定义浮点一 * 100f;
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_致命一击描述", true, 0, true, false, null, null, true), text2, num.ToString("F1"));
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_致命一击描述", true, 0, true, false, null, null, true), text2, num.ToString("F1"));
                             break;
                         case "词条_赌徒之心":
                         {
@@ -658,7 +658,7 @@ public partial class EquipBase : EquipData
                             string chanceText = num.ToString("F0");
                             num = 词条base.自定义浮点一 * 100f;
                             string rateText = num.ToString("F0");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_赌徒之心描述", true, 0, true, false, null, null, true), chanceText, rateText);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_赌徒之心描述", true, 0, true, false, null, null, true), chanceText, rateText);
                             break;
                         }
                         case "词条_影分身之术":
@@ -666,7 +666,7 @@ public partial class EquipBase : EquipData
                             text2 = num.ToString("F2");
                             // The second argument is 自定义浮点一 as stored, without ×100, rounded to a
                             // whole number.
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_影分身之术描述", true, 0, true, false, null, null, true), text2, 词条base.自定义浮点一.ToString("F0")) + this.获取职业专属标记("词条_影分身之术");
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_影分身之术描述", true, 0, true, false, null, null, true), text2, 词条base.自定义浮点一.ToString("F0")) + this.获取职业专属标记("词条_影分身之术");
                             break;
                         case "词条_灵魂裂变":
                             num = 词条base.属性增伤百分比 * 100f;
@@ -674,7 +674,7 @@ public partial class EquipBase : EquipData
                             num = 词条base.自定义浮点一 * 100f;
                             // This case and 神圣裁决 read their template through 获取描述文本 rather than
                             // from LocalizationManager directly.
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(this.获取描述文本("词条_灵魂裂变描述"), text2, num.ToString("F0")) + this.获取职业专属标记("词条_灵魂裂变");
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(this.获取描述文本("词条_灵魂裂变描述"), text2, num.ToString("F0")) + this.获取职业专属标记("词条_灵魂裂变");
                             break;
                         case "词条_自然共鸣箭":
                             num = 词条base.属性增伤百分比 * 100f;
@@ -682,36 +682,36 @@ public partial class EquipBase : EquipData
                             // The count is at least 1 and is not scaled: 0 shows as "1.0" and 2.5
                             // as "2.5".
                             num = Mathf.Max(1f, 词条base.自定义浮点一);
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_自然共鸣箭描述", true, 0, true, false, null, null, true), text2, num.ToString("F1")) + this.获取职业专属标记("词条_自然共鸣箭");
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_自然共鸣箭描述", true, 0, true, false, null, null, true), text2, num.ToString("F1")) + this.获取职业专属标记("词条_自然共鸣箭");
                             break;
                         case "词条_烈焰风暴":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
                             // 自定义浮点一 is shown as stored, with one decimal.
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_烈焰风暴描述", true, 0, true, false, null, null, true), text2, 词条base.自定义浮点一.ToString("F1")) + this.获取职业专属标记("词条_烈焰风暴");
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_烈焰风暴描述", true, 0, true, false, null, null, true), text2, 词条base.自定义浮点一.ToString("F1")) + this.获取职业专属标记("词条_烈焰风暴");
                             break;
                         case "词条_神圣裁决":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(this.获取描述文本("词条_神圣裁决描述"), text2) + this.获取职业专属标记("词条_神圣裁决");
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(this.获取描述文本("词条_神圣裁决描述"), text2) + this.获取职业专属标记("词条_神圣裁决");
                             break;
                         case "词条_命运之刃":
                         case "词条_急救本能":
                         case "词条_灵魂虹吸":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(this.获取描述文本(text10 + "描述"), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(this.获取描述文本(text10 + "描述"), text2);
                             break;
                         case "词条_金币磁铁":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
                             // {0} is the percentage, {1} the gold label and {2} the 额外获得数量.
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_金币磁铁描述", true, 0, true, false, null, null, true), text2, this.本地化("通用_金币"), 词条base.额外获得数量.ToString());
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_金币磁铁描述", true, 0, true, false, null, null, true), text2, this.本地化("通用_金币"), 词条base.额外获得数量.ToString());
                             break;
                         case "词条_幸运星":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + this.获取幸运星实际描述(text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + this.获取幸运星实际描述(text2);
                             break;
                         case "词条_金牌":
                         case "词条_银牌":
@@ -721,14 +721,14 @@ public partial class EquipBase : EquipData
                             // comes from 属性关键词 when it is set, otherwise from a generic label;
                             // 自定义浮点一 is shown as stored.
                             string effectName = (!string.IsNullOrEmpty(词条base.属性关键词)) ? LocalizationManager.GetTranslation(词条base.属性关键词, true, 0, true, false, null, null, true) : LocalizationManager.GetTranslation("通用_词条效果", true, 0, true, false, null, null, true);
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_金牌描述", true, 0, true, false, null, null, true), effectName, 词条base.自定义浮点一.ToString("F2"));
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_金牌描述", true, 0, true, false, null, null, true), effectName, 词条base.自定义浮点一.ToString("F2"));
                             break;
                         }
                         case "词条_增加负面":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
                             // The key here is the bare trait name, without the "描述" suffix.
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_增加负面", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_增加负面", true, 0, true, false, null, null, true), text2);
                             break;
                         case "副手_冰霜法球":
                         case "副手_猎人陷阱包":
@@ -751,7 +751,7 @@ public partial class EquipBase : EquipData
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
                             // Off-hand and accessory traits use the "特效" suffix instead of "描述".
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation(text10 + "特效", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation(text10 + "特效", true, 0, true, false, null, null, true), text2);
                             break;
                         case "副手_精灵箭袋":
                         case "副手_圣光圣经":
@@ -767,16 +767,16 @@ public partial class EquipBase : EquipData
                         case "饰品_凤凰羽毛":
                         case "饰品_命运骰子":
                         case "饰品_不屈意志项链":
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + LocalizationManager.GetTranslation(text10 + "特效", true, 0, true, false, null, null, true);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + LocalizationManager.GetTranslation(text10 + "特效", true, 0, true, false, null, null, true);
                             break;
                         case "副手_灵魂灯笼":
                             text2 = this.获取灵魂灯笼显示值(词条base).ToString();
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("副手_灵魂灯笼特效", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("副手_灵魂灯笼特效", true, 0, true, false, null, null, true), text2);
                             break;
                         case "饰品_血月徽章":
                             // The stored value is shown unscaled, with two decimals.
                             text2 = 词条base.自定义浮点一.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("饰品_血月徽章特效", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("饰品_血月徽章特效", true, 0, true, false, null, null, true), text2);
                             break;
                         case "饰品_雷霆手环":
                             num = 词条base.属性增伤百分比 * 100f;
@@ -786,11 +786,11 @@ public partial class EquipBase : EquipData
                             {
                                 text2 = "12.00";
                             }
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("饰品_雷霆手环特效", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("饰品_雷霆手环特效", true, 0, true, false, null, null, true), text2);
                             break;
                         case "饰品_刺客印记":
                             text2 = 词条base.属性增伤百分比.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("饰品_刺客印记特效", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("饰品_刺客印记特效", true, 0, true, false, null, null, true), text2);
                             break;
                         case "饰品_寒冰护盾戒指":
                         {
@@ -804,19 +804,19 @@ public partial class EquipBase : EquipData
                             }
                             num = shieldRate * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("饰品_寒冰护盾戒指特效", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("饰品_寒冰护盾戒指特效", true, 0, true, false, null, null, true), text2);
                             break;
                         }
                         case "饰品_永恒之戒":
                         case "饰品_贤者之石":
                             text2 = this.获取离散整数词条显示值(词条base.自定义浮点一, 1).ToString();
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation(text10 + "特效", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation(text10 + "特效", true, 0, true, false, null, null, true), text2);
                             break;
                         case "饰品_狂怒之戒":
                             num = 词条base.属性增伤百分比 * 100f;
                             // The rate is ×100 and rounded to a whole number.
                             text2 = num.ToString("F0");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("饰品_狂怒之戒特效", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("饰品_狂怒之戒特效", true, 0, true, false, null, null, true), text2);
                             break;
                         case "武器词条_奎托斯之魂":
                         case "武器词条_梅林之魂":
@@ -832,63 +832,63 @@ public partial class EquipBase : EquipData
                             // These pass the stored value unscaled with two decimals, as the 属性增伤
                             // type does outside movement speed.
                             text2 = 词条base.属性增伤百分比.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + this.生成通用附加伤害描述(词条base, text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + this.生成通用附加伤害描述(词条base, text2);
                             break;
                         case "词条_替罪":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_替罪描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_替罪描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_诈死":
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + LocalizationManager.GetTranslation("词条_诈死描述", true, 0, true, false, null, null, true);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + LocalizationManager.GetTranslation("词条_诈死描述", true, 0, true, false, null, null, true);
                             break;
                         case "词条_奉献":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_奉献描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_奉献描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_强力嘲讽":
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + LocalizationManager.GetTranslation("词条_强力嘲讽描述", true, 0, true, false, null, null, true);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + LocalizationManager.GetTranslation("词条_强力嘲讽描述", true, 0, true, false, null, null, true);
                             break;
                         case "词条_剑神":
                             text2 = 词条base.属性增伤百分比.ToString("F0");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_剑神描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_剑神描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_火焰剑":
                             text2 = 词条base.属性增伤百分比.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_火焰剑描述", true, 0, true, false, null, null, true), text2) + this.获取职业专属标记("词条_火焰剑");
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_火焰剑描述", true, 0, true, false, null, null, true), text2) + this.获取职业专属标记("词条_火焰剑");
                             break;
                         case "词条_兔子炸弹":
                             text2 = 词条base.属性增伤百分比.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_兔子炸弹描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_兔子炸弹描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_披萨":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_披萨描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_披萨描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_商业保险":
                             text2 = 词条base.属性增伤百分比.ToString("F0");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_商业保险描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_商业保险描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_伪人":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_伪人描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_伪人描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_复活吧我的爱人":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_复活吧我的爱人描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_复活吧我的爱人描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_抢经验":
                             num = 词条base.属性增伤百分比 * 100f;
                             text2 = num.ToString("F2");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_抢经验描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_抢经验描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_振金盾":
                             text2 = 词条base.自定义浮点一.ToString("F0");
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("词条_振金盾描述", true, 0, true, false, null, null, true), text2);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("词条_振金盾描述", true, 0, true, false, null, null, true), text2);
                             break;
                         case "词条_挖矿":
                         {
@@ -902,7 +902,7 @@ public partial class EquipBase : EquipData
                                 num3 = 22.5f;
                                 词条base.自定义浮点一 = num3;
                             }
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + this.套用占位词条描述("词条_挖矿描述", "每隔{1}秒获得1本低级经验书，但是造成的伤害降低50%", num3.ToString("0.##"));
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + this.套用占位词条描述("词条_挖矿描述", "每隔{1}秒获得1本低级经验书，但是造成的伤害降低50%", num3.ToString("0.##"));
                             break;
                         }
                         case "词条_触手":
@@ -916,7 +916,7 @@ public partial class EquipBase : EquipData
                                 num3 = 0.2f;
                                 词条base.自定义浮点一 = num3;
                             }
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + this.套用占位词条描述("词条_触手描述", "触手和眼球造成的伤害+{1}%", (num3 * 100f).ToString("0.##"));
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + this.套用占位词条描述("词条_触手描述", "触手和眼球造成的伤害+{1}%", (num3 * 100f).ToString("0.##"));
                             break;
                         }
                         }
@@ -929,11 +929,11 @@ public partial class EquipBase : EquipData
                         string text11 = this.生成统一词条描述(词条base);
                         if (this.应优先使用统一词条描述(词条base, text11))
                         {
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + text11;
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + text11;
                         }
                         else
                         {
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + this.生成额外获得词条描述(词条base);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + this.生成额外获得词条描述(词条base);
                         }
                         break;
                     }
@@ -942,7 +942,7 @@ public partial class EquipBase : EquipData
                         string text11 = this.生成统一词条描述(词条base);
                         if (this.应优先使用统一词条描述(词条base, text11))
                         {
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + text11;
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + text11;
                             break;
                         }
                         string text12 = 词条base.属性关键词;
@@ -999,12 +999,12 @@ public partial class EquipBase : EquipData
                         {
                             try
                             {
-                                this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(value, text14);
+                                this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(value, text14);
                                 break;
                             }
                             catch
                             {
-                                this.武器词条表 = this.武器词条表 + "\n" + text5 + value;
+                                this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + value;
                                 break;
                             }
                         }
@@ -1014,12 +1014,12 @@ public partial class EquipBase : EquipData
                         string translation = LocalizationManager.GetTranslation("武器词条_buff强化描述", true, 0, true, false, null, null, true);
                         if (!string.IsNullOrEmpty(translation) && translation != "武器词条_buff强化描述" && !string.IsNullOrEmpty(text13))
                         {
-                            this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(translation, text13, text14);
+                            this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(translation, text13, text14);
                             break;
                         }
                         // This is the last fallback. {0} gets the coloured buff name, which may be
                         // empty, and {1} gets the percentage.
-                        this.武器词条表 = this.武器词条表 + "\n" + text5 + string.Format(LocalizationManager.GetTranslation("武器词条_通用附加伤害", true, 0, true, false, null, null, true), text13, text14);
+                        this.武器词条表 = this.武器词条表 + "\n" + 词条名文本 + string.Format(LocalizationManager.GetTranslation("武器词条_通用附加伤害", true, 0, true, false, null, null, true), text13, text14);
                         break;
                     }
                     }
@@ -1029,14 +1029,14 @@ public partial class EquipBase : EquipData
         // The drop-source note is added only when a source text exists and the template is
         // translated and contains {0}. string.Format would not fail on a template without {0}; the
         // source would just be missing.
-        string text15 = 掉落信息服务.获取装备掉落出处文本(this, null, null);
-        if (!string.IsNullOrWhiteSpace(text15))
+        string 掉落出处 = 掉落信息服务.获取装备掉落出处文本(this, null, null);
+        if (!string.IsNullOrWhiteSpace(掉落出处))
         {
             string translation2 = LocalizationManager.GetTranslation("图鉴_产出副本", true, 0, true, false, null, null, true);
             if (!string.IsNullOrEmpty(translation2) && translation2 != "图鉴_产出副本" && translation2.Contains("{0}"))
             {
                 // The note goes into the main text after a blank line, in grey.
-                text = text + "\n\n<color=#969696>" + string.Format(translation2, text15) + "</color>";
+                text = text + "\n\n<color=#969696>" + string.Format(translation2, 掉落出处) + "</color>";
             }
         }
         // 完整描述 holds only the stat lines and the drop note. Gem and trait text stay in 宝石描述表 and
