@@ -608,7 +608,7 @@ public abstract class 传奇BOSS基类 : Monster
 
         // This goes through the uncounted heal, so regeneration does not use up 最大回血次数. Phase 1
         // heals 1.2× the ratio.
-        long 持续回复量 = 回复传奇BOSS生命_无次数限制(极境持续回血比例 * (当前阶段 == 1 ? 1.2f : 当前阶段 == 2 ? 玩家实际移速上限倍率 : 1f), false);
+        long 持续回复量 = 回复传奇BOSS生命_无次数限制(极境持续回血比例 * (当前阶段 == 1 ? 1.2f : 当前阶段 == 2 ? 1.5f : 1f), false);
         if (持续回复量 > 0L)
         {
             播放极境再生演出(持续回复量, 当前阶段);
@@ -1883,9 +1883,9 @@ public abstract class 传奇BOSS基类 : Monster
         // A stored time ahead of Time.time is reset, so a later gate check cannot block every
         // shake that follows.
         if (_上次摄像机震动时间 > Time.time) _上次摄像机震动时间 = -10f;
-        // The minimum gap between shakes is read from 玩家实际移速上限倍率 and is shared by every legendary
+        // The minimum gap between shakes is 1.5 s and is shared by every legendary
         // boss, because these fields are static.
-        if (Time.time - _上次摄像机震动时间 < 玩家实际移速上限倍率) return;
+        if (Time.time - _上次摄像机震动时间 < 1.5f) return;
         _上次摄像机震动时间 = Time.time;
         Transform t = 摄像机.transform;
         // 先清除残留 Tween

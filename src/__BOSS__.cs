@@ -151,14 +151,14 @@ public class 传奇BOSS_龙 : 传奇BOSS基类
                     播放传奇蓄力签名(new Color(1f, 0.62f, 0.22f, 1f), 0.5f, 0.2f, 1.25f);
                     设置朝向();
                     GetComponent<Animator>()?.SetTrigger("攻击");
-                    安全摄像机震动(玩家实际移速上限倍率, 0.3f * 缩放值, 20);
-                    transform.DOShakeRotation(玩家实际移速上限倍率, 15f, 15, 90f, true);
-                    transform.DOPunchScale(Vector3.one * 0.5f, 玩家实际移速上限倍率, 8, 1f);
+                    安全摄像机震动(1.5f, 0.3f * 缩放值, 20);
+                    transform.DOShakeRotation(1.5f, 15f, 15, 90f, true);
+                    transform.DOPunchScale(Vector3.one * 0.5f, 1.5f, 8, 1f);
                 });
         
         // The interval uses the same length as the shake and punch above, so those finish before
         // the drop starts.
-        sequence.AppendInterval(玩家实际移速上限倍率)
+        sequence.AppendInterval(1.5f)
                 .AppendCallback(() => {
                     // 玩家位置 was captured when the attack began, so the boss lands where the player
                     // stood then, not where the player is now.
@@ -229,8 +229,8 @@ public class 传奇BOSS_龙 : 传奇BOSS基类
         sequence.AppendInterval(0.5f)
                 .AppendCallback(() => {
                     // The return target is also based on the player position captured at the
-                    // start, offset to the right by 玩家实际移速上限倍率 × scale.
-                    Vector3 returnPosition = 限制位置范围(玩家位置 + Vector3.right * 玩家实际移速上限倍率 * 缩放值);
+                    // start, offset to the right by 1.5 × scale.
+                    Vector3 returnPosition = 限制位置范围(玩家位置 + Vector3.right * 1.5f * 缩放值);
                     transform.DOLocalMove(returnPosition, 0.8f).SetEase(Ease.InQuart);
                 });
         

@@ -200,7 +200,7 @@ public class 传奇BOSS_小丑 : 传奇BOSS基类
         // hops in place.
         float 跳跃距离 = Mathf.Min(2.0f * 缩放, Vector3.Distance(当前位置, 目标位置) * 0.6f);
         Vector3 落点 = 限制位置范围(当前位置 + 方向 * 跳跃距离);
-        float 跳跃高度 = 玩家实际移速上限倍率 * 缩放;
+        float 跳跃高度 = 1.5f * 缩放;
         Vector3 顶点 = new Vector3((当前位置.x + 落点.x) * 0.5f, Mathf.Max(当前位置.y, 落点.y) + 跳跃高度, 0f);
 
         // 只冻结刚体速度防止横向漂移，Y 方向保持物理（让敌人能落地）
@@ -243,7 +243,7 @@ public class 传奇BOSS_小丑 : 传奇BOSS基类
     {
         base.极境替身回血后处理();
         _狂暴状态 = true;
-        下次特殊行为时间 = 玩家实际移速上限倍率;
+        下次特殊行为时间 = 1.5f;
     }
 
     public override void 开始死亡()
@@ -257,7 +257,7 @@ public class 传奇BOSS_小丑 : 传奇BOSS基类
             // The floor of 1 stops a very small max HP from reviving at 0 and dying on the spot.
             true_hp = System.Math.Max(1L, character.安全四舍五入到Long(true_maxHP * 0.20));
             _狂暴状态 = true;
-            下次特殊行为时间 = 玩家实际移速上限倍率;
+            下次特殊行为时间 = 1.5f;
             transform.DOPunchScale(Vector3.one * 0.5f, 0.5f, 8, 1f);
             return;
         }
@@ -969,7 +969,7 @@ public class 传奇BOSS_小丑 : 传奇BOSS基类
             flashRenderer.sortingOrder = 12;
             flashGo.transform.localScale = Vector3.one * 0.15f;
             DOTween.Sequence()
-                .Append(flashGo.transform.DOScale(Vector3.one * 玩家实际移速上限倍率, 0.18f).SetEase(Ease.OutQuad))
+                .Append(flashGo.transform.DOScale(Vector3.one * 1.5f, 0.18f).SetEase(Ease.OutQuad))
                 .Join(flashRenderer.DOFade(0f, 0.35f))
                 .SetLink(flashGo)
                 .OnComplete(() => Destroy(flashGo));
@@ -987,7 +987,7 @@ public class 传奇BOSS_小丑 : 传奇BOSS基类
         main.duration = 0.05f;
         main.loop = false;
         main.playOnAwake = false;
-        main.startLifetime = new ParticleSystem.MinMaxCurve(0.8f, 玩家实际移速上限倍率);
+        main.startLifetime = new ParticleSystem.MinMaxCurve(0.8f, 1.5f);
         main.startSpeed = new ParticleSystem.MinMaxCurve(0.7f, 1.8f);
         main.startSize = new ParticleSystem.MinMaxCurve(0.02f, 0.045f);
 

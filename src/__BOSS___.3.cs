@@ -678,7 +678,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
         绑定技能序列(seq);
         for (int i = 0; i < 弹幕数量; i++)
         {
-            Vector3 局部位置 = new Vector3(UnityEngine.Random.Range(-5f, 5f) * 缩放值, UnityEngine.Random.Range(-2.5f, 玩家实际移速上限倍率) * 缩放值, 0f);
+            Vector3 局部位置 = new Vector3(UnityEngine.Random.Range(-5f, 5f) * 缩放值, UnityEngine.Random.Range(-2.5f, 1.5f) * 缩放值, 0f);
             Vector3 目标位置 = 限制位置范围(局部位置);
 
             // 1. 在目标位置生成预警圈
@@ -694,17 +694,17 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
             });
 
             // 2. 预警后造成伤害
-            seq.InsertCallback(玩家实际移速上限倍率 + i * 0.1f, () =>
+            seq.InsertCallback(1.5f + i * 0.1f, () =>
             {
                 播放攻击表现(false);
                 对范围内玩家造成伤害(捕获位置, 1.3f * 缩放值, 单次伤害);
-                对范围内玩家附加封印(捕获位置, 玩家实际移速上限倍率 * 缩放值, 1, 8f);
+                对范围内玩家附加封印(捕获位置, 1.5f * 缩放值, 1, 8f);
                 // 播放实际伤害时的爆炸/消散特效
                 播放特效(符卡特效预制体, 捕获位置);
             });
         }
 
-        float 总时长 = 玩家实际移速上限倍率 + 弹幕数量 * 0.1f + 0.5f;
+        float 总时长 = 1.5f + 弹幕数量 * 0.1f + 0.5f;
         seq.AppendInterval(Mathf.Max(0f, 总时长 - seq.Duration(false)));
         seq.OnComplete(() => 技能结束恢复());
     }
@@ -728,7 +728,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
         seq.AppendCallback(() =>
         {
             播放特效(符卡特效预制体, 目标位置);
-            安全摄像机震动(玩家实际移速上限倍率, 0.1f * 缩放值, 8);
+            安全摄像机震动(1.5f, 0.1f * 缩放值, 8);
 
             // 灵符追踪锁定效果
             播放博丽结界演出(目标位置, 1.2f, true);
@@ -796,8 +796,8 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
                 播放攻击表现(true);
                 安全摄像机震动(0.2f, 0.2f * 缩放值, 15);
                 
-                对范围内玩家造成伤害并击飞(捕获位置, 玩家实际移速上限倍率 * 缩放值, 单次伤害);
-                对范围内玩家附加封印(捕获位置, 玩家实际移速上限倍率 * 缩放值, 1, 8f);
+                对范围内玩家造成伤害并击飞(捕获位置, 1.5f * 缩放值, 单次伤害);
+                对范围内玩家附加封印(捕获位置, 1.5f * 缩放值, 1, 8f);
                 
                 // 星弹爆炸特效
                 播放特效(灵力特效预制体, 捕获位置);
@@ -890,7 +890,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
             }
         });
         
-        seq.AppendInterval(玩家实际移速上限倍率);
+        seq.AppendInterval(1.5f);
         
         // 第一段弹幕
         seq.AppendCallback(() =>
@@ -933,7 +933,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
         });
         绑定技能序列(seq);
         
-        seq.AppendInterval(玩家实际移速上限倍率);
+        seq.AppendInterval(1.5f);
         seq.OnComplete(() => 技能结束恢复());
     }
     
@@ -1151,7 +1151,7 @@ public class 传奇BOSS_巫女 : 传奇BOSS基类
             Vector3 击飞方向 = (child.localPosition - 中心).normalized;
             // Coincident positions normalize to zero, which this catches.
             if (击飞方向.magnitude < 0.1f) 击飞方向 = Vector3.up; // 如果重合，默认向上
-            Vector3 击飞位置 = 限制位置范围(child.localPosition + 击飞方向 * 2f * scale + Vector3.up * 玩家实际移速上限倍率 * scale);
+            Vector3 击飞位置 = 限制位置范围(child.localPosition + 击飞方向 * 2f * scale + Vector3.up * 1.5f * scale);
             Sequence flySeq = DOTween.Sequence();
             flySeq.Append(child.DOLocalMove(击飞位置, 0.3f).SetEase(Ease.OutQuart));
             // The drop goes to a fixed local y of −4.27, which does not scale.

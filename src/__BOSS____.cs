@@ -245,12 +245,12 @@ public class 传奇BOSS_毒蛛王 : 传奇BOSS基类
         Sequence 孵化 = DOTween.Sequence();
         孵化.AppendCallback(() =>
         {
-            transform.DOPunchScale(Vector3.one * 0.4f, 玩家实际移速上限倍率, 8, 1f);
-            transform.DOShakeRotation(玩家实际移速上限倍率, 12f, 12, 90, true);
-            安全摄像机震动(玩家实际移速上限倍率, 0.12f * 缩放值, 8);
+            transform.DOPunchScale(Vector3.one * 0.4f, 1.5f, 8, 1f);
+            transform.DOShakeRotation(1.5f, 12f, 12, 90, true);
+            安全摄像机震动(1.5f, 0.12f * 缩放值, 8);
             播放特效(蛛网特效预制体, transform.localPosition);
         });
-        孵化.AppendInterval(玩家实际移速上限倍率);
+        孵化.AppendInterval(1.5f);
 
         孵化.AppendCallback(() =>
         {
@@ -263,9 +263,9 @@ public class 传奇BOSS_毒蛛王 : 传奇BOSS基类
             {
                 Vector3 随机位置 = 限制位置范围(new Vector3(
                     Random.Range(-5f, 5f) * 缩放值,
-                    Random.Range(-2.5f, 玩家实际移速上限倍率) * 缩放值,
+                    Random.Range(-2.5f, 1.5f) * 缩放值,
                     0f));
-                对范围内玩家造成伤害(随机位置, 玩家实际移速上限倍率 * 缩放值, 单次伤害);
+                对范围内玩家造成伤害(随机位置, 1.5f * 缩放值, 单次伤害);
                 播放特效(孵化特效预制体, 随机位置);
             }
             对所有玩家施加中毒状态(_强化模式 ? 0.10f : 0.08f, _强化模式 ? 12f : 8f);
@@ -314,12 +314,12 @@ public class 传奇BOSS_毒蛛王 : 传奇BOSS基类
         蛛母之怒.Append(transform.DOLocalMove(升空位置, 0.6f).SetEase(Ease.OutQuart));
         蛛母之怒.AppendCallback(() =>
         {
-            transform.DOPunchScale(Vector3.one * 0.5f, 玩家实际移速上限倍率, 8, 1f);
-            transform.DOShakeRotation(玩家实际移速上限倍率, 20f, 20, 90, true);
-            安全摄像机震动(玩家实际移速上限倍率, 0.2f * 缩放值, 15);
+            transform.DOPunchScale(Vector3.one * 0.5f, 1.5f, 8, 1f);
+            transform.DOShakeRotation(1.5f, 20f, 20, 90, true);
+            安全摄像机震动(1.5f, 0.2f * 缩放值, 15);
             播放特效(蛛网特效预制体, transform.localPosition);
         });
-        蛛母之怒.AppendInterval(玩家实际移速上限倍率);
+        蛛母之怒.AppendInterval(1.5f);
 
         蛛母之怒.AppendCallback(() =>
         {

@@ -415,7 +415,7 @@ public class 传奇BOSS_深红女爵 : 传奇BOSS基类
             // 蝙蝠盘旋特效
             for (int i = 0; i < 4; i++)
             {
-                float 偏移 = (i - 玩家实际移速上限倍率) * 0.6f * 缩放值;
+                float 偏移 = (i - 1.5f) * 0.6f * 缩放值;
                 播放盘旋特效(
                     蝙蝠特效预制体,
                     transform.localPosition + new Vector3(偏移, 0.25f * 缩放值, 0f),
@@ -490,7 +490,7 @@ public class 传奇BOSS_深红女爵 : 传奇BOSS基类
             .AppendCallback(() =>
             {
                 Vector3 右侧位置 = 限制位置范围(
-                    起始位置 + Vector3.right * 玩家实际移速上限倍率 * 缩放值
+                    起始位置 + Vector3.right * 1.5f * 缩放值
                 );
                 transform.DOLocalMove(右侧位置, 0.6f).SetEase(Ease.InQuart);
             })

@@ -562,7 +562,7 @@ public class 传奇BOSS_虚空之主 : 传奇BOSS基类
                 {
                     // Each player is pulled 60% of the way toward the centre, not all the way.
                     Vector3 pullTarget = Vector3.Lerp(child.localPosition, _中心, 0.6f);
-                    child.DOLocalMove(pullTarget, 玩家实际移速上限倍率).SetEase(Ease.InQuad);
+                    child.DOLocalMove(pullTarget, 1.5f).SetEase(Ease.InQuad);
                 }
             }
         });

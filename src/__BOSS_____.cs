@@ -342,7 +342,7 @@ public class 传奇BOSS_恐怖小鹿 : 传奇BOSS基类
         {
             Vector3 藤蔓位置 = 限制位置范围(new Vector3(
                 UnityEngine.Random.Range(-4.5f, 4.5f) * 缩放值,
-                UnityEngine.Random.Range(-2.5f, 玩家实际移速上限倍率) * 缩放值,
+                UnityEngine.Random.Range(-2.5f, 1.5f) * 缩放值,
                 0f
             ));
             Vector3 捕获位置 = 藤蔓位置;
@@ -497,11 +497,11 @@ public class 传奇BOSS_恐怖小鹿 : 传奇BOSS基类
         DOTween.Sequence()
             .AppendCallback(() =>
             {
-                transform.DOPunchScale(new Vector3(-0.2f, 0.4f, 0f), 玩家实际移速上限倍率, 5, 0.6f);
-                安全摄像机震动(玩家实际移速上限倍率, 0.12f * 缩放值, 8);
+                transform.DOPunchScale(new Vector3(-0.2f, 0.4f, 0f), 1.5f, 5, 0.6f);
+                安全摄像机震动(1.5f, 0.12f * 缩放值, 8);
                 播放特效(藤蔓特效预制体, transform.localPosition);
             })
-            .AppendInterval(是极境模式 ? 0.9f : 玩家实际移速上限倍率)
+            .AppendInterval(是极境模式 ? 0.9f : 1.5f)
             .AppendCallback(() =>
             {
                 播放攻击表现(true);
@@ -579,7 +579,7 @@ public class 传奇BOSS_恐怖小鹿 : 传奇BOSS基类
             {
                 // Returns beside the player's starting position, keeping the current height, then
                 // grounds again when the move ends.
-                Vector3 目标位 = 玩家位置 + Vector3.right * 玩家实际移速上限倍率 * 缩放值;
+                Vector3 目标位 = 玩家位置 + Vector3.right * 1.5f * 缩放值;
                 Vector3 归位点 = 限制位置范围(目标位);
                 transform.DOLocalMove(new Vector3(归位点.x, transform.localPosition.y, 归位点.z), 0.6f)
                     .SetEase(Ease.InQuart)

@@ -113,7 +113,7 @@ public class 古神BOSS_犹格索托斯 : 古神BOSS基类
             AffixVFXHelper.播放闪光核心特效(transform.localPosition, new Color(0.3f, 0.85f, 1f), 0.18f, 0.45f);
             var sr = GetComponent<SpriteRenderer>();
             if (sr != null) sr.DOFade(0.08f, 0.12f).SetLink(gameObject);
-            transform.DOScale(new Vector3(玩家实际移速上限倍率, 0.3f, 1f), 0.15f).SetEase(Ease.OutQuad).SetLink(gameObject);
+            transform.DOScale(new Vector3(1.5f, 0.3f, 1f), 0.15f).SetEase(Ease.OutQuad).SetLink(gameObject);
         });
         seq.AppendInterval(0.25f);
 
@@ -172,8 +172,8 @@ public class 古神BOSS_犹格索托斯 : 古神BOSS基类
             AffixVFXHelper.播放超级暴击特效(center);
             AffixVFXHelper.播放圆环扩散特效(gateB, new Color(0.3f, 0.85f, 1f, 0.45f), new Color(1f, 0.92f, 0.4f, 0f), 0.14f, 0.7f, 0.45f, 20);
             AffixVFXHelper.播放闪光核心特效(center, new Color(1f, 0.92f, 0.4f), 0.2f, 0.5f);
-            播放地面残留(center, new Color(0.2f, 0.5f, 0.85f), 玩家实际移速上限倍率, 3f);
-            transform.DOScale(new Vector3(0.6f, 玩家实际移速上限倍率, 1f), 0.10f).SetEase(Ease.OutQuad).SetLink(gameObject)
+            播放地面残留(center, new Color(0.2f, 0.5f, 0.85f), 1.5f, 3f);
+            transform.DOScale(new Vector3(0.6f, 1.5f, 1f), 0.10f).SetEase(Ease.OutQuad).SetLink(gameObject)
                 .OnComplete(() => { transform.DOScale(new Vector3(1.4f, 0.3f, 1f), 0.08f).SetEase(Ease.InQuad).SetLink(gameObject); });
             对范围玩家造成古神伤害(center, 4.5f, 0.541f, 4, 伤害数字.伤害类型.暴击);
             安全摄像机震动(0.24f, 攻击摄像机震动 * 1.6f, 26);
@@ -188,7 +188,7 @@ public class 古神BOSS_犹格索托斯 : 古神BOSS基类
                     transform.DOLocalMove(限制古神位置(center), 0.08f).SetEase(Ease.InOutQuad).SetLink(gameObject)
                         .OnComplete(() =>
                         {
-                            transform.DOScale(Vector3.one * 玩家实际移速上限倍率, 0.15f).SetEase(Ease.OutElastic, 玩家实际移速上限倍率).SetLink(gameObject)
+                            transform.DOScale(Vector3.one * 1.5f, 0.15f).SetEase(Ease.OutElastic, 1.5f).SetLink(gameObject)
                                 .OnComplete(() => { transform.DOScale(Vector3.one, 0.2f).SetEase(Ease.OutBack).SetLink(gameObject); });
                         });
                 });
@@ -348,7 +348,7 @@ public class 古神BOSS_犹格索托斯 : 古神BOSS基类
                     触发古神攻击动画();
                     transform.DOLocalMove(限制古神位置(pos), 0.04f).SetEase(Ease.InOutQuad).SetLink(gameObject);
                     播放古神特效(时空裂隙特效, pos, 0.36f, 1.8f);
-                    播放古神特效(宇宙能量特效, pos, 0.36f, 玩家实际移速上限倍率);
+                    播放古神特效(宇宙能量特效, pos, 0.36f, 1.5f);
                     AffixVFXHelper.播放圆环扩散特效(pos, new Color(1f, 0.92f, 0.4f, 0.35f), new Color(0.3f, 0.85f, 1f, 0f), 0.1f, 0.5f, 0.35f, 20);
                     AffixVFXHelper.播放闪光核心特效(pos, new Color(1f, 0.92f, 0.4f), 0.12f, 0.3f);
                     播放地面残留(pos, new Color(0.15f, 0.4f, 0.75f), 0.6f, 2f);

@@ -177,11 +177,11 @@ public class 古神BOSS_莎布尼古拉丝 : 古神BOSS基类
         }
         seq.AppendCallback(() =>
         {
-            transform.DOScale(Vector3.one * 玩家实际移速上限倍率, 0.2f).SetEase(Ease.OutQuad).SetLink(gameObject)
+            transform.DOScale(Vector3.one * 1.5f, 0.2f).SetEase(Ease.OutQuad).SetLink(gameObject)
                 .OnComplete(() => transform.DOScale(Vector3.one, 0.3f).SetEase(Ease.InQuad).SetLink(gameObject));
             播放古神特效(母巢特效, transform.localPosition, 0.9f, 3.5f);
             AffixVFXHelper.播放圆环扩散特效(transform.position, new Color(0.35f, 1f, 0.42f, 0.75f),
-                new Color(0.9f, 0.15f, 0.95f, 0f), 0.2f, 玩家实际移速上限倍率, 0.75f, 28);
+                new Color(0.9f, 0.15f, 0.95f, 0f), 0.2f, 1.5f, 0.75f, 28);
             AffixVFXHelper.播放圆环扩散特效(transform.position, new Color(0.5f, 1f, 0.45f, 0.55f),
                 new Color(0.2f, 0.7f, 0.2f, 0f), 0.15f, 1.1f, 0.6f, 20);
             AffixVFXHelper.播放闪光核心特效(transform.position, new Color(0.65f, 1f, 0.55f), 0.28f, 0.6f);
@@ -373,7 +373,7 @@ public class 古神BOSS_莎布尼古拉丝 : 古神BOSS基类
         }
         seq.AppendCallback(() =>
         {
-            transform.DOScale(Vector3.one * 1.4f, 0.25f).SetEase(Ease.OutBack, 玩家实际移速上限倍率).SetLink(gameObject)
+            transform.DOScale(Vector3.one * 1.4f, 0.25f).SetEase(Ease.OutBack, 1.5f).SetLink(gameObject)
                 .OnComplete(() => transform.DOScale(Vector3.one, 0.3f).SetEase(Ease.OutQuad).SetLink(gameObject));
             播放古神特效(母巢特效, transform.localPosition, 0.85f, 3f);
             AffixVFXHelper.播放圆环扩散特效(centerWorld, new Color(0.9f, 0.15f, 0.95f, 0.65f),
@@ -403,7 +403,7 @@ public class 古神BOSS_莎布尼古拉丝 : 古神BOSS基类
             AffixVFXHelper.播放圆环扩散特效(transform.position, new Color(0.35f, 1f, 0.42f, 0.7f),
                 new Color(0.9f, 0.15f, 0.95f, 0f), 0.2f, 1.3f, 0.7f, 20);
             AffixVFXHelper.播放闪光核心特效(transform.position, new Color(0.6f, 1f, 0.5f), 0.24f, 0.55f);
-            transform.DOScale(Vector3.one * 玩家实际移速上限倍率, 0.35f).SetEase(Ease.OutElastic, 1.2f).SetLink(gameObject);
+            transform.DOScale(Vector3.one * 1.5f, 0.35f).SetEase(Ease.OutElastic, 1.2f).SetLink(gameObject);
         });
         seq.AppendInterval(0.45f);
         for (int i = 0; i < 4; i++)
@@ -517,7 +517,7 @@ public class 古神BOSS_莎布尼古拉丝 : 古神BOSS基类
         }
         seq.AppendCallback(() =>
         {
-            transform.DOScale(Vector3.one * 1.8f, 0.3f).SetEase(Ease.OutElastic, 玩家实际移速上限倍率).SetLink(gameObject)
+            transform.DOScale(Vector3.one * 1.8f, 0.3f).SetEase(Ease.OutElastic, 1.5f).SetLink(gameObject)
                 .OnComplete(() =>
                 {
                     transform.DOScale(Vector3.one * 0.7f, 0.2f).SetEase(Ease.InQuad).SetLink(gameObject)
