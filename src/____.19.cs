@@ -175,7 +175,7 @@ public class 野猪_技能 : SkillBase
         string boarName = 本地化("技能_野猪", "");
         string summonText = 严格本地化格式("技能_通用召唤", "", new object[] { 子弹数量, boarName });
         string durationText = 严格本地化格式("通用描述_持续秒数", "", new object[] { 20 });
-        int hpRate = (int)((属性增伤伤害倍率 + 等级 * 0.2f) * 100f);
+        int hpRate = (int)((1.5f + 等级 * 0.2f) * 100f);
         int atkRate = (int)((1.2f + 等级 * 0.1f) * 100f);
         string inheritText = 召唤继承属性描述("通用_生命值", "宠物描述_主人生命值", hpRate, new 召唤属性加成项[] { 召唤加成("角色面板_宠物掌握", 50) });
         inheritText += 召唤继承属性描述("角色面板_物理攻击", "宠物描述_主人物理攻击", atkRate, new 召唤属性加成项[] { 召唤加成("角色面板_宠物掌握", 3) });
@@ -196,7 +196,7 @@ public class 野猪_技能 : SkillBase
             使用倍率档 = true,
             倍率档 = 宠物倍率档.稀少,
             生命使用主人最大生命 = true,
-            生命继承倍率 = 属性增伤伤害倍率 + 等级 * 0.2f,
+            生命继承倍率 = 1.5f + 等级 * 0.2f,
             攻击继承倍率 = 1.2f + 等级 * 0.1f,
             宠物掌握生命系数 = 50f,
             宠物掌握攻击系数 = 3f

@@ -110,7 +110,7 @@ public class 凤凰_技能 : SkillBase
 			凤凰AI.准备复用();
 			if (monster.普攻 != null)
 			{
-				monster.普攻.CDtime = 属性增伤伤害倍率;
+				monster.普攻.CDtime = 1.5f;
 				monster.普攻.等待释放子弹时间 = 0f;
 				monster.普攻.子弹间隔 = 0f;
 				monster.普攻.子弹数量 = 1;

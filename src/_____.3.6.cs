@@ -51,8 +51,8 @@ public class 冰刃_技能 : SkillBase
         int 子弹发射数量 = 获取实际子弹数量();
         for (int i = 0; i < 子弹发射数量; i++)
         {
-            // Spawn point is raised by 属性增伤伤害倍率 units above the caster.
-            Vector3 发射位置 = 释放者.transform.position + Vector3.up * 属性增伤伤害倍率;
+            // Spawn point is raised by 1.5 units above the caster.
+            Vector3 发射位置 = 释放者.transform.position + Vector3.up * 1.5f;
             GameObject 冰刃 = 子弹对象池辅助.创建子弹(子弹, 发射位置, Quaternion.identity, 层级.Instance.子弹层);
             if (冰刃 == null) continue;
 

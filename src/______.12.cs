@@ -147,7 +147,7 @@ public class 巨剑术_技能 : SkillBase
         Sequence 跳跃序列 = DOTween.Sequence();
         跳跃序列.Append(释放者.transform.DOPath(
             new Vector3[] { 
-                (原始位置 + 巨剑位置) / 2f + Vector3.up * 属性增伤伤害倍率,  // 跳跃高点
+                (原始位置 + 巨剑位置) / 2f + Vector3.up * 1.5f,  // 跳跃高点
                 巨剑位置 
             }, 
             跳跃时间, 
@@ -388,7 +388,7 @@ public class 巨剑术_技能 : SkillBase
 
         ParticleSystem.ShapeModule shape = 粒子系统.shape;
         shape.shapeType = ParticleSystemShapeType.Circle;
-        shape.radius = 属性增伤伤害倍率;
+        shape.radius = 1.5f;
 
         安排归还简单特效("蓄力粒子环绕", 粒子, 蓄力时间 + 1f);
     }
@@ -504,7 +504,7 @@ public class 巨剑术_技能 : SkillBase
             new ParticleSystem.Burst(0f, 100)
         });
 
-        安排归还简单特效("终结粒子爆发", 终结粒子, 属性增伤伤害倍率);
+        安排归还简单特效("终结粒子爆发", 终结粒子, 1.5f);
     }
     
     void 生成单个冲击波(int 索引)
@@ -517,7 +517,7 @@ public class 巨剑术_技能 : SkillBase
         渲染器.color = new Color(蓄力颜色.r, 蓄力颜色.g, 蓄力颜色.b, 0.5f);
         渲染器.sortingOrder = 7;
 
-        float 扩散半径 = 3f + 索引 * 属性增伤伤害倍率;
+        float 扩散半径 = 3f + 索引 * 1.5f;
         冲击波.transform.localScale = Vector3.zero;
         冲击波.transform.DOScale(Vector3.one * 扩散半径, 0.5f).SetEase(Ease.OutQuad);
         渲染器.DOFade(0, 0.5f);

@@ -111,7 +111,7 @@ public class 绝对零度_技能 : SkillBase
         }
 
         // 飞向目标所用时长
-        float 速度 = 属性增伤伤害倍率;
+        float 速度 = 1.5f;
 
         // 初始化位置记录，用于计算移动方向（在局部坐标系中计算）
         Vector3 lastPosition = 子弹.transform.localPosition;

@@ -71,7 +71,7 @@ public class 千刀万刃_技能 : SkillBase
         float distance = 5;
         float apexHeight = 1.2f;
         // DOPath takes this as the flight duration in seconds, not a speed.
-        float speed2 =(属性增伤伤害倍率);
+        float speed2 =(1.5f);
 
 
         // Angle 0 points right. Each path ends 5 units out, and its midpoint is lifted 1.2 units

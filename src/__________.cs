@@ -181,7 +181,7 @@ public class 青莲剑步_技能_增强 : SkillBase
         Vector3 dir = (终点 - 起点).normalized;
         Vector3 perpendicular = new Vector3(-dir.y, dir.x, 0);
 
-        float 曲线偏移 = 是终结击 ? 属性增伤伤害倍率 : 0.8f;
+        float 曲线偏移 = 是终结击 ? 1.5f : 0.8f;
         Vector3 中点 = (起点 + 终点) * 0.5f + perpendicular * 曲线偏移;
 
         // 生成剑气轨迹
@@ -265,7 +265,7 @@ public class 青莲剑步_技能_增强 : SkillBase
             fx.transform.localScale = Vector3.zero;
             fx.transform.DOScale(Vector3.one * 3f, 0.4f).SetEase(Ease.OutBack);
             
-            安排归还预制体特效(fx, 属性增伤伤害倍率);
+            安排归还预制体特效(fx, 1.5f);
         }
 
         SpriteRenderer sr = 释放者.GetComponent<SpriteRenderer>();
@@ -406,7 +406,7 @@ public class 青莲剑步_技能_增强 : SkillBase
                 ? $"<color=#FF3333>{当前连击数} HITS! FINISH!</color>" 
                 : $"<color=#00FFFF>{当前连击数} COMBO!</color>";
                 
-            Vector3 位置 = 释放者.transform.position + Vector3.up * 属性增伤伤害倍率;
+            Vector3 位置 = 释放者.transform.position + Vector3.up * 1.5f;
             GamePlay.Instance.发射飞字(位置, 伤害数字.伤害类型.暴击, 连击文本);
         }
     }
