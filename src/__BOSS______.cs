@@ -48,7 +48,7 @@ public class 古神BOSS_犹格索托斯 : 古神BOSS基类
         {
             float angle = (i * 120f + Random.Range(-15f, 15f)) * Mathf.Deg2Rad;
             Vector3 pos = transform.localPosition + new Vector3(Mathf.Cos(angle) * 0.8f, Mathf.Sin(angle) * 0.8f * 0.5f, 0f);
-            播放古神特效(门钥特效, pos, 恐怖小鹿压制每层增伤, 0.6f);
+            播放古神特效(门钥特效, pos, 0.32f, 0.6f);
             播放古神特效(星门特效, pos, 0.26f, 0.5f);
         }
         播放地面残留(transform.position, new Color(0.15f, 0.4f, 0.75f), 0.8f, 2.0f);
@@ -292,7 +292,7 @@ public class 古神BOSS_犹格索托斯 : 古神BOSS基类
             播放地面残留(center, new Color(0.2f, 0.5f, 0.85f), 1.8f, 3.5f);
             // The closing hit is 0.437 plus 0.0156 per stack, so 0.593 at 10 stacks.
             对范围玩家造成古神伤害(center, 4.8f, 0.437f + _门层数 * 0.0156f, 4, 伤害数字.伤害类型.暴击);
-            安全摄像机震动(恐怖小鹿压制每层增伤, 攻击摄像机震动 * 2.6f, 32);
+            安全摄像机震动(0.32f, 攻击摄像机震动 * 2.6f, 32);
             安全传奇BOSS缩放晃动(Vector3.one * 0.24f, 0.26f, 8, 0.88f);
         });
         seq.OnComplete(结束技能);
@@ -402,7 +402,7 @@ public class 古神BOSS_犹格索托斯 : 古神BOSS基类
             AffixVFXHelper.播放闪光核心特效(center, new Color(1f, 0.92f, 0.4f), 0.28f, 0.55f);
             播放地面残留(center, new Color(0.2f, 0.5f, 0.85f), 1.8f, 3.5f);
             对范围玩家造成古神伤害(center, 4.8f, 0.437f + _门层数 * 0.0156f, 4, 伤害数字.伤害类型.暴击);
-            安全摄像机震动(恐怖小鹿压制每层增伤, 攻击摄像机震动 * 2.6f, 32);
+            安全摄像机震动(0.32f, 攻击摄像机震动 * 2.6f, 32);
             安全传奇BOSS缩放晃动(Vector3.one * 0.24f, 0.26f, 8, 0.88f);
         });
         seq.OnComplete(结束技能);

@@ -239,7 +239,7 @@ public class 古神BOSS_莎布尼古拉丝 : 古神BOSS基类
             seq.AppendInterval(0.25f);
             seq.AppendCallback(() =>
             {
-                播放古神特效(根须特效, landLocal, 恐怖小鹿压制每层增伤, 1.4f);
+                播放古神特效(根须特效, landLocal, 0.32f, 1.4f);
                 播放地面残留(landWorld, new Color(0.4f, 0.75f, 0.2f), 1f, 3f);
                 AffixVFXHelper.播放圆环扩散特效(landWorld, new Color(0.35f, 1f, 0.42f, 0.6f),
                     new Color(0.9f, 0.15f, 0.95f, 0f), 0.1f, 0.85f, 0.55f, 20);
@@ -382,7 +382,7 @@ public class 古神BOSS_莎布尼古拉丝 : 古神BOSS基类
                 new Color(0.2f, 0.6f, 0.15f, 0f), 0.15f, 0.95f, 0.55f, 20);
             AffixVFXHelper.播放闪光核心特效(centerWorld, new Color(0.6f, 1f, 0.5f), 0.26f, 0.55f);
             对范围玩家造成古神伤害(center, 5.5f, 0.6955f + _千子层数 * 0.02484f, 4, 伤害数字.伤害类型.暴击);
-            安全摄像机震动(恐怖小鹿压制每层增伤, 攻击摄像机震动 * 2.5f, 30);
+            安全摄像机震动(0.32f, 攻击摄像机震动 * 2.5f, 30);
         });
         seq.OnComplete(结束技能);
     }
