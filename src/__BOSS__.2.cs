@@ -17,8 +17,7 @@ public abstract class 传奇BOSS基类 : Monster
     /// </summary>
     private const float 默认机制最低伤害比例 = 0.03f;
     /// <summary>
-    /// Besides finisher damage, this 0.05 is used below as a generic floor for multipliers, rage
-    /// move speed and punch-scale durations. Changing it shifts all of those.
+    /// Used as the floor ratio passed to 计算防御后伤害 for finisher damage.
     /// </summary>
     private const float 终结技最低伤害比例 = 0.05f;
     /// <summary>
@@ -486,10 +485,10 @@ public abstract class 传奇BOSS基类 : Monster
             _极境基础冷却缩减 = 当前冷却缩减;
 
         // Move speeds at or below 0.25 are treated as unset and replaced by 1.6. The cached speed
-        // is only raised when the new value beats it by more than 0.05 (终结技最低伤害比例).
+        // is only raised when the new value beats it by more than 0.05.
         float 当前移动速度 = Mathf.Max(true_移动速度, Mathf.Max(移动速度, 速度记录));
         if (当前移动速度 <= 0.25f) 当前移动速度 = Mathf.Max(当前移动速度, 1.6f);
-        if (_极境基础移动速度 <= 0.25f || 当前移动速度 > _极境基础移动速度 + 终结技最低伤害比例)
+        if (_极境基础移动速度 <= 0.25f || 当前移动速度 > _极境基础移动速度 + 0.05f)
             _极境基础移动速度 = Mathf.Max(0.25f, 当前移动速度);
     }
 
@@ -557,7 +556,7 @@ public abstract class 传奇BOSS基类 : Monster
 
         // Example at tier 10, phase 2: base 4 × (1 + 0.253) = 5.012.
         float 狂暴移速 = _极境基础移动速度 * (1f + 极境狂暴移速加成 * 狂暴强度);
-        true_移动速度 = Mathf.Max(终结技最低伤害比例, 狂暴移速);
+        true_移动速度 = Mathf.Max(0.05f, 狂暴移速);
         移动速度 = true_移动速度;
         速度记录 = true_移动速度;
 
@@ -829,8 +828,8 @@ public abstract class 传奇BOSS基类 : Monster
             冷却基数 = 3.2f;
         }
 
-        // The lowest band uses 0.05 HP (终结技最低伤害比例), giving 0.3 of the base cooldown.
-        if (生命比例 <= 终结技最低伤害比例)
+        // The lowest band uses 0.05 HP, giving 0.3 of the base cooldown.
+        if (生命比例 <= 0.05f)
         {
             下次特殊行为时间 = 冷却基数 * 0.3f;
         }
@@ -1288,7 +1287,7 @@ public abstract class 传奇BOSS基类 : Monster
             });
         }
         // The pulse strength and duration have minimums of 0.05 and 0.08 s.
-        安全传奇BOSS缩放晃动(Vector3.one * Mathf.Max(终结技最低伤害比例, 缩放脉冲), Mathf.Max(0.08f, 时长), 6, 0.75f);
+        安全传奇BOSS缩放晃动(Vector3.one * Mathf.Max(0.05f, 缩放脉冲), Mathf.Max(0.08f, 时长), 6, 0.75f);
         安全摄像机震动(Mathf.Max(0.08f, 时长 * 0.8f), 攻击摄像机震动 * Mathf.Max(0.4f, 震动强度倍率), 16);
     }
 
@@ -1628,7 +1627,7 @@ public abstract class 传奇BOSS基类 : Monster
         清理过期压制标记();
 
         // Difficulty never drops below 0.05 before suppression is applied.
-        float 难度倍率 = Mathf.Max(终结技最低伤害比例, 机制伤害倍率 * 运行时难度机制伤害倍率) * 获取压制增伤倍率(目标);
+        float 难度倍率 = Mathf.Max(0.05f, 机制伤害倍率 * 运行时难度机制伤害倍率) * 获取压制增伤倍率(目标);
         // Worked example: max HP 10000, 15%, multiplier 1 and no suppression gives 1500. The next
         // line scales that by 1.35 × 0.7 = 0.945, giving 1418 before defense. At least 1 always
         // reaches the defense step.
@@ -1662,7 +1661,7 @@ public abstract class 传奇BOSS基类 : Monster
         if (状态.过期时间 <= Time.time) return 1f;
         // Example: 5 layers × 0.04 per layer × runtime factor 1.0 gives ×1.2. Layers above the cap
         // count as the cap.
-        return 1f + Mathf.Clamp(状态.层数, 0, 压制层数上限) * 压制每层增伤 * Mathf.Max(终结技最低伤害比例, 运行时难度压制倍率);
+        return 1f + Mathf.Clamp(状态.层数, 0, 压制层数上限) * 压制每层增伤 * Mathf.Max(0.05f, 运行时难度压制倍率);
     }
 
     /// <summary>
@@ -1671,15 +1670,15 @@ public abstract class 传奇BOSS基类 : Monster
     public void 应用传奇难度修正(float 机制伤害倍率, float 机制频率倍率, float 压制倍率)
     {
         // The damage multiplier is limited to 0.05–10.
-        运行时难度机制伤害倍率 = Mathf.Clamp(机制伤害倍率, 终结技最低伤害比例, 10f);
+        运行时难度机制伤害倍率 = Mathf.Clamp(机制伤害倍率, 0.05f, 10f);
         // The extreme rage bonus is multiplied in here. If this runs before 应用极境运行时配置 has
         // recomputed that bonus, the old bonus is used. For example, 1.2 × (1 + 1.162) gives about
         // 2.59 at tier 10.
         float 极境加成 = 机制频率倍率 * (1f + 极境狂暴频率加成);
         // The frequency multiplier is limited to 0.05–20.
-        运行时难度机制频率倍率 = Mathf.Clamp(极境加成, 终结技最低伤害比例, 20f);
+        运行时难度机制频率倍率 = Mathf.Clamp(极境加成, 0.05f, 20f);
         // The suppression multiplier is limited to 0.05–10.
-        运行时难度压制倍率 = Mathf.Clamp(压制倍率, 终结技最低伤害比例, 10f);
+        运行时难度压制倍率 = Mathf.Clamp(压制倍率, 0.05f, 10f);
     }
 
     /// <summary>
@@ -1845,7 +1844,7 @@ public abstract class 传奇BOSS基类 : Monster
         transform.localScale = 标准缩放;
         // Duration has a minimum of 0.05, the vibrato a minimum of 1, and elasticity is kept
         // within 0–1.
-        _传奇缩放晃动Tween = transform.DOPunchScale(力度, Mathf.Max(终结技最低伤害比例, 时长), Mathf.Max(1, 振动次数), Mathf.Clamp01(弹性))
+        _传奇缩放晃动Tween = transform.DOPunchScale(力度, Mathf.Max(0.05f, 时长), Mathf.Max(1, 振动次数), Mathf.Clamp01(弹性))
             .SetLink(gameObject)
             .OnComplete(() => {
                 if (transform != null)
