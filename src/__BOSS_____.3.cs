@@ -512,7 +512,7 @@ public class 传奇BOSS_虚空之主 : 传奇BOSS基类
             {
                 // Only the last flash plays the heavy attack.
                 播放攻击表现(_轮次 == _闪现次数 - 1);
-                安全摄像机震动(0.2f, 0.2f * _缩放值, 灵魂之力上限);
+                安全摄像机震动(0.2f, 0.2f * _缩放值, 15);
                 对范围内玩家造成伤害(transform.localPosition, 3f * _缩放值, _单次伤害);
                 对范围内玩家施加灵魂印记(transform.localPosition, 3f * _缩放值, 1, 8f);
             }).AppendInterval(0.8f);
@@ -758,7 +758,7 @@ public class 传奇BOSS_虚空之主 : 传奇BOSS基类
         var 外环 = BOSS_VFX辅助.创建2D粒子("外环", BOSS_VFX辅助.获取圆形精灵(),
             new Color(0.45f, 0.15f, 1f, 0.22f), 0.18f, 根.transform, Vector3.zero, 14);
         var 核心 = BOSS_VFX辅助.创建2D粒子("核心", BOSS_VFX辅助.获取圆形精灵(),
-            new Color(0.8f, 0.55f, 1f, 0.95f), 0.07f, 根.transform, Vector3.zero, 灵魂之力上限);
+            new Color(0.8f, 0.55f, 1f, 0.95f), 0.07f, 根.transform, Vector3.zero, 15);
         核心.transform.DOScale(0.22f, 0.4f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutSine).SetLink(根);
 
         return 根;
@@ -790,7 +790,7 @@ public class 传奇BOSS_虚空之主 : 传奇BOSS基类
         特效屏蔽工具.标记为特效根(粒子根);
 
         var 暗核 = BOSS_VFX辅助.创建2D粒子("核心", BOSS_VFX辅助.获取圆形精灵(),
-            new Color(0.85f, 0.65f, 1f, 1f), 0.18f, 粒子根.transform, Vector3.zero, 灵魂之力上限);
+            new Color(0.85f, 0.65f, 1f, 1f), 0.18f, 粒子根.transform, Vector3.zero, 15);
         var 暗晕 = BOSS_VFX辅助.创建2D粒子("光晕", BOSS_VFX辅助.获取圆形精灵(),
             new Color(0.45f, 0.2f, 1f, 0.35f), 0.36f, 粒子根.transform, Vector3.zero, 14);
 
