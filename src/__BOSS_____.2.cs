@@ -195,7 +195,7 @@ public class 传奇BOSS_深红女爵 : 传奇BOSS基类
                 对范围内玩家造成伤害(transform.localPosition, 2.5f * 缩放值, 单次伤害);
                 播放特效(鲜血特效预制体, transform.localPosition);
                 对范围内玩家附加血债(transform.localPosition, 2.5f * 缩放值, 1, 10f);
-                BOSS回复生命(血债单次回流上限_贵族);
+                BOSS回复生命(0.035f);
             })
             .AppendInterval(0.25f)
             // 第二次：原地再次攻击
@@ -204,7 +204,7 @@ public class 传奇BOSS_深红女爵 : 传奇BOSS基类
                 播放攻击表现(false);
                 对范围内玩家造成伤害(transform.localPosition, 2.5f * 缩放值, 单次伤害);
                 对范围内玩家附加血债(transform.localPosition, 2.5f * 缩放值, 1, 10f);
-                BOSS回复生命(血债单次回流上限_贵族);
+                BOSS回复生命(0.035f);
             })
             .AppendInterval(0.25f)
             // 第三次：终结击
