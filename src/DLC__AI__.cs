@@ -586,9 +586,8 @@ public static class DLC敌人AI增强
         yield return new WaitForSeconds(延迟);
         if (怪物 == null) yield break;
         生成特效(符咒命中, 目标, 1.0f * 缩放);
-        // The hit radius reuses the shake cooldown constant, so it is 1.2 × scale. Changing 震屏最小间隔
-        // also changes this radius.
-        对玩家AOE(怪物, 目标, 震屏最小间隔 * 缩放, 0.09f);
+        // The hit radius is 1.2 × scale.
+        对玩家AOE(怪物, 目标, 1.2f * 缩放, 0.09f);
     }
 
     /// <summary>虾兵 · 水弹连射</summary>
