@@ -1120,7 +1120,7 @@ public class 传奇BOSSUI : MonoBehaviour
     private static void 获取传奇难度修正系数(int 选择难度, out float 数值修正, out float 机制伤害修正, out float 机制频率修正, out float 压制修正)
     {
         int 索引 = Mathf.Clamp(选择难度, 1, 6) - 1;
-        float[] 数值修正表 = { 0.30f, 0.48f, 极境生命再削弱系数, 1.00f, 1.32f, 1.72f };
+        float[] 数值修正表 = { 0.30f, 0.48f, 0.70f, 1.00f, 1.32f, 1.72f };
         float[] 机制伤害修正表 = { 0.35f, 0.55f, 0.78f, 1.00f, 1.18f, 1.38f };
         float[] 机制频率修正表 = { 0.72f, 0.84f, 0.94f, 1.00f, 1.10f, 1.22f };
         float[] 压制修正表 = { 0.42f, 0.62f, 0.82f, 1.00f, 1.18f, 1.36f };
@@ -3167,7 +3167,7 @@ public class 传奇BOSSUI : MonoBehaviour
             基础伤害倍率 = 2.00f + (档位索引 - 1) * 2.00f;
         // The base is damped by 0.70: tier 2 (index 2, base 4) gives 3.1, and tier 10 (index 20,
         // base 40) gives 28.3.
-        return 1f + (基础伤害倍率 - 1f) * 极境生命再削弱系数;
+        return 1f + (基础伤害倍率 - 1f) * 0.70f;
     }
 
     private static float 计算极境生命倍率(int 等级)
