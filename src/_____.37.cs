@@ -85,12 +85,12 @@ public class 幻化王之宝库特效控制 : MonoBehaviour
 
         _门外环.transform.DOScale(门外环目标缩放, 0.18f).SetEase(Ease.OutSine).SetLink(gameObject);
         _门内环.transform.DOScale(门内环目标缩放, 0.16f).SetEase(Ease.OutSine).SetLink(gameObject);
-        _门裂隙.transform.DOScale(门裂隙目标缩放, 门口停留时间).SetEase(Ease.OutCubic).SetLink(gameObject);
+        _门裂隙.transform.DOScale(门裂隙目标缩放, 0.14f).SetEase(Ease.OutCubic).SetLink(gameObject);
         _门侧辉左.transform.DOScale(门侧辉目标缩放, 0.16f).SetEase(Ease.OutSine).SetLink(gameObject);
         _门侧辉右.transform.DOScale(门侧辉目标缩放, 0.16f).SetEase(Ease.OutSine).SetLink(gameObject);
         _门外环.transform.DORotate(new Vector3(0f, 0f, 16f), 0.32f, RotateMode.LocalAxisAdd).SetEase(Ease.OutSine).SetLink(gameObject);
         _门内环.transform.DORotate(new Vector3(0f, 0f, -12f), 0.32f, RotateMode.LocalAxisAdd).SetEase(Ease.OutSine).SetLink(gameObject);
-        _门裂隙.transform.DORotate(new Vector3(0f, 0f, Random.Range(-4f, 4f)), 命中后停留时间, RotateMode.LocalAxisAdd).SetEase(Ease.OutSine).SetLink(gameObject);
+        _门裂隙.transform.DORotate(new Vector3(0f, 0f, Random.Range(-4f, 4f)), 0.22f, RotateMode.LocalAxisAdd).SetEase(Ease.OutSine).SetLink(gameObject);
     }
 
     private void 创建剑体()
@@ -159,8 +159,8 @@ public class 幻化王之宝库特效控制 : MonoBehaviour
 
     private void 播放起手门纹()
     {
-        AffixVFXHelper.播放圆环扩散特效(transform.position, new Color(1f, 0.92f, 0.55f, 0.92f), new Color(1f, 0.58f, 起手停顿时间, 0f), 0.005f, 0.06f, 0.28f, 获取王之宝库安全层级(王之宝库中层级 + 15));
-        AffixVFXHelper.播放闪光核心特效(transform.position, new Color(1f, 0.88f, 0.45f, 0.92f), 0.025f, 剑体俯冲时间);
+        AffixVFXHelper.播放圆环扩散特效(transform.position, new Color(1f, 0.92f, 0.55f, 0.92f), new Color(1f, 0.58f, 0.12f, 0f), 0.005f, 0.06f, 0.28f, 获取王之宝库安全层级(王之宝库中层级 + 15));
+        AffixVFXHelper.播放闪光核心特效(transform.position, new Color(1f, 0.88f, 0.45f, 0.92f), 0.025f, 0.24f);
         CreateBurstRays(transform.position, new Color(1f, 0.78f, 0.2f, 0.45f), 2, 0.0125f, 0.18f, 18);
     }
 
@@ -179,7 +179,7 @@ public class 幻化王之宝库特效控制 : MonoBehaviour
             if (_门外环 != null)
             {
                 // Two yoyo loops of 0.12 s pulse the ring up 8% and back within 0.24 s.
-                _门外环.transform.DOScale(门外环目标缩放 * 1.08f, 起手停顿时间)
+                _门外环.transform.DOScale(门外环目标缩放 * 1.08f, 0.12f)
                     .SetEase(Ease.OutQuad)
                     .SetLoops(2, LoopType.Yoyo)
                     .SetLink(gameObject);
