@@ -31,7 +31,7 @@ public class 裁决_技能 : SkillBase
         裁决.transform.localPosition = new Vector3(0, 0.6f, 0);
         yield return new WaitForSeconds(2);
         int 实际有罪概率 = Mathf.Min(获取理论有罪概率(), 有罪概率上限);
-        bool 是有罪 = UnityEngine.Random.Range(0, 基础有罪伤害加成) < 实际有罪概率;
+        bool 是有罪 = UnityEngine.Random.Range(0, 100) < 实际有罪概率;
         if (裁决 != null && 裁决.activeInHierarchy && (池标记 == null || 池标记.获取创建时间() == 创建时间戳))
         {
             var 裁决组件 = 裁决.GetComponent<子弹Base>();
