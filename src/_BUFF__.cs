@@ -242,7 +242,7 @@ public static class 新BUFF机制
         {
             // Bosses take 5% per stack, which is half the normal 10%. For example, 3 stacks give
             // +30% normally and +15% on a boss.
-            float 每层 = 是传奇或古神Boss(目标) ? 残废每层造成伤害降低 : 残废每层受到伤害增加;
+            float 每层 = 是传奇或古神Boss(目标) ? 0.05f : 残废每层受到伤害增加;
             float 系数 = Mathf.Max(0f, 每层 * 受残);
             if (系数 > 0f) 伤害值 = character.安全四舍五入到Long(伤害值 * (1.0 + 系数));
         }
