@@ -214,7 +214,7 @@ public partial class character : CharacterBase
                                 基础经验 = (level - (死亡怪物组件 != null ? 死亡怪物组件.外域经验加成 : 0)) * 4;
                             }
                             // The multiplier depends on how many players take part in this
-                            // settlement: 1 player gets x2.5, 2 get x2, 3 get 玩家实际移速上限倍率, and 4 or
+                            // settlement: 1 player gets x2.5, 2 get x2, 3 get x1.5, and 4 or
                             // more are unchanged. For example, a base of 40 becomes 100 when solo.
                             // Each cast to long truncates.
                             if (经验结算玩家数量 == 1)
@@ -227,7 +227,7 @@ public partial class character : CharacterBase
                             }
                             if (经验结算玩家数量 == 3)
                             {
-                                基础经验 = (long)(基础经验 * 玩家实际移速上限倍率);
+                                基础经验 = (long)(基础经验 * 1.5f);
                             }
 
                             if (GamePlay.Instance.赐福 == GamePlay.全局赐福.夜之王赐福)

@@ -482,7 +482,7 @@ public partial class character : CharacterBase
                             兔子.拥有者 = this;
                             兔子.收获金币 = 每次的虚拟金币数;
                             兔子.transform.SetParent(GamePlay.Instance.兔子层);
-                            兔子.transform.localPosition = new Vector3(UnityEngine.Random.Range(-1.5f * 层级.Instance.设置UI.GetComponent<设置UI>().场景缩放, 玩家实际移速上限倍率 * 层级.Instance.设置UI.GetComponent<设置UI>().场景缩放), 1f, 0f);
+                            兔子.transform.localPosition = new Vector3(UnityEngine.Random.Range(-1.5f * 层级.Instance.设置UI.GetComponent<设置UI>().场景缩放, 1.5f * 层级.Instance.设置UI.GetComponent<设置UI>().场景缩放), 1f, 0f);
                             兔子.transform.localScale = Vector3.one;
                         }
 

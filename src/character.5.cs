@@ -649,7 +649,7 @@ public partial class character : CharacterBase
             角色暴击倍率 = 0f;
         }
 
-        角色暴击倍率 = Mathf.Max(玩家实际移速上限倍率, 1f + 角色暴击倍率);
+        角色暴击倍率 = Mathf.Max(1.5f, 1f + 角色暴击倍率);
         float 额外暴击倍率 = 标准化暴击伤害加成(额外暴击伤害加成) + 标准化暴击伤害加成(暴击率溢出加成);
         return 角色暴击倍率 + 额外暴击倍率;
     }

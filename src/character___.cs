@@ -556,8 +556,8 @@ public partial class character : CharacterBase
             return;
         }
 
-        true_最大魔法伤害 = SafeMulInt(true_最大魔法伤害, 玩家实际移速上限倍率);
-        true_最小魔法伤害 = SafeMulInt(true_最小魔法伤害, 玩家实际移速上限倍率);
+        true_最大魔法伤害 = SafeMulInt(true_最大魔法伤害, 1.5f);
+        true_最小魔法伤害 = SafeMulInt(true_最小魔法伤害, 1.5f);
         // The bonus applies only while the stationary-cast check passes. Movement speed never
         // drops below zero.
         true_移动速度 = Mathf.Max(0f, true_移动速度 * 反向朝向切换间隔);
