@@ -148,11 +148,11 @@ public partial class character : CharacterBase {
                     rb.linearVelocity = new Vector2(rb.linearVelocity.x, -1.5f);
                 }
                 // 如果悬空时间超过阈值，强制修正位置，保证行走在地板上
-                if (玩家悬空计时器 >= 玩家受击上限比例_高200级以上) {
+                if (玩家悬空计时器 >= 0.8f) {
                     Vector3 fixPos = transform.localPosition;
                     // Each forced step lowers the unit, but Mathf.Max keeps it from going below
                     // ground.
-                    fixPos.y = Mathf.Max(地面限制Y, fixPos.y - 玩家受击上限比例_镜世界镜像 * 场景缩放);
+                    fixPos.y = Mathf.Max(地面限制Y, fixPos.y - 0.25f * 场景缩放);
                     transform.localPosition = fixPos;
                 }
             } else {
@@ -324,7 +324,7 @@ public partial class character : CharacterBase {
                     // When two units almost share an x position, their sibling order picks the
                     // push direction. The later sibling gets +1 and the earlier one -1, so a pair
                     // that overlaps exactly still separates in opposite directions.
-                    if (Mathf.Abs(方向x) < 防御公式默认最低伤害比例_玩家受击) {
+                    if (Mathf.Abs(方向x) < 0.005f) {
                         // 横向几乎重合时按兄弟顺序决定排斥方向
                         方向x = 我的顺序 >= 兄弟.GetSiblingIndex() ? 1f : -1f;
                     }
@@ -436,7 +436,7 @@ public partial class character : CharacterBase {
         // can still cast. For a ranged threshold of 3 at scale 1, this gives 2.16, capped at 2.92.
         float 安全阈值 = 技能.攻击距离 == SkillBase.距离.中距离 ? 施法阈值 * 0.62f :
                          (技能.攻击距离 == SkillBase.距离.远程 ? 施法阈值 * 0.72f : 施法阈值);
-        return Mathf.Clamp(安全阈值, 小丑烟花五件概率 * 场景缩放, Mathf.Max(0.45f * 场景缩放, 施法阈值 - 0.08f * 场景缩放));
+        return Mathf.Clamp(安全阈值, 0.35f * 场景缩放, Mathf.Max(0.45f * 场景缩放, 施法阈值 - 0.08f * 场景缩放));
     }
 
     private bool 应允许远程安全距离后撤(SkillBase 技能) {
@@ -621,7 +621,7 @@ public partial class character : CharacterBase {
     private float 获取施法判定距离阈值(SkillBase 技能) {
         float 场景缩放 = 设置 != null ? 设置.场景缩放 : 1f;
         if (技能 == null) {
-            return 小丑烟花三件概率 * 场景缩放;
+            return 0.22f * 场景缩放;
         }
         if (当前目标是木桩()) {
             return 获取木桩近身施法距离阈值();
@@ -633,7 +633,7 @@ public partial class character : CharacterBase {
             }
 
             if (目标 != null && 目标.TryGetComponent<character>(out character 影分身目标角色) && 影分身目标角色.类型 == 角色类型.BOSS) {
-                float 影分身BOSS体型补偿 = Mathf.Clamp((影分身目标角色.缩放 - 1f) * 0.1f * 场景缩放, 0f, 小丑烟花基础概率 * 场景缩放);
+                float 影分身BOSS体型补偿 = Mathf.Clamp((影分身目标角色.缩放 - 1f) * 0.1f * 场景缩放, 0f, 0.15f * 场景缩放);
                 影分身阈值 = Mathf.Max(0.1f * 场景缩放, 影分身阈值 - 影分身BOSS体型补偿);
             }
             return 影分身阈值;
@@ -642,9 +642,9 @@ public partial class character : CharacterBase {
         float 阈值 = 1f * 场景缩放;
         switch (技能.攻击距离) {
             case SkillBase.距离.近战: 阈值 = 0.2f * 场景缩放; break;       // 近战贴身攻击（压至 0.2，实现站在贴边触发近战）
-            case SkillBase.距离.中近: 阈值 = 玩家受击最小间隔秒 * 场景缩放; break;
-            case SkillBase.距离.中距离: 阈值 = 玩家受击上限比例_高100至200级 * 场景缩放; break;
-            case SkillBase.距离.远程: 阈值 = 分离检测半径 * 场景缩放; break;
+            case SkillBase.距离.中近: 阈值 = 0.4f * 场景缩放; break;
+            case SkillBase.距离.中距离: 阈值 = 0.7f * 场景缩放; break;
+            case SkillBase.距离.远程: 阈值 = 0.9f * 场景缩放; break;
             case SkillBase.距离.全屏: 阈值 = 999f; break;
         }
 
@@ -667,10 +667,10 @@ public partial class character : CharacterBase {
             if (是近距离技能) {
                 // Against a boss, near skills shrink the threshold, with a floor of 0.1 × scale.
                 // All other skills gain at least 0.1 × scale.
-                float 近战体型补偿 = Mathf.Clamp((BOSS体型缩放 - 1f) * 0.1f * 场景缩放2, 0f, 小丑烟花基础概率 * 场景缩放2);
+                float 近战体型补偿 = Mathf.Clamp((BOSS体型缩放 - 1f) * 0.1f * 场景缩放2, 0f, 0.15f * 场景缩放2);
                 阈值 = Mathf.Max(0.1f * 场景缩放2, 阈值 - 近战体型补偿);
             } else {
-                float 远程体型补偿 = Mathf.Clamp((BOSS体型缩放 - 1f) * 0.18f * 场景缩放2, 0.1f * 场景缩放2, 小丑烟花五件概率 * 场景缩放2);
+                float 远程体型补偿 = Mathf.Clamp((BOSS体型缩放 - 1f) * 0.18f * 场景缩放2, 0.1f * 场景缩放2, 0.35f * 场景缩放2);
                 阈值 += 远程体型补偿;
             }
         }
@@ -778,7 +778,7 @@ public partial class character : CharacterBase {
         switch (角色.类型) {
             // BOSS体型补偿与缩放成正比
             case 角色类型.BOSS: {
-                float 基础补偿 = (角色.缩放 - 1f) * 小丑烟花基础概率 * 场景缩放;
+                float 基础补偿 = (角色.缩放 - 1f) * 0.15f * 场景缩放;
                 // 传奇BOSS额外固定补偿
                 Monster m = 角色.GetComponent<Monster>();
                 if (m != null && m.是传奇BOSS) {
@@ -787,7 +787,7 @@ public partial class character : CharacterBase {
                     float 传奇额外补偿 = 0.22500001f * 场景缩放;
                     return 基础补偿 + 传奇额外补偿;
                 }
-                return (角色.缩放 - 1f) * 小丑烟花基础概率 * 场景缩放;
+                return (角色.缩放 - 1f) * 0.15f * 场景缩放;
             }
             // 玩家、宠物、怪物不扣缩放补偿
             default:

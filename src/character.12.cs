@@ -407,17 +407,17 @@ public partial class character : CharacterBase
 		// 计算掌握分配
 		float 剩余掌握 = 品质调整总掌握;
 		// 火焰掌握
-		float 火焰比例 = UnityEngine.Random.Range(小丑烟花基础概率, 玩家受击上限比例_镜世界镜像);
+		float 火焰比例 = UnityEngine.Random.Range(0.15f, 0.25f);
 		火焰掌握 = Mathf.RoundToInt(品质调整总掌握 * 火焰比例);
 		剩余掌握 -= 火焰掌握;
 
 		// 冰霜掌握
-		float 冰霜比例 = UnityEngine.Random.Range(小丑烟花基础概率, 玩家受击上限比例_镜世界镜像);
+		float 冰霜比例 = UnityEngine.Random.Range(0.15f, 0.25f);
 		冰霜掌握 = Mathf.RoundToInt(品质调整总掌握 * 冰霜比例);
 		剩余掌握 -= 冰霜掌握;
 
 		// 雷电掌握
-		float 雷电比例 = UnityEngine.Random.Range(小丑烟花基础概率, 玩家受击上限比例_镜世界镜像);
+		float 雷电比例 = UnityEngine.Random.Range(0.15f, 0.25f);
 		雷电掌握 = Mathf.RoundToInt(品质调整总掌握 * 雷电比例);
 		剩余掌握 -= 雷电掌握;
 

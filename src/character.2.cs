@@ -230,7 +230,7 @@ public partial class character : CharacterBase
         // Base distance times scene scale, plus 0.04 × sibling index × scale on the player layer
         // so queued players stop at staggered spots, then times 缩放 only when it is above 1. With
         // base 1, scale 1 and sibling 3 the result is 1.12; with 缩放 1.5 it becomes 1.68.
-        float 距离阈值 = 小丑烟花四件概率 * 场景倍率;
+        float 距离阈值 = 0.28f * 场景倍率;
         if (层级.Instance != null && transform.parent == 层级.Instance.玩家层)
         {
             距离阈值 += 0.04f * transform.GetSiblingIndex() * 场景倍率;
@@ -537,7 +537,7 @@ public partial class character : CharacterBase
                         // prefab is kept.
                         if (sortingGroup.sortingOrder == 0)
                         {
-                            sortingGroup.sortingOrder = 治疗术特效池上限;
+                            sortingGroup.sortingOrder = 12;
                         }
                     }
                 }

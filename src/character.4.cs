@@ -636,7 +636,7 @@ public partial class character : CharacterBase
         float 伤害加成比例 = 计算冷却溢出伤害加成(
             攻击者.true_原始冷却缩减 > 0f ? 攻击者.true_原始冷却缩减 : 攻击者.true_冷却缩减,
             0.01f,
-            玩家受击上限比例_高100至200级
+            0.7f
         );
         伤害加成比例 += TalentEffectHelper.获取掠夺生机伤害加成(攻击者);
         if (攻击者.套装层 != null && 攻击者.套装层.大圣 != null)

@@ -246,7 +246,7 @@ public partial class character : CharacterBase
                 {
                     最大承受比例 = 玩家受击上限比例_镜世界镜像;
                 }
-                else if (等级差 <= 旧版天赋阈值上限)
+                else if (等级差 <= 50)
                 {
                     最大承受比例 = 0.2f;
                 }
@@ -675,7 +675,7 @@ public partial class character : CharacterBase
         // resistance.
         int 额外档位 = Mathf.FloorToInt((爆伤挡位 - 19f) / 10f);
         float 梯度爆抗 = 0.05f + Mathf.Max(0, 额外档位) * 0.07f;
-        return Mathf.Min(分离检测半径, 梯度爆抗);
+        return Mathf.Min(0.9f, 梯度爆抗);
     }
 
     public static long 应用玩家侧受伤减免(character 目标, long 原始伤害, character 攻击者 = null, bool 是否暴击 = false, bool 播放特效 = false, float 生效系数 = 1f)
@@ -761,7 +761,7 @@ public partial class character : CharacterBase
                     // Example: skill level 20 gives 0.3; the value never exceeds 0.6.
                     护盾技能减伤 = Mathf.Min(目标.战技.等级 * 0.015f, 0.6f);
                 }
-                float 总冰之屏障减伤 = Mathf.Min(冰之屏障减伤 + 护盾技能减伤, 分离检测半径);
+                float 总冰之屏障减伤 = Mathf.Min(冰之屏障减伤 + 护盾技能减伤, 0.9f);
                 if (总冰之屏障减伤 > 0f)
                 {
                     减免有效位数 -= 总冰之屏障减伤;
@@ -826,7 +826,7 @@ public partial class character : CharacterBase
             }
         }
 
-        float 闪避免伤 = 计算闪避溢出免伤((目标.true_原始闪避率 > 0f ? 目标.true_原始闪避率 : 目标.true_闪避率), 0.01f, 玩家受击上限比例_高100至200级, 0.45f);
+        float 闪避免伤 = 计算闪避溢出免伤((目标.true_原始闪避率 > 0f ? 目标.true_原始闪避率 : 目标.true_闪避率), 0.01f, 0.7f, 0.45f);
         if (闪避免伤 > 0) { 减免有效位数 -= 闪避免伤; 触发减免 = true; }
 
         // 统一施加生效系数

@@ -58,7 +58,7 @@ public partial class character : CharacterBase
             // 处理献祭双腿被动效果（移速降为 70% + 8%/级增伤）
             if (被动技能.技能名字 == "献祭双腿")
             {
-                true_移动速度 *= 玩家受击上限比例_高100至200级;
+                true_移动速度 *= 0.7f;
                 // For example, level 3 multiplies physical attack by 1.24.
                 float 双腿增伤 = 被动技能.等级 * 0.08f;
                 true_最大物理伤害 = SafeMulInt(true_最大物理伤害, 1f + 双腿增伤);
@@ -238,7 +238,7 @@ public partial class character : CharacterBase
                         break;
                     case "词条_圣盾守护":
                         词条防御百分比总和 += 当前词条.属性增伤百分比;
-                        词条反弹增幅 += 小丑烟花五件概率;
+                        词条反弹增幅 += 0.35f;
                         break;
                     case "词条_闪避大师":
                         true_闪避率 += 当前词条.属性增伤百分比;
@@ -422,10 +422,10 @@ public partial class character : CharacterBase
         // The 原始 values are recorded before the cap below and before buffs are applied.
         true_原始闪避率 = true_闪避率;
         true_原始冷却缩减 = true_冷却缩减;
-        // Cooldown reduction is capped at 玩家受击上限比例_高100至200级.
-        if (true_冷却缩减 > 玩家受击上限比例_高100至200级)
+        // Cooldown reduction is capped at 0.7.
+        if (true_冷却缩减 > 0.7f)
         {
-            true_冷却缩减 = 玩家受击上限比例_高100至200级;
+            true_冷却缩减 = 0.7f;
         }
 
 
@@ -560,7 +560,7 @@ public partial class character : CharacterBase
         true_最小魔法伤害 = SafeMulInt(true_最小魔法伤害, 1.5f);
         // The bonus applies only while the stationary-cast check passes. Movement speed never
         // drops below zero.
-        true_移动速度 = Mathf.Max(0f, true_移动速度 * 反向朝向切换间隔);
+        true_移动速度 = Mathf.Max(0f, true_移动速度 * 0.3f);
     }
 
     private void 应用幻化掌握与护盾效果()
