@@ -2533,9 +2533,9 @@ public class SkillBase : MonoBehaviour
                 }
 
                 float 持续时间 = 描述子弹.生命周期 * (1f + 描述天赋加成.存在时间加成比例);
-                // 属性增伤伤害倍率 (1.5) doubles as the threshold here, so lifetimes of 1.5 or less are
+                // The threshold here is 1.5, so lifetimes of 1.5 or less are
                 // not listed.
-                if (持续时间 > 属性增伤伤害倍率)
+                if (持续时间 > 1.5f)
                 {
                     基础描述 += "\n " + 本地化("技能_存在时间") + ":" + 持续时间.ToString("0.##");
                 }

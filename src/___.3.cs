@@ -41,8 +41,8 @@ public class 影分身:SkillBase
 
 	private static float 计算天赋伤害倍率(int 天赋点数)
 	{
-		// Each talent point adds 0.06. The result never falls below 属性增伤伤害倍率 and never exceeds 4.
-		return Mathf.Clamp(属性增伤伤害倍率 + 0.06f * Mathf.Max(0, 天赋点数), 属性增伤伤害倍率, 4f);
+		// Each talent point adds 0.06. The result never falls below 1.5 and never exceeds 4.
+		return Mathf.Clamp(1.5f + 0.06f * Mathf.Max(0, 天赋点数), 1.5f, 4f);
 	}
 
 	/// <summary>
@@ -454,7 +454,7 @@ public class 影分身:SkillBase
 	}
 
 	/// <summary>
-	/// Stuns enemies within 3 units of the center for 3s, while bosses get 属性增伤伤害倍率 seconds. A
+	/// Stuns enemies within 3 units of the center for 3s, while bosses get 1.5 seconds. A
 	/// mergeable stun adds its time instead of resetting it, so several clones stack the duration.
 	/// </summary>
 	private void 尝试施加色诱控制(Vector3 中心)
@@ -490,7 +490,7 @@ public class 影分身:SkillBase
 				continue;
 			}
 
-			float 眩晕时长 = (敌人.类型 == character.角色类型.BOSS) ? 属性增伤伤害倍率 : 3f;
+			float 眩晕时长 = (敌人.类型 == character.角色类型.BOSS) ? 1.5f : 3f;
 			bool 可合并 = false;
 			Buff 眩晕效果 = Buff.获取或创建可合并Buff(层级.Instance.buff层.眩晕, 敌人.debuff, out 可合并);
 			if (眩晕效果 == null)
@@ -594,8 +594,8 @@ public class 影分身:SkillBase
 		}
 
 		List<character> 已存在分身 = 收集场上存活分身(分身父层);
-		// Spread is 属性增伤伤害倍率 + 0.5 per clone beyond the first; three clones add 1.
-		float 散布范围 = 属性增伤伤害倍率 + (目标分身总数 - 1) * 0.5f;
+		// Spread is 1.5 + 0.5 per clone beyond the first; three clones add 1.
+		float 散布范围 = 1.5f + (目标分身总数 - 1) * 0.5f;
 
 		foreach (character 分身角色 in 已存在分身)
 		{
@@ -614,7 +614,7 @@ public class 影分身:SkillBase
 		int 需要补充数量 = Mathf.Max(0, 目标分身总数 - 已存在分身.Count);
 		for (int 创建索引 = 0; 创建索引 < 需要补充数量; 创建索引++)
 		{
-			float 当前散布范围 = 属性增伤伤害倍率 + (目标分身总数 - 1) * 0.5f;
+			float 当前散布范围 = 1.5f + (目标分身总数 - 1) * 0.5f;
 			float 随机偏移 = Random.Range(-当前散布范围, 当前散布范围);
 			GameObject 分身 = 子弹对象池辅助.创建子弹(
 				释放者.gameObject,

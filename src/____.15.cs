@@ -548,7 +548,7 @@ public class 死亡之握 : SkillBase
             // 备用：创建感叹号
             GameObject 特效 = 获取简单特效对象(_简单特效对象池, "");
             特效.transform.SetParent(释放者.transform);
-            特效.transform.localPosition = Vector3.up * 属性增伤伤害倍率;
+            特效.transform.localPosition = Vector3.up * 1.5f;
 
             SpriteRenderer 特效渲染器 = 获取或添加组件<SpriteRenderer>(特效);
             特效渲染器.sprite = Resources.Load<Sprite>("ExclamationMark");
@@ -608,7 +608,7 @@ public class 死亡之握 : SkillBase
             sr.color = new Color(防御颜色.r, 防御颜色.g, 防御颜色.b, 0.4f);
             sr.sortingOrder = 5;
 
-            防御光环.transform.localScale = Vector3.one * 属性增伤伤害倍率;
+            防御光环.transform.localScale = Vector3.one * 1.5f;
 	            防御光环.transform.DOScale(Vector3.one * 2f, 1f).SetLoops(-1, LoopType.Yoyo);
 	            防御光环.transform.DORotate(new Vector3(0, 0, 360), 2f, RotateMode.FastBeyond360)
 	                .SetLoops(-1, LoopType.Restart)
@@ -885,7 +885,7 @@ public class 死亡之握 : SkillBase
 
         if (缓存.起点光 != null)
         {
-            float 起点脉冲 = 0.95f + Mathf.Sin(相位偏移 * 属性增伤伤害倍率) * 0.12f;
+            float 起点脉冲 = 0.95f + Mathf.Sin(相位偏移 * 1.5f) * 0.12f;
             缓存.起点光.transform.position = 起点;
             缓存.起点光.transform.localScale = Vector3.one * Mathf.Lerp(0.2f, 0.1f, 时间进度) * 锁链端点缩放系数 * 起点脉冲;
             Color 起点颜色 = 缓存.起点光.color;

@@ -78,8 +78,8 @@ public class 剑圣十四斩 : SkillBase
             if (子弹组件 != null)
             {
                 // With the defaults and 14 swords this is 2 + 14 × 0.2 + 0.5 = 5.3 s, plus
-                // 属性增伤伤害倍率. It covers spawning, orbiting, launching and flying.
-                子弹组件.生命周期 = 环绕时间 + 实际子弹数量 * 0.2f + 剑飞行时间 + 属性增伤伤害倍率; // 增加生命周期以确保所有剑都能完成完整的动画过程
+                // 1.5 s. It covers spawning, orbiting, launching and flying.
+                子弹组件.生命周期 = 环绕时间 + 实际子弹数量 * 0.2f + 剑飞行时间 + 1.5f; // 增加生命周期以确保所有剑都能完成完整的动画过程
             }
             
             剑列表.Add(剑);

@@ -10,7 +10,7 @@ public class 熊猫战士 : SkillBase
         string summonText = 严格本地化格式("技能_通用召唤", "", new object[] { 子弹数量, pandaName });
         string durationText = 严格本地化格式("通用描述_持续秒数", "", new object[] { 30 });
         int hpRate = (int)((2f + 等级 * 0.3f) * 100f);
-        int atkRate = (int)((属性增伤伤害倍率 + 等级 * 0.2f) * 100f);
+        int atkRate = (int)((1.5f + 等级 * 0.2f) * 100f);
         string inheritText = 召唤继承属性描述("通用_生命值", "宠物描述_主人生命值", hpRate, new 召唤属性加成项[] { 召唤加成("角色面板_宠物掌握", 100) });
         inheritText += 召唤继承属性描述("角色面板_物理攻击", "宠物描述_主人物理攻击", atkRate, new 召唤属性加成项[] { 召唤加成("角色面板_宠物掌握", 10) });
         主描述 = summonText + "\n" + durationText + inheritText;
@@ -31,7 +31,7 @@ public class 熊猫战士 : SkillBase
             倍率档 = 宠物倍率档.精英终结技,
             生命使用主人最大生命 = true,
             生命继承倍率 = 2f + 等级 * 0.3f,
-            攻击继承倍率 = 属性增伤伤害倍率 + 等级 * 0.2f,
+            攻击继承倍率 = 1.5f + 等级 * 0.2f,
             宠物掌握生命系数 = 100f,
             宠物掌握攻击系数 = 10f,
             技能等级同步召唤技能等级 = true
@@ -69,7 +69,7 @@ public class 狼群 : SkillBase
         string summonText = 严格本地化格式("技能_通用召唤", "", new object[] { 子弹数量, wolfName });
         string durationText = 严格本地化格式("通用描述_持续秒数", "", new object[] { 25 });
         float hpMultiplier = 1f + 等级 * 0.1f;
-        float atkMultiplier = 属性增伤伤害倍率 + 等级 * 0.2f;
+        float atkMultiplier = 1.5f + 等级 * 0.2f;
         int hpRate = (int)(hpMultiplier * 100f);
         int atkRate = (int)(atkMultiplier * 100f);
         string inheritText = 召唤继承属性描述("通用_生命值", "宠物描述_主人生命值", hpRate, new 召唤属性加成项[] { 召唤加成("角色面板_宠物掌握", 20) });
@@ -91,7 +91,7 @@ public class 狼群 : SkillBase
             使用倍率档 = false,
             生命使用主人最大生命 = true,
             生命继承倍率 = 1f + 等级 * 0.1f,
-            攻击继承倍率 = 属性增伤伤害倍率 + 等级 * 0.2f,
+            攻击继承倍率 = 1.5f + 等级 * 0.2f,
             宠物掌握生命系数 = 20f,
             宠物掌握攻击系数 = 5f
         };

@@ -165,7 +165,7 @@ public class 剑圣十四斩_增强 : SkillBase
             子弹Base 子弹组件 = 剑子弹.GetComponent<子弹Base>();
             if (子弹组件 != null)
             {
-                子弹组件.生命周期 = 环绕时间 + 实际子弹数量 * 0.2f + 剑飞行时间 + 属性增伤伤害倍率;
+                子弹组件.生命周期 = 环绕时间 + 实际子弹数量 * 0.2f + 剑飞行时间 + 1.5f;
             }
 
             剑列表.Add(剑子弹);
@@ -466,7 +466,7 @@ public class 剑圣十四斩_增强 : SkillBase
             挂到战斗特效父层(爆发);
             爆发.transform.localScale = Vector3.zero;
             爆发.transform.DOScale(Vector3.one * 4f, 0.5f).SetEase(Ease.OutBack);
-            Destroy(爆发, 属性增伤伤害倍率);
+            Destroy(爆发, 1.5f);
         }
         
         // 冲击波效果
@@ -652,7 +652,7 @@ public class 剑圣十四斩_增强 : SkillBase
         {
             GameObject 爆发 = 获取预制体特效对象(击中爆发预制体, 位置, Quaternion.identity, null);
             爆发.transform.localScale = Vector3.zero;
-            爆发.transform.DOScale(Vector3.one * 属性增伤伤害倍率, 0.3f).SetEase(Ease.OutQuad);
+            爆发.transform.DOScale(Vector3.one * 1.5f, 0.3f).SetEase(Ease.OutQuad);
             安排归还预制体特效(爆发, 0.8f);
         }
         
@@ -695,7 +695,7 @@ public class 剑圣十四斩_增强 : SkillBase
         渲染器.sortingOrder = 10;
         渲染器.enabled = true;
         
-        float 目标大小 = 3f + 索引 * 属性增伤伤害倍率;
+        float 目标大小 = 3f + 索引 * 1.5f;
         波.transform.localScale = Vector3.zero;
         波.transform.DOScale(Vector3.one * 目标大小, 0.5f).SetEase(Ease.OutQuad);
         渲染器.DOFade(0, 0.5f);
@@ -723,7 +723,7 @@ public class 剑圣十四斩_增强 : SkillBase
         shape.shapeType = ParticleSystemShapeType.Sphere;
         shape.radius = 0.5f;
         
-        安排归还简单特效("", 粒子, 属性增伤伤害倍率);
+        安排归还简单特效("", 粒子, 1.5f);
     }
 
     private GameObject 获取简单特效对象(string 键)
