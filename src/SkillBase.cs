@@ -87,8 +87,7 @@ public class SkillBase : MonoBehaviour
     public float CDkey;
     private float 冷却更新计时器;
     /// <summary>
-    /// Besides the update interval, this 0.1 is reused as a spawn height offset, firework spread,
-    /// the sword-qi chance and the bleed buff's height.
+    /// The interval between cooldown updates, in seconds.
     /// </summary>
     private const float 冷却更新间隔 = 0.1f;
     /// <summary>
@@ -1319,9 +1318,9 @@ public class SkillBase : MonoBehaviour
                 if (释放者.类型 == character.角色类型.宠物 && 技能种类 == SkillBase.种类.普攻)
                 {
                     // A smaller interval ratio speeds up pet basic attacks. The ratio is floored
-                    // at 冷却更新间隔 (0.1), so the speed-up is at most 10x. Example: a ratio of 0.5
+                    // at 0.1, so the speed-up is at most 10x. Example: a ratio of 0.5
                     // turns 0.1s elapsed into 0.2s.
-                    冷却消耗进度 *= 1f / Mathf.Max(冷却更新间隔, 大圣套装.获取分身攻击间隔倍率(释放者));
+                    冷却消耗进度 *= 1f / Mathf.Max(0.1f, 大圣套装.获取分身攻击间隔倍率(释放者));
                 }
 
                 float 额外冷却缩减 = _缓存额外冷却缩减;
@@ -1618,10 +1617,9 @@ public class SkillBase : MonoBehaviour
                         float end偏移X = 0.02f;
                         for (int nh = 0; nh < 纵火枪数; nh++)
                         {
-                            // 冷却更新间隔 (0.1) is reused as the random height range here and as the
-                            // sideways step between fireworks below. Changing that constant moves
-                            // these too.
-                            float y偏移 = UnityEngine.Random.Range(0f, 冷却更新间隔);
+                            // The random height range here is 0.1, and so is the sideways step between fireworks
+                            // below.
+                            float y偏移 = UnityEngine.Random.Range(0f, 0.1f);
                             float 场景缩放 = 1f;
                             if (层级.Instance != null && 层级.Instance.设置UI != null)
                             {
@@ -1655,8 +1653,8 @@ public class SkillBase : MonoBehaviour
                             }
                             // Each further firework spawns 0.1 farther out on both sides; facing
                             // picks which side is used.
-                            start偏移X -= 冷却更新间隔;
-                            end偏移X += 冷却更新间隔;
+                            start偏移X -= 0.1f;
+                            end偏移X += 0.1f;
                         }
                     }
                 }
@@ -1706,14 +1704,14 @@ public class SkillBase : MonoBehaviour
                         }
                         本体Buff.持续时间 = 基础持续;
                         本体Buff.剩余时间 = 基础持续;
-                        buff.transform.localPosition = new Vector3(0, 冷却更新间隔, 0);
+                        buff.transform.localPosition = new Vector3(0, 0.1f, 0);
                     }
                 }
 
                 // 词条【剑气】：施法时概率召唤剑气（物理伤害）
-                if (!是酒仙额外释放 && 释放者.被动技能 != null && 释放者.类型 == character.角色类型.玩家 && 释放者.被动技能.GetComponent<剑气_被动>() && UnityEngine.Random.value <= 冷却更新间隔)
+                if (!是酒仙额外释放 && 释放者.被动技能 != null && 释放者.类型 == character.角色类型.玩家 && 释放者.被动技能.GetComponent<剑气_被动>() && UnityEngine.Random.value <= 0.1f)
                 {
-                    // Reached on about 10% of casts, because 冷却更新间隔 (0.1) is the chance in the
+                    // Reached on about 10% of casts, because 0.1 is the chance in the
                     // test above.
                     释放者.查找目标();
                     if (释放者.目标 != null)
@@ -3489,7 +3487,7 @@ public class SkillBase : MonoBehaviour
             // Offsets are multiplied by the scene scale. The branches below override this position
             // in order (ring, target landing, then the two field skills), so the last matching one
             // wins.
-            Vector3 放置坐标 = 释放者.transform.position + (new Vector3(子弹偏移.x, 子弹偏移.y + 冷却更新间隔, 0) + 释放者.锚点偏移) * 层级.Instance.设置UI.GetComponent<设置UI>().场景缩放 + 御雷偏移;
+            Vector3 放置坐标 = 释放者.transform.position + (new Vector3(子弹偏移.x, 子弹偏移.y + 0.1f, 0) + 释放者.锚点偏移) * 层级.Instance.设置UI.GetComponent<设置UI>().场景缩放 + 御雷偏移;
             放置坐标 = 钳制技能生成坐标(放置坐标);
 
             if (技能名 == "环绕剑")
