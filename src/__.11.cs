@@ -243,7 +243,7 @@ public partial class 子弹Base : MonoBehaviour
             方向.Normalize();
 
         // 把子弹放到目标体表外侧，并朝目标方向重设速度与朝向。
-        float 间距 = 雷袭特效间隔;
+        float 间距 = 0.25f;
         Collider2D 自身碰撞体 = GetComponent<Collider2D>();
         if (自身碰撞体 != null)
             间距 += Mathf.Max(自身碰撞体.bounds.extents.x, 自身碰撞体.bounds.extents.y);

@@ -21,7 +21,7 @@ public partial class 子弹Base : MonoBehaviour
         // InverseLerp clamps to 0..1. A multiplier of 0.6 or less gives 0, 2 or more gives 1, and
         // 1.3 gives 0.5.
         float 强度 = Mathf.InverseLerp(0.6f, 2f, 词条倍率);
-        Color 火焰主色 = Color.Lerp(new Color(1f, 0.6f, 0.34f, 1f), new Color(1f, 0.32f, 词条球状闪电最短触发间隔, 1f), 强度);
+        Color 火焰主色 = Color.Lerp(new Color(1f, 0.6f, 0.34f, 1f), new Color(1f, 0.32f, 0.12f, 1f), 强度);
         bool 已修改本体渲染 = false;
 
         SpriteRenderer[] 本体渲染器列表 = 获取当前子弹直属渲染器<SpriteRenderer>();
@@ -74,7 +74,7 @@ public partial class 子弹Base : MonoBehaviour
             trailObj.transform.SetParent(transform, false);
             trailObj.transform.localPosition = Vector3.zero;
             火焰剑拖尾组件 = trailObj.AddComponent<TrailRenderer>();
-            火焰剑拖尾组件.minVertexDistance = 忍法雷袭触发间隔;
+            火焰剑拖尾组件.minVertexDistance = 0.02f;
             火焰剑拖尾组件.numCornerVertices = 4;
             火焰剑拖尾组件.numCapVertices = 4;
             火焰剑拖尾组件.autodestruct = false;
@@ -742,7 +742,7 @@ public partial class 子弹Base : MonoBehaviour
                 {
                     cap.size *= 范围加成;
                 }
-                伤害倍率 = (long)(伤害倍率 * (1f + TWEEN_REUSE_THRESHOLD * 块2爆炸强化));
+                伤害倍率 = (long)(伤害倍率 * (1f + 0.05f * 块2爆炸强化));
             }
         }
 

@@ -219,7 +219,7 @@ public partial class 子弹Base : MonoBehaviour
         弹射物拖尾.time = 0.6f;
         弹射物拖尾.startWidth = 0.04f;
         弹射物拖尾.endWidth = 0.002f;
-        弹射物拖尾.minVertexDistance = 忍法雷袭触发间隔;
+        弹射物拖尾.minVertexDistance = 0.02f;
         弹射物拖尾.Clear();
         弹射物拖尾.emitting = true;
         // 使用缓存的弹射拖尾材质

@@ -492,7 +492,7 @@ public partial class 子弹Base : MonoBehaviour
     public IEnumerator 延迟计算()
     {
         
-        yield return 协程优化工具.等待(忍法雷袭触发间隔);
+        yield return 协程优化工具.等待(0.02f);
         if (父技能 != null)
         {
             释放人 = 父技能.释放者;
@@ -629,7 +629,7 @@ public partial class 子弹Base : MonoBehaviour
     {
         if (基础增伤 <= 0f || 技能 == null) return 基础增伤;
         int lvl = Mathf.Max(1, 技能.等级);
-        float multiplier = 1f + TWEEN_REUSE_THRESHOLD * (lvl - 1);
+        float multiplier = 1f + 0.05f * (lvl - 1);
         return 基础增伤 * multiplier;
     }
 

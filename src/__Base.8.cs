@@ -178,7 +178,7 @@ public partial class 子弹Base : MonoBehaviour
         目标位置.y = Mathf.Max(目标位置.y, 最低允许Y);
         目标位置.z = 起点位置.z;
         float 起始Y = Mathf.Max(起点位置.y, 目标位置.y);
-        float 特效高度 = Mathf.Max(0.5f * 引擎缩放,Mathf.Abs(起点位置.y - 目标位置.y) * 雷袭特效间隔);
+        float 特效高度 = Mathf.Max(0.5f * 引擎缩放,Mathf.Abs(起点位置.y - 目标位置.y) * 0.25f);
 
         const float 魔丸上升比例 = 0.4f;
         const float 魔丸第二段最大时长 = 3.2f;
@@ -461,8 +461,8 @@ public partial class 子弹Base : MonoBehaviour
         Vector3 前向 = 方向 / 距离;
         Vector3 侧向 = new Vector3(-前向.y, 前向.x, 0f);
         float 方向符号 = UnityEngine.Random.value < 0.5f ? -1f : 1f;
-        float 最小曲线偏移 = UnityEngine.Random.Range(词条球状闪电最短触发间隔, 0.24f) * 距离;
-        float 前向曲线偏移 = UnityEngine.Random.Range(词条球状闪电最短触发间隔, 0.22f) * 距离;
+        float 最小曲线偏移 = UnityEngine.Random.Range(0.12f, 0.24f) * 距离;
+        float 前向曲线偏移 = UnityEngine.Random.Range(0.12f, 0.22f) * 距离;
         controlPoint = Vector3.Lerp(startPoint, endPoint, 0.5f) + 侧向 * 最小曲线偏移 * 方向符号 + 前向 * 前向曲线偏移;
         float 速度 = Mathf.Max(子弹速度, 0.1f);
         // For distance 3 and speed 4, the flight lasts 0.75 s, clamped to 0.55..1.35 s.
@@ -759,7 +759,7 @@ public partial class 子弹Base : MonoBehaviour
             if (目标碰撞 != null)
             {
                 Bounds bounds = 目标碰撞.bounds;
-                锁定位置 = new Vector3(bounds.center.x, bounds.center.y + bounds.extents.y * 雷袭特效间隔, 锁定位置.z);
+                锁定位置 = new Vector3(bounds.center.x, bounds.center.y + bounds.extents.y * 0.25f, 锁定位置.z);
             }
             更新魔丸贝塞尔飞行(锁定位置);
         }
