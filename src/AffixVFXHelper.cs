@@ -1039,7 +1039,7 @@ public static class AffixVFXHelper
         // The dot count is round(6 × 0.4) = 2 at intensity 0 and 6 at intensity 1. The duration
         // floor here is 0.16 s.
         int 光点数量 = Mathf.Clamp(Mathf.RoundToInt(6f * Mathf.Lerp(0.4f, 1f, 特效强度)), 2, 6);
-        float 实际持续 = Mathf.Max(尺寸倍率, 持续 * Mathf.Lerp(0.7f, 1f, 特效强度));
+        float 实际持续 = Mathf.Max(0.16f, 持续 * Mathf.Lerp(0.7f, 1f, 特效强度));
         float 实际起始半径 = 起始半径 * Mathf.Lerp(0.8f, 1f, 特效强度);
         float 实际终止半径 = 终止半径 * Mathf.Lerp(0.8f, 1f, 特效强度);
         for (int i = 0; i < 光点数量; i++)
@@ -1222,7 +1222,7 @@ public static class AffixVFXHelper
             float 扇形角度 = (360f / 实际数量) * i + UnityEngine.Random.Range(-15f, 15f);
             // The horizontal offset is 0.08–0.2 × 0.16, so 0.0128–0.032 units. Only x follows the
             // fan angle; y gets its own small jitter.
-            float 偏移距离 = UnityEngine.Random.Range(同位置同类型特效最小间隔, 0.2f) * 尺寸倍率;
+            float 偏移距离 = UnityEngine.Random.Range(0.08f, 0.2f) * 尺寸倍率;
             Vector3 偏移 = new Vector3(
                 Mathf.Cos(扇形角度 * Mathf.Deg2Rad) * 偏移距离,
                 UnityEngine.Random.Range(-0.08f, 0.08f) * 尺寸倍率,

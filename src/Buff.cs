@@ -806,9 +806,8 @@ public class Buff : MonoBehaviour
                             float 额外减速 = TalentEffectHelper.获取冰墙减速加成(释放角色);
                             if (额外减速 > 0f)
                             {
-                                // Keeps the multiplier in 0.1–1, with the lower bound reusing
-                                // 更新间隔. For example, 0.5 − 0.3 gives 0.2.
-                                速度倍率 = Mathf.Clamp(速度倍率 - 额外减速, 更新间隔, 1f);
+                                // Keeps the multiplier in 0.1–1. For example, 0.5 − 0.3 gives 0.2.
+                                速度倍率 = Mathf.Clamp(速度倍率 - 额外减速, 0.1f, 1f);
                             }
                         }
 

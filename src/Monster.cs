@@ -93,10 +93,6 @@ public class Monster : character // 定义 Monster 类型
     private const float 防御增长系数A = 1.2f;
     private const float 防御增长指数B = 1.2f;
     private const float 怪物全局伤害系数 = 0.8f;
-    /// <summary>
-    /// These protection constants also feed the challenge tiers and the early-strength curve, so
-    /// changing them shifts challenge scaling too.
-    /// </summary>
     private const float 新手保护_强系数 = 0.13f;
     private const float 新手保护_弱系数 = 0.65f;
     private const int 新手保护_冒险上限 = 20;
@@ -2156,7 +2152,7 @@ public class Monster : character // 定义 Monster 类型
                     最大魔法伤害 = (long)(最大魔法伤害 * 3f);
                     最小魔法伤害 *= 2;
                 }
-                if (冒险等级 < 新手保护_冒险上限 && 冒险等级 >= 10)
+                if (冒险等级 < 20 && 冒险等级 >= 10)
                 {
                     hp *= 8L;
                     mp *= 8L;
@@ -2167,7 +2163,7 @@ public class Monster : character // 定义 Monster 类型
                     最大魔法伤害 = (long)(最大魔法伤害 * 4f);
                     最小魔法伤害 *= 3;
                 }
-                if (冒险等级 < 50 && 冒险等级 >= 新手保护_冒险上限)
+                if (冒险等级 < 50 && 冒险等级 >= 20)
                 {
                     hp *= 12L;
                     mp *= 12L;
@@ -2538,12 +2534,12 @@ public class Monster : character // 定义 Monster 类型
 
         if (实际等级 <= 150)
         {
-            return Mathf.Lerp(0.4f, 新手保护_弱系数, (实际等级 - 100) / 50f);
+            return Mathf.Lerp(0.4f, 0.65f, (实际等级 - 100) / 50f);
         }
 
         if (实际等级 <= 250)
         {
-            return Mathf.Lerp(新手保护_弱系数, 1f, (实际等级 - 150) / 100f);
+            return Mathf.Lerp(0.65f, 1f, (实际等级 - 150) / 100f);
         }
 
         return 1f;

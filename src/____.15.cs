@@ -897,7 +897,7 @@ public class 死亡之握 : SkillBase
         {
             float 终点脉冲 = 1.05f + Mathf.Sin(相位偏移 * 1.9f + 0.8f) * 0.15f;
             缓存.终点光.transform.position = 终点;
-            缓存.终点光.transform.localScale = Vector3.one * Mathf.Lerp(0.28f, 锁链线宽系数, 时间进度) * 锁链端点缩放系数 * 终点脉冲;
+            缓存.终点光.transform.localScale = Vector3.one * Mathf.Lerp(0.28f, 0.16f, 时间进度) * 锁链端点缩放系数 * 终点脉冲;
             Color 终点颜色 = 缓存.终点光.color;
             终点颜色.a = Mathf.Lerp(0.95f, 0.35f, 时间进度);
             缓存.终点光.color = 终点颜色;
