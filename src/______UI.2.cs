@@ -15,8 +15,7 @@ using UnityEngine.UI;
 public class 升级宝石面板UI : MonoBehaviour
 {
     /// <summary>
-    /// Multiplies every diamond price (see 应用自动强化费用倍率). Example: 130 becomes 91. The hit effect
-    /// also uses it as a size and scale factor.
+    /// Multiplies every diamond price (see 应用自动强化费用倍率). Example: 130 becomes 91.
     /// </summary>
     private const float 自动强化费用倍率 = 0.7f;
     #region 序列化字段
@@ -1238,7 +1237,7 @@ public class 升级宝石面板UI : MonoBehaviour
             粒子Rect.pivot = new Vector2(0.5f, 0.5f);
             // Every third particle is a streak turned along its direction. The rest are small
             // squares.
-            粒子Rect.sizeDelta = i % 3 == 0 ? 粒子尺寸 : Vector2.one * Mathf.Max(8f, 粒子尺寸.x * 自动强化费用倍率);
+            粒子Rect.sizeDelta = i % 3 == 0 ? 粒子尺寸 : Vector2.one * Mathf.Max(8f, 粒子尺寸.x * 0.7f);
 
             float 角度 = 360f / 粒子数量 * i + UnityEngine.Random.Range(-8f, 8f);
             Vector2 方向 = Quaternion.Euler(0f, 0f, 角度) * Vector3.up;
@@ -1301,7 +1300,7 @@ public class 升级宝石面板UI : MonoBehaviour
             if (闪光Rect != null)
             {
                 闪光Rect.sizeDelta = Vector2.one * Mathf.Lerp(20f, 72f, 缓动);
-                闪光Rect.localScale = Vector3.one * Mathf.Lerp(1f, 自动强化费用倍率, 进度);
+                闪光Rect.localScale = Vector3.one * Mathf.Lerp(1f, 0.7f, 进度);
             }
 
             if (闪光图片 != null)
