@@ -692,7 +692,7 @@ public class 自动合成控制器 : MonoBehaviour
         this.Btn("关闭", this.根面板, "×", new Vector2(-54f, -14f), new Vector2(38f, 32f), new Vector2(1f, 1f), new Vector2(1f, 1f), new Vector2(1f, 1f)).onClick.AddListener(new UnityEngine.Events.UnityAction(this.关闭自动合成面板));
 
         RectTransform leftArea = this.Panel("类型区", this.根面板, new Color(0.13f, 0.14f, 0.16f, 0.94f), new Vector2(20f, 372f), new Vector2(-280f, -146f), Vector2.zero, Vector2.one, new Vector2(0f, 1f));
-        this.Txt("类型标题", leftArea, 最大显示库存格数, TextAlignmentOptions.Left, new Vector2(12f, -8f), new Vector2(-12f, -34f)).text = this.T("锻造_自动合成宝石类型", "宝石类型");
+        this.Txt("类型标题", leftArea, 20, TextAlignmentOptions.Left, new Vector2(12f, -8f), new Vector2(-12f, -34f)).text = this.T("锻造_自动合成宝石类型", "宝石类型");
         RectTransform leftContent = this.Stretch("类型内容", leftArea, 10f, -42f, -10f, 10f);
         GridLayoutGroup leftGrid = leftContent.gameObject.AddComponent<GridLayoutGroup>();
         leftGrid.cellSize = new Vector2(134f, 36f);
@@ -718,7 +718,7 @@ public class 自动合成控制器 : MonoBehaviour
         }
 
         RectTransform rightArea = this.Panel("品质区", this.根面板, new Color(0.13f, 0.14f, 0.16f, 0.94f), new Vector2(-250f, 372f), new Vector2(-20f, -146f), Vector2.zero, Vector2.one, new Vector2(1f, 1f));
-        this.Txt("品质标题", rightArea, 最大显示库存格数, TextAlignmentOptions.Left, new Vector2(12f, -8f), new Vector2(-12f, -34f)).text = this.T("锻造_目标品质", "目标品质");
+        this.Txt("品质标题", rightArea, 20, TextAlignmentOptions.Left, new Vector2(12f, -8f), new Vector2(-12f, -34f)).text = this.T("锻造_目标品质", "目标品质");
         RectTransform rightContent = this.Stretch("品质内容", rightArea, 10f, -42f, -10f, 10f);
         GridLayoutGroup rightGrid = rightContent.gameObject.AddComponent<GridLayoutGroup>();
         rightGrid.cellSize = new Vector2(180f, 36f);
