@@ -908,10 +908,10 @@ public partial class EquipBase : EquipData
                         case "词条_触手":
                         {
                             float num3 = 词条base.自定义浮点一;
-                            // Values outside 最小更新间隔 to 0.3 are reset to 0.2 and stored back on the
+                            // Values outside 0.1 to 0.3 are reset to 0.2 and stored back on the
                             // trait, as in the mining case. The stored fraction is shown times
                             // 100, so 0.2 shows as "20".
-                            if (num3 < 最小更新间隔 || num3 > 0.3f)
+                            if (num3 < 0.1f || num3 > 0.3f)
                             {
                                 num3 = 0.2f;
                                 词条base.自定义浮点一 = num3;
