@@ -168,7 +168,7 @@ public class 招募 : MonoBehaviour
         {
             // 10列 x 5行：尽量放大单格，铺满奖励容器
             当前紧凑展示 = true;
-            const int columns = DLC皮肤发放数量;
+            const int columns = 10;
             const int rows = 5;
             const float spacingX = 1f;
             const float spacingY = 1f;
@@ -874,7 +874,7 @@ public class 招募 : MonoBehaviour
             奖励UI.SetActive(true);
 
             //清空容器
-            应用奖励布局(_购买10倍已开启 ? DLC皮肤发放数量 : 1);
+            应用奖励布局(_购买10倍已开启 ? 10 : 1);
             if (奖励容器.childCount > 0)
             {
                 foreach (Transform 子物体 in 奖励容器)
@@ -886,7 +886,7 @@ public class 招募 : MonoBehaviour
             if (_购买10倍已开启)
             {
                 // 10倍模式：生成10个材料并依次显示
-                StartCoroutine(依次显示锻造奖励(DLC皮肤发放数量));
+                StartCoroutine(依次显示锻造奖励(10));
                 // 成就：十连抽锻造材料（10倍模式）-> 记为十连抽1次
                 try { Steam成就管理器.记录十连抽(1); } catch { }
             }
@@ -911,7 +911,7 @@ public class 招募 : MonoBehaviour
 
     public void click_十连抽取锻造()
     {
-        int 十连消耗 = _购买10倍已开启 ? 皮肤十连消耗 : 锻造十连消耗;
+        int 十连消耗 = _购买10倍已开启 ? 88000 : 锻造十连消耗;
         资源UI 资源 = GamePlay.Instance != null ? GamePlay.Instance.资源 : null;
         if (资源 != null && 资源.判断是否有足够(十连消耗, 资源UI.资源类型.灵魂石))
         {
@@ -921,7 +921,7 @@ public class 招募 : MonoBehaviour
             奖励UI.SetActive(true);
 
             //清空容器
-            应用奖励布局(DLC皮肤发放数量);
+            应用奖励布局(10);
             if (奖励容器.childCount > 0)
             {
                 foreach (Transform 子物体 in 奖励容器)
@@ -930,7 +930,7 @@ public class 招募 : MonoBehaviour
                 }
             }
 
-            StartCoroutine(依次显示锻造奖励(DLC皮肤发放数量));
+            StartCoroutine(依次显示锻造奖励(10));
             标记任意抽取任务进度();
             // 成就：十连抽锻造材料 -> 记为十连抽1次
             try { Steam成就管理器.记录十连抽(1); } catch { }
@@ -943,7 +943,7 @@ public class 招募 : MonoBehaviour
 
     public void click_五十连抽取锻造()
     {
-        int 五十连消耗 = _购买10倍已开启 ? 皮肤五十连消耗 : 锻造五十连消耗;
+        int 五十连消耗 = _购买10倍已开启 ? 398000 : 锻造五十连消耗;
         资源UI 资源 = GamePlay.Instance != null ? GamePlay.Instance.资源 : null;
         if (资源 != null && 资源.判断是否有足够(五十连消耗, 资源UI.资源类型.灵魂石))
         {
@@ -1933,12 +1933,12 @@ public class 招募 : MonoBehaviour
     /// </summary>
     public void click_十连抽皮肤()
     {
-        if (!检查皮肤抽取前置条件(DLC皮肤发放数量, 皮肤十连消耗, false))
+        if (!检查皮肤抽取前置条件(10, 皮肤十连消耗, false))
         {
             return;
         }
 
-        List<GameObject> 预抽取结果 = 预抽取普通皮肤奖励(DLC皮肤发放数量);
+        List<GameObject> 预抽取结果 = 预抽取普通皮肤奖励(10);
         if (!检查预抽奖励可存放(预抽取结果, false))
         {
             清理预抽奖励实例(预抽取结果);
@@ -1949,7 +1949,7 @@ public class 招募 : MonoBehaviour
 
         声音.Instance.播放UI按钮();
         奖励UI.SetActive(true);
-        应用奖励布局(DLC皮肤发放数量);
+        应用奖励布局(10);
 
         //清空容器
         if (奖励容器.childCount > 0)
@@ -2066,7 +2066,7 @@ public class 招募 : MonoBehaviour
 
     public void click_活动池1十连()
     {
-        执行活动皮肤抽取(活动皮肤池1, DLC皮肤发放数量, 活动皮肤池1.十连消耗);
+        执行活动皮肤抽取(活动皮肤池1, 10, 活动皮肤池1.十连消耗);
     }
 
     public void click_活动池1五十连()
@@ -2076,7 +2076,7 @@ public class 招募 : MonoBehaviour
 
     public void click_活动池2十连()
     {
-        执行活动皮肤抽取(活动皮肤池2, DLC皮肤发放数量, 活动皮肤池2.十连消耗);
+        执行活动皮肤抽取(活动皮肤池2, 10, 活动皮肤池2.十连消耗);
     }
 
     public void click_活动池2五十连()
@@ -2086,7 +2086,7 @@ public class 招募 : MonoBehaviour
 
     public void click_活动池3十连()
     {
-        执行活动皮肤抽取(活动皮肤池3, DLC皮肤发放数量, 活动皮肤池3.十连消耗);
+        执行活动皮肤抽取(活动皮肤池3, 10, 活动皮肤池3.十连消耗);
     }
 
     public void click_活动池3五十连()
@@ -2218,7 +2218,7 @@ public class 招募 : MonoBehaviour
         标记任意抽取任务进度();
         try
         {
-            Steam成就管理器.记录十连抽(次数 / DLC皮肤发放数量);
+            Steam成就管理器.记录十连抽(次数 / 10);
         }
         catch
         {
