@@ -98,9 +98,6 @@ namespace 家园系统
         private bool _待处理点击;
         private Vector2 _按下屏幕位置;
         private const float 点击最大位移像素 = 18f;
-        /// <summary>
-        /// Also the length of the last wobble phase in 点击反馈.
-        /// </summary>
         private const float 点击去抖秒数 = 0.08f;
         [HideInInspector] public bool 缺水暂停 = false;
         private IEnumerator _允许建造动效;
@@ -389,7 +386,7 @@ namespace 家园系统
         {
             // Three phases, about 0.21 s: shrink to 0.78 in 0.04 s while the background lightens
             // halfway towards white, spring back through a sine overshoot to the original colour
-            // in 0.09 s, then a 5% wobble for 点击去抖秒数. Scale and colour end as before.
+            // in 0.09 s, then a 5% wobble for 0.08 s. Scale and colour end as before.
             RectTransform rt = GetComponent<RectTransform>();
             Image img = 背景图;
             if (rt == null) yield break;
@@ -424,9 +421,9 @@ namespace 家园系统
             }
 
             t = 0f;
-            while (t < 点击去抖秒数)
+            while (t < 0.08f)
             {
-                float r = t / 点击去抖秒数;
+                float r = t / 0.08f;
                 rt.localScale = Vector3.one * (1f + 0.05f * Mathf.Sin(r * Mathf.PI));
                 yield return null;
                 t += Time.deltaTime;

@@ -773,11 +773,9 @@ namespace 家园系统
 
             // 阶段3：轻微回弹 (0.08秒)
             t = 0f;
-            // This phase reuses 点击去抖秒数 as its length, so changing the debounce window also changes
-            // the animation.
-            while (t < 点击去抖秒数)
+            while (t < 0.08f)
             {
-                float p = t / 点击去抖秒数;
+                float p = t / 0.08f;
                 rt.localScale = Vector3.one * (1f + 0.05f * Mathf.Sin(p * Mathf.PI));
                 yield return null; t += Time.deltaTime;
             }

@@ -656,7 +656,7 @@ namespace 家园系统
             滚动视图.horizontal = false;
             滚动视图.vertical = true;
             滚动视图.inertia = false;
-            滚动视图.scrollSensitivity = Mathf.Max(情绪分发间隔, 滚动视图.scrollSensitivity);
+            滚动视图.scrollSensitivity = Mathf.Max(10f, 滚动视图.scrollSensitivity);
 
             if (滚动视图.viewport != null && 滚动视图.viewport.GetComponent<滚动拖拽拦截器>() == null)
             {
