@@ -1430,10 +1430,10 @@ namespace 家园系统
                 _正在执行范围攻击 = false;
                 _范围攻击命中序号 = 0;
                 // Capture shakes from the whole batch are merged into one. The strongest recorded
-                // strength is played once, for 球闪命中间隔 (0.15 s).
+                // strength is played once, for 0.15 s.
                 if (_批量最大震动 > 0f)
                 {
-                    触发震动(_批量最大震动, 球闪命中间隔);
+                    触发震动(_批量最大震动, 0.15f);
                 }
                 刷新UI();
                 刷新连击UI();
@@ -1878,7 +1878,7 @@ namespace 家园系统
             {
                 // Outside a batch, 史诗 and above shake for 0.25 s and the rest for 0.15 s.
                 // Auto-catch scales strength to 35% and duration to 60%.
-                float 捕获震动间隔 = 配置.稀有度 >= 鱼类稀有度枚举.史诗 ? 0.25f : 球闪命中间隔;
+                float 捕获震动间隔 = 配置.稀有度 >= 鱼类稀有度枚举.史诗 ? 0.25f : 0.15f;
                 if (_正在执行自动捕获)
                 {
                     捕获震动强度 *= 0.35f;
@@ -2035,7 +2035,7 @@ namespace 家园系统
                 _范围攻击命中序号 = 0;
                 if (_批量最大震动 > 0f)
                 {
-                    触发震动(_批量最大震动, 球闪命中间隔);
+                    触发震动(_批量最大震动, 0.15f);
                 }
                 刷新UI();
                 刷新连击UI();
@@ -2924,10 +2924,9 @@ namespace 家园系统
         {
             if (_环形Sprite != null) return _环形Sprite;
 
-            // The ring size is tied to 飞字池上限 (128), so changing that cap changes this texture too.
             // The outer radius is 63 and the inner 52, each edge fading over 3 pixels. Built once
             // and cached.
-            int 尺寸 = 飞字池上限; // 128
+            int 尺寸 = 128;
             Texture2D tex = new Texture2D(尺寸, 尺寸, TextureFormat.RGBA32, false);
             tex.filterMode = FilterMode.Bilinear;
             float 中心 = 尺寸 / 2f;
@@ -4871,9 +4870,6 @@ namespace 家园系统
         private bool _有球闪;
         private int _当前球闪数量;
         private const int 球闪并发上限 = 3;
-        /// <summary>
-        /// Also the duration of the merged shake played when a batch ends.
-        /// </summary>
         private const float 球闪命中间隔 = 0.15f;
         private bool _有闪电风暴;
         private float _闪电风暴计时;
