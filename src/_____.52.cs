@@ -566,7 +566,7 @@ public class 炼丹炉交互 : MonoBehaviour
                 new GradientColorKey[]
                 {
                     new GradientColorKey(new Color(1f, 0.95f, 0.5f), 0f),
-                    new GradientColorKey(new Color(1f, 0.42f, 0.08f), 弹体尺寸倍率),
+                    new GradientColorKey(new Color(1f, 0.42f, 0.08f), 0.38f),
                     new GradientColorKey(new Color(0.45f, 0.04f, 0.02f), 1f)
                 },
                 new GradientAlphaKey[]
