@@ -100,7 +100,7 @@ public static partial class TalentEffectHelper
         if (天赋管理器.Instance == null || 释放者 == null || 目标 == null) return false;
 
         int 等级 = 天赋管理器.Instance.获取天赋点数(释放者, "node_44_war_taunt_radius");
-        float 概率 = 等级 * _命中特效冷却时间;
+        float 概率 = 等级 * 0.15f;
 
         if (概率 > 0 && UnityEngine.Random.value < 概率)
         {
@@ -192,7 +192,7 @@ public static partial class TalentEffectHelper
         if (天赋管理器.Instance == null || 释放者 == null) return 0f;
 
         int 等级 = 天赋管理器.Instance.获取天赋点数(释放者, "node_44_war_taunt_radius");
-        return 等级 * _命中特效冷却时间;
+        return 等级 * 0.15f;
     }
 
     /// <summary>

@@ -212,7 +212,7 @@ public static partial class TalentEffectHelper
         int lv = 天赋管理器.Instance.获取天赋点数(释放者, "node_36_monk_fist_wind");
         if (lv > 0)
         {
-            float slowRate = Mathf.Clamp01(_命中特效冷却时间 * lv);
+            float slowRate = Mathf.Clamp01(0.15f * lv);
             应用临时减速效果(目标, slowRate, 2f);
         }
     }

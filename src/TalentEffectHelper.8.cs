@@ -210,7 +210,7 @@ public static partial class TalentEffectHelper
             _连续施法上次技能[角色] = 技能名;
             _连续施法层数[角色] = 1;
         }
-        return Mathf.Min(5, _连续施法层数[角色]) * 获取文档百分比加成(角色, "node_39_monk_combo", _命中特效冷却时间);
+        return Mathf.Min(5, _连续施法层数[角色]) * 获取文档百分比加成(角色, "node_39_monk_combo", 0.15f);
     }
 
     public static float 获取御雷苦无范围倍率(character 角色)
