@@ -240,7 +240,7 @@ public class 词条base : MonoBehaviour
                 }
                 else
                 {
-                    额外获得数量 = Mathf.Max(0, 额外获得数量) * 资源获取词条最小数量;
+                    额外获得数量 = Mathf.Max(0, 额外获得数量) * 10;
                 }
                 // This is about a 50% chance either way.
                 目标生命 = Random.value <= 0.5f;
@@ -254,7 +254,7 @@ public class 词条base : MonoBehaviour
                 }
                 else
                 {
-                    额外获得数量 = Mathf.Max(0, 额外获得数量) * 资源获取词条最小数量;
+                    额外获得数量 = Mathf.Max(0, 额外获得数量) * 10;
                 }
                 目标生命 = Random.value <= 0.5f;
                 break;
