@@ -727,7 +727,7 @@ public class 雷电领域伤害控制 : MonoBehaviour
             释放者.被动技能.技能名字 == "传导")
         {
             // Uses 0.10 per step. At passive level 3 the bonus is 0.1 + 0.3 = 0.4.
-            额外增幅 += 每层范围加成 + 释放者.被动技能.等级 * 每层范围加成;
+            额外增幅 += 0.1f + 释放者.被动技能.等级 * 0.1f;
         }
 
         if (父技能引用 != null && Mathf.Abs(父技能引用.临时伤害倍率 - 1f) > 0.0001f)
