@@ -214,7 +214,7 @@ public class 任务UI : MonoBehaviour
 
         // 始终刷新指示：某些任务（如31=天赋觉醒）依赖玩法系统异步触发
         指示刷新计时 += Time.unscaledDeltaTime;
-        if (指示刷新计时 >= 指示隐藏持续时间)
+        if (指示刷新计时 >= 0.15f)
         {
             指示刷新计时 = 0f;
             更新按钮指示(新手引导管理器.Instance != null ? 新手引导管理器.Instance.当前任务序号 : -1);
