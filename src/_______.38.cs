@@ -560,7 +560,7 @@ public class 饰品词条管理器 : MonoBehaviour
 
         float 基础概率 = 词条.自定义浮点一 > 0f
             ? Mathf.Clamp01(词条.自定义浮点一)
-            : 雷霆手环最小间隔下限;
+            : 0.08f;
         bool 命中 = UnityEngine.Random.value < 基础概率;
         if (命中)
         {
