@@ -266,7 +266,7 @@ public static class AffixVFXHelper
 
     public static void 播放时间裂缝特效(Vector3 位置)
     {
-        播放圆环扩散特效(位置, new Color(0f, 0.95f, 0.9f, 0.85f), new Color(0f, 0.7f, 1f, 0f), 0.1f, 1.1f, 0.55f, 最大存活特效对象数);
+        播放圆环扩散特效(位置, new Color(0f, 0.95f, 0.9f, 0.85f), new Color(0f, 0.7f, 1f, 0f), 0.1f, 1.1f, 0.55f, 20);
         播放上浮光点特效(位置, new Color(0.3f, 1f, 0.95f, 1f), 4, 0.7f);
     }
 
@@ -295,7 +295,7 @@ public static class AffixVFXHelper
 
     public static void 播放死灵铠甲特效(Vector3 位置)
     {
-        播放圆环扩散特效(位置, new Color(0.2f, 0.9f, 0.3f, 0.8f), new Color(0.1f, 0.5f, 0.1f, 0f), 0.15f, 0.9f, 0.5f, 最大存活特效对象数);
+        播放圆环扩散特效(位置, new Color(0.2f, 0.9f, 0.3f, 0.8f), new Color(0.1f, 0.5f, 0.1f, 0f), 0.15f, 0.9f, 0.5f, 20);
     }
 
     public static void 播放伪人偷取特效(Vector3 起点, Vector3 终点)
@@ -479,7 +479,7 @@ public static class AffixVFXHelper
     {
         播放圆环扩散特效(位置, new Color(0.3f, 0.6f, 1f, 1f), new Color(0.1f, 0.35f, 0.9f, 0f), 0.4f, 0.9f, 0.55f, 18);
         播放圆环扩散特效(位置, new Color(0.5f, 0.85f, 1f, 0.9f), new Color(0.2f, 0.55f, 1f, 0f), 0.3f, 0.7f, 0.45f, 19);
-        播放圆环扩散特效(位置, new Color(0.7f, 0.95f, 1f, 1f), new Color(0.5f, 0.85f, 1f, 0f), 0.15f, 0.5f, 0.35f, 最大存活特效对象数);
+        播放圆环扩散特效(位置, new Color(0.7f, 0.95f, 1f, 1f), new Color(0.5f, 0.85f, 1f, 0f), 0.15f, 0.5f, 0.35f, 20);
         播放闪光核心特效(位置, new Color(0.7f, 0.95f, 1f, 1f), 0.35f, 0.42f);
         播放光芒放射特效(位置, new Color(0.4f, 0.8f, 1f, 1f), 8, 0.5f, 0.45f);
     }
@@ -498,7 +498,7 @@ public static class AffixVFXHelper
     public static void 播放反伤尖刺特效(Vector3 位置)
     {
         播放圆环扩散特效(位置, new Color(1f, 0.15f, 0.1f, 1f), new Color(0.8f, 0f, 0f, 0f), 0.08f, 1.2f, 0.42f, 19);
-        播放圆环扩散特效(位置, new Color(1f, 0.4f, 0.3f, 1f), new Color(1f, 0.15f, 0.1f, 0f), 0.04f, 0.6f, 0.32f, 最大存活特效对象数);
+        播放圆环扩散特效(位置, new Color(1f, 0.4f, 0.3f, 1f), new Color(1f, 0.15f, 0.1f, 0f), 0.04f, 0.6f, 0.32f, 20);
         播放闪光核心特效(位置, new Color(1f, 0.45f, 0.4f, 1f), 0.28f, 0.35f);
         播放光芒放射特效(位置, new Color(1f, 0.3f, 0.2f, 1f), 8, 0.5f, 0.38f);
         播放碎片粒子特效(位置, new Color(1f, 0.3f, 0.2f, 1f), 8, 0.7f, 0.48f);
@@ -518,7 +518,7 @@ public static class AffixVFXHelper
 
     public static void 播放混乱特效(Vector3 位置)
     {
-        播放圆环扩散特效(位置, new Color(0.7f, 0.2f, 1f, 0.8f), new Color(0.5f, 0f, 1f, 0f), 0.1f, 1.1f, 0.5f, 最大存活特效对象数);
+        播放圆环扩散特效(位置, new Color(0.7f, 0.2f, 1f, 0.8f), new Color(0.5f, 0f, 1f, 0f), 0.1f, 1.1f, 0.5f, 20);
         播放上浮光点特效(位置, new Color(0.8f, 0.3f, 1f, 1f), 5, 0.6f);
         播放闪光核心特效(位置, new Color(0.9f, 0.5f, 1f, 1f), 0.25f, 0.3f);
     }
@@ -531,7 +531,7 @@ public static class AffixVFXHelper
 
     public static void 播放召唤骷髅特效(Vector3 位置)
     {
-        播放圆环扩散特效(位置, new Color(0.2f, 0.8f, 0.3f, 0.85f), new Color(0.1f, 0.5f, 0.1f, 0f), 0.15f, 1.2f, 0.6f, 最大存活特效对象数);
+        播放圆环扩散特效(位置, new Color(0.2f, 0.8f, 0.3f, 0.85f), new Color(0.1f, 0.5f, 0.1f, 0f), 0.15f, 1.2f, 0.6f, 20);
         播放上浮光点特效(位置, new Color(0.3f, 1f, 0.4f, 1f), 6, 0.7f);
         播放闪光核心特效(位置, new Color(0.4f, 1f, 0.5f, 0.9f), 0.4f, 0.45f);
     }
