@@ -2,8 +2,8 @@ using System;
 using System.Reflection;
 using UnityEngine;
 
-/// The gear: a piece in each list of the gear manager (装备管理, src/____.52.cs), five pieces of each
-/// set (EquipBase.装备套装), and the set layer that each hero copies (GamePlay.套装层, src/___.11.cs)
+/// The gear: a piece in each list of the gear manager (装备管理, src/装备管理.cs), five pieces of each
+/// set (EquipBase.装备套装), and the set layer that each hero copies (GamePlay.套装层, src/套装层.cs)
 /// with each set's effect and the prefabs it spawns or looks up, blank where art would be.
 public static partial class 主场景
 {
