@@ -27,6 +27,9 @@ public class 凋零领域特效增强 : MonoBehaviour
     private GameObject 射线容器;
     private static Material 射线共享材质;
     private static Gradient 射线渐变缓存;
+    // 精灵缓存：每种粒子共用一张
+    private Sprite 圆形精灵缓存;
+    private Sprite 骷髅精灵缓存;
     
     [Header("骷髅粒子")]
     public int 骷髅粒子数 = 20;
@@ -86,19 +89,16 @@ public class 凋零领域特效增强 : MonoBehaviour
     
     void OnDestroy()
     {
-        foreach (SpriteRenderer sr in GetComponentsInChildren<SpriteRenderer>(true))
-        {
-            释放精灵(sr);
-        }
+        释放精灵(圆形精灵缓存);
+        释放精灵(骷髅精灵缓存);
     }
     
-    private void 释放精灵(SpriteRenderer sr)
+    private void 释放精灵(Sprite 精灵)
     {
-        if (sr != null && sr.sprite != null)
+        if (精灵 != null)
         {
-            Destroy(sr.sprite.texture);
-            Destroy(sr.sprite);
-            sr.sprite = null;
+            Destroy(精灵.texture);
+            Destroy(精灵);
         }
     }
     
@@ -156,7 +156,6 @@ public class 凋零领域特效增强 : MonoBehaviour
             yield return null;
         }
         
-        释放精灵(sr);
         Destroy(obj);
     }
     
@@ -287,7 +286,6 @@ public class 凋零领域特效增强 : MonoBehaviour
             yield return null;
         }
         
-        释放精灵(sr);
         Destroy(obj);
     }
     
@@ -333,15 +331,18 @@ public class 凋零领域特效增强 : MonoBehaviour
             yield return null;
         }
         
-        释放精灵(sr);
         Destroy(obj);
     }
     
     /// <summary>
-    /// A new texture is built on every call, so each particle gets its own 32×32 soft disc.
+    /// The first call builds the 32×32 soft disc; later calls, and every particle, share it.
     /// </summary>
     Sprite 创建圆形精灵()
     {
+        if (圆形精灵缓存 != null)
+        {
+            return 圆形精灵缓存;
+        }
         int 尺寸 = 32;
         Texture2D texture = new Texture2D(尺寸, 尺寸);
         Color[] pixels = new Color[尺寸 * 尺寸];
@@ -363,11 +364,16 @@ public class 凋零领域特效增强 : MonoBehaviour
         texture.SetPixels(pixels);
         texture.Apply();
         
-        return Sprite.Create(texture, new Rect(0, 0, 尺寸, 尺寸), new Vector2(0.5f, 0.5f));
+        圆形精灵缓存 = Sprite.Create(texture, new Rect(0, 0, 尺寸, 尺寸), new Vector2(0.5f, 0.5f));
+        return 圆形精灵缓存;
     }
     
     Sprite 创建骷髅精灵()
     {
+        if (骷髅精灵缓存 != null)
+        {
+            return 骷髅精灵缓存;
+        }
         int 尺寸 = 16;
         Texture2D texture = new Texture2D(尺寸, 尺寸);
         Color[] pixels = new Color[尺寸 * 尺寸];
@@ -404,6 +410,7 @@ public class 凋零领域特效增强 : MonoBehaviour
         texture.SetPixels(pixels);
         texture.Apply();
         
-        return Sprite.Create(texture, new Rect(0, 0, 尺寸, 尺寸), new Vector2(0.5f, 0.5f));
+        骷髅精灵缓存 = Sprite.Create(texture, new Rect(0, 0, 尺寸, 尺寸), new Vector2(0.5f, 0.5f));
+        return 骷髅精灵缓存;
     }
 }
