@@ -83,7 +83,7 @@ public class 传奇BOSS_小丑 : 传奇BOSS基类
         _上次血量 = true_hp;
         // A re-enabled boss starts with no running tweens, base scale and no tint or glow.
         DOTween.Kill(transform, false);
-        transform.localScale = _原始缩放 == Vector3.zero ? Vector3.one : _原始缩放;
+        if (_原始缩放 != Vector3.zero) transform.localScale = _原始缩放;
         if (_原始缩放 == Vector3.zero) _原始缩放 = transform.localScale;
         if (_spriteRenderer == null) _spriteRenderer = GetComponent<SpriteRenderer>();
         if (_材质参数块 == null) _材质参数块 = new MaterialPropertyBlock();

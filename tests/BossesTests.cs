@@ -189,6 +189,18 @@ public class BossesTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void 小丑首次启用保留BOSS的尺寸()
+    {
+        主场景.建造();
+        var 小丑 = UnityEngine.Object.Instantiate(传奇窗口().悲伤小丑, 层级.Instance.敌人层).GetComponent<传奇BOSS_小丑>();
+        Engine.Step();                                 // enabled as a boss (size 1.8), then Start
+        Assert.Equal(Vector3.one * 1.8f, 小丑.transform.localScale);
+        小丑.gameObject.SetActive(false);
+        小丑.gameObject.SetActive(true);
+        Assert.Equal(Vector3.one * 1.8f, 小丑.transform.localScale);
+    }
+
+    [Fact]
     public void 非极境传奇BOSS不复活_仍有生命时不死()
     {
         主场景.建造();
