@@ -24,6 +24,7 @@ public static class TalentConfigManager
         public const string Skill_ShenZhiYan_CritDmg = "Skill_ShenZhiYan_CritDmg";
         public const string Skill_DiaoLingLingYu_Cooldown = "Skill_DiaoLingLingYu_Cooldown";
         public const string Skill_ChiReHuJia_Cooldown = "Skill_ChiReHuJia_Cooldown";
+        public const string Skill_QiuZhuangShanDian_Cooldown = "Skill_QiuZhuangShanDian_Cooldown";
         public const string Skill_XiTongShengJi_Cooldown = "Skill_XiTongShengJi_Cooldown";
         public const string Skill_ShenShengJinGu_Cooldown = "Skill_ShenShengJinGu_Cooldown";
     }

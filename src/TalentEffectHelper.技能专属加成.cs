@@ -108,7 +108,7 @@ public static partial class TalentEffectHelper
     public static float 获取球状闪电冷却加成(character 释放者)
     {
         if (天赋管理器.Instance == null || 释放者 == null) return 0f;
-        return 天赋管理器.Instance.获取技能特殊浮点加成(释放者, TalentConfigManager.SpecialTalentIds.Skill_ChiReHuJia_Cooldown);
+        return 天赋管理器.Instance.获取技能特殊浮点加成(释放者, TalentConfigManager.SpecialTalentIds.Skill_QiuZhuangShanDian_Cooldown);
     }
 
     public static float 获取系统升级冷却加成(character 释放者)
