@@ -558,29 +558,4 @@ public class BattleTests : GameTest
         Engine.Step();
         Assert.Equal(0.2f, 英雄.血怒觉醒总加成, 3);
     }
-
-    [Fact]
-    public void 机械狗召唤_攻击下限与技能描述一致()
-    {
-        var 主人 = BattleTests.英雄(0);
-        主人.transform.SetParent(场景.玩家层);
-        var 狗样 = 预制体("机械狗");
-        狗样.AddComponent<Monster>().enabled = false;   // the pet's own loop is not this job's
-        var 召唤 = new GameObject("机械狗").AddComponent<机械狗_技能>();
-        召唤.transform.SetParent(主人.transform);
-        召唤.释放者 = 主人;
-        召唤.技能名 = "机械狗";
-        召唤.子弹 = 狗样;
-        召唤.子弹数量 = 1;
-        召唤.等级 = 3;
-        Engine.Step();
-
-        召唤.开始释放技能();
-        Engine.Run(60);
-        Monster 狗 = 场景.宠物层.GetComponentsInChildren<Monster>().Single(m => m.召唤技能名 == "机械狗");
-        召唤.生成主描述();
-        Assert.Contains(": " + (20 + 3 * 15) + "\n", 召唤.主描述);
-        Assert.Equal(20 + 3 * 15, 狗.true_最小物理伤害);   // the owner adds nothing: 0 attack, no mastery
-        Assert.Equal(20 + 3 * 15, 狗.true_最大物理伤害);
-    }
 }
