@@ -354,4 +354,22 @@ public class UiTests : GameTest
         foreach (GameObject 词条 in 池.获取全部词条预制体().Where(x => x.GetComponent<词条base>().正面词条 && !池.获取词条掉落场景(x).Any(外域管理.是诸神黄昏场景)))
             Assert.Contains(I2.Loc.LocalizationManager.GetTranslation(词条.GetComponent<词条base>().词条名称), 列出());
     }
+
+    [Fact]
+    public void 捕鱼天赋节点上拖动平移天赋树_滚轮缩放()
+    {
+        主场景.建造();
+        Engine.Step();
+        家园系统.家园管理器 家园 = 家园系统.家园管理器.Instance;
+        EventSystem.current.Click(家园.transform.Find("底部功能栏/天赋").gameObject);
+        家园系统.天赋树UI 树 = 家园.捕鱼天赋面板.GetComponent<家园系统.天赋树UI>();
+        RectTransform 内容 = 树.节点容器;
+        树.滚动视图.content = 内容;                            // its prefab's Scroll/Viewport/Content, which holds the nodes
+        GameObject 节点 = 内容.Find("D00").gameObject;
+
+        EventSystem.current.Drag(节点, new Vector2(100, 0));
+        Assert.True(内容.anchoredPosition.x > 0f);
+        EventSystem.current.Scroll(节点, new Vector2(0, 1));
+        Assert.True(内容.localScale.x > 1f);
+    }
 }

@@ -688,6 +688,15 @@ namespace 家园系统
                 }
             });
             trigger.triggers.Add(e3);
+            EventTrigger.Entry e4 = new EventTrigger.Entry { eventID = EventTriggerType.BeginDrag };
+            e4.callback.AddListener((data) => OnBeginDrag((PointerEventData)data));
+            trigger.triggers.Add(e4);
+            EventTrigger.Entry e5 = new EventTrigger.Entry { eventID = EventTriggerType.Drag };
+            e5.callback.AddListener((data) => OnDrag((PointerEventData)data));
+            trigger.triggers.Add(e5);
+            EventTrigger.Entry e6 = new EventTrigger.Entry { eventID = EventTriggerType.Scroll };
+            e6.callback.AddListener((data) => OnScroll((PointerEventData)data));
+            trigger.triggers.Add(e6);
 
             Image img = node.GetComponent<Image>();
 
