@@ -209,7 +209,7 @@ public class 角色伤害统计项 : MonoBehaviour
         SkillBase 当前战技 = 绑定角色.战技;
         SkillBase 当前终结技 = 绑定角色.终结技;
         
-        string 普攻名 = 当前普攻 != null ? 当前普攻.技能名 : null;
+        string 普攻名 = 当前普攻 != null ? 当前普攻.技能名 : 推断普攻名;
         string 战技名 = 当前战技 != null ? 当前战技.技能名 : null;
         string 终结技名 = 当前终结技 != null ? 当前终结技.技能名 : null;
         
@@ -643,6 +643,7 @@ return false;
         强制销毁技能项();
         预设技能图标缓存.Clear();
         预设技能顺序.Clear();
+        推断普攻名 = null;
 
         if (绑定角色 == null || 技能容器 == null || 技能伤害项预制体 == null)
         {
@@ -674,6 +675,7 @@ return false;
                         )
                         {
                             普攻名 = 技能名;
+                            推断普攻名 = 技能名;
                             break;
                         }
                     }
@@ -812,4 +814,6 @@ return false;
     private Dictionary<string, int> 显示命中缓存 = new Dictionary<string, int>();
     private Dictionary<string, Sprite> 预设技能图标缓存 = new Dictionary<string, Sprite>();
     private List<string> 预设技能顺序 = new List<string>();
+    // 没有普攻时，重建从已记录伤害推断出的普攻槽名
+    private string 推断普攻名;
 }

@@ -372,4 +372,28 @@ public class UiTests : GameTest
         EventSystem.current.Scroll(节点, new Vector2(0, 1));
         Assert.True(内容.localScale.x > 1f);
     }
+
+    // ---- the training dummy's damage panel ----
+
+    [Fact]
+    public void 没有普攻的英雄打木桩_伤害记在推断的普攻槽()
+    {
+        主场景.建造();
+        Engine.Step();
+        地图 图 = 层级.Instance.地图UI.GetComponent<地图>();
+        图.点击演习场();
+        Engine.Run(5);
+        character 英雄 = 造英雄(character.职业.法师, 10);
+        var 技能go = new GameObject("冰霜新星");
+        技能go.SetActive(false);
+        英雄.战技 = 技能go.AddComponent<SkillBase>();
+        英雄.战技.技能名 = "冰霜新星";
+        英雄.战技.icon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        木桩.Instance.记录伤害(500, "火球", false, 英雄);
+        英雄.transform.SetParent(层级.Instance.玩家层);       // joins the party while the dummy counts
+
+        Engine.Run(60);                                         // the panel adds his row at its next refresh
+        var 项们 = 图.当前统计面板实例.GetComponentsInChildren<技能伤害项>();
+        Assert.StartsWith("500 ×1", Assert.Single(项们, x => x.当前技能名 == "火球").伤害文本.text);
+    }
 }
