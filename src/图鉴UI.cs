@@ -1307,6 +1307,8 @@ public class 图鉴UI : MonoBehaviour
 
     private List<GameObject> 获取完整装备图鉴对象表(bool 仅武器, bool 饰品包含副手 = false)
     {
+        清理运行时装备图鉴缓存();
+
         if (仅武器 && 缓存武器图鉴表 != null)
         {
             return 缓存武器图鉴表;
@@ -1318,7 +1320,6 @@ public class 图鉴UI : MonoBehaviour
         }
 
         运行时补全图鉴数据源();
-        清理运行时装备图鉴缓存();
 
         List<GameObject> 结果 = new List<GameObject>();
         HashSet<string> 去重 = new HashSet<string>(System.StringComparer.Ordinal);

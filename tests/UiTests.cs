@@ -356,6 +356,25 @@ public class UiTests : GameTest
     }
 
     [Fact]
+    public void 反复打开武器图鉴不累积运行时图鉴对象()
+    {
+        主场景.建造().控件.Click_图鉴();
+        var ui = 层级.Instance.图鉴ui.GetComponent<图鉴UI>();
+        int 运行时对象数()
+        {
+            for (int i = 0; i < 5; i++) Engine.Step();          // the entries are made a few a frame
+            return ui.transform.Find("运行时装备图鉴缓存").childCount;
+        }
+        ui.click_刷新武器图鉴();
+        int 一页 = 运行时对象数();
+        Assert.Equal(ui.图鉴容器.childCount, 一页);
+        ui.click_刷新饰品图鉴();
+        ui.click_刷新武器图鉴();
+        ui.click_刷新武器图鉴();
+        Assert.Equal(一页, 运行时对象数());
+    }
+
+    [Fact]
     public void 捕鱼天赋节点上拖动平移天赋树_滚轮缩放()
     {
         主场景.建造();
