@@ -415,7 +415,7 @@ public class 图鉴UI : MonoBehaviour
             }
 
             go.transform.SetParent(图鉴容器, false);
-            go.SetActive(true);
+            设置图鉴项可见(go.transform, true);
 
             纯文字项 项 = go.GetComponent<纯文字项>();
             if (项 != null)
@@ -450,7 +450,7 @@ public class 图鉴UI : MonoBehaviour
             }
 
             go.transform.SetParent(图鉴容器, false);
-            go.SetActive(true);
+            设置图鉴项可见(go.transform, true);
 
             图鉴项 项 = go.GetComponent<图鉴项>();
             if (项 != null)

@@ -375,6 +375,29 @@ public class UiTests : GameTest
     }
 
     [Fact]
+    public void 搜索隐藏的图鉴项换页复用后仍排进网格()
+    {
+        主场景.建造().控件.Click_图鉴();
+        var ui = 层级.Instance.图鉴ui.GetComponent<图鉴UI>();
+        void 等填充() { for (int i = 0; i < 5; i++) Engine.Step(); }
+        等填充();                                               // the weapon page, the default
+        ui.筛选输入框.text = "zzzz";                             // matches none: every item hidden
+        Engine.Step();
+        ui.click_刷新饰品图鉴();
+        等填充();
+        Assert.NotEmpty(ui.图鉴容器.Cast<Transform>());
+        foreach (Transform 项 in ui.图鉴容器)
+            Assert.False(项.GetComponent<LayoutElement>()?.ignoreLayout ?? false, 项.name);
+        ui.click_刷新套装图鉴();
+        ui.筛选输入框.text = "zzzz";
+        Engine.Step();
+        ui.click_刷新词条图鉴();
+        等填充();
+        foreach (Transform 项 in ui.图鉴容器)
+            Assert.False(项.GetComponent<LayoutElement>()?.ignoreLayout ?? false, 项.name);
+    }
+
+    [Fact]
     public void 捕鱼天赋节点上拖动平移天赋树_滚轮缩放()
     {
         主场景.建造();
