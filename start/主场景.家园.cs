@@ -221,15 +221,23 @@ public static partial class 主场景
         }
     }
 
-    /// The bottom bar's panels: the fishing talent tree (天赋树UI; its nodes, named by their ids,
-    /// come from one blank node prefab: an image with its name); the sea choice (海域选择UI; its
+    /// The bottom bar's panels: the fishing talent tree (天赋树UI; under Scroll/Viewport/Content, as its
+    /// prefab holds them, its nodes, named by their ids, from one blank node prefab: an image with its name); the sea choice (海域选择UI; its
     /// list under 卡片滚动区/Viewport, where the code looks, a card a sea from the card prefab with
     /// its name, quality and unlock texts); the shovel-all popup with its two buttons.
     static void 家园面板(家园管理器 m, GameObject 主体)
     {
         GameObject 节点 = 预制<Image>("捕鱼天赋节点").gameObject;
         文本(节点.transform, "名称");
-        m.捕鱼天赋面板 = 面板<天赋树UI>(主体, "捕鱼天赋面板", t => t.小型节点预制体 = t.显著节点预制体 = t.基石节点预制体 = 节点);
+        m.捕鱼天赋面板 = 面板<天赋树UI>(主体, "捕鱼天赋面板", t =>
+        {
+            t.小型节点预制体 = t.显著节点预制体 = t.基石节点预制体 = 节点;
+            GameObject 滚动 = 子(t.gameObject, "Scroll"), 内容 = 子(子(滚动, "Viewport"), "Content");
+            t.滚动视图 = 滚动.AddComponent<ScrollRect>();
+            t.滚动视图.content = 内容.GetComponent<RectTransform>();
+            t.节点容器 = 子(内容, "节点容器").GetComponent<RectTransform>();
+            t.连线容器 = 子(内容, "连线容器").GetComponent<RectTransform>();
+        });
         m.海域选择面板 = 面板<海域选择UI>(主体, "海域选择面板", 选 =>
         {
             选.海域列表容器 = 子(子(子(选.gameObject, "卡片滚动区"), "Viewport"), "海域列表容器").transform;

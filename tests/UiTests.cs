@@ -405,9 +405,8 @@ public class UiTests : GameTest
         家园系统.家园管理器 家园 = 家园系统.家园管理器.Instance;
         EventSystem.current.Click(家园.transform.Find("底部功能栏/天赋").gameObject);
         家园系统.天赋树UI 树 = 家园.捕鱼天赋面板.GetComponent<家园系统.天赋树UI>();
-        RectTransform 内容 = 树.节点容器;
-        树.滚动视图.content = 内容;                            // its prefab's Scroll/Viewport/Content, which holds the nodes
-        GameObject 节点 = 内容.Find("D00").gameObject;
+        RectTransform 内容 = 树.滚动视图.content;
+        GameObject 节点 = 树.节点容器.Find("D00").gameObject;
 
         EventSystem.current.Drag(节点, new Vector2(100, 0));
         Assert.True(内容.anchoredPosition.x > 0f);
