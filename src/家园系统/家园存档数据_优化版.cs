@@ -11,8 +11,9 @@ namespace 家园系统
     public class 家园存档数据_优化版
     {
         /// <summary>
-        /// Compact mirror of 家园存档数据: names become hash IDs and float values are stored times 100 as
-        /// int. 从原始转换 and 转换为原始 map between the two forms.
+        /// Compact mirror of 家园存档数据: names other than the buildings' and their residents' become
+        /// hash IDs and float values are stored times 100 as int. 从原始转换 and 转换为原始 map between
+        /// the two forms.
         /// </summary>
         public long 家园币;
         public long 累计家园币;
@@ -323,14 +324,14 @@ namespace 家园系统
     public class 建筑存档_优化版
     {
         public int 槽位索引;
-        public int 建筑ID; // 建筑名 -> ID
+        public string 建筑ID; // 建筑配置的 ID
         public int 等级 = 1;
         public int 状态; // 建筑状态枚举
         /// <summary>
         /// There are always exactly four slots. Names past the fourth are dropped, and empty slots
-        /// hold 0.
+        /// stay empty.
         /// </summary>
-        public int[] 入驻角色ID = new int[4]; // 角色名 -> ID
+        public string[] 入驻角色ID = new string[4]; // 角色名
         public double 上次产出时间戳;
         public float 产出计时;
         public int 远征场景索引 = -1;
@@ -342,7 +343,7 @@ namespace 家园系统
             return new 建筑存档_优化版
             {
                 槽位索引 = 原始.槽位索引,
-                建筑ID = 获取建筑ID(原始.建筑ID),
+                建筑ID = 原始.建筑ID,
                 等级 = 原始.等级,
                 状态 = (int)原始.状态,
                 入驻角色ID = 转换角色ID数组(原始.入驻角色),
@@ -357,7 +358,7 @@ namespace 家园系统
             return new 建筑存档
             {
                 槽位索引 = this.槽位索引,
-                建筑ID = 获取建筑名称(this.建筑ID),
+                建筑ID = this.建筑ID,
                 等级 = this.等级,
                 状态 = (建筑状态枚举)this.状态,
                 入驻角色 = 转换角色名称数组(this.入驻角色ID),
@@ -367,44 +368,28 @@ namespace 家园系统
             };
         }
         
-        private static int 获取建筑ID(string 名称)
+        private static string[] 转换角色ID数组(string[] 名称数组)
         {
-            if (名称 == null) return 0;
-            // The ID is the runtime string hash of the name. It cannot be turned back into the
-            // name, and two different names can share one ID. A null name becomes 0.
-            return 名称.GetHashCode();
-        }
-        
-        private static string 获取建筑名称(int id)
-        {
-            // This rebuilds only a placeholder, not the name: ID 42 comes back as "Building_42".
-            // Converting that string again hashes the whole text, so it does not give 42.
-            return $"Building_{id}";
-        }
-        
-        private static int[] 转换角色ID数组(string[] 名称数组)
-        {
-            var 结果 = new int[4];
+            var 结果 = new string[4];
             if (名称数组 != null)
             {
                 for (int i = 0; i < Mathf.Min(4, 名称数组.Length); i++)
                 {
-                    结果[i] = 名称数组[i]?.GetHashCode() ?? 0;
+                    结果[i] = 名称数组[i];
                 }
             }
             return 结果;
         }
         
-        private static string[] 转换角色名称数组(int[] id数组)
+        private static string[] 转换角色名称数组(string[] id数组)
         {
             var 结果 = new string[4];
             if (id数组 != null)
             {
                 for (int i = 0; i < Mathf.Min(4, id数组.Length); i++)
                 {
-                    // 0 maps to "" and any other ID to "Character_" plus the number. Slots past
-                    // id数组's length stay null.
-                    结果[i] = id数组[i] != 0 ? $"Character_{id数组[i]}" : "";
+                    // Slots past id数组's length stay null.
+                    结果[i] = id数组[i];
                 }
             }
             return 结果;
