@@ -11,9 +11,8 @@ namespace 家园系统
     public class 家园存档数据_优化版
     {
         /// <summary>
-        /// Compact mirror of 家园存档数据: names other than the buildings' and their residents' become
-        /// hash IDs and float values are stored times 100 as int. 从原始转换 and 转换为原始 map between
-        /// the two forms.
+        /// Compact mirror of 家园存档数据: the animals' and fed fruits' GUIDs become hash IDs and float
+        /// values are stored times 100 as int. 从原始转换 and 转换为原始 map between the two forms.
         /// </summary>
         public long 家园币;
         public long 累计家园币;
@@ -450,11 +449,11 @@ namespace 家园系统
         private const int 连击统计上限 = 10000;
 
         public long 家园币;
-        public List<int> 已解锁天赋ID; // 天赋名 -> ID
-        public Dictionary<int, int> 天赋等级表;
+        public List<string> 已解锁天赋ID; // 天赋名
+        public Dictionary<string, int> 天赋等级表;
         public int 总捕获数;
         public int 最高连击;
-        public int 当前海域ID; // 海域名 -> ID
+        public string 当前海域ID; // 海域名
         
         public static 捕鱼存档_优化版 从原始转换(捕鱼存档 原始)
         {
@@ -466,27 +465,25 @@ namespace 家园系统
                 总捕获数 = 原始.总捕获数,
                 // 连击统计不超过上限
                 最高连击 = Mathf.Min(连击统计上限, 原始.最高连击),
-                当前海域ID = 获取海域ID(原始.当前海域)
+                当前海域ID = 原始.当前海域
             };
             
             if (原始.已解锁天赋 != null)
             {
-                优化版.已解锁天赋ID = new List<int>();
+                优化版.已解锁天赋ID = new List<string>();
                 foreach (var 天赋 in 原始.已解锁天赋)
                 {
                     // List order and duplicates are kept, one ID per entry.
-                    优化版.已解锁天赋ID.Add(获取天赋ID(天赋));
+                    优化版.已解锁天赋ID.Add(天赋);
                 }
             }
             
             if (原始.天赋等级表 != null)
             {
-                优化版.天赋等级表 = new Dictionary<int, int>();
+                优化版.天赋等级表 = new Dictionary<string, int>();
                 foreach (var kvp in 原始.天赋等级表)
                 {
-                    // Names with the same hash share one key, and the later entry overwrites the
-                    // earlier level.
-                    优化版.天赋等级表[获取天赋ID(kvp.Key)] = kvp.Value;
+                    优化版.天赋等级表[kvp.Key] = kvp.Value;
                 }
             }
             
@@ -500,7 +497,7 @@ namespace 家园系统
                 家园币 = 家园币,
                 总捕获数 = 总捕获数,
                 最高连击 = Mathf.Min(连击统计上限, 最高连击),
-                当前海域 = 获取海域名称(当前海域ID)
+                当前海域 = 当前海域ID
             };
             
             if (已解锁天赋ID != null)
@@ -508,7 +505,7 @@ namespace 家园系统
                 原始.已解锁天赋 = new List<string>();
                 foreach (var id in 已解锁天赋ID)
                 {
-                    原始.已解锁天赋.Add(获取天赋名称(id));
+                    原始.已解锁天赋.Add(id);
                 }
             }
             
@@ -517,34 +514,11 @@ namespace 家园系统
                 原始.天赋等级表 = new Dictionary<string, int>();
                 foreach (var kvp in 天赋等级表)
                 {
-                    原始.天赋等级表[获取天赋名称(kvp.Key)] = kvp.Value;
+                    原始.天赋等级表[kvp.Key] = kvp.Value;
                 }
             }
             
             return 原始;
-        }
-        
-        private static int 获取天赋ID(string 名称)
-        {
-            if (名称 == null) return 0;
-            return 名称.GetHashCode();
-        }
-        
-        private static string 获取天赋名称(int id)
-        {
-            return $"Talent_{id}";
-        }
-        
-        private static int 获取海域ID(string 名称)
-        {
-            if (名称 == null) return 0;
-            // A null sea name maps to 0, which comes back as "Sea_0".
-            return 名称.GetHashCode();
-        }
-        
-        private static string 获取海域名称(int id)
-        {
-            return $"Sea_{id}";
         }
     }
     
@@ -671,7 +645,7 @@ namespace 家园系统
         /// </summary>
         public int 位置X; // 位置X*100
         public int 位置Y; // 位置Y*100
-        public int 词条ID; // 词条名 -> ID
+        public string 词条ID; // 词条名
         public int 心情值 = 10000; // 心情值*100
         public double 上次心情更新时间戳;
         
@@ -694,7 +668,7 @@ namespace 家园系统
                 当前积攒金币 = 原始.当前积攒金币,
                 位置X = (int)(原始.位置X * 100),
                 位置Y = (int)(原始.位置Y * 100),
-                词条ID = 获取词条ID(原始.词条),
+                词条ID = 原始.词条,
                 心情值 = (int)(原始.心情值 * 100),
                 上次心情更新时间戳 = 原始.上次心情更新时间戳
             };
@@ -717,7 +691,7 @@ namespace 家园系统
                 当前积攒金币 = this.当前积攒金币,
                 位置X = this.位置X / 100.0f,
                 位置Y = this.位置Y / 100.0f,
-                词条 = 获取词条名称(this.词条ID),
+                词条 = this.词条ID,
                 心情值 = this.心情值 / 100.0f,
                 上次心情更新时间戳 = this.上次心情更新时间戳
             };
@@ -732,17 +706,6 @@ namespace 家园系统
         private static string 获取GUID(int id)
         {
             return $"Animal_{id}";
-        }
-        
-        private static int 获取词条ID(string 名称)
-        {
-            if (名称 == null) return 0;
-            return 名称.GetHashCode();
-        }
-        
-        private static string 获取词条名称(int id)
-        {
-            return $"Trait_{id}";
         }
     }
     
