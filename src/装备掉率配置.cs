@@ -486,7 +486,8 @@ public class 装备掉率配置 : MonoBehaviour
                 EquipBase 装备 = 其身掉落物.装备.GetComponent<EquipBase>();
                 if (装备 != null && !装备.锁定装备 && 装备.品质 < 最低品质阈值)
                 {
-                    待出售装备.Add(其身掉落物.装备);
+                    // 宿主的装备通常已在掉落层中收集过，不重复出售
+                    if (!待出售装备.Contains(其身掉落物.装备)) 待出售装备.Add(其身掉落物.装备);
                     待销毁宿主.Add(子);
                 }
             }

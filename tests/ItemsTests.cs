@@ -377,6 +377,27 @@ public partial class ItemsTests : GameTest
     }
 
     [Fact]
+    public void 地上装备超量自动出售_每件只卖一次()
+    {
+        新背包();
+        var 配置 = GamePlay.Instance.掉率配置;
+        配置.稀有 = 100;
+        配置.当前掉落表.Add(新装备(EquipBase.装备类型.头盔, 1, 1, x => { x.图标 = 图(); x.防御 = 10; x.价值 = 5; }).gameObject);
+        GamePlay.掉落计数 = 0;
+        配置.掉落物品(Vector3.zero, 0f, 1f);
+        int 价值 = 层级.Instance.掉落层.GetComponentsInChildren<EquipBase>().Single().价值;
+        Assert.Equal(1, 配置.transform.childCount);
+        // Past the second threshold the periodic check sells what lies below quality 5, host and all.
+        配置.装备数量阈值2 = 0;
+        long 金币 = GamePlay.Instance.金币;
+        配置.检查自动出售();
+        Engine.Step();
+        Assert.True(价值 > 0);
+        Assert.Equal(金币 + 价值, GamePlay.Instance.金币);
+        Assert.Equal(0, 配置.transform.childCount);
+    }
+
+    [Fact]
     public void 背包满时换页存放且无处可放时失败()
     {
         var bag = 新背包();
