@@ -216,7 +216,7 @@ public class 锻造工具包 : MonoBehaviour
         合并同名同品质材料(有效物品);
         
         // 移除已合并的物品
-        有效物品.RemoveAll(item => item == null);
+        有效物品.RemoveAll(item => item == null || item.GetComponent<Goodsbase>().数量 <= 0);
 
         有效物品.Sort((a, b) => {
             // 获取物品组件
@@ -346,6 +346,8 @@ public class 锻造工具包 : MonoBehaviour
             if (其他数据 != null)
             {
                 总数量 += 其他数据.数量;
+                // 销毁要到帧末才生效，先清零，使刷新与整理不再把它算作一格
+                其他数据.数量 = 0;
                 // 安全销毁宝石
                 装备池标记 pool = 其他对象.GetComponent<装备池标记>();
                 if (pool != null && pool.是否来自对象池())

@@ -68,6 +68,23 @@ public partial class ItemsTests
     }
 
     [Fact]
+    public void 整理锻造小包合并同名材料_只显示合并后的一格()
+    {
+        新锻造台(out _);
+        var 包 = 锻造工具包();
+        // Two stacks of one material, as a save that holds them apart loads them.
+        foreach (int n in new[] { 2, 3 })
+        {
+            var 石 = 材料("锻造_极品磨刀石");
+            石.数量 = n;
+            石.transform.SetParent(GamePlay.Instance.锻造工具小包库存);
+        }
+        包.click_整理锻造小包();
+        var 格 = Assert.Single(包.容器.GetComponentsInChildren<宝石格子项>());
+        Assert.Equal("5", 格.数量.text);
+    }
+
+    [Fact]
     public void 锻造满五词条退还材料且清洁剂清除负面()
     {
         var 台 = 新锻造台(out var 槽);
