@@ -581,7 +581,7 @@ public class GamePlay : MonoBehaviour
             if (当前选择的遗忘卷轴 != null)
             {
                 string 物品名称 = 当前选择的遗忘卷轴.物品名字;
-                if (!库存管理.消耗物品(物品名称, 1, 当前选择的遗忘卷轴.品质))
+                if (!库存管理.消耗物品(物品名称, 1, 当前选择的遗忘卷轴.品质, null))
                 {
                     Debug.LogWarning($"[GamePlay] 遗忘卷轴消耗失败: {物品名称} x1");
                 }
@@ -677,7 +677,6 @@ public class GamePlay : MonoBehaviour
         {
             声音.Instance.播放UI按钮();
             int 立绘序号 = 层级.Instance.单独角色属性框.对应角色.立绘索引;
-            扣除皮肤物品(当前选择的皮肤.物品名字, 1, 当前选择的皮肤.品质);
 
             // ✅ 1. 获取旧角色信息
             character 旧角色 = 层级.Instance.单独角色属性框.对应角色;
@@ -698,9 +697,15 @@ public class GamePlay : MonoBehaviour
             // ✅ 2. 生成新立绘，属性由后续代码从旧角色复制
             List<GameObject> 立绘表 = 获取角色立绘表(旧角色.角色职业);
 
-            if (立绘表 == null || 新立绘索引 >= 立绘表.Count)
+            if (立绘表 == null || 新立绘索引 < 0 || 新立绘索引 >= 立绘表.Count)
             {
                 Debug.LogError("立绘索引超出范围");
+                return;
+            }
+
+            if (!扣除皮肤物品(当前选择的皮肤.物品名字, 1, 当前选择的皮肤.品质))
+            {
+                声音.Instance.播放SE(声音.Instance.错误UI);
                 return;
             }
 
@@ -1221,7 +1226,7 @@ public class GamePlay : MonoBehaviour
     private bool 扣除皮肤物品(string 物品名称, int 扣除数量, int? 选择品质 = null)
     {
         int 实际扣除数量 = 扣除数量;
-        bool 扣除成功 = 库存管理.消耗物品(物品名称, 实际扣除数量, 选择品质);
+        bool 扣除成功 = 库存管理.消耗物品(物品名称, 实际扣除数量, 选择品质, null);
 
         if (!扣除成功)
         {

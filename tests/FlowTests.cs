@@ -537,4 +537,55 @@ public partial class FlowTests : GameTest
         药水.click_购买();
         Assert.Equal(800, gp.金币);
     }
+
+    // ---- items used on a hero ----
+
+    [Fact]
+    public void 皮肤_买过第二页仓库后换上用掉一件_立绘不在表里时不扣()
+    {
+        存档 s = 造存档场景();
+        s.序号 = 0;
+        s.存档1 = new 存档类();
+        GamePlay gp = GamePlay.Instance;
+        gp.设置已解锁仓库(2);
+        皮肤base 皮肤 = UnityEngine.Object.Instantiate(gp.物品管理.物品表.Find(x => x.物品名字 == "皮肤_牧师1")).GetComponent<皮肤base>();
+        皮肤.数量 = 2;
+        Assert.True(s.bb.尝试合并或存放物品(皮肤.gameObject));
+        character 英雄 = UnityEngine.Object.Instantiate(层级.Instance.角色表.牧师立绘表[0], 层级.Instance.玩家层).GetComponent<character>();
+        英雄.Cname = "阿光";
+        英雄.装备层 = 英雄.gameObject.AddComponent<装备层>();
+        s.存档1.玩家区.Add(new 角色存档 { Cname = "阿光", 角色ID = 英雄.角色ID, 角色职业 = character.职业.牧师 });
+        层级.Instance.单独角色属性框.对应角色 = 英雄;
+        s.bb.获取真实仓库格子(0).Click_this();
+        s.bb.click_使用物品();
+
+        皮肤.立绘序号 = 99;
+        gp.皮肤_是();
+        Assert.Equal(2, s.bb.获取物品数量("皮肤_牧师1"));
+        Assert.Same(英雄, 层级.Instance.单独角色属性框.对应角色);
+
+        皮肤.立绘序号 = 1;
+        gp.皮肤_是();
+        Assert.Equal(1, 层级.Instance.单独角色属性框.对应角色.立绘索引);
+        Assert.Equal(1, s.bb.获取物品数量("皮肤_牧师1"));
+    }
+
+    [Fact]
+    public void 遗忘卷轴_买过第二页仓库后用掉卷轴()
+    {
+        存档 s = 造存档场景();
+        GamePlay gp = GamePlay.Instance;
+        gp.设置已解锁仓库(2);
+        Assert.True(s.bb.尝试合并或存放物品(UnityEngine.Object.Instantiate(gp.物品管理.物品表.Find(x => x.物品名字 == "遗忘卷轴A")).gameObject));
+        character 英雄 = 造英雄("阿尔", 层级.Instance.玩家层);
+        英雄.普攻 = new GameObject("普攻").AddComponent<SkillBase>();
+        英雄.普攻.gameObject.AddComponent<技能成长>();
+        层级.Instance.单独角色属性框.对应角色 = 英雄;
+        s.bb.获取真实仓库格子(0).Click_this();
+        s.bb.click_使用物品();
+        Engine.Step();
+        gp.确认遗忘卷轴();
+        Assert.Null(英雄.普攻);
+        Assert.Equal(0, s.bb.获取物品数量("遗忘卷轴A"));
+    }
 }
