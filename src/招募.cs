@@ -1529,7 +1529,6 @@ public class 招募 : MonoBehaviour
             return;
         }
 
-        GamePlay.Instance.减少钻石(10000);
         声音.Instance.播放UI按钮();
         奖励UI.SetActive(true);
         应用奖励布局(1);
@@ -1549,6 +1548,7 @@ public class 招募 : MonoBehaviour
         {
             if (GamePlay.Instance.库存管理.尝试合并或存放物品(抽取结果))
             {
+                GamePlay.Instance.减少钻石(10000);
                 显示皮肤奖励项带动画(抽取结果);
                 层级.Instance.存档.保存游戏();
             }

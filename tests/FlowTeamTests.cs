@@ -571,4 +571,26 @@ public partial class FlowTests
         Assert.False(招募.佣兵市场UI.activeSelf);
         Assert.True(招募.幸运集市_购买10倍_勾.activeSelf);
     }
+
+    [Fact]
+    public void 招募_单抽皮肤背包满时不扣钻石()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay gp = GamePlay.Instance;
+        gp.钻石 = 20000;
+        for (int i = 0; gp.库存管理.获取空闲仓库格子数量() > 0; i++)
+        {
+            Goodsbase 填 = UnityEngine.Object.Instantiate(gp.物品管理.物品表.Find(x => x.物品名字 == "铁矿")).GetComponent<Goodsbase>();
+            填.物品名字 = "填" + i;
+            Assert.True(gp.库存管理.尝试合并或存放物品(填.gameObject));
+        }
+        s.控件.Click_招募();
+        招募 招募 = 层级.Instance.招募UI.GetComponent<招募>();
+
+        招募.click_抽取皮肤();
+        Engine.Step();
+
+        Assert.Equal(20000, gp.钻石);
+    }
 }
