@@ -593,4 +593,23 @@ public partial class FlowTests
 
         Assert.Equal(20000, gp.钻石);
     }
+
+    [Fact]
+    public void 招募_十倍开着单抽锻造_得十件扣一万灵魂石()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        GamePlay.Instance.资源.灵魂石 = 10000;
+        s.控件.Click_招募();
+        招募 招募 = 层级.Instance.招募UI.GetComponent<招募>();
+        招募.click_购买10倍();
+
+        招募.click_抽取锻造材料();
+        Engine.Run(600);
+
+        Assert.Equal(0, GamePlay.Instance.资源.灵魂石);
+        int 件数 = 0;
+        foreach (Transform 件 in GamePlay.Instance.锻造工具小包库存) 件数 += 件.GetComponent<Goodsbase>().数量;
+        Assert.Equal(10, 件数);
+    }
 }
