@@ -92,7 +92,7 @@ public class 队伍管理 : MonoBehaviour
         {
             选择角色 = 层级.Instance.玩家层.GetChild(0).GetComponent<character>();
         }
-        else
+        else if (层级.Instance.复活区.childCount > 0)
         {
             选择角色 = 层级.Instance.复活区.GetChild(0).GetComponent<character>();
         }

@@ -189,6 +189,24 @@ public partial class FlowTests
         Assert.DoesNotContain(容器.GetComponentsInChildren<队伍管理项>(), x => ReferenceEquals(x.对应角色, 乙));
     }
 
+    [Fact]
+    public void 队伍_英雄都在待战区时打开面板列出他们()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        character 乙 = 造英雄("乙", 层级.Instance.待战区);
+        乙.gameObject.SetActive(false);
+        Engine.Step();
+        Engine.Exceptions.Clear();
+
+        s.控件.Click_队伍();
+        Engine.Step();
+
+        Assert.Empty(Engine.Exceptions);
+        Transform 容器 = 层级.Instance.队伍管理ui.GetComponent<队伍管理>().容器;
+        Assert.Contains(容器.GetComponentsInChildren<队伍管理项>(), x => x.对应角色 == 乙);
+    }
+
     // ---- quests (the guide's task chain) ----
 
     [Fact]
