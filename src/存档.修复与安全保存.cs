@@ -96,8 +96,8 @@ public partial class 存档 : MonoBehaviour
                 try { 主存档大小 = new FileInfo(text).Length; } catch { }
             }
 
-            // 备份远大于主存档时疑似主档被截断，强制从备份恢复
-            if (File.Exists(path))
+            // 备份远大于主存档且主存档不可用时疑似主档被截断，强制从可用的备份恢复
+            if (File.Exists(path) && !(主存档有效 && 主存档含存档键) && 验证备份文件可用于玩家存档恢复(path))
             {
                 long 备份大小 = 0L;
                 try { 备份大小 = new FileInfo(path).Length; } catch { 备份大小 = 0L; }

@@ -132,6 +132,22 @@ public partial class FlowTests : GameTest
     }
 
     [Fact]
+    public void 存档_启动时完好的主存档不被大得多的旧备份盖掉()
+    {
+        开局(新游戏);
+        存档类 存 = ES3.Load<存档类>("Save0");
+        var 备份 = new ES3Settings("saveback.es3");
+        存.金币 = 1;
+        ES3.Save("Save0", 存, 备份);
+        ES3.Save("填充", new string('x', 200000), 备份);
+        存.金币 = 777;
+        ES3.Save("Save0", 存);
+
+        开局("标题画面.Click_开始游戏\n存档.Click_存档0\n");
+        Assert.Equal(777, GamePlay.Instance.金币);
+    }
+
+    [Fact]
     public void 冒险挑战_打赢得钻石_四场全胜升级弹出提示()
     {
         开局(新游戏);
