@@ -1974,7 +1974,8 @@ public class GamePlay : MonoBehaviour
             {
                 层级.Instance.单独角色属性框.gameObject.SetActive(true);
                 Q弹UI(层级.Instance.单独角色属性框.transform);
-                层级.Instance.单独角色属性框.对应角色 = 层级.Instance.玩家层.GetChild(0).GetComponent<character>();
+                if (层级.Instance.玩家层.childCount > 0)
+                    层级.Instance.单独角色属性框.对应角色 = 层级.Instance.玩家层.GetChild(0).GetComponent<character>();
             }
             层级.Instance.单独角色属性框.gameObject.SetActive(true);
 

@@ -207,6 +207,20 @@ public partial class FlowTests
         Assert.Contains(容器.GetComponentsInChildren<队伍管理项>(), x => x.对应角色 == 乙);
     }
 
+    [Fact]
+    public void 背包_英雄都在复活时也能打开()
+    {
+        存档 s = 造存档场景();
+        进入战斗(s);
+        造英雄("乙", 层级.Instance.复活区);
+        层级.Instance.单独角色属性框.gameObject.SetActive(false);
+        Engine.Step();
+
+        GamePlay.Instance.Click_打开背包();
+
+        Assert.True(层级.Instance.背包.activeSelf);
+    }
+
     // ---- quests (the guide's task chain) ----
 
     [Fact]
