@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class 剑刃风暴 : 子弹Base
@@ -7,7 +8,14 @@ public class 剑刃风暴 : 子弹Base
     public float 计时器 = 0.5f;
     public Transform 主人;
     private float ti = 1f;
+    private readonly Dictionary<Collider2D, float> 目标计时 = new Dictionary<Collider2D, float>();
     private bool 已检查失控 = false;
+
+    protected override void OnEnable()
+    {
+        this.目标计时.Clear();
+        base.OnEnable();
+    }
 
     private void Update()
     {
@@ -62,12 +70,15 @@ public class 剑刃风暴 : 子弹Base
             character component = other.GetComponent<character>();
             if (component != null)
             {
-                this.ti += Time.deltaTime;
-                if (this.ti >= 0.3f)
+                float 目标时间;
+                if (!this.目标计时.TryGetValue(other, out 目标时间)) 目标时间 = this.ti;
+                目标时间 += Time.deltaTime;
+                if (目标时间 >= 0.3f)
                 {
                     this.造成伤害(component);
-                    this.ti = 0f;
+                    目标时间 = 0f;
                 }
+                this.目标计时[other] = 目标时间;
                 
                 // 应用龙卷风暴牵引效果
                 if (this.主人 != null)

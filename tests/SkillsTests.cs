@@ -921,6 +921,43 @@ public class SkillsTests : GameTest
         Assert.DoesNotMatch(@"  ! (?!DllNotFoundException: Unable to load shared library 'kernel32)", 屏幕);
     }
 
+    /// A monster standing in the field, its body and collider as the builder's monster prefab has them.
+    private character 站桩怪(string 名, Vector3 位置)
+    {
+        character 怪 = 建角色(名, character.队伍.怪物, 位置);
+        怪.gameObject.tag = "Monster";
+        怪.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        怪.gameObject.AddComponent<CapsuleCollider2D>();
+        return 怪;
+    }
+
+    [Fact]
+    public void 剑刃风暴_风暴里的每个敌人都每零点三秒挨一下()
+    {
+        建场景();
+        character 战士 = 建角色("战士", character.队伍.玩家, Vector3.zero);
+        战士.gameObject.tag = "Player";
+        战士.true_最小物理伤害 = 战士.true_最大物理伤害 = 100;
+        character 左 = 站桩怪("左", new Vector3(-0.5f, 0, 0));
+        character 右 = 站桩怪("右", new Vector3(0.5f, 0, 0));
+        剑刃风暴_技能 风暴 = 装技能<剑刃风暴_技能>(战士, "剑刃风暴");
+        战士.终结技 = 风暴;
+        风暴.子弹 = 预制体("剑刃风暴_子弹", typeof(剑刃风暴), typeof(子弹跟随));
+        风暴.子弹.AddComponent<CircleCollider2D>().isTrigger = true;
+        风暴.子弹.GetComponent<剑刃风暴>().生命周期 = 5f;
+        风暴.子弹.GetComponent<剑刃风暴>().穿透 = 100;
+        风暴.子弹.GetComponent<剑刃风暴>().伤害倍率 = 100;
+        Engine.Step();
+
+        风暴.开始释放技能();
+        Engine.Run(60 * 3);
+
+        Assert.Empty(Engine.Exceptions);
+        long 左伤 = 1000 - 左.true_hp, 右伤 = 1000 - 右.true_hp;
+        // About 3 s inside: some nine strikes each, not one side starved.
+        Assert.True(左伤 >= 5 * 90 && 右伤 >= 5 * 90, $"左 {左伤}, 右 {右伤}");
+    }
+
     [Fact]
     public void 淬毒_刺客的淬毒让普攻给怪物上毒_毒伤记在淬毒下()
     {
