@@ -959,6 +959,34 @@ public class SkillsTests : GameTest
     }
 
     [Fact]
+    public void 燃烧光环_光环里的每个敌人都每零点三秒挨一下()
+    {
+        建场景();
+        character 猎手 = 建角色("猎手", character.队伍.玩家, Vector3.zero);
+        猎手.gameObject.tag = "Player";
+        猎手.true_最小物理伤害 = 猎手.true_最大物理伤害 = 100;
+        character 左 = 站桩怪("左", new Vector3(-0.5f, 0, 0));
+        character 右 = 站桩怪("右", new Vector3(0.5f, 0, 0));
+        猎手.目标 = 右.gameObject;
+        SkillBase 光环 = 装技能<SkillBase>(猎手, "燃烧光环");
+        光环.子弹 = 预制体("燃烧光环_子弹", typeof(燃烧光环), typeof(CircleCollider2D));
+        光环.子弹.GetComponent<CircleCollider2D>().isTrigger = true;
+        燃烧光环 弹 = 光环.子弹.GetComponent<燃烧光环>();
+        弹.生命周期 = 5f;
+        弹.穿透 = 100;
+        弹.伤害倍率 = 100;
+        弹.形态 = 子弹Base.子弹形态.近战;
+        Engine.Step();
+
+        光环.开始释放技能();
+        Engine.Run(60 * 3);
+
+        Assert.Empty(Engine.Exceptions);
+        long 左伤 = 1000 - 左.true_hp, 右伤 = 1000 - 右.true_hp;
+        Assert.True(左伤 >= 5 * 90 && 右伤 >= 5 * 90, $"左 {左伤}, 右 {右伤}");
+    }
+
+    [Fact]
     public void 淬毒_刺客的淬毒让普攻给怪物上毒_毒伤记在淬毒下()
     {
         var 见效 = new HashSet<string>();
