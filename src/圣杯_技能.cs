@@ -247,7 +247,7 @@ public class 圣杯单位 : MonoBehaviour
                     实际回复 = Mathf.RoundToInt(实际回复 * character.计算暴击倍率(释放者.true_暴击伤害));
                 }
                 
-                最低血量目标.true_hp += 实际回复;
+                最低血量目标.true_hp = System.Math.Min(最低血量目标.true_maxHP, 最低血量目标.true_hp + 实际回复);
                 释放者.治疗统计 += 实际回复;
                 
                 string 飞字文本 = 是暴击 ? "!+" + 实际回复.ToString() : 实际回复.ToString();
@@ -386,28 +386,31 @@ public class 圣杯单位 : MonoBehaviour
         if (允许回血)
         {
             目标玩家 = 玩家层.GetChild(玩家索引).GetComponent<character>();
-            int 实际回复 = 回复;
-            if (释放者 != null && 天赋管理器.Instance != null)
+            if (目标玩家 != null && 目标玩家.状态 != 角色状态.死亡)
             {
-                float 治疗专精圣光加成 = 天赋管理器.Instance.获取天赋浮点加成(释放者, "node_41_priest_sanctuary");
-                if (治疗专精圣光加成 > 0)
+                int 实际回复 = 回复;
+                if (释放者 != null && 天赋管理器.Instance != null)
                 {
-                    实际回复 = Mathf.RoundToInt(回复 * (1f + 治疗专精圣光加成));
+                    float 治疗专精圣光加成 = 天赋管理器.Instance.获取天赋浮点加成(释放者, "node_41_priest_sanctuary");
+                    if (治疗专精圣光加成 > 0)
+                    {
+                        实际回复 = Mathf.RoundToInt(回复 * (1f + 治疗专精圣光加成));
+                    }
                 }
+
+                bool 是暴击 = false;
+                if (释放者 != null && Random.value < 释放者.true_暴击概率)
+                {
+                    是暴击 = true;
+                    实际回复 = Mathf.RoundToInt(实际回复 * character.计算暴击倍率(释放者.true_暴击伤害));
+                }
+
+                目标玩家.true_hp = System.Math.Min(目标玩家.true_maxHP, 目标玩家.true_hp + 实际回复);
+                释放者.治疗统计 += 实际回复;
+
+                string 飞字文本 = 是暴击 ? "!+" + 实际回复.ToString() : 实际回复.ToString();
+                GamePlay.Instance.发射飞字(目标玩家.transform.position, 是暴击 ? 伤害数字.伤害类型.治疗暴击 : 伤害数字.伤害类型.治疗, 飞字文本);
             }
-
-            bool 是暴击 = false;
-            if (释放者 != null && Random.value < 释放者.true_暴击概率)
-            {
-                是暴击 = true;
-                实际回复 = Mathf.RoundToInt(实际回复 * character.计算暴击倍率(释放者.true_暴击伤害));
-            }
-
-            目标玩家.true_hp += 实际回复;
-            释放者.治疗统计 += 实际回复;
-
-            string 飞字文本 = 是暴击 ? "!+" + 实际回复.ToString() : 实际回复.ToString();
-            GamePlay.Instance.发射飞字(目标玩家.transform.position, 是暴击 ? 伤害数字.伤害类型.治疗暴击 : 伤害数字.伤害类型.治疗, 飞字文本);
             允许回血 = false;
         }
         

@@ -143,6 +143,53 @@ public class SkillsTests : GameTest
     }
 
     [Fact]
+    public void 圣杯_轮流治疗队友_不救死者不超过生命上限()
+    {
+        建场景();
+        character 主教 = 建角色("主教", character.队伍.玩家, Vector3.zero);
+        character 死者 = 建角色("死者", character.队伍.玩家, new Vector3(1, 0, 0));
+        character 伤者 = 建角色("伤者", character.队伍.玩家, new Vector3(2, 0, 0));
+        死者.true_hp = 0;
+        死者.状态 = 角色状态.死亡;
+        伤者.true_hp = 990;
+        圣杯_技能 圣杯 = 装技能<圣杯_技能>(主教, "圣杯");
+        圣杯.子弹 = 预制体("圣杯", typeof(圣杯单位));
+        Engine.Step();
+
+        圣杯.开始释放技能();
+        Engine.Run(60 * 7);
+
+        Assert.Empty(Engine.Exceptions);
+        // Each 0.5 s of its 6 s the chalice heals the next of the three, 17 a time at level 1.
+        Assert.True(主教.治疗统计 > 0);
+        Assert.Equal(0, 死者.true_hp);
+        Assert.Equal(1000, 伤者.true_hp);
+        Assert.Equal(1000, 主教.true_hp);
+    }
+
+    [Fact]
+    public void 圣杯_智能圣杯_治疗血量最低的队友不超过生命上限()
+    {
+        建场景();
+        character 主教 = 建角色("主教", character.队伍.玩家, Vector3.zero);
+        character 伤者 = 建角色("伤者", character.队伍.玩家, new Vector3(1, 0, 0));
+        伤者.true_hp = 990;
+        主教.头盔 = 预制体("头盔", typeof(EquipBase)).GetComponent<EquipBase>();
+        词条base 智能圣杯 = 预制体("词条_智能圣杯", typeof(词条base)).GetComponent<词条base>();
+        智能圣杯.词条名称 = "词条_智能圣杯";
+        主教.头盔.词条列表.Add(智能圣杯);
+        圣杯_技能 圣杯 = 装技能<圣杯_技能>(主教, "圣杯");
+        圣杯.子弹 = 预制体("圣杯", typeof(圣杯单位));
+        Engine.Step();
+
+        圣杯.开始释放技能();
+        Engine.Run(60 * 2);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal(1000, 伤者.true_hp);
+    }
+
+    [Fact]
     public void 治疗祷言_每秒按等级回复随机队友持续七秒()
     {
         建场景();
