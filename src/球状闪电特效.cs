@@ -118,7 +118,7 @@ public class 球状闪电特效 : MonoBehaviour
     {
         for (int i = 0; i < 环绕粒子数; i++)
         {
-            GameObject 粒子 = 获取池化对象(_粒子对象池, "");
+            GameObject 粒子 = 获取池化对象(_粒子对象池, "环绕粒子");
             粒子.transform.SetParent(transform);
 
             SpriteRenderer 渲染器 = 获取或添加SpriteRenderer(粒子);
@@ -159,7 +159,7 @@ public class 球状闪电特效 : MonoBehaviour
 
     private void 生成随机电弧()
     {
-        GameObject 电弧 = 获取池化对象(_电弧对象池, "");
+        GameObject 电弧 = 获取池化对象(_电弧对象池, "电弧");
         电弧.transform.position = transform.position;
         电弧.transform.SetParent(transform);
 

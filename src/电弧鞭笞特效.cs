@@ -78,7 +78,7 @@ public class 电弧鞭笞特效 : MonoBehaviour
     // 生成闪电鞭
     private void 生成闪电鞭()
     {
-        GameObject 闪电鞭 = 获取池化对象(_闪电对象池, "");
+        GameObject 闪电鞭 = 获取池化对象(_闪电对象池, "电弧鞭");
         闪电鞭.transform.position = transform.position;
         闪电鞭.transform.SetParent(transform);
 
@@ -155,7 +155,7 @@ public class 电弧鞭笞特效 : MonoBehaviour
     private void 生成冲击波()
     {
         Vector3 hitPos = 目标 != null ? 目标.position : (transform.position + Vector3.right * 2f);
-        GameObject 冲击波 = 获取池化对象(_冲击波对象池, "");
+        GameObject 冲击波 = 获取池化对象(_冲击波对象池, "冲击波");
         冲击波.transform.position = hitPos;
         冲击波.transform.SetParent(transform);
 
@@ -196,7 +196,7 @@ public class 电弧鞭笞特效 : MonoBehaviour
         Vector3 hitPos = 目标 != null ? 目标.position : (transform.position + Vector3.right * 2f);
         for (int i = 0; i < 电弧粒子数; i++)
         {
-            GameObject particle = 获取池化对象(_电弧粒子对象池, "");
+            GameObject particle = 获取池化对象(_电弧粒子对象池, "电弧粒子");
             particle.transform.position = hitPos;
             particle.transform.SetParent(transform);
 

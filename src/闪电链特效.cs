@@ -95,7 +95,7 @@ public class 闪电链特效 : MonoBehaviour
 
     private void 生成闪电链段(Vector3 起点, Vector3 终点)
     {
-        GameObject 闪电对象 = 获取池化对象(_闪电对象池, "");
+        GameObject 闪电对象 = 获取池化对象(_闪电对象池, "闪电链段");
         闪电对象.transform.position = transform.position;
         闪电对象.transform.SetParent(transform);
 
@@ -158,7 +158,7 @@ public class 闪电链特效 : MonoBehaviour
 
     private void 生成冲击波(Vector3 位置)
     {
-        GameObject 波纹 = 获取池化对象(_冲击波对象池, "");
+        GameObject 波纹 = 获取池化对象(_冲击波对象池, "冲击波");
         波纹.transform.position = 位置;
         波纹.transform.SetParent(transform);
 
@@ -196,7 +196,7 @@ public class 闪电链特效 : MonoBehaviour
     {
         for (int i = 0; i < 电弧粒子数; i++)
         {
-            GameObject 粒子 = 获取池化对象(_电弧粒子对象池, "");
+            GameObject 粒子 = 获取池化对象(_电弧粒子对象池, "电弧粒子");
             粒子.transform.position = 位置;
             粒子.transform.SetParent(transform);
 

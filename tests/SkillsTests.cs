@@ -412,6 +412,28 @@ public class SkillsTests : GameTest
     }
 
     [Fact]
+    public void 雷击术特效_闪电未散时停用_闪电冲击波电弧都收回池里()
+    {
+        建场景();
+        foreach (System.Type 类 in new[] { typeof(雷击术特效), typeof(电弧鞭笞特效), typeof(闪电链特效), typeof(球状闪电特效) })
+        {
+            GameObject 特效 = new GameObject(类.Name);
+            特效.transform.SetParent(场景.子弹层);
+            Component c = 特效.AddComponent(类);
+            if (c is 闪电链特效 链) 链.目标列表 = new List<Transform> { 场景.子弹层 };
+            Engine.Run(3);
+            Assert.Contains(特效.GetComponentsInChildren<Renderer>(), r => r.enabled);
+
+            // Disabled while its pieces still show, then enabled again: each piece went back to its pool.
+            特效.SetActive(false);
+            特效.SetActive(true);
+            Engine.Step();
+            Assert.DoesNotContain(特效.GetComponentsInChildren<Renderer>(), r => r.enabled);
+        }
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void 魔法吞噬_吸每个敌人的蓝_造成暗影伤害_蓝球飞回施法者()
     {
         建场景();
