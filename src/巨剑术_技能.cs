@@ -297,6 +297,15 @@ public class 巨剑术_技能 : SkillBase
         对象.transform.position = 位置;
         对象.transform.rotation = Quaternion.identity;
         对象.transform.localScale = Vector3.one * 巨剑缩放;
+        // 池中的巨剑在上次收尾时已淡出，恢复预制体（或备用巨剑）的不透明度
+        SpriteRenderer 巨剑渲染器 = 对象.GetComponent<SpriteRenderer>();
+        if (巨剑渲染器 != null)
+        {
+            SpriteRenderer 预制体渲染器 = 巨剑预制体 != null ? 巨剑预制体.GetComponent<SpriteRenderer>() : null;
+            Color 颜色 = 巨剑渲染器.color;
+            颜色.a = 预制体渲染器 != null ? 预制体渲染器.color.a : 召唤颜色.a;
+            巨剑渲染器.color = 颜色;
+        }
         对象.SetActive(true);
         return 对象;
     }

@@ -1056,6 +1056,28 @@ public class SkillsTests : GameTest
     }
 
     [Fact]
+    public void 巨剑术_再次施放_池里取回的巨剑不再是淡出后的透明()
+    {
+        建场景();
+        character 剑客 = 建角色("剑客", character.队伍.玩家, Vector3.zero);
+        巨剑术_技能 巨剑术 = 装技能<巨剑术_技能>(剑客, "巨剑术");
+        巨剑术.巨剑预制体 = 预制体("巨剑预制体", typeof(SpriteRenderer));
+        巨剑术.CDtime = 巨剑术.CDkey = 8f;
+        Engine.Step();
+
+        巨剑术.开始释放技能();
+        Engine.Run(60 * 6);
+        冷却就绪(巨剑术);
+        巨剑术.开始释放技能();
+        Engine.Run(60);
+
+        Assert.Empty(Engine.Exceptions);
+        SpriteRenderer 巨剑 = System.Array.Find(Object.FindObjectsByType<SpriteRenderer>(FindObjectsSortMode.None), r => r.name == "巨剑" && r.gameObject.activeInHierarchy);
+        Assert.NotNull(巨剑);
+        Assert.Equal(1f, 巨剑.color.a);
+    }
+
+    [Fact]
     public void 淬毒_刺客的淬毒让普攻给怪物上毒_毒伤记在淬毒下()
     {
         var 见效 = new HashSet<string>();
