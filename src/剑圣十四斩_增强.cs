@@ -566,6 +566,7 @@ public class 剑圣十四斩_增强 : SkillBase
         线渲染.startColor = 剑阵颜色;
         线渲染.endColor = 剑阵颜色;
         线渲染.sortingOrder = 5;
+        线渲染.enabled = true;
         
         // 动态更新连线位置
         StartCoroutine(更新连线位置(线渲染, 起点剑, 终点剑));
@@ -589,7 +590,7 @@ public class 剑圣十四斩_增强 : SkillBase
         {
             if (连线 != null)
             {
-                立即归还简单特效("", 连线);
+                立即归还简单特效("能量连线", 连线);
             }
         }
         能量连线列表.Clear();
@@ -723,7 +724,7 @@ public class 剑圣十四斩_增强 : SkillBase
         shape.shapeType = ParticleSystemShapeType.Sphere;
         shape.radius = 0.5f;
         
-        安排归还简单特效("", 粒子, 1.5f);
+        安排归还简单特效("终结粒子爆发", 粒子, 1.5f);
     }
 
     private GameObject 获取简单特效对象(string 键)

@@ -1078,6 +1078,33 @@ public class SkillsTests : GameTest
     }
 
     [Fact]
+    public void 剑圣十四斩增强_再次施放_连线与终结粒子从池里取回不再新建()
+    {
+        建场景();
+        character 剑客 = 建角色("剑客", character.队伍.玩家, Vector3.zero);
+        剑圣十四斩_增强 十四斩 = 装技能<剑圣十四斩_增强>(剑客, "剑圣十四斩");
+        十四斩.子弹 = 子弹预制体("剑");
+        十四斩.子弹数量 = 4;
+        十四斩.CDtime = 十四斩.CDkey = 8f;
+        Engine.Step();
+        List<GameObject> 名为(string 名) => new List<Transform>(Object.FindObjectsByType<Transform>(FindObjectsInactive.Include, FindObjectsSortMode.None)).FindAll(t => t.name == 名).ConvertAll(t => t.gameObject);
+
+        十四斩.开始释放技能();
+        Engine.Run(60 * 6);
+        冷却就绪(十四斩);
+        十四斩.开始释放技能();
+        Engine.Run(30);
+        // A line between each two neighbouring swords, the first cast's back from the pool and showing.
+        Assert.Equal(4, 名为("能量连线").Count);
+        Assert.All(名为("能量连线"), g => Assert.True(g.activeSelf && g.GetComponent<LineRenderer>().enabled));
+        Engine.Run(60 * 6);
+
+        Assert.Empty(Engine.Exceptions);
+        Assert.Equal(4, 名为("能量连线").Count);
+        Assert.Single(名为("终结粒子爆发"));
+    }
+
+    [Fact]
     public void 淬毒_刺客的淬毒让普攻给怪物上毒_毒伤记在淬毒下()
     {
         var 见效 = new HashSet<string>();
