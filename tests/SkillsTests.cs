@@ -1105,6 +1105,41 @@ public class SkillsTests : GameTest
     }
 
     [Fact]
+    public void 死亡之握_停用后再施放_光环预制体回自己的池_不被冲击波拿走()
+    {
+        建场景();
+        character 骑士 = 建角色("死亡骑士", character.队伍.玩家, Vector3.zero);
+        GameObject go = new GameObject("怪");
+        go.transform.SetParent(场景.敌人层);
+        go.transform.position = new Vector3(3, 0, 0);
+        Monster 怪 = go.AddComponent<Monster>();
+        怪.enabled = false;
+        怪.角色队伍 = character.队伍.怪物;
+        怪.类型 = character.角色类型.怪物;
+        怪.true_hp = 怪.true_maxHP = 1000;
+        死亡之握 握 = 装技能<死亡之握>(骑士, "死亡之握");
+        握.锁链特效预制体 = 预制体("锁链");
+        握.嘲讽特效预制体 = 预制体("嘲讽");
+        握.防御光环预制体 = 预制体("防御光环", typeof(SpriteRenderer));
+        握.CDtime = 握.CDkey = 8f;
+        Engine.Step();
+
+        握.开始释放技能();
+        // Its 6 s of reduction, then the aura shrinks away; the skill is disabled and enabled again.
+        Engine.Run(60 * 7);
+        握.gameObject.SetActive(false);
+        握.gameObject.SetActive(true);
+        冷却就绪(握);
+        握.开始释放技能();
+        Engine.Run(60);
+
+        Assert.Empty(Engine.Exceptions);
+        Transform 光环 = 骑士.transform.Find("防御光环(Clone)");
+        Assert.NotNull(光环);
+        Assert.True(光环.gameObject.activeSelf && 光环.GetComponent<SpriteRenderer>().enabled);
+    }
+
+    [Fact]
     public void 淬毒_刺客的淬毒让普攻给怪物上毒_毒伤记在淬毒下()
     {
         var 见效 = new HashSet<string>();
