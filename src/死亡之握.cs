@@ -554,6 +554,7 @@ public class 死亡之握 : SkillBase
             特效渲染器.sprite = Resources.Load<Sprite>("ExclamationMark");
             特效渲染器.color = Color.red;
             特效渲染器.sortingOrder = 20;
+            特效渲染器.enabled = true;
 
             特效.transform.localScale = Vector3.zero;
 	            特效.transform.DOScale(Vector3.one * 0.5f, 0.3f).SetEase(Ease.OutBack);
@@ -574,6 +575,7 @@ public class 死亡之握 : SkillBase
         sr.sprite = Resources.Load<Sprite>("Circle");
         sr.color = new Color(1f, 0.2f, 0.2f, 0.5f);
         sr.sortingOrder = 10;
+        sr.enabled = true;
 
         冲击波.transform.localScale = Vector3.zero;
 	        冲击波.transform.DOScale(Vector3.one * 拉近范围 * 2, 0.5f).SetEase(Ease.OutQuad);
@@ -607,6 +609,7 @@ public class 死亡之握 : SkillBase
             sr.sprite = Resources.Load<Sprite>("Circle");
             sr.color = new Color(防御颜色.r, 防御颜色.g, 防御颜色.b, 0.4f);
             sr.sortingOrder = 5;
+            sr.enabled = true;
 
             防御光环.transform.localScale = Vector3.one * 1.5f;
 	            防御光环.transform.DOScale(Vector3.one * 2f, 1f).SetLoops(-1, LoopType.Yoyo);

@@ -1104,11 +1104,11 @@ public class SkillsTests : GameTest
         Assert.Single(名为("终结粒子爆发"));
     }
 
-    [Fact]
-    public void 死亡之握_停用后再施放_光环预制体回自己的池_不被冲击波拿走()
+    /// A death knight with 死亡之握 (its effect prefabs blank, the aura's a sprite) and a monster in its reach.
+    private 死亡之握 死亡之握场景(out character 骑士)
     {
         建场景();
-        character 骑士 = 建角色("死亡骑士", character.队伍.玩家, Vector3.zero);
+        骑士 = 建角色("死亡骑士", character.队伍.玩家, Vector3.zero);
         GameObject go = new GameObject("怪");
         go.transform.SetParent(场景.敌人层);
         go.transform.position = new Vector3(3, 0, 0);
@@ -1117,13 +1117,20 @@ public class SkillsTests : GameTest
         怪.角色队伍 = character.队伍.怪物;
         怪.类型 = character.角色类型.怪物;
         怪.true_hp = 怪.true_maxHP = 1000;
+        怪.允许行为 = true;
         死亡之握 握 = 装技能<死亡之握>(骑士, "死亡之握");
         握.锁链特效预制体 = 预制体("锁链");
         握.嘲讽特效预制体 = 预制体("嘲讽");
         握.防御光环预制体 = 预制体("防御光环", typeof(SpriteRenderer));
         握.CDtime = 握.CDkey = 8f;
         Engine.Step();
+        return 握;
+    }
 
+    [Fact]
+    public void 死亡之握_停用后再施放_光环预制体回自己的池_不被冲击波拿走()
+    {
+        死亡之握 握 = 死亡之握场景(out character 骑士);
         握.开始释放技能();
         // Its 6 s of reduction, then the aura shrinks away; the skill is disabled and enabled again.
         Engine.Run(60 * 7);
@@ -1137,6 +1144,21 @@ public class SkillsTests : GameTest
         Transform 光环 = 骑士.transform.Find("防御光环(Clone)");
         Assert.NotNull(光环);
         Assert.True(光环.gameObject.activeSelf && 光环.GetComponent<SpriteRenderer>().enabled);
+    }
+
+    [Fact]
+    public void 死亡之握_再次施放_嘲讽冲击波从池里取回仍然可见()
+    {
+        死亡之握 握 = 死亡之握场景(out character 骑士);
+        握.开始释放技能();
+        Engine.Run(60 * 2);
+        冷却就绪(握);
+        握.开始释放技能();
+
+        // The pool's shockwave, back over the knight as the monster is pulled in.
+        Assert.True(Engine.RunUntil(() => 握.GetComponentsInChildren<SpriteRenderer>().Length > 0, 120));
+        Assert.All(握.GetComponentsInChildren<SpriteRenderer>(), r => Assert.True(r.enabled));
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
