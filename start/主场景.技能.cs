@@ -167,12 +167,12 @@ public static partial class 主场景
         {
             技能.子弹 = 子弹.Length == 0 ? 子弹预制(名, k) : 部件(名 + "_子弹", k, 子弹);
             // Its bullet lasts while the skill holds it (a sword hovering, a seal on each enemy) and
-            // its buff as long as a 寄生物's (10 s); one striking every 0.3 s over its life pierces each
-            // strike, and 淬毒's buff on its caster poisons her hits without slowing her.
+            // its buff as long as a 寄生物's (10 s); one striking each enemy inside every 0.3 s over its
+            // life pierces every strike, and 淬毒's buff on its caster poisons her hits without slowing her.
             if (技能.子弹.GetComponent<子弹Base>() is 子弹Base b)
             {
                 b.生命周期 = 5f;
-                if (b is 剑刃风暴 or 凋零领域 or 燃烧光环) b.穿透 = (int)(b.生命周期 / 0.3f) + 1;
+                if (b is 剑刃风暴 or 凋零领域 or 燃烧光环) b.穿透 = 999;
             }
             if (技能.子弹.GetComponent<Buff>() is Buff buff) buff.持续时间 = 10f;
             if (技能.子弹.GetComponent<淬毒BUFF>() is 淬毒BUFF 淬毒buff) 淬毒buff.形式 = Buff.生效形式.自定义;
