@@ -360,13 +360,14 @@ namespace 家园系统
                 建筑ID = this.建筑ID,
                 等级 = this.等级,
                 状态 = (建筑状态枚举)this.状态,
-                入驻角色 = 转换角色名称数组(this.入驻角色ID),
+                入驻角色 = 转换角色ID数组(this.入驻角色ID),
                 上次产出时间戳 = this.上次产出时间戳,
                 产出计时 = this.产出计时,
                 远征场景索引 = this.远征场景索引,
             };
         }
         
+        // 名称存取两向相同：取前四个，不足的槽位留空
         private static string[] 转换角色ID数组(string[] 名称数组)
         {
             var 结果 = new string[4];
@@ -375,20 +376,6 @@ namespace 家园系统
                 for (int i = 0; i < Mathf.Min(4, 名称数组.Length); i++)
                 {
                     结果[i] = 名称数组[i];
-                }
-            }
-            return 结果;
-        }
-        
-        private static string[] 转换角色名称数组(string[] id数组)
-        {
-            var 结果 = new string[4];
-            if (id数组 != null)
-            {
-                for (int i = 0; i < Mathf.Min(4, id数组.Length); i++)
-                {
-                    // Slots past id数组's length stay null.
-                    结果[i] = id数组[i];
                 }
             }
             return 结果;
