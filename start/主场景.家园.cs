@@ -221,10 +221,11 @@ public static partial class 主场景
         }
     }
 
-    /// The bottom bar's panels: the fishing talent tree (天赋树UI; under Scroll/Viewport/Content, as its
-    /// prefab holds them, its nodes, named by their ids, from one blank node prefab: an image with its name); the sea choice (海域选择UI; its
-    /// list under 卡片滚动区/Viewport, where the code looks, a card a sea from the card prefab with
-    /// its name, quality and unlock texts); the shovel-all popup with its two buttons.
+    /// The bottom bar's panels: the fishing talent tree (天赋树UI; under Scroll/Viewport/Content, as
+    /// its prefab holds them, its nodes, named by their ids, from one blank node prefab: an image
+    /// with its name); the sea choice (海域选择UI; its list under 卡片滚动区/Viewport, where the code
+    /// looks, a card a sea from the card prefab with its name, quality and unlock texts); the
+    /// shovel-all popup with its two buttons.
     static void 家园面板(家园管理器 m, GameObject 主体)
     {
         GameObject 节点 = 预制<Image>("捕鱼天赋节点").gameObject;
