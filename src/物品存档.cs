@@ -75,7 +75,7 @@ public class 物品存档
     // ==================== 镶嵌系统 ====================
     public 镶嵌材料存档 镶嵌材料数据;
     /// <summary>
-    /// Only 镶嵌1–7 go into the compact form, each reduced to a name ID. 镶嵌材料数据 is not carried over.
+    /// Only 镶嵌1–7 go into the compact form, each reduced to its name. 镶嵌材料数据 is not carried over.
     /// </summary>
     public 镶嵌材料存档 镶嵌1;
     public 镶嵌材料存档 镶嵌2;

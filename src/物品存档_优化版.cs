@@ -3,13 +3,12 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// 物品存档优化版 - 使用ID代替字符串，索引代替字典
+/// 物品存档优化版 - 使用索引代替字典
 /// </summary>
 [Serializable]
 public class 物品存档_优化版
 {
-    // 使用ID代替字符串引用
-    public int 配置ID;                    // 装备/物品配置ID
+    public string 配置ID;                 // 装备/物品名字
     public int 等级;                      // 装备等级
     public int 品质;                      // 品质等级
     public int 数量 = 1;                  // 物品数量（支持堆叠）
@@ -28,11 +27,11 @@ public class 物品存档_优化版
     public int 装备套装;                  // 装备套装枚举值
     public int 武器类型;                  // 武器类型枚举值
 
-    // 词条ID列表（而不是完整字符串）
-    public List<int> 词条ID列表;
+    // 词条名列表
+    public List<string> 词条ID列表;
 
-    // 镶嵌宝石ID（使用数组）
-    public int[] 镶嵌宝石ID;
+    // 镶嵌宝石名（使用数组）
+    public string[] 镶嵌宝石ID;
 
     // 布尔标志位（用位运算压缩）
     // bit 0: 锁定装备
@@ -58,7 +57,7 @@ public class 物品存档_优化版
         // For example, 暴击概率 0.257 becomes 25 and reads back as 0.25.
         var 优化版 = new 物品存档_优化版
         {
-            配置ID = 获取配置ID(原始.装备名字),
+            配置ID = 原始.装备名字,
             等级 = 原始.等级,
             品质 = 原始.品质,
             数量 = 原始.numeber
@@ -98,31 +97,31 @@ public class 物品存档_优化版
         优化版.装备套装 = (int)原始.套装;
         优化版.武器类型 = (int)原始.武器;
 
-        // 转换词条（保存为ID列表）
+        // 转换词条（保存为名字列表）
         if (原始.词条列表 != null && 原始.词条列表.Count > 0)
         {
             // The list is only created when the item has affixes, otherwise it stays null. Null
-            // affixes are skipped, and only each affix name's ID is kept, not its other fields.
-            优化版.词条ID列表 = new List<int>();
+            // affixes are skipped, and only each affix's name is kept, not its other fields.
+            优化版.词条ID列表 = new List<string>();
             foreach (var 词条 in 原始.词条列表)
             {
                 if (词条 != null)
                 {
-                    优化版.词条ID列表.Add(获取词条ID(词条.词条名称));
+                    优化版.词条ID列表.Add(词条.词条名称);
                 }
             }
         }
 
         // 转换镶嵌宝石
-        优化版.镶嵌宝石ID = new int[]
+        优化版.镶嵌宝石ID = new string[]
         {
-            原始.镶嵌1 != null ? 获取宝石ID(原始.镶嵌1.物品名字) : 0,
-            原始.镶嵌2 != null ? 获取宝石ID(原始.镶嵌2.物品名字) : 0,
-            原始.镶嵌3 != null ? 获取宝石ID(原始.镶嵌3.物品名字) : 0,
-            原始.镶嵌4 != null ? 获取宝石ID(原始.镶嵌4.物品名字) : 0,
-            原始.镶嵌5 != null ? 获取宝石ID(原始.镶嵌5.物品名字) : 0,
-            原始.镶嵌6 != null ? 获取宝石ID(原始.镶嵌6.物品名字) : 0,
-            原始.镶嵌7 != null ? 获取宝石ID(原始.镶嵌7.物品名字) : 0
+            原始.镶嵌1?.物品名字,
+            原始.镶嵌2?.物品名字,
+            原始.镶嵌3?.物品名字,
+            原始.镶嵌4?.物品名字,
+            原始.镶嵌5?.物品名字,
+            原始.镶嵌6?.物品名字,
+            原始.镶嵌7?.物品名字
         };
 
         // 转换布尔标志为位运算
@@ -153,11 +152,10 @@ public class 物品存档_优化版
     /// </summary>
     public 物品存档 转换为原始()
     {
-        // Fields the compact form does not hold come back as 物品存档 defaults. The name is rebuilt
-        // from the ID, for example 42 gives "Item_42".
+        // Fields the compact form does not hold come back as 物品存档 defaults.
         var 物品 = new 物品存档
         {
-            装备名字 = 获取配置名称(配置ID),
+            装备名字 = 配置ID,
             等级 = 等级,
             品质 = 品质,
             numeber = 数量
@@ -203,7 +201,7 @@ public class 物品存档_优化版
             物品.词条列表 = new List<词条存档>();
             foreach (var id in 词条ID列表)
             {
-                var 词条 = new 词条存档 { 词条名称 = 获取词条名称(id) };
+                var 词条 = new 词条存档 { 词条名称 = id };
                 物品.词条列表.Add(词条);
             }
         }
@@ -211,13 +209,13 @@ public class 物品存档_优化版
         // 恢复镶嵌宝石
         if (镶嵌宝石ID != null && 镶嵌宝石ID.Length >= 7)
         {
-            物品.镶嵌1 = 镶嵌宝石ID[0] != 0 ? 创建镶嵌存档(镶嵌宝石ID[0]) : null;
-            物品.镶嵌2 = 镶嵌宝石ID[1] != 0 ? 创建镶嵌存档(镶嵌宝石ID[1]) : null;
-            物品.镶嵌3 = 镶嵌宝石ID[2] != 0 ? 创建镶嵌存档(镶嵌宝石ID[2]) : null;
-            物品.镶嵌4 = 镶嵌宝石ID[3] != 0 ? 创建镶嵌存档(镶嵌宝石ID[3]) : null;
-            物品.镶嵌5 = 镶嵌宝石ID[4] != 0 ? 创建镶嵌存档(镶嵌宝石ID[4]) : null;
-            物品.镶嵌6 = 镶嵌宝石ID[5] != 0 ? 创建镶嵌存档(镶嵌宝石ID[5]) : null;
-            物品.镶嵌7 = 镶嵌宝石ID[6] != 0 ? 创建镶嵌存档(镶嵌宝石ID[6]) : null;
+            物品.镶嵌1 = 镶嵌宝石ID[0] != null ? 创建镶嵌存档(镶嵌宝石ID[0]) : null;
+            物品.镶嵌2 = 镶嵌宝石ID[1] != null ? 创建镶嵌存档(镶嵌宝石ID[1]) : null;
+            物品.镶嵌3 = 镶嵌宝石ID[2] != null ? 创建镶嵌存档(镶嵌宝石ID[2]) : null;
+            物品.镶嵌4 = 镶嵌宝石ID[3] != null ? 创建镶嵌存档(镶嵌宝石ID[3]) : null;
+            物品.镶嵌5 = 镶嵌宝石ID[4] != null ? 创建镶嵌存档(镶嵌宝石ID[4]) : null;
+            物品.镶嵌6 = 镶嵌宝石ID[5] != null ? 创建镶嵌存档(镶嵌宝石ID[5]) : null;
+            物品.镶嵌7 = 镶嵌宝石ID[6] != null ? 创建镶嵌存档(镶嵌宝石ID[6]) : null;
         }
 
         // 恢复布尔标志
@@ -239,60 +237,16 @@ public class 物品存档_优化版
         return 物品;
     }
 
-    // ==================== ID转换辅助方法 ====================
-
-    /// <summary>
-    /// 获取配置ID（从名称映射）
-    /// </summary>
-    private static int 获取配置ID(string 名称)
-    {
-        if (名称 == null) return 0;
-        return 名称.GetHashCode();
-    }
-
-    /// <summary>
-    /// 获取配置名称（从ID映射）
-    /// </summary>
-    private static string 获取配置名称(int id)
-    {
-        return $"Item_{id}";
-    }
-
-    /// <summary>
-    /// 获取词条ID（从名称映射）
-    /// </summary>
-    private static int 获取词条ID(string 名称)
-    {
-        if (名称 == null) return 0;
-        return 名称.GetHashCode();
-    }
-
-    /// <summary>
-    /// 获取词条名称（从ID映射）
-    /// </summary>
-    private static string 获取词条名称(int id)
-    {
-        return $"Affix_{id}";
-    }
-
-    /// <summary>
-    /// 获取宝石ID（从名称映射）
-    /// </summary>
-    private static int 获取宝石ID(string 名称)
-    {
-        // A null name maps to 0, which 转换为原始 reads back as an empty socket.
-        if (名称 == null) return 0;
-        return 名称.GetHashCode();
-    }
+    // ==================== 转换辅助方法 ====================
 
     /// <summary>
     /// 创建镶嵌材料存档
     /// </summary>
-    private static 镶嵌材料存档 创建镶嵌存档(int id)
+    private static 镶嵌材料存档 创建镶嵌存档(string 名称)
     {
         return new 镶嵌材料存档
         {
-            物品名字 = $"Gem_{id}"
+            物品名字 = 名称
         };
     }
 }
