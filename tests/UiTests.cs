@@ -410,8 +410,12 @@ public class UiTests : GameTest
 
         EventSystem.current.Drag(节点, new Vector2(100, 0));
         Assert.True(内容.anchoredPosition.x > 0f);
+        // The wheel turns over the node, panned away from the tree's origin: it stays under the cursor.
+        RectTransform 框 = (RectTransform)节点.transform;
+        Vector2 光标 = RectTransformUtility.WorldToScreenPoint(null, 框.TransformPoint(框.rect.center));
         EventSystem.current.Scroll(节点, new Vector2(0, 1));
         Assert.True(内容.localScale.x > 1f);
+        Assert.True(Vector2.Distance(光标, RectTransformUtility.WorldToScreenPoint(null, 框.TransformPoint(框.rect.center))) < 0.01f);
     }
 
     // ---- the training dummy's damage panel ----

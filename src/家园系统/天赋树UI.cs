@@ -255,7 +255,7 @@ namespace 家园系统
             float nextScale = Mathf.Clamp(content.localScale.x * factor, 最小缩放, 最大缩放);
 
             Vector2 mousePos;
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(content, eventData.position, eventData.pressEventCamera, out mousePos);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform)content.parent, eventData.position, eventData.pressEventCamera, out mousePos);
             float scaleRatio = nextScale / content.localScale.x;
             content.localScale = new Vector3(nextScale, nextScale, 1f);
             content.anchoredPosition = mousePos + (content.anchoredPosition - mousePos) * scaleRatio;
