@@ -544,6 +544,10 @@ public class 巨剑术_技能 : SkillBase
             SpriteRenderer 渲染器 = 龟裂.GetComponent<SpriteRenderer>();
             if (渲染器 != null)
             {
+                // 池中的龟裂在上次已淡出，恢复预制体的不透明度
+                Color 颜色 = 渲染器.color;
+                颜色.a = 地面龟裂预制体.GetComponent<SpriteRenderer>().color.a;
+                渲染器.color = 颜色;
                 渲染器.DOFade(0, 1f);
             }
 

@@ -1078,6 +1078,29 @@ public class SkillsTests : GameTest
     }
 
     [Fact]
+    public void 巨剑术_再次施放_池里取回的地面龟裂不再是淡出后的透明()
+    {
+        建场景();
+        character 剑客 = 建角色("剑客", character.队伍.玩家, Vector3.zero);
+        巨剑术_技能 巨剑术 = 装技能<巨剑术_技能>(剑客, "巨剑术");
+        巨剑术.地面龟裂预制体 = 预制体("地面龟裂", typeof(SpriteRenderer));
+        巨剑术.CDtime = 巨剑术.CDkey = 8f;
+        Engine.Step();
+
+        巨剑术.开始释放技能();
+        Engine.Run(60 * 6);
+        冷却就绪(巨剑术);
+        巨剑术.开始释放技能();
+
+        // The crack of the second cast, just laid (it fades over its 1 s from the prefab's opacity).
+        SpriteRenderer 龟裂 = null;
+        Assert.True(Engine.RunUntil(() => (龟裂 = System.Array.Find(Object.FindObjectsByType<SpriteRenderer>(FindObjectsSortMode.None),
+            r => r.name.StartsWith("地面龟裂") && r.gameObject.activeInHierarchy)) != null, 60 * 6));
+        Assert.Empty(Engine.Exceptions);
+        Assert.True(龟裂.color.a > 0.9f, $"a {龟裂.color.a}");
+    }
+
+    [Fact]
     public void 剑圣十四斩增强_再次施放_连线与终结粒子从池里取回不再新建()
     {
         建场景();
