@@ -294,7 +294,7 @@ public static partial class TalentEffectHelper
         float 加成 = 0f;
         if (天赋角色 != null)
         {
-            if (天赋角色.角色职业 == character.职业.战士 && 角色正在双持(天赋角色)) 加成 += 获取文档百分比加成(天赋角色, "node_36_assn_dual_wield", 0.3f);
+            if (天赋角色.角色职业 == character.职业.刺客 && 角色正在双持(天赋角色)) 加成 += 获取文档百分比加成(天赋角色, "node_36_assn_dual_wield", 0.3f);
             if (天赋角色.角色职业 == character.职业.死亡骑士 && 是召唤物(释放者)) 加成 += 获取文档百分比加成(天赋角色, "node_39_dk_skeleton_horse", 0.5f);
             if (天赋角色.角色职业 == character.职业.守墓人 && 是召唤物(释放者)) 加成 += 获取文档百分比加成(天赋角色, "node_37_gk_undead_resonance", 0.5f);
             if (天赋角色.角色职业 == character.职业.猎人 && 是召唤物(释放者)) 加成 += 获取文档百分比加成(天赋角色, "node_37_hnt_trap_mastery", 0.4f);

@@ -1185,6 +1185,54 @@ public class SkillsTests : GameTest
     }
 
     [Fact]
+    public void 刺客双持天赋_学了双持的刺客拿着主手副手_普攻伤害加成()
+    {
+        // The main scene (its talent manager reads the assassin's graph).
+        主场景.建造();
+        场景 = 层级.Instance;
+        预制体库 = new GameObject("预制体库").transform;
+        预制体库.gameObject.SetActive(false);
+        Engine.Step();
+        Engine.Exceptions.Clear();
+        int 序号 = TalentGraphRuntime.LoadGraphByCareer(character.职业.刺客).nodes.FindIndex(n => n.id == "node_36_assn_dual_wield");
+        // Two dual-wielding assassins, each striking a monster of her own with a basic attack; one
+        // has five points in node_36_assn_dual_wield (+30% at five), as her save holds them.
+        (SkillBase 普攻, character 怪) 双持刺客(string 名, float x, int 点数)
+        {
+            character 刺客 = 建角色(名, character.队伍.玩家, new Vector3(x, 0, 0));
+            刺客.角色职业 = character.职业.刺客;
+            刺客.gameObject.tag = "Player";
+            刺客.true_最小物理伤害 = 刺客.true_最大物理伤害 = 100;
+            刺客.天赋 = new List<int>(new int[序号 + 1]) { [序号] = 点数 };
+            刺客.武器 = 预制体(名 + "匕首", typeof(EquipBase)).GetComponent<EquipBase>();
+            刺客.副手 = 预制体(名 + "副手匕首", typeof(EquipBase)).GetComponent<EquipBase>();
+            character 怪 = 站桩怪(名 + "的怪", new Vector3(x + 0.5f, 0, 0));
+            刺客.目标 = 怪.gameObject;
+            SkillBase 普攻 = 装技能<SkillBase>(刺客, "刺客_普攻1");
+            普攻.子弹 = 预制体(名 + "_普攻1_子弹", typeof(子弹Base), typeof(CircleCollider2D));
+            普攻.子弹.GetComponent<CircleCollider2D>().isTrigger = true;
+            子弹Base 弹 = 普攻.子弹.GetComponent<子弹Base>();
+            弹.生命周期 = 1f;
+            弹.穿透 = 1;
+            弹.伤害倍率 = 100;
+            弹.形态 = 子弹Base.子弹形态.近战;
+            return (普攻, 怪);
+        }
+        var 学了 = 双持刺客("学了双持", 0f, 5);
+        var 没学 = 双持刺客("没学双持", 20f, 0);
+        Engine.Step();
+
+        学了.普攻.开始释放技能();
+        没学.普攻.开始释放技能();
+        Engine.Run(60);
+
+        Assert.Empty(Engine.Exceptions);
+        long 没学伤 = 1000 - 没学.怪.true_hp;
+        Assert.True(没学伤 > 0);
+        Assert.Equal(没学伤 * 13 / 10, 1000 - 学了.怪.true_hp);
+    }
+
+    [Fact]
     public void 淬毒_刺客的淬毒让普攻给怪物上毒_毒伤记在淬毒下()
     {
         var 见效 = new HashSet<string>();
