@@ -23,6 +23,9 @@ public class 法老套装 : 套装效果
 	private static Sprite 缓存火焰精灵;
 	private static Texture2D 缓存火焰纹理;
 
+	// One burn controller per enemy: a later trigger on him refreshes it instead of adding another.
+	private readonly Dictionary<CharacterBase, 太阳燃烧特效控制> 燃烧控制器表 = new Dictionary<CharacterBase, 太阳燃烧特效控制>();
+
     /// <summary>
     /// 获取额外燃烧时间（基础效果）
     /// </summary>
@@ -173,6 +176,12 @@ public class 法老套装 : 套装效果
 	/// </summary>
 	private void 添加燃烧效果(CharacterBase 目标)
 	{
+		if (燃烧控制器表.TryGetValue(目标, out 太阳燃烧特效控制 已有) && 已有 != null)
+		{
+			已有.结束时间 = Time.time + 获取燃烧时间加成();
+			return;
+		}
+
 		GameObject 特效容器 = AffixVFXHelper.创建统一特效容器(
 			"太阳燃烧特效",
 			目标.transform.position,
@@ -183,6 +192,7 @@ public class 法老套装 : 套装效果
 
 		太阳燃烧特效控制 控制器 = 特效容器.AddComponent<太阳燃烧特效控制>();
 		控制器.初始化(目标, this);
+		燃烧控制器表[目标] = 控制器;
 	}
 
 	/// <summary>
@@ -304,6 +314,7 @@ public class 太阳燃烧特效控制 : MonoBehaviour
 	private CharacterBase 目标;
 	private 法老套装 套装;
 	private float 下次伤害时间;
+	public float 结束时间;
 
 	// 缓存
 	private static Sprite 缓存火焰精灵;
@@ -316,6 +327,8 @@ public class 太阳燃烧特效控制 : MonoBehaviour
 		// The first true damage tick comes 1 s after creation.
 		this.下次伤害时间 = Time.time + 1f;
 
+		// It lasts the set's extra burn time; a later trigger on the same enemy pushes the end back.
+		this.结束时间 = Time.time + 套装.获取燃烧时间加成();
 		创建火焰视觉();
 	}
 
@@ -349,9 +362,9 @@ public class 太阳燃烧特效控制 : MonoBehaviour
 	void Update()
 	{
 		// Only character targets are processed. Any other CharacterBase, or a dead one, removes
-		// the effect at once.
+		// the effect at once, and so does the end of the burn.
 		character 角色 = 目标 as character;
-		if (角色 == null || 角色.true_hp <= 0)
+		if (角色 == null || 角色.true_hp <= 0 || Time.time >= 结束时间)
 		{
 			Destroy(gameObject);
 			return;

@@ -281,6 +281,47 @@ public partial class ItemsTests : GameTest
         Assert.True(Engine.RunUntil(() => 英雄.true_hp > 1, 60 * 15));
     }
 
+    [Fact]
+    public void 五件法老套装的燃烧真伤_再次点燃只留一个_额外燃烧时间后停止()
+    {
+        存档 s = 主场景.建造();
+        s.序号 = 0;
+        s.存档1 = new 存档类();
+        var bag = s.bb;
+        var 英雄 = 入队英雄(s, "阿法", character.职业.战士);
+        Engine.Step(); // the hero copies the scene's set layer
+        装备管理 表 = UnityEngine.Object.FindObjectOfType<装备管理>(true);
+        var 件 = new[] { 表.头盔, 表.衣服, 表.裤子, 表.靴子, 表.护手 }
+            .Select(l => UnityEngine.Object.Instantiate(l.Find(e => e.套装 == EquipBase.装备套装.法老))).ToArray();
+        foreach (var e in 件) Assert.True(bag.尝试合并或存放物品(e.gameObject));
+        var 框 = 层级.Instance.单独角色属性框;
+        var 目标 = new[] { 框.头, 框.上衣, 框.下衣, 框.脚, 框.手 };
+        for (int i = 0; i < 件.Length; i++) bag.直接上装备(目标[i], bag.获取真实仓库格子(i));
+        var 法老 = 英雄.套装层.法老;
+        Assert.True(法老.是否造成真实伤害());
+        英雄.火焰掌握 = 100;
+        // An enemy burning twice: one controller, its true damage a tick a second.
+        var 怪 = new GameObject("怪物") { layer = LayerMask.NameToLayer("敌人") };
+        怪.transform.position = new Vector3(50f, 50f, 0f);
+        怪.AddComponent<CircleCollider2D>();
+        var 敌 = 怪.AddComponent<Monster>();
+        敌.类型 = character.角色类型.怪物;
+        敌.角色队伍 = character.队伍.怪物;
+        敌.true_hp = 敌.true_maxHP = 100000;
+        Engine.Step();
+        法老.燃烧触发时(怪.transform.position);
+        Engine.Step();
+        法老.燃烧触发时(怪.transform.position);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<太阳燃烧特效控制>());
+        Assert.True(Engine.RunUntil(() => 敌.true_hp < 100000, 60 * 2));
+        // The burn's 10 extra seconds past, it ends and the enemy loses no more.
+        Engine.Run(60 * 11);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<太阳燃烧特效控制>());
+        long 血 = 敌.true_hp;
+        Engine.Run(60 * 3);
+        Assert.Equal(血, 敌.true_hp);
+    }
+
     static Sprite 图() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 
     /// A drop on the ground as 装备掉率配置 makes it from the scene's drop prefab.
