@@ -256,19 +256,7 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 穿上场景的五件农夫套装_提示计五件_作物长成治疗英雄()
     {
-        存档 s = 主场景.建造();
-        s.序号 = 0;
-        s.存档1 = new 存档类();
-        var bag = s.bb;
-        var 英雄 = 入队英雄(s, "阿农", character.职业.战士);
-        Engine.Step(); // the hero copies the scene's set layer
-        装备管理 表 = UnityEngine.Object.FindObjectOfType<装备管理>(true);
-        var 件 = new[] { 表.头盔, 表.衣服, 表.裤子, 表.靴子, 表.护手 }
-            .Select(l => UnityEngine.Object.Instantiate(l.Find(e => e.套装 == EquipBase.装备套装.农夫))).ToArray();
-        foreach (var e in 件) Assert.True(bag.尝试合并或存放物品(e.gameObject));
-        var 框 = 层级.Instance.单独角色属性框;
-        var 目标 = new[] { 框.头, 框.上衣, 框.下衣, 框.脚, 框.手 };
-        for (int i = 0; i < 件.Length; i++) bag.直接上装备(目标[i], bag.获取真实仓库格子(i));
+        var 英雄 = 穿上场景的五件(EquipBase.装备套装.农夫, "阿农");
         Assert.Equal(5, 英雄.套装层.获取套装件数(EquipBase.装备套装.农夫));
         Assert.Contains("(5/5)", 英雄.套装层.获取完整描述(EquipBase.装备套装.农夫));
         // Within the planting interval the scene's crop grows at his feet; ripe, it heals him.
@@ -284,19 +272,7 @@ public partial class ItemsTests : GameTest
     [Fact]
     public void 五件法老套装的燃烧真伤_再次点燃只留一个_额外燃烧时间后停止()
     {
-        存档 s = 主场景.建造();
-        s.序号 = 0;
-        s.存档1 = new 存档类();
-        var bag = s.bb;
-        var 英雄 = 入队英雄(s, "阿法", character.职业.战士);
-        Engine.Step(); // the hero copies the scene's set layer
-        装备管理 表 = UnityEngine.Object.FindObjectOfType<装备管理>(true);
-        var 件 = new[] { 表.头盔, 表.衣服, 表.裤子, 表.靴子, 表.护手 }
-            .Select(l => UnityEngine.Object.Instantiate(l.Find(e => e.套装 == EquipBase.装备套装.法老))).ToArray();
-        foreach (var e in 件) Assert.True(bag.尝试合并或存放物品(e.gameObject));
-        var 框 = 层级.Instance.单独角色属性框;
-        var 目标 = new[] { 框.头, 框.上衣, 框.下衣, 框.脚, 框.手 };
-        for (int i = 0; i < 件.Length; i++) bag.直接上装备(目标[i], bag.获取真实仓库格子(i));
+        var 英雄 = 穿上场景的五件(EquipBase.装备套装.法老, "阿法");
         var 法老 = 英雄.套装层.法老;
         Assert.True(法老.是否造成真实伤害());
         英雄.火焰掌握 = 100;
@@ -320,6 +296,25 @@ public partial class ItemsTests : GameTest
         long 血 = 敌.true_hp;
         Engine.Run(60 * 3);
         Assert.Equal(血, 敌.true_hp);
+    }
+
+    /// A warrior in the main scene, wearing the scene's five pieces of one set.
+    static character 穿上场景的五件(EquipBase.装备套装 套装, string 名)
+    {
+        存档 s = 主场景.建造();
+        s.序号 = 0;
+        s.存档1 = new 存档类();
+        var bag = s.bb;
+        var 英雄 = 入队英雄(s, 名, character.职业.战士);
+        Engine.Step(); // the hero copies the scene's set layer
+        装备管理 表 = UnityEngine.Object.FindObjectOfType<装备管理>(true);
+        var 件 = new[] { 表.头盔, 表.衣服, 表.裤子, 表.靴子, 表.护手 }
+            .Select(l => UnityEngine.Object.Instantiate(l.Find(e => e.套装 == 套装))).ToArray();
+        foreach (var e in 件) Assert.True(bag.尝试合并或存放物品(e.gameObject));
+        var 框 = 层级.Instance.单独角色属性框;
+        var 目标 = new[] { 框.头, 框.上衣, 框.下衣, 框.脚, 框.手 };
+        for (int i = 0; i < 件.Length; i++) bag.直接上装备(目标[i], bag.获取真实仓库格子(i));
+        return 英雄;
     }
 
     static Sprite 图() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
